@@ -1,0 +1,34 @@
+using PageCoordinates;
+
+namespace Archive
+{
+    internal class ArchiveEntry
+    {
+        public string Name;
+        public ArchiveData mData;
+
+        public ArchiveEntry(string name, ArchiveData data)
+        {
+            Name = name;
+            mData = data;
+        }
+
+        public void WriteEntry(ArchiveWriter writer)
+        {
+            byte[] nameBytes = StringEncoder.GetBytes(Name);
+            byte[] dataBytes = mData.ToBytes();
+            int length = 0;
+            if (dataBytes != null)
+            {
+                length = dataBytes.Length;
+            }
+
+            writer.WriteBytes(nameBytes);
+            writer.WriteInt32(length);
+            if (dataBytes != null)
+            {
+                writer.WriteBytes(dataBytes);
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using ImageGear.Core;
+
+namespace App.Compositing.Kernels
+{
+
+    /// <summary>
+    /// Convert and composite an 16-bit SHORT composition raster into a target raster
+    /// </summary>
+    internal class ShortCopyKernel : CopyKernel
+    {
+
+        /// <summary>
+        /// Initialize a conversion IDataCompositor object.
+        /// </summary>
+        /// <param name="destinationPixelSize">Pixel size in the destination raster</param>
+        /// <param name="destinationAlphaIndex">Alpha channel index in the destination raster</param>
+        /// <param name="sourcePixelSize">Pixel size in the source raster</param>
+        /// <param name="sourceAlphaIndex">Alpha channel index in the source raster</param>
+        public ShortCopyKernel(int destinationPixelSize, int destinationAlphaIndex, int sourcePixelSize, int sourceAlphaIndex)
+            : base(destinationPixelSize, destinationAlphaIndex, sourcePixelSize, sourceAlphaIndex)
+        {
+        }
+
+        /// <summary>
+        /// Convert and composite an 16-bit SHORT composition raster into the target raster
+        /// </summary>
+        /// <param name="destination">destination buffer</param>
+        /// <param name="count">number of elements in composition to convert</param>
+        public override void ConvertToSource(ImGearArrayRef destination, int count)
+        {
+            // Clamping to compositionLength_ keeps the copy inside the composition buffer. Extra
+            // requested pixels are ignored.
+            CopyShorts(composition_, sourcePixelSize_, sourceAlphaIndex_, destination, destinationPixelSize_, destinationAlphaIndex_, Math.Min(compositionLength_, count));
+        }
+
+        /// <summary>
+        /// Copy one SHORT per pixel from the source buffer into the destination buffer.
+        /// </summary>
+        /// <param name="source">Source buffer</param>
+        /// <param name="sourcePixelSize">Pixel size in the source buffer</param>
+        /// <param name="sourceIndex">Channel index in the source buffer</param>
+        /// <param name="destination">Destination buffer</param>
+        /// <param name="destinationPixelSize">Pixel size in the destination buffer</param>
+        /// <param name="destinationIndex">Channel index in the destination buffer</param>
+        /// <param name="count">Number of pixels to copy</param>
+        public static void CopyShorts(ImGearArrayRef source, int sourcePixelSize, int sourceIndex, ImGearArrayRef destination, int destinationPixelSize, int destinationIndex, int count)
+        {
+            // Both buffers must hold short arrays. Any other storage throws InvalidCastException
+            // here.
+            short[] q = (short[])source.Content;
+            short[] v = (short[])destination.Content;
+            int u = source.Offset + sourceIndex;
+            int w = destination.Offset + destinationIndex;
+
+            // The loop counts down to zero, so count must not be negative. Zero copies nothing.
+            for (; count-- != 0;)
+            {
+                // Samples are copied as stored, so the sign bit is preserved and no scaling
+                // happens.
+                v[w] = q[u];
+                // Each step moves one whole pixel. With pixel size 3 and index 1, writes land at
+                // Offset+1, Offset+4, Offset+7.
+                w += destinationPixelSize;
+                u += sourcePixelSize;
+            }
+        }
+    }
+}

@@ -1,0 +1,339 @@
+using System;
+using System.Text;
+using ImageGear.Core;
+
+namespace App.Imaging.Resampling
+{
+    internal abstract class RasterCodec : FormatPlugins.FormatFilter
+    {
+        #region Abstract Methods
+
+        public abstract FormatPlugins.DecodedImage CreateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context);
+        public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, FormatPlugins.DecodedImage decoded);
+        public abstract ImageGear.Core.ImGearRasterPage ReadPage(FormatPlugins.DecodedImage decoded);
+        public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context);
+        public abstract ColorConversion.ImageEncoder CreateWriter(ImageGear.Core.ImGearRasterPage page, FormatPlugins.FilterContext context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
+
+        #endregion
+
+        protected RasterCodec()
+        {
+        }
+
+        #region virtual methods
+
+        public virtual FormatPlugins.DecodedImage OpenReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            return CreateReader(file, pageIndex, readMetadata, context);
+        }
+
+        public virtual void ApplyCompression(ImageGear.Core.ImGearRasterPage page, FormatPlugins.DecodedImage decoded)
+        {
+            if (page.Metadata != null)
+            {
+                page.Metadata.Common.Compression = new ImageGear.Formats.ImGearCompressions?(decoded.Compression);
+            }
+        }
+
+        public virtual void SaveRegion(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, FormatPlugins.DecodedImage decoded, ImageGear.Core.IImGearPoint origin)
+        {
+            ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, StringDecoding.StringDecoder5.GetString(492986932));
+        }
+
+        public virtual bool SupportsMultiplePages(FormatPlugins.DecodedImage decoded)
+        {
+            return false;
+        }
+        public virtual ImageGear.Core.ImGearSize GetFrameSize(FormatPlugins.DecodedImage decoded)
+        {
+            return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
+        }
+        public virtual ImageGear.Core.ImGearSize GetPageSize(FormatPlugins.DecodedImage decoded)
+        {
+            return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
+        }
+
+        public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context)
+        {
+            return null;
+        }
+        public virtual void PrepareWriter(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, FormatPlugins.PartialImage partial)
+        {
+        }
+        public virtual ImageGear.Core.ImGearRasterPage DecodePage(FormatPlugins.PartialImage partial)
+        {
+            return null;
+        }
+        public virtual bool SupportsThumbnails()
+        {
+            return false;
+        }
+        public virtual FormatPlugins.ProgressiveDecoder CreateDecoder(ToolkitModules.FileHandle file, bool readMetadata, FormatPlugins.FilterContext context)
+        {
+            return null;
+        }
+        public virtual bool SupportsTiles()
+        {
+            return false;
+        }
+        #endregion
+
+        #region Helper functions
+
+        public ImageGear.Core.ImGearSize ComputeRegionTiles(FormatPlugins.DecodedImage decoded, ImageGear.Core.ImGearRectangle region)
+        {
+            ImageGear.Core.ImGearSize size;
+            int rows, columns;
+            ImageGear.Core.ImGearSize tile;
+
+            size = GetFrameSize(decoded);
+            tile = GetPageSize(decoded);
+
+            if (tile.cY != 0)
+                rows = size.cY / tile.cY + (size.cY % tile.cY > 0 ? 1 : 0);
+            else
+                rows = 0;
+
+            if (tile.cX != 0)
+                columns = size.cX / tile.cX + (size.cX % tile.cX > 0 ? 1 : 0);
+            else
+                columns = 0;
+
+            if (region.Left != 0 || region.Right != 0 || region.Top != 0 || region.Bottom != 0)
+            {
+                if (region.Bottom + 1 < rows)
+                    size.cY = (region.Bottom + 1) * tile.cY;
+
+                size.cY -= region.Top * tile.cY;
+
+                if (region.Right + 1 < columns)
+                    size.cX = (region.Right + 1) * tile.cX;
+
+                size.cX -= region.Left * tile.cX;
+            }
+
+            return size;
+        }
+
+
+        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context)
+        {
+            FormatPlugins.DecodedImage decoded = OpenReader(file, pageIndex, scope.HasFlag(ImageDataDescriptors.ReadScope.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
+
+            return CreatePage(file, decoded, scope);
+        }
+
+        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            if (loadOptions != null && !loadOptions.ValueEquals(new ImageGear.Formats.ImGearLoadOptions()))
+            {
+                detectData = new ImageGear.Formats.IGDetectData();
+            }
+
+            FormatPlugins.DecodedImage decoded;
+            decoded = OpenReader(file, pageIndex, scope.HasFlag(ImageDataDescriptors.ReadScope.READ_METADATA), context, detectData, loadOptions);
+
+            ImageGear.Core.ImGearPage result;
+            result = null;
+
+            if (SupportsMultiplePages(decoded))
+            {
+                if (loadOptions == null)
+                {
+                    loadOptions = new ImageGear.Formats.ImGearLoadOptions();
+                    loadOptions.Format = base.Format;
+                    loadOptions.ThumbnailLoading = false;
+                }
+
+                result = CreateDictionaryPage(file, decoded, scope, loadOptions);
+            }
+            else
+            {
+                result = CreatePage(file, decoded, scope);
+            }
+
+            if (result != null && !result.DIB.IsEmpty())
+            {
+                OnPageLoaded((ImageGear.Core.ImGearRasterPage)result, decoded);
+            }
+
+            return result;
+        }
+
+        public virtual void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, FormatPlugins.DecodedImage decoded)
+        {
+        }
+
+        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context, ColorConversion.ImageEncoder encoder)
+        {
+        }
+
+        #region Helpers
+
+        public static ImageGear.Core.ImGearRasterPage ToRasterPage(ImageGear.Core.ImGearPage page)
+        {
+            ImageGear.Core.ImGearRasterPage result;
+
+            if (page is ImageGear.Core.ImGearVectorPage)
+            {
+                result = ((ImageGear.Core.ImGearVectorPage)page).Rasterize();
+            }
+            else if (page is ImageGear.Core.ImGearRasterPage)
+            {
+                result = ((ImageGear.Core.ImGearRasterPage)page);
+            }
+            else
+            {
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString(492986939));
+                return null;
+            }
+
+            return result;
+        }
+        #endregion
+
+        public override void SavePage(ImageGear.Core.ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context)
+        {
+            ImageGear.Core.ImGearPage rasterPage;
+            rasterPage = ToRasterPage(page);
+
+            bool validateLicense = true;
+            bool applyRestrictions = true;
+
+            if (options != null)
+            {
+                validateLicense = options.ValidateLicense;
+                applyRestrictions = options.ApplyRestrictions;
+            }
+
+            ImageGear.Core.ImGearLicense.ValidateSaveLicense(validateLicense);
+
+            ImageGear.Core.ImGearPage target;
+            if (applyRestrictions)
+            {
+                target = ImageGear.Core.ImGearLicense.ApplySaveRestrictions(rasterPage);
+            }
+            else
+            {
+                target = rasterPage;
+            }
+
+            WritePage(((ImageGear.Core.ImGearRasterPage)target), file, pageIndex, compression, savingMode, options, context);
+        }
+
+        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context)
+        {
+            ImageGear.Core.ImGearDocument result;
+            result = new ImageGear.Core.ImGearDocument();
+
+            int start, count;
+            ResolvePageRange(file, result, scope, context, firstPage, pageCount, out start, out count);
+
+            ImageGear.Core.ImGearPage page;
+            page = null;
+
+            for (int index = start; index < (start + count); index++)
+            {
+                page = LoadPage(file, index, scope, context);
+                result.Pages.Add(page);
+            }
+
+            return result;
+        }
+
+        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData)
+        {
+            ImageGear.Core.ImGearDocument result;
+            result = new ImageGear.Core.ImGearDocument();
+
+            int start, count;
+            ResolvePageRange(file, result, scope, context, firstPage, pageCount, out start, out count);
+
+            ImageGear.Core.ImGearPage page;
+            page = null;
+
+            for (int index = start; index < (start + count); index++)
+            {
+                page = LoadPageWithOptions(file, index, scope, context, detectData, new ImageGear.Formats.ImGearLoadOptions());
+                result.Pages.Add(page);
+            }
+
+            return result;
+        }
+
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context)
+        {
+            int index;
+            index = 0;
+
+            while (index < document.Pages.Count)
+            {
+                file.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
+
+                SavePage(document.Pages[index], file, pageIndex + index, compression, savingMode, options, context);
+
+                if (savingMode == ImageGear.Formats.ImGearSavingModes.OVERWRITE)
+                {
+                    savingMode = ImageGear.Formats.ImGearSavingModes.APPEND;
+                }
+
+                index++;
+            }
+        }
+
+        public override bool CanSavePage(ImageGear.Core.ImGearPage page, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
+        {
+            bool result = false;
+
+            if (page is ImageGear.Core.ImGearRasterPage)
+            {
+                FormatPlugins.FilterContext context;
+                context = CreateContext();
+                using (ColorConversion.ImageEncoder encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
+                {
+                    result = (encoder != null);
+                }
+            }
+
+            return result;
+        }
+
+        public ColorConversion.ImageEncoder BeginSave(ImageGear.Core.ImGearRasterPage page, FormatPlugins.FilterContext context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
+        {
+            return CreateWriter(page, context, compression, options != null ? options : ImageGear.Formats.ImGearSaveOptions.Default, true);
+        }
+
+        public static ImageGear.Core.ImGearRasterPage CreateThumbnail(ImageGear.Core.ImGearPage page, ImageGear.Formats.ImGearSaveThumbnailOptions thumbnailOptions)
+        {
+            if (!thumbnailOptions.Enabled)
+            {
+                return null;
+            }
+
+            double sourceRatio = (double)page.DIB.Width / (double)page.DIB.Height;
+            double thumbnailRatio = (double)thumbnailOptions.Width / (double)thumbnailOptions.Height;
+
+            int width, height;
+            if (sourceRatio > thumbnailRatio)
+            {   //source is proportionally wider than thumbnail
+                width = thumbnailOptions.Width;
+                height = (int)((double)width / sourceRatio);
+            }
+            else
+            {   //source is proportionally higher than thumbnail
+                height = thumbnailOptions.Height;
+                width = (int)((double)height * sourceRatio);
+            }
+
+
+            ImageGear.Core.ImGearRasterPage thumbnail;
+            thumbnail = (ImageGear.Core.ImGearRasterPage)ImageGear.Processing.ImGearProcessing.CreateThumbnail(page, width, height, new ImageGear.Processing.ImGearAverageInterpolationOptions());
+
+            return thumbnail;
+        }
+
+        #endregion
+    }
+
+
+}

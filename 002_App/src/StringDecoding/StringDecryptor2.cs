@@ -1,0 +1,211 @@
+using System.Reflection;
+
+namespace StringDecoding {
+	sealed class StringDecryptor2 {
+		static readonly char[] key;
+		static readonly string[] cache;
+		internal static string GetDecodedString(int index) {
+			int e = index ^ 492986931;
+			var h = cache [e];
+			if (h != null) {
+				return h;
+			}
+			string u;
+			switch (e) {
+			default: u = null; break;
+			case 0: u = ""; break;
+			case 1: u = ""; break;
+			case 2: u = ""; break;
+			case 3: u = "ࢢ"; break;
+			case 4: u = ""; break;
+			case 5: u = ""; break;
+			case 6: u = "Vલൊࢰ"; break;
+			case 7: u = ""; break;
+			case 8: u = ""; break;
+			case 9: u = ""; break;
+			case 10: u = ""; break;
+			case 11: u = ""; break;
+			case 12: u = "ളࣃ\x0DF9"; break;
+			case 13: u = ""; break;
+			case 14: u = ""; break;
+			case 15: u = ""; break;
+			case 16: u = ""; break;
+			case 17: u = ""; break;
+			case 18: u = ""; break;
+			case 19: u = ""; break;
+			case 20: u = ""; break;
+			case 21: u = ""; break;
+			case 22: u = ""; break;
+			case 23: u = ""; break;
+			case 24: u = ""; break;
+			case 25: u = ""; break;
+			case 26: u = ""; break;
+			case 27: u = ""; break;
+			case 28: u = ""; break;
+			case 29: u = ""; break;
+			case 30: u = ""; break;
+			case 31: u = ""; break;
+			case 32: u = ""; break;
+			case 33: u = ""; break;
+			case 34: u = ""; break;
+			case 35: u = ""; break;
+			case 36: u = ""; break;
+			case 37: u = "\x0ADAഷ࣐"; break;
+			case 38: u = ""; break;
+			case 39: u = ""; break;
+			case 40: u = ""; break;
+			case 41: u = ""; break;
+			case 42: u = ""; break;
+			case 43: u = ""; break;
+			case 44: u = ""; break;
+			case 45: u = ""; break;
+			case 46: u = ""; break;
+			case 47: u = "௭F"; break;
+			case 48: u = "୰ஓ/ૅലࣔ"; break;
+			case 49: u = ""; break;
+			case 50: u = ""; break;
+			case 51: u = ""; break;
+			case 52: u = "഻࣓\x0DF5ڰୱ"; break;
+			case 53: u = ""; break;
+			case 54: u = "6ૣങ࣫෴ڐୌ\x0BA5"; break;
+			case 55: u = ""; break;
+			case 56: u = "ଘ"; break;
+			case 57: u = ""; break;
+			case 58: u = ""; break;
+			case 59: u = ""; break;
+			case 60: u = ""; break;
+			case 61: u = ""; break;
+			case 62: u = ""; break;
+			case 63: u = ""; break;
+			case 64: u = ""; break;
+			case 65: u = ""; break;
+			case 66: u = ""; break;
+			case 67: u = ""; break;
+			case 68: u = ""; break;
+			case 69: u = ""; break;
+			case 70: u = ""; break;
+			case 71: u = ""; break;
+			case 72: u = ""; break;
+			case 73: u = ""; break;
+			case 74: u = ""; break;
+			case 75: u = "ࣃ\x0DFBڠ"; break;
+			case 76: u = ""; break;
+			case 77: u = ""; break;
+			case 78: u = "$૰ഛࣣෝڜୌ"; break;
+			case 79: u = ""; break;
+			case 80: u = ""; break;
+			case 81: u = ""; break;
+			case 82: u = ""; break;
+			case 83: u = ""; break;
+			case 84: u = ""; break;
+			case 85: u = ""; break;
+			case 86: u = ""; break;
+			case 87: u = ""; break;
+			case 88: u = ""; break;
+			case 89: u = ""; break;
+			case 90: u = ""; break;
+			case 91: u = ""; break;
+			case 92: u = ""; break;
+			case 93: u = ""; break;
+			case 94: u = ""; break;
+			case 95: u = ""; break;
+			case 96: u = ""; break;
+			case 97: u = ""; break;
+			case 98: u = ""; break;
+			case 99: u = ""; break;
+			case 100: u = ""; break;
+			case 101: u = ""; break;
+			case 102: u = "0ૣഖࣵීڊ"; break;
+			case 103: u = ""; break;
+			case 104: u = ""; break;
+			case 105: u = "ڰ୨ஂ%"; break;
+			case 106: u = ""; break;
+			case 107: u = ""; break;
+			case 108: u = ""; break;
+			case 109: u = ""; break;
+			case 110: u = "\"ૣഎ࣡"; break;
+			case 111: u = ""; break;
+			case 112: u = ""; break;
+			case 113: u = ""; break;
+			case 114: u = "ෲڐୋ\x0BA6\nૣഃࣉෘڟୗ"; break;
+			case 115: u = ""; break;
+			case 116: u = "ഭ࣐\x0DF1"; break;
+			case 117: u = "ોഷࣇ"; break;
+			case 118: u = "6૮ഛ࣮ීڊ"; break;
+			case 119: u = "ஆ$\x0ACF"; break;
+			case 120: u = "ୱஐ "; break;
+			case 121: u = "ڴ\x0B59\x0BA5\r"; break;
+			case 122: u = ""; break;
+			case 123: u = ""; break;
+			case 124: u = ""; break;
+			case 125: u = ""; break;
+			case 126: u = ""; break;
+			case 127: u = ""; break;
+			case 128: u = ""; break;
+			case 129: u = ""; break;
+			case 130: u = ""; break;
+			case 131: u = "ࣙ෩ڸୀி\x0015"; break;
+			case 132: u = ""; break;
+			case 133: u = "\x0AD2ഹࣘ"; break;
+			case 134: u = ""; break;
+			case 135: u = ""; break;
+			case 136: u = ""; break;
+			case 137: u = ""; break;
+			case 138: u = ""; break;
+			case 139: u = ""; break;
+			case 140: u = "ഢ࣍\x0DFA"; break;
+			case 141: u = ""; break;
+			case 142: u = ""; break;
+			case 143: u = ""; break;
+			case 144: u = "\x0B51க%\x0AD2"; break;
+			case 145: u = "ڑୱஅ2"; break;
+			case 146: u = ""; break;
+			case 147: u = "ࣦ\x0DE4ڸ\x0B5B"; break;
+			case 148: u = ""; break;
+			case 149: u = "\x0ADA഻ࣸෟڊ"; break;
+			case 150: u = ""; break;
+			case 151: u = "ய"; break;
+			case 152: u = "୬ள\x001E\x0AF6"; break;
+			case 153: u = ""; break;
+			case 154: u = ""; break;
+			case 155: u = ""; break;
+			case 156: u = "ഷࣩෘڌୌள"; break;
+			case 157: u = ""; break;
+			case 158: u = ""; break;
+			case 159: u = ""; break;
+			case 160: u = ""; break;
+			case 161: u = ""; break;
+			case 162: u = ""; break;
+			case 163: u = ""; break;
+			case 164: u = ""; break;
+			case 165: u = "\x0AD2ഈࣥැڐୀ"; break;
+			case 166: u = "$ૣഝ"; break;
+			case 167: u = "\x0B97\n\x0AF6"; break;
+			case 168: u = "୴ஷ\b\x0AE5"; break;
+			case 169: u = ""; break;
+			}
+			var encoded = u;
+			var decoded = new char[encoded.Length];
+			var keyChars = StringDecryptor2.key;
+			var keyLength = keyChars.Length;
+			for (var i = 0; i < encoded.Length; ++i) {
+				decoded [i] = (char)(encoded [i] ^ keyChars [(i + index) % keyLength]);
+			}
+			h = new string (decoded);
+			cache [e] = h;
+			return h;
+		}
+
+		static StringDecryptor2() {
+			var token = Assembly.GetExecutingAssembly().
+				GetName().
+				GetPublicKeyToken ();
+			var keyChars = new char[token.Length];
+			for (var i = 0; i < token.Length; ++i) {
+				keyChars [i] = (char)(token [i] ^ token [i] << 4);
+			}
+			key = keyChars;
+			cache = new string[170];
+		}
+	}
+}

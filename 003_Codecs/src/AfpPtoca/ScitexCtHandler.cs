@@ -1,0 +1,327 @@
+using ImageGear.Core;
+using ImageGear.Formats;
+using System;
+using System.Collections;
+using System.IO;
+
+namespace AfpPtoca
+{
+	internal sealed class ScitexCtHandler : FormatBase
+	{
+		public ScitexCtHandler()
+		{
+			Initialize();
+		}
+
+		#region FormatBase implementation
+
+		public override PageWriter CompressPage(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool convert)
+		{
+			switch (compression)
+			{
+				case ImGearCompressions.UNKNOWN:
+				case ImGearCompressions.NONE:
+					break;
+
+				default:
+					return null;
+			}
+
+			ArrayList raf = new ArrayList();
+			raf.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.CMYK, 8, 0, null));
+			PageWriter decOrEnc = ColorSpaceBuilder.ႷႠ(page, raf, saveOptions, convert);
+
+			return decOrEnc;
+		}
+
+		private void Initialize()
+		{
+			m_ID = ImGearFormats.SCI;
+			m_Name = RasterFormats.StringDecoder.Decode(0x4B4FB4D0);
+			m_FullName = EncodedStrings.StringDecoder.Decode(0x4B4FB4D9);
+			m_DefaultExtension = EncodedStrings.LabelDecoder.Decode(0x4B4FB4D8);
+		}
+
+		public override bool IsValidHeader(DataStream stream)
+		{
+			if (!stream.ႭႣ(80))
+				return false;
+
+			stream.ႰႣ(StreamMode.Begin);
+
+			byte[] hdr = stream.ႰႠ(0x50);
+			String s = FileNameHelper.ႭႠ(hdr);
+			s = s.ToLower();
+
+			if (s.IndexOf(EncodedStrings.StringTableFirst.GetString(0x4B4FB4AF)) < 0)
+				return false;
+
+			stream.ႤႠ(0x50L, SeekMode.Begin);
+			hdr = stream.ႰႠ(2);
+
+			if (hdr[0] != 'C' ||	// header.nType == SCITEXTYPE_CT
+				hdr[1] != 'T')
+				return false;
+
+			return true;
+		}
+
+		public override ImGearRasterPage CreateRasterPage(CodecPage codecPage)
+		{
+			int[] cbpp = { 8, 8, 8, 8 };
+			ImGearColorSpace colSpace = new ImGearColorSpace(ImGearColorSpaceIDs.CMYK);
+			PageHeader raf = (PageHeader) codecPage;
+			ImGearRasterPage empty = new ImGearRasterPage(raf.ctParam.WidthInPixels, raf.ctParam.HeightInPixels, colSpace, cbpp, false);
+			return empty;
+		}
+
+		public override int GetPageCount(DataStream stream, LoadOptions options)
+		{
+			return 1;
+		}
+
+		private void WriteHeader(ImGearRasterPage page, DataStream stream, int pageIndex, ScitexSaveOptions options)
+		{
+			PageHeader hdr = new PageHeader();
+
+			if (stream is CompressedStream &&
+				stream.ႳႳ() is FileStream)
+			{
+				string path = ((FileStream)stream.ႳႳ()).Name;
+				int slashpos = path.LastIndexOf(EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4DB));
+				if (slashpos >= 0)
+					hdr.sFilename = FileNameHelper.ႭႤ(path.Remove(0, slashpos + 1));
+			}
+
+			if (hdr.sFilename == null)
+				hdr.sFilename = FileNameHelper.ႭႤ(EncodedStrings.LabelDecoder.Decode(0x4B4FB4DF));
+
+			hdr.nType = FileNameHelper.ScitexType.SCITEXTYPE_CT;
+			hdr.nBlockSize = 0;
+			hdr.ctParam.UnitsOfMeasurement = 1;
+			hdr.ctParam.NumColorSeparations = 4;	// CMYK
+			hdr.ctParam.SeparationsBitMask = FileNameHelper.ႭႳ(0x0f);
+			hdr.ctParam.HeightInUnits = 0.0;
+			hdr.ctParam.WidthInUnits = 0.0;
+			hdr.ctParam.HeightInPixels = (int)page.DIB.Height;
+			hdr.ctParam.WidthInPixels = (int)page.DIB.Width;
+			hdr.ctParam.ScanDirection = 0;
+
+			stream.ႰႣ(StreamMode.Begin);
+
+			stream.ႥႠ(hdr.sFilename);
+			stream.ႤႠ(0x50L, SeekMode.Begin);
+			stream.ႰႤ((short)hdr.nType);
+			FileNameHelper.ႤႤ(stream, hdr.nBlockSize);
+			stream.ႤႠ(0x400L, SeekMode.Begin);
+			stream.ႰႭ(hdr.ctParam.UnitsOfMeasurement);
+			stream.ႰႭ(hdr.ctParam.NumColorSeparations);
+			stream.ႰႤ((short)hdr.ctParam.SeparationsBitMask);
+			FileNameHelper.ႤႠ(stream, hdr.ctParam.HeightInUnits);
+			FileNameHelper.ႤႠ(stream, hdr.ctParam.WidthInUnits);
+			FileNameHelper.ႤႤ(stream, hdr.ctParam.HeightInPixels);
+			FileNameHelper.ႤႤ(stream, hdr.ctParam.WidthInPixels);
+			stream.ႰႭ(hdr.ctParam.ScanDirection);
+			stream.ႤႠ(0x800L, SeekMode.Begin);
+
+			options.hdr = hdr;
+		}
+
+		private void WritePixels(ImGearRasterPage page, DataStream stream, ScitexSaveOptions options, PageWriter writer)
+		{
+			int width = ((int)page.DIB.Width);
+			int height = ((int)page.DIB.Height);
+			int planeWidth;
+			if ((planeWidth = width) % 2 != 0)
+				planeWidth++;	// rounded to next even number of pixels
+			int secondPlane = planeWidth + planeWidth;
+			int thirdPlane = secondPlane + planeWidth;
+
+			int rowSize = planeWidth * 4;
+			byte[] buffer = new byte[rowSize];
+
+			for (int row = 0; row < height; row++)
+			{
+				ImGearArrayRef result = writer.GetRaster(page.DIB, row, writer);
+				byte[] source = (byte[])result.Content;
+				int index = result.Offset;
+
+				for (int i = 0; i < width; i++)	// interleaved->planar transform
+				{
+					buffer[i] = (byte)(255 - source[index++]);
+					buffer[i + planeWidth] = (byte)(255 - source[index++]);
+					buffer[i + secondPlane] = (byte)(255 - source[index++]);
+					buffer[i + thirdPlane] = (byte)(255 - source[index++]);
+				}
+
+				stream.ႥႠ(buffer);
+			}
+		}
+
+		public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		{
+			ScitexSaveOptions hdr = (ScitexSaveOptions)options;
+
+			if (compression == ImGearCompressions.UNKNOWN)
+				compression = ImGearCompressions.NONE;
+
+			using (PageWriter enc = ႤႳ(page, options, compression, saveOptions))
+			{
+				if (enc == null)
+					ImGearException.ThrowError(ImGearErrorCodes.FormatsFromCompression, EncodedStrings.StringDecoder.Decode(0x4B4FB4C2), (int)ImGearFormats.SCI, (int)compression);
+
+				WriteHeader(page, stream, pageIndex, hdr);
+				WritePixels(page, stream, hdr, enc);
+			}
+		}
+
+		public override LoadOptions CreateSaveOptions()
+		{
+			ScitexSaveOptions hdr = new ScitexSaveOptions();
+			return hdr;
+		}
+
+		public override CodecPage ReadPageHeader(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		{
+			PageHeader hdr = new PageHeader();
+
+			stream.ႤႠ(0x50L, SeekMode.Begin);
+
+			hdr.nType = (FileNameHelper.ScitexType)stream.ႳႨ();
+
+			hdr.nBlockSize = FileNameHelper.ႭႷ(stream);
+
+			stream.ႤႠ(0x400L, SeekMode.Begin);
+
+			hdr.ctParam.UnitsOfMeasurement = stream.ႤႭ();
+			hdr.ctParam.NumColorSeparations = stream.ႤႭ();
+			hdr.ctParam.SeparationsBitMask = (ushort)stream.ႳႨ();
+			hdr.ctParam.SeparationsBitMask = FileNameHelper.ႭႳ(hdr.ctParam.SeparationsBitMask);
+			hdr.ctParam.HeightInUnits = FileNameHelper.ႭႭ(stream);
+			hdr.ctParam.WidthInUnits = FileNameHelper.ႭႭ(stream);
+			hdr.ctParam.HeightInPixels = FileNameHelper.ႭႷ(stream);
+			hdr.ctParam.WidthInPixels = FileNameHelper.ႭႷ(stream);
+			hdr.ctParam.ScanDirection = stream.ႤႭ();
+
+			if (hdr.ctParam.HeightInPixels <= 0 || hdr.ctParam.WidthInPixels <= 0)
+				ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+
+			hdr.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.SCI, 0x0011));	// SCI Tree root
+
+			if (readMetadata)
+			{
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4100, hdr.nType, ImGearNativeDataTypes.INT32, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4101, hdr.nBlockSize, ImGearNativeDataTypes.INT32, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4102, hdr.ctParam.UnitsOfMeasurement, ImGearNativeDataTypes.INT8S, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4103, hdr.ctParam.NumColorSeparations, ImGearNativeDataTypes.INT8S, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4104, hdr.ctParam.SeparationsBitMask, ImGearNativeDataTypes.INT16S, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4105, hdr.ctParam.HeightInUnits, ImGearNativeDataTypes.FLOAT64, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4106, hdr.ctParam.WidthInUnits, ImGearNativeDataTypes.FLOAT64, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4107, hdr.ctParam.HeightInPixels, ImGearNativeDataTypes.INT32, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4108, hdr.ctParam.WidthInPixels, ImGearNativeDataTypes.INT32, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4109, hdr.ctParam.ScanDirection, ImGearNativeDataTypes.INT8S, false));
+			}
+
+			return hdr;
+		}
+
+		public override void DecodePixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		{
+			PageHeader hdr = (PageHeader)codecPage;
+			int width = hdr.ctParam.WidthInPixels;
+			int planeWidth = width;
+			short mask = 0x0001;
+			int planeCount = 0;
+			byte[] planes = new byte[4];
+			byte[] row = null;
+			byte[] raw_source = null;
+
+			if (hdr.ctParam.NumColorSeparations > 4)
+				ImGearException.ThrowError(ImGearErrorCodes.FormatsNumColorSeparations);
+
+			if (width <= 0 || hdr.ctParam.HeightInPixels <= 0 ||
+				width > (int)page.DIB.Width || hdr.ctParam.HeightInPixels > (int)page.DIB.Height)
+				ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+
+			if ((int)stream.ႤႠ(0x800L, SeekMode.Begin) != 0x800)
+				ImGearException.ThrowError(ImGearErrorCodes.FileSeek);
+
+			if (planeWidth % 2 != 0)
+				planeWidth++;	// rounded to next even number of pixels
+
+			for (int sep = 0; sep < hdr.ctParam.NumColorSeparations; sep++, mask <<= 1)
+			{
+				if ((mask & hdr.ctParam.SeparationsBitMask) != 0)
+					planes[planeCount++] = (byte)sep;
+			}
+
+			int rowSize = planeCount * planeWidth;
+			int RowWidth = ((int)page.DIB.Width * (int)page.DIB.BitDepth + 31 & ~31) >> 3;
+			const int bpp = 4;	// cmyk
+			raw_source = (byte[])page.DIB.GetImage().Content;
+
+			int rowOffset = 0;
+			if ((hdr.ctParam.ScanDirection & 1) != 0)
+				rowOffset += RowWidth * (hdr.ctParam.HeightInPixels - 1);
+
+			for (int y = 0; y < hdr.ctParam.HeightInPixels; y++)
+			{
+				row = stream.ႰႠ(rowSize);
+				if (row == null || row.Length != rowSize)
+					ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+
+				int dest = rowOffset;
+				for (int x = 0; x < width; x++, dest += bpp)
+				{
+					int src;
+					if ((hdr.ctParam.ScanDirection & 2) != 0)
+						src = width - 1 - x;
+					else
+						src = x;
+
+					for (int k = 0; k < planeCount; k++, src += planeWidth)
+						raw_source[dest + planes[k]] = (byte)(255 - row[src]);
+				}
+
+				if ((hdr.ctParam.ScanDirection & 1) != 0)
+					rowOffset -= RowWidth;
+				else
+					rowOffset += RowWidth;
+			}
+		}
+#endregion
+
+		private class PageHeader : CodecPage
+		{
+			public int nBlockSize;
+
+			public CtParameters ctParam;
+
+			public FileNameHelper.ScitexType nType;
+
+			public byte[] sFilename;
+
+			public override ImGearCompressions GetCompression()
+			{
+				return ImGearCompressions.NONE;
+			}
+
+			public struct CtParameters
+			{
+				public byte UnitsOfMeasurement;
+				public byte NumColorSeparations;
+				public ushort SeparationsBitMask;
+				public double HeightInUnits;
+				public double WidthInUnits;
+				public int HeightInPixels;
+				public int WidthInPixels;
+				public byte ScanDirection;
+			}
+		};
+
+		private class ScitexSaveOptions : LoadOptions
+		{
+			public PageHeader hdr;
+		};
+	}
+}

@@ -1,0 +1,531 @@
+using System;
+using System.Collections;
+using ImageGear.Core;
+using ImageGear.Formats;
+using ႥႤ;
+using ႥႭ;
+using ႳႤ;
+using ႳႤႠ;
+using ႳႤႤ;
+using ႳႭ;
+using ႳႭႷ;
+using ႳႳ;
+
+namespace App.Psd
+{
+	internal partial class LayerRecordWriter : FormatBase
+	{
+		private const ImGearFormats PsdFormatId = (ImGearFormats)16;
+		private const ImGearMetadataFormats PsdMetadataFormat = (ImGearMetadataFormats)16;
+		private const ImGearMetadataFormats AdditionalInfoMetadataFormat = (ImGearMetadataFormats)1128;
+		private const ImGearNativeDataTypes ColorDataType = (ImGearNativeDataTypes)1;
+		private const ImGearNativeDataTypes BinaryDataType = (ImGearNativeDataTypes)2;
+		private const ImGearNativeDataTypes WordDataType = (ImGearNativeDataTypes)4;
+		private const ImGearNativeDataTypes DwordDataType = (ImGearNativeDataTypes)6;
+		private const ImGearNativeDataTypes SignatureDataType = (ImGearNativeDataTypes)13;
+		private const ImGearErrorCodes HeaderSizeErrorCode = (ImGearErrorCodes)10;
+		private const ImGearErrorCodes UnsupportedCompressionErrorCode = (ImGearErrorCodes)15;
+		private const ImGearErrorCodes LayerIndexErrorCode = (ImGearErrorCodes)16;
+		private const ImGearErrorCodes ColorProfileWarningCode = (ImGearErrorCodes)36;
+		private const ImGearResolutionUnits InchUnits = (ImGearResolutionUnits)2;
+		private const ImGearResolutionUnits CentimeterUnits = (ImGearResolutionUnits)3;
+
+		public override CodecPage ReadPage(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		{
+			PsdSaveContext loadOptions = (PsdSaveContext)options;
+			int i, j;
+			PsdDocument document = new PsdDocument();
+			int startPosition;
+			uint colorModeDataLength;
+			MetadataWriter.ႰႨႼ resolutionInfo;
+			bool resolutionFound = false;
+			int colorChannelCount = 0;
+			document.ႷႨ((ImGearRGBQuad[])null);
+			document.bLoadFirstExtraChannelAsAlpha = loadOptions.bLoadFirstExtraChannelAsAlpha;
+			bool noLayerRequested = false;
+			int layerIndex = -1;
+			if (loadOptions.ReadLayerIndex == -1)
+			{
+				noLayerRequested = true;
+			}
+			else
+			{
+				layerIndex = loadOptions.ReadLayerIndex;
+			}
+			resolutionInfo.hRes = 0;
+			resolutionInfo.vRes = 0;
+			resolutionInfo.hResUnit = 0;
+			resolutionInfo.vResUnit = 0;
+			resolutionInfo.heightUnit = 0;
+			resolutionInfo.widthUnit = 0;
+			document.ႷႷ(new ImGearMetadataTree(PsdMetadataFormat, 16));
+			ImGearMetadataTree headerTree = new ImGearMetadataTree(PsdMetadataFormat, 2150);
+			document.ႳႥ().Children.Add(headerTree);
+			document.lpbRGBLUT = null;
+			document.res.XDenominator = 1;
+			document.res.YDenominator = 1;
+			document.res.Units = InchUnits;
+			document.lLayer2Read = -1;
+			stream.ႰႣ(StreamMode.BigEndian);
+			startPosition = (int)stream.ႳႭ();
+			document.psdFileHdr.ႳႣ(stream);
+			if (readMetadata)
+			{
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2100, document.psdFileHdr.aSignature, SignatureDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2101, document.psdFileHdr.wVersion, WordDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2151, document.psdFileHdr.aReserved, SignatureDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2152, document.psdFileHdr.wChannels, WordDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2102, document.psdFileHdr.dwRows, DwordDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2103, document.psdFileHdr.dwColumns, DwordDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2104, document.psdFileHdr.wDepth, WordDataType, false));
+				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2105, document.psdFileHdr.wMode, WordDataType, false));
+			}
+			if (stream.ႳႭ() - startPosition != 26)
+			{
+				ImGearException.ThrowError(HeaderSizeErrorCode, EncodedStrings.StringDecoder.Decode(1263514865), (int)(stream.ႳႭ() - startPosition));
+			}
+			byte[] colorModeData;
+			ImGearMetadataTree colorModeTree;
+			PsdImageResource resource;
+			uint resourcesLength;
+			int resourcesStart, resourceSize;
+			ImGearMetadataTree resourcesTree;
+			byte[] channelNamesData, profileData;
+			ImGearColorProfile profile;
+			ushort layerCount;
+			long layerMaskInfoLength, layerInfoLength;
+			PsdTaggedBlock layerInfoBlock;
+			ArrayList taggedBlocks;
+			long remaining;
+			PsdTaggedBlock block;
+			long blockSize, paddedLength, nextPosition, otherBlockSize, otherPaddedLength, otherNextPosition;
+			ImGearMetadataTree layersTree, additionalInfoTree;
+			PsdLayer layer;
+			int k;
+			long skipLength;
+			ushort colorMode = document.psdFileHdr.wMode;
+			switch (colorMode)
+			{
+			case 0:
+				colorChannelCount = 1;
+				break;
+			case 1:
+			case 2:
+			case 7:
+			case 8:
+				colorChannelCount = 1;
+				break;
+			case 3:
+				colorChannelCount = 3;
+				break;
+			case 4:
+				colorChannelCount = 4;
+				break;
+			case 9:
+				document.lpbRGBLUT = BuildSrgbTable(1024);
+				colorChannelCount = 3;
+				break;
+			case 5:
+			case 6:
+				colorChannelCount = 3;
+				break;
+			default:
+				colorChannelCount = 1;
+				break;
+			}
+			colorModeDataLength = (uint)stream.ႳႼ();
+			startPosition = (int)stream.ႳႭ();
+			if (colorModeDataLength != 0)
+			{
+				colorModeData = stream.ႰႠ((int)colorModeDataLength);
+				if (document.psdFileHdr.wMode == 2)
+				{
+					document.ႷႨ(new ImGearRGBQuad[256]);
+					for (i = 0; i + 512 < (long)colorModeDataLength && i < 256; i++)
+					{
+						document.ႳႼ()[i].Red = colorModeData[i];
+						document.ႳႼ()[i].Green = colorModeData[i + 256];
+						document.ႳႼ()[i].Blue = colorModeData[i + 512];
+						document.ႳႼ()[i].Reserved = 0;
+					}
+				}
+				if (readMetadata)
+				{
+					colorModeTree = new ImGearMetadataTree(PsdMetadataFormat, 2109);
+					document.ႳႥ().Children.Add(colorModeTree);
+					colorModeTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2109, colorModeData, ColorDataType, false));
+				}
+			}
+			if (document.psdFileHdr.wMode == 0)
+			{
+				document.ႷႨ(new ImGearRGBQuad[2]);
+				document.ႳႼ()[0].Red = 255;
+				document.ႳႼ()[0].Green = 255;
+				document.ႳႼ()[0].Blue = 255;
+				document.ႳႼ()[0].Reserved = 0;
+				document.ႳႼ()[1].Red = 0;
+				document.ႳႼ()[1].Green = 0;
+				document.ႳႼ()[1].Blue = 0;
+				document.ႳႼ()[1].Reserved = 0;
+			}
+			resource = new PsdImageResource();
+			resourcesLength = (uint)stream.ႳႼ();
+			resourcesStart = (int)stream.ႳႭ();
+			resourcesTree = MetadataWriter.ႳႭ(stream, PsdMetadataFormat, 2110, (int)resourcesLength);
+			if (readMetadata && resourcesTree != null)
+			{
+				document.ႳႥ().Children.Add(resourcesTree);
+			}
+			stream.ႤႠ((long)resourcesStart, SeekMode.Begin);
+			while (stream.ႳႭ() < resourcesStart + (long)resourcesLength)
+			{
+				startPosition = (int)stream.ႳႭ();
+				if (!ReadImageResource(stream, ref resource))
+				{
+					break;
+				}
+				switch (resource.wID)
+				{
+				case 1005:
+					if (resource.dwDataLen == 16)
+					{
+						resolutionFound = true;
+						resolutionInfo.hRes = (uint)stream.ႳႼ();
+						resolutionInfo.hResUnit = (ushort)stream.ႳႨ();
+						resolutionInfo.widthUnit = (ushort)stream.ႳႨ();
+						resolutionInfo.vRes = (uint)stream.ႳႼ();
+						resolutionInfo.vResUnit = (ushort)stream.ႳႨ();
+						resolutionInfo.heightUnit = (ushort)stream.ႳႨ();
+					}
+					break;
+				case 1033:
+				case 1036:
+					if (resource.dwDataLen > 28)
+					{
+						document.psdThumbnail.dwFormat = (uint)stream.ႳႼ();
+						document.psdThumbnail.dwWidth = (uint)stream.ႳႼ();
+						document.psdThumbnail.dwHeight = (uint)stream.ႳႼ();
+						document.psdThumbnail.dwWidthBytes = (uint)stream.ႳႼ();
+						document.psdThumbnail.dwSize = (uint)stream.ႳႼ();
+						document.psdThumbnail.dwCompSize = (uint)stream.ႳႼ();
+						document.psdThumbnail.wBpp = (ushort)stream.ႳႨ();
+						document.psdThumbnail.wPlans = (ushort)stream.ႳႨ();
+						document.psdThumbnail.lOffset = (int)stream.ႳႭ();
+					}
+					break;
+				case 1006:
+					if (resource.dwDataLen > 0)
+					{
+						channelNamesData = stream.ႰႠ((int)resource.dwDataLen);
+						document.ExtraChannelsNames = ExtraChannelParser.ExtraChannelHelper.ႤႠႥ(channelNamesData);
+					}
+					break;
+				case 1007:
+					if (resource.dwDataLen > 0)
+					{
+						document.ExtraChannelsInfo = stream.ႰႠ((int)resource.dwDataLen);
+					}
+					break;
+				case 1039:
+					if (resource.dwDataLen > 0)
+					{
+						profileData = stream.ႰႠ((int)resource.dwDataLen);
+						try
+						{
+							profile = new ImGearColorProfile(profileData);
+							document.pProfile = profile;
+						}
+						catch (Exception ex)
+						{
+							ImGearWarning.ႳႳ(ColorProfileWarningCode, ex.Message);
+						}
+					}
+					break;
+				default:
+					stream.ႰႠ((int)resource.dwDataLen);
+					break;
+				}
+				resourceSize = 10 + (int)resource.dwNameLen + (int)resource.dwDataLen;
+				stream.ႭႨ((long)(startPosition + resourceSize));
+			}
+			stream.ႤႠ(resourcesStart + resourcesLength, SeekMode.Begin);
+			layerCount = 0;
+			layerMaskInfoLength = ႤႼ(stream, document.psdFileHdr);
+			document.lBitmapOffset = (int)(stream.ႳႭ() + layerMaskInfoLength);
+			if ((layerMaskInfoLength & 1) != 0)
+			{
+				document.lBitmapOffset++;
+			}
+			if (layerMaskInfoLength != 0)
+			{
+				layerInfoLength = ႤႼ(stream, document.psdFileHdr);
+				layerInfoBlock = null;
+				taggedBlocks = null;
+				bool layerInfoPresent = true;
+				if (layerInfoLength == 0)
+				{
+					stream.ႳႼ();
+					remaining = layerMaskInfoLength - ႭႤ(document.psdFileHdr) - 4;
+					taggedBlocks = new ArrayList();
+					while (remaining > 4)
+					{
+						stream.ႳႭ();
+						block = new PsdTaggedBlock();
+						block.Ⴜ(stream, document.psdFileHdr);
+						string blockKey = block.ႤႨ();
+						if (blockKey != null && blockKey == EncodedStrings.StringDecoder.Decode(1263514864))
+						{
+							blockSize = block.ႤႰ();
+							if ((block.dwLen & 3) != 0)
+							{
+								blockSize += 4u - (block.dwLen & 3u);
+							}
+							remaining -= blockSize;
+							paddedLength = block.dwLen;
+							if ((block.dwLen & 3) != 0)
+							{
+								paddedLength += 4u - (block.dwLen & 3u);
+							}
+							nextPosition = stream.ႳႭ() + paddedLength;
+							layerCount = (ushort)stream.ႳႨ();
+							stream.ႭႨ(nextPosition);
+							layerInfoBlock = block;
+						}
+						else
+						{
+							block.ႳႣ(stream);
+							otherBlockSize = block.ႤႰ();
+							if ((block.dwLen & 3) != 0)
+							{
+								otherBlockSize += 4u - (block.dwLen & 3u);
+							}
+							remaining -= otherBlockSize;
+							otherPaddedLength = block.dwLen;
+							if ((block.dwLen & 3) != 0)
+							{
+								otherPaddedLength += 4u - (block.dwLen & 3u);
+							}
+							otherNextPosition = stream.ႳႭ() + otherPaddedLength;
+							stream.ႭႨ(otherNextPosition);
+						}
+						taggedBlocks.Add(block);
+					}
+					if (layerInfoBlock == null)
+					{
+						layerInfoPresent = false;
+					}
+					else
+					{
+						stream.ႭႨ(layerInfoBlock.m_dataOffest + 2);
+					}
+				}
+				else
+				{
+					layerCount = (ushort)stream.ႳႨ();
+				}
+				if (layerInfoPresent)
+				{
+					if ((layerCount & 0x8000) != 0)
+					{
+						document.bMainPageAlphaPresent = true;
+						layerCount = (ushort)(~layerCount + 1);
+					}
+					if (!noLayerRequested && layerIndex >= layerCount)
+					{
+						ImGearException.ThrowError(LayerIndexErrorCode, EncodedStrings.StringTableSecond.GetString(1263514865), layerIndex, (int)layerCount);
+					}
+					else
+					{
+						document.lLayersCount = layerCount;
+						document.lNonEmptyLayersCount = layerCount;
+						document.lpLayers = new PsdLayer[layerCount];
+						layersTree = null;
+						if (readMetadata)
+						{
+							layersTree = new ImGearMetadataTree(PsdMetadataFormat, 2111);
+							document.ႳႥ().Children.Add(layersTree);
+							layersTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2154, layerCount, WordDataType, false));
+						}
+						additionalInfoTree = null;
+						if (readMetadata && taggedBlocks != null)
+						{
+							additionalInfoTree = new ImGearMetadataTree(PsdMetadataFormat, 2112);
+							document.ႳႥ().Children.Add(additionalInfoTree);
+							AddAdditionalInfoMetadata(additionalInfoTree, taggedBlocks);
+						}
+						for (i = 0; i < layerCount; i++)
+						{
+							layer = new PsdLayer();
+							layer.dwLayerNum = (uint)(i + 1);
+							document.lpLayers[i] = layer;
+							startPosition = (int)stream.ႳႭ();
+							ReadLayerRecords(stream, document, layer);
+							if (layer.dwRight - layer.dwLeft == 0 || layer.dwBottom - layer.dwTop == 0)
+							{
+								document.lNonEmptyLayersCount--;
+							}
+							if (layer.lpChannels != null)
+							{
+								for (k = 0; k < layer.lpChannels.Length; k++)
+								{
+									if (layer.lpChannels[k].wChannelID == 65535)
+									{
+										document.bLayersAlphaPresent = true;
+										break;
+									}
+								}
+							}
+							if (readMetadata && layersTree != null)
+							{
+								AppendLayerMetadata(layersTree, layer);
+							}
+						}
+						if (layerIndex >= 0 && layerIndex < document.lLayersCount)
+						{
+							i = layerIndex;
+							if (document.lpLayers[i].dwRight - document.lpLayers[i].dwLeft != 0 && document.lpLayers[i].dwBottom - document.lpLayers[i].dwTop != 0)
+							{
+								document.lLayer2Read = i;
+								document.lpLayer = document.lpLayers[document.lLayer2Read];
+							}
+							else
+							{
+								document.lLayer2Read = 0;
+								document.lpLayer = null;
+								ImGearException.ThrowError(LayerIndexErrorCode, EncodedStrings.StringDecoderC.DecodeString(1263514827), layerIndex, 0);
+							}
+						}
+						for (i = 0; i < document.lLayersCount; i++)
+						{
+							for (j = 0; j < document.lpLayers[i].wChannels; j++)
+							{
+								document.lpLayers[i].lpChannels[j].wCompression = (ushort)stream.ႳႨ();
+								document.lpLayers[i].lpChannels[j].lOffset = (int)stream.ႳႭ();
+								skipLength = (long)document.lpLayers[i].lpChannels[j].dwLength64 - 2;
+								stream.ႤႠ((long)(int)skipLength, SeekMode.Current);
+							}
+						}
+						if (layerInfoBlock != null && (layerInfoLength & 1) != 0)
+						{
+							stream.ႤႭ();
+						}
+						if (document.lpLayer != null && document.lpLayer.lpChannels[0].wCompression > 3)
+						{
+							ImGearException.ThrowError(UnsupportedCompressionErrorCode, RasterFormats.StringDecoder.Decode(1263514816), (int)document.lpLayer.lpChannels[0].wCompression, 0);
+							return null;
+						}
+						if (document.lpLayer != null)
+						{
+							document.lBitmapOffset = document.lpLayer.lpChannels[0].lOffset;
+							for (i = 0; i < document.lpLayer.wChannels; i++)
+							{
+								if (document.lpLayer.lpChannels[i].wChannelID == 1 || document.lpLayer.lpChannels[i].wChannelID == 2 || document.lpLayer.lpChannels[i].wChannelID == 3 || document.lpLayer.lpChannels[i].wChannelID == 4)
+								{
+									document.wCompression = document.lpLayer.lpChannels[i].wCompression;
+									break;
+								}
+							}
+							document.psdFileHdr.dwColumns = document.lpLayer.dwRight - document.lpLayer.dwLeft;
+							document.psdFileHdr.dwRows = document.lpLayer.dwBottom - document.lpLayer.dwTop;
+						}
+						if (layerInfoBlock == null)
+						{
+							stream.ႳႼ();
+						}
+					}
+				}
+			}
+			if (document.lLayersCount == 0 && colorChannelCount < document.psdFileHdr.wChannels && document.bLoadFirstExtraChannelAsAlpha)
+			{
+				document.bMainPageAlphaPresent = true;
+			}
+			if (noLayerRequested)
+			{
+				document.lLayersCount = 0;
+				document.lNonEmptyLayersCount = 0;
+			}
+			stream.ႤႠ((long)document.lBitmapOffset, SeekMode.Begin);
+			if (document.lpLayer == null)
+			{
+				document.wCompression = (ushort)stream.ႳႨ();
+			}
+			if (resolutionFound)
+			{
+				resolutionInfo.hRes >>= 16;
+				resolutionInfo.vRes >>= 16;
+				if (resolutionInfo.hResUnit == resolutionInfo.vResUnit)
+				{
+					if (resolutionInfo.hResUnit == 1)
+					{
+						document.res.Units = InchUnits;
+					}
+					else
+					{
+						document.res.Units = CentimeterUnits;
+					}
+					document.res.XNumerator = (int)resolutionInfo.hRes;
+					document.res.YNumerator = (int)resolutionInfo.vRes;
+				}
+				else
+				{
+					document.res.Units = InchUnits;
+					if (resolutionInfo.hResUnit == 1)
+					{
+						document.res.XNumerator = (int)resolutionInfo.hRes;
+						document.res.YNumerator = (int)(2.54 * resolutionInfo.vRes + 0.5);
+					}
+					else
+					{
+						document.res.XNumerator = (int)(2.54 * resolutionInfo.hRes + 0.5);
+						document.res.YNumerator = (int)resolutionInfo.vRes;
+					}
+				}
+			}
+			return document;
+		}
+
+		public override void WritePage(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		{
+			PsdDocument document = (PsdDocument)codecPage;
+			ႰႷ(stream, document, page);
+		}
+
+		internal virtual void InitializeFormatInfo()
+		{
+			m_ID = PsdFormatId;
+			m_Name = EncodedStrings.TextDecoder.Decode(1263514822);
+			m_FullName = RasterFormats.StringDecoder.Decode(1263514817);
+			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514871);
+			m_MIMEType = EncodedStrings.LabelDecoder.Decode(1263514829);
+		}
+
+		private void AddControlParameters()
+		{
+			m_Parameters.ႨႷ(new ImGearControlParameter(EncodedStrings.StringDecoderB.DecodeString(1263514825), -1));
+			m_Parameters.ႨႷ(new ImGearControlParameter(EncodedStrings.StringDecoderC.DecodeString(1263514826), false));
+		}
+
+		private static void AddAdditionalInfoMetadata(ImGearMetadataTree tree, ArrayList blocks)
+		{
+			if (tree != null && blocks != null)
+			{
+				string key;
+				ImGearMetadataTree blockTree;
+				foreach (PsdTaggedBlock block in blocks)
+				{
+					if (block != null)
+					{
+						key = ByteEncoding.ႼႭ(block.Key);
+						if (key != EncodedStrings.StringDecoderB.DecodeString(1263514824))
+						{
+							blockTree = new ImGearMetadataTree(AdditionalInfoMetadataFormat, 1128);
+							tree.Children.Add(blockTree);
+							blockTree.Children.Add(new ImGearMetadataLeaf(AdditionalInfoMetadataFormat, 0, key, DwordDataType, false));
+							blockTree.Children.Add(new ImGearMetadataLeaf(AdditionalInfoMetadataFormat, 1, block.lpData != null ? block.lpData : new byte[0], BinaryDataType, false));
+						}
+					}
+				}
+			}
+		}
+	}
+}

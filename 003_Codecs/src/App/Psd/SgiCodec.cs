@@ -1,0 +1,915 @@
+namespace App.Psd
+{
+    using ImageGear.Core;
+    using ImageGear.Formats;
+    using ႳႭ;
+    using ႳႭႥ;
+    using ႳႭႨ;
+    using ႳႳ;
+    using ႳႤ;
+    using ႳႤႤ;
+    using ႳႤႠ;
+    using Ⴜ;
+    using System;
+    using System.Collections;
+
+    internal sealed class SgiCodec : FormatBase
+    {
+        private const ushort SgiMagic = 474;
+        private const int HeaderSize = 512;
+        private const int SgiMetadataTag = 18;
+        private const ImGearFormats SgiFormatId = (ImGearFormats)18;
+        private const ImGearMetadataFormats SgiMetadataFormat = (ImGearMetadataFormats)18;
+        private const ImGearCompressions CompressionAuto = (ImGearCompressions)0;
+        private const ImGearCompressions CompressionNone = (ImGearCompressions)1;
+        private const ImGearCompressions CompressionRle = (ImGearCompressions)8;
+        private const ImGearColorSpaceIDs ColorSpaceRgb = (ImGearColorSpaceIDs)1;
+        private const ImGearColorSpaceIDs ColorSpaceGray = (ImGearColorSpaceIDs)2;
+        private const ImGearColorSpaceIDs ColorSpaceRgbAlpha = (ImGearColorSpaceIDs)257;
+        private const ImGearColorSpaceIDs ColorSpaceGrayAlpha = (ImGearColorSpaceIDs)258;
+        private const ImGearNativeDataTypes NativeByte = (ImGearNativeDataTypes)2;
+        private const ImGearNativeDataTypes NativeUShort = (ImGearNativeDataTypes)3;
+        private const ImGearNativeDataTypes NativeUInt = (ImGearNativeDataTypes)5;
+        private const ImGearNativeDataTypes NativeByteArray = (ImGearNativeDataTypes)13;
+
+        private class SgiHeader : CodecPage
+        {
+            public ushort magic;
+            public byte storage;
+            public byte bpc;
+            public ushort dimension;
+            public ushort x_size;
+            public ushort y_size;
+            public ushort z_size;
+            public uint pix_min;
+            public uint pix_max;
+            public byte[] dummy1;
+            public byte[] image_name;
+            public uint color_map;
+            public byte[] dummy2;
+            public ushort alpha_number;
+            public uint[] entry_table;
+            public uint[] length_table;
+            
+            public SgiHeader()
+            {
+                return;
+            }
+            
+            public override ImGearCompressions GetCompression()
+            {
+                if (this.storage == 1)
+                {
+                    return CompressionRle;
+                }
+                return CompressionNone;
+            }
+        }
+
+        private class SgiSaveOptions : LoadOptions
+        {
+            public SgiCodec.SgiHeader hdr;
+            public bool bSaveCompressed;
+            
+            public SgiSaveOptions()
+            {
+                return;
+            }
+        }
+        public SgiCodec()
+        {
+            this.InitializeFormatInfo();
+            return;
+        }
+        
+        public override PageWriter PrepareSaveInfo(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+        {
+            SgiCodec.SgiSaveOptions sgiOptions;
+            PageWriter writer;
+            writer = null;
+            if (compression == CompressionAuto)
+            {
+                compression = CompressionNone;
+            }
+            if (compression == CompressionNone || compression == CompressionRle)
+            {
+                sgiOptions = (SgiCodec.SgiSaveOptions)options;
+                sgiOptions.bSaveCompressed = compression != CompressionNone;
+                ArrayList colorSpaces = new ArrayList();
+                colorSpaces.Add(new ColorSpaceEntry(ColorSpaceGray, 8, 0, null));
+                colorSpaces.Add(new ColorSpaceEntry(ColorSpaceGrayAlpha, 8, 0, null));
+                colorSpaces.Add(new ColorSpaceEntry(ColorSpaceRgb, 8, 0, null));
+                colorSpaces.Add(new ColorSpaceEntry(ColorSpaceRgbAlpha, 8, 0, null));
+                writer = ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
+            }
+            return writer;
+        }
+        
+        private void InitializeFormatInfo()
+        {
+            this.m_ID = SgiFormatId;
+            this.m_Name = RasterFormats.StringDecoder.Decode(1263514846);
+            this.m_FullName = EncodedStrings.StringDecoder.Decode(1263514819);
+            this.m_DefaultExtension = EncodedStrings.LabelDecoder.Decode(1263514823);
+            return;
+        }
+        
+        public override bool DetectFormat(DataStream stream)
+        {
+            bool result;
+            result = false;
+            stream.ႰႣ(StreamMode.BigEndian);
+            if (stream.ႭႣ(2L))
+            {
+                if (stream.ႳႨ() == SgiMagic)
+                {
+                    result = true;
+                }
+                else
+                {
+                    result = false;
+                }
+            }
+            else
+            {
+                result = false;
+            }
+            stream.ႤႠ(0L, SeekMode.Begin);
+            return result;
+        }
+        
+        public override ImGearRasterPage LoadRasterPage(CodecPage codecPage)
+        {
+            int i;
+            ImGearRasterPage page;
+            ImGearColorSpace colorSpace;
+            SgiCodec.SgiHeader header;
+            int[] channelDepths;
+            
+            header = (SgiCodec.SgiHeader)codecPage;
+            header.alpha_number = 0;
+            switch (header.dimension)
+            {
+                case 1:
+                    {
+                        colorSpace = new ImGearColorSpace(ColorSpaceGrayAlpha);
+                        header.y_size = 1;
+                        header.z_size = 1;
+                        break;
+                    }
+                case 2:
+                    {
+                        if (header.z_size <= 1)
+                        {
+                            colorSpace = new ImGearColorSpace(ColorSpaceGray);
+                        }
+                        else
+                        {
+                            header.alpha_number = (ushort)(header.z_size - 1);
+                            colorSpace = new ImGearColorSpace(ColorSpaceGrayAlpha);
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        switch (header.z_size)
+                        {
+                            case 2:
+                                {
+                                    header.alpha_number = (ushort)(header.z_size - 1);
+                                    colorSpace = new ImGearColorSpace(ColorSpaceGrayAlpha);
+                                    break;
+                                }
+                            case 3:
+                                {
+                                    colorSpace = new ImGearColorSpace(ColorSpaceRgb);
+                                    break;
+                                }
+                            default:
+                                {
+                                    if (header.z_size <= 3)
+                                    {
+                                        header.alpha_number = 0;
+                                        colorSpace = new ImGearColorSpace(ColorSpaceRgb);
+                                    }
+                                    else
+                                    {
+                                        header.alpha_number = (ushort)(header.z_size - 3);
+                                        colorSpace = new ImGearColorSpace(ColorSpaceRgbAlpha);
+                                    }
+                                    break;
+                                }
+                        }
+                        break;
+                    }
+            }
+            channelDepths = new int[header.z_size];
+            for (i = 0; i < header.z_size; i++)
+            {
+                channelDepths[i] = 8;
+            }
+            page = new ImGearRasterPage(header.x_size, header.y_size, colorSpace, channelDepths, false);
+            page.Metadata.Child = (ImGearMetadataNode)header.ႳႥ();
+            return page;
+        }
+        
+        public override int GetPageCount(DataStream stream, LoadOptions options)
+        {
+            return 1;
+        }
+        
+        private static void GetChannelLayout(ImGearRasterPage page, PageWriter writer, out int channelCount, out bool isGray, out bool hasAlpha)
+        {
+            isGray = false;
+            hasAlpha = false;
+            channelCount = 0;
+            switch (writer.ColorSpace.Value)
+            {
+                case ColorSpaceRgb:
+                    {
+                        isGray = false;
+                        hasAlpha = false;
+                        channelCount = 3;
+                        break;
+                    }
+                case ColorSpaceGray:
+                    {
+                        isGray = true;
+                        hasAlpha = false;
+                        channelCount = 1;
+                        break;
+                    }
+                case ColorSpaceRgbAlpha:
+                    {
+                        isGray = false;
+                        hasAlpha = true;
+                        channelCount = 4;
+                        break;
+                    }
+                case ColorSpaceGrayAlpha:
+                    {
+                        isGray = true;
+                        hasAlpha = true;
+                        channelCount = 2;
+                        break;
+                    }
+            }
+            return;
+        }
+        
+        private void ApplyMetadata(ImGearRasterPage page, SgiCodec.SgiHeader header)
+        {
+            ImGearMetadataNode child;
+            child = page.Metadata != null ? page.Metadata.Child : null;
+            if ((child != null) && (child is ImGearMetadataTree))
+            {
+                ImGearMetadataTree tree;
+                tree = (ImGearMetadataTree)child;
+                if (tree.Format == SgiMetadataFormat && tree.Tag == SgiMetadataTag)
+                {
+                    foreach (ImGearMetadataNode node in tree.Children)
+                    {
+                        ImGearMetadataLeaf leaf;
+                        if (node is ImGearMetadataLeaf)
+                        {
+                            leaf = (ImGearMetadataLeaf)node;
+                            if (leaf.Format != SgiMetadataFormat)
+                            {
+                                break;
+                            }
+                            switch (leaf.Tag)
+                            {
+                                case 1401:
+                                    {
+                                        header.storage = (byte)leaf.Data;
+                                        break;
+                                    }
+                                case 1402:
+                                    {
+                                        header.bpc = (byte)leaf.Data;
+                                        break;
+                                    }
+                                case 1407:
+                                    {
+                                        header.pix_min = (uint)leaf.Data;
+                                        break;
+                                    }
+                                case 1408:
+                                    {
+                                        header.pix_max = (uint)leaf.Data;
+                                        break;
+                                    }
+                                case 1409:
+                                    {
+                                        header.dummy1 = (byte[])leaf.Data;
+                                        break;
+                                    }
+                                case 1410:
+                                    {
+                                        header.image_name = (byte[])leaf.Data;
+                                        break;
+                                    }
+                                case 1412:
+                                    {
+                                        header.dummy2 = (byte[])leaf.Data;
+                                        break;
+                                    }
+                            }
+                        }
+                    }
+                }
+            }
+            return;
+        }
+        
+        private void WriteHeader(ImGearRasterPage page, DataStream stream, int pageIndex, SgiCodec.SgiSaveOptions options, PageWriter writer)
+        {
+            int channelCount;
+            bool isGray;
+            bool hasAlpha;
+            SgiCodec.SgiHeader header;
+            string fileName;
+            int separatorIndex;
+            stream.ႰႣ(StreamMode.BigEndian);
+            header = new SgiCodec.SgiHeader();
+            header.magic = SgiMagic;
+            header.storage = (options.bSaveCompressed ? (byte)1 : (byte)0);
+            header.bpc = 1;
+            header.x_size = (ushort)page.DIB.Width;
+            header.y_size = (ushort)page.DIB.Height;
+            GetChannelLayout(page, writer, out channelCount, out isGray, out hasAlpha);
+            header.z_size = (ushort)channelCount;
+            if (header.z_size == 1)
+            {
+                header.dimension = 2;
+            }
+            else
+            {
+                header.dimension = 3;
+            }
+            header.pix_min = 0;
+            header.pix_max = 255;
+            header.color_map = 0;
+            this.ApplyMetadata(page, header);
+            if (stream.ႳႳ() is System.IO.FileStream)
+            {
+                fileName = ((System.IO.FileStream)stream.ႳႳ()).Name;
+                separatorIndex = fileName.LastIndexOf(EncodedStrings.StringDecoderC.DecodeString(1263514828));
+                if (separatorIndex >= 0)
+                {
+                    header.image_name = AfpPtoca.FileNameHelper.ႭႤ(fileName.Remove(0, separatorIndex + 1));
+                }
+                else
+                {
+                    header.image_name = AfpPtoca.FileNameHelper.ႭႤ(fileName);
+                }
+            }
+            stream.ႰႤ((short)header.magic);
+            stream.ႰႭ(header.storage);
+            stream.ႰႭ(header.bpc);
+            stream.ႰႤ((short)header.dimension);
+            stream.ႰႤ((short)header.x_size);
+            stream.ႰႤ((short)header.y_size);
+            stream.ႰႤ((short)header.z_size);
+            stream.ႥႷ((int)header.pix_min);
+            stream.ႥႷ((int)header.pix_max);
+            SgiConstants.WriteBytesPadded(stream, header.dummy1, 4);
+            SgiConstants.WriteBytesPadded(stream, header.image_name, 80);
+            stream.ႥႷ((int)header.color_map);
+            SgiConstants.WriteBytesPadded(stream, header.dummy2, 404);
+            options.hdr = header;
+            return;
+        }
+        
+        private static void WriteRleRow(DataStream stream, byte[] row)
+        {
+            int literalCount;
+            int runEnd;
+            int remaining;
+            int pending;
+            int written;
+            int offset;
+            byte chunk;
+            remaining = row.Length;
+            offset = 0;
+            literalCount = 0;
+            while (literalCount < remaining)
+            {
+                runEnd = literalCount;
+                while ((runEnd < (remaining - 1)) && (row[offset + runEnd] == row[offset + runEnd + 1]))
+                {
+                    runEnd++;
+                }
+                runEnd++;
+                if (runEnd - literalCount > 2)
+                {
+                    pending = literalCount;
+                    while (pending > 0)
+                    {
+                        if (pending <= 127)
+                        {
+                            chunk = (byte)pending;
+                        }
+                        else
+                        {
+                            chunk = 127;
+                        }
+                        stream.ႰႭ((byte)(chunk | 0x80));
+                        for (written = 0; written < chunk; written++)
+                        {
+                            stream.ႰႭ(row[offset++]);
+                        }
+                        pending = pending - 127;
+                    }
+                    pending = runEnd - literalCount;
+                    while (pending > 0)
+                    {
+                        if (pending <= 127)
+                        {
+                            chunk = (byte)pending;
+                        }
+                        else
+                        {
+                            chunk = 127;
+                        }
+                        stream.ႰႭ(chunk);
+                        stream.ႰႭ(row[offset]);
+                        offset += chunk;
+                        pending = pending - 127;
+                    }
+                    remaining = remaining - runEnd;
+                    literalCount = 0;
+                }
+                else
+                {
+                    literalCount++;
+                }
+            }
+            pending = literalCount;
+            while (pending > 0)
+            {
+                if (pending <= 127)
+                {
+                    chunk = (byte)pending;
+                }
+                else
+                {
+                    chunk = 127;
+                }
+                stream.ႰႭ((byte)(chunk | 0x80));
+                for (written = 0; written < chunk; written++)
+                {
+                    stream.ႰႭ(row[offset++]);
+                }
+                pending = pending - 127;
+            }
+            return;
+        }
+        
+        private static void WritePixelData(ImGearRasterPage page, DataStream stream, SgiCodec.SgiSaveOptions options, PageWriter writer)
+        {
+            int i;
+            int channel;
+            int row;
+            int tableIndex;
+            int width;
+            int height;
+            int headerEnd;
+            int dataStart;
+            int rasterIndex;
+            int channelCount;
+            int[] channelMap;
+            byte[] rasterBytes;
+            byte[] scanline;
+            uint offsetCount;
+            uint lengthCount;
+            uint[] offsetTable;
+            uint[] lengthTable;
+            bool isGray;
+            bool hasAlpha;
+            ImGearArrayRef raster;
+            SgiCodec.SgiHeader header;
+            header = options.hdr;
+            offsetCount = 0;
+            lengthCount = 0;
+            offsetTable = null;
+            lengthTable = null;
+            GetChannelLayout(page, writer, out channelCount, out isGray, out hasAlpha);
+            width = page.DIB.Width;
+            height = page.DIB.Height;
+            headerEnd = (int)stream.ႳႭ();
+            scanline = new byte[width];
+            if (header.storage == 1)
+            {
+                offsetCount = (uint)(height * channelCount);
+                lengthCount = (uint)(height * channelCount);
+                offsetTable = new uint[offsetCount];
+                lengthTable = new uint[lengthCount];
+                stream.ႤႠ((long)(height * channelCount * 4 * 2), SeekMode.Current);
+            }
+            tableIndex = 0;
+            channelMap = new int[channelCount];
+            i = 0;
+            if (isGray)
+            {
+                channelMap[i++] = 0;
+            }
+            for (; i < writer.ChannelDepths.Length; i++)
+            {
+                channelMap[i] = i;
+            }
+            dataStart = (int)stream.ႳႭ();
+            for (channel = 0; channel < channelCount; channel++)
+            {
+                for (row = 0; row < height; row++)
+                {
+                    raster = writer.GetRaster(page.DIB, height - row - 1, writer);
+                    rasterBytes = (byte[])raster.Content;
+                    rasterIndex = raster.Offset + channelMap[channel];
+                    for (i = 0; i < width; i++)
+                    {
+                        scanline[i] = rasterBytes[rasterIndex];
+                        rasterIndex += writer.ChannelDepths.Length;
+                    }
+                    if (header.storage != 1)
+                    {
+                        stream.ႤႠ((long)(width * header.y_size * channel + width * row + dataStart), SeekMode.Begin);
+                        stream.ႥႠ(scanline);
+                    }
+                    else
+                    {
+                        dataStart = (int)stream.ႳႭ();
+                        WriteRleRow(stream, scanline);
+                        if (tableIndex != 0)
+                        {
+                            offsetTable[tableIndex] = offsetTable[tableIndex - 1] + lengthTable[tableIndex - 1];
+                        }
+                        else
+                        {
+                            offsetTable[tableIndex] = (uint)HeaderSize + offsetCount * 4u + lengthCount * 4u;
+                        }
+                        lengthTable[tableIndex] = (uint)(stream.ႳႭ() - dataStart);
+                        dataStart = (int)stream.ႳႭ();
+                        tableIndex++;
+                    }
+                }
+            }
+            if (header.storage == 1)
+            {
+                stream.ႤႠ((long)headerEnd, SeekMode.Begin);
+                for (i = 0; i < offsetCount; i++)
+                {
+                    stream.ႥႷ((int)offsetTable[i]);
+                }
+                for (i = 0; i < lengthCount; i++)
+                {
+                    stream.ႥႷ((int)lengthTable[i]);
+                }
+            }
+            return;
+        }
+        
+        public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        {
+            SgiCodec.SgiSaveOptions sgiOptions;
+            using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
+            {
+                if (writer == null)
+                {
+                    ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringDecoder.Decode(1263514818), 18, (int)compression);
+                }
+                sgiOptions = (SgiCodec.SgiSaveOptions)options;
+                sgiOptions.bSaveCompressed = compression == CompressionRle;
+                this.WriteHeader(page, stream, pageIndex, sgiOptions, writer);
+                WritePixelData(page, stream, sgiOptions, writer);
+            }
+            return;
+        }
+        
+        public override LoadOptions CreateSaveOptions()
+        {
+            SgiCodec.SgiSaveOptions options;
+            options = new SgiCodec.SgiSaveOptions();
+            return options;
+        }
+        
+        public override CodecPage ReadHeader(DataStream stream, int pageIndex, bool loadMetadata, LoadOptions options)
+        {
+            SgiCodec.SgiHeader header;
+            long position;
+            header = new SgiCodec.SgiHeader();
+            stream.ႰႣ(StreamMode.BigEndian);
+            header.magic = (ushort)stream.ႳႨ();
+            header.storage = stream.ႤႭ();
+            header.bpc = stream.ႤႭ();
+            header.dimension = (ushort)stream.ႳႨ();
+            header.x_size = (ushort)stream.ႳႨ();
+            header.y_size = (ushort)stream.ႳႨ();
+            header.z_size = (ushort)stream.ႳႨ();
+            header.pix_min = (uint)stream.ႳႼ();
+            header.pix_max = (uint)stream.ႳႼ();
+            header.dummy1 = stream.ႰႠ(4);
+            header.image_name = stream.ႰႠ(80);
+            header.color_map = (uint)stream.ႳႼ();
+            header.dummy2 = stream.ႰႠ(404);
+            position = stream.ႳႭ();
+            if (position != HeaderSize)
+            {
+                ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.LabelDecoder.Decode(1263514822), (int)position);
+            }
+            if (header.magic != SgiMagic)
+            {
+                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringDecoderC.DecodeString(1263514819), (int)header.magic);
+            }
+            if (header.color_map == 3)
+            {
+                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringDecoder.Decode(1263514817), (int)header.color_map);
+                return header;
+            }
+            header.ႷႷ(new ImGearMetadataTree(SgiMetadataFormat, SgiMetadataTag));
+            if (loadMetadata)
+            {
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1400, header.magic, NativeUShort, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1401, header.storage, NativeByte, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1402, header.bpc, NativeByte, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1403, header.dimension, NativeUShort, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1404, header.x_size, NativeUShort, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1405, header.y_size, NativeUShort, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1406, header.z_size, NativeUShort, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1407, header.pix_min, NativeUInt, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1408, header.pix_max, NativeUInt, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1409, header.dummy1, NativeByteArray, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1410, header.image_name, NativeByteArray, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1411, header.color_map, NativeUInt, false));
+                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1412, header.dummy2, NativeByteArray, false));
+            }
+            return header;
+        }
+        
+        private static void DecodeRleRow(byte[] source, byte[] target, int sourceLength, int targetLength)
+        {
+            int i;
+            byte count;
+            int sourceIndex;
+            int targetIndex;
+            int sourceEnd;
+            sourceIndex = 0;
+            targetIndex = 0;
+            sourceEnd = source.Length;
+            while (sourceLength > 0 && targetLength > 0 && sourceIndex < sourceEnd - 1)
+            {
+                count = (byte)(source[sourceIndex] & 127);
+                if ((source[sourceIndex] & 0x80) != 0)
+                {
+                    if (count == 0)
+                    {
+                        return;
+                    }
+                    if (targetLength < count)
+                    {
+                        return;
+                    }
+                    for (i = 0; i < count; i++)
+                    {
+                        if (sourceIndex + i + 1 >= sourceEnd)
+                        {
+                            break;
+                        }
+                        target[targetIndex + i] = source[sourceIndex + i + 1];
+                    }
+                    sourceIndex = sourceIndex + count + 1;
+                    targetIndex = targetIndex + count;
+                    sourceLength = sourceLength - (count + 1);
+                    targetLength = targetLength - count;
+                }
+                else
+                {
+                    if (targetLength < count)
+                    {
+                        return;
+                    }
+                    for (i = 0; i < count; i++)
+                    {
+                        target[targetIndex + i] = source[sourceIndex + 1];
+                    }
+                    sourceIndex = sourceIndex + 2;
+                    targetIndex = targetIndex + count;
+                    sourceLength = sourceLength - 2;
+                    targetLength = targetLength - count;
+                }
+            }
+            return;
+        }
+        
+        private static int GetPackedRowLength(uint length, int width)
+        {
+            uint limit;
+            limit = (uint)width * 2u + 1u;
+            return (int)Math.Min(length, limit);
+        }
+        
+        private static void ReadPlanarPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        {
+            int channel;
+            int row;
+            int width;
+            int height;
+            int dataStart;
+            bool compressed;
+            byte[][] planes;
+            byte[][] packed;
+            ImGearArrayRef raster;
+            SgiCodec.SgiHeader header;
+            header = (SgiCodec.SgiHeader)codecPage;
+            compressed = header.storage == 1;
+            width = header.x_size;
+            height = header.y_size;
+            planes = new byte[header.z_size][];
+            packed = new byte[header.z_size][];
+            if (compressed)
+            {
+                for (channel = 0; channel < header.z_size; channel++)
+                {
+                    planes[channel] = new byte[width * 2 + 1];
+                }
+            }
+            for (row = 0; row < height; row++)
+            {
+                if (compressed)
+                {
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        stream.ႤႠ((long)header.entry_table[channel * header.y_size + row], SeekMode.Begin);
+                        packed[channel] = stream.ႰႠ(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
+                        DecodeRleRow(packed[channel], planes[channel], packed[channel].Length, width);
+                    }
+                }
+                else
+                {
+                    dataStart = (int)stream.ႳႭ();
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        planes[channel] = stream.ႰႠ(width);
+                        stream.ႤႠ((long)(dataStart + channel * width * header.y_size), SeekMode.Begin);
+                    }
+                }
+                raster = page.DIB.GetRaster(height - row - 1);
+                for (channel = 0; channel < header.z_size; channel++)
+                {
+                    planes[channel].CopyTo((Array)raster.Content, raster.Offset);
+                    raster.Offset = raster.Offset + width;
+                }
+            }
+            return;
+        }
+        
+        private static void ReadInterleavedPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        {
+            int i;
+            int channel;
+            int row;
+            int width;
+            int height;
+            int rasterIndex;
+            int planeIndex;
+            bool compressed;
+            byte[][] planes;
+            byte[][] packed;
+            byte[] rasterBytes;
+            byte[] plane;
+            ScanlineBuffer[] buffers;
+            ImGearArrayRef raster;
+            SgiCodec.SgiHeader header;
+            header = (SgiCodec.SgiHeader)codecPage;
+            compressed = header.storage == 1;
+            width = header.x_size;
+            height = header.y_size;
+            planes = new byte[header.z_size][];
+            packed = new byte[header.z_size][];
+            buffers = null;
+            if (compressed)
+            {
+                for (channel = 0; channel < header.z_size; channel++)
+                {
+                    planes[channel] = new byte[width * 2 + 1];
+                }
+            }
+            else
+            {
+                buffers = new ScanlineBuffer[header.z_size];
+                for (channel = 0; channel < header.z_size; channel++)
+                {
+                    buffers[channel] = new ScanlineBuffer(stream);
+                    stream.ႤႠ((long)(width * header.y_size), SeekMode.Current);
+                }
+            }
+            for (row = 0; row < height; row++)
+            {
+                if (compressed)
+                {
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        stream.ႤႠ((long)header.entry_table[channel * header.y_size + row], SeekMode.Begin);
+                        packed[channel] = stream.ႰႠ(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
+                        DecodeRleRow(packed[channel], planes[channel], packed[channel].Length, width);
+                    }
+                }
+                else
+                {
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        buffers[channel].ႤႨ();
+                        planes[channel] = buffers[channel].ႤႣ().ႰႠ(width);
+                        buffers[channel].ႤႥ();
+                    }
+                }
+                raster = page.DIB.GetRaster(height - row - 1);
+                rasterBytes = (byte[])raster.Content;
+                for (channel = 0; channel < header.z_size; channel++)
+                {
+                    rasterIndex = raster.Offset + channel;
+                    planeIndex = 0;
+                    plane = planes[channel];
+                    for (i = 0; i < header.x_size; i++)
+                    {
+                        rasterBytes[rasterIndex] = plane[planeIndex];
+                        rasterIndex += header.z_size;
+                        planeIndex++;
+                    }
+                }
+            }
+            return;
+        }
+        
+        public override void ReadPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        {
+            int i;
+            int row;
+            int channel;
+            int tableIndex;
+            ImGearRGBQuad[] palette;
+            SgiCodec.SgiHeader header;
+            palette = null;
+            header = (SgiCodec.SgiHeader)codecPage;
+            switch (header.color_map)
+            {
+                case 0:
+                    {
+                        if (((int)page.DIB.ColorSpace.Value & 255) == 3)
+                        {
+                            palette = new ImGearRGBQuad[256];
+                            for (i = 0; i < 256; i++)
+                            {
+                                palette[i].Blue = (byte)i;
+                                palette[i].Green = (byte)i;
+                                palette[i].Red = (byte)i;
+                            }
+                        }
+                        break;
+                    }
+                case 1:
+                    {
+                        break;
+                    }
+                default:
+                    {
+                        ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringDecoder.Decode(1263514817), (int)header.color_map);
+                        break;
+                    }
+            }
+            page.DIB.Palette = palette;
+            if (header.storage == 1)
+            {
+                header.entry_table = new uint[header.y_size * header.z_size];
+                header.length_table = new uint[header.y_size * header.z_size];
+                tableIndex = 0;
+                for (row = 0; row < header.y_size; row++)
+                {
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        header.entry_table[tableIndex++] = (uint)stream.ႳႼ();
+                    }
+                }
+                tableIndex = 0;
+                for (row = 0; row < header.y_size; row++)
+                {
+                    for (channel = 0; channel < header.z_size; channel++)
+                    {
+                        header.length_table[tableIndex++] = (uint)stream.ႳႼ();
+                    }
+                }
+            }
+            stream.ႳႭ();
+            if (((int)page.DIB.ColorSpace.Value & 255) == 3)
+            {
+                ReadPlanarPixels(page, stream, codecPage);
+            }
+            else
+            {
+                ReadInterleavedPixels(page, stream, codecPage);
+            }
+            return;
+        }
+    }
+
+}

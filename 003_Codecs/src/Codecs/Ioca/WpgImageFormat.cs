@@ -1,0 +1,512 @@
+using System;
+using System.Runtime.CompilerServices;
+using Codecs.Monochrome;
+using EncodedStrings;
+using ImageGear.Core;
+using ImageGear.Formats;
+
+namespace Codecs.Ioca
+{
+	internal sealed class WpgImageFormat : FormatBase
+	{
+		private class WpgHeader : CodecPage
+		{
+			[SpecialName]
+			public override ImGearCompressions GetCompression()
+			{
+				return ImGearCompressions.IG_COMPRESSION_RLE;
+			}
+
+			public WpgHeader.FileHeader Header;
+
+			public WpgHeader.ExtentRecord Extent;
+
+			public WpgHeader.BitmapHeader BitmapInfo;
+
+			public WpgHeader.RotatedBitmapHeader RotatedInfo;
+
+			public ushort width;
+
+			public ushort height;
+
+			public ushort depth;
+
+			public ushort hres;
+
+			public ushort vres;
+
+			public uint bPtr;
+
+			public ushort bType;
+
+			public WpgHeader()
+			{
+				this.Header.fileid = new byte[4];
+			}
+
+			public void ReadBitmapInfo(DataStream stream)
+			{
+				this.BitmapInfo.width = (ushort)stream.ႳႨ();
+				this.BitmapInfo.height = (ushort)stream.ႳႨ();
+				this.BitmapInfo.depth = (ushort)stream.ႳႨ();
+				this.BitmapInfo.hres = (ushort)stream.ႳႨ();
+				this.BitmapInfo.vres = (ushort)stream.ႳႨ();
+			}
+
+			public void ReadRotatedInfo(DataStream stream)
+			{
+				this.RotatedInfo.angle = (ushort)stream.ႳႨ();
+				this.RotatedInfo.x1 = (ushort)stream.ႳႨ();
+				this.RotatedInfo.y2 = (ushort)stream.ႳႨ();
+				this.RotatedInfo.x2 = (ushort)stream.ႳႨ();
+				this.RotatedInfo.y1 = (ushort)stream.ႳႨ();
+				this.RotatedInfo.width = (ushort)stream.ႳႨ();
+				this.RotatedInfo.height = (ushort)stream.ႳႨ();
+				this.RotatedInfo.depth = (ushort)stream.ႳႨ();
+				this.RotatedInfo.hres = (ushort)stream.ႳႨ();
+				this.RotatedInfo.vres = (ushort)stream.ႳႨ();
+			}
+
+			public void ReadHeader(DataStream stream)
+			{
+				stream.ႰႣ(StreamMode.LittleEndian);
+				this.Header.fileid = stream.ႰႠ(this.Header.fileid.Length);
+				this.Header.start = (uint)stream.ႳႼ();
+				this.Header.product = stream.ႤႭ();
+				this.Header.filetype = stream.ႤႭ();
+				this.Header.major = stream.ႤႭ();
+				this.Header.minor = stream.ႤႭ();
+				this.Header.key = (ushort)stream.ႳႨ();
+				this.Header.reserved = (ushort)stream.ႳႨ();
+				uint num = (uint)stream.ႳႭ();
+				this.bType = 0;
+				uint num2 = 0u;
+				byte[] array = new byte[1];
+				bool flag = false;
+				while (stream.ႳႭ() != stream.ႳႷ() - 1L)
+				{
+					int num3 = 0;
+					WpgHeader.RecordInfo bR;
+					bR.type = stream.ႤႭ();
+					if (bR.type == 16)
+					{
+						break;
+					}
+					bR.length = stream.ႤႭ();
+					bR.length2 = stream.ႤႭ();
+					bR.length3 = stream.ႤႭ();
+					bR.length4 = stream.ႤႭ();
+					bR.length5 = stream.ႤႭ();
+					num += 2u;
+					if (bR.length == 255)
+					{
+						num3 = 1;
+						num += 2u;
+						if (bR.length3 > 127)
+						{
+							num3 = 2;
+							num += 2u;
+						}
+					}
+					int num4 = num3;
+					if (num4 != 0)
+					{
+						if (num4 != 1)
+						{
+							if (num4 == 2)
+							{
+								num2 = unchecked(((bR.length3 & 127u) << 24) + ((uint)bR.length2 << 16) + ((uint)bR.length5 << 8) + bR.length4);
+							}
+						}
+						else
+						{
+							num2 = unchecked(((uint)bR.length3 << 8) + bR.length2);
+						}
+					}
+					else
+					{
+						num2 = bR.length;
+					}
+					stream.ႤႠ((long)num, SeekMode.Begin);
+					switch (bR.type)
+					{
+					case 11:
+						this.bPtr = num;
+						this.bType = 1;
+						this.ReadBitmapInfo(stream);
+						this.width = this.BitmapInfo.width;
+						this.height = this.BitmapInfo.height;
+						this.depth = this.BitmapInfo.depth;
+						this.hres = this.BitmapInfo.hres;
+						this.vres = this.BitmapInfo.vres;
+						break;
+					case 14:
+						if (num2 < 780u)
+						{
+							array = stream.ႰႠ((int)num2);
+							flag = true;
+						}
+						break;
+					case 15:
+						this.Extent.startdata = (ushort)stream.ႳႨ();
+						this.Extent.count = (ushort)stream.ႳႨ();
+						this.Extent.width = (ushort)stream.ႳႨ();
+						this.Extent.height = (ushort)stream.ႳႨ();
+						break;
+					case 20:
+						this.bPtr = num;
+						this.bType = 2;
+						this.ReadRotatedInfo(stream);
+						this.width = this.RotatedInfo.width;
+						this.height = this.RotatedInfo.height;
+						this.depth = this.RotatedInfo.depth;
+						this.hres = this.RotatedInfo.hres;
+						this.vres = this.RotatedInfo.vres;
+						break;
+					}
+					if (this.bType > 0)
+					{
+						if (this.depth >= 24)
+						{
+							if (this.depth == 24)
+							{
+								break;
+							}
+						}
+						else if (flag)
+						{
+							break;
+						}
+					}
+					num += num2;
+					stream.ႤႠ((long)num, SeekMode.Begin);
+				}
+				if (this.bType == 0 || this.depth == 0 || this.width == 0 || this.height == 0)
+				{
+					ImGearException.ThrowError(ImGearErrorCodes.IG_ERROR_OUT_OF_RANGE, StringDecoder.Decode(1263514856));
+					return;
+				}
+				if (this.depth == 1)
+				{
+					this.ႷႨ(new ImGearRGBQuad[2]);
+					this.ႳႼ()[0].Red = 0;
+					this.ႳႼ()[0].Green = 0;
+					this.ႳႼ()[0].Blue = 0;
+					this.ႳႼ()[1].Red = byte.MaxValue;
+					this.ႳႼ()[1].Green = byte.MaxValue;
+					this.ႳႼ()[1].Blue = byte.MaxValue;
+					return;
+				}
+				if ((this.depth == 4 || this.depth == 8) && flag)
+				{
+					this.ႷႨ(new ImGearRGBQuad[LineBuffer.ႥႳ((int)this.depth)]);
+					int i = 0;
+					int num5 = 4;
+					while (i < this.ႳႼ().Length && array.Length > num5 - 1)
+					{
+						this.ႳႼ()[i].Red = array[num5++];
+						this.ႳႼ()[i].Green = array[num5++];
+						this.ႳႼ()[i].Blue = array[num5++];
+						i++;
+					}
+				}
+			}
+
+			public struct ExtentRecord
+			{
+				public ushort startdata;
+
+				public ushort count;
+
+				public ushort width;
+
+				public ushort height;
+			}
+
+			public struct RecordInfo
+			{
+				public byte type;
+
+				public byte length;
+
+				public byte length2;
+
+				public byte length3;
+
+				public byte length4;
+
+				public byte length5;
+			}
+
+			public struct FileHeader
+			{
+				public byte[] fileid;
+
+				public uint start;
+
+				public byte product;
+
+				public byte filetype;
+
+				public byte major;
+
+				public byte minor;
+
+				public ushort key;
+
+				public ushort reserved;
+			}
+
+			public struct BitmapHeader
+			{
+				public ushort width;
+
+				public ushort height;
+
+				public ushort depth;
+
+				public ushort hres;
+
+				public ushort vres;
+			}
+
+			public struct RotatedBitmapHeader
+			{
+				public ushort angle;
+
+				public ushort x1;
+
+				public ushort y2;
+
+				public ushort x2;
+
+				public ushort y1;
+
+				public ushort width;
+
+				public ushort height;
+
+				public ushort depth;
+
+				public ushort hres;
+
+				public ushort vres;
+			}
+		}
+
+		public WpgImageFormat()
+		{
+			this.InitializeFormat();
+			this.InitializeOptions();
+		}
+
+		public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool append)
+		{
+			return null;
+		}
+
+		public override ImGearRasterPage CreatePage(CodecPage codecPage)
+		{
+			ImGearRasterPage imGearRasterPage = null;
+			WpgHeader bInfo = (WpgHeader)((object)codecPage);
+			int[] array = new int[1];
+			array[0] = (int)bInfo.depth;
+			imGearRasterPage = new ImGearRasterPage((int)bInfo.width, (int)bInfo.height, new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_RGB), array, false);
+			ImGearResolution imGearResolution = default(ImGearResolution);
+			imGearResolution.Units = ImGearResolutionUnits.CENTIMETER;
+			imGearResolution.XNumerator = (int)bInfo.hres;
+			imGearResolution.YNumerator = (int)bInfo.vres;
+			imGearResolution.XDenominator = (imGearResolution.YDenominator = 1);
+			imGearRasterPage.DIB.ImageResolution = imGearResolution;
+			imGearRasterPage.Metadata.Child = bInfo.ႳႥ();
+			return imGearRasterPage;
+		}
+
+		public override bool IsSignatureValid(DataStream stream)
+		{
+			byte[] array = new byte[10];
+			if (stream.ႭႣ(9L))
+			{
+				array = stream.ႰႠ(array.Length);
+				if (array[0] == 255 && array[1] == 87 && array[2] == 80 && array[3] == 67 && array[8] == 1)
+				{
+					return array[9] == 22;
+				}
+			}
+			return false;
+		}
+
+		public override CodecPage ReadHeaderInfo(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		{
+			WpgHeader header = new WpgHeader();
+			header.ReadHeader(stream);
+			if (readMetadata)
+			{
+				header.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.IG_META_PC_PAINTBRUSH, 39));
+			}
+			return (CodecPage)((object)header);
+		}
+
+		public override LoadOptions CreateDefaultOptions()
+		{
+			return null;
+		}
+
+		public override int GetImageCount(DataStream stream, LoadOptions options)
+		{
+			return 1;
+		}
+
+		public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		{
+			using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
+			{
+				if (writer == null)
+				{
+					ImGearException.ThrowError(ImGearErrorCodes.IG_ERROR_BAD_FORMAT, StringTableThird.GetString(1263514858), 39, (int)compression);
+				}
+			}
+		}
+
+		public override void ReadImageData(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		{
+			WpgHeader header = (WpgHeader)((object)codecPage);
+			stream.ႤႠ((long)header.bPtr, SeekMode.Begin);
+			if (header.bType == 1)
+			{
+				header.ReadBitmapInfo(stream);
+			}
+			else
+			{
+				header.ReadRotatedInfo(stream);
+			}
+			int num = (int)((ImGearPage)page).DIB.ChannelDepths[0];
+			if (num == 1)
+			{
+				this.ReadMonochromeRows(stream, (DibImage)((ImGearPage)page).DIB, header);
+				return;
+			}
+			if (num == 4)
+			{
+				this.ReadNibbleRows(stream, (DibAccessor)((ImGearPage)page).DIB, header);
+				return;
+			}
+			if (num != 8)
+			{
+				return;
+			}
+			this.ReadByteRows(stream, (DibAccessor)((ImGearPage)page).DIB, header);
+		}
+
+		private void InitializeOptions()
+		{
+		}
+
+		private void InitializeFormat()
+		{
+			this.m_ID = ImGearFormats.IG_FORMAT_AURORA_PAINT;
+			this.m_Name = StringDecoderB.DecodeString(1263514857);
+			this.m_FullName = StringDecoderA.DecodeString(1263514860);
+			this.m_DefaultExtension = TextDecoder.Decode(1263514862);
+		}
+
+		private int GetBytesPerRow(WpgImageFormat.WpgHeader bInfo)
+		{
+			int num = bInfo.width / (8 / (int)bInfo.depth);
+			if ((int)(bInfo.width % (8 / (int)bInfo.depth)) > 0)
+			{
+				num++;
+			}
+			return num;
+		}
+
+		private void ReadMonochromeRows(DataStream stream, DibImage dib, WpgImageFormat.WpgHeader header)
+		{
+			int num = this.GetBytesPerRow(header);
+			RleDecoder2 decoder = new RleDecoder2();
+			byte[] rowData = new byte[num];
+			int repeatCount = 0;
+			int[] array = RasterBuffer.ႼႥ(((ImGearDIB)dib).Width);
+			int row = 0;
+			while (row < header.height)
+			{
+				decoder.Decode(stream, rowData, 0, num, ref repeatCount);
+				if (repeatCount <= 0)
+				{
+					RasterBuffer.ႳႤ(rowData, 0, array, ((ImGearDIB)dib).Width);
+					dib.Rasters[row] = RasterBuffer.ႼႣ(array);
+					row++;
+				}
+				else
+				{
+					while (row < header.height && repeatCount > 0)
+					{
+						dib.Rasters[row] = RasterBuffer.ႼႣ(array);
+						repeatCount--;
+						row++;
+					}
+				}
+			}
+		}
+
+		private void ReadNibbleRows(DataStream stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		{
+			int num = this.GetBytesPerRow(header);
+			RleDecoder2 decoder = new RleDecoder2();
+			byte[] array = new byte[num];
+			int repeatCount = 0;
+			int row = 0;
+			while (row < header.height)
+			{
+				decoder.Decode(stream, array, 0, num, ref repeatCount);
+				if (repeatCount <= 0)
+				{
+					ImGearArrayRef raster = ((ImGearDIB)dib).GetRaster(row);
+					RasterBuffer.ႳႳ(array, 0, (byte[])raster.Content, raster.Offset, ((ImGearDIB)dib).Width);
+					row++;
+				}
+				else
+				{
+					while (row < header.height && repeatCount > 0)
+					{
+						ImGearArrayRef raster2 = ((ImGearDIB)dib).GetRaster(row - 1);
+						ImGearArrayRef raster3 = ((ImGearDIB)dib).GetRaster(row);
+						Array.Copy((byte[])raster3.Content, raster2.Offset, (byte[])raster3.Content, raster3.Offset, ((ImGearDIB)dib).Width);
+						repeatCount--;
+						row++;
+					}
+				}
+			}
+		}
+
+		private void ReadByteRows(DataStream stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		{
+			int num = this.GetBytesPerRow(header);
+			RleDecoder2 decoder = new RleDecoder2();
+			int repeatCount = 0;
+			ImGearArrayRef raster = ((ImGearDIB)dib).GetRaster(0);
+			byte[] buffer = (byte[])raster.Content;
+			int row = 0;
+			while (row < header.height)
+			{
+				raster = ((ImGearDIB)dib).GetRaster(row);
+				decoder.Decode(stream, buffer, raster.Offset, num, ref repeatCount);
+				if (repeatCount <= 0)
+				{
+					row++;
+				}
+				else
+				{
+					while (row < header.height && repeatCount > 0)
+					{
+						ImGearArrayRef previous = ((ImGearDIB)dib).GetRaster(row - 1);
+						raster = ((ImGearDIB)dib).GetRaster(row);
+						Array.Copy(buffer, previous.Offset, buffer, raster.Offset, num);
+						repeatCount--;
+						row++;
+					}
+				}
+			}
+		}
+	}
+}

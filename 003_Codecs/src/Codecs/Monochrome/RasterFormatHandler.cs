@@ -1,0 +1,217 @@
+using System;
+using ImageGear.Core;
+using ImageGear.Formats;
+
+namespace Codecs.Monochrome
+{
+	internal sealed class RasterFormatHandler : ႳႭ.FormatBase
+	{
+		public override int GetPageCount(ႳႤ.DataStream stream, ႳႳ.LoadOptions options)
+		{
+			// The format holds a single page, so the stream is not inspected.
+			return 1;
+		}
+
+		public override void WriteImageData(ImGearRasterPage page, ႳႤ.DataStream stream, ႳႳ.CodecPage codecPage)
+		{
+			RasterFormatHandler.PageRecord obj = (RasterFormatHandler.PageRecord)codecPage;
+			ImGearDIB dib = page.DIB;
+			// The encoder's first flag is true only for Format 0 or 2, so Format 1 and any other
+			// value get the other setting.
+			ႥႭ.BitPackEncoder encoder = new ႥႭ.BitPackEncoder(obj.Header.Format == 0 || obj.Header.Format == 2, false);
+			// Format 2 takes the Ⴓ path; every other value, including unknown ones, falls through
+			// to Ⴅ.
+			switch (obj.Header.Format)
+			{
+			case 2:
+				encoder.Ⴓ(stream, 0, dib, (int)obj.Header.Height, 0, false, false, false);
+				break;
+			default:
+				encoder.Ⴅ(stream, 0, dib, (int)obj.Header.Height, 0);
+				break;
+			}
+		}
+
+		public override ႳႳ.CodecPage ReadPageRecord(ႳႤ.DataStream stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		{
+			// Rewinds to the start of the stream so the header is read from byte 0, even after the
+			// two signature bytes were consumed by IsValidSignature.
+			stream.ႰႣ((ႳႤႠ.StreamMode)0);
+			RasterFormatHandler.PageRecord record = new RasterFormatHandler.PageRecord();
+			// Field order here must match the on-disk header layout exactly; reading one field out
+			// of order shifts every later field.
+			record.Header.FileID = stream.ႳႨ();
+			record.Header.Yorg = stream.ႳႨ();
+			record.Header.Xorg = stream.ႳႨ();
+			record.Header.Height = stream.ႳႨ();
+			record.Header.Width = stream.ႳႨ();
+			record.Header.BitsPerPixel = stream.ႳႨ();
+			record.Header.Comp = stream.ႤႭ();
+			record.Header.Format = stream.ႤႭ();
+			record.Header.CompVers = stream.ႳႨ();
+			record.Header.YAspect = stream.ႳႨ();
+			record.Header.Xaxis = stream.ႳႨ();
+			record.Header.BlockType = stream.ႳႨ();
+			record.Header.DispMethod = stream.ႳႨ();
+			record.Header.XSeparator = stream.ႳႨ();
+			record.Header.YSeparator = stream.ႳႨ();
+			// BlockLen is read with a different reader than the short fields, matching its int
+			// type in FileHeader.
+			record.Header.BlockLen = stream.ႳႼ();
+			// The header ends with a fixed 480-byte text block, so the pixel data begins after it
+			// no matter how much of the block is used.
+			record.Header.String = stream.ႰႠ(480);
+			// The two-entry palette maps index 0 to black and index 1 to white, matching the
+			// one-bit page built in BuildRasterPage.
+			record.ႷႨ(new ImGearRGBQuad[2]);
+			record.ႳႼ()[0].Red = record.ႳႼ()[0].Green = record.ႳႼ()[0].Blue = 0;
+			record.ႳႼ()[1].Red = record.ႳႼ()[1].Green = record.ႳႼ()[1].Blue = byte.MaxValue;
+			record.ႳႼ()[0].Reserved = record.ႳႼ()[1].Reserved = 0;
+			// Metadata is built only on request; without it, BuildRasterPage attaches whatever
+			// tree the record already holds.
+			if (readMetadata)
+			{
+				record.ႷႷ(new ImGearMetadataTree((ImGearMetadataFormats)33, 33));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1104, record.Header.BitsPerPixel, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1114, record.Header.BlockLen, (ImGearNativeDataTypes)6, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1106, record.Header.Format, (ImGearNativeDataTypes)2, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1105, record.Header.Comp, (ImGearNativeDataTypes)2, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, ႳႭႷ.ByteEncoding.ႳႣ(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1100, record.Header.Yorg, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1113, record.Header.YSeparator, (ImGearNativeDataTypes)4, false));
+				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1112, record.Header.XSeparator, (ImGearNativeDataTypes)4, false));
+			}
+			return record;
+		}
+
+		public override ႳႭႨ.PageWriter SavePage(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		{
+			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
+			arrayList.Add(new ႳႭႥ.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
+			return ႳႭႥ.ColorSpaceBuilder.ႷႠ(page, arrayList, saveOptions, flag);
+		}
+
+		public override bool IsValidSignature(ႳႤ.DataStream stream)
+		{
+			// Fewer than two bytes left means the signature cannot be present, so the check fails
+			// before reading.
+			if (!stream.ႭႣ(2L))
+			{
+				return false;
+			}
+			byte[] array = stream.ႰႠ(2);
+			// Both signature bytes must equal 220; any other value in either byte rejects the
+			// file.
+			if (array[0] != 220)
+			{
+				return false;
+			}
+			return array[1] == 220;
+		}
+
+		public override ႳႳ.LoadOptions CreateReaderState()
+		{
+			return new RasterFormatHandler.ReaderState();
+		}
+
+		public override ImGearRasterPage BuildRasterPage(ႳႳ.CodecPage codecPage)
+		{
+			RasterFormatHandler.PageRecord record = (RasterFormatHandler.PageRecord)codecPage;
+			// Height and Width are signed shorts in the header, so a negative stored value is
+			// passed through as a negative size.
+			ImGearRasterPage imGearRasterPage = new ImGearRasterPage((int)record.Header.Width, (int)record.Header.Height, new ImGearColorSpace((ImGearColorSpaceIDs)2), new int[1] { 1 }, false);
+			ImGearResolution imGearResolution = new ImGearResolution((ImGearResolutionUnits)1);
+			// A zero numerator with denominator 1 gives a resolution of 0, since the header
+			// carries no resolution value.
+			imGearResolution.XNumerator = imGearResolution.YNumerator = 0;
+			imGearResolution.XDenominator = imGearResolution.YDenominator = 1;
+			imGearRasterPage.DIB.ImageResolution = imGearResolution;
+			imGearRasterPage.Metadata.Child = codecPage.ႳႥ();
+			return imGearRasterPage;
+		}
+
+		/// <summary>
+		/// Intentionally empty: nothing is written when the page is closed.
+		/// </summary>
+		public override void ClosePage(ImGearRasterPage page, ႳႤ.DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		{
+		}
+
+		public RasterFormatHandler()
+		{
+			Initialize();
+		}
+
+		private void Initialize()
+		{
+			m_ID = (ImGearFormats)33;
+			m_Name = EncodedStrings.TextDecoder.Decode(1263514861);
+			m_FullName = RasterFormats.StringDecoder.Decode(1263514861);
+			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514863);
+		}
+
+		public class ReaderState : ႳႳ.LoadOptions
+		{
+		}
+
+		public class PageRecord : ႳႳ.CodecPage
+		{
+			public RasterFormatHandler.FileHeader Header;
+
+			[System.Runtime.CompilerServices.SpecialName]
+			public override ImGearCompressions GetCompression()
+			{
+				// Format 2 reports compression 4 and every other value reports 3, the same split
+				// WriteImageData uses to pick Ⴓ over Ⴅ.
+				if (Header.Format != 2)
+				{
+					return (ImGearCompressions)3;
+				}
+				return (ImGearCompressions)4;
+			}
+		}
+
+		public struct FileHeader
+		{
+			public short FileID;
+
+			public short Yorg;
+
+			public short Xorg;
+
+			public short Height;
+
+			public short Width;
+
+			public short BitsPerPixel;
+
+			public byte Comp;
+
+			public byte Format;
+
+			public short CompVers;
+
+			public short YAspect;
+
+			public short Xaxis;
+
+			public short BlockType;
+
+			public short DispMethod;
+
+			public short XSeparator;
+
+			public short YSeparator;
+
+			public int BlockLen;
+
+			public byte[] String;
+		}
+	}
+}

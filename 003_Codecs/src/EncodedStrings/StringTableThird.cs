@@ -1,0 +1,94 @@
+using System.Reflection;
+
+namespace EncodedStrings
+{
+    internal sealed class StringTableThird
+    {
+        private static readonly char[] key;
+        private static readonly string[] cache;
+
+        internal static string GetString(int id)
+        {
+            int index = id ^ 1263514859;
+            string cached;
+            if ((cached = cache[index]) != null) return cached;
+            string encoded;
+            switch (index)
+            {
+                default: encoded = null; break;
+                case  0: encoded = ""; break;
+                case  1: encoded = ""; break;
+                case  2: encoded = ""; break;
+                case  3: encoded = "ࢢක"; break;
+                case  4: encoded = ""; break;
+                case  5: encoded = ""; break;
+                case  6: encoded = ""; break;
+                case  7: encoded = ""; break;
+                case  8: encoded = ""; break;
+                case  9: encoded = ""; break;
+                case 10: encoded = ""; break;
+                case 11: encoded = ""; break;
+                case 12: encoded = "ഝ࣯ේڝ"; break;
+                case 13: encoded = "ૅഈ࣡ාیଊ"; break;
+                case 14: encoded = "!૰ഛࣹ\u0D80ۋ"; break;
+                case 15: encoded = ""; break;
+                case 16: encoded = ""; break;
+                case 17: encoded = ""; break;
+                case 18: encoded = ""; break;
+                case 19: encoded = ""; break;
+                case 20: encoded = ""; break;
+                case 21: encoded = ""; break;
+                case 22: encoded = "\n૫ഔࣥෘ"; break;
+                case 23: encoded = "\u0BBB\u0007૰ക࣯ෘ"; break;
+                case 24: encoded = ""; break;
+                case 25: encoded = ""; break;
+                case 26: encoded = ""; break;
+                case 27: encoded = "ࣳීژୋா\u0003૮ഖ"; break;
+                case 28: encoded = ""; break;
+                case 29: encoded = ""; break;
+                case 30: encoded = ">\u0AD5ാ"; break;
+                case 31: encoded = ""; break;
+                case 32: encoded = ""; break;
+                case 33: encoded = ""; break;
+                case 34: encoded = ""; break;
+                case 35: encoded = ""; break;
+                case 36: encoded = ""; break;
+                case 37: encoded = ""; break;
+                case 38: encoded = ""; break;
+                case 39: encoded = "ஆ$\u0ACF"; break;
+                case 40: encoded = "ଈம"; break;
+                case 41: encoded = ""; break;
+                case 42: encoded = ""; break;
+                case 43: encoded = ""; break;
+                case 44: encoded = "഼࣡\u0DD5ڍୗத"; break;
+            }
+            string source = encoded;
+            int length;
+            char[] chars = new char[length = source.Length];
+            char[] keyChars = key;
+            int keyLength = keyChars.Length;
+            for (int i = 0; i < length; i = 1 + i)
+                chars[i] = (char)(ushort)(source[i] ^ keyChars[(i + id) % keyLength]);
+            cached = new string(chars);
+            cache[index] = cached;
+            return cached;
+        }
+
+        static StringTableThird()
+        {
+            byte[] token;
+            char[] keyChars;
+            int length = (token = Assembly.GetExecutingAssembly().GetName().GetPublicKeyToken()).Length;
+            keyChars = new char[length];
+            for (int i = 0; i < length; i = 1 + i)
+            {
+                char[] target = keyChars;
+                int position = i;
+                int value = token[i] & 255;
+                target[position] = (char)(value ^ value << 4);
+            }
+            key = keyChars;
+            cache = new string[45];
+        }
+    }
+}

@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using ImageGear.Formats;
+using ImageGear.Core;
+using App.Psd;
+
+namespace RasterFormats {
+
+    internal sealed class MultiPageRasterFormat : FormatBase {
+
+        #region Constructor
+
+        public MultiPageRasterFormat() {
+            init_DCXFormat_fields();
+        }
+
+        #endregion
+
+        #region Format Signatur    e
+
+        public override PageWriter CreateSaver(ImGearRasterPage page, LoadOptions options,
+            ImGearCompressions compression, ImGearSaveOptions saveOptions, bool throwExceptions) {
+            FormatHandler03 PCXForm = new FormatHandler03();
+            return PCXForm.CreateSaver(page, options, compression, saveOptions, throwExceptions);
+        }
+
+        #endregion
+
+        #region Format Variables Initialization
+
+        private void init_DCXFormat_fields() {
+            m_ID = ImGearFormats.DCX;
+            m_Name = "DCX";                                   //$NON-NLS-1$
+            m_FullName = "Multipage PCX";                     //$NON-NLS-1$
+            m_DefaultExtension = "DCX";                       //$NON-NLS-1$
+        }
+        #endregion
+
+        #region Interface Formatter Requests for Subformat Buffer
+
+        public override MetaDataBuffer CreateMetadata(DataStream streamHandler, bool readBuffer, LoadOptions formatBuffer) {
+            PageOffsetTable dcxInitBuffer = new PageOffsetTable();
+            dcxInitBuffer.ReadPageOffsets(streamHandler);
+            return dcxInitBuffer;
+        }
+
+        public override LoadOptions CreatePageOptions() {
+            PcxPageOptions dcxSaveBuffer = new PcxPageOptions();
+            return dcxSaveBuffer;
+        }
+        #endregion Interface Formatter Requests for Subformat Buffer
+
+        #region GetPageCount
+
+        public override int CountPages(DataStream streamHandler, LoadOptions initBuffer) {
+            int pageNum = 0;
+            // Skips the 4-byte magic; the offset slots follow it as little-endian 32-bit values.
+            streamHandler.Seek(4L, SeekMode.Begin);
+            for (int i = 0; i < 1024; i++) {
+                // A zero slot ends the list; the uint cast means only zero stops the count.
+                if ((uint) streamHandler.ReadInt32() <= 0u) break;
+                pageNum++;
+            }
+            // A file with an empty table is still reported as having one page.
+            if (pageNum == 0) pageNum = 1;
+            return pageNum;
+        }
+
+        #endregion GetPageCount
+
+        #region SavePageList
+
+        private void SavePageList(ImGearRasterPage page, DataStream streamHandler, ImGearSavingModes savingMode) {
+            DcxHeader list = new DcxHeader();
+            	int i;
+	    for (i = 0; i < 1024; i++)
+		list.PageList[i] = 0;
+    i = 0;
+	// When appending to a file that already has a valid header, the existing offsets are read so
+	// they survive the rewrite; IsValidHeader leaves the stream just after the magic, at the first
+	// slot.
+	if (savingMode == ImGearSavingModes.Append && this.IsValidHeader(streamHandler)) {
+		try {
+			for (i = 0; i < 1024; i++) {
+				list.PageList[i] = (uint) streamHandler.ReadInt32();
+				if (list.PageList[i] == 0)
+					break;
+			}
+			// i contains the current page count
+		} catch (EndOfStreamException e) {
+			ImGearWarning.ThrowWarning(ImGearErrorCodes.Image_EmptyFile, new Object[] { null });
+		}
+	}
+
+	// Each page's offset is what the matching ReadHeader seeks to, so the table always reflects
+	// where the PCX data starts.
+	list.Magic = 987654321;
+	if (i == 0) {
+		list.Size = 1;
+		// With no earlier pages, the first page starts straight after the header: 4 bytes of magic
+		// plus 1024 four-byte slots, so 4 + 4096 = 4100.
+		list.PageList[0] = 1024 * 4 + 4;
+	} else if (savingMode == ImGearSavingModes.Append) {
+		// i is the number of pages already listed, so the new page takes slot i and the count
+		// grows by one.
+		list.Size = i + 1;
+
+		// An appended page goes at the current end of the file, and that position becomes its
+		// offset in slot i.
+		streamHandler.Seek(0, SeekMode.End);
+		list.PageList[i] = (uint) streamHandler.Position;
+	}
+
+	// The whole 4100-byte header is rewritten in place at offset 0 before the page data is
+	// written.
+	streamHandler.Seek(0, SeekMode.Begin);
+	streamHandler.Write((int) list.Magic);
+	for (i = 0; i < 1024; i++) {
+		streamHandler.Write(list.PageList[i]);
+	}
+	// In append mode the stream is moved back to the end so the PCX handler writes after the
+	// existing pages.
+	if (savingMode == ImGearSavingModes.Append)
+		streamHandler.Seek(0, SeekMode.End);
+}
+
+	#endregion
+        #region Save
+
+        	public override void SavePage(ImGearRasterPage page, DataStream streamHandler, int page_num,
+        		ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions,
+        		LoadOptions loaderBuffer) {
+        		_ = page.DIB;
+        		// The header is stored little-endian, so the byte order must be set before
+        		// SavePageList reads or writes any slot.
+        		streamHandler.SetByteOrder(StreamMode.LowEndian);
+        		SavePageList(page, streamHandler, savingMode);
+        		FormatHandler03 pcx = new FormatHandler03();
+        		pcx.SavePage(page, streamHandler, page_num, compression, savingMode, saveOptions, null);
+        	}
+
+        	#endregion Save
+
+        #region Interface Subformat Requests for Metadata Buffer
+        public override CodecPage ReadHeader(DataStream streamHandler, int active_page, bool readBuffer, LoadOptions formatBuffer) {
+            int i;
+            DcxHeader buffer = new DcxHeader();
+            streamHandler.Seek(0, SeekMode.Begin);
+            buffer.Magic = (uint)streamHandler.ReadInt32();
+            buffer.Size = 0;
+            for (i = 0; i < 1024; i++)
+            {
+                buffer.PageList[i] = 0;
+            }
+            for (i = 0; i < 1024; i++)
+            {
+                buffer.PageList[i] = (uint)streamHandler.ReadInt32();
+                // A zero slot ends the list, and its index becomes the page count.
+                if (buffer.PageList[i] <= 0)
+                    break;
+            }
+            buffer.Size = i;
+            // Slots after the terminator are cleared, so entries past Size are always zero.
+            for (; i < 1024; i++)
+            {
+                buffer.PageList[i] = 0;
+            }
+            // A page outside the table gets no PCX header, and PCX and PCXHeader stay null.
+            if (active_page < buffer.Size)
+            {
+                // Each page is an ordinary PCX image at its listed offset, so the single-page
+                // handler reads it from there.
+                streamHandler.Seek((long)buffer.PageList[active_page], SeekMode.Begin);
+                buffer.PCX = new FormatHandler03();
+                buffer.PCXHeader = buffer.PCX.ReadHeader(streamHandler, active_page, readBuffer, formatBuffer);
+            }
+            return buffer;
+        }
+	#endregion
+	#region Validate
+	public override bool IsValidHeader(DataStream streamHandler) {
+		streamHandler.SetByteOrder(StreamMode.LowEndian);
+		streamHandler.Seek(0, SeekMode.Begin);
+
+		// Files shorter than 4 bytes are rejected without reading.
+		if (streamHandler.HasBytes(4L)) {
+			uint dcx_magic = (uint) streamHandler.ReadInt32();
+			if (dcx_magic == 987654321u)
+				return (true);
+		}
+		return false;
+	}
+	#endregion
+
+
+
+        #region Load
+        public override void WritePcxData(ImGearRasterPage page, DataStream streamHandler, CodecPage loadBuffer) {
+            
+            DcxHeader buffer = (DcxHeader)loadBuffer;
+            	
+            buffer.PCX.WritePcxData(page, streamHandler, buffer.PCXHeader);
+        }
+        #endregion Load
+
+        #region LoadImage
+        public override ImGearRasterPage ReadPcxPage(CodecPage loadBuffer) {
+            DcxHeader buffer = (DcxHeader) loadBuffer;
+            ImGearRasterPage page = null;
+            page = buffer.PCX.ReadPcxPage(buffer.PCXHeader);
+            // The PCX header's metadata is cleared once the page has been read.
+            buffer.ClearBuffer(buffer.PCXHeader.MetaDataFormat);
+            return (page);
+        }
+        #endregion LoadImage
+
+        #region Inner Buffer Classes
+        private class PageOffsetTable : MetaDataBuffer {
+            public uint Magic;
+            public uint DCXPageCount;
+            public PageOffsetTable() {
+            }
+
+            public void ReadPageOffsets(DataStream streamHandler) {
+                streamHandler.SetByteOrder(StreamMode.LowEndian);
+
+                streamHandler.Seek(0, SeekMode.Begin);
+                Magic = (uint)streamHandler.ReadInt32();
+
+                int[] temp_buffer = new int[1024];
+                DCXPageCount = 0;
+                for (int i = 0; i < 1024; i++) {
+                    // A slot of zero or less ends the table; DCXPageCount indexes the buffer, so
+                    // it keeps only the entries before the terminator.
+                    temp_buffer[DCXPageCount] = streamHandler.ReadInt32();
+                    if (temp_buffer[DCXPageCount] <= 0)
+                        break;
+                    DCXPageCount++;
+                }
+                m_PageOffsets = new int[DCXPageCount];
+                for (int i = 0; i < PageCount; i++) {
+                    m_PageOffsets[i] = temp_buffer[i];
+                }
+
+                MetaDataTree = new ImGearMetadataTree(ImGearMetadataFormats.DCX, 4);
+                MetaDataTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.DCX,
+                    500, Magic, ImGearNativeDataTypes.DB_Long_Int, true));
+                MetaDataTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.DCX,
+                    501, temp_buffer, ImGearNativeDataTypes.DB_Long_Int, true));
+            }
+        }
+
+        public class PcxPageOptions : LoadOptions {
+            public PcxPageOptions() {
+            }
+        }
+
+        private class DcxHeader : CodecPage {
+            public uint Magic;
+            public int Size;
+            public FormatHandler03 PCX;
+            public CodecPage PCXHeader;
+            public uint[] PageList = new uint[1024];
+            public DcxHeader() {
+            }
+
+            public override ImGearCompressions GetCompression() {
+                return (PCXHeader.GetCompression());
+            }
+        }
+        #endregion Inner Buffer Classes
+    }
+}

@@ -1,0 +1,17 @@
+using ImageGear.Formats; // for ImGearFormats
+using ႳႳ; // for CodecContext
+
+namespace App.Dxf.Arcs {
+  /// <summary>
+  /// Holds a page's width and image format beside the codec context it extends.
+  /// </summary>
+  internal class PageMetrics : CodecContext {
+    // Public vars {
+    public int m_Width;
+    public ImGearFormats m_ImageFormat;
+    // Public vars }
+
+    public PageMetrics() {
+    }
+  }
+}

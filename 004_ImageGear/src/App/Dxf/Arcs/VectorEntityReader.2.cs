@@ -1,0 +1,438 @@
+using System;
+using ImageGear.Vector;
+
+namespace App.Dxf.Arcs
+{
+	/// <summary>
+	/// An internal class for reading the elements from the codestream.
+	/// </summary>
+	internal partial class VectorEntityReader : ElementHandlerBase
+	{
+        // ------------------------------------------------------------------
+		/// <summary>
+		/// Read the strings of the segment into the string table.
+		/// </summary>
+		/// <param name="reader">Codestream</param>
+		/// <param name="length">Length of the segment</param>
+		/// <param name="userData">User defined user data</param>
+		private void ReadStringRecord(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			byte[] buffer = new byte[256];
+			if (m_stringList != null)
+			{
+				m_stringList = null;
+				m_stringCount = 0;
+			}
+			long start = reader.GetPosition();
+			int count;
+			while (reader.GetPosition() - start < length)
+			{
+				count = reader.ReadByte();
+				if (count != 0)
+				{
+					reader.Read(buffer, 0, count);
+					buffer[count] = 0;			// ensure null terminated
+					AddStringEntry(buffer);
+				}
+			}
+		}
+
+        private void ReadSingleWord(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_singleWord = (ushort) ReadInt16Value(reader);
+		}
+
+        private void ReadFlagAndValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_colorMode = (ushort) ReadInt16Value(reader);
+			if (m_extendedFormat == true)
+			{
+				ResetColors();
+			}
+		}
+
+        private void ReadBackgroundColor(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			int red, green, blue;
+			red = ReadVariableInt(reader, this.m_colorPrecision);
+			green = ReadVariableInt(reader, this.m_colorPrecision);
+			blue = ReadVariableInt(reader, this.m_colorPrecision);
+			if (m_useBackgroundFlag == false || m_backgroundVisible == true)
+			{
+				m_nBkGnd.m_r = (byte) red;
+				m_nBkGnd.m_g = (byte) green;
+				m_nBkGnd.m_b = (byte) blue;
+				m_nBkGnd.m_a = 255;
+			}
+			m_hasBackground = true;
+		}
+
+        private void ReadVdcExtent(Io.BinaryRecordReader reader, int length, ref IntPtr userData)
+		{
+			IntPtr block, container;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			if (m_extendedFormat)
+			{
+                m_extendedExtent.vdc.extleft = ReadScaledFloat(reader);
+                m_extendedExtent.vdc.exttop = ReadScaledFloat(reader);
+				m_extendedExtent.vdc.extright = ReadScaledFloat(reader);
+				m_extendedExtent.vdc.extbottom = ReadScaledFloat(reader);
+				ApplySizeScaling(true);
+				return;
+			}
+			m_extent.vdc.extleft = ReadScaledFloat(reader);
+			m_extent.vdc.exttop = ReadScaledFloat(reader);
+			m_extent.vdc.extright = ReadScaledFloat(reader);
+			m_extent.vdc.extbottom = ReadScaledFloat(reader);
+			if (m_extent.vdc.extleft > m_extent.vdc.extright || m_extent.vdc.exttop > m_extent.vdc.extbottom)
+			{
+				block = IntPtr.Zero;
+				container = IntPtr.Zero;
+				Dwf.NativeVectorMethods.DrwngCreateEntity(m_drawing, ImGearVectEntities.BLOCK, App.Strings.StringTableThree.GetString(1539843567), ref block);
+				if (m_extent.vdc.extleft > m_extent.vdc.extright)
+				{
+					Dwf.NativeVectorMethods.EntScale(block, -1.0F, 1.0F, 1.0F, 0);
+				}
+				if (m_extent.vdc.exttop > m_extent.vdc.extbottom)
+				{
+					Dwf.NativeVectorMethods.EntScale(block, 1.0F, -1.0F, 1.0F, 0);
+				}
+				Dwf.NativeVectorMethods.BlockGetEntityCont(userData, ref container);
+				Dwf.NativeVectorMethods.EntContAddEntity(container, block);
+				userData = block;
+			}
+			ApplySizeScaling(false);
+		}
+
+        private void ReadIntegerValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_integerValue = (ushort) ReadInt16Value(reader);
+		}
+
+        private void ReadRunLengthRow(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			long start;
+			int index;
+			float size;
+			int[] dashes;
+			int count, total, value, bits;
+			float scale;
+			ushort pattern, bit;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			length &= ~0x8000;
+			start = reader.GetPosition();
+			index = ReadVariableInt(reader, m_indexPrecision);
+			size = ReadScaledFloat(reader);
+			dashes = new int[16];
+			count = 0;
+			total = 0;
+			while (reader.GetPosition() - start < length && count < 16)
+			{
+				value = ReadVariableInt(reader, m_integerPrecision);
+				if (value == 0)
+					value = 1;
+				total += value;
+				dashes[count] = value;
+				count++;
+			}
+			scale = 16F / total;
+			pattern = 0;
+			bit = 32768;
+			for (int i = 0; i < count; i++)
+			{
+				bits = (int) (dashes[i] * scale);
+				if (bits == 0)
+					bits = 1;
+				for (int j = 0; j < bits; j++)
+				{
+					if ((i & 1) == 0)
+						pattern |= bit;
+					bit >>= 1;
+				}
+			}
+			base.SetLinePattern(index, size, pattern);
+		}
+
+        private void ReadSecondValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_secondValue = (ushort) ReadInt16Value(reader);
+		}
+
+        private void ReadThirdValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_thirdValue = (ushort) ReadInt16Value(reader);
+		}
+
+        private void ReadIndexedValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_indexedValue = (ushort) ReadInt16Value(reader);
+		}
+
+		private void ReadLineList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int index;
+			ElementHandlerBase.LineStyle[] styles;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			index = ReadVariableInt(reader, m_indexPrecision);
+			if (index < 0 || index == int.MaxValue)
+				return;
+			if (m_styleTable.linecount <= index)
+			{
+				styles = new ElementHandlerBase.LineStyle[index + 1];
+				if (m_styleTable.line != null)
+					Array.Copy(m_styleTable.line, 0, styles, 0, m_styleTable.linecount);
+                m_styleTable.line = styles;
+			}
+            m_styleTable.line[index].type = ReadVariableInt(reader, m_indexPrecision);
+            m_styleTable.line[index].width = ReadScaledFloat(reader);
+            ReadColor(reader, ref m_styleTable.line[index].color);
+			m_styleTable.linecount = index + 1; 
+		}
+
+		private void ReadMarkerList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int index;
+			ElementHandlerBase.MarkerStyle[] styles;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			index = ReadVariableInt(reader, m_indexPrecision);
+			if (index < 0 || index == int.MaxValue)
+				return;
+			if (m_styleTable.markercount <= index)
+			{
+				styles = new ElementHandlerBase.MarkerStyle[index + 1];
+				if (m_styleTable.marker != null)
+					Array.Copy(m_styleTable.marker, 0, styles, 0, m_styleTable.markercount);
+                m_styleTable.marker = styles;
+			}
+            m_styleTable.marker[index].type = ReadVariableInt(reader, m_indexPrecision);
+            m_styleTable.marker[index].size = ReadScaledFloat(reader);
+            ReadColor(reader, ref m_styleTable.marker[index].color);
+			m_styleTable.markercount = index + 1;
+		}
+
+		private void ReadTextList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int index;
+			ElementHandlerBase.TextStyle[] styles;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			index = ReadVariableInt(reader, m_indexPrecision);
+			if (index < 0 || index == int.MaxValue)
+				return;
+			if (m_styleTable.textcount <= index)
+			{
+				styles = new ElementHandlerBase.TextStyle[index + 1];
+				if (m_styleTable.text != null)
+					Array.Copy(m_styleTable.text, 0, styles, 0, m_styleTable.textcount);
+                m_styleTable.text = styles;
+			}
+            m_styleTable.text[index].fontindex = ReadVariableInt(reader, m_indexPrecision);
+            m_styleTable.text[index].precision = ReadInt16Value(reader);
+            m_styleTable.text[index].spacing = ReadFloatValue(reader, m_realPrecision);
+            m_styleTable.text[index].expansion = ReadFloatValue(reader, m_realPrecision);
+            ReadColor(reader, ref m_styleTable.text[index].color);
+			m_styleTable.textcount = index + 1;
+		}
+
+		private void ReadFillList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int index;
+			ElementHandlerBase.FillStyle[] styles;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			index = ReadVariableInt(reader, m_indexPrecision);
+			if (index < 0 || index == int.MaxValue)
+				return;
+			if (m_styleTable.fillcount <= index)
+			{
+				styles = new ElementHandlerBase.FillStyle[index + 1];
+				if (m_styleTable.fill != null)
+					Array.Copy(m_styleTable.fill, 0, styles, 0, m_styleTable.fillcount);
+                m_styleTable.fill = styles;
+			}
+            m_styleTable.fill[index].interiorstyle = ReadInt16Value(reader);
+            ReadColor(reader, ref m_styleTable.fill[index].color);
+            m_styleTable.fill[index].hatchindex = ReadVariableInt(reader, m_indexPrecision);
+            m_styleTable.fill[index].patternindex = ReadVariableInt(reader, m_indexPrecision);
+			m_styleTable.fillcount = index + 1;
+		}
+
+		private void ReadColor(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int index;
+			ElementHandlerBase.EdgeStyle[] styles;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			index = ReadVariableInt(reader, m_indexPrecision);
+			if (index < 0 || index == int.MaxValue)
+				return;
+			if (m_styleTable.edgecount <= index)
+			{
+				styles = new ElementHandlerBase.EdgeStyle[index + 1];
+				if (m_styleTable.edge != null)
+					Array.Copy(m_styleTable.edge, 0, styles, 0, m_styleTable.edgecount);
+                m_styleTable.edge = styles;
+			}
+            m_styleTable.edge[index].type = ReadVariableInt(reader, m_indexPrecision);
+            m_styleTable.edge[index].width = ReadScaledFloat(reader);
+            ReadColor(reader, ref m_styleTable.edge[index].color);
+			m_styleTable.edgecount = index + 1;
+		}
+
+		private void ReadStyleCode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int form, exponent, mantissa;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			form = (ushort) ReadInt16Value(reader);
+			exponent = (ushort) ReadInt16Value(reader);
+			mantissa = (ushort) ReadInt16Value(reader);
+			if (form == 0 && exponent == 12 && mantissa == 52)
+				m_realPrecision = 1;
+			else
+				if (form != 0 && exponent == 16 && mantissa == 16)
+					m_realPrecision = 2;
+				else
+					if (form != 0 && exponent == 32 && mantissa == 32)
+						m_realPrecision = 3;
+					else
+						if (form == 0 && exponent == 9 && mantissa == 23)
+							m_realPrecision = 0;
+		}
+
+		private void ReadIndexValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_indexValue = ReadVariableInt(reader, m_integerPrecision);
+		}
+
+		private void ReadTypeCode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			m_indexPrecision = ReadVariableInt(reader, m_integerPrecision);
+		}
+
+		private void ReadAttributeIndex(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			this.m_attributeIndex = ReadVariableInt(reader, m_integerPrecision);
+		}
+
+		private void ReadHorizontalMode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			int form = 0, exponent = 0, mantissa = 0;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			form = (ushort) ReadInt16Value(reader);
+			exponent = (ushort) ReadInt16Value(reader);
+			mantissa = (ushort) ReadInt16Value(reader);
+			if (form == 0)
+			{
+				if (exponent == 9 && mantissa == 23)
+					m_vdcRealPrecision = 0;
+				else
+					if (exponent == 12 && mantissa == 52)
+						m_vdcRealPrecision = 1;
+			}
+			else
+			{
+				if (exponent == 16 && mantissa == 16)
+					m_vdcRealPrecision = 2;
+				else
+					if (exponent == 32 && mantissa == 32)
+						m_vdcRealPrecision = 3;
+			}
+		}
+
+		private void StoreColorEntry(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		{
+			ElementHandlerBase.ColorRef entry = new ElementHandlerBase.ColorRef();
+			int index;
+			ushort flag;
+			{
+				if (length >= 31)
+					length = (ushort) ReadInt16Value(reader);
+			}
+			flag = (ushort) ReadInt16Value(reader);
+			ReadColor(reader, ref entry);
+			index = FindColorIndex(m_colorMode, ref entry);
+			if (flag == 0)
+			{
+				if (index >= 0)
+				{
+					m_ColorCont.RemoveAt(index);
+				}
+			}
+			else
+			{
+				if (index < 0)
+				{
+					m_ColorCont.Add(entry);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,104 @@
+using ImageGear.Core;
+using ImageGear.Formats.Common;
+using App.Plotting;
+using Dwf;
+using Io;
+
+namespace ImageGear.Formats.CAD
+{
+	/// <summary>
+	/// Static class that provides creation methods for the CAD formats.
+	/// </summary>
+	public sealed class ImGearCAD
+	{
+		/// <summary>
+		/// Runs before any native setup, so a missing data licence throws ERR_CLIENT_LIC_NOT_FOUND
+		/// and no helper library is touched.
+		/// </summary>
+		private static void CreateCAD()
+		{
+			ImGearLicense.Init(LicenseFeature.Data, 10);
+
+			if (!ImGearLicense.IsDataAvailable())
+				ImGearException.ThrowError(ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The CAD services failed because the required data for the requested decompression technology is not licensed.");
+		}
+
+		/// <summary>
+		/// Function that creates a new DWG format object.
+		/// </summary>
+		public static IImGearFormat CreateDWGFormat()
+		{
+			// An empty path is passed on as the library folder; the native helpers receive it
+			// unchanged.
+			return CreateDWGFormat("");
+		}
+
+		/// <summary>
+		/// Function that creates a new DWG format object.
+		/// </summary>
+		public static IImGearFormat CreateDWGFormat(string libraryPath)
+		{
+			CreateCAD();
+
+			// DWG and DXF creation share FormatLocks.m_LockObject, so the process-wide native path
+			// and licence setup never runs for both at once.
+			lock (FormatLocks.m_LockObject)
+			{
+				return Create3DDWGFormat(libraryPath);
+			}
+		}
+
+		/// <summary>
+		/// Function that creates a new DXF format object.
+		/// </summary>
+		public static IImGearFormat CreateDXFFormat()
+		{
+			return CreateDXFFormat("");
+		}
+
+		/// <summary>
+		/// Function that creates a new DXF format object.
+		/// </summary>
+		public static IImGearFormat CreateDXFFormat(string libraryPath)
+		{
+			CreateCAD();
+
+			lock (FormatLocks.m_LockObject)
+			{
+				return Create3DDXFFormat(libraryPath);
+			}
+		}
+
+		private static IImGearFormat Create3DDWGFormat(string libraryPath)
+		{
+			CadNative.Default.SetPath(libraryPath);
+		
+			// Init follows SetPath so the CAD library is loaded from the chosen folder.
+			CadNative.Init();
+
+			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
+
+			// The vector helpers and the CAD library both receive the same ConfigText; the vector
+			// helpers are set up first.
+			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
+			CadNative.SetLicenseInfo(NativeVectorMethods.ConfigText);
+
+			return new DwgFormat();
+		}
+
+		private static IImGearFormat Create3DDXFFormat(string libraryPath)
+		{
+			// Same steps in the same order as the DWG path; only the returned object differs.
+			CadNative.Default.SetPath(libraryPath);
+		
+			CadNative.Init();
+		
+			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
+		
+			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
+			CadNative.SetLicenseInfo(NativeVectorMethods.ConfigText);
+		
+			return new DxfFormat();
+		}
+}
+}

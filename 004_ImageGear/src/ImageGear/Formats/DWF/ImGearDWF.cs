@@ -1,0 +1,48 @@
+using ImageGear.Core;
+using App.Dxf.Arcs;
+using Dwf;
+using Io;
+
+namespace ImageGear.Formats.DWF
+{
+	public sealed class ImGearDWF
+	{
+		/// <summary>
+		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before any native
+		/// setup.
+		/// </summary>
+		private static void CreateDWF()
+		{
+			ImGearLicense.Init(LicenseFeature.Data, 10);
+
+			if (!ImGearLicense.IsDataAvailable() )
+				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The DWF services failed because the required data for the requested decompression technology is not licensed.");
+		}
+
+		public static IImGearFormat CreateDWFFormat()
+		{
+			return CreateDWFFormat("");
+		}
+
+		public static IImGearFormat CreateDWFFormat(string libraryPath)
+		{
+			CreateDWF();
+
+			// Locks on the codec's own m_LockObject, not FormatLocks, so it does not serialize
+			// against DWG or DXF creation.
+			lock (ImageFormatCodec.m_LockObject)
+			{
+				return Create3DDWFFormat(libraryPath);
+			}
+		}
+
+		private static IImGearFormat Create3DDWFFormat(string libraryPath)
+		{
+			// The path is set before the licence configuration is passed.
+			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
+			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
+
+			return new ImageFormatCodec();
+		}
+	}
+}

@@ -1,0 +1,54 @@
+using ImageGear.Core;
+using App.Plotting;
+using Dwf;
+using Io;
+
+namespace ImageGear.Formats.HPGL
+{
+	/// <summary>
+	/// Static class that provides creation methods for the HPGL format.
+	/// </summary>
+	public sealed class ImGearHPGL
+	{
+		/// <summary>
+		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before any native
+		/// helper is configured.
+		/// </summary>
+		private static void CreateHPGL()
+		{
+			ImGearLicense.Init(LicenseFeature.Data, 10);
+
+			if (!ImGearLicense.IsDataAvailable() )
+				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The HPGL services failed because the required data for the requested decompression technology is not licensed.");
+		}
+
+		/// <summary>
+		/// Function that creates a new HPGL format object.
+		/// </summary>
+		public static IImGearFormat CreateHPGLFormat()
+		{
+			// An empty string is passed through as the library folder.
+			return CreateHPGLFormat("");
+		}
+
+		/// <summary>
+		/// Function that creates a new HPGL format object.
+		/// </summary>
+		public static IImGearFormat CreateHPGLFormat(string libraryPath)
+		{
+			CreateHPGL();
+
+			// No lock is taken around the native setup here.
+			return CreateVectorHPGLFormat(libraryPath);
+		}
+
+		private static IImGearFormat CreateVectorHPGLFormat(string libraryPath)
+		{
+			// The path is set before the licence configuration is passed to the vector helpers.
+			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
+			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
+
+			return new HpglFormat();
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using ImageGear.Core;
+using Dwf;
+using Io;
+
+namespace ImageGear.Formats.U3D
+{
+	/// <summary>
+	/// Static class that provides creation methods for the U3D format.
+	/// </summary>
+	public sealed class ImGearU3D
+	{
+		/// <summary>
+		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before the U3D engine
+		/// is loaded.
+		/// </summary>
+		private static void CreateU3D()
+		{
+			ImGearLicense.Init(LicenseFeature.Data, 10);
+
+			if (!ImGearLicense.IsDataAvailable() )
+				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The U3D services failed because the required data for the requested decompression technology is not licensed.");
+		}
+
+		/// <summary>
+		/// Function that creates a new U3D format object.
+		/// </summary>
+		public static IImGearFormat CreateU3DFormat()
+		{
+			return CreateU3DFormat("");
+		}
+
+		/// <summary>
+		/// Function that creates a new U3D format object.
+		/// </summary>
+		public static IImGearFormat CreateU3DFormat(string libraryPath)
+		{
+			CreateU3D();
+
+			// Uses U3dFormat.m_LockObject, separate from the CAD and DWF locks.
+			lock (U3dFormat.m_LockObject)
+			{
+				return Create3DU3DFormat(libraryPath);
+			}
+		}
+
+		private static IImGearFormat Create3DU3DFormat(string libraryPath)
+		{
+			// SetPath precedes Init so the engine is loaded from the chosen folder.
+			U3dEngine.Default.SetPath(libraryPath);
+			U3dEngine.Init();
+
+			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
+			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
+			// The engine gets the same ConfigText as the vector helpers, after they are
+			// configured.
+			U3dEngine.SetLicenseInfo(NativeVectorMethods.ConfigText);
+
+			return new U3dFormat();
+		}
+	}
+}

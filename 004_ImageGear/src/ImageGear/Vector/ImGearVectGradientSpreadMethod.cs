@@ -1,0 +1,13 @@
+namespace ImageGear.Vector
+{
+    /// <summary>
+    /// Defines the spread method to use when computing gradient fills.
+    /// </summary>
+    public enum ImGearVectGradientSpreadMethod
+    {
+        Pad,
+        Reflect,
+        Repeat
+    }
+
+}

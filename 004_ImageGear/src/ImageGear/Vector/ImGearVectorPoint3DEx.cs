@@ -1,0 +1,29 @@
+namespace ImageGear.Vector
+{
+    /// <summary>
+    /// Representation of a point in three-dimensional space.
+    /// </summary>
+    public struct ImGearVectorPoint3DEx
+    {
+        /// <summary>
+        /// X value.
+        /// </summary>
+        public float m_x;
+        
+        /// <summary>
+        /// Y value.
+        /// </summary>
+        public float m_y;
+        
+        /// <summary>
+        /// Z value.
+        /// </summary>
+        public float m_z;
+
+        /// <summary>
+        /// W value.
+        /// </summary>
+        public float m_w;
+    }
+
+}

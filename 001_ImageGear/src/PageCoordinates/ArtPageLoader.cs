@@ -45,7 +45,7 @@ namespace PageCoordinates
                     if (current >= span.lineStart)
                         break;
                 }
-                string buffer = Utilities.StringLookupB.DecodeString(305715191);
+                string buffer = Utilities.TextResolver.DecodeString(305715191);
                 if (line != null)
                 {
                     // linePosStart is the column of the '<'. With two leading spaces, the element
@@ -54,7 +54,7 @@ namespace PageCoordinates
                     if (span.linePosStart > 0)
                         line = line.Remove(0, span.linePosStart - 1);
                     if (line.Length > 0)
-                        buffer = line + Utilities.StringLookupC.DecodeString(305715190);
+                        buffer = line + Utilities.TextResolver.DecodeString(305715190);
                     while ((line = reader.ReadLine()) != null)
                     {
                         current++;
@@ -68,10 +68,10 @@ namespace PageCoordinates
                             buffer = buffer + line;
                             break;
                         }
-                        buffer = buffer + line + Strings.StringDecoderE.DecodeString(305715144);
+                        buffer = buffer + line + Utilities.TextResolver.DecodeString(305715144);
                     }
                     // Build an ImGearARTDocument XML file from the valid portion of the XML file containing this page only
-                    buffer = Strings.StringDecoderA.DecodeString(305715146) + buffer + Utilities.StringLookupA.DecodeString(305715145);
+                    buffer = Utilities.TextResolver.DecodeString(305715146) + buffer + Utilities.TextResolver.DecodeString(305715145);
                     // A null byte array leaves page null, so the caller gets null rather than an
                     // exception.
                     byte[] bufferAsBytes = StringEncoder.GetBytes(buffer);
@@ -198,7 +198,7 @@ namespace PageCoordinates
                         StreamReader oldFileReader = new StreamReader(stream);
                         int current = 0;
                         string textLine;
-                        string tempLine = Strings.StringDecoderB.DecodeString(305715190);
+                        string tempLine = Utilities.TextResolver.DecodeString(305715190);
                         string newPageContents = Utilities.TextResolver.DecodeString(305715148);
                         while ((textLine = oldFileReader.ReadLine()) != null)
                         {
@@ -216,7 +216,7 @@ namespace PageCoordinates
                                 break;
                             }
                             // Append text and termination
-                            newPageContents = newPageContents + textLine + Strings.StringDecoderA.DecodeString(305715149);
+                            newPageContents = newPageContents + textLine + Utilities.TextResolver.DecodeString(305715149);
                         }
                         MemoryStream pageOutput = new MemoryStream();
                         WritePageXml(page, pageOutput);
@@ -230,20 +230,20 @@ namespace PageCoordinates
                         // replaces it and every later line follows with a terminator.
                         textLine = pageOutReader.ReadLine();
                         bool firstLine = true;
-                        string indentText = Utilities.StringLookupB.DecodeString(305715191);
+                        string indentText = Utilities.TextResolver.DecodeString(305715191);
                         if (textLine != null)
                         {
-                            indentText = indentText + Strings.StringDecoderB.DecodeString(305715145);
+                            indentText = indentText + Utilities.TextResolver.DecodeString(305715145);
                             while ((textLine = pageOutReader.ReadLine()) != null)
                             {
-                                indentText = indentText + textLine + Strings.StringDecoderB.DecodeString(305715144);
+                                indentText = indentText + textLine + Utilities.TextResolver.DecodeString(305715144);
                                 firstLine = false;
                             }
                         }
                         // Still true when the serialized page had no lines after the second, so
                         // only a fixed text is inserted.
                         if (firstLine == true)
-                            indentText = Utilities.StringLookupC.DecodeString(305715145);
+                            indentText = Utilities.TextResolver.DecodeString(305715145);
                         newPageContents = newPageContents + indentText;
 
                         // The tail starts on a later line (REPLACE), so the old page's lines are
@@ -266,11 +266,11 @@ namespace PageCoordinates
                         }
 
                         // Terminate the new page contents and continue with remainder of file
-                        newPageContents = newPageContents + tempLine + Utilities.StringLookupC.DecodeString(305715190);
+                        newPageContents = newPageContents + tempLine + Utilities.TextResolver.DecodeString(305715190);
                         while ((textLine = oldFileReader.ReadLine()) != null)
                         {
                             current++;
-                            newPageContents = newPageContents + textLine + Strings.StringDecoderD.DecodeString(305715145);
+                            newPageContents = newPageContents + textLine + Utilities.TextResolver.DecodeString(305715145);
                         }
                         byte[] pageOutputAsBytes = StringEncoder.GetBytes(newPageContents);
                         if (pageOutputAsBytes != null)
@@ -391,7 +391,7 @@ namespace PageCoordinates
                 {
                     if (reader.NodeType == System.Xml.XmlNodeType.Element)
                     {
-                        if (reader.Name == Strings.StringDecoderC.DecodeString(305715186))
+                        if (reader.Name == Utilities.TextResolver.DecodeString(305715186))
                         {
                             // Found optional mark begin
                             if (pageCount == pageIndex)
@@ -421,7 +421,7 @@ namespace PageCoordinates
                     }
                     else if (reader.NodeType == System.Xml.XmlNodeType.EndElement)
                     {
-                        if (reader.Name == Utilities.StringLookupC.DecodeString(305715144))
+                        if (reader.Name == Utilities.TextResolver.DecodeString(305715144))
                         {
                             if (span != null)
                             {
@@ -471,7 +471,7 @@ namespace PageCoordinates
                 {
                     if (reader.NodeType == System.Xml.XmlNodeType.Element)
                     {
-                        if (reader.Name == Strings.StringDecoderE.DecodeString(305715147))
+                        if (reader.Name == Utilities.TextResolver.DecodeString(305715147))
                         {
                             // Found optional mark begin
                             if (bounds.pageStart == null)
@@ -511,7 +511,7 @@ namespace PageCoordinates
                     }
                     else if (reader.NodeType == System.Xml.XmlNodeType.EndElement)
                     {
-                        if (reader.Name == Strings.StringDecoderE.DecodeString(305715146))
+                        if (reader.Name == Utilities.TextResolver.DecodeString(305715146))
                         {
                             // End of the document tag
                             if (endSpan != null)

@@ -488,7 +488,7 @@ namespace Utilities
 				// ZOrder starts as null, and each pass feeds the text so far plus the next entry
 				// ID into the format. The IDs therefore appear in markEntries order, which ToPage
 				// reads back.
-				pageXml.ZOrder = string.Format(StringLookupA.DecodeString(305715144), pageXml.ZOrder, entry.m_nID);
+				pageXml.ZOrder = string.Format(TextResolver.DecodeString(305715144), pageXml.ZOrder, entry.m_nID);
 			}
 			// Groups are written in page order, with one array slot per group.
 			pageXml.ARTGroup = new ImGearARTGroupXML[page.Groups.Count];

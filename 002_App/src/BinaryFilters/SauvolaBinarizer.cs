@@ -25,12 +25,12 @@ namespace BinaryFilters
             }
             if (k < 0.0 || k > 1.0)
             {
-                string message = StringDecryptor.DecryptString(492986913) + k.ToString(StringLookup.GetString(492986915)) + StringLookup.GetString(492986914);
+                string message = StringDecryptor2.GetDecodedString(492986913) + k.ToString(StringDecoder5.GetString(492986915)) + StringDecoder5.GetString(492986914);
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, message);
             }
             if (range < 0.0)
             {
-                string message = StringDecoder3.Decode(492986913) + range.ToString(StringDecoder4.Decode(492986943)) + StringDecoder4.Decode(492986942);
+                string message = App.Strings.StringDecoder.Decode(492986913) + range.ToString(App.Strings.StringDecoder.Decode(492986943)) + App.Strings.StringDecoder.Decode(492986942);
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, message);
             }
             // Odd sizes give every window a single centre pixel at half-size offsets.
@@ -42,7 +42,7 @@ namespace BinaryFilters
             imGearRectangle = ImageRegions.ResolveRectangle(image, region);
             if (windowWidth > imGearRectangle.Width || windowHeight > imGearRectangle.Height)
             {
-                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoder4.Decode(492986941));
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode(492986941));
             }
             int stride = imGearRectangle.Width;
             int regionHeight = imGearRectangle.Height;

@@ -187,7 +187,7 @@ namespace ImageScaling
                     ResizeWithInterpolator(result, source, options);
                     break;
                 default:
-                    ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, StringDecoder3.Decode(492986981), (int)options.Interpolation);
+                    ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET, App.Strings.StringDecoder.Decode(492986981), (int)options.Interpolation);
                     break;
             }
             return result;
@@ -733,7 +733,7 @@ namespace ImageScaling
                 if (width < source.Width || height < source.Height)
                 {
                     ImGearException.ThrowError(ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB,
-                        StringDecoder3.Decode(492986987), (int)options.Interpolation);
+                        App.Strings.StringDecoder.Decode(492986987), (int)options.Interpolation);
                 }
             }
 
@@ -749,7 +749,7 @@ namespace ImageScaling
             if (width > source.Width || height > source.Height)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB,
-                    StringDecoder3.Decode(492986986), (int)options.Interpolation);
+                    App.Strings.StringDecoder.Decode(492986986), (int)options.Interpolation);
             }
         }
     }

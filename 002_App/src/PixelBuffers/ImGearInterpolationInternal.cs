@@ -125,7 +125,7 @@ namespace PixelBuffers
 				};
 				
 				// Any other kind is reported as an invalid parameter carrying its numeric value.
-				ImGearException.ThrowError( ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder4.Decode( 492986940 ), (int)kind );
+				ImGearException.ThrowError( ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode( 492986940 ), (int)kind );
 				/* never  reachable */ return null;
 			}
 
@@ -145,7 +145,7 @@ namespace PixelBuffers
 						return new Int32Buffer( codec );
 				};
 				
-				ImGearException.ThrowError( ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder6.GetString( 492986914 ), (int)kind );
+				ImGearException.ThrowError( ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString( 492986914 ), (int)kind );
 				/* never  reachable */ return null;
 			}
 		}

@@ -34,7 +34,7 @@ namespace PixelBuffers {
 				default:
 					// The error carries the unknown kind as its value; the return only satisfies
 					// the compiler.
-					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder4.Decode(492986940), (int)kind);
+					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode(492986940), (int)kind);
 					return null;
 			}
 
@@ -60,7 +60,7 @@ namespace PixelBuffers {
 					return new Int32CopyBuffer(codec);
 
 				default:
-					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder6.GetString(492986914), (int)kind);
+					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString(492986914), (int)kind);
 					return null;
 			}
 		}

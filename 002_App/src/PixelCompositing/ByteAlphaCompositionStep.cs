@@ -1,3 +1,5 @@
+using Compositing;
+
 namespace PixelCompositing
 {
     internal sealed class ByteAlphaCompositionStep : ByteCompositionBase

@@ -1,3 +1,4 @@
+using App.Compositing.Writers;
 using App.Flags;
 using ImageTransforms;
 
@@ -21,7 +22,7 @@ namespace PixelCompositing
             switch (source.ValueStore)
             {
                 case RasterHelper.ValueStoreKind.INT:
-                    return new IntCompositionStep(first, second, third, fourth, source.ColorDepth);
+                    return new Int32CompositionStep(first, second, third, fourth, source.ColorDepth);
                 case RasterHelper.ValueStoreKind.SHORT:
                     return new ShortCompositionStep(first, second, third, fourth, source.ColorDepth);
                 case RasterHelper.ValueStoreKind.BYTE:

@@ -46,7 +46,7 @@ namespace ToolkitModules
             // channel depth.
             ImageGear.Core.ImGearException.
                 ThrowError(ImageGear.Core.ImGearErrorCodes.
-                PARAMETER_HAS_INVALID_VALUE, PropertyNames.StringLookup.GetString(492986931),
+                PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString(492986931),
                 FormatPlugins.BitDepthUtil.GetMaxBitDepth(channelDepths));
             return null;
         }

@@ -73,7 +73,7 @@ namespace ToolkitModules
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, StringDecoder3.Decode(0x1D626233));
+            ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, App.Strings.StringDecoder.Decode(0x1D626233));
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace ToolkitModules
         {
             set
             {
-                ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, StringDecryptor.DecryptString(0x1D626233));
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, StringDecryptor2.GetDecodedString(0x1D626233));
             }
         }
 

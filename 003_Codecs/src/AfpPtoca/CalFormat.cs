@@ -70,8 +70,8 @@ namespace AfpPtoca
 		{
 			m_ID = ImGearFormats.CAL;
 			m_Name = StringDecoderA.DecodeString(1263514823);
-			m_FullName = TextDecoder.Decode(1263514833);
-			m_DefaultExtension = StringDecoder.Decode(1263514839);
+			m_FullName = StringTableFirst.GetString(1263514833);
+			m_DefaultExtension = StringTableFirst.GetString(1263514839);
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace AfpPtoca
 					}
 				}
 				// If nothing is there default to decoded things
-				string strRepr = _tagIDNameConverterTable[index].tagName + LabelDecoder.Decode(1263514846);
+				string strRepr = _tagIDNameConverterTable[index].tagName + StringTableFirst.GetString(1263514846);
 				switch (_tagIDNameConverterTable[index].tagId)
 				{
 					case ImGearCALTagIDs.RasterType:
@@ -364,7 +364,7 @@ namespace AfpPtoca
 								strRepr += StringTableSecond.GetString(1263514829);
 								break;
 							case ImGearOrientationModes.TOP_RIGHT:
-								strRepr += LabelDecoder.Decode(1263514845);
+								strRepr += StringTableFirst.GetString(1263514845);
 								break;
 							case ImGearOrientationModes.BOTTOM_RIGHT:
 								strRepr += StringDecoderA.DecodeString(1263514822);
@@ -376,13 +376,13 @@ namespace AfpPtoca
 								strRepr += StringTableFirst.GetString(1263514796);
 								break;
 							case ImGearOrientationModes.RIGHT_TOP:
-								strRepr += LabelDecoder.Decode(1263514844);
+								strRepr += StringTableFirst.GetString(1263514844);
 								break;
 							case ImGearOrientationModes.RIGHT_BOTTOM:
 								strRepr += StringDecoderA.DecodeString(1263514821);
 								break;
 							case ImGearOrientationModes.LEFT_BOTTOM:
-								strRepr += StringDecoder.Decode(1263514838);
+								strRepr += StringTableFirst.GetString(1263514838);
 								break;
 							default:
 								strRepr += StringDecoderC.DecodeString(1263514835);
@@ -393,7 +393,7 @@ namespace AfpPtoca
 						strRepr += StringDecoderB.DecodeString(1263514841);
 						break;
 					default:
-						strRepr += StringDecoder.Decode(1263514837);
+						strRepr += StringTableFirst.GetString(1263514837);
 						break;
 				}
 				stream.ႥႠ(ByteEncoding.ႼႠ(strRepr.PadRight(128, ' ')));

@@ -163,8 +163,8 @@ namespace AfpPtoca {
         private void InitFormatInfo() {
             m_ID = ImGearFormats.ImGearPSEG;
             m_Name = StringDecoderA.DecodeString(0x4B4FB4C4);
-            m_FullName = TextDecoder.Decode(0x4B4FB4D0);
-            m_DefaultExtension = StringDecoder.Decode(0x4B4FB4D4);
+            m_FullName = StringTableFirst.GetString(0x4B4FB4D0);
+            m_DefaultExtension = StringTableFirst.GetString(0x4B4FB4D4);
         }
 
         public override int CountPresentTextPages(DataStream stream, LoadOptions options) {
@@ -235,7 +235,7 @@ namespace AfpPtoca {
                             break;
 
                         case 2304:
-                            fontName = TextDecoder.Decode(0x4B4FB4D7);
+                            fontName = StringTableFirst.GetString(0x4B4FB4D7);
                             break;
 
                         case 2305:
@@ -709,12 +709,12 @@ namespace AfpPtoca {
                 retval.ႳႼ()[index].Green = PtocaFormatPlugin.ShadePalette[offset + 1];
                 retval.ႳႼ()[index].Blue = PtocaFormatPlugin.ShadePalette[offset + 2];
             }
-            retval.State.Res = new ImGearResolution(ImGearResolutionUnits.ImGearResolutionUnitsInches);
+            retval.State.Res = new ImGearResolution(ImGearResolutionUnits.INCHES);
 
             if (readMetadata) {
                 retval.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.ImGearMetadataPSEG, 8));
-                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1001, retval.State.Width, ImGearNativeDataTypes.ImGearNativeInteger, false));
-                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1002, retval.State.Height, ImGearNativeDataTypes.ImGearNativeInteger, false));
+                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1001, retval.State.Width, ImGearNativeDataTypes.INT32, false));
+                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1002, retval.State.Height, ImGearNativeDataTypes.INT32, false));
             }
 
             return retval;

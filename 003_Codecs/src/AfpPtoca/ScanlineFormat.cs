@@ -36,7 +36,7 @@ namespace AfpPtoca
 			header = (ImageHeader)codecPage;
 			depths = new Int32[] { 8 };
 			page = null;
-			page = new ImGearRasterPage((Int32)header.Width, (Int32)header.Height, new ImGearColorSpace(ImGearColorSpaceIDs.GRAY), depths, false);
+			page = new ImGearRasterPage((Int32)header.Width, (Int32)header.Height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), depths, false);
 			resolution = new ImGearResolution();
 			resolution.Units = ImGearResolutionUnits.NO_ABS;
 			resolution.XNumerator = resolution.YNumerator = 0;
@@ -76,9 +76,9 @@ namespace AfpPtoca
 			if (readMetadata)
 			{
 				header.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.PCX, 35));
-				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 1, (Object)header.Height, ImGearNativeDataTypes.UINT16, true));
-				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 0, (Object)header.Width, ImGearNativeDataTypes.UINT16, true));
-				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 2, (Object)header.Reserved, ImGearNativeDataTypes.UINT16, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 1, (Object)header.Height, ImGearNativeDataTypes.WORD, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 0, (Object)header.Width, ImGearNativeDataTypes.WORD, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PCX, 2, (Object)header.Reserved, ImGearNativeDataTypes.WORD, true));
 			}
 			return header;
 		}
@@ -142,7 +142,7 @@ namespace AfpPtoca
 			{
 				if (null == writer)
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.FRAMEWORK_UNSUPPORTED_FORMAT_DECODE, EncodedStrings.StringDecoderB.DecodeString(1263514860), (Int32)ImGearFormats.PCX, (Int32)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderB.DecodeString(1263514860), (Int32)ImGearFormats.PCX, (Int32)compression);
 				}
 
 				WriteHeader(page, stream);
@@ -157,9 +157,9 @@ namespace AfpPtoca
 		private void InitializeFormat()
 		{
 			m_ID = ImGearFormats.PCX;
-			m_Name = EncodedStrings.TextDecoder.Decode(1263514835);
-			m_FullName = RasterFormats.StringDecoder.Decode(1263514835);
-			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514822);
+			m_Name = EncodedStrings.StringTableFirst.GetString(1263514835);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514835);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514822);
 			m_DetectionEnabled = false;
 		}
 

@@ -19,7 +19,7 @@ namespace AfpPtoca
 		{
 			switch (compression)
 			{
-				case ImGearCompressions.UNKNOWN:
+				case ImGearCompressions.AUTO:
 				case ImGearCompressions.NONE:
 					break;
 
@@ -37,9 +37,9 @@ namespace AfpPtoca
 		private void Initialize()
 		{
 			m_ID = ImGearFormats.SCI;
-			m_Name = RasterFormats.StringDecoder.Decode(0x4B4FB4D0);
-			m_FullName = EncodedStrings.StringDecoder.Decode(0x4B4FB4D9);
-			m_DefaultExtension = EncodedStrings.LabelDecoder.Decode(0x4B4FB4D8);
+			m_Name = EncodedStrings.StringTableFirst.GetString(0x4B4FB4D0);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(0x4B4FB4D9);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(0x4B4FB4D8);
 		}
 
 		public override bool IsValidHeader(DataStream stream)
@@ -94,7 +94,7 @@ namespace AfpPtoca
 			}
 
 			if (hdr.sFilename == null)
-				hdr.sFilename = FileNameHelper.ႭႤ(EncodedStrings.LabelDecoder.Decode(0x4B4FB4DF));
+				hdr.sFilename = FileNameHelper.ႭႤ(EncodedStrings.StringTableFirst.GetString(0x4B4FB4DF));
 
 			hdr.nType = FileNameHelper.ScitexType.SCITEXTYPE_CT;
 			hdr.nBlockSize = 0;
@@ -162,13 +162,13 @@ namespace AfpPtoca
 		{
 			ScitexSaveOptions hdr = (ScitexSaveOptions)options;
 
-			if (compression == ImGearCompressions.UNKNOWN)
+			if (compression == ImGearCompressions.AUTO)
 				compression = ImGearCompressions.NONE;
 
 			using (PageWriter enc = ႤႳ(page, options, compression, saveOptions))
 			{
 				if (enc == null)
-					ImGearException.ThrowError(ImGearErrorCodes.FormatsFromCompression, EncodedStrings.StringDecoder.Decode(0x4B4FB4C2), (int)ImGearFormats.SCI, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringTableFirst.GetString(0x4B4FB4C2), (int)ImGearFormats.SCI, (int)compression);
 
 				WriteHeader(page, stream, pageIndex, hdr);
 				WritePixels(page, stream, hdr, enc);
@@ -204,7 +204,7 @@ namespace AfpPtoca
 			hdr.ctParam.ScanDirection = stream.ႤႭ();
 
 			if (hdr.ctParam.HeightInPixels <= 0 || hdr.ctParam.WidthInPixels <= 0)
-				ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT);
 
 			hdr.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.SCI, 0x0011));	// SCI Tree root
 
@@ -214,7 +214,7 @@ namespace AfpPtoca
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4101, hdr.nBlockSize, ImGearNativeDataTypes.INT32, false));
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4102, hdr.ctParam.UnitsOfMeasurement, ImGearNativeDataTypes.INT8S, false));
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4103, hdr.ctParam.NumColorSeparations, ImGearNativeDataTypes.INT8S, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4104, hdr.ctParam.SeparationsBitMask, ImGearNativeDataTypes.INT16S, false));
+				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4104, hdr.ctParam.SeparationsBitMask, ImGearNativeDataTypes.NDT_INT16, false));
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4105, hdr.ctParam.HeightInUnits, ImGearNativeDataTypes.FLOAT64, false));
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4106, hdr.ctParam.WidthInUnits, ImGearNativeDataTypes.FLOAT64, false));
 				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4107, hdr.ctParam.HeightInPixels, ImGearNativeDataTypes.INT32, false));
@@ -237,14 +237,14 @@ namespace AfpPtoca
 			byte[] raw_source = null;
 
 			if (hdr.ctParam.NumColorSeparations > 4)
-				ImGearException.ThrowError(ImGearErrorCodes.FormatsNumColorSeparations);
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT);
 
 			if (width <= 0 || hdr.ctParam.HeightInPixels <= 0 ||
 				width > (int)page.DIB.Width || hdr.ctParam.HeightInPixels > (int)page.DIB.Height)
-				ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS);
 
 			if ((int)stream.ႤႠ(0x800L, SeekMode.Begin) != 0x800)
-				ImGearException.ThrowError(ImGearErrorCodes.FileSeek);
+				ImGearException.ThrowError(ImGearErrorCodes.DATA_STREAM_INCOMPLETE);
 
 			if (planeWidth % 2 != 0)
 				planeWidth++;	// rounded to next even number of pixels
@@ -268,7 +268,7 @@ namespace AfpPtoca
 			{
 				row = stream.ႰႠ(rowSize);
 				if (row == null || row.Length != rowSize)
-					ImGearException.ThrowError(ImGearErrorCodes.FileRead);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS);
 
 				int dest = rowOffset;
 				for (int x = 0; x < width; x++, dest += bpp)

@@ -79,7 +79,7 @@ namespace RasterFormats {
 	// When appending to a file that already has a valid header, the existing offsets are read so
 	// they survive the rewrite; IsValidHeader leaves the stream just after the magic, at the first
 	// slot.
-	if (savingMode == ImGearSavingModes.Append && this.IsValidHeader(streamHandler)) {
+	if (savingMode == ImGearSavingModes.APPEND && this.IsValidHeader(streamHandler)) {
 		try {
 			for (i = 0; i < 1024; i++) {
 				list.PageList[i] = (uint) streamHandler.ReadInt32();
@@ -88,7 +88,7 @@ namespace RasterFormats {
 			}
 			// i contains the current page count
 		} catch (EndOfStreamException e) {
-			ImGearWarning.ThrowWarning(ImGearErrorCodes.Image_EmptyFile, new Object[] { null });
+			ImGearWarning.ThrowWarning(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, new Object[] { null });
 		}
 	}
 
@@ -100,7 +100,7 @@ namespace RasterFormats {
 		// With no earlier pages, the first page starts straight after the header: 4 bytes of magic
 		// plus 1024 four-byte slots, so 4 + 4096 = 4100.
 		list.PageList[0] = 1024 * 4 + 4;
-	} else if (savingMode == ImGearSavingModes.Append) {
+	} else if (savingMode == ImGearSavingModes.APPEND) {
 		// i is the number of pages already listed, so the new page takes slot i and the count
 		// grows by one.
 		list.Size = i + 1;
@@ -120,7 +120,7 @@ namespace RasterFormats {
 	}
 	// In append mode the stream is moved back to the end so the PCX handler writes after the
 	// existing pages.
-	if (savingMode == ImGearSavingModes.Append)
+	if (savingMode == ImGearSavingModes.APPEND)
 		streamHandler.Seek(0, SeekMode.End);
 }
 
@@ -244,9 +244,9 @@ namespace RasterFormats {
 
                 MetaDataTree = new ImGearMetadataTree(ImGearMetadataFormats.DCX, 4);
                 MetaDataTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.DCX,
-                    500, Magic, ImGearNativeDataTypes.DB_Long_Int, true));
+                    500, Magic, ImGearNativeDataTypes.INT32, true));
                 MetaDataTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.DCX,
-                    501, temp_buffer, ImGearNativeDataTypes.DB_Long_Int, true));
+                    501, temp_buffer, ImGearNativeDataTypes.INT32, true));
             }
         }
 

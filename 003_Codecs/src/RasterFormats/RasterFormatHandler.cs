@@ -204,7 +204,7 @@ namespace RasterFormats
          state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1810, state.Header.XAspectCorr, ImGearNativeDataTypes.INT32, false ) );
          state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1811, state.Header.YAspectCorr, ImGearNativeDataTypes.INT32, false ) );
          state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1812, state.Header.Checksum, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1813, state.Header.Padding, ImGearNativeDataTypes.UINT16, false ) );
+         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1813, state.Header.Padding, ImGearNativeDataTypes.WORD, false ) );
 
          return state;
       }
@@ -384,7 +384,7 @@ namespace RasterFormats
                   case 2:
                      return ImGearCompressions.RLE;
                }
-               return ImGearCompressions.UNKNOWN;
+               return ImGearCompressions.AUTO;
             }
          }
       }

@@ -77,7 +77,7 @@ namespace RasterFormats
 			FormatHeader header = (FormatHeader)codecPage;
 			int[] array = new int[1] { header.NumberOfPlanes };
 			ImGearRasterPage imGearRasterPage = null;
-			ImGearColorSpace imGearColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.BGR);
+			ImGearColorSpace imGearColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.I);
 			if (header.BitImageFlag == 1)
 			{
 				imGearColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
@@ -111,17 +111,17 @@ namespace RasterFormats
 			header.ReadHeaderFields(stream);
 			if (header.ScanLineWidth <= 0 || header.NumberOfLines <= 0 || header.PatternLength < 0)
 			{
-				ImGearException.ThrowError(ImGearErrorCodes.ERR_BAD_FORMAT, EncodedStrings.TextDecoder.Decode(1263514836));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514836));
 			}
 			if (readMetadata)
 			{
 				header.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.PIX, 36));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 0, header.Version, ImGearNativeDataTypes.META_LONG, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 1, header.HeaderLength, ImGearNativeDataTypes.META_LONG, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 2, header.NumberOfPlanes, ImGearNativeDataTypes.META_LONG, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 3, header.PatternLength, ImGearNativeDataTypes.META_LONG, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 4, header.ScanLineWidth, ImGearNativeDataTypes.META_LONG, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 5, header.NumberOfLines, ImGearNativeDataTypes.META_LONG, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 0, header.Version, ImGearNativeDataTypes.INT32, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 1, header.HeaderLength, ImGearNativeDataTypes.INT32, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 2, header.NumberOfPlanes, ImGearNativeDataTypes.INT32, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 3, header.PatternLength, ImGearNativeDataTypes.INT32, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 4, header.ScanLineWidth, ImGearNativeDataTypes.INT32, true));
+				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 5, header.NumberOfLines, ImGearNativeDataTypes.INT32, true));
 			}
 			header.ႷႨ(new ImGearRGBQuad[LineBuffer.ႥႳ(header.NumberOfPlanes)]);
 			switch (header.NumberOfPlanes)
@@ -199,7 +199,7 @@ namespace RasterFormats
 				}
 				break;
 			default:
-				ImGearException.ThrowError(ImGearErrorCodes.ERR_BAD_FORMAT, EncodedStrings.TextDecoder.Decode(1263514836));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514836));
 				break;
 			}
 			return header;
@@ -221,7 +221,7 @@ namespace RasterFormats
 			{
 				if (writer == null)
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.ERR_SAVE_OPTIONS_UNSUPPORTED_VALUE, EncodedStrings.StringDecoderB.DecodeString(1263514860), 10, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderB.DecodeString(1263514860), 10, (int)compression);
 				}
 			}
 		}
@@ -233,9 +233,9 @@ namespace RasterFormats
 		private void InitializeFormatInfo()
 		{
 			m_ID = ImGearFormats.PIX;
-			m_Name = EncodedStrings.TextDecoder.Decode(1263514795);
-			m_FullName = StringDecoder.Decode(1263514793);
-			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514846);
+			m_Name = EncodedStrings.StringTableFirst.GetString(1263514795);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514793);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514846);
 		}
 
 		private static int GetAlignedRowSize(int width, int bitsPerPixel)

@@ -63,6 +63,6 @@ namespace Dwf
 		/// Built once when the class is first used; it pairs a string-table entry with the
 		/// ImageGear version string.
 		/// </summary>
-		static internal LicenseInfo VersionCheck = new LicenseInfo(StringTableOne.GetString(1539843554), ImageGear.Core.ImGearVersion.VersionString);
+		static internal LicenseInfo VersionCheck = new LicenseInfo(App.Plotting.LineNames.GetString(1539843554), ImageGear.Core.ImGearVersion.VersionString);
 	}
 }

@@ -23,14 +23,14 @@ namespace Dwf
         /// string lookup throws, every later use of this class fails with
         /// TypeInitializationException, including calls that do not need this text.
         /// </summary>
-        internal static string ConfigText = StringTableOne.GetString(1539843557);
+        internal static string ConfigText = App.Plotting.LineNames.GetString(1539843557);
 
         /// <summary>
         /// This is also evaluated during type initialization. It pairs a string-table entry with
         /// the toolkit's version string so GpbVectSetLicenseInfo can be fed from one place. A throw
         /// here makes the whole class unusable, in the same way as ConfigText.
         /// </summary>
-        internal static LicenseInfo VersionInfo = new LicenseInfo(StringTableSix.GetString(1539843557), ImageGear.Core.ImGearVersion.VersionString);
+        internal static LicenseInfo VersionInfo = new LicenseInfo(App.Plotting.LineNames.GetString(1539843557), ImageGear.Core.ImGearVersion.VersionString);
 
         /// <summary>
         /// These fields are pointer-sized. The struct is 16 bytes in a 32-bit process and 32 bytes

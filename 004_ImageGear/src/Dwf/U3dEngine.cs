@@ -76,7 +76,7 @@ namespace Dwf
 			int bufferSize);
 
         internal static ႳႳႳ.LicenseInfo FormatInfo =
-                    new ႳႳႳ.LicenseInfo(StringTableOne.GetString(1539843556), ImGearVersion.VersionString);
+                    new ႳႳႳ.LicenseInfo(App.Plotting.LineNames.GetString(1539843556), ImGearVersion.VersionString);
 
         //-----------------------------------------------------------------------
         // Method to read / write / encode memory

@@ -86,10 +86,10 @@ namespace Dwf
             // Basic information about the format.
             //
             m_ID = ImGearFormats.ImGearFormatU3D;
-            m_Name = StringTableTwo.GetString(1539843558);
-            m_FullName = StringDecryptor.DecodeString(1539843559);
+            m_Name = LineNames.GetString(1539843558);
+            m_FullName = LineNames.GetString(1539843559);
             m_DefaultExtension = LineNames.GetString(1539843556);
-            m_MIMEType = StringTableSix.GetString(1539843559);
+            m_MIMEType = LineNames.GetString(1539843559);
         }
 
         //---------------------------------------------------------------------
@@ -101,12 +101,12 @@ namespace Dwf
             // Supported collection parameters.
             //
             m_Parameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843557), (object)0));
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringTableSix.GetString(1539843556), (object)512));
+            m_Parameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843556), (object)512));
 
             //
             // Internal parameters.
             //
-            m_InternalParameters.ႨႷ(new ImGearControlParameter(StringTableTwo.GetString(1539843559), (object)1f));
+            m_InternalParameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843559), (object)1f));
         }
 
         //---------------------------------------------------------------------
@@ -142,7 +142,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.ImGearErrorInvalidFileFormat, exception.Message);
+				ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_DETECT_FORMAT, exception.Message);
 				return false;
 			}
 		}
@@ -196,7 +196,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.ImGearErrorInvalidParameter, exception.Message);
+				ImGearWarning.ႳႳ(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
 				return null;
 			}
 		}
@@ -219,7 +219,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.ImGearErrorInvalidParameter, exception.Message);
+				ImGearWarning.ႳႳ(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Dwf
 
 			if ( ! (page is ImGearVectPage))
             {
-                ImGearException.ThrowError(ImGearErrorCodes.ImGearErrorIncompatibleFileFormat, StringDecryptor.DecodeString(1539843556));
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, LineNames.GetString(1539843556));
                 return;
             }
 
@@ -327,7 +327,7 @@ namespace Dwf
                 byte[] errorMessage = new byte[1024];
 
                 U3dEngine.U3D_get_error(U3dEngine.U3D_get_error_count() - 1, ref errorCode, errorMessage, errorMessage.Length);
-                ImGearException.ThrowError(ImGearErrorCodes.ImGearErrorInvalidParameter, NativeText.ႠႥ(errorMessage));
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, NativeText.ႠႥ(errorMessage));
             }
 
             return page;
@@ -417,7 +417,7 @@ namespace Dwf
             pixels = new byte[bufferSize];
 
             ArrayList ArrayList = new ArrayList();
-            ArrayList.Add(new ႳႭႥ.Ⴍ(ImGearColorSpaceIDs.ImGearColorSpaceRGBA, 8, 0, null));
+            ArrayList.Add(new ႳႭႥ.Ⴍ(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 
             ႳႭႨ.Ⴈ.ႭႭႠ conversionOptions = new ႳႭႨ.Ⴈ.ႭႭႠ();
             conversionOptions.CompleteConstruction = true;
@@ -458,7 +458,7 @@ namespace Dwf
 
             int[] channelDepths = { 8, 8, 8, 8 };
 
-            ImGearRasterPage page = new ImGearRasterPage((int)width, (int)height, new ImGearColorSpace(ImGearColorSpaceIDs.ImGearColorSpaceRGBA), channelDepths, true);
+            ImGearRasterPage page = new ImGearRasterPage((int)width, (int)height, new ImGearColorSpace(ImGearColorSpaceIDs.RGBA), channelDepths, true);
 
             if (format == 40)
                 savingFormat = ImGearSavingFormats.ImGearSavingFormatJPG;
@@ -478,7 +478,7 @@ namespace Dwf
             }
 
             MemoryStream stream = new System.IO.MemoryStream();
-            ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.ImGearSavingModeNonIterleaved, savingFormat);
+            ImGearFileFormats.SavePage(page, stream, 0, ImGearSavingModes.OVERWRITE, savingFormat);
 
             uint size = (uint)stream.Length;
             output = new byte[size];

@@ -82,7 +82,7 @@ namespace ImageGear.ART
 
             ImGearARTMarkStat stat = null;
 
-            ImGearErrorCodes nErrorCode = ImGearErrorCodes.NO_ERRORS;
+            ImGearErrorCodes nErrorCode = ImGearErrorCodes.SUCCESS;
 
             // Each mark type maps to the stats class that knows its geometry; a type not listed
             // gets null plus a warning.
@@ -138,14 +138,14 @@ namespace ImageGear.ART
                     break;
 
                 default:
-                    nErrorCode = ImGearErrorCodes.INVALID_ARGUMENT;
+                    nErrorCode = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
                     break;
             }
 
             // Only unmatched types warn; the method still returns null rather than throwing.
-            if (nErrorCode != ImGearErrorCodes.NO_ERRORS)
+            if (nErrorCode != ImGearErrorCodes.SUCCESS)
             {
-                ImGearWarning.GenerateWarning(nErrorCode, Strings.StringDecoderE.DecodeString(305715145) + mark.Type.ToString());
+                ImGearWarning.GenerateWarning(nErrorCode, Utilities.TextResolver.DecodeString(305715145) + mark.Type.ToString());
 
             }
 

@@ -1,6 +1,5 @@
 using System;
 using ImageGear.Core;
-using Strings;
 using Utilities;
 
 namespace ImageGear.ART
@@ -109,10 +108,10 @@ namespace ImageGear.ART
                     m_resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
-                // With UNKNOWN units only the X:Y ratio is meaningful. Y is pinned to 300 per inch
+                // With NO_ABS units only the X:Y ratio is meaningful. Y is pinned to 300 per inch
                 // and X keeps the same ratio, scaled by 1000000 to keep six decimals. For X 2/1
                 // and Y 1/1, X becomes 600000000/1000000 (600) and Y 300000000/1000000 (300).
-                if (m_resolution.Units == ImGearResolutionUnits.UNKNOWN)
+                if (m_resolution.Units == ImGearResolutionUnits.NO_ABS)
                 {
                     m_resolution.XNumerator =
                         (int)(300000000.0
@@ -713,33 +712,33 @@ namespace ImageGear.ART
         private void Mark_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // One property name is ignored entirely and raises no notification.
-            if (e.PropertyName == StringDecoderE.DecodeString(305715192))
+            if (e.PropertyName == TextResolver.DecodeString(305715192))
             {
                 return;
             }
 
             if (RequiresUpdate(((ImGearARTMark)sender).Type) && this.CheckIfMarkHasChangedDimensions())
             {
-                this.TriggerPropertyChanged(StringDecoderE.DecodeString(305715195));
-                this.TriggerPropertyChanged(StringDecoderG.DecodeString(305715192));
+                this.TriggerPropertyChanged(TextResolver.DecodeString(305715195));
+                this.TriggerPropertyChanged(TextResolver.DecodeString(305715192));
             }
 
-            if (e.PropertyName == StringDecoderE.DecodeString(305715194)
-                || e.PropertyName == StringDecoderE.DecodeString(305715173)
-                || e.PropertyName == StringDecoderE.DecodeString(305715197))
+            if (e.PropertyName == TextResolver.DecodeString(305715194)
+                || e.PropertyName == TextResolver.DecodeString(305715173)
+                || e.PropertyName == TextResolver.DecodeString(305715197))
             {
                 // For these properties a size change raises the size dependent figures; for a
                 // protractor the cached length is refreshed at the same time so the else branch
                 // compares against current data.
                 if (this.CheckIfMarkHasChangedDimensions())
                 {
-                    this.TriggerPropertyChanged(StringDecoderH.DecodeString(305715195));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715195));
                     if (Mark.Type == ImGearARTMarkType.PROTRACTOR)
                     {
                         this.m_length = Length;
                     }
-                    this.TriggerPropertyChanged(StringDecoderC.DecodeString(305715175));
-                    this.TriggerPropertyChanged(StringDecoderF.DecodeString(305715194));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715175));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715194));
                 }
                 else if (Mark.Type == ImGearARTMarkType.PROTRACTOR)
                 {
@@ -748,7 +747,7 @@ namespace ImageGear.ART
                     // differs.
                     if (Length != this.m_length)
                     {
-                        this.TriggerPropertyChanged(StringDecoderE.DecodeString(305715196));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715196));
                         this.m_length = Length;
                     }
                 }
@@ -777,8 +776,8 @@ namespace ImageGear.ART
                 case ImGearARTMarkType.HOLLOW_POLYGON: // intentionally fall through
                 case ImGearARTMarkType.POLYGON:
                 {
-                    this.TriggerPropertyChanged(StringDecoderD.DecodeString(305715197));
-                    this.TriggerPropertyChanged(StringDecoderE.DecodeString(305715199));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715197));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715199));
                     // CheckIfMarkHasChangedDimensions also raises its own notifications and
                     // refreshes the cached bounds, so it is called even though the result is
                     // unused.
@@ -790,18 +789,18 @@ namespace ImageGear.ART
                     if (((ImGearARTPolyline)this.Mark).IsClosed)
                     {
                         this.CheckIfMarkHasChangedDimensions();
-                        this.TriggerPropertyChanged(StringDecoderC.DecodeString(305715175));
-                        this.TriggerPropertyChanged(StringDecoderF.DecodeString(305715194));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715175));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715194));
                     }
                     else
                     {
                         if (this.CheckIfMarkHasChangedDimensions())
                         {
                             this.TriggerPropertyChanged(TextResolver.DecodeString(305715199));
-                            this.TriggerPropertyChanged(StringDecoderB.DecodeString(305715195));
+                            this.TriggerPropertyChanged(TextResolver.DecodeString(305715195));
                         }
                     }
-                    this.TriggerPropertyChanged(StringDecoderC.DecodeString(305715174));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715174));
                     break;
                 }
                 case ImGearARTMarkType.FREEHAND_LINE:
@@ -810,28 +809,28 @@ namespace ImageGear.ART
                     if (line.IsClosed)
                     {
                         this.CheckIfMarkHasChangedDimensions();
-                        this.TriggerPropertyChanged(StringDecoderE.DecodeString(305715195));
-                        this.TriggerPropertyChanged(StringDecoderG.DecodeString(305715192));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715195));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715192));
                     }
                     else
                     {
                         if (this.CheckIfMarkHasChangedDimensions())
                         {
-                            this.TriggerPropertyChanged(StringDecoderA.DecodeString(305715194));
-                            this.TriggerPropertyChanged(StringDecoderD.DecodeString(305715196));
+                            this.TriggerPropertyChanged(TextResolver.DecodeString(305715194));
+                            this.TriggerPropertyChanged(TextResolver.DecodeString(305715196));
                         }
                     }
-                    this.TriggerPropertyChanged(StringDecoderE.DecodeString(305715196));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715196));
                     break;
                 }
                 default:
                 {
                     if (this.CheckIfMarkHasChangedDimensions())
                     {
-                        this.TriggerPropertyChanged(StringDecoderG.DecodeString(305715195));
+                        this.TriggerPropertyChanged(TextResolver.DecodeString(305715195));
                         this.TriggerPropertyChanged(TextResolver.DecodeString(305715198));
                     }
-                    this.TriggerPropertyChanged(StringDecoderB.DecodeString(305715194));
+                    this.TriggerPropertyChanged(TextResolver.DecodeString(305715194));
                     break;
                 }
             }
@@ -850,8 +849,8 @@ namespace ImageGear.ART
                 return false;
             }
 
-            this.TriggerPropertyChanged(StringDecoderB.DecodeString(305715197));
-            this.TriggerPropertyChanged(StringDecoderC.DecodeString(305715193));
+            this.TriggerPropertyChanged(TextResolver.DecodeString(305715197));
+            this.TriggerPropertyChanged(TextResolver.DecodeString(305715193));
             m_curBounds = (IImGearRectangle)bounds;
             return true;
         }

@@ -12,7 +12,6 @@ namespace ImageGear.ART
 {
 	using Conversion;
 	using PageCoordinates;
-	using Strings;
 	using Utilities;
 
 	/// <summary>
@@ -606,7 +605,7 @@ namespace ImageGear.ART
 			// Guarantees that group 0 exists for the index-0 default. Any other index is used
 			// unchecked.
 			if (this.m_arrGroups.Count == 0)
-				m_arrGroups.Add(new ImGearARTGroup(StringDecoderA.DecodeString(305715169), null));
+				m_arrGroups.Add(new ImGearARTGroup(TextResolver.DecodeString(305715169), null));
             
 			int markIdentifier = NextMarkId();
 
@@ -1028,8 +1027,8 @@ namespace ImageGear.ART
 
 			byte[] rgbData = stream.ReadBytes(dataSize);
 
-			DataFormats.Format format1 = DataFormats.GetFormat(StringDecoderD.DecodeString(305715183));
-			DataFormats.Format format2 = DataFormats.GetFormat(StringLookupC.DecodeString(305715181));
+			DataFormats.Format format1 = DataFormats.GetFormat(TextResolver.DecodeString(305715183));
+			DataFormats.Format format2 = DataFormats.GetFormat(TextResolver.DecodeString(305715181));
 			DataObject dataObject = new DataObject(format1.Name, rgbData);
 
 			int count = pageOriginal.MarkCount;
@@ -1049,8 +1048,8 @@ namespace ImageGear.ART
 			IDataObject	dataObject = null;
 			dataObject = Clipboard.GetDataObject();
 
-			DataFormats.Format format1 = DataFormats.GetFormat(StringLookupC.DecodeString(305715180));
-			DataFormats.Format format2 = DataFormats.GetFormat(StringLookupA.DecodeString(305715183));
+			DataFormats.Format format1 = DataFormats.GetFormat(TextResolver.DecodeString(305715180));
+			DataFormats.Format format2 = DataFormats.GetFormat(TextResolver.DecodeString(305715183));
 
 			// When the clipboard has no data in this format, the method returns null and no page
 			// is built.
@@ -1117,7 +1116,7 @@ namespace ImageGear.ART
 			// and if nothing was copied the method returns null.
 			foreach (ImGearARTMark mark in marks)
 			{
-				string groupName = StringDecoderD.DecodeString(305715182);
+				string groupName = TextResolver.DecodeString(305715182);
 
 				MarkEntry markInfo = pageOriginal.FindEntryByMarkWithGroup(mark, ref groupName);
 
@@ -1141,7 +1140,7 @@ namespace ImageGear.ART
 
 			foreach (int nMarkId in marksIds)
 			{
-				string groupName = StringDecoderC.DecodeString(305715181);
+				string groupName = TextResolver.DecodeString(305715181);
 
 				MarkEntry markInfo = pageOriginal.FindEntryByIdWithGroup(nMarkId, ref groupName);
 
@@ -1243,7 +1242,7 @@ namespace ImageGear.ART
 
 				IDataObject dataObject = Clipboard.GetDataObject();
 
-				DataFormats.Format format1 = DataFormats.GetFormat(StringDecoderB.DecodeString(305715180));
+				DataFormats.Format format1 = DataFormats.GetFormat(TextResolver.DecodeString(305715180));
 
 				data = dataObject.GetData(format1.Name);
 

@@ -67,7 +67,7 @@ namespace App.Flags {
         public override App.Compositing.Writers.CompositionStep ProgressSink {
             set {
                 // Assigning this sink goes to Checks.Fail instead of being stored.
-                ImageScaling.Checks.Fail(null, StringDecoding.StringDecoder3.Decode(492986889));
+                ImageScaling.Checks.Fail(null, App.Strings.StringDecoder.Decode(492986889));
             }
         }
         public override ImageResampling.ColorTransform WarningSink {
@@ -77,7 +77,7 @@ namespace App.Flags {
         }
         public override ImageResampling.TransformOptions InfoSink {
             set {
-                ImageScaling.Checks.Fail(null, StringDecoding.StringDecryptor.DecryptString(492986880));
+                ImageScaling.Checks.Fail(null, StringDecoding.StringDecryptor2.GetDecodedString(492986880));
             }
         }
         public override void CopyRows(ImageGear.Core.ImGearArrayRef sourceRow, ImageGear.Core.ImGearArrayRef targetRow, int count) {

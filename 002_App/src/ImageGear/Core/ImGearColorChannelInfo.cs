@@ -4,6 +4,72 @@ namespace ImageGear.Core
     using System.Collections.Generic;
 
     /// <summary>
+    /// Represents an extra channel that holds one colour: its values say how much of that colour
+    /// covers each pixel.
+    /// </summary>
+    public class ImGearColorChannelInfo : ImGearExtraChannelInfo
+    {
+        private ImGearColorSpace m_colorSpace;
+        private ImGearPixel m_colorValue;
+
+        /// <summary>
+        /// Creates a blank instance for CreateEmptyChannelInfo; CopyTo fills it.
+        /// </summary>
+        internal ImGearColorChannelInfo()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ImGearColorChannelInfo"/> class.
+        /// </summary>
+        /// <param name="colorSpace">
+        /// The <see cref="ImGearColorSpace"/> in which <paramref name="colorValue"/> is given.
+        /// </param>
+        /// <param name="colorValue">
+        /// The colour of the channel. The instance keeps its own copy.
+        /// </param>
+        public ImGearColorChannelInfo(ImGearColorSpace colorSpace, ImGearPixel colorValue)
+        {
+            m_colorSpace = colorSpace;
+            m_colorValue = colorValue == null ? null : colorValue.Clone();
+        }
+
+        /// <summary>
+        /// Gets the colour space in which the channel's colour is given.
+        /// </summary>
+        public ImGearColorSpace ColorSpace
+        {
+            get
+            {
+                return m_colorSpace;
+            }
+        }
+
+        /// <summary>
+        /// Returns a copy of the channel's colour, so changing it leaves the channel as it is.
+        /// </summary>
+        public ImGearPixel GetColorValueCopy()
+        {
+            return m_colorValue == null ? null : m_colorValue.Clone();
+        }
+
+        internal override ImGearExtraChannelInfo CreateEmptyChannelInfo()
+        {
+            return new ImGearColorChannelInfo();
+        }
+
+        internal override void CopyTo(ImGearExtraChannelInfo cInfo)
+        {
+            base.CopyTo(cInfo);
+            ImGearColorChannelInfo target = cInfo as ImGearColorChannelInfo;
+            if (target != null)
+            {
+                target.m_colorSpace = m_colorSpace;
+                target.m_colorValue = m_colorValue == null ? null : m_colorValue.Clone();
+            }
+        }
+    }
+    /// <summary>
     /// Represents a color mask channel.
     /// </summary>
     public class ImGearMaskColorChannelInfo : ImGearColorChannelInfo

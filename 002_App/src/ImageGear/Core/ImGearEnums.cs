@@ -57,6 +57,10 @@ namespace ImageGear.Core
 
 		GyPAEx				= Gy|P|Ex,
 
+		GyEx					= Gy|Ex,
+
+		GyAEx					= Gy|A|Ex,
+
 		RGBAEx				= RGB|A|Ex,
 
 		RGBPAEx				= RGB|P|Ex,

@@ -165,7 +165,7 @@ namespace ImageGear.Core {
                 if (red != value)
                 {
                     red = value;
-                    OnPropertyChanged(StringDecoding.StringDecoder.DecodeString(492986973));
+                    OnPropertyChanged(StringDecoding.StringDecoder2.DecodeString(492986973));
                 }
             }
         }
@@ -197,7 +197,7 @@ namespace ImageGear.Core {
                 if (this.blue != value)
                 {
                     this.blue = value;
-                    OnPropertyChanged(StringDecoding.StringDecoder6.GetString(492986972));
+                    OnPropertyChanged(StringDecoding.StringDecoder5.GetString(492986972));
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace ImageGear.Core {
                 if (reserved != value)
                 {
                     reserved = value;
-                    OnPropertyChanged(StringDecoding.StringDecoder3.Decode(492986949));
+                    OnPropertyChanged(App.Strings.StringDecoder.Decode(492986949));
                 }
             }
         }

@@ -92,7 +92,7 @@ namespace ImageGear.Processing
 		{
 			double[,] m = { { 0.8951, 0.2664, -0.1614 }, { -0.7502, 1.7135, 0.0367 }, { 0.0389, -0.0685, 1.0296 } };
 
-			IGDoubleMatrix mAdapt = IGDoubleMatrix.Create(m);
+			IGDoubleMatrix mAdapt = new IGDoubleMatrix(m);
 			IGDoubleMatrix mAdaptInv = mAdapt.Inverse();
 
 			// Convert white points from xy to XYZ vector
@@ -138,7 +138,7 @@ namespace ImageGear.Processing
 			double[,] m = { { 0.4361, 0.3851, 0.1431 }, { 0.2225, 0.7169, 0.0606 }, { 0.0139, 0.0971, 0.7141 } };
 
 			// Source is sRGB 
-			IGDoubleMatrix RGBtoXYZ = IGDoubleMatrix.Create(m);
+			IGDoubleMatrix RGBtoXYZ = new IGDoubleMatrix(m);
 
 			// Adapt to white point
 			IGDoubleMatrix mA = PrepareAdaptationMatrix(d50WhitePoint, whitePoint);
@@ -177,7 +177,7 @@ namespace ImageGear.Processing
 			// Copies are stored, so later changes to the caller's matrices do not affect this
 			// builder.
 			this.origColorMatrix = colorMatrix1.Clone();
-			this.lowTemperature = ImGearWhiteBalance.GetTemperatureFromIlluminant(illuminant1);
+			this.lowTemperature = ImGearWhiteBalance.GetIlluminantTemperature(illuminant1);
 
 			if (colorMatrix2 != null)
 			{
@@ -187,14 +187,14 @@ namespace ImageGear.Processing
 					ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, colorMatrix2.GetColCount().ToString(), 3);
 
 				this.neutralPointColorMatrix = colorMatrix2.Clone();
-				this.highTemperature = ImGearWhiteBalance.GetTemperatureFromIlluminant(illuminant2);
+				this.highTemperature = ImGearWhiteBalance.GetIlluminantTemperature(illuminant2);
 			}
 			else
 			{
 				this.neutralPointColorMatrix = null;
 				// The high temperature is only read when a second matrix exists, so this value is
 				// never used in the blend.
-				this.highTemperature = ImGearWhiteBalance.GetTemperatureFromIlluminant(ImGearIlluminant.Unknown);
+				this.highTemperature = ImGearWhiteBalance.GetIlluminantTemperature(ImGearIlluminant.Unknown);
 			}
 		}
 

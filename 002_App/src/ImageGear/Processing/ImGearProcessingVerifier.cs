@@ -25,7 +25,7 @@ namespace ImageGear.Processing
 			// without reaching it; empty raster pages and unknown page kinds still pass through it
 			// before being rejected.
 			ImGearLicense.ႤႳ(ToolkitModules.ToolkitModule.CORE,
-				StringDecoding.StringLookup.GetString( 0x1D626202 ));
+				StringDecoding.StringDecoder5.GetString( 0x1D626202 ));
 			if (page is ImGearVectorPage)
 			{
 				return true;

@@ -82,7 +82,7 @@ namespace App.Psd
 			}
 			if (stream.ႳႭ() - startPosition != 26)
 			{
-				ImGearException.ThrowError(HeaderSizeErrorCode, EncodedStrings.StringDecoder.Decode(1263514865), (int)(stream.ႳႭ() - startPosition));
+				ImGearException.ThrowError(HeaderSizeErrorCode, EncodedStrings.StringTableFirst.GetString(1263514865), (int)(stream.ႳႭ() - startPosition));
 			}
 			byte[] colorModeData;
 			ImGearMetadataTree colorModeTree;
@@ -273,7 +273,7 @@ namespace App.Psd
 						block = new PsdTaggedBlock();
 						block.Ⴜ(stream, document.psdFileHdr);
 						string blockKey = block.ႤႨ();
-						if (blockKey != null && blockKey == EncodedStrings.StringDecoder.Decode(1263514864))
+						if (blockKey != null && blockKey == EncodedStrings.StringTableFirst.GetString(1263514864))
 						{
 							blockSize = block.ႤႰ();
 							if ((block.dwLen & 3) != 0)
@@ -411,7 +411,7 @@ namespace App.Psd
 						}
 						if (document.lpLayer != null && document.lpLayer.lpChannels[0].wCompression > 3)
 						{
-							ImGearException.ThrowError(UnsupportedCompressionErrorCode, RasterFormats.StringDecoder.Decode(1263514816), (int)document.lpLayer.lpChannels[0].wCompression, 0);
+							ImGearException.ThrowError(UnsupportedCompressionErrorCode, EncodedStrings.StringTableFirst.GetString(1263514816), (int)document.lpLayer.lpChannels[0].wCompression, 0);
 							return null;
 						}
 						if (document.lpLayer != null)
@@ -493,10 +493,10 @@ namespace App.Psd
 		internal virtual void InitializeFormatInfo()
 		{
 			m_ID = PsdFormatId;
-			m_Name = EncodedStrings.TextDecoder.Decode(1263514822);
-			m_FullName = RasterFormats.StringDecoder.Decode(1263514817);
-			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514871);
-			m_MIMEType = EncodedStrings.LabelDecoder.Decode(1263514829);
+			m_Name = EncodedStrings.StringTableFirst.GetString(1263514822);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514817);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514871);
+			m_MIMEType = EncodedStrings.StringTableFirst.GetString(1263514829);
 		}
 
 		private void AddControlParameters()

@@ -45,7 +45,7 @@ namespace App.Psd
 			document = new PsdDocument();
 			document.psdFileHdr.aSignature = MetadataWriter.PsdConstants.PSD_FILE_SIGNATURE;
 			document.psdFileHdr.wVersion = (ushort)version;
-			if (pageWriter.ColorSpace.Value == ImGearColorSpaceIDs.None)
+			if (pageWriter.ColorSpace.Value == ImGearColorSpaceIDs.NONE)
 			{
 				colorSpace = ((ImGearPage)page).DIB.ColorSpace;
 			}
@@ -59,10 +59,10 @@ namespace App.Psd
 			case ImGearColorSpaceIDs.RGB:
 				document.psdFileHdr.wMode = 3;
 				break;
-			case ImGearColorSpaceIDs.I:
+			case ImGearColorSpaceIDs.Gy:
 				document.psdFileHdr.wMode = 1;
 				break;
-			case ImGearColorSpaceIDs.Indexed:
+			case ImGearColorSpaceIDs.I:
 				// A DibImage indexed page is written as mode 0 with no colour map; other indexed
 				// pages get mode 2 and a 768-byte map.
 				if (((ImGearPage)page).DIB is DibImage)
@@ -76,7 +76,7 @@ namespace App.Psd
 				}
 				break;
 			default:
-				// Colour spaces other than RGB, I, Indexed and CMYK leave wMode at its default
+				// Colour spaces other than RGB, Gy, I and CMYK leave wMode at its default
 				// value.
 				if (color == ImGearColorSpaceIDs.CMYK)
 				{
@@ -196,7 +196,7 @@ namespace App.Psd
 			stream.ႤႠ((long)resourcesEnd, SeekMode.Begin);
 			WriteLayerRecords(page, stream, context, loadOptions, saveOptions, compression, document);
 			// Only the four known compression kinds are written as the trailing marker; any other
-			// value raises INVALID_PARAM.
+			// value raises PARAMETER_HAS_INVALID_VALUE.
 			switch (context.nSaveCompressed)
 			{
 			case PsdCompression.NONE:
@@ -206,7 +206,7 @@ namespace App.Psd
 				stream.ႰႤ((short)context.nSaveCompressed);
 				return;
 			default:
-				ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAM, StringDecoderB.DecodeString(1263514830), 16, (int)context.nSaveCompressed);
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoderB.DecodeString(1263514830), 16, (int)context.nSaveCompressed);
 				return;
 			}
 		}

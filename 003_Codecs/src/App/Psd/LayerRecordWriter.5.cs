@@ -34,7 +34,7 @@ namespace App.Psd
             {
                 ImGearLayeredPage layeredPage = (ImGearLayeredPage)page;
                 // Check whether the additional infos with layer additional info are available
-                if (pagemeta != null && pagemeta.Format == ImGearMetadataFormats.Photoshop)
+                if (pagemeta != null && pagemeta.Format == ImGearMetadataFormats.PSD)
                 {
                     layerinfometa = (ImGearMetadataTree)pagemeta.Children.LookUp((Enum)ImGearPSDTagIDs.LayerInfo);
 
@@ -81,12 +81,12 @@ namespace App.Psd
                                     // These keys take a size packet from PSDWritePacketNum, whose
                                     // width follows the file header. Every other key takes a fixed
                                     // 4-byte size.
-                                    if (layerKey == RasterFormats.StringDecoder.Decode(1263514823))
+                                    if (layerKey == EncodedStrings.StringTableFirst.GetString(1263514823))
                                         PSDWritePacketNum(io, document.psdFileHdr, (ulong)size);
                                     else if (layerKey == StringDecoderC.DecodeString(1263514824))
                                         PSDWritePacketNum(io, document.psdFileHdr, (ulong)size);
-                                    else if (layerKey == StringTableSecond.GetString(1263514864) || layerKey == StringDecoderB.DecodeString(1263514829) || layerKey == StringDecoder.Decode(1263514870) || layerKey == StringTableThird.GetString(1263514825) ||
-                                        layerKey == TextDecoder.Decode(1263514821))
+                                    else if (layerKey == StringTableSecond.GetString(1263514864) || layerKey == StringDecoderB.DecodeString(1263514829) || layerKey == StringTableFirst.GetString(1263514870) || layerKey == StringTableThird.GetString(1263514825) ||
+                                        layerKey == StringTableFirst.GetString(1263514821))
                                         PSDWritePacketNum(io, document.psdFileHdr, (ulong)size);
                                     else
                                         io.WriteInt32(size);
@@ -165,7 +165,7 @@ namespace App.Psd
                                 if (tmpDIB.ColorSpace.ContainsAlpha)
                                     chnlIDs[i2++] = alphaID_s;
                                 // Write the rest as extra (unused) channels
-                                if (tmpDIB.ColorSpace.Color != ImGearColorSpaceIDs.Multichannel)
+                                if (tmpDIB.ColorSpace.Color != ImGearColorSpaceIDs.NONE)
                                 {
                                     if (tmpDIB.ColorSpace.ContainsExtra)
                                         for (i2 = tmpDIB.ColorSpace.ExtraStartIndex; i2 < tmpDIB.ChannelCount; i2++)
@@ -193,8 +193,8 @@ namespace App.Psd
                                 }
                             }
 
-                            io.Write(ByteEncoding.GetBytes(RasterFormats.StringDecoder.Decode(1263514821)));
-                            io.Write(ByteEncoding.GetBytes(RasterFormats.StringDecoder.Decode(1263514820)));
+                            io.Write(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514821)));
+                            io.Write(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514820)));
                             io.WriteByte((byte)tmpImgLayer.Opacity);
                             io.WriteByte(0);
                             byte flags = 0;
@@ -279,8 +279,8 @@ namespace App.Psd
                                 PSDWritePacketNum(io, document.psdFileHdr, 2);
                             }
 
-                            io.Write(ByteEncoding.GetBytes(StringDecoder.Decode(1263514868)));
-                            io.Write(ByteEncoding.GetBytes(StringDecoder.Decode(1263514827)));
+                            io.Write(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514868)));
+                            io.Write(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514827)));
                             io.WriteByte(0);
                             io.WriteByte(0);
                             byte flags = 0;

@@ -63,8 +63,8 @@ namespace App.Psd
             ImGearMetadataTree xmpResource = new ImGearMetadataTree(ImGearMetadataFormats.PHOTOSHOP, 1060, (string) null);
             // The length leaf (id 2) must match the byte count of the payload leaf (id 4) that
             // follows.
-            xmpResource.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) xmpData.Length, (object) ImGearNativeDataTypes.LONG, false, StringDecoder.Decode(1263514869)));
-            xmpResource.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) xmpData, (object) ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
+            xmpResource.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) xmpData.Length, ImGearNativeDataTypes.INT32, false, StringTableFirst.GetString(1263514869)));
+            xmpResource.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) xmpData, ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
             tree.Children.Add((ImGearMetadataNode) xmpResource);
           }
         }
@@ -92,12 +92,12 @@ namespace App.Psd
           tree.Children.Remove((ImGearMetadataNode) node);
           node.DetachFrom((ImGearMetadataNode) resourceTree);
         }
-        ImGearMetadataTree displayInfo = new ImGearMetadataTree(ImGearMetadataFormats.PHOTOSHOP, 1007, RasterFormats.StringDecoder.Decode(1263514822));
+        ImGearMetadataTree displayInfo = new ImGearMetadataTree(ImGearMetadataFormats.PHOTOSHOP, 1007, EncodedStrings.StringTableFirst.GetString(1263514822));
         // Display info depends on whether the colour space holds alpha, so the alpha channel is
         // accounted for alongside the extra channels.
         byte[] displayData = ExtraChannelParser.ExtraChannelHelper.BuildDisplayInfo(page.DIB.ExtraChannelInfo, page.DIB.ColorSpace.ContainsAlpha);
-        displayInfo.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) displayData.Length, (object) ImGearNativeDataTypes.LONG, false, TextDecoder.Decode(1263514820)));
-        displayInfo.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) displayData, (object) ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
+        displayInfo.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) displayData.Length, ImGearNativeDataTypes.INT32, false, StringTableFirst.GetString(1263514820)));
+        displayInfo.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) displayData, ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
         tree.Children.Add((ImGearMetadataNode) displayInfo);
       }
       if (page.DIB.ExtraChannelInfo != null)
@@ -112,8 +112,8 @@ namespace App.Psd
         // Names depend on premultiplication, so the alpha channel's name follows the colour space.
         string[] names = ExtraChannelParser.ExtraChannelHelper.GetChannelNames(page.DIB.ExtraChannelInfo, page.DIB.ColorSpace.IsPremultiplied);
         byte[] namesData = ExtraChannelParser.ExtraChannelHelper.EncodeNames(names);
-        channelNames.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) namesData.Length, (object) ImGearNativeDataTypes.LONG, false, StringTableThird.GetString(1263514824)));
-        channelNames.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) namesData, (object) ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
+        channelNames.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 2, (object) namesData.Length, ImGearNativeDataTypes.INT32, false, StringTableThird.GetString(1263514824)));
+        channelNames.Children.Add((ImGearMetadataNode) new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, 4, (object) namesData, ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
         tree.Children.Add((ImGearMetadataNode) channelNames);
       }
       return MetadataWriter.ToBytes(tree);
@@ -191,7 +191,7 @@ namespace App.Psd
       }
       byte[] rowBuffer = new byte[length2];
       uint[] rowLengths = (uint[]) null;
-      ImGearColorSpace colorSpace = writer.ColorSpace.Value == ImGearColorSpaceIDs.None ? page.DIB.ColorSpace : writer.ColorSpace;
+      ImGearColorSpace colorSpace = writer.ColorSpace.Value == ImGearColorSpaceIDs.NONE ? page.DIB.ColorSpace : writer.ColorSpace;
       int length1 = writer.ChannelDepths.Length;
       if (context.nSaveCompressed == PsdCompression.RLE)
       {
@@ -217,7 +217,7 @@ namespace App.Psd
             stream.WriteInt16((short) context.nSaveCompressed);
             break;
           default:
-            ImGearException.ThrowError(ImGearErrorCodes.IG_ERROR_INVALID_VALUE, StringDecoderB.DecodeString(1263514830), 16, (int) context.nSaveCompressed);
+            ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoderB.DecodeString(1263514830), 16, (int) context.nSaveCompressed);
             break;
         }
         if (context.nSaveCompressed == PsdCompression.DEFLATE_STD || context.nSaveCompressed == PsdCompression.DEFLATE_PRED)

@@ -280,7 +280,7 @@ namespace App.Psd
 			}
 			else
 			{
-				ImGearException.ThrowError( (ImGearErrorCodes)10, TextDecoder.Decode(1263514843), (int)(fileStream.GetPosition() - startPos) );
+				ImGearException.ThrowError( (ImGearErrorCodes)10, StringTableFirst.GetString(1263514843), (int)(fileStream.GetPosition() - startPos) );
 			}
 
 			return rc;
@@ -389,7 +389,7 @@ namespace App.Psd
 					adjustment.Read( fileStream, document.psdFileHdr );
 
 					string theStr = ByteEncoding.KeyToString( adjustment.Key );
-					if ( theStr != null && theStr == TextDecoder.Decode(1263514842) && adjustment.dwLen > 0 &&
+					if ( theStr != null && theStr == StringTableFirst.GetString(1263514842) && adjustment.dwLen > 0 &&
 							adjustment.lpData != null && adjustment.lpData.Length >= 4 )
 					{
 						int nameLen = PixelReader.ReadInt32( adjustment.lpData, 0, fileStream.GetByteOrder() );

@@ -57,7 +57,7 @@ namespace App.Psd
                 else
                 {
                     ByteArrayHelper.Fill(data.lpBuffer, inBuffer, toRead, 0);
-                    ImGearWarning.Add(ImGearErrorCodes.UNEXPECTED_END_OF_FILE, StringTableFirst.GetString(1263514832));
+                    ImGearWarning.Add(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
                 }
 
                 data.lFilePos += toRead;

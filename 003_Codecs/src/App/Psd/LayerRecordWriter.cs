@@ -76,8 +76,8 @@ namespace App.Psd
             // bit, RGB and RGBA with their Ex forms, gray, gray-alpha and CMYK, all at 8 bits per
             // channel.
             formats = new ArrayList();
-            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.P, 1, 0, null));
-            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.P, 8, 0, null));
+            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
+            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 8, 0, null));
             formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
             formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGBEx, 8, 0, null));
             formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
@@ -102,12 +102,12 @@ namespace App.Psd
 
             if (addGray)
             {
-                formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 8, 0, null));
+                formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.Gy, 8, 0, null));
             }
 
-            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.IEx, 8, 0, null));
-            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.IA, 8, 0, null));
-            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.IAEx, 8, 0, null));
+            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.GyEx, 8, 0, null));
+            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.GyA, 8, 0, null));
+            formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.GyAEx, 8, 0, null));
             formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.CMYK, 8, 0, null));
             formats.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.CMYKEx, 8, 0, null));
 
@@ -225,7 +225,7 @@ namespace App.Psd
                             catch (Exception ex)
                             {
                                 ImGearWarning.Report(
-                                    ImGearErrorCodes.IG_WRN_BAD_COLOR_PROFILE,
+                                    ImGearErrorCodes.CANT_READ_PROFILE,
                                     ex.Message);
                             }
                         }
@@ -393,8 +393,8 @@ namespace App.Psd
             PsdSaveContext options = new PsdSaveContext();
             // Default layer index and first-extra-channel-as-alpha flag are taken from the control
             // parameters registered in the constructor.
-            options.ReadLayerIndex = (int)m_Parameters.GetByName(RasterFormats.StringDecoder.Decode(1263514818)).Value;
-            options.bLoadFirstExtraChannelAsAlpha = (bool)m_Parameters.GetByName(EncodedStrings.LabelDecoder.Decode(1263514830)).Value;
+            options.ReadLayerIndex = (int)m_Parameters.GetByName(EncodedStrings.StringTableFirst.GetString(1263514818)).Value;
+            options.bLoadFirstExtraChannelAsAlpha = (bool)m_Parameters.GetByName(EncodedStrings.StringTableFirst.GetString(1263514830)).Value;
             return options;
         }
     }

@@ -49,7 +49,7 @@ namespace App.Psd
                     return ImGearCompressions.IG_COMPRESSION_ASCII;
                 }
 
-                return ImGearCompressions.IG_COMPRESSION_UNCOMPRESSED;
+                return ImGearCompressions.NONE;
             }
         }
 
@@ -122,7 +122,7 @@ namespace App.Psd
 
         private void InitializeParameters()
         {
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringDecoder.Decode(1263514829), PnmEncoding.ASCII));
+            m_Parameters.ႨႷ(new ImGearControlParameter(StringTableFirst.GetString(1263514829), PnmEncoding.ASCII));
         }
 
         public override PageWriter BuildSaveInfo(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
@@ -366,7 +366,7 @@ namespace App.Psd
             if (b.Header.nWidth <= 0 || b.Header.nHeight <= 0 || b.Header.nMaxColor <= 0 ||
                 (long)b.Header.nWidth * bitsPerPixel + 7 > int.MaxValue)
             {
-                ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_INTERNAL, "Invalid PNM header.", b.Header.nWidth, b.Header.nHeight);
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, "Invalid PNM header.", b.Header.nWidth, b.Header.nHeight);
             }
 
             if (readMetadata)
@@ -374,10 +374,10 @@ namespace App.Psd
                 b.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.IG_FMT_IG_PNM, 10));
 
                 b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAGIC, b.Header.nType, ImGearNativeDataTypes.S, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_WIDTH, b.Header.nWidth, ImGearNativeDataTypes.I, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_HEIGHT, b.Header.nHeight, ImGearNativeDataTypes.I, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAXCOLOR, b.Header.nMaxColor, ImGearNativeDataTypes.I, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_BITSPERSAMPLE, b.Header.nBitsPerSample, ImGearNativeDataTypes.I, true));
+                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_WIDTH, b.Header.nWidth, ImGearNativeDataTypes.INT32, true));
+                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_HEIGHT, b.Header.nHeight, ImGearNativeDataTypes.INT32, true));
+                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAXCOLOR, b.Header.nMaxColor, ImGearNativeDataTypes.INT32, true));
+                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_BITSPERSAMPLE, b.Header.nBitsPerSample, ImGearNativeDataTypes.INT32, true));
 
                 if (b.Header.nType == '1' || b.Header.nType == '2' || b.Header.nType == '3')
                 {
@@ -681,9 +681,8 @@ namespace App.Psd
             PnmEncoding encoding;
             switch (compression)
             {
-                case ImGearCompressions.IG_COMPRESSION_NONE:
-                case ImGearCompressions.IG_COMPRESSION_PACKED_BITS:
-                case ImGearCompressions.IG_COMPRESSION_UNCOMPRESSED:
+                case ImGearCompressions.NONE:
+                case ImGearCompressions.PACKED_BITS:
                     encoding = PnmEncoding.RAW;
                     break;
 
@@ -699,7 +698,7 @@ namespace App.Psd
                 // write header first
                 if (writer == null)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.IG_ERR_INTERNAL, TextDecoder.Decode(1263514845), (int)ImGearFormats.IG_FORMAT_PNM, (int)compression);
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, StringTableFirst.GetString(1263514845), (int)ImGearFormats.IG_FORMAT_PNM, (int)compression);
                 }
 
                 WriteHeader(page, stream, encoding, writer, ref b);
@@ -777,7 +776,7 @@ namespace App.Psd
             }
             catch (EndOfStreamException)
             {
-                ImGearWarning.ႳႳ(ImGearErrorCodes.IG_ERR_READ_GRAYSCALE_RAW, StringDecoder.Decode(1263514828));
+                ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514828));
             }
             finally
             {
@@ -859,7 +858,7 @@ namespace App.Psd
             }
             catch (EndOfStreamException)
             {
-                ImGearWarning.ႳႳ(ImGearErrorCodes.IG_ERR_READ_GRAYSCALE_RAW, TextDecoder.Decode(1263514844));
+                ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514844));
             }
             finally
             {

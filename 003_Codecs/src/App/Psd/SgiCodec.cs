@@ -108,9 +108,9 @@ namespace App.Psd
         private void InitializeFormatInfo()
         {
             this.m_ID = SgiFormatId;
-            this.m_Name = RasterFormats.StringDecoder.Decode(1263514846);
-            this.m_FullName = EncodedStrings.StringDecoder.Decode(1263514819);
-            this.m_DefaultExtension = EncodedStrings.LabelDecoder.Decode(1263514823);
+            this.m_Name = EncodedStrings.StringTableFirst.GetString(1263514846);
+            this.m_FullName = EncodedStrings.StringTableFirst.GetString(1263514819);
+            this.m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514823);
             return;
         }
         
@@ -576,7 +576,7 @@ namespace App.Psd
             {
                 if (writer == null)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringDecoder.Decode(1263514818), 18, (int)compression);
+                    ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringTableFirst.GetString(1263514818), 18, (int)compression);
                 }
                 sgiOptions = (SgiCodec.SgiSaveOptions)options;
                 sgiOptions.bSaveCompressed = compression == CompressionRle;
@@ -615,7 +615,7 @@ namespace App.Psd
             position = stream.ႳႭ();
             if (position != HeaderSize)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.LabelDecoder.Decode(1263514822), (int)position);
+                ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringTableFirst.GetString(1263514822), (int)position);
             }
             if (header.magic != SgiMagic)
             {
@@ -623,7 +623,7 @@ namespace App.Psd
             }
             if (header.color_map == 3)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringDecoder.Decode(1263514817), (int)header.color_map);
+                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
                 return header;
             }
             header.ႷႷ(new ImGearMetadataTree(SgiMetadataFormat, SgiMetadataTag));
@@ -873,7 +873,7 @@ namespace App.Psd
                     }
                 default:
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringDecoder.Decode(1263514817), (int)header.color_map);
+                        ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
                         break;
                     }
             }

@@ -106,9 +106,9 @@ namespace App.Psd
     private void Init()
     {
       m_ID = ImGearFormats.SGI;
-      m_Name = TextDecoder.Decode( 1263514840 );
-      m_FullName = RasterFormats.StringDecoder.Decode( 1263514840 );
-      m_DefaultExtension = EncodedStrings.StringDecoder.Decode( 1263514825 );
+      m_Name = StringTableFirst.GetString( 1263514840 );
+      m_FullName = EncodedStrings.StringTableFirst.GetString( 1263514840 );
+      m_DefaultExtension = EncodedStrings.StringTableFirst.GetString( 1263514825 );
     }
 
     /////////////////////////////////////////////////////////////////////
@@ -160,8 +160,8 @@ namespace App.Psd
       // here.
       if( ByteEncoding.GetString( 8, data, 0 ) != StringDecoderC.DecodeString( 1263514829 ) )
       {
-        ImGearException.ThrowError(ImGearErrorCodes.W32CODEC,
-          LabelDecoder.Decode( 1263514818 ), ( int )ImGearFormats.SGI, (int)rData.Header.Compression );
+        ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION,
+          StringTableFirst.GetString( 1263514818 ), ( int )ImGearFormats.SGI, (int)rData.Header.Compression );
       }
       else
       {
@@ -174,8 +174,8 @@ namespace App.Psd
       // Zero or negative sizes are refused before any page is allocated.
       if( rData.Header.Width <= 0 || rData.Header.Height <= 0 )
       {
-        ImGearException.ThrowError(ImGearErrorCodes.W32CODEC,
-          LabelDecoder.Decode( 1263514818 ), ( int )ImGearFormats.SGI, (int)rData.Header.Compression );
+        ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT,
+          StringTableFirst.GetString( 1263514818 ), ( int )ImGearFormats.SGI, (int)rData.Header.Compression );
       }
 
       reader.Seek( 4, SeekMode.Current );
@@ -221,7 +221,7 @@ namespace App.Psd
       ArrayList arr = new ArrayList();
       // The only target allowed when saving is indexed at 1 bit. Pages in other formats are
       // converted only when lAllowConversion lets ColorSpaceBuilder do so.
-      arr.Add( new ColorSpaceEntry( ImGearColorSpaceIDs.Indexed,
+      arr.Add( new ColorSpaceEntry( ImGearColorSpaceIDs.I,
         1, 0, null ) );
       PageWriter lWriter = ColorSpaceBuilder.Build( ( ImGearPage )lPage, arr,
             lSaveOptions, lAllowConversion );

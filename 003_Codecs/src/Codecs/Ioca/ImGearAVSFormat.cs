@@ -211,7 +211,7 @@ namespace Codecs.Ioca
 						break;
 				}
 				if(marker != 0xFE || type != 0x92)
-					ImGearException.ThrowError(SegmentNotFoundError, LabelDecoder.Decode(1263514857));
+					ImGearException.ThrowError(SegmentNotFoundError, EncodedStrings.StringTableFirst.GetString(1263514857));
 
 				byte hi = (byte) GetStream().ReadByte();
 				CountHeaderByte();

@@ -23,8 +23,8 @@ namespace Codecs.Ioca
 		{
 			m_ID = ImageGear.Formats.ImGearFormats.IOCA;
 			m_Name = EncodedStrings.StringDecoderA.DecodeString(1263514862);
-			m_FullName = EncodedStrings.TextDecoder.Decode(1263514863);
-			m_DefaultExtension = RasterFormats.StringDecoder.Decode(1263514862);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514863);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514862);
 		}
 
 		public override int CountPages(DataStream stream, LoadOptions options)
@@ -70,19 +70,19 @@ namespace Codecs.Ioca
 			switch (state.IOCAHeader.Header.CompressionType)
 			{
 			case 6:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.StringDecoderA.DecodeString(1263514861));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringDecoderA.DecodeString(1263514861));
 				break;
 			case 3:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.StringTableFirst.GetString(1263514862));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514862));
 				break;
 			case 10:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.LabelDecoder.Decode(1263514856));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
 				break;
 			case 8:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, RasterFormats.StringDecoder.Decode(1263514863));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514863));
 				break;
 			case 11:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.StringDecoderC.DecodeString(1263514858));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringDecoderC.DecodeString(1263514858));
 				break;
 			case 1:
 			{
@@ -125,7 +125,7 @@ namespace Codecs.Ioca
 				break;
 			}
 			case 131:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.StringTableFirst.GetString(1263514856));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
 				break;
 			case 2:
 			case 4:
@@ -133,7 +133,7 @@ namespace Codecs.Ioca
 			case 7:
 			case 9:
 			default:
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormat, EncodedStrings.StringTableFirst.GetString(1263514863));
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514863));
 				break;
 			}
 		}
@@ -287,7 +287,7 @@ namespace Codecs.Ioca
 			{
 				state.Header.FirstMODCASegmentSize = (ushort)((long)state.Header.FirstMODCASegmentSize - (headerEnd - headerStart));
 			}
-			// Index 0 is black and index 1 is white, matching the 1-bit MonochromeBit page built
+			// Index 0 is black and index 1 is white, matching the 1-bit I page built
 			// in CreateRasterPage.
 			state.SetPalette(new ImageGear.Core.ImGearRGBQuad[2]);
 			ref ImageGear.Core.ImGearRGBQuad black = ref state.GetPalette()[0];
@@ -298,15 +298,15 @@ namespace Codecs.Ioca
 			if (readMetadata)
 			{
 				state.SetMetadata(new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.IOCA, 6));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1001, state.IOCAHeader.Header.Width, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1002, state.IOCAHeader.Header.Height, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1003, state.IOCAHeader.Header.IdeSize, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1004, state.Header.XRes, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1005, state.Header.YRes, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1006, state.IOCAHeader.Header.BitOrder, ImageGear.Formats.ImGearNativeDataTypes.NDT_BYTE, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1007, state.Header.SizeUnits, ImageGear.Formats.ImGearNativeDataTypes.NDT_BYTE, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1008, state.IOCAHeader.Header.CompressionType, ImageGear.Formats.ImGearNativeDataTypes.NDT_BYTE, false));
-				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1009, state.IOCAHeader.Header.FillOrder, ImageGear.Formats.ImGearNativeDataTypes.NDT_SHORT, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1001, state.IOCAHeader.Header.Width, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1002, state.IOCAHeader.Header.Height, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1003, state.IOCAHeader.Header.IdeSize, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1004, state.Header.XRes, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1005, state.Header.YRes, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1006, state.IOCAHeader.Header.BitOrder, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1007, state.Header.SizeUnits, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1008, state.IOCAHeader.Header.CompressionType, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
+				state.GetMetadata().Children.Add(new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.IOCA, 1009, state.IOCAHeader.Header.FillOrder, ImageGear.Formats.ImGearNativeDataTypes.NDT_INT16, false));
 			}
 			return state;
 		}
@@ -314,7 +314,7 @@ namespace Codecs.Ioca
 		public override PageWriter CreateSaveSource(ImageGear.Core.ImGearRasterPage page, LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool convert)
 		{
 			ArrayList colorSpaces = new ArrayList();
-			colorSpaces.Add(new ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.Monochrome, 1, 0, null));
+			colorSpaces.Add(new ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
 			return ColorSpaceBuilder.CreateWriter(page, colorSpaces, saveOptions, convert);
 		}
 
@@ -351,7 +351,7 @@ namespace Codecs.Ioca
 		{
 			PageState state = (PageState)codecPage;
 			int[] sampleBits = new int[1] { 1 };
-			ImageGear.Core.ImGearRasterPage rasterPage = new ImageGear.Core.ImGearRasterPage(state.Header.Width, state.Header.Height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.MonochromeBit), sampleBits, false);
+			ImageGear.Core.ImGearRasterPage rasterPage = new ImageGear.Core.ImGearRasterPage(state.Header.Width, state.Header.Height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.I), sampleBits, false);
 			rasterPage.DIB.ImageResolution = state.Header.Res;
 			rasterPage.Metadata.Child = codecPage.GetMetadata();
 			return rasterPage;
@@ -417,7 +417,7 @@ namespace Codecs.Ioca
 			{
 				if (writer == null)
 				{
-					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.BadColorSpace, EncodedStrings.StringTableFirst.GetString(1263514858), 6, (int)compression);
+					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514858), 6, (int)compression);
 				}
 				// This is append mode. If the stream is a readable IOCA document that has an EDT,
 				// writing continues at the EDT. Otherwise writing restarts at offset 0, and
@@ -430,7 +430,7 @@ namespace Codecs.Ioca
 				switch (compression)
 				{
 				case default(ImageGear.Formats.ImGearCompressions):
-				case ImageGear.Formats.ImGearCompressions.Itu_T4_1D:
+				case ImageGear.Formats.ImGearCompressions.CCITT_G3:
 				{
 					// Fax output is split into blocks of at most 8153 bytes.
 					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, 8153, page, stream, compression);
@@ -454,7 +454,7 @@ namespace Codecs.Ioca
 					blockStream.FlushBlock(true);
 					break;
 				}
-				case ImageGear.Formats.ImGearCompressions.Itu_T4_2D:
+				case ImageGear.Formats.ImGearCompressions.CCITT_G4:
 				{
 					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, 8153, page, stream, compression);
 					HuffmanEncoder encoder = new HuffmanEncoder(blockStream, false, false, page.DIB.Width);
@@ -473,7 +473,7 @@ namespace Codecs.Ioca
 					blockStream.FlushBlock(true);
 					break;
 				}
-				case ImageGear.Formats.ImGearCompressions.Jpeg_Full:
+				case ImageGear.Formats.ImGearCompressions.IBM_MMR:
 				{
 					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, IocaFormat.GetMaxWidth(), page, stream, compression);
 					PackBitsEncoder encoder = new PackBitsEncoder(blockStream, false, false, page.DIB.Width);

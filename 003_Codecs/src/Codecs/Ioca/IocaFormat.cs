@@ -17,10 +17,10 @@ namespace Codecs.Ioca
 
 		  private void Initialize()
 		  {
-		  	  m_ID = ImGearFormats.ImGearICAFormat;
-		  	  m_Name = EncodedStrings.TextDecoder.Decode(1263514856);
-			  m_FullName = RasterFormats.StringDecoder.Decode(1263514856);
-			  m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514857);
+		  	  m_ID = ImGearFormats.IOCA;
+		  	  m_Name = EncodedStrings.StringTableFirst.GetString(1263514856);
+			  m_FullName = EncodedStrings.StringTableFirst.GetString(1263514856);
+			  m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514857);
 		  }
 
 		  public override int GetPageCount(DataStream stream, LoadOptions options)
@@ -49,16 +49,16 @@ namespace Codecs.Ioca
 				decoder.DecodeUncompressed(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x06:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, EncodedStrings.StringDecoderA.DecodeString(1263514863));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringDecoderA.DecodeString(1263514863));
 				break;
 			case 0x08:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, RasterFormats.StringDecoder.Decode(1263514863));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514863));
 				break;
 			case 0x0a:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, EncodedStrings.LabelDecoder.Decode(1263514856));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
 				break;
 			case 0x0b:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, EncodedStrings.StringDecoderC.DecodeString(1263514858));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringDecoderC.DecodeString(1263514858));
 				break;
 			case 0x80:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
@@ -79,10 +79,10 @@ namespace Codecs.Ioca
 				decoder.DecodeG4(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x83:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, EncodedStrings.StringTableFirst.GetString(1263514856));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
 				break;
 			default:
-				ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCInvalidFormatData, EncodedStrings.StringTableFirst.GetString(1263514863));
+				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514863));
 				break;
 			}
 			return;
@@ -161,16 +161,16 @@ namespace Codecs.Ioca
 			page.GetPalette()[0].Reserved = page.GetPalette()[1].Reserved = 0;
 			if (loadMetadata)
 			{
-				page.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.ImGearICAFormat, 6));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1001, page.Header.Width, ImGearNativeDataTypes.ImGearNTULong, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1002, page.Header.Height, ImGearNativeDataTypes.ImGearNTULong, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1003, page.Header.IdeSize, ImGearNativeDataTypes.ImGearNTULong, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1004, page.Header.XRes, ImGearNativeDataTypes.ImGearNTULong, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1005, page.Header.YRes, ImGearNativeDataTypes.ImGearNTULong, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1006, page.Header.BitOrder, ImGearNativeDataTypes.ImGearNTUInt, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1007, page.Header.SizeUnits, ImGearNativeDataTypes.ImGearNTUInt, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1008, page.Header.CompressionType, ImGearNativeDataTypes.ImGearNTUInt, false));
-				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearICAFormat, 1009, page.Header.FillOrder, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.IOCA, 6));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1001, page.Header.Width, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1002, page.Header.Height, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1003, page.Header.IdeSize, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1004, page.Header.XRes, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1005, page.Header.YRes, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1006, page.Header.BitOrder, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1007, page.Header.SizeUnits, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1008, page.Header.CompressionType, ImGearNativeDataTypes.ImGearNTULong, false));
+				page.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IOCA, 1009, page.Header.FillOrder, ImGearNativeDataTypes.ImGearNTULong, false));
 			}
 			return page;
 		  }
@@ -178,7 +178,7 @@ namespace Codecs.Ioca
 		  public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		  {
 			ArrayList colorSpaces = new ArrayList();
-			colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.IP, 1, 0, null));
+			colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
 			PageWriter writer = ColorSpaceBuilder.CreatePageWriter(page, colorSpaces, saveOptions, flag);
 			return writer;
 		  }
@@ -229,7 +229,7 @@ namespace Codecs.Ioca
 				if (writer == null)
 				{
 
-					ImGearException.ThrowError(ImGearErrorCodes.ImGearErrCounldNotCreateSaveFormat, EncodedStrings.StringDecoderC.DecodeString(1263514857), 6, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderC.DecodeString(1263514857), 6, (int)compression);
 				}
 				WriteHeader(page, stream, iocaOptions, writer, compression);
 				switch (compression)

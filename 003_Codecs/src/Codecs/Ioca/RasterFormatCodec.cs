@@ -137,23 +137,23 @@ internal sealed class RasterFormatCodec : FormatBase
             case 32773:
             case 32999:
             case 33000:
-                ImGearException.ThrowError(ImGearErrorCodes.IG_e_unsupported_format,
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION,
                     ImGearLocalisableResources.FormatsResources.GetString("Formats_EXCEPTION_INTERNAL"), (int)ImGearFormats.TITAN, ri.Header.DataFormat);
                 break;
             default:
-                ImGearException.ThrowError(ImGearErrorCodes.IG_e_unsupported_compression,
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION,
                   ImGearLocalisableResources.FormatsResources.GetString("Formats_EXCEPTION_GetOptionsID"), (int)ImGearFormats.TITAN, ri.Header.DataFormat);
               break;
         }
 
         switch (ri.Header.Orient)
         {
-            case 2: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_Mirrored); break;
-            case 3: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_Inversed); break;
-            case 4: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_MirroredAndInversed); break;
-            case 6: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_Mirrored); break;
-            case 7: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_Inversed); break;
-            case 8: page.Orientation = new ImGearOrientation(ImGearOrientationModes.IG_MirroredAndInversed); break;
+            case 2: page.Orientation = new ImGearOrientation(ImGearOrientationModes.TOP_RIGHT); break;
+            case 3: page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_LEFT); break;
+            case 4: page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_RIGHT); break;
+            case 6: page.Orientation = new ImGearOrientation(ImGearOrientationModes.TOP_RIGHT); break;
+            case 7: page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_LEFT); break;
+            case 8: page.Orientation = new ImGearOrientation(ImGearOrientationModes.BOTTOM_RIGHT); break;
             default: break;
         }
         return;
@@ -230,7 +230,7 @@ internal sealed class RasterFormatCodec : FormatBase
                 case 24:
                     break;
                 default:
-                    ImGearException.ThrowError(ImGearErrorCodes.IG_e_unsupported_format,
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT,
                         ImGearLocalisableResources.FormatsResources.GetString("Formats_EXCEPTION_INTERNAL"), (int)ImGearFormats.TITAN, (int)options.Header.StoreBpp);
                     break;
             }
@@ -341,13 +341,13 @@ internal sealed class RasterFormatCodec : FormatBase
     {
         ArrayList colorsCaps = new ArrayList();
 
-        colorsCaps.Add(new ColorSpaceEntry((ImGearColorSpaceIDs.IG_CS_MONO_INT), 1, 0, null));
+        colorsCaps.Add(new ColorSpaceEntry((ImGearColorSpaceIDs.I), 1, 0, null));
 
         // Get cooperative save caps
         PageWriter saveCaps = ColorSpaceBuilder.SaveCaps(page, colorsCaps, save, forceComp);
         if (forceComp && saveCaps != null && saveCaps.ColorSpaceAttribs.Palette == null)
         {
-            ImGearException.ThrowError(ImGearErrorCodes.IG_e_cant_set_compression_attrib, fo.OptionName);
+            ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, fo.OptionName);
         }
 
         return saveCaps;
@@ -375,11 +375,11 @@ internal sealed class RasterFormatCodec : FormatBase
         imageBps[0] = opt.Header.StoreBpp;
 
         ImGearRasterPage page = new ImGearRasterPage(opt.Header.RealWidth, opt.Header.RealHeight,
-                                                    new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_BINARY),
+                                                    new ImGearColorSpace(ImGearColorSpaceIDs.I),
                                                     imageBps, false);
 
         // Resolution
-        ImGearResolution res = new ImGearResolution(ImGearResolutionUnits.IG_RES_DPI);
+        ImGearResolution res = new ImGearResolution(ImGearResolutionUnits.INCHES);
         res.XNumerator = opt.Header.xRes; res.YNumerator = opt.Header.yRes;
         res.XDenominator = res.YDenominator = 1;
         page.DIB.ImageResolution = res;
@@ -402,7 +402,7 @@ internal sealed class RasterFormatCodec : FormatBase
             case 8: read = this.Read256; break;
             case 24: read = this.Read24; break;
             default:
-                ImGearException.ThrowError(ImGearErrorCodes.IG_e_internal,
+                ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE,
                 ImGearLocalisableResources.FormatsResources.GetString("Formats_EXCEPTION_INTERNAL"), (int)ImGearFormats.TITAN, page.DIB.BitDepth);
                 read = null;
                 break;
@@ -421,7 +421,7 @@ internal sealed class RasterFormatCodec : FormatBase
     void SaveOptions(ImGearRasterPage page, DataStream stream, EncodeContext opt, PageWriter colorCaps, ImGearCompressions comp)
     {
         {
-            if (comp == ImGearCompressions.IG_COMP_DEFAULT) comp = ImGearCompressions.IG_COMP_CCITT_G4;
+            if (comp == ImGearCompressions.AUTO) comp = ImGearCompressions.CCITT_G4;
             
             uint number = 683630;
             stream.WriteU32(number);
@@ -434,9 +434,9 @@ internal sealed class RasterFormatCodec : FormatBase
             number = 74;
             stream.WriteU32(number);
 
-            if (comp != ImGearCompressions.IG_COMP_CCITT_G4) 
+            if (comp != ImGearCompressions.CCITT_G4) 
             {
-                ImGearException.ThrowError(ImGearErrorCodes.IG_e_unsupported_compression,
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION,
                     ImGearLocalisableResources.FormatsResources.GetString("Formats_EXCEPTION_INTERNAL"), (int)ImGearFormats.TITAN, (int)comp);
             }
 
@@ -470,9 +470,9 @@ internal sealed class RasterFormatCodec : FormatBase
             hdr.StoreHeight = (ushort)page.DIB.Height;
             switch (page.Orientation.Value)
             {
-                case ImGearOrientationModes.IG_Mirrored: hdr.Orient = 2; break;
-                case ImGearOrientationModes.IG_Inversed: hdr.Orient = 3; break;
-                case ImGearOrientationModes.IG_MirroredAndInversed: hdr.Orient = 4; break;
+                case ImGearOrientationModes.TOP_RIGHT: hdr.Orient = 2; break;
+                case ImGearOrientationModes.BOTTOM_LEFT: hdr.Orient = 3; break;
+                case ImGearOrientationModes.BOTTOM_RIGHT: hdr.Orient = 4; break;
                 default: hdr.Orient = 1; break;
             }
             hdr.PMI = (short)((page.DIB.Palette[0].Red == 0) ? 1 : 0);
@@ -487,7 +487,7 @@ internal sealed class RasterFormatCodec : FormatBase
             // MaxPixValue
             hdr.MaxPixValue = 1;
             ImGearResolution res = (ImGearResolution)page.DIB.ImageResolution;
-            res.ConvertUnits(ImGearResolutionUnits.IG_RES_DPI);
+            res.ConvertUnits(ImGearResolutionUnits.INCHES);
             // xRes
             hdr.xRes = (ushort)(res.XNumerator / res.XDenominator);
             // yRes
@@ -530,7 +530,7 @@ internal sealed class RasterFormatCodec : FormatBase
 
         using (PageWriter colorCaps = this.GetEffectiveCaps(page, fo, comp, saveOpt))
         {
-            if (colorCaps == null) ImGearException.ThrowError(ImGearErrorCodes.IG_e_stream, this.FullName, (int)ImGearFormats.TITAN, (int)comp);
+            if (colorCaps == null) ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, this.FullName, (int)ImGearFormats.TITAN, (int)comp);
 
             // Header
             SaveOptions(page, stream, opt, colorCaps, comp);
@@ -561,15 +561,15 @@ internal sealed class RasterFormatCodec : FormatBase
             ImGearCompressions comp;
             switch (Header.DataFormat)
             {
-                case 1: comp = ImGearCompressions.IG_COMP_NONE; break;
+                case 1: comp = ImGearCompressions.NONE; break;
                 case 2: comp = ImGearCompressions.IG_COMP_HUFFMAN; break;
-                case 3: comp = ImGearCompressions.IG_COMP_CCITT_G3; break;
-                case 4: comp = ImGearCompressions.IG_COMP_CCITT_G4; break;
+                case 3: comp = ImGearCompressions.CCITT_G3; break;
+                case 4: comp = ImGearCompressions.CCITT_G4; break;
                 case 5: comp = ImGearCompressions.IG_COMP_LZW; break;
-                case 32773: comp = ImGearCompressions.IG_COMP_PACKED_BITS; break;
-                case 32999: comp = ImGearCompressions.IG_COMP_RLE; break;
-                case 33000: comp = ImGearCompressions.IG_COMP_ABIC_BW; break;
-                default: comp = ImGearCompressions.IG_COMP_NONE; break;
+                case 32773: comp = ImGearCompressions.PACKED_BITS; break;
+                case 32999: comp = ImGearCompressions.RLE; break;
+                case 33000: comp = ImGearCompressions.ABIC_BW; break;
+                default: comp = ImGearCompressions.NONE; break;
             }
             return comp;
         }

@@ -97,17 +97,17 @@ namespace Codecs.Ioca
         public override PageWriter CreateSaveDescriptor(ImGearRasterPage page, LoadOptions options, ImGearCompressions comp, ImGearSaveOptions saveOptions, bool validate)
         {
             ArrayList supported = new ArrayList();
-            supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.INDEXED, 1, 0, null));
-            supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.INDEXED, 8, 0, null));
+            supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
+            supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 8, 0, null));
             supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
 
             PageWriter writer = ColorSpaceBuilder.Build(page, supported, saveOptions, validate);
 
             if (validate && writer != null
-                && writer.ColorSpace.Value == ImGearColorSpaceIDs.INDEXED
+                && writer.ColorSpace.Value == ImGearColorSpaceIDs.I
                 && writer.ColorSpaceAttribs.Palette == null)
             {
-                ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_PALETTE, StringDecoder.Decode(1263514858));
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringTableFirst.GetString(1263514858));
             }
 
             return writer;
@@ -129,19 +129,19 @@ namespace Codecs.Ioca
                         pRasInfo.decoder = new RowDecoder(_1bit_decoder);
                         samples = new int[1];
                         samples[0] = (int)depth;
-                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.INDEXED);
+                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                         break;
                     case 4:
                         pRasInfo.decoder = new RowDecoder(_4bit_decoder);
                         samples = new int[1];
                         samples[0] = (int)depth;
-                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.INDEXED);
+                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                         break;
                     case 8:
                         pRasInfo.decoder = new RowDecoder(_8bit_decoder);
                         samples = new int[1];
                         samples[0] = (int)depth;
-                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.INDEXED);
+                        color_space = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                         break;
                     case 24:
                         pRasInfo.decoder = new RowDecoder(_24bit_decoder);
@@ -156,7 +156,7 @@ namespace Codecs.Ioca
                         color_space = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                         break;
                     default:    
-                        ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_GEOMETRY, ImGearImagingMessages.ImGear_Decoding_Message_3, (int)ImGearFormats.IMG_FORMAT_RAS, (int)pRasInfo.depth);
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, ImGearImagingMessages.ImGear_Decoding_Message_3, (int)ImGearFormats.IMG_FORMAT_RAS, (int)pRasInfo.depth);
                         break;
             }
 
@@ -301,7 +301,7 @@ namespace Codecs.Ioca
             {
                 if (writer == null)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_COMPRESSION, ImGearImagingMessages.ImGear_Encoding_Message_10, 10, (int)comp);
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, ImGearImagingMessages.ImGear_Encoding_Message_10, 10, (int)comp);
                 }
 
                 stream.SetBOSPos(StreamMode.Begin);
@@ -334,7 +334,7 @@ namespace Codecs.Ioca
 
                 default:
                     {
-                        ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_DEPTH, ImGearImagingMessages.ImGear_Encoding_Message_9, (int)ImGearFormats.IMG_FORMAT_RAS, (int)pRasInfo.depth);
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, ImGearImagingMessages.ImGear_Encoding_Message_9, (int)ImGearFormats.IMG_FORMAT_RAS, (int)pRasInfo.depth);
                         break;
                     }
             }
@@ -589,12 +589,12 @@ namespace Codecs.Ioca
 
                 if (type == RAS_FORMAT_TIFF || type == RAS_FORMAT_IFF || type == RAS_EXPERIMENTAL)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_FORMAT, StringTableFirst.GetString(1263514857), (int)ImGearFormats.IMG_FORMAT_RAS, (int)type);
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514857), (int)ImGearFormats.IMG_FORMAT_RAS, (int)type);
                 }
 
                 if (depth != 1 && depth != 4 && depth != 8 && depth != 24 && depth != 32)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.ERR_WRONG_GEOMETRY, ImGearImagingMessages.ImGear_Decoding_Message_3, (int)ImGearFormats.IMG_FORMAT_RAS, (int)depth);
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, ImGearImagingMessages.ImGear_Decoding_Message_3, (int)ImGearFormats.IMG_FORMAT_RAS, (int)depth);
                     return;
                 }
 
@@ -666,7 +666,7 @@ namespace Codecs.Ioca
                 if (type == RAS_BYTE_ENCODED)
                     return (ImGearCompressions.RLE);
                 else
-                    return (ImGearCompressions.UNCOMPRESSED);
+                    return (ImGearCompressions.NONE);
             }
         }
         #endregion

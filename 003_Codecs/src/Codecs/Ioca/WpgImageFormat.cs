@@ -14,7 +14,7 @@ namespace Codecs.Ioca
 			[SpecialName]
 			public override ImGearCompressions GetCompression()
 			{
-				return ImGearCompressions.IG_COMPRESSION_RLE;
+				return ImGearCompressions.RLE;
 			}
 
 			public WpgHeader.FileHeader Header;
@@ -183,7 +183,7 @@ namespace Codecs.Ioca
 				}
 				if (this.bType == 0 || this.depth == 0 || this.width == 0 || this.height == 0)
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.IG_ERROR_OUT_OF_RANGE, StringDecoder.Decode(1263514856));
+					ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514856));
 					return;
 				}
 				if (this.depth == 1)
@@ -311,9 +311,9 @@ namespace Codecs.Ioca
 			WpgHeader bInfo = (WpgHeader)((object)codecPage);
 			int[] array = new int[1];
 			array[0] = (int)bInfo.depth;
-			imGearRasterPage = new ImGearRasterPage((int)bInfo.width, (int)bInfo.height, new ImGearColorSpace(ImGearColorSpaceIDs.IG_CS_RGB), array, false);
+			imGearRasterPage = new ImGearRasterPage((int)bInfo.width, (int)bInfo.height, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), array, false);
 			ImGearResolution imGearResolution = default(ImGearResolution);
-			imGearResolution.Units = ImGearResolutionUnits.CENTIMETER;
+			imGearResolution.Units = ImGearResolutionUnits.CENTIMETERS;
 			imGearResolution.XNumerator = (int)bInfo.hres;
 			imGearResolution.YNumerator = (int)bInfo.vres;
 			imGearResolution.XDenominator = (imGearResolution.YDenominator = 1);
@@ -363,7 +363,7 @@ namespace Codecs.Ioca
 			{
 				if (writer == null)
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.IG_ERROR_BAD_FORMAT, StringTableThird.GetString(1263514858), 39, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, StringTableThird.GetString(1263514858), 39, (int)compression);
 				}
 			}
 		}
@@ -407,7 +407,7 @@ namespace Codecs.Ioca
 			this.m_ID = ImGearFormats.IG_FORMAT_AURORA_PAINT;
 			this.m_Name = StringDecoderB.DecodeString(1263514857);
 			this.m_FullName = StringDecoderA.DecodeString(1263514860);
-			this.m_DefaultExtension = TextDecoder.Decode(1263514862);
+			this.m_DefaultExtension = StringTableFirst.GetString(1263514862);
 		}
 
 		private int GetBytesPerRow(WpgImageFormat.WpgHeader bInfo)

@@ -250,7 +250,7 @@ namespace Codecs.Monochrome
 			{
 				if (null == writer)
 				{
-					ImGearException.ThrowError(ImGearErrorCodes.FRAMEWORK_UNSUPPORTED_FORMAT_DECODE, EncodedStrings.StringDecoderA.DecodeString(1263514830), (Int32)ImGearFormats.PCT, (Int32)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderA.DecodeString(1263514830), (Int32)ImGearFormats.PCT, (Int32)compression);
 				}
 
 				WriteHeader(page, stream);
@@ -265,9 +265,9 @@ namespace Codecs.Monochrome
 		private void InitializeFormat()
 		{
 			m_ID = ImGearFormats.PCT;
-			m_Name = RasterFormats.StringDecoder.Decode(1263514819);
-			m_FullName = EncodedStrings.StringDecoder.Decode(1263514866);
-			m_DefaultExtension = EncodedStrings.LabelDecoder.Decode(1263514831);
+			m_Name = EncodedStrings.StringTableFirst.GetString(1263514819);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514866);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514831);
 			m_MIMEType = EncodedStrings.StringTableSecond.GetString(1263514866);
 		}
 
@@ -298,7 +298,7 @@ namespace Codecs.Monochrome
 				}
 				catch (EndOfStreamException)
 				{
-					ImGearWarning.Raise(ImGearErrorCodes.FILE_READ_ERROR, EncodedStrings.StringTableThird.GetString(1263514826));
+					ImGearWarning.Raise(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableThird.GetString(1263514826));
 				}
 			}
 			finally

@@ -16,78 +16,78 @@ namespace Codecs.Monochrome
 
         protected static readonly byte[] EOLN = new byte[2] { 13, 10 };
 
-        protected static string[] ColorKeys = new string[] { LabelDecoder.Decode(1263514851), RasterFormats.StringDecoder.Decode(1263514852), StringDecoderA.DecodeString(1263514849), StringTableFirst.GetString(1263514855), StringDecoderC.DecodeString(1263514850) };
+        protected static string[] ColorKeys = new string[] { StringTableFirst.GetString(1263514851), EncodedStrings.StringTableFirst.GetString(1263514852), StringDecoderA.DecodeString(1263514849), StringTableFirst.GetString(1263514855), StringDecoderC.DecodeString(1263514850) };
 
         public static XpmRgbRecord[] XPM_RGBRecords = new XpmRgbRecord[]
         {
-            new XpmRgbRecord(TextDecoder.Decode(1263514855), 240, 248, 255),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514855), 240, 248, 255),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514849), 250, 235, 215),
             new XpmRgbRecord(StringTableThird.GetString(1263514863), 50, 191, 193),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514875), 240, 255, 255),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514875), 240, 255, 255),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514848), 245, 245, 220),
             new XpmRgbRecord(StringTableFirst.GetString(1263514854), 255, 228, 196),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514849), 0, 0, 0),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514874), 255, 235, 205),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514874), 255, 235, 205),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514855), 0, 0, 255),
-            new XpmRgbRecord(TextDecoder.Decode(1263514854), 138, 43, 226),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514854), 138, 43, 226),
             new XpmRgbRecord(StringTableThird.GetString(1263514862), 165, 42, 42),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514854), 222, 184, 135),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514848), 95, 146, 158),
             new XpmRgbRecord(StringTableSecond.GetString(1263514861), 127, 255, 0),
             new XpmRgbRecord(StringTableThird.GetString(1263514861), 210, 105, 30),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514853), 255, 114, 86),
-            new XpmRgbRecord(StringDecoder.Decode(1263514860), 34, 34, 152),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514860), 34, 34, 152),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514848), 255, 248, 220),
             new XpmRgbRecord(StringTableSecond.GetString(1263514860), 0, 255, 255),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514852), 184, 134, 11),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514855), 0, 86, 45),
             new XpmRgbRecord(StringTableSecond.GetString(1263514851), 189, 183, 107),
-            new XpmRgbRecord(TextDecoder.Decode(1263514853), 85, 86, 47),
-            new XpmRgbRecord(TextDecoder.Decode(1263514852), 255, 140, 0),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514853), 85, 86, 47),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514852), 255, 140, 0),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514854), 139, 32, 139),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514873), 233, 150, 122),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514873), 233, 150, 122),
             new XpmRgbRecord(StringTableFirst.GetString(1263514853), 143, 188, 143),
             new XpmRgbRecord(StringTableThird.GetString(1263514860), 56, 75, 102),
             new XpmRgbRecord(StringTableThird.GetString(1263514851), 47, 79, 79),
             new XpmRgbRecord(StringTableThird.GetString(1263514850), 0, 166, 166),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514872), 148, 0, 211),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514872), 148, 0, 211),
             new XpmRgbRecord(StringTableThird.GetString(1263514849), 255, 20, 147),
-            new XpmRgbRecord(StringDecoder.Decode(1263514851), 0, 191, 255),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514851), 0, 191, 255),
             new XpmRgbRecord(StringTableFirst.GetString(1263514852), 84, 84, 84),
             new XpmRgbRecord(StringTableFirst.GetString(1263514875), 30, 144, 255),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514850), 142, 35, 35),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514850), 142, 35, 35),
             new XpmRgbRecord(StringTableThird.GetString(1263514848), 255, 250, 240),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514853), 80, 159, 105),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514855), 220, 220, 220),
             new XpmRgbRecord(StringTableFirst.GetString(1263514874), 248, 248, 255),
             new XpmRgbRecord(StringTableThird.GetString(1263514855), 218, 170, 0),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514879), 239, 223, 132),
-            new XpmRgbRecord(TextDecoder.Decode(1263514875), 126, 126, 126),
-            new XpmRgbRecord(TextDecoder.Decode(1263514874), 0, 0, 0),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514879), 239, 223, 132),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514875), 126, 126, 126),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514874), 0, 0, 0),
             new XpmRgbRecord(StringTableFirst.GetString(1263514873), 3, 3, 3),
             new XpmRgbRecord(StringTableSecond.GetString(1263514850), 26, 26, 26),
             new XpmRgbRecord(StringTableSecond.GetString(1263514849), 255, 255, 255),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514849), 28, 28, 28),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514848), 31, 31, 31),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514855), 33, 33, 33),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514854), 36, 36, 36),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514853), 38, 38, 38),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514852), 41, 41, 41),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514875), 43, 43, 43),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514874), 46, 46, 46),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514873), 48, 48, 48),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514872), 5, 5, 5),
-            new XpmRgbRecord(TextDecoder.Decode(1263514873), 51, 51, 51),
-            new XpmRgbRecord(TextDecoder.Decode(1263514872), 54, 54, 54),
-            new XpmRgbRecord(TextDecoder.Decode(1263514879), 56, 56, 56),
-            new XpmRgbRecord(TextDecoder.Decode(1263514878), 59, 59, 59),
-            new XpmRgbRecord(TextDecoder.Decode(1263514877), 61, 61, 61),
-            new XpmRgbRecord(TextDecoder.Decode(1263514876), 64, 64, 64),
-            new XpmRgbRecord(TextDecoder.Decode(1263514867), 66, 66, 66),
-            new XpmRgbRecord(TextDecoder.Decode(1263514866), 69, 69, 69),
-            new XpmRgbRecord(TextDecoder.Decode(1263514865), 71, 71, 71),
-            new XpmRgbRecord(TextDecoder.Decode(1263514864), 74, 74, 74),
-            new XpmRgbRecord(TextDecoder.Decode(1263514871), 8, 8, 8),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514849), 28, 28, 28),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514848), 31, 31, 31),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514855), 33, 33, 33),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514854), 36, 36, 36),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514853), 38, 38, 38),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514852), 41, 41, 41),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514875), 43, 43, 43),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514874), 46, 46, 46),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514873), 48, 48, 48),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514872), 5, 5, 5),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514873), 51, 51, 51),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514872), 54, 54, 54),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514879), 56, 56, 56),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514878), 59, 59, 59),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514877), 61, 61, 61),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514876), 64, 64, 64),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514867), 66, 66, 66),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514866), 69, 69, 69),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514865), 71, 71, 71),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514864), 74, 74, 74),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514871), 8, 8, 8),
             new XpmRgbRecord(StringTableFirst.GetString(1263514872), 77, 77, 77),
             new XpmRgbRecord(StringTableFirst.GetString(1263514879), 79, 79, 79),
             new XpmRgbRecord(StringTableFirst.GetString(1263514878), 82, 82, 82),
@@ -115,10 +115,10 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringTableThird.GetString(1263514854), 133, 133, 133),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514852), 135, 135, 135),
             new XpmRgbRecord(StringTableSecond.GetString(1263514848), 138, 138, 138),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514879), 140, 140, 140),
-            new XpmRgbRecord(StringDecoder.Decode(1263514850), 143, 143, 143),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514878), 145, 145, 145),
-            new XpmRgbRecord(TextDecoder.Decode(1263514870), 148, 148, 148),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514879), 140, 140, 140),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514850), 143, 143, 143),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514878), 145, 145, 145),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514870), 148, 148, 148),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514875), 150, 150, 150),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514854), 15, 15, 15),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514853), 153, 153, 153),
@@ -126,10 +126,10 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringTableThird.GetString(1263514853), 158, 158, 158),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514875), 161, 161, 161),
             new XpmRgbRecord(StringTableSecond.GetString(1263514855), 163, 163, 163),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514878), 166, 166, 166),
-            new XpmRgbRecord(StringDecoder.Decode(1263514849), 168, 168, 168),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514877), 171, 171, 171),
-            new XpmRgbRecord(TextDecoder.Decode(1263514869), 173, 173, 173),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514878), 166, 166, 166),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514849), 168, 168, 168),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514877), 171, 171, 171),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514869), 173, 173, 173),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514874), 176, 176, 176),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514852), 18, 18, 18),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514875), 179, 179, 179),
@@ -137,10 +137,10 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringTableThird.GetString(1263514852), 184, 184, 184),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514874), 186, 186, 186),
             new XpmRgbRecord(StringTableSecond.GetString(1263514854), 189, 189, 189),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514877), 191, 191, 191),
-            new XpmRgbRecord(StringDecoder.Decode(1263514848), 194, 194, 194),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514876), 196, 196, 196),
-            new XpmRgbRecord(TextDecoder.Decode(1263514868), 199, 199, 199),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514877), 191, 191, 191),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514848), 194, 194, 194),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514876), 196, 196, 196),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514868), 199, 199, 199),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514873), 201, 201, 201),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514874), 20, 20, 20),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514873), 204, 204, 204),
@@ -150,72 +150,72 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringTableSecond.GetString(1263514853), 214, 214, 214),
             new XpmRgbRecord(StringTableThird.GetString(1263514874), 217, 217, 217),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514872), 219, 219, 219),
-            new XpmRgbRecord(TextDecoder.Decode(1263514827), 222, 222, 222),
-            new XpmRgbRecord(StringDecoder.Decode(1263514855), 224, 224, 224),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514827), 222, 222, 222),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514855), 224, 224, 224),
             new XpmRgbRecord(StringTableSecond.GetString(1263514852), 227, 227, 227),
             new XpmRgbRecord(StringTableThird.GetString(1263514873), 23, 23, 23),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514872), 229, 229, 229),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514867), 232, 232, 232),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514876), 235, 235, 235),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514867), 232, 232, 232),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514876), 235, 235, 235),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514872), 237, 237, 237),
             new XpmRgbRecord(StringTableFirst.GetString(1263514821), 240, 240, 240),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514879), 242, 242, 242),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514866), 245, 245, 245),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514867), 247, 247, 247),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514866), 245, 245, 245),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514867), 247, 247, 247),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514879), 250, 250, 250),
             new XpmRgbRecord(StringTableFirst.GetString(1263514820), 252, 252, 252),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514878), 0, 255, 0),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514866), 173, 255, 47),
-            new XpmRgbRecord(StringDecoder.Decode(1263514854), 240, 255, 240),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514866), 173, 255, 47),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514854), 240, 255, 240),
             new XpmRgbRecord(StringTableSecond.GetString(1263514875), 255, 105, 180),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514865), 107, 57, 57),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514865), 107, 57, 57),
             new XpmRgbRecord(StringTableThird.GetString(1263514872), 255, 255, 240),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514879), 179, 179, 126),
             new XpmRgbRecord(StringTableFirst.GetString(1263514843), 230, 230, 250),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514877), 255, 240, 245),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514865), 124, 252, 0),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514865), 124, 252, 0),
             new XpmRgbRecord(StringTableThird.GetString(1263514879), 255, 250, 205),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514878), 176, 226, 255),
-            new XpmRgbRecord(TextDecoder.Decode(1263514826), 240, 128, 128),
-            new XpmRgbRecord(StringDecoder.Decode(1263514853), 224, 255, 255),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514826), 240, 128, 128),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514853), 224, 255, 255),
             new XpmRgbRecord(StringTableSecond.GetString(1263514874), 238, 221, 130),
             new XpmRgbRecord(StringTableThird.GetString(1263514878), 250, 250, 210),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514877), 168, 168, 168),
-            new XpmRgbRecord(TextDecoder.Decode(1263514825), 255, 182, 193),
-            new XpmRgbRecord(StringDecoder.Decode(1263514852), 255, 160, 122),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514864), 32, 178, 170),
-            new XpmRgbRecord(TextDecoder.Decode(1263514824), 135, 206, 250),
-            new XpmRgbRecord(StringDecoder.Decode(1263514875), 132, 112, 255),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514871), 119, 136, 153),
-            new XpmRgbRecord(TextDecoder.Decode(1263514831), 124, 152, 211),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514825), 255, 182, 193),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514852), 255, 160, 122),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514864), 32, 178, 170),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514824), 135, 206, 250),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514875), 132, 112, 255),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514871), 119, 136, 153),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514831), 124, 152, 211),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514876), 255, 255, 224),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514870), 0, 175, 20),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514870), 0, 175, 20),
             new XpmRgbRecord(StringTableThird.GetString(1263514877), 250, 240, 230),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514876), 255, 0, 255),
             new XpmRgbRecord(StringTableThird.GetString(1263514876), 143, 0, 82),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514869), 0, 147, 143),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514869), 0, 147, 143),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514867), 50, 50, 204),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514878), 50, 129, 75),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514868), 209, 193, 102),
-            new XpmRgbRecord(TextDecoder.Decode(1263514830), 189, 82, 189),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514868), 209, 193, 102),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514830), 189, 82, 189),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514866), 147, 112, 219),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514867), 52, 119, 102),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514827), 106, 106, 141),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514827), 106, 106, 141),
             new XpmRgbRecord(StringTableFirst.GetString(1263514842), 35, 142, 35),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514864), 0, 210, 210),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514826), 213, 32, 121),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514864), 0, 210, 210),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514826), 213, 32, 121),
             new XpmRgbRecord(StringTableFirst.GetString(1263514841), 47, 47, 100),
-            new XpmRgbRecord(TextDecoder.Decode(1263514829), 245, 255, 250),
-            new XpmRgbRecord(StringDecoder.Decode(1263514874), 255, 228, 225),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514829), 245, 255, 250),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514874), 255, 228, 225),
             new XpmRgbRecord(StringTableSecond.GetString(1263514873), 255, 228, 181),
             new XpmRgbRecord(StringTableThird.GetString(1263514867), 255, 222, 173),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514866), 35, 35, 117),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514825), 35, 35, 117),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514825), 35, 35, 117),
             new XpmRgbRecord(StringTableSecond.GetString(1263514872), 0, 0, 0),
             new XpmRgbRecord(StringTableSecond.GetString(1263514879), 253, 245, 230),
             new XpmRgbRecord(StringTableThird.GetString(1263514866), 107, 142, 35),
-            new XpmRgbRecord(StringDecoder.Decode(1263514873), 255, 135, 0),
-            new XpmRgbRecord(TextDecoder.Decode(1263514828), 255, 69, 0),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514873), 255, 135, 0),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514828), 255, 69, 0),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514877), 239, 132, 239),
             new XpmRgbRecord(StringTableFirst.GetString(1263514840), 238, 232, 170),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514865), 115, 222, 120),
@@ -223,25 +223,25 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringTableFirst.GetString(1263514847), 219, 112, 147),
             new XpmRgbRecord(StringTableThird.GetString(1263514865), 255, 239, 213),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514865), 255, 218, 185),
-            new XpmRgbRecord(TextDecoder.Decode(1263514819), 205, 133, 63),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514819), 205, 133, 63),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514864), 255, 181, 197),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514824), 197, 72, 155),
-            new XpmRgbRecord(TextDecoder.Decode(1263514818), 176, 224, 230),
-            new XpmRgbRecord(StringDecoder.Decode(1263514872), 160, 32, 240),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514831), 255, 0, 0),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514824), 197, 72, 155),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514818), 176, 224, 230),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514872), 160, 32, 240),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514831), 255, 0, 0),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514867), 188, 143, 143),
             new XpmRgbRecord(StringTableFirst.GetString(1263514846), 65, 105, 225),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514871), 139, 69, 19),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514871), 139, 69, 19),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514871), 233, 150, 122),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514864), 244, 164, 96),
             new XpmRgbRecord(StringTableFirst.GetString(1263514845), 82, 149, 132),
             new XpmRgbRecord(StringTableThird.GetString(1263514864), 255, 245, 238),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514871), 150, 82, 45),
             new XpmRgbRecord(StringTableSecond.GetString(1263514878), 114, 159, 255),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514868), 126, 136, 171),
-            new XpmRgbRecord(StringDecoder.Decode(1263514878), 112, 128, 144),
-            new XpmRgbRecord(RasterFormats.StringDecoder.Decode(1263514830), 255, 250, 250),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514826), 65, 172, 65),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514868), 126, 136, 171),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514878), 112, 128, 144),
+            new XpmRgbRecord(EncodedStrings.StringTableFirst.GetString(1263514830), 255, 250, 250),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514826), 65, 172, 65),
             new XpmRgbRecord(StringDecoderA.DecodeString(1263514868), 84, 112, 170),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514871), 222, 184, 135),
             new XpmRgbRecord(StringTableFirst.GetString(1263514835), 216, 191, 216),
@@ -249,8 +249,8 @@ namespace Codecs.Monochrome
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514870), 0, 0, 1),
             new XpmRgbRecord(StringDecoderC.DecodeString(1263514868), 25, 204, 223),
             new XpmRgbRecord(StringTableSecond.GetString(1263514876), 156, 62, 206),
-            new XpmRgbRecord(LabelDecoder.Decode(1263514825), 243, 62, 150),
-            new XpmRgbRecord(StringDecoder.Decode(1263514867), 245, 222, 179),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514825), 243, 62, 150),
+            new XpmRgbRecord(StringTableFirst.GetString(1263514867), 245, 222, 179),
             new XpmRgbRecord(StringTableSecond.GetString(1263514867), 255, 255, 255),
             new XpmRgbRecord(StringTableThird.GetString(1263514868), 245, 245, 245),
             new XpmRgbRecord(StringDecoderB.DecodeString(1263514826), 255, 255, 0),
@@ -264,9 +264,9 @@ namespace Codecs.Monochrome
         private void InitializeFormatInfo()
         {
             m_ID = (ImGearFormats)44;
-            m_Name = RasterFormats.StringDecoder.Decode(1263514855);
-            m_FullName = StringDecoder.Decode(1263514861);
-            m_DefaultExtension = LabelDecoder.Decode(1263514862);
+            m_Name = EncodedStrings.StringTableFirst.GetString(1263514855);
+            m_FullName = StringTableFirst.GetString(1263514861);
+            m_DefaultExtension = StringTableFirst.GetString(1263514862);
             m_MIMEType = StringTableSecond.GetString(1263514857);
         }
 
@@ -452,7 +452,7 @@ namespace Codecs.Monochrome
             byte space = 32;
             string openingText = StringTableFirst.GetString(1263514851);
             byte[] opening = ByteEncoding.GetBytes(openingText);
-            string closingText = TextDecoder.Decode(1263514849);
+            string closingText = StringTableFirst.GetString(1263514849);
             byte[] closing = ByteEncoding.GetBytes(closingText);
             ImGearRGBQuad[] palette = writer.ColorSpaceAttribs.Palette;
             byte[] bytes = ByteEncoding.GetBytes(StringTableFirst.GetString(1263514850));
@@ -481,7 +481,7 @@ namespace Codecs.Monochrome
             }
             bytes = ByteEncoding.FromInt(state.CharsPerPix);
             stream.WriteBytes(bytes);
-            bytes = ByteEncoding.GetBytes(RasterFormats.StringDecoder.Decode(1263514854));
+            bytes = ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514854));
             stream.WriteBytes(bytes);
             stream.WriteBytes(EOLN);
             state.Palettes = new XpmColorEntry[state.nColors];
@@ -738,7 +738,7 @@ namespace Codecs.Monochrome
             {
                 stream.Seek(0L, SeekMode.Begin);
                 string first = StringTableFirst.GetString(1263514848);
-                string second = LabelDecoder.Decode(1263514861);
+                string second = StringTableFirst.GetString(1263514861);
                 if (MatchTextAt(stream, first, 250) && MatchTextAt(stream, second, 250))
                 {
                     result = true;
@@ -760,7 +760,7 @@ namespace Codecs.Monochrome
 
         private static string[] SplitTokens(string text)
         {
-            char[] separators = LabelDecoder.Decode(1263514860).ToCharArray();
+            char[] separators = StringTableFirst.GetString(1263514860).ToCharArray();
             string[] parts = text.Split(separators);
             int count = 0;
             for (int i = 0; i < parts.Length; i++)
@@ -886,18 +886,18 @@ namespace Codecs.Monochrome
                 }
                 if (state.Type != XpmFormatType.XPM_TYPE2)
                 {
-                    if (lineBytes[0] == ByteEncoding.GetBytes(TextDecoder.Decode(1263514848))[0])
+                    if (lineBytes[0] == ByteEncoding.GetBytes(StringTableFirst.GetString(1263514848))[0])
                     {
                         start = 1;
                     }
                     else
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)18, RasterFormats.StringDecoder.Decode(1263514853));
+                        ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(1263514853));
                     }
                 }
                 if (lineBytes.Length < start + (long)page.DIB.Width * codeLength)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)18, RasterFormats.StringDecoder.Decode(1263514853));
+                    ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(1263514853));
                 }
                 int bit = 0;
                 int byteIndex = 0;
@@ -1009,13 +1009,13 @@ namespace Codecs.Monochrome
             private void ReadDefineHeader(DataStream stream)
             {
                 string line = FormatHandler25.ReadLine(stream);
-                while (line.IndexOf(StringDecoder.Decode(1263514879)) != -1)
+                while (line.IndexOf(StringTableFirst.GetString(1263514879)) != -1)
                 {
                     if (line.IndexOf(StringDecoderC.DecodeString(1263514866)) > StringDecoderC.DecodeString(1263514865).Length)
                     {
                         Width = ParseNumber(line);
                     }
-                    else if (line.IndexOf(LabelDecoder.Decode(1263514870)) > LabelDecoder.Decode(1263514869).Length)
+                    else if (line.IndexOf(StringTableFirst.GetString(1263514870)) > StringTableFirst.GetString(1263514869).Length)
                     {
                         Height = ParseNumber(line);
                     }
@@ -1059,7 +1059,7 @@ namespace Codecs.Monochrome
                     switch (kind)
                     {
                         case XpmColorKind.MONO:
-                            if (TextDecoder.Decode(1263514817).CompareTo(tokens[i + 1]) == 0)
+                            if (StringTableFirst.GetString(1263514817).CompareTo(tokens[i + 1]) == 0)
                             {
                                 Palettes[index].mono = 1u;
                             }
@@ -1126,7 +1126,7 @@ namespace Codecs.Monochrome
                             Palettes[index].symbolic = tokens[i + 1];
                             break;
                         case XpmColorKind.UNDEFINED:
-                            ImGearException.ThrowError((ImGearErrorCodes)10, LabelDecoder.Decode(1263514827));
+                            ImGearException.ThrowError((ImGearErrorCodes)10, StringTableFirst.GetString(1263514827));
                             break;
                     }
                 }
@@ -1149,7 +1149,7 @@ namespace Codecs.Monochrome
                     char[] chars = line.ToCharArray();
                     if (chars[0] != '"' || chars[chars.Length - 1] != ',' || line.Length < 1 + CharsPerPix)
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)10, StringDecoder.Decode(1263514877));
+                        ImGearException.ThrowError((ImGearErrorCodes)10, StringTableFirst.GetString(1263514877));
                     }
                     Palettes[i].name = FormatHandler25.CopySubstring(line, 1, CharsPerPix);
                     line = FormatHandler25.CopySubstring(line, 1 + CharsPerPix, line.Length - 1 - CharsPerPix);
@@ -1177,7 +1177,7 @@ namespace Codecs.Monochrome
                 for (int i = 0; i < nColors; i++)
                 {
                     Palettes[i].index = i;
-                    if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, RasterFormats.StringDecoder.Decode(1263514829)))
+                    if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, EncodedStrings.StringTableFirst.GetString(1263514829)))
                     {
                         hasTransparent = true;
                         transparent.Red = Palettes[i].color.Red;
@@ -1216,7 +1216,7 @@ namespace Codecs.Monochrome
                     }
                     for (int i = 0; i < nColors; i++)
                     {
-                        if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, TextDecoder.Decode(1263514816)))
+                        if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, StringTableFirst.GetString(1263514816)))
                         {
                             Palettes[i].color.Red = transparent.Red;
                             Palettes[i].color.Green = transparent.Green;
@@ -1307,7 +1307,7 @@ namespace Codecs.Monochrome
                         {
                             HotspotY = Convert.ToInt32(values[5]);
                         }
-                        if (values.Length > 6 && FormatHandler25.EqualsIgnoreCase(values[6], StringDecoder.Decode(1263514876)))
+                        if (values.Length > 6 && FormatHandler25.EqualsIgnoreCase(values[6], StringTableFirst.GetString(1263514876)))
                         {
                             Extensions = true;
                         }

@@ -198,7 +198,7 @@ namespace Codecs.Monochrome
                 if (temp.CompareTo(EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4E8)) == 0)
                     is_interpress_file = true;
                 // Check for xerox version 2.0
-                else if (temp.CompareTo(RasterFormats.StringDecoder.Decode(0x4B4FB4EC)) == 0)
+                else if (temp.CompareTo(EncodedStrings.StringTableFirst.GetString(0x4B4FB4EC)) == 0)
                     is_interpress_file = true;
 			}
 			return (is_interpress_file);
@@ -373,7 +373,7 @@ namespace Codecs.Monochrome
 
 				if (mode > MODE3)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)15, RasterFormats.StringDecoder.Decode(0x4B4FB4E3));
+					ImGearException.ThrowError((ImGearErrorCodes)15, EncodedStrings.StringTableFirst.GetString(0x4B4FB4E3));
 				}
 				else if (mode == RAW)
 				{
@@ -548,7 +548,7 @@ namespace Codecs.Monochrome
 			m_ID = (ImGearFormats)42;					// Format's ID
             m_Name = EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4EF);        // Short name.
             m_FullName = EncodedStrings.StringDecoderA.DecodeString(0x4B4FB4E3);  // Long name.
-            m_DefaultExtension = EncodedStrings.TextDecoder.Decode(0x4B4FB4EC);	// Default extension.
+            m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(0x4B4FB4EC);	// Default extension.
 		}
 		
 		private int GetPattern( int mode )

@@ -172,7 +172,7 @@ namespace Codecs.Monochrome
 		{
             System.Collections.ArrayList colorSpaces = new System.Collections.ArrayList();
             // Pages are converted to linear monochrome at one bit per pixel before saving.
-            colorSpaces.Add(new ႳႭႥ.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.LINEAR_MONOCHROME, 1, 0, null));
+            colorSpaces.Add(new ႳႭႥ.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
             ႳႭႨ.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
@@ -231,7 +231,7 @@ namespace Codecs.Monochrome
 			int[] channelDepths = {1};
             // The page is built as single-channel monochrome at one bit depth, sized from the
             // header width and height.
-            ImageGear.Core.ImGearRasterPage page = new ImageGear.Core.ImGearRasterPage(record.Header.Width, record.Header.Height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.MONOCHROME), channelDepths, false);
+            ImageGear.Core.ImGearRasterPage page = new ImageGear.Core.ImGearRasterPage(record.Header.Width, record.Header.Height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.I), channelDepths, false);
             page.DIB.ImageResolution = record.Header.Res;
             // The tree is null when the header was read without metadata.
             page.Metadata.Child = pageData.ႳႥ();
@@ -260,15 +260,15 @@ namespace Codecs.Monochrome
 			using (ႳႭႨ.PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
 			{
 				if (writer == null)
-					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.UnsupportedFormatParameter, EncodedStrings.StringDecoderB.DecodeString(1263514860), (int)ImageGear.Formats.ImGearFormats.BTR, (int)compression);
+					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderB.DecodeString(1263514860), (int)ImageGear.Formats.ImGearFormats.BTR, (int)compression);
 
                 // The header is written before the data, since the decoder expects data right
                 // after the fixed header.
                 WriteFileHeader(page, stream, fh, writer, compression);
 
-				// Only G3_2D selects 2D coding; every other value, including NONE, is written as
+				// Only CCITT_G32D selects 2D coding; every other value, including NONE, is written as
 				// 1D data to match the storage format chosen in WriteFileHeader.
-				if (compression == ImageGear.Formats.ImGearCompressions.G3_2D)
+				if (compression == ImageGear.Formats.ImGearCompressions.CCITT_G32D)
 				{
 					this.EncodeG3TwoDimensional(stream, page, writer);
 				}
@@ -357,9 +357,9 @@ namespace Codecs.Monochrome
 			// Only 200 dpi horizontally and 100 or 200 dpi vertically can be saved; any other
 			// value raises an error before any header byte is written.
 			if (record.Header.Xres != 200)
-				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.InvalidResolutionDisplay, EncodedStrings.LabelDecoder.Decode(1263514863), (int)ImageGear.Formats.ImGearFormats.BTR, (int)record.Header.Xres);
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_RESOLUTION_VALUE_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514863), (int)ImageGear.Formats.ImGearFormats.BTR, (int)record.Header.Xres);
 			if (record.Header.Yres != 100 && record.Header.Yres != 200)
-                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.InvalidResolutionDisplay, RasterFormats.StringDecoder.Decode(1263514848), (int)ImageGear.Formats.ImGearFormats.BTR, (int)record.Header.Yres);
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_RESOLUTION_VALUE_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514848), (int)ImageGear.Formats.ImGearFormats.BTR, (int)record.Header.Yres);
 			// Width and height are cast to ushort, so dimensions above 65535 wrap silently rather
 			// than failing.
 			record.Header.Width = (ushort)page.DIB.Width;
@@ -370,14 +370,14 @@ namespace Codecs.Monochrome
 			switch (selected)
 			{
 				// Uncompressed saving is stored and encoded as 1D fax, since SavePage sends every
-				// compression other than G3_2D to EncodeG3.
+				// compression other than CCITT_G32D to EncodeG3.
 				case ImageGear.Formats.ImGearCompressions.NONE:
                     record.Header.Storageformat = PagedRasterFormat.BTR_COMP_G3;
 					break;
-                case ImageGear.Formats.ImGearCompressions.G3:
+                case ImageGear.Formats.ImGearCompressions.CCITT_G3:
                     record.Header.Storageformat = PagedRasterFormat.BTR_COMP_G3;
 					break;
-				case ImageGear.Formats.ImGearCompressions.G3_2D:
+				case ImageGear.Formats.ImGearCompressions.CCITT_G32D:
                     record.Header.Storageformat = PagedRasterFormat.BTR_COMP_G3_2D;
 					break;
 			}
@@ -451,8 +451,8 @@ namespace Codecs.Monochrome
             {
                 // Any storage format other than 2 is reported as G3, including unknown values.
                 if (Header.Storageformat == PagedRasterFormat.BTR_COMP_G3_2D)
-                    return ImageGear.Formats.ImGearCompressions.G3_2D;
-                return ImageGear.Formats.ImGearCompressions.G3;
+                    return ImageGear.Formats.ImGearCompressions.CCITT_G32D;
+                return ImageGear.Formats.ImGearCompressions.CCITT_G3;
             }
         }
         #endregion

@@ -151,9 +151,9 @@ namespace Codecs.Monochrome
 		private void Initialize()
 		{
 			m_ID = (ImGearFormats)33;
-			m_Name = EncodedStrings.TextDecoder.Decode(1263514861);
-			m_FullName = RasterFormats.StringDecoder.Decode(1263514861);
-			m_DefaultExtension = EncodedStrings.StringDecoder.Decode(1263514863);
+			m_Name = EncodedStrings.StringTableFirst.GetString(1263514861);
+			m_FullName = EncodedStrings.StringTableFirst.GetString(1263514861);
+			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514863);
 		}
 
 		public class ReaderState : ႳႳ.LoadOptions

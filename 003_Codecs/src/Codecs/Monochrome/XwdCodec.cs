@@ -163,7 +163,7 @@ namespace Codecs.Monochrome {
                 // check header version
                 if (file_version != 7) {
                     ImGearException.ThrowError(ErrorUnsupportedVersion,
-                                               RasterFormats.StringDecoder.Decode(1263514828), (int)ImGearFormats.XWD,
+                                               EncodedStrings.StringTableFirst.GetString(1263514828), (int)ImGearFormats.XWD,
                                                (int)file_version);
                     return;
                 }
@@ -194,7 +194,7 @@ namespace Codecs.Monochrome {
 
                 if (x11.color_map_entries > MaxColors) {
                     ImGearException.ThrowError(ErrorInvalidHeaderValue,
-                                               EncodedStrings.LabelDecoder.Decode(1263514824),
+                                               EncodedStrings.StringTableFirst.GetString(1263514824),
                                                (int)ImGearFormats.XWD,
                                                (int)x11.color_map_entries);
                 }
@@ -694,7 +694,7 @@ namespace Codecs.Monochrome {
                     dib.Rasters[row] = RasterBuffer.ႼႣ(raster);
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.TextDecoder.Decode(1263514823));
+                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
                 stream.ႤႠ(0L, SeekMode.Begin);
             }
@@ -748,7 +748,7 @@ namespace Codecs.Monochrome {
                     } // FOR each pixel pair...
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.TextDecoder.Decode(1263514823));
+                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
                 stream.ႤႠ(0L, SeekMode.Begin);
             }

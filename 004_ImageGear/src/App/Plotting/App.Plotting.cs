@@ -78,6 +78,6 @@ namespace App.Plotting
 		internal static extern Int32 GetError(Int32 n, ref Int32 code, [MarshalAs(UnmanagedType.LPArray)]byte[] msg, Int32 len);
 
 
-		internal static ႳႳႳ.LicenseInfo Default = new ႳႳႳ.LicenseInfo(App.Strings.StringTableOne.GetString(1539843567), ImageGear.Core.ImGearVersion.VersionString);
+		internal static ႳႳႳ.LicenseInfo Default = new ႳႳႳ.LicenseInfo(App.Plotting.LineNames.GetString(1539843567), ImageGear.Core.ImGearVersion.VersionString);
 	}
 }//namespace

@@ -16,10 +16,10 @@ namespace App.Plotting
     private void InitializeInfoFields()
     {
       m_ID = ImGearFormats.DWG;
-      m_Name = StringTableOne.GetString(1539843564);
-      m_FullName = StringTableFour.GetString(1539843567);
-      m_DefaultExtension = StringTableThree.GetString(1539843574);
-      m_MIMEType = StringTableTwo.GetString(1539843565);
+      m_Name = LineNames.GetString(1539843564);
+      m_FullName = LineNames.GetString(1539843567);
+      m_DefaultExtension = LineNames.GetString(1539843574);
+      m_MIMEType = LineNames.GetString(1539843565);
     }
 
     public override bool IsFormatOf(BinaryRecordReader stream)

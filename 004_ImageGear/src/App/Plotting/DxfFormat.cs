@@ -15,10 +15,10 @@ namespace App.Plotting
         private void InitFormat()
         {
             this.m_ID = ImGearFormats.VECT;
-            this.m_Name = StringTableOne.GetString(1539843565);
-            this.m_FullName = StringTableFour.GetString(1539843564);
-            this.m_DefaultExtension = StringTableThree.GetString(1539843575);
-            this.m_MIMEType = StringTableTwo.GetString(1539843562);
+            this.m_Name = LineNames.GetString(1539843565);
+            this.m_FullName = LineNames.GetString(1539843564);
+            this.m_DefaultExtension = LineNames.GetString(1539843575);
+            this.m_MIMEType = LineNames.GetString(1539843562);
         }
 
         public override bool DetectFormat(BinaryRecordReader reader)

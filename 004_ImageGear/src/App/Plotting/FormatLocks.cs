@@ -18,34 +18,34 @@ namespace App.Plotting
         private void InitParameters()
         {
             var parameters = this.m_Parameters;
-            ImGearControlParameter parameter = new ImGearControlParameter(StringTableFive.GetString(1539843555), 512);
+            ImGearControlParameter parameter = new ImGearControlParameter(LineNames.GetString(1539843555), 512);
             parameters.Add(parameter);
             var parameters2 = this.m_Parameters;
-            ImGearControlParameter parameter2 = new ImGearControlParameter(StringDecryptor.DecodeString(1539843567), StringTableTwo.GetString(1539843567));
+            ImGearControlParameter parameter2 = new ImGearControlParameter(LineNames.GetString(1539843567), LineNames.GetString(1539843567));
             parameters2.Add(parameter2);
             var parameters3 = this.m_Parameters;
-            ImGearControlParameter parameter3 = new ImGearControlParameter(StringTableThree.GetString(1539843560), false);
+            ImGearControlParameter parameter3 = new ImGearControlParameter(LineNames.GetString(1539843560), false);
             parameters3.Add(parameter3);
             var parameters4 = this.m_Parameters;
-            ImGearControlParameter parameter4 = new ImGearControlParameter(StringTableTwo.GetString(1539843564), 0);
+            ImGearControlParameter parameter4 = new ImGearControlParameter(LineNames.GetString(1539843564), 0);
             parameters4.Add(parameter4);
             var parameters5 = this.m_Parameters;
-            ImGearControlParameter parameter5 = new ImGearControlParameter(StringDecryptor.DecodeString(1539843564), StringTableTwo.GetString(1539843567));
+            ImGearControlParameter parameter5 = new ImGearControlParameter(LineNames.GetString(1539843564), LineNames.GetString(1539843567));
             parameters5.Add(parameter5);
             var parameters6 = this.m_Parameters;
-            ImGearControlParameter parameter6 = new ImGearControlParameter(StringTableThree.GetString(1539843561), StringTableFour.GetString(1539843566));
+            ImGearControlParameter parameter6 = new ImGearControlParameter(LineNames.GetString(1539843561), LineNames.GetString(1539843566));
             parameters6.Add(parameter6);
         }
 
         public override CodecContext CreateOptions()
         {
             ViewerSettings settings = new ViewerSettings();
-            settings.m_Width = (int)this.m_Parameters.GetByName(StringTableFive.GetString(1539843555)).Value;
-            settings.m_ShowHidden = (bool)this.m_Parameters.GetByName(StringTableFive.GetString(1539843564)).Value;
-            settings.m_FontPath = (string)this.m_Parameters.GetByName(StringTableFive.GetString(1539843565)).Value;
-            settings.m_BkColor = (int)this.m_Parameters.GetByName(StringTableFive.GetString(1539843562)).Value;
-            settings.m_Password = (string)this.m_Parameters.GetByName(StringTableFive.GetString(1539843563)).Value;
-            settings.m_Version = (string)this.m_Parameters.GetByName(StringTableFive.GetString(1539843560)).Value;
+            settings.m_Width = (int)this.m_Parameters.GetByName(LineNames.GetString(1539843555)).Value;
+            settings.m_ShowHidden = (bool)this.m_Parameters.GetByName(LineNames.GetString(1539843564)).Value;
+            settings.m_FontPath = (string)this.m_Parameters.GetByName(LineNames.GetString(1539843565)).Value;
+            settings.m_BkColor = (int)this.m_Parameters.GetByName(LineNames.GetString(1539843562)).Value;
+            settings.m_Password = (string)this.m_Parameters.GetByName(LineNames.GetString(1539843563)).Value;
+            settings.m_Version = (string)this.m_Parameters.GetByName(LineNames.GetString(1539843560)).Value;
             return settings;
         }
 
@@ -72,7 +72,7 @@ namespace App.Plotting
 
         public override ImageGear.Core.ImGearRasterPage LoadRasterPage(BinaryRecordReader reader, int pageIndex, PageParameters pageParameters, CodecContext options)
         {
-            ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.FUNCTION_NOT_ENABLED);
+            ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
             return null;
         }
 
@@ -113,7 +113,7 @@ namespace App.Plotting
 
         public override void SaveDocument(ImageGear.Core.ImGearDocument document, BinaryRecordReader writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
         {
-            ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.FUNCTION_NOT_ENABLED);
+            ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
         }
 
         private ImageGear.Core.ImGearPage LoadPageCore(BinaryRecordReader reader, int pageIndex, PageParameters pageParameters, CodecContext options)
@@ -143,7 +143,7 @@ namespace App.Plotting
                 int errorCode = 0;
                 byte[] message = new byte[1024];
                 CadNative.GetError(CadNative.GetErrorCount() - 1, ref errorCode, message, message.Length);
-                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.READING_RASTER, Dwf.NativeText.FromBytes(message));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, Dwf.NativeText.FromBytes(message));
             }
             if (state.pdrwng != IntPtr.Zero)
             {
@@ -227,7 +227,7 @@ namespace App.Plotting
             }
             else
             {
-                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INVALID_PARAMETER, StringTableSix.GetString(1539843561));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, LineNames.GetString(1539843561));
             }
         }
     }

@@ -93,7 +93,7 @@ namespace App.Plotting
 					else
 					{
 						//create a new arc object in vector block
-						Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Strings.StringTableThree.GetString(1539843567), ref newEnt);
+						Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567), ref newEnt);
 						Dwf.NativeVectorMethods.EntContAddEntity(viewBlock, newEnt);
 
 						lStart.m_x = (float)y1;
@@ -196,7 +196,7 @@ namespace App.Plotting
 					else
 					{
 						//create a new arc object in vector block
-						Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Strings.StringTableSix.GetString(1539843563), ref newEnt);
+						Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843563), ref newEnt);
 						Dwf.NativeVectorMethods.EntContAddEntity(viewBlock, newEnt);
 
 						// The centre is stored absolute, as the pen position plus the relative
@@ -239,7 +239,7 @@ namespace App.Plotting
 			ImGearVectorColorEx lColor = GetPenColor();
 			Dwf.NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref viewBlock);
 
-			Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, App.Strings.StringTableSix.GetString(1539843563), ref newEnt);
+			Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843563), ref newEnt);
 			Dwf.NativeVectorMethods.EntContAddEntity(viewBlock, newEnt);
 
 			// Filled polylines use fill type 0 and take the pen colour for both fill and outline.
@@ -680,7 +680,7 @@ namespace App.Plotting
 				{
 					Dwf.NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref viewBlock);
 
-					Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Strings.StringTableThree.GetString(1539843567), ref arcEnt);
+					Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567), ref arcEnt);
 					Dwf.NativeVectorMethods.EntContAddEntity(viewBlock, arcEnt);
 
 					lStart.m_x = (float)xCenter;
@@ -762,7 +762,7 @@ namespace App.Plotting
 
 			//create a new circle object in vector block
 			{
-				Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ELLIPSE, App.Strings.StringTableFive.GetString(1539843552), ref polyCircleEnt);
+				Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843552), ref polyCircleEnt);
 				Dwf.NativeVectorMethods.EntContAddEntity(viewBlock, polyCircleEnt);
 
 				ImGearVectorPoint3D lStart = new ImGearVectorPoint3D();

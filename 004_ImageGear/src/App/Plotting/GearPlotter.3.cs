@@ -129,7 +129,7 @@ namespace App.Plotting
                 if (!m_bIgnore)
                 {
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
-                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.NURBS_CURVE, StringTableFour.GetString(1539843552), ref hRect);
+                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.NURBS_CURVE, LineNames.GetString(1539843552), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                     NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
@@ -186,7 +186,7 @@ namespace App.Plotting
                 if (!m_bIgnore)
                 {
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
-                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.BEZIER_CURVE, StringTableOne.GetString(1539843559), ref hRect);
+                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.BEZIER_CURVE, LineNames.GetString(1539843559), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                     NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
@@ -313,7 +313,7 @@ namespace App.Plotting
                 if (!m_bIgnore)
                 {
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
-                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, StringTableOne.GetString(1539843559), ref hRect);
+                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843559), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                     NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
@@ -369,7 +369,7 @@ namespace App.Plotting
                 if (!m_bIgnore)
                 {
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
-                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, StringTableTwo.GetString(1539843567), ref hRect);
+                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                     NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillTypeIndex());
                     pen = GetPenColor();
@@ -428,7 +428,7 @@ namespace App.Plotting
                 if (!m_bIgnore)
                 {
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
-                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, StringTableSix.GetString(1539843563), ref hRect);
+                    NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843563), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                     NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillTypeIndex());
                     pen = GetPenColor();
@@ -510,7 +510,7 @@ namespace App.Plotting
             // A zero angle also draws directly into the content, without an extra block.
             if (fDialog != 0f)
             {
-                NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.BLOCK, StringTableFour.GetString(1539843552), ref hRect);
+                NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.BLOCK, LineNames.GetString(1539843552), ref hRect);
                 NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
                 // Entities drawn after this go into the new block until the next call resets it.
                 m_hCurBlock = hRect;

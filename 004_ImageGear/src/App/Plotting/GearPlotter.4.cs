@@ -35,7 +35,7 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new Arc entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.ARC, StringTableOne.GetString(1539843559), ref arc);
+      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.ARC, LineNames.GetString(1539843559), ref arc);
 
       //append the new arc to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, arc);
@@ -143,7 +143,7 @@ namespace App.Plotting
       {
         case 0:
           //start a new polygon
-          NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.POLYLINEEX, StringTableFive.GetString(1539843552), ref polygon);
+          NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.POLYLINEEX, LineNames.GetString(1539843552), ref polygon);
           NativeVectorMethods.EntContAddEntity(entityCont, polygon);
           m_hCurpolygon = polygon;
 
@@ -406,7 +406,7 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new line entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, StringTableFour.GetString(1539843552), ref line);
+      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843552), ref line);
 
       //append the new line to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, line);
@@ -452,7 +452,7 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new line entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, StringDecryptor.DecodeString(1539843557), ref line);
+      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843557), ref line);
 
       //append the new line to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, line);

@@ -56,19 +56,19 @@ namespace App.Plotting
                         {
                             if (value == 4099)
                             {
-                                fontName = StringTableOne.GetString(1539843562);
+                                fontName = LineNames.GetString(1539843562);
                             }
                             else if (value == 4101)
                             {
-                                fontName = StringTableFive.GetString(1539843574);
+                                fontName = LineNames.GetString(1539843574);
                             }
                             else if (value == 4102)
                             {
-                                fontName = StringTableSix.GetString(1539843575);
+                                fontName = LineNames.GetString(1539843575);
                             }
                             else if (value == 4113)
                             {
-                                fontName = StringDecryptor.DecodeString(1539843563);
+                                fontName = LineNames.GetString(1539843563);
                             }
                             else if (value == 4116)
                             {
@@ -76,27 +76,27 @@ namespace App.Plotting
                             }
                             else if (value == 4140)
                             {
-                                fontName = StringTableThree.GetString(1539843573);
+                                fontName = LineNames.GetString(1539843573);
                             }
                             else if (value == 4148)
                             {
-                                fontName = StringTableThree.GetString(1539843570);
+                                fontName = LineNames.GetString(1539843570);
                             }
                             else if (value == 4168)
                             {
-                                fontName = StringTableFive.GetString(1539843561);
+                                fontName = LineNames.GetString(1539843561);
                             }
                             else if (value == 4197)
                             {
-                                fontName = StringTableTwo.GetString(1539843561);
+                                fontName = LineNames.GetString(1539843561);
                             }
                             else if (value == 4297)
                             {
-                                fontName = StringTableFour.GetString(1539843565);
+                                fontName = LineNames.GetString(1539843565);
                             }
                             else if (value == 4362)
                             {
-                                fontName = StringDecryptor.DecodeString(1539843562);
+                                fontName = LineNames.GetString(1539843562);
                             }
                             else if (value == 16602)
                             {
@@ -104,11 +104,11 @@ namespace App.Plotting
                             }
                             else if (value == 16686)
                             {
-                                fontName = StringTableOne.GetString(1539843563);
+                                fontName = LineNames.GetString(1539843563);
                             }
                             else if (value == 31402)
                             {
-                                fontName = StringTableTwo.GetString(1539843574);
+                                fontName = LineNames.GetString(1539843574);
                             }
                             if (fontName != null)
                             {
@@ -158,7 +158,7 @@ namespace App.Plotting
                         }
                         else
                         {
-                            NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, StringTableThree.GetString(1539843567), ref entity);
+                            NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
                             NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());
                             NativeVectorMethods.EntSetLineThickness(entity, m_fPenThickness[PenIndex]);
@@ -271,7 +271,7 @@ namespace App.Plotting
             else
             {
                 NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
-                NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.TEXT, StringTableTwo.GetString(1539843567), ref entity);
+                NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.TEXT, LineNames.GetString(1539843567), ref entity);
                 NativeVectorMethods.EntContAddEntity(entityCont, entity);
                 ImageGear.Vector.ImGearVectorPoint3D imGearVectorPoint3D = default(ImageGear.Vector.ImGearVectorPoint3D);
                 imGearVectorPoint3D.m_x = (float)m_fTextXPos;
@@ -329,7 +329,7 @@ namespace App.Plotting
                         }
                         else
                         {
-                            NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, StringTableTwo.GetString(1539843567), ref entity);
+                            NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
                             NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());
                             NativeVectorMethods.EntSetLineThickness(entity, m_fPenThickness[PenIndex]);
@@ -389,7 +389,7 @@ namespace App.Plotting
                         else
                         {
                             NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, 
-                                    StringTableSix.GetString(1539843563),
+                                    LineNames.GetString(1539843563),
                                     ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
                             NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());

@@ -30,8 +30,8 @@ namespace App.Plotting
     private void InitializeParameters()
     {
       // Two integer parameters, defaulting to 512 and 0. CreateOptions reads them back by name.
-      m_Parameters.Set(new ImGearControlParameter(StringTableFive.GetString(1539843555), 512));
-      m_Parameters.Set(new ImGearControlParameter(StringDecryptor.DecodeString(1539843553), 0));
+      m_Parameters.Set(new ImGearControlParameter(LineNames.GetString(1539843555), 512));
+      m_Parameters.Set(new ImGearControlParameter(LineNames.GetString(1539843553), 0));
     }
 
     /// <summary>
@@ -40,8 +40,8 @@ namespace App.Plotting
     private void InitializeInfoFields()
     {
       m_ID = ImGearFormats.HPGL;
-      m_Name = StringTableTwo.GetString(1539843563);
-      m_FullName = StringDecryptor.DecodeString(1539843565);
+      m_Name = LineNames.GetString(1539843563);
+      m_FullName = LineNames.GetString(1539843565);
       m_DefaultExtension = LineNames.GetString(1539843563);
     }
 
@@ -57,8 +57,8 @@ namespace App.Plotting
       PlotterOptions options = new PlotterOptions();
       // The values are cast to int, so these parameters must hold integers. The names must match
       // those registered in InitializeParameters.
-      options.m_Width = (int)m_Parameters.GetByName(StringTableThree.GetString(1539843552)).Value;
-      options.m_BkColor = (int)m_Parameters.GetByName(StringTableThree.GetString(1539843566)).Value;
+      options.m_Width = (int)m_Parameters.GetByName(LineNames.GetString(1539843552)).Value;
+      options.m_BkColor = (int)m_Parameters.GetByName(LineNames.GetString(1539843566)).Value;
       return options;
     }
 
@@ -97,7 +97,7 @@ namespace App.Plotting
     /// </summary>
     public override ImGearRasterPage LoadRasterPage(BinaryRecordReader stream, int pageNumber, PageParameters loadOptions, CodecContext options)
     {
-      ImGearException.ThrowError(ImGearErrorCodes.NotImplementedYet);
+      ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
       return null;
     }
 
@@ -125,7 +125,7 @@ namespace App.Plotting
     /// </summary>
     public override void SavePage(ImGearPage image, BinaryRecordReader stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, CodecContext fOptions)
     {
-      ImGearException.ThrowError(ImGearErrorCodes.NotImplementedYet);
+      ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ namespace App.Plotting
     /// </summary>
     public override void SaveDocument(ImGearDocument doc, BinaryRecordReader stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, CodecContext fOptions)
     {
-      ImGearException.ThrowError(ImGearErrorCodes.NotImplementedYet);
+      ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
     }
 
     #endregion
@@ -193,7 +193,7 @@ namespace App.Plotting
           // pass through unchanged, and any other exception becomes a converting error.
           NativeVectorMethods.DataDestroy(imgData);
           if (e is ImGearException) throw e;
-          ImGearException.ThrowError(ImGearErrorCodes.ConvertingError, StringDecryptor.DecodeString(1539843552));
+          ImGearException.ThrowError(ImGearErrorCodes.INTERNAL_FAILURE, LineNames.GetString(1539843552));
         }
 
         // create page
@@ -208,7 +208,7 @@ namespace App.Plotting
         vPage.IMGVECT.pData = imgData;
 
         // fill palette
-        if (pf.m_ColorSpaceID == ImGearColorSpaceIDs.PALETTE)
+        if (pf.m_ColorSpaceID == ImGearColorSpaceIDs.I)
         {
           // Copied so the page does not share the plotter's palette array.
           vPage.DIB.Palette = new ImGearRGBQuad[pf.m_Palette.Length];

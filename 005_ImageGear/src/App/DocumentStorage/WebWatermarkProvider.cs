@@ -86,7 +86,7 @@ namespace App.DocumentStorage
 		/// <summary>
 		/// A WatermarkBitmap is stamped in place and returned as is. A BitmapSource is wrapped and
 		/// the new source is returned. A UIElement comes back inside a new Canvas. Any other type
-		/// raises INVALID_PARAMETER.
+		/// raises PARAMETER_HAS_INVALID_VALUE.
 		/// </summary>
 		public override object ApplyWatermark(object source)
 		{
@@ -108,7 +108,7 @@ namespace App.DocumentStorage
 			{
 				return AddWatermark(source as UIElement);
 			}
-			ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, StringDecoder.DecodeString(454671100));
+			ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoder.DecodeString(454671100));
 			return null;
 		}
 
@@ -137,7 +137,7 @@ namespace App.DocumentStorage
 				thread.Join();
 				return source;
 			}
-			ImGearException.ThrowError(ImGearErrorCodes.INVALID_PARAMETER, StringDecoder2.GetString(454671103));
+			ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoder2.GetString(454671103));
 			return null;
 		}
 
@@ -162,7 +162,7 @@ namespace App.DocumentStorage
 				0,
 				pg.DIB.Width,
 				pg.DIB.Height,
-				ImGearOrientationModes.TopLeft);
+				ImGearOrientationModes.TOP_LEFT);
 			System.Windows.Size sizeIndexed = wmIndexedLayout.GetImageSize();
 
 			// The bitmap takes the layout's scaled size, not the page size. The copy places it at
@@ -195,7 +195,7 @@ namespace App.DocumentStorage
 				0,
 				pg.DIB.Width,
 				pg.DIB.Height,
-				ImGearOrientationModes.TopLeft);
+				ImGearOrientationModes.TOP_LEFT);
 			System.Windows.Size sizeTrueColor = wmTrueColorLayout.GetImageSize();
 
 			WatermarkBitmap wmRenderTrueColor = new WatermarkBitmap((int)sizeTrueColor.Width, (int)wmTrueColorLayout.GetImageSize().Height);
@@ -209,7 +209,7 @@ namespace App.DocumentStorage
 		{
 			// Covers the whole image at the top-left orientation.
 			ImGearRectangle imRect = new ImGearRectangle(0, 0, bmpSource.GetSource().PixelWidth, bmpSource.GetSource().PixelHeight);
-			ArrangeWatermark(bmpSource, imRect, ImGearOrientationModes.TopLeft);
+			ArrangeWatermark(bmpSource, imRect, ImGearOrientationModes.TOP_LEFT);
 		}
 
 		private UIElement AddWatermark(UIElement element)
@@ -229,7 +229,7 @@ namespace App.DocumentStorage
 				System.Windows.Shapes.Rectangle rectElement = element as System.Windows.Shapes.Rectangle;
 				OrientationTransform wmLayout = new OrientationTransform(wmTrueColor.DesignWidth,
 					wmTrueColor.DesignHeight, 0, 0, (int)rectElement.Width, (int)rectElement.Height,
-					ImGearOrientationModes.TopLeft);
+					ImGearOrientationModes.TOP_LEFT);
 				ScaleTransform scale = new ScaleTransform();
 				scale.ScaleX = wmLayout.GetScale();
 				scale.ScaleY = wmLayout.GetScale();

@@ -124,7 +124,7 @@ namespace App.Compositing.Writers
 
             // Any other storage depth is reported as an invalid parameter value, with the bit
             // depth as argument.
-            ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecryptor.DecryptString(492986937), BitDepthUtil.GetBitDepth(sourceRaster.ChannelDepths));
+            ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecryptor2.GetDecodedString(492986937), BitDepthUtil.GetBitDepth(sourceRaster.ChannelDepths));
             // This line is reached only if ThrowError returns.
             return null;
         }

@@ -28,7 +28,7 @@ namespace App.Imaging.Buffers
                 default:
                     // Unknown kinds are reported as invalid parameters, with the kind passed as an
                     // int.
-                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder4.Decode(492986940), (int)kind);
+                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode(492986940), (int)kind);
                     return null;
             }
         }
@@ -44,7 +44,7 @@ namespace App.Imaging.Buffers
                 case ImageTransforms.RasterHelper.ValueStoreKind.INT:
                     return new PixelBuffers.Int32ByteBuffer(table);
                 default:
-                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder6.GetString(492986914), (int)kind);
+                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString(492986914), (int)kind);
                     return null;
             }
         }

@@ -27,7 +27,7 @@ namespace App.Imaging.Buffers
                 case ImageTransforms.RasterHelper.ValueStoreKind.INT:
                     return new IntBuffer();
                 default:
-                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder.DecodeString(492986919), (int)kind);
+                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder2.DecodeString(492986919), (int)kind);
                     return null;
             }
         }

@@ -51,7 +51,7 @@ namespace App.Imaging.Buffers
                 default:
                     // Unknown kinds are reported with the kind as an int; null is returned if
                     // control comes back.
-                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecryptor.DecryptString(492986912), (int)sourceKind);
+                    ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecryptor2.GetDecodedString(492986912), (int)sourceKind);
                     return null;
             }
         }

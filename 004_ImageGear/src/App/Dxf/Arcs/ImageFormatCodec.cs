@@ -32,15 +32,15 @@ namespace App.Dxf.Arcs
         private void InitializeFormatInfo()
         {
             m_ID = FormatId;
-            m_Name = StringTableOne.GetString(1539843555);
-            m_FullName = StringTableFour.GetString(1539843554);
-            m_DefaultExtension = StringTableThree.GetString(1539843555);
+            m_Name = App.Plotting.LineNames.GetString(1539843555);
+            m_FullName = App.Plotting.LineNames.GetString(1539843554);
+            m_DefaultExtension = App.Plotting.LineNames.GetString(1539843555);
         }
         private void InitializeParameters()
         {
             // new Add ImGearControlParameters:
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringTableThree.GetString(1539843552), 512));
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringTableFive.GetString(1539843557), 14));
+            m_Parameters.ႨႷ(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843552), 512));
+            m_Parameters.ႨႷ(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843557), 14));
         }
 
         public override ႳႳ.CodecContext CreateOptions()
@@ -48,8 +48,8 @@ namespace App.Dxf.Arcs
             // The options are rebuilt from the current parameter values each time, so changes to
             // the parameters apply to the next load or save.
             PageMetrics buffer = new PageMetrics();
-            buffer.m_Width = (int)m_Parameters.GetByName(StringTableThree.GetString(1539843552)).Value;
-            buffer.m_ImageFormat = (ImGearFormats)m_Parameters.GetByName(StringTableThree.GetString(1539843553)).Value;
+            buffer.m_Width = (int)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843552)).Value;
+            buffer.m_ImageFormat = (ImGearFormats)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843553)).Value;
             return buffer;
         }
         public override int GetPageCount(Io.BinaryRecordReader reader, ႳႳ.CodecContext context)
@@ -211,7 +211,7 @@ namespace App.Dxf.Arcs
                 {
                     throw ex;
                 }
-                ImGearException.ThrowError(ConversionFailedError, StringDecryptor.DecodeString(1539843552));
+                ImGearException.ThrowError(ConversionFailedError, App.Plotting.LineNames.GetString(1539843552));
             }
             finally
             {
@@ -244,7 +244,7 @@ namespace App.Dxf.Arcs
                     vectorData = vectorPage.VectorData.Ⴀ;
                     // Check that vector data is not empty
                     if (vectorData == IntPtr.Zero)
-                        ImGearException.ThrowError(NullParameterError, StringTableFour.GetString(1539843555));
+                        ImGearException.ThrowError(NullParameterError, App.Plotting.LineNames.GetString(1539843555));
                 }
                 else if (page is ImGearRasterPage)
                 {
@@ -258,7 +258,7 @@ namespace App.Dxf.Arcs
                     // An empty encoding is treated as a missing parameter instead of being passed
                     // on to the writer.
                     if (rasterData == null || rasterData.Length == 0)
-                        ImGearException.ThrowError(NullParameterError, StringTableTwo.GetString(1539843554));
+                        ImGearException.ThrowError(NullParameterError, App.Plotting.LineNames.GetString(1539843554));
                     rasterSize = rasterData.Length;
                 }
 				// set save options
@@ -324,7 +324,7 @@ namespace App.Dxf.Arcs
                 {
                     throw ex;
                 }
-                ImGearException.ThrowError(ConversionFailedError, StringTableFive.GetString(1539843554));
+                ImGearException.ThrowError(ConversionFailedError, App.Plotting.LineNames.GetString(1539843554));
             }
             finally
             {
@@ -389,7 +389,7 @@ namespace App.Dxf.Arcs
                 {
                     throw ex;
                 }
-                ImGearException.ThrowError(ConversionFailedError, StringTableSix.GetString(1539843567));
+                ImGearException.ThrowError(ConversionFailedError, App.Plotting.LineNames.GetString(1539843567));
             }
             finally
             {

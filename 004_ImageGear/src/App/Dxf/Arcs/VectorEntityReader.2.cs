@@ -107,7 +107,7 @@ namespace App.Dxf.Arcs
 			{
 				block = IntPtr.Zero;
 				container = IntPtr.Zero;
-				Dwf.NativeVectorMethods.DrwngCreateEntity(m_drawing, ImGearVectEntities.BLOCK, App.Strings.StringTableThree.GetString(1539843567), ref block);
+				Dwf.NativeVectorMethods.DrwngCreateEntity(m_drawing, ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843567), ref block);
 				if (m_extent.vdc.extleft > m_extent.vdc.extright)
 				{
 					Dwf.NativeVectorMethods.EntScale(block, -1.0F, 1.0F, 1.0F, 0);

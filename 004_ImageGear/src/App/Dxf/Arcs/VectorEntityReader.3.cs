@@ -160,7 +160,7 @@ namespace App.Dxf.Arcs
 		{
 			IntPtr refElm = IntPtr.Zero;
 			IntPtr elm = IntPtr.Zero;
-			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.FIGURE, StringTableSix.GetString(1539843563), ref refElm);
+			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.FIGURE, LineNames.GetString(1539843563), ref refElm);
 			ApplyFillStyle(refElm);
 			ApplyEdgeStyle(refElm);
 			NativeVectorMethods.BlockGetEntityCont(parent, ref elm);
@@ -414,8 +414,8 @@ namespace App.Dxf.Arcs
 			ImGearVectorPoint3D maxPoint = default(ImGearVectorPoint3D);
 			maxPoint.m_z = 0f;
 			minPoint.m_z = 0f;
-			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.VIEWPORT, StringTableTwo.GetString(1539843567), ref viewport);
-			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BLOCK, StringTableFive.GetString(1539843552), ref block);
+			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.VIEWPORT, LineNames.GetString(1539843567), ref viewport);
+			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BLOCK, LineNames.GetString(1539843552), ref block);
 			NativeVectorMethods.ViewportSetContent(viewport, block);
 			NativeVectorMethods.BlockGetEntityCont(parent, ref container);
 			NativeVectorMethods.EntContAddEntity(container, viewport);

@@ -430,7 +430,7 @@ namespace App.Dxf.Arcs
             {
                 __Cos = (float)Math.Cos((double)__MatrixAngle);
                 __Sin = (float)Math.Sin((double)__MatrixAngle);
-                NativeVectorMethods.DrwngCreateEntity(Drawing, ImGearVectEntities.TEXT, StringTableTwo.GetString(1539843567), ref __Entity);
+                NativeVectorMethods.DrwngCreateEntity(Drawing, ImGearVectEntities.TEXT, LineNames.GetString(1539843567), ref __Entity);
                 NativeVectorMethods.TextGetTextObj(__Entity, 0, ref __TextObj);
                 NativeVectorMethods.TextSetBaseline(__Entity, __MatrixAngle);
                 __Point3D.m_x = __XUp;
@@ -484,14 +484,14 @@ namespace App.Dxf.Arcs
             // fixed font name.
             if ((__CurFont < 0) || (__CurFont >= FontCount))
             {
-                __StrTmp = LineNames.GetName(1539843565);
+                __StrTmp = LineNames.GetString(1539843565);
             }
             else
             {
                 __StrTmp = FontNames[__CurFont].ToUpper();
                 // A font name containing the marker string is created with weight 700 (bold). Any
                 // other name uses 400.
-                if (__StrTmp.IndexOf(StringTableOne.GetString(1539843566)) <= -1)
+                if (__StrTmp.IndexOf(LineNames.GetString(1539843566)) <= -1)
                 {
                     __FontWeight = 400;
                 }

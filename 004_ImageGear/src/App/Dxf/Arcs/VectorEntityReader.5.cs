@@ -28,7 +28,7 @@ namespace App.Dxf.Arcs {
             ImGearVectorVertex vertex = new ImGearVectorVertex();
             vertex.m_point.m_z = 0;
             vertex.m_flags = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, StringTableThree.GetString(1539843567), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843567), ref entity);
             // When the figure already holds entities, a new region is opened first and its
             // container re-fetched, so this shape does not share a region with earlier ones. An
             // empty figure takes the entity in its current region.
@@ -114,7 +114,7 @@ namespace App.Dxf.Arcs {
             ImGearVectorVertex vertex = new ImGearVectorVertex();
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, StringTableFive.GetString(1539843552), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843552), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);
@@ -216,7 +216,7 @@ namespace App.Dxf.Arcs {
 
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, StringTableThree.GetString(1539843567), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843567), ref entity);
             NativeVectorMethods.BlockGetEntityCont(block, ref entityCont);
             NativeVectorMethods.EntContAddEntity(entityCont, entity);
             if (header >= 31) {
@@ -276,7 +276,7 @@ namespace App.Dxf.Arcs {
             figure = ads;
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, StringDecryptor.DecodeString(1539843557), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843557), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);
@@ -347,7 +347,7 @@ namespace App.Dxf.Arcs {
             float radius;
 
             figure = ads;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.ELLIPSE, StringTableOne.GetString(1539843559), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843559), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);

@@ -22,7 +22,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, StringTableTwo.GetString(1539843567),
+                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
                 ref hArcAbv);
 
             if (hFigure != IntPtr.Zero) {
@@ -192,7 +192,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, StringTableSix.GetString(1539843563),
+                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843563),
                 ref hArcAbv);
 
             // Same container and region rules as the three-point arc, keyed on this method's
@@ -287,7 +287,7 @@ namespace App.Dxf.Arcs {
 
             NativeVectorMethods.DrwngCreateEntity(
                 m_drawing,
-                ImGearVectEntities.ELLIPSE, StringTableFour.GetString(1539843552),
+                ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843552),
                 ref hArcAbv);
 
             // An ellipse is always closed, so it always starts a new region when the figure
@@ -406,7 +406,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, StringTableThree.GetString(1539843567),
+                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
                 ref hArcAbv);
 
             if (hFigure != IntPtr.Zero) {

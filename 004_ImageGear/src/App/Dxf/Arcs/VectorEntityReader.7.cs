@@ -52,7 +52,7 @@ namespace App.Dxf.Arcs
 				long l = reader.GetPosition();
 				int n = length & 0x7FFF;
 				while (reader.GetPosition() - l < n) {
-					Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Strings.StringTableFour.GetString(1539843552), ref insert);
+					Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843552), ref insert);
 					Dwf.NativeVectorMethods.BlockGetEntityCont(insert, ref blockContainer);
 					Dwf.NativeVectorMethods.EntContAddEntity(blockContainer, marker);
 					point.m_x = ReadScaledFloat(reader);
@@ -75,7 +75,7 @@ namespace App.Dxf.Arcs
 			ImageGear.Vector.ImGearVectorPoint3D ffdd = default(ImageGear.Vector.ImGearVectorPoint3D);
 			ffdd.m_z = 0.0F;
 			Dwf.NativeVectorMethods.BlockGetEntityCont(handle, ref container);
-			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.RASTER, App.Strings.StringTableThree.GetString(1539843567), ref raster);
+			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.RASTER, App.Plotting.LineNames.GetString(1539843567), ref raster);
 			Dwf.NativeVectorMethods.EntContAddEntity(container, raster);
 			bool hasTransparency = false;
 
@@ -199,7 +199,7 @@ namespace App.Dxf.Arcs
 			IntPtr insert = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
 			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843564), ref block);
-			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.INSERTION, App.Strings.StringDecryptor.DecodeString(1539843557), ref insert);
+			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.INSERTION, App.Plotting.LineNames.GetString(1539843557), ref insert);
 			Dwf.NativeVectorMethods.InsertionSetBlockRef(insert, block);
 			Dwf.NativeVectorMethods.BlockGetEntityCont(handle, ref container);
 			Dwf.NativeVectorMethods.EntContAddEntity(container, insert);
@@ -310,7 +310,7 @@ namespace App.Dxf.Arcs
 
 			IntPtr raster = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
-			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.RASTER, App.Strings.StringTableSix.GetString(1539843563), ref raster);
+			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.RASTER, App.Plotting.LineNames.GetString(1539843563), ref raster);
 			Dwf.NativeVectorMethods.BlockGetEntityCont(tileArray.arrayBlock, ref container);
 			Dwf.NativeVectorMethods.EntContAddEntity(container, raster);
 			if (page == null)
@@ -347,7 +347,7 @@ namespace App.Dxf.Arcs
 		{
 			IntPtr block = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
-			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Strings.StringDecryptor.DecodeString(1539843557), ref block);
+			Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843557), ref block);
 			byte[] nameBytes = new byte[256];
 
 			if (length >= 31)
@@ -371,7 +371,7 @@ namespace App.Dxf.Arcs
 			entries[n].alias = new string(ElementHandlerBase.ToChars(nameBytes));
 			if (nameBytes[0] != 0)
 				entries[n].name = new string(ElementHandlerBase.ToChars(nameBytes));
-			else entries[n].name = String.Format(App.Strings.StringTableFive.GetString(1539843567), this.entryCount);
+			else entries[n].name = String.Format(App.Plotting.LineNames.GetString(1539843567), this.entryCount);
 
 			Dwf.NativeVectorMethods.EntSetId(block, entries[n].name);
 			entries[n].priority = -1;

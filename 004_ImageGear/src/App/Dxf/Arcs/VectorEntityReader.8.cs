@@ -124,7 +124,7 @@ namespace App.Dxf.Arcs
 
 			float x = ReadScaledFloat(reader);
 			float y = ReadScaledFloat(reader);
-			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BLOCK, StringTableSix.GetString(1539843563), ref block);
+			NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BLOCK, LineNames.GetString(1539843563), ref block);
 			p.m_x = x;
 			p.m_y = y;
 
@@ -182,7 +182,7 @@ namespace App.Dxf.Arcs
 			{
 				if (pointIndex == 0)
 				{
-					NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BEZIER_CURVE, StringTableTwo.GetString(1539843567), ref curve);
+					NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BEZIER_CURVE, LineNames.GetString(1539843567), ref curve);
 					NativeVectorMethods.EntContAddEntity(container, curve);
 					NativeVectorMethods.BezierCurveSetDegree(curve, 3);
 					NativeVectorMethods.BezierCurveSetStepCount(curve, 10);

@@ -12,7 +12,7 @@ namespace ImageGear.Formats.CAD
 	public sealed class ImGearCAD
 	{
 		/// <summary>
-		/// Runs before any native setup, so a missing data licence throws ERR_CLIENT_LIC_NOT_FOUND
+		/// Runs before any native setup, so a missing data licence throws NOT_LICENSED
 		/// and no helper library is touched.
 		/// </summary>
 		private static void CreateCAD()
@@ -20,7 +20,7 @@ namespace ImageGear.Formats.CAD
 			ImGearLicense.Init(LicenseFeature.Data, 10);
 
 			if (!ImGearLicense.IsDataAvailable())
-				ImGearException.ThrowError(ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The CAD services failed because the required data for the requested decompression technology is not licensed.");
+				ImGearException.ThrowError(ImGearErrorCodes.NOT_LICENSED, "The CAD services failed because the required data for the requested decompression technology is not licensed.");
 		}
 
 		/// <summary>

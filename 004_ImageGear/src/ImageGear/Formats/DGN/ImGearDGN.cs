@@ -11,7 +11,7 @@ namespace ImageGear.Formats.DGN
 	public sealed class ImGearDGN
 	{
 		/// <summary>
-		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before any native
+		/// Throws NOT_LICENSED when the data licence is absent, before any native
 		/// helper is configured.
 		/// </summary>
 		private static void CreateDGN()
@@ -19,7 +19,7 @@ namespace ImageGear.Formats.DGN
 			ImGearLicense.Init(LicenseFeature.Data, 10);
 
 			if (!ImGearLicense.IsDataAvailable() )
-				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The DGN services failed because the required data for the requested decompression technology is not licensed.");
+				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The DGN services failed because the required data for the requested decompression technology is not licensed.");
 		}
 
 		/// <summary>

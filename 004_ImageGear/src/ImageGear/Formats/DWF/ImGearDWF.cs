@@ -8,7 +8,7 @@ namespace ImageGear.Formats.DWF
 	public sealed class ImGearDWF
 	{
 		/// <summary>
-		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before any native
+		/// Throws NOT_LICENSED when the data licence is absent, before any native
 		/// setup.
 		/// </summary>
 		private static void CreateDWF()
@@ -16,7 +16,7 @@ namespace ImageGear.Formats.DWF
 			ImGearLicense.Init(LicenseFeature.Data, 10);
 
 			if (!ImGearLicense.IsDataAvailable() )
-				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The DWF services failed because the required data for the requested decompression technology is not licensed.");
+				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The DWF services failed because the required data for the requested decompression technology is not licensed.");
 		}
 
 		public static IImGearFormat CreateDWFFormat()

@@ -10,7 +10,7 @@ namespace ImageGear.Formats.U3D
 	public sealed class ImGearU3D
 	{
 		/// <summary>
-		/// Throws ERR_CLIENT_LIC_NOT_FOUND when the data licence is absent, before the U3D engine
+		/// Throws NOT_LICENSED when the data licence is absent, before the U3D engine
 		/// is loaded.
 		/// </summary>
 		private static void CreateU3D()
@@ -18,7 +18,7 @@ namespace ImageGear.Formats.U3D
 			ImGearLicense.Init(LicenseFeature.Data, 10);
 
 			if (!ImGearLicense.IsDataAvailable() )
-				ImGearException.ThrowError (ImGearErrorCodes.ERR_CLIENT_LIC_NOT_FOUND, "The U3D services failed because the required data for the requested decompression technology is not licensed.");
+				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The U3D services failed because the required data for the requested decompression technology is not licensed.");
 		}
 
 		/// <summary>

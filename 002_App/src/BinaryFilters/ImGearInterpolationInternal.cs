@@ -42,12 +42,12 @@ namespace BinaryFilters
 					case ImGearInterpolations.AVERAGE:
 						if( dib.Palette == null ) return true;
 						if( ImageScaling.PaletteUtil.IsRgbPalette( dib.Palette ) ) return true;
-						return ImageScaling.PaletteUtil.IsGrayscalePalette( dib.Palette );
+						return ImageScaling.PaletteUtil.IsGrayscale( dib.Palette );
 
 					case ImGearInterpolations.BILINEAR:
 						if( dib.Palette == null ) return true;
 						if( ImageScaling.PaletteUtil.IsRgbPalette( dib.Palette ) ) return true;
-						return ImageScaling.PaletteUtil.IsGrayscalePalette( dib.Palette );
+						return ImageScaling.PaletteUtil.IsGrayscale( dib.Palette );
 
 					case ImGearInterpolations.NEAREST_NEIGHBOR:
 						return true;
@@ -55,7 +55,7 @@ namespace BinaryFilters
 					case ImGearInterpolations.BICUBIC:
 						if( dib.Palette == null ) return true;
 						if( ImageScaling.PaletteUtil.IsRgbPalette( dib.Palette ) ) return true;
-						return ImageScaling.PaletteUtil.IsGrayscalePalette( dib.Palette );
+						return ImageScaling.PaletteUtil.IsGrayscale( dib.Palette );
 				}
 		}
 	} // InterpolationHelper

@@ -43,7 +43,7 @@ namespace BinaryFilters
 
             ColorDib src = (ColorDib)source;
             ColorDib dst = new ColorDib(width, height, src.ColorSpace, src.ChannelDepths, true);
-            ImGearDIB.CopyAttributes(dst, src);
+            ImGearDIB.CopyProperties(dst, src);
             // Length of one destination row, counted in channel elements rather than pixels.
             int rowLength = width * source.ChannelCount;
             // The fill row uses the source's element type so Array.Copy can move it straight into
@@ -123,9 +123,9 @@ namespace BinaryFilters
             // decides how it gets filled.
             ColorDib src = (ColorDib)source;
             ColorDib dst = new ColorDib(width, height, src.ColorSpace, src.ChannelDepths, true);
-            ImGearDIB.CopyAttributes(dst, src);
+            ImGearDIB.CopyProperties(dst, src);
 
-            switch (options.Method)
+            switch (options.Interpolation)
             {
                 case ImGearInterpolations.NONE:
                     ResizeNoInterpolation(dst, src);
@@ -203,7 +203,7 @@ namespace BinaryFilters
                 height = srcHeight;
 
             ColorDib dst = new ColorDib(width, height, src.ColorSpace, src.ChannelDepths, true);
-            ImGearDIB.CopyAttributes(dst, src);
+            ImGearDIB.CopyProperties(dst, src);
 
             int channels = src.ChannelCount;
 
@@ -1249,22 +1249,22 @@ namespace BinaryFilters
         }
 
         /// <summary>
-        /// Nearest-neighbour sampling through ScaleTransformBase. The base class drives ScaleRow
+        /// Nearest-neighbour sampling through ImageResampler2. The base class drives ProcessRow
         /// using the tables built below.
         /// </summary>
         private static void ResizeNearestNeighbor(ColorDib dst, ColorDib src)
         {
             ScaleTransform transform = new ScaleTransform(src, dst);
-            transform.Apply();
+            transform.Process();
         }
 
-        private class ScaleTransform : ScaleTransformBase
+        private class ScaleTransform : ImageResampler2
         {
             public ScaleTransform(ColorDib source, ColorDib destination) : base(source, destination)
             {
             }
 
-            protected override void ComputeScaleTables()
+            protected override void Initialize()
             {
                 // Tables carry one extra trailing entry that always points at the last source
                 // pixel or row.
@@ -1340,7 +1340,7 @@ namespace BinaryFilters
                 }
             }
 
-            protected override void ScaleRow(int row)
+            protected override void ProcessRow(int row)
             {
                 // Table entries are already integers, so rounding here leaves them unchanged.
                 ImGearArrayRef sourceRaster = m_srcdib.GetRaster((int)RoundSourceCoordinate(m_YScaleInfo[row]));

@@ -4,6 +4,7 @@ using App.Strings;
 using DisplayOptions;
 using ImageGear.Core;
 using ImageTransforms;
+using ImageScaling;
 using ImagingKernels;
 
 namespace BinaryFilters
@@ -34,13 +35,13 @@ namespace BinaryFilters
                 return source;
             }
             BinaryDib result = new BinaryDib(source.Width, source.Height, source.ColorSpace, true);
-            ImGearDIB.CopyAttributes(result, source);
+            ImGearDIB.CopyProperties(result, source);
             int[][] rows = new int[parameters.Height][];
             int[] runIndices = new int[parameters.Height];
             int[] positions = new int[parameters.Height];
             int[] colors = new int[parameters.Height];
             int[] window = new int[parameters.Height * parameters.Width];
-            int[] runs = RasterHelper.CreateRunBuffer(source.Width);
+            int[] runs = RasterHelper.AllocateRaster(source.Width);
             int[] blankRaster = RasterHelper.CreateBlankRaster(source.Width);
             ImageRegions.CopyOutsideRectangle(result, source, rectangle);
             // Preloads rows 1..Height-1 so that the first shift inside the loop below completes a
@@ -157,7 +158,7 @@ namespace BinaryFilters
                 runs[runCount++] = source.Width;
                 runs[runCount++] = source.Width;
                 runs[0] = runCount;
-                result.Rasters[y] = RasterHelper.Pack(runs);
+                result.Rasters[y] = RasterHelper.CopyRaster(runs);
             }
             return result;
         }

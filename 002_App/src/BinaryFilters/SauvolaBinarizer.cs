@@ -39,7 +39,7 @@ namespace BinaryFilters
                 string message = StringDecoder5.GetString(492986915) + windowWidth + StringDecoder5.GetString(492986914) + windowHeight + StringDecoder5.GetString(492986913);
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, message);
             }
-            imGearRectangle = ImageRegions.ResolveRectangle(image, region);
+            imGearRectangle = ImageRegions.ClipToImage(image, region);
             if (windowWidth > imGearRectangle.Width || windowHeight > imGearRectangle.Height)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode(492986941));
@@ -59,7 +59,7 @@ namespace BinaryFilters
             float[] window = new float[windowWidth * windowHeight];
             window.Initialize();
             ImGearPixelArray pixels = image.GetAreaCopy(imGearRectangle.Left, imGearRectangle.Bottom, imGearRectangle.Right, imGearRectangle.Top);
-            byte[] data = (byte[])pixels.Buffer;
+            byte[] data = (byte[])pixels.Data;
             // Border pixels that no window can centre on keep their source values.
             CopyBorders(image, windowWidth, windowHeight, data, result, imGearRectangle);
             float sum = 0f;

@@ -151,8 +151,8 @@ namespace DisplayRendering
 					pixels = original.GetRowCopy (0, 
 						row + region.Top, working.Width);
 					System.Array.Copy 
-						(pixels.Ⴀ, 0, working.m_Pixels, 
-						 working.ႣႤ(row), working.Width);
+						(pixels.Data, 0, working.m_Pixels, 
+						 working.GetRowOffset(row), working.Width);
 				}
 				dib = working;
 				savedRegion = region;
@@ -391,20 +391,20 @@ namespace DisplayRendering
 
 			count = target.PixelCount * target.ChannelCount;
 
-			type = target.Ⴀ.GetType().GetElementType();
+			type = target.Data.GetType().GetElementType();
 			if (type == typeof(byte))
 			{
-				Rotate ((byte[])target.Ⴀ, (byte[])source.Ⴀ, count, shift);
+				Rotate ((byte[])target.Data, (byte[])source.Data, count, shift);
 				return;
 			}
 			if (type == typeof(short))
 			{
-				Rotate ((short[])target.Ⴀ, (short[])source.Ⴀ, count, shift);
+				Rotate ((short[])target.Data, (short[])source.Data, count, shift);
 				return;
 			}
 			if (type == typeof(int))
 			{
-				Rotate ((int[])target.Ⴀ, (int[])source.Ⴀ, count, shift);
+				Rotate ((int[])target.Data, (int[])source.Data, count, shift);
 				return;
 			}
 		}
@@ -645,21 +645,21 @@ namespace DisplayRendering
 		{
 			System.Type type;
 
-			type = source.Ⴀ.GetType().GetElementType();
+			type = source.Data.GetType().GetElementType();
 			if (type == typeof(byte))
 			{
-				Interleave ((byte[])source.Ⴀ, 
-					(byte[])target.Ⴀ, remainder, jump, stride, direction);
+				Interleave ((byte[])source.Data, 
+					(byte[])target.Data, remainder, jump, stride, direction);
 			}
 			else if (type == typeof(short))
 			{
-				Interleave ((short[])source.Ⴀ, 
-					(short[])target.Ⴀ, remainder, jump, stride, direction);
+				Interleave ((short[])source.Data, 
+					(short[])target.Data, remainder, jump, stride, direction);
 			}
 			else if (type == typeof(int))
 			{
-				Interleave ((int[])source.Ⴀ, 
-					(int[])target.Ⴀ, remainder, jump, stride, direction);
+				Interleave ((int[])source.Data, 
+					(int[])target.Data, remainder, jump, stride, direction);
 			}
 		}
 
@@ -852,18 +852,18 @@ namespace DisplayRendering
 			for (row=region.Top; row<=region.Bottom; ++row)
 			{
 				pixels = dib.GetRowCopy(region.Left, row, region.Width);
-				type = pixels.Ⴀ.GetType().GetElementType();
+				type = pixels.Data.GetType().GetElementType();
 				if (type == typeof(byte))
 				{
-					XorKey ((byte[])pixels.Ⴀ);
+					XorKey ((byte[])pixels.Data);
 				}
 				else if (type == typeof(short))
 				{
-					XorKey ((short[])pixels.Ⴀ);
+					XorKey ((short[])pixels.Data);
 				}
 				else if (type == typeof(int))
 				{
-					XorKey ((int[])pixels.Ⴀ);
+					XorKey ((int[])pixels.Data);
 				}
 				dib.UpdateRowFrom (region.Left, row, pixels);
 			}

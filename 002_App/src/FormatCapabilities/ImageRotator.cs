@@ -32,7 +32,7 @@ internal sealed partial class ImageRotator
         RotationContext context = new RotationContext(source, angle, mode);
         BinaryDib result = new BinaryDib(context.m_ResultWidth, context.m_ResultHeight, source.ColorSpace, true);
         ImGearDIB.CopyProperties(result, source);
-        int[] raster = RasterHelper.CreateRaster(context.m_ResultWidth);
+        int[] raster = RasterHelper.AllocateRaster(context.m_ResultWidth);
         // The fill value is shifted into a bit position, so only 0 or 1 sets a single pixel.
         int fill = (background != null) ? background[0] : BinaryDib.WhiteColor;
         for (int num = 0; num < context.m_ResultHeight; num++)
@@ -74,7 +74,7 @@ internal sealed partial class ImageRotator
             {
                 context.m_ResultUnpackedRaster[i] = 0;
             }
-            result.Rasters[num] = RasterHelper.TrimRaster(raster);
+            result.Rasters[num] = RasterHelper.CopyRaster(raster);
             context.m_RowHorzCarriage += context.m_RowHorzStep;
             context.m_RowVertCarriage += context.m_RowVertStep;
         }
@@ -191,13 +191,13 @@ internal sealed partial class ImageRotator
                 }
             }
         }
-        int[] raster = RasterHelper.CreateRaster(height);
+        int[] raster = RasterHelper.AllocateRaster(height);
         int dataOffset = 0;
         for (int j = 0; j < target.Height; j++)
         {
             // Target rows are as wide as the source is high.
             RasterHelper.EncodeRuns(data, dataOffset, raster, height);
-            target.Rasters[j] = RasterHelper.TrimRaster(raster);
+            target.Rasters[j] = RasterHelper.CopyRaster(raster);
             dataOffset += num;
         }
         if (flag)
@@ -258,12 +258,12 @@ internal sealed partial class ImageRotator
                 bitIndex = 0;
             }
         }
-        int[] raster = RasterHelper.CreateRaster(height);
+        int[] raster = RasterHelper.AllocateRaster(height);
         int dataOffset = 0;
         for (int k = 0; k < target.Height; k++)
         {
             RasterHelper.EncodeRuns(data, dataOffset, raster, height);
-            target.Rasters[k] = RasterHelper.TrimRaster(raster);
+            target.Rasters[k] = RasterHelper.CopyRaster(raster);
             dataOffset += num;
         }
         if (flag)
@@ -364,7 +364,7 @@ internal sealed partial class ImageRotator
             m_SourceRasterSize = GetRasterSize(source.Width);
             // Rows reported empty are decoded from a blank raster of the source width, so every
             // row fills its slot.
-            int[] array = RasterHelper.CreateEmptyRaster(source.Width);
+            int[] array = RasterHelper.CreateBlankRaster(source.Width);
             // The buffer is row-major with m_SourceRasterSize bytes per row. RotateRaster indexes
             // it as y * m_SourceRasterSize + x / 8.
             m_UnpackedSource = new byte[source.Height * m_SourceRasterSize];
@@ -372,11 +372,11 @@ internal sealed partial class ImageRotator
             for (int i = 0; i < source.Height; i++)
             {
                 int[] array2 = source.Rasters[i];
-                if (RasterHelper.IsEmptyRaster(array2))
+                if (RasterHelper.IsBlank(array2))
                 {
                     array2 = array;
                 }
-                RasterHelper.DecodeRuns(array2, m_UnpackedSource, offset, -1);
+                RasterHelper.UnpackRuns(array2, m_UnpackedSource, offset, -1);
                 offset += m_SourceRasterSize;
             }
         }

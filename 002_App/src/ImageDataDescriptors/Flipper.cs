@@ -8,7 +8,7 @@ namespace ImageDataDescriptors
 		/// <summary>
 		/// Any mode other than Horizontal, including unknown values, flips vertically.
 		/// </summary>
-		public static void Flip(ColorDib buff, ImGearFlipModes flipMode)
+		public static void FlipEx(ColorDib buff, ImGearFlipModes flipMode)
 		{
 			switch (flipMode)
 			{
@@ -26,7 +26,7 @@ namespace ImageDataDescriptors
 			// cache reference to image
 			System.Array source = buff.GetImage().Content;
 
-			buff.GetRasterStride();
+			buff.GetRowStride();
 			System.Array cache = System.Array.CreateInstance(source.GetType().GetElementType(), buff.Width * buff.ChannelCount);
 
 			// Swaps rows from the outside in. With an odd height the middle row is never touched,
@@ -55,7 +55,7 @@ namespace ImageDataDescriptors
 				// cache reference to data buffer
 				System.Array array = buff.GetImage().Content;
 		
-				rasterStride = buff.GetRasterStride();
+				rasterStride = buff.GetRowStride();
 							
 				int topline = 0;
 			

@@ -70,13 +70,13 @@ namespace ImageResampling
 			// When both axes shrink, each stored row takes twice the width.
 			if (this.scaleY > 1.0 && this.scaleX > 1.0)
 			{
-				this.rowStride = 2 * ColorDib.ႠႳ(this.clipRect.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
+				this.rowStride = 2 * ColorDib.GetRowSize(this.clipRect.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
 			}
 			else
 			{
-				this.rowStride = ColorDib.ႠႳ(this.clipRect.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
+				this.rowStride = ColorDib.GetRowSize(this.clipRect.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
 			}
-			this.lineLength = ColorDib.ႠႳ(this.sourceDib.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
+			this.lineLength = ColorDib.GetRowSize(this.sourceDib.Width, ResampleRenderer.GetBytesPerPixel(this.sourceDib), ResampleRenderer.GetDestBitDepth(this.sourceDib));
 			// One extra row is read above and below the needed span when the source has rows
 			// there. This gives the vertical blend a real neighbour at the span edges instead of a
 			// repeated edge row.
@@ -277,7 +277,7 @@ namespace ImageResampling
 				{
 					return 8;
 				}
-				if (PaletteUtil.ႥႭ(dib.Palette) || PaletteUtil.ႥႷ(dib.Palette))
+				if (PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 				{
 					return 8;
 				}
@@ -310,7 +310,7 @@ namespace ImageResampling
 					{
 						colorSpaceId = ImGearColorSpaceIDs.RGB;
 					}
-					else if (dib.Palette == null || PaletteUtil.ႥႭ(dib.Palette) || PaletteUtil.ႥႷ(dib.Palette))
+					else if (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 					{
 						colorSpaceId = ImGearColorSpaceIDs.Gy;
 					}
@@ -354,7 +354,7 @@ namespace ImageResampling
 					{
 						result = 3;
 					}
-					else if (dib.Palette == null || PaletteUtil.ႥႭ(dib.Palette) || PaletteUtil.ႥႷ(dib.Palette))
+					else if (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 					{
 						result = 1;
 					}
@@ -446,7 +446,7 @@ namespace ImageResampling
 					{
 						count = 3;
 					}
-					else if (dib.Palette == null || PaletteUtil.ႥႭ(dib.Palette) || PaletteUtil.ႥႷ(dib.Palette))
+					else if (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 					{
 						count = 1;
 					}
@@ -603,7 +603,7 @@ namespace ImageResampling
 			case ImGearColorSpaceIDs.I:
 				if (dib.BitsPerChannel <= 8)
 				{
-					if (dib.Palette == null || PaletteUtil.ႥႭ(dib.Palette) || PaletteUtil.ႥႷ(dib.Palette))
+					if (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 					{
 						directCopy = true;
 					}
@@ -679,14 +679,14 @@ namespace ImageResampling
 			}
 			BinaryDib binaryDib = (BinaryDib)dib;
 			int[] bits = binaryDib.Rasters[row];
-			int[] blankBits = RasterHelper.ႼႰ(binaryDib.Width);
+			int[] blankBits = RasterHelper.CreateBlankRaster(binaryDib.Width);
 			// A row for which this check holds is replaced by a freshly built blank row of the
 			// image width before it is unpacked.
-			if (RasterHelper.ႼႠ(bits))
+			if (RasterHelper.IsBlank(bits))
 			{
 				bits = blankBits;
 			}
-			RasterHelper.ႳႭ(bits, buffer, 0, -1);
+			RasterHelper.UnpackRuns(bits, buffer, 0, -1);
 		}
 
 		private ImGearDIB sourceDib;

@@ -47,7 +47,7 @@ namespace ImageTransforms
 					break;
 				case ImGearFlipModes.HORIZONTAL:
 					imGearROIMask.Left = page.DIB.Width - imGearROIMask.Left - imGearROIMask.Mask.Width;
-					App.Contrast.MaskOperations.FlipHorizontal(imGearROIMask.Mask);
+					App.Contrast.MaskOperations.MirrorHorizontal(imGearROIMask.Mask);
 					break;
 				}
 				return;
@@ -95,7 +95,7 @@ namespace ImageTransforms
 				int num = imGearROIMask.Mask.Width * newWidth / page.DIB.Width;
 				int height = imGearROIMask.Mask.Height * newHeight / page.DIB.Height;
 				// No interpolation keeps the resampled mask values unblended.
-				imGearROIMask.MaskDib = Resampler.Interpolate(imGearROIMask.Mask, num, height, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.NONE));
+				imGearROIMask.Mask = (BinaryDib)Resampler.Interpolate(imGearROIMask.Mask, num, height, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.NONE));
 			}
 		}
 	}

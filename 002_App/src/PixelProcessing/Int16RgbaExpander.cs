@@ -1,5 +1,5 @@
 using ImageGear.Core;
-using RasterData;
+using FormatCodecs;
 
 namespace PixelProcessing
 {

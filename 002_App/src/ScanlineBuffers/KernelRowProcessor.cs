@@ -36,7 +36,7 @@ namespace ScanlineBuffers
 				ColorDib colorDib = (ColorDib)dib;
 				this.m_pixels = colorDib.m_Pixels;
 				this.m_pixelsRLE = null;
-				this.m_rasterlength = colorDib.GetRasterLength();
+				this.m_rasterlength = colorDib.GetRowLength();
 			}
 			else
 			{
@@ -86,7 +86,7 @@ namespace ScanlineBuffers
 				}
 				int[] array2 = this.m_runsDib.Rasters[num7];
 				// A blank raster is replaced by a freshly built blank one before unpacking.
-				if (RasterHelper.IsBlankRaster(array2))
+				if (RasterHelper.IsBlank(array2))
 				{
 					array2 = rastir2;
 				}
@@ -239,7 +239,7 @@ namespace ScanlineBuffers
 				return;
 			}
 			int[] array2 = this.m_runsDib.Rasters[num3];
-			if (RasterHelper.IsBlankRaster(array2))
+			if (RasterHelper.IsBlank(array2))
 			{
 				array2 = rastir2;
 			}

@@ -26,12 +26,12 @@ namespace ToolkitModules
         public static PixelBuffer CreateAccessor(int[] channelDepths, int channel, int count, bool isSigned)
         {
             // Data type 0 yields a NullPixelAccessor instead of a typed one.
-            if (ImageTransforms.RasterHelper.GetDataType(channelDepths) == 0)
+            if (ImageTransforms.RasterHelper.GetStoreKind(channelDepths) == 0)
                 return new DisplayRendering.NullPixelAccessor();
 
             // The deepest channel picks the storage width, and every channel shares that element
             // type.
-            int bits = FormatPlugins.BitDepthUtil.GetStorageBits(FormatPlugins.BitDepthUtil.GetMaxBitDepth(channelDepths));
+            int bits = FormatPlugins.BitDepthUtil.GetStorageDepth(FormatPlugins.BitDepthUtil.GetMaxChannelDepth(channelDepths));
 
             if (8 == bits)
                 return new BytePixelAccessor(channelDepths, channel);
@@ -47,7 +47,7 @@ namespace ToolkitModules
             ImageGear.Core.ImGearException.
                 ThrowError(ImageGear.Core.ImGearErrorCodes.
                 PARAMETER_HAS_INVALID_VALUE, StringDecoding.StringDecoder5.GetString(492986931),
-                FormatPlugins.BitDepthUtil.GetMaxBitDepth(channelDepths));
+                FormatPlugins.BitDepthUtil.GetMaxChannelDepth(channelDepths));
             return null;
         }
     }

@@ -152,6 +152,12 @@ namespace ToolkitModules
 
         public override long Length
         {
+            get
+            {
+                // The length is known only once the worker has read the stream to its end.
+                this.pipe.WaitForClose();
+                return this.pipe.TotalWritten;
+            }
             set
             {
                 ImGearException.ThrowError(ImGearErrorCodes.INVALID_TYPE, StringDecryptor2.GetDecodedString(0x1D626233));
@@ -189,7 +195,7 @@ namespace ToolkitModules
         /// Carries bytes from the worker to the reader. Data lands in memory first, and a temporary
         /// file holds data moved out of memory.
         /// </summary>
-        private class PipeBuffer : IDisposable
+        private partial class PipeBuffer : IDisposable
         {
             public PipeBuffer(int size)
             {
@@ -446,7 +452,7 @@ namespace ToolkitModules
 
                 public bool HasSpace(int count)
                 {
-                    return ((this.count + count) > this.data.Length);
+                    return ((this.count + count) <= this.data.Length);
                 }
 
                 public void Advance(int count)

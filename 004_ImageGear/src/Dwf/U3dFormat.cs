@@ -263,7 +263,7 @@ namespace Dwf
             //
             // Check license validity
             //
-            ImGearLicense.ႷႤ(true);
+            ImGearLicense.ValidateSaveLicense(true);
 
 			if ( ! (page is ImGearVectPage))
             {

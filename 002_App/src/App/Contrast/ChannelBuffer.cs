@@ -262,7 +262,7 @@ namespace App.Contrast
 			if (colorSpace.ContainsExtra) { return BitCount_32; }
 			if (8 < channelDepths[0]) { return BitCount_32; }
 			if (ScaleKind.INTERPOLATE == interpolationOptions.Kind && ImGearColorSpaceIDs.Gy != colorSpace.Value) { return BitCount_32; }
-			if (InterpolationMode.NearestNeighbor == mode) { return ChannelDepth; }
+			if (InterpolationMode.NONE == mode) { return ChannelDepth; }
 			if (ImGearColorSpaceIDs.Gy == colorSpace.Value) { return ChannelDepth; }
 			if (1 < channelDepths[0]) { return BitCount_32; }
 			return ChannelDepth;

@@ -20,7 +20,7 @@ namespace App.Contrast {
 		/// <param name="sender">The sender.</param>
 		/// <param name="mode">The mode.</param>
 		/// <returns>Whether contrast can be applied in the resolved mode.</returns>
-		public static bool TryResolveContrastMode(ImGearDIB sender, ref ImGearContrastModes mode) {
+		public static bool CanApply(ImGearDIB sender, ref ImGearContrastModes mode) {
 			// AUTO is rewritten through the ref parameter, so the caller gets PIXEL when there is
 			// no palette and PALETTE when there is one.
 			if (mode == ImGearContrastModes.AUTO)

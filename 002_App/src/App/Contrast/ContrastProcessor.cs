@@ -107,7 +107,7 @@ namespace App.Contrast
 
 			// A gray palette counts as uniform without looking at the pixels, while any other
 			// palette returns false without looking at them either.
-			if (PaletteUtil.IsGrayPalette(src.Palette))
+			if (PaletteUtil.IsGrayscale(src.Palette))
 			{
 				return true;
 			}
@@ -536,15 +536,17 @@ namespace App.Contrast
 		/// <summary>
 		/// Row processor over a DIB region, optionally working through an RGB copy of each row.
 		/// </summary>
-		internal class DibStageBase : RegionProcessor
+		internal class DibStageBase : ChannelLayout
 		{
 			protected ColorConverter m_convToRGB;
 			protected ColorConverter m_convFromRGB;
 			protected ImGearArrayRef m_rgbRaster;
 			protected ColorDib m_srcdib;
 
+			// ChannelLayout takes a channel count, so the last channel is turned into one; a
+			// negative last channel keeps meaning "through the last channel".
 			public DibStageBase(ColorDib dib, int startChannel, int endChannel, IImGearRectangle rect, bool convertToRGB)
-				: base(dib, startChannel, endChannel, rect)
+				: base(dib, startChannel, (endChannel < 0) ? -1 : endChannel - startChannel + 1, rect)
 			{
 				m_srcdib = dib;
 				ImGearColorSpaceIDs colorModel = dib.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask;
@@ -1178,7 +1180,7 @@ namespace App.Contrast
 						int min = m_Int32min[channel];
 						for (; index < end; index += m_actchannelcount)
 						{
-							data[index] = (byte)(sbyte)(m_lookup[data[index] - min] + min);
+							data[index] = (byte)(sbyte)(m_lookup[(sbyte)data[index] - min] + min);
 						}
 					}
 					else

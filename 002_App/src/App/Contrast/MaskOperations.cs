@@ -35,11 +35,11 @@ namespace App.Contrast
 
 		public static void MirrorHorizontal(BinaryDib dib)
 		{
-			int[] buffer = RasterHelper.AllocateRow(dib.Width);
+			int[] buffer = RasterHelper.AllocateRaster(dib.Width);
 			for (int iRow = 0; iRow < dib.Height; iRow++)
 			{
 				int[] row = dib.Rasters[iRow];
-				if (RasterHelper.IsEmptyRow(row)) continue;
+				if (RasterHelper.IsBlank(row)) continue;
 
 				// a transition at position 0 is skipped
 				int first = 0 < row[1] ? 1 : 2;
@@ -59,7 +59,7 @@ namespace App.Contrast
 				// buffer[0] takes the used length; a row too short for it is replaced, otherwise
 				// it is rewritten in place.
 				if (row.Length < (buffer[0] = j))
-					dib.Rasters[iRow] = RasterHelper.CompactRow(buffer);
+					dib.Rasters[iRow] = RasterHelper.CopyRaster(buffer);
 				else
 					Array.Copy(buffer, 0, row, 0, j);
 			} // end for iRow

@@ -92,7 +92,7 @@ namespace App.Flags {
             target.Proxy.Encode();
         }
         protected override ImageGear.Core.ImGearDIB CreateOutputImage(ImageGear.Core.ImGearDIB sourceImage) {
-            ImageGear.Core.ImGearDIB result = ImageGear.Core.ImGearDIB.CreateDIB(sourceImage.Width, sourceImage.Height, target.Space, target.Channels, true);
+            ImageGear.Core.ImGearDIB result = ImageGear.Core.ImGearDIB.Create(sourceImage.Width, sourceImage.Height, target.Space, target.Channels, true);
             ImageGear.Core.ImGearDIB.CopyProperties(result, sourceImage);
             ColorConverterFactory.SetAttributes(result, ColorConverterFactory.ToAttributes(target.SpaceAttribs));
             return result;

@@ -57,7 +57,7 @@ namespace App.Flags {
 		public int[] BuildOutputChannels(ImageGear.Core.ImGearColorSpace sourceSpace, int[] sourceChannels, ImageGear.Core.ImGearColorSpace targetSpace) {
 			// An indexed source converted to a different space is treated as depth 8, not as the
 			// width of its index channel.
-			int sourceDepth = ((sourceSpace.Color != targetSpace.Color) && (ConverterFactory.indexedSpace.Value == sourceSpace.Color)) ? 8 : FormatPlugins.BitDepthUtil.GetColorChannelDepth(sourceChannels, sourceSpace.BaseChannelCount);
+			int sourceDepth = ((sourceSpace.Color != targetSpace.Color) && (ConverterFactory.indexedSpace.Value == sourceSpace.Color)) ? 8 : FormatPlugins.BitDepthUtil.GetColorChannelDepth(sourceChannels, sourceSpace.ExtraStartIndex);
 			// Color channels never get deeper than the source, e.g. source 16 into a target whose
 			// maximum is 8 gives 8.
 			int targetDepth = FormatPlugins.BitDepthUtil.GetMaxColorDepth(targetSpace.Color), depth = Math.Min(sourceDepth, targetDepth);
@@ -65,9 +65,9 @@ namespace App.Flags {
 			// A target with extra channels always gets at least one, even when the source has
 			// none.
 			int resultExtraCount = targetSpace.ContainsExtra ? Math.Max(1, extraCount) : 0;
-			int[] result = new int[targetSpace.BaseChannelCount + resultExtraCount];
+			int[] result = new int[targetSpace.ExtraStartIndex + resultExtraCount];
 
-			App.Imaging.ArrayHelper.Fill(result, 0, targetSpace.BaseChannelCount, depth);
+			App.Imaging.ArrayHelper.Fill(result, 0, targetSpace.ExtraStartIndex, depth);
 
 			if (resultExtraCount > 0) {
 				// Source extras are copied as they are; without any, each new extra channel takes

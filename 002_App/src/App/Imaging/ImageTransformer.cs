@@ -40,7 +40,7 @@ namespace App.Imaging
 
             // The destination pitch is the step between destination rows. The source is read
             // straight along each scan line, chCount values per pixel.
-            int pitch = tmpDib.GetPitch();
+            int pitch = tmpDib.GetRowStride();
 
             for (int y = 0; y < height; y++)
             {
@@ -51,7 +51,7 @@ namespace App.Imaging
                 // becomes destination column y, written from the top row downwards.
                 if (rotationAngle == ImGearRotationValues.VALUE_90)
                 {
-                    srcPtr = _imDib.GetScanLinePtr(height - y - 1);
+                    srcPtr = _imDib.GetRowOffset(height - y - 1);
                     dstPtr = y * chCount;
                     rowSign = pitch;
                 }
@@ -60,7 +60,7 @@ namespace App.Imaging
                     // Otherwise source row y becomes destination column y, written from the last
                     // destination row upwards. For example, with width 4 the first pixel lands in
                     // row 3 and the last in row 0.
-                    srcPtr = _imDib.GetScanLinePtr(y);
+                    srcPtr = _imDib.GetRowOffset(y);
                     dstPtr = pitch * (width - 1) + y * chCount;
                     rowSign = -pitch;
                 }
@@ -137,8 +137,8 @@ namespace App.Imaging
             int halfDestHeight = (destHeight - 1 - destHeight / 2);
             int halfDestWidth = (destWidth - 1 - halfWidth);
 
-            int dstPitch = dst.GetPitch();
-            int srcPitch = src.GetPitch();
+            int dstPitch = dst.GetRowStride();
+            int srcPitch = src.GetRowStride();
 
             byte[] src8 = null;
             byte[] dst8 = null;
@@ -310,8 +310,8 @@ namespace App.Imaging
             int halfDestHeight = (destHeight - 1 - destHeight / 2);
             int halfDestWidth = (destWidth - 1 - halfWidth);
 
-            int dstPitch = dst.GetPitch();
-            int srcPitch = src.GetPitch();
+            int dstPitch = dst.GetRowStride();
+            int srcPitch = src.GetRowStride();
 
             byte[] src8 = null;
             byte[] dst8 = null;
@@ -528,8 +528,8 @@ namespace App.Imaging
             int halfDestHeight = (destHeight - 1 - destHeight / 2);
             int halfDestWidth = (destWidth - 1 - halfWidth);
 
-            int dstPitch = dst.GetPitch();
-            int srcPitch = src.GetPitch();
+            int dstPitch = dst.GetRowStride();
+            int srcPitch = src.GetRowStride();
 
             byte[] src8 = null;
             byte[] dst8 = null;

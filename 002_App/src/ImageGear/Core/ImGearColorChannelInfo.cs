@@ -31,7 +31,7 @@ namespace ImageGear.Core
         public ImGearColorChannelInfo(ImGearColorSpace colorSpace, ImGearPixel colorValue)
         {
             m_colorSpace = colorSpace;
-            m_colorValue = colorValue == null ? null : colorValue.Clone();
+            m_colorValue = CopyPixel(colorValue);
         }
 
         /// <summary>
@@ -50,7 +50,21 @@ namespace ImageGear.Core
         /// </summary>
         public ImGearPixel GetColorValueCopy()
         {
-            return m_colorValue == null ? null : m_colorValue.Clone();
+            return CopyPixel(m_colorValue);
+        }
+
+        private static ImGearPixel CopyPixel(ImGearPixel pixel)
+        {
+            if (pixel == null)
+            {
+                return null;
+            }
+            ImGearPixel copy = new ImGearPixel(pixel.ChannelCount, pixel.BitsPerChannel);
+            for (int i = 0; i < pixel.ChannelCount; i++)
+            {
+                copy[i] = pixel[i];
+            }
+            return copy;
         }
 
         internal override ImGearExtraChannelInfo CreateEmptyChannelInfo()
@@ -65,7 +79,7 @@ namespace ImageGear.Core
             if (target != null)
             {
                 target.m_colorSpace = m_colorSpace;
-                target.m_colorValue = m_colorValue == null ? null : m_colorValue.Clone();
+                target.m_colorValue = CopyPixel(m_colorValue);
             }
         }
     }

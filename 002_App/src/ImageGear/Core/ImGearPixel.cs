@@ -46,5 +46,15 @@ namespace ImageGear.Core
 		{
 			get { return bitsPerChannel; }
 		}
+
+		/// <summary>
+		/// A copy of this pixel with its own samples.
+		/// </summary>
+		public ImGearPixel Clone()
+		{
+			ImGearPixel copy = new ImGearPixel(values.Length, bitsPerChannel);
+			Array.Copy(values, copy.values, values.Length);
+			return copy;
+		}
 	}
 }

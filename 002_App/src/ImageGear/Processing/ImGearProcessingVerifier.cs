@@ -24,7 +24,7 @@ namespace ImageGear.Processing
 			// The license check runs only after the null test, so a null page returns false
 			// without reaching it; empty raster pages and unknown page kinds still pass through it
 			// before being rejected.
-			ImGearLicense.ႤႳ(ToolkitModules.ToolkitModule.CORE,
+			ImGearLicense.RequireLicense(ToolkitModules.ToolkitModule.CORE,
 				StringDecoding.StringDecoder5.GetString( 0x1D626202 ));
 			if (page is ImGearVectorPage)
 			{
@@ -61,7 +61,7 @@ namespace ImageGear.Processing
 			// whether they support the operation.
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Flip));
+				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Flip));
 			}
 			return true;
 		}
@@ -86,7 +86,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Crop));
+				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Crop));
 			}
 			return true;
 		}
@@ -114,7 +114,7 @@ namespace ImageGear.Processing
 			{
 				// The rotation mode does not change the result; only page support and vector
 				// capability decide it.
-				return (vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Rotate));
+				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rotate));
 			}
 			return true;
 		}
@@ -141,7 +141,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			// A vector page must support rotation before the interpolation is looked at at all.
 			if (vectorPage != null && !vectorPage.ႣႼ(
-					ႳႳႭ.Ⴓ.Rotate))
+					App.Imaging2.ImageOperations.Rotate))
 				return false;
 
 			if (interpolation == ImGearInterpolations.NEAREST_NEIGHBOR)
@@ -154,7 +154,7 @@ namespace ImageGear.Processing
 				// An indexed image can be smoothed by bilinear or bicubic rotation only when the
 				// palette passes this check; a page without a palette needs no such check.
 				if (page.DIB.Palette != null 
-					&& !ImageScaling.PaletteUtil.ႥႭ(
+					&& !ImageScaling.PaletteUtil.IsGrayscale(
 						page.DIB.Palette))
 					return false;
 				return true;
@@ -186,7 +186,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Rotate));
+				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rotate));
 			}
 			return true;
 		}
@@ -216,7 +216,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			// A vector page must support resizing, and then its image still has to pass the same
 			// size checks as a raster page.
-			if (vectorPage != null && !vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Resize))
+			if (vectorPage != null && !vectorPage.ႣႼ(App.Imaging2.ImageOperations.Resize))
 			{
 				return false;
 			}
@@ -229,7 +229,7 @@ namespace ImageGear.Processing
 					((ImageScaling.BinaryDib)(page.DIB)), width, height, options));
 			}
 			else
-				return (BinaryFilters.Ⴃ.ႤႭ(
+				return (BinaryFilters.InterpolationHelper.ShouldInterpolate(
 					page.DIB, width, height, options));
 		}
 
@@ -278,7 +278,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(ႳႳႭ.Ⴓ.Rasterize));
+				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rasterize));
 			}
 			// A raster page that cannot be resized cannot get a thumbnail either, since it has no
 			// rasterize fallback.

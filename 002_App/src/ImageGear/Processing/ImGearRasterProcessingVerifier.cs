@@ -32,7 +32,7 @@ namespace ImageGear.Processing
       // The license check runs only after the null test, so a null page returns false without
       // touching licensing; a non-null page must pass the CORE module check before its data is
       // inspected.
-      ImGearLicense.CheckModule(ToolkitModule.CORE, StringDecoder5.GetString(492986882));
+      ImGearLicense.RequireLicense(ToolkitModule.CORE, StringDecoder5.GetString(492986882));
       return !page.DIB.IsEmpty();
     }
 

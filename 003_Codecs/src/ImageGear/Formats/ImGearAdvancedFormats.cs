@@ -18,7 +18,7 @@ namespace ImageGear.Formats {
 		public static void Initialize ( ) {
 			// The product license is checked before any filter is touched, so a failed check
 			// leaves both filter lists unchanged; the encoded argument is passed through as given.
-			ImageGear.Core.ImGearLicense.VerifyProduct(ႳႤ.LicenseProduct.FormatsAdvanced, EncodedStrings.StringTableFirst.GetString(1263514858));
+			ImageGear.Core.ImGearLicense.RequireLicense(ToolkitModules.ToolkitModule.FormatsAdvanced, EncodedStrings.StringTableFirst.GetString(1263514858));
 			// The default filter list and the complete list are separate collections, so each must
 			// be updated to make the formats available from both.
 			AddFormats(ImGearFileFormats.Filters);

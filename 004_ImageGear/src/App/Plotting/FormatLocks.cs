@@ -208,7 +208,7 @@ namespace App.Plotting
 
         private void SavePageCore(ImageGear.Core.ImGearPage page, BinaryRecordReader writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
         {
-            ImageGear.Core.ImGearLicense.CheckLicense(true);
+            ImageGear.Core.ImGearLicense.ValidateSaveLicense(true);
             if (page is ImageGear.Vector.ImGearVectPage)
             {
                 ImageGear.Vector.ImGearVectPage imGearVectPage = (ImageGear.Vector.ImGearVectPage)page;

@@ -43,7 +43,7 @@ namespace App.DocumentStorage
 
 		public static void Register()
 		{
-			ImGearLicense.SetWatermarkProvider(new WebWatermarkProvider());
+			ImGearLicense.RegisterLicense(new WebWatermarkProvider());
 		}
 
 		public override void SetGrayscale(bool grayscale)

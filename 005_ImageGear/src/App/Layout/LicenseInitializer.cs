@@ -138,9 +138,9 @@ namespace App.Layout
 
 				// Only the web viewer feature decides isInitialized; the annotation feature is
 				// checked separately in VerifyLicense.
-				ImGearLicense.CheckFeature(ImGearLicenseFeature.WebViewer, FeatureLevel);
+				ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.WebViewer, FeatureLevel);
 
-				isInitialized = ImGearLicense.IsFeatureLicensed();
+				isInitialized = ImGearLicense.VerifyLicense();
 
 				if (logger != null && logger.IsEnabled(SourceLevels.Verbose))
 				{
@@ -241,9 +241,9 @@ namespace App.Layout
 
 			try
 			{
-				ImGearLicense.CheckFeature(ImGearLicenseFeature.WebAnnotations, FeatureLevel);
+				ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.WebAnnotations, FeatureLevel);
 
-				isLicenseValid = ImGearLicense.IsFeatureLicensed();
+				isLicenseValid = ImGearLicense.VerifyLicense();
 
 				if (logger != null && logger.IsEnabled(SourceLevels.Verbose))
 				{

@@ -1,7 +1,7 @@
 using ColorConversion;
 using ImageGear.Core;
 using PixelProcessing;
-using RasterData;
+using FormatCodecs;
 
 namespace App.Compositing.Writers
 {

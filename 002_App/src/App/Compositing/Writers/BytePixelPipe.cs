@@ -2,7 +2,7 @@ using ColorConversion;
 using ImageGear.Core;
 using ImageTransforms;
 using PixelProcessing;
-using RasterData;
+using FormatCodecs;
 
 namespace App.Compositing.Writers
 {

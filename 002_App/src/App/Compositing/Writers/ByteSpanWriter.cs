@@ -1,6 +1,6 @@
 using ImageGear.Core;
 using PixelProcessing;
-using RasterData;
+using FormatCodecs;
 
 namespace App.Compositing.Writers
 {

@@ -1,6 +1,6 @@
 using ColorConversion;
 using ImageGear.Core;
-using RasterData;
+using FormatCodecs;
 
 namespace App.Compositing.Writers
 {

@@ -3,7 +3,7 @@ using FormatPlugins;
 using ImageGear.Core;
 using ImageTransforms;
 using PixelProcessing;
-using RasterData;
+using FormatCodecs;
 using StringDecoding;
 
 namespace App.Compositing.Writers
@@ -111,7 +111,7 @@ namespace App.Compositing.Writers
         {
             // The storage depth comes from the channel depths, and only 8-, 16- and 32-bit storage
             // has a writer.
-            int depth = BitDepthUtil.GetStorageDepth(BitDepthUtil.GetBitDepth(sourceRaster.ChannelDepths));
+            int depth = BitDepthUtil.GetStorageDepth(BitDepthUtil.GetMaxChannelDepth(sourceRaster.ChannelDepths));
             switch (depth)
             {
                 case 8:
@@ -124,7 +124,7 @@ namespace App.Compositing.Writers
 
             // Any other storage depth is reported as an invalid parameter value, with the bit
             // depth as argument.
-            ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecryptor2.GetDecodedString(492986937), BitDepthUtil.GetBitDepth(sourceRaster.ChannelDepths));
+            ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecryptor2.GetDecodedString(492986937), BitDepthUtil.GetMaxChannelDepth(sourceRaster.ChannelDepths));
             // This line is reached only if ThrowError returns.
             return null;
         }

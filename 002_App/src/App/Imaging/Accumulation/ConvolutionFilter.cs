@@ -762,7 +762,7 @@ namespace App.Imaging.Accumulation
         internal static ImGearDIB ApplyEdgeMap(ImGearDIB inSrcDib, ImGearEdgeMapMethods method, int startChannel, int channelCount, IImGearRectangle rect)
         {
             // The rectangle is clipped to the image first, so every branch below works inside it.
-            ImGearRectangle region = ImageRegions.GetClippedRectangle(inSrcDib, rect);
+            ImGearRectangle region = ImageRegions.ClipToImage(inSrcDib, rect);
             switch (method)
             {
                 case ImGearEdgeMapMethods.PREWITT:

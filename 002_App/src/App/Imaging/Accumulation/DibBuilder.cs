@@ -1,6 +1,7 @@
 namespace App.Imaging.Accumulation {
     using ImageGear.Core;
     using ImageScaling;
+    using ImageTransforms;
 
     internal sealed class DibBuilder {
         private DibBuilder() {
@@ -14,7 +15,7 @@ namespace App.Imaging.Accumulation {
             BinaryDib result;
 
             result = new BinaryDib(width, height, source.ColorSpace, true);
-            ImGearDIB.CopyAttributes(result, source);
+            ImGearDIB.CopyProperties(result, source);
 
             for (int i = 0; i < height; ++i)
                 result.Rasters[i] = CropRuns(source.Rasters[firstRow+i], offset, width);

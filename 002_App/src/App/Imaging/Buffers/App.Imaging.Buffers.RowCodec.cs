@@ -15,7 +15,7 @@ namespace App.Imaging.Buffers
         {
             // This check runs first, so rows whose depths classify as 0 always get a
             // ScanlineCodec; targetDepths must then hold at least one entry.
-            if (ImageTransforms.RasterHelper.ClassifyDepths(depths) == 0)
+            if (ImageTransforms.RasterHelper.GetStoreKind(depths) == 0)
             {
                 return RowCodecFactory.Create(targetKind, targetDepths[0]);
             }
@@ -65,7 +65,7 @@ namespace App.Imaging.Buffers
                 case ImageTransforms.RasterHelper.ValueStoreKind.SHORT:
                     return PixelBuffers.PixelBufferFactory2.CreateFromSource(targetKind, table);
                 case ImageTransforms.RasterHelper.ValueStoreKind.INT:
-                    return PixelBuffers.PixelBufferFactory.CreateFromTable(targetKind, table);
+                    return PixelBuffers.PixelBufferFactory.CreateForCodec(targetKind, table);
                 default:
                     ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, App.Strings.StringDecoder.Decode(492986941), (int)sourceKind);
                     return null;

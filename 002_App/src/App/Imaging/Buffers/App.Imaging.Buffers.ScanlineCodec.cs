@@ -35,10 +35,10 @@ namespace App.Imaging.Buffers
 
         public override void Decode()
         {
-            if (ImageTransforms.RasterHelper.IsBlankRunList(runs))
+            if (ImageTransforms.RasterHelper.IsBlank(runs))
             {
                 // Only the low bit of WhiteColor matters, since ValueOf keeps its parity.
-                pixels.Fill(0, pixels.Length, ValueOf(ImagingKernels.BinaryDib.WhiteColor));
+                pixels.Fill(0, pixels.Length, ValueOf(ImageScaling.BinaryDib.WhiteColor));
                 return;
             }
 

@@ -252,7 +252,7 @@ namespace App.Imaging.Resampling
 					{
 						id = ImGearColorSpaceIDs.RGB;
 					}
-					else if (dib.Palette == null || PaletteUtil.IsGrayPalette(dib.Palette) || PaletteUtil.IsBlackWhitePalette(dib.Palette))
+					else if (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))
 					{
 						id = ImGearColorSpaceIDs.Gy;
 					}

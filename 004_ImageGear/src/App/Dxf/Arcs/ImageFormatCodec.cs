@@ -229,7 +229,7 @@ namespace App.Dxf.Arcs
 
         private void SavePageInternal(ImGearPage page, Io.BinaryRecordReader stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
         {
-            ImGearLicense.ႷႤ(true);
+            ImGearLicense.ValidateSaveLicense(true);
             IntPtr vectorData = IntPtr.Zero;
             Byte[] rasterData = null;
             Int32 rasterSize = 0;
@@ -248,7 +248,7 @@ namespace App.Dxf.Arcs
                 }
                 else if (page is ImGearRasterPage)
                 {
-                    ImGearRasterPage rasterPage = (ImGearRasterPage)ImGearLicense.ႷႳ(page);
+                    ImGearRasterPage rasterPage = (ImGearRasterPage)ImGearLicense.ApplySaveRestrictions(page);
                     MemoryStream rasterStream = new MemoryStream();
                     // The raster page is first encoded in memory with a fixed saving format, and
                     // those bytes are what the native writer embeds.

@@ -17,9 +17,9 @@ namespace ImageGear.Formats.CAD
 		/// </summary>
 		private static void CreateCAD()
 		{
-			ImGearLicense.Init(LicenseFeature.Data, 10);
+			ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.Data, 10);
 
-			if (!ImGearLicense.IsDataAvailable())
+			if (!ImGearLicense.VerifyLicense())
 				ImGearException.ThrowError(ImGearErrorCodes.NOT_LICENSED, "The CAD services failed because the required data for the requested decompression technology is not licensed.");
 		}
 

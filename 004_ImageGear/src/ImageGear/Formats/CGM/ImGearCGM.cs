@@ -16,9 +16,9 @@ namespace ImageGear.Formats.CGM
 		/// </summary>
 		private static void CreateCGM()
 		{
-			ImGearLicense.Init(LicenseFeature.Data, 10);
+			ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.Data, 10);
 
-			if (!ImGearLicense.IsDataAvailable() )
+			if (!ImGearLicense.VerifyLicense() )
 				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The CGM services failed because the required data for the requested decompression technology is not licensed.");
 		}
 

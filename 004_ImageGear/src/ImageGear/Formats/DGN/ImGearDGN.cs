@@ -16,9 +16,9 @@ namespace ImageGear.Formats.DGN
 		/// </summary>
 		private static void CreateDGN()
 		{
-			ImGearLicense.Init(LicenseFeature.Data, 10);
+			ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.Data, 10);
 
-			if (!ImGearLicense.IsDataAvailable() )
+			if (!ImGearLicense.VerifyLicense() )
 				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The DGN services failed because the required data for the requested decompression technology is not licensed.");
 		}
 

@@ -13,9 +13,9 @@ namespace ImageGear.Formats.DWF
 		/// </summary>
 		private static void CreateDWF()
 		{
-			ImGearLicense.Init(LicenseFeature.Data, 10);
+			ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.Data, 10);
 
-			if (!ImGearLicense.IsDataAvailable() )
+			if (!ImGearLicense.VerifyLicense() )
 				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The DWF services failed because the required data for the requested decompression technology is not licensed.");
 		}
 

@@ -15,9 +15,9 @@ namespace ImageGear.Formats.U3D
 		/// </summary>
 		private static void CreateU3D()
 		{
-			ImGearLicense.Init(LicenseFeature.Data, 10);
+			ImGearLicense.ApplyLicense(ToolkitModules.ToolkitModule.Data, 10);
 
-			if (!ImGearLicense.IsDataAvailable() )
+			if (!ImGearLicense.VerifyLicense() )
 				ImGearException.ThrowError (ImGearErrorCodes.NOT_LICENSED, "The U3D services failed because the required data for the requested decompression technology is not licensed.");
 		}
 

@@ -27,7 +27,7 @@ namespace Archive
 			lReserved = new int[SizeReserved];
 		}
 
-		public static ArrowAnnotation ReadFrom(ႳႤ.ArchiveWriter reader, uint size)
+		public static ArrowAnnotation ReadFrom(ToolkitModules.FileHandle reader, uint size)
 		{
 			ArrowAnnotation res;
 			int i;
@@ -37,18 +37,18 @@ namespace Archive
 
 			res = new ArrowAnnotation();
 
-			res.lArrowType = reader.ႳႼ();
-			res.lArrowAngle = reader.ႳႼ();
-			res.lArrowLength = reader.ႳႼ();
-			res.lArrowEnd = reader.ႳႼ();
+			res.lArrowType = reader.ReadInt32();
+			res.lArrowAngle = reader.ReadInt32();
+			res.lArrowLength = reader.ReadInt32();
+			res.lArrowEnd = reader.ReadInt32();
 
 			for (i = 0; i < SizeReserved; i ++)
-				res.lReserved[i] = reader.ႳႼ();
+				res.lReserved[i] = reader.ReadInt32();
 
 			BigBuffer = res.apPoints;
 
-			BigBuffer.lMaxPoints = reader.ႳႼ();
-			BigBuffer.lPoints = reader.ႳႼ();
+			BigBuffer.lMaxPoints = reader.ReadInt32();
+			BigBuffer.lPoints = reader.ReadInt32();
 			if (BigBuffer.lPoints < 0 || BigBuffer.lPoints > BigBuffer.lMaxPoints)
 				throw new System.IO.InvalidDataException("Invalid point count in arrow annotation.");
 			BigBuffer.ptPoint = new global::ImageGear.Core.ImGearPoint[BigBuffer.lMaxPoints];
@@ -57,41 +57,41 @@ namespace Archive
 
 			for (j = 0; j < BigBuffer.lPoints; j ++)
 			{
-				Buffer[j].X = reader.ႳႼ();
-				Buffer[j].Y = reader.ႳႼ();
+				Buffer[j].X = reader.ReadInt32();
+				Buffer[j].Y = reader.ReadInt32();
 			}
 			return res;
 		}
 		
-		public static void WriteTo(ArrowAnnotation arrow, ႳႤ.ArchiveWriter writer)
+		public static void WriteTo(ArrowAnnotation arrow, ToolkitModules.FileHandle writer)
 		{			
 			PointSet BigBuffer;
 			global::ImageGear.Core.ImGearPoint[] Buffer;
 			int i;
 
-			writer.ႥႷ((arrow.lArrowType));
-			writer.ႥႷ((arrow.lArrowAngle));
-			writer.ႥႷ((arrow.lArrowLength));
-			writer.ႥႷ((arrow.lArrowEnd));
+			writer.WriteInt32((arrow.lArrowType));
+			writer.WriteInt32((arrow.lArrowAngle));
+			writer.WriteInt32((arrow.lArrowLength));
+			writer.WriteInt32((arrow.lArrowEnd));
 
 			for (i = 0; i < SizeReserved; i ++)
-				writer.ႥႷ((arrow.lReserved[i]));
+				writer.WriteInt32((arrow.lReserved[i]));
 
 			BigBuffer = arrow.apPoints;
 
-			writer.ႥႷ((BigBuffer.lMaxPoints));
-			writer.ႥႷ((BigBuffer.lPoints));
+			writer.WriteInt32((BigBuffer.lMaxPoints));
+			writer.WriteInt32((BigBuffer.lPoints));
 
 			Buffer = BigBuffer.ptPoint;
 
 			for (i = 0; i < BigBuffer.lPoints; i ++)
 			{
-				writer.ႥႷ((Buffer[i].X));
-				writer.ႥႷ((Buffer[i].Y));
+				writer.WriteInt32((Buffer[i].X));
+				writer.WriteInt32((Buffer[i].Y));
 			}
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			WriteTo(this, writer);
 		}
@@ -116,10 +116,10 @@ namespace Archive
 			ptPoint = new global::ImageGear.Core.ImGearPoint[1];
 		}
 
-		public static PointSet ReadPoints(ႳႤ.ArchiveWriter reader, uint size)
+		public static PointSet ReadPoints(ToolkitModules.FileHandle reader, uint size)
 		{
-			int Length = reader.ႳႼ();
-			int Count = reader.ႳႼ();
+			int Length = reader.ReadInt32();
+			int Count = reader.ReadInt32();
 			if (Count < 0 || Count > Length)
 				throw new System.IO.InvalidDataException("Invalid point count in point list.");
 
@@ -130,28 +130,28 @@ namespace Archive
 			var Buffer = res.ptPoint;
 			for (var i = 0; i < res.lPoints; ++i)
 			{
-				Buffer[i].X = reader.ႳႼ();
-				Buffer[i].Y = reader.ႳႼ();
+				Buffer[i].X = reader.ReadInt32();
+				Buffer[i].Y = reader.ReadInt32();
 			}
 			return res;
 		}
 
-		public static void WritePoints(PointSet points, ႳႤ.ArchiveWriter writer)
+		public static void WritePoints(PointSet points, ToolkitModules.FileHandle writer)
 		{			  
-			writer.ႥႷ((points.lMaxPoints));
-			writer.ႥႷ((points.lPoints));
+			writer.WriteInt32((points.lMaxPoints));
+			writer.WriteInt32((points.lPoints));
 
 			//Buffer has same point coordinates as ptPoint
             global::ImageGear.Core.ImGearPoint[] Buffer = (global::ImageGear.Core.ImGearPoint[])points.ptPoint;
 
 			for (int i = 0; i < points.lPoints; i ++)
 			{
-				writer.ႥႷ((Buffer[i].X));
-				writer.ႥႷ((Buffer[i].Y));
+				writer.WriteInt32((Buffer[i].X));
+				writer.WriteInt32((Buffer[i].Y));
 			}
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			WritePoints(this, writer);
 		}
@@ -168,12 +168,12 @@ namespace Archive
 			Value = value;
 		}
 
-		public static TextIntegerAnnotation Read(ႳႤ.ArchiveWriter reader, uint size)
+		public static TextIntegerAnnotation Read(ToolkitModules.FileHandle reader, uint size)
 		{
 			TextIntegerAnnotation res = new TextIntegerAnnotation();
 
 			int NumBytes = Math.Min(SizeOfData, (int)size);
-			byte[] RawData = reader.ႰႠ(NumBytes);
+			byte[] RawData = reader.ReadBytes(NumBytes);
             string HexString;
 
 			int ii;
@@ -189,10 +189,10 @@ namespace Archive
 
 			return res;
 		}
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			byte[] HexString = this.ToBytes();
-			writer.ႥႠ(HexString);
+			writer.WriteBytes(HexString);
 		}
 
 		public override byte[] ToBytes()
@@ -215,12 +215,12 @@ namespace Archive
 			Value = text;
 		}
 
-		public static StringAnnotation Read(ႳႤ.ArchiveWriter reader, uint size)
+		public static StringAnnotation Read(ToolkitModules.FileHandle reader, uint size)
 		{
 			StringAnnotation res = new StringAnnotation();
 
 			int NumBytes = (int)size;
-			byte[] Name = reader.ႰႠ(NumBytes);
+			byte[] Name = reader.ReadBytes(NumBytes);
 
 			int ii;
 			for(ii=0; ii<NumBytes; ii++ )
@@ -232,10 +232,10 @@ namespace Archive
 			return res;
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			byte[] HexString = this.ToBytes();
-			writer.ႥႠ(HexString);
+			writer.WriteBytes(HexString);
 		}
 
 		public override byte[] ToBytes()
@@ -259,34 +259,34 @@ namespace Archive
 			Value = value;
 		}
 
-		public static IntegerAnnotation Read(ႳႤ.ArchiveWriter reader, uint size)
+		public static IntegerAnnotation Read(ToolkitModules.FileHandle reader, uint size)
 		{
 			IntegerAnnotation res = new IntegerAnnotation();
 
 			int NumBytes = System.Math.Min(SizeOfData, (int)size);
 
 			if (NumBytes >= sizeof(int))
-				res.Value = reader.ႳႼ();
+				res.Value = reader.ReadInt32();
 			else
 				res.Value = 0;
 
 			return res;
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{			
 			byte[] HexString = this.ToBytes();
-			writer.ႥႠ(HexString);
+			writer.WriteBytes(HexString);
 		}
 
 		public override byte[] ToBytes()
 		{			
 			byte[] HexString;
-			ႳႤ.ArchiveWriter OutBuff;
+			ToolkitModules.FileHandle OutBuff;
 
 			HexString = new byte[SizeOfData];
-			OutBuff = ႳႤ.ArchiveWriter.ႰႥ(HexString);
-			OutBuff.ႥႷ(Value);
+			OutBuff = ToolkitModules.FileHandle.FromBytes(HexString);
+			OutBuff.WriteInt32(Value);
 			return HexString;
 		}
 
@@ -302,11 +302,11 @@ namespace Archive
 			RawData = ႳႭႷ.StringEncoder.ႼႠ(text);
 		}
 
-		public static BinaryAnnotation Read(ႳႤ.ArchiveWriter reader, uint size)
+		public static BinaryAnnotation Read(ToolkitModules.FileHandle reader, uint size)
 		{
 			BinaryAnnotation res = new BinaryAnnotation();
 
-			res.RawData = reader.ႰႠ((int)size);
+			res.RawData = reader.ReadBytes((int)size);
 
 			return res;
 		}
@@ -333,10 +333,10 @@ namespace Archive
 			}
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			byte[] HexString = this.ToBytes();
-			writer.ႥႠ(HexString);
+			writer.WriteBytes(HexString);
 		}
 		public override byte[] ToBytes()
 		{
@@ -365,57 +365,57 @@ namespace Archive
             ptPoint = new global::ImageGear.Core.ImGearPoint[SizePoints];
 		}
 
-		public static LineAnnotation Read(ႳႤ.ArchiveWriter reader, uint size)
+		public static LineAnnotation Read(ToolkitModules.FileHandle reader, uint size)
 		{
 			LineAnnotation res;
 			int i;
 
 			res = new LineAnnotation();
 
-			res.lAspectNumeratorX = reader.ႳႼ();
-			res.lAspectDenominatorX = reader.ႳႼ();
-			res.lAspectNumeratorY = reader.ႳႼ();
-			res.lAspectDenominatorY = reader.ႳႼ();
-			res.lEndLineLength1 = reader.ႳႼ();
-			res.lEndLineLength2 = reader.ႳႼ();
-			res.lPrecision = reader.ႳႼ();
+			res.lAspectNumeratorX = reader.ReadInt32();
+			res.lAspectDenominatorX = reader.ReadInt32();
+			res.lAspectNumeratorY = reader.ReadInt32();
+			res.lAspectDenominatorY = reader.ReadInt32();
+			res.lEndLineLength1 = reader.ReadInt32();
+			res.lEndLineLength2 = reader.ReadInt32();
+			res.lPrecision = reader.ReadInt32();
 			for (i = 0; i < SizeReserved; i ++)
-				res.lReserved[i] = reader.ႳႼ();
+				res.lReserved[i] = reader.ReadInt32();
 
             global::ImageGear.Core.ImGearPoint[] Buffer = res.ptPoint;
 			for (i = 0; i < SizePoints; i++)      
 			{
-				Buffer[i].X = reader.ႳႼ();
-				Buffer[i].Y = reader.ႳႼ();
+				Buffer[i].X = reader.ReadInt32();
+				Buffer[i].Y = reader.ReadInt32();
 			}
 
 			return res;
 		}
 
-		public static void Write(LineAnnotation line, ႳႤ.ArchiveWriter writer)
+		public static void Write(LineAnnotation line, ToolkitModules.FileHandle writer)
 		{			
 			int i;
 
-			writer.ႥႷ((line.lAspectNumeratorX));
-			writer.ႥႷ((line.lAspectDenominatorX));
-			writer.ႥႷ((line.lAspectNumeratorY));
-			writer.ႥႷ((line.lAspectDenominatorY));
-			writer.ႥႷ((line.lEndLineLength1));
-			writer.ႥႷ((line.lEndLineLength2));
-			writer.ႥႷ((line.lPrecision));
+			writer.WriteInt32((line.lAspectNumeratorX));
+			writer.WriteInt32((line.lAspectDenominatorX));
+			writer.WriteInt32((line.lAspectNumeratorY));
+			writer.WriteInt32((line.lAspectDenominatorY));
+			writer.WriteInt32((line.lEndLineLength1));
+			writer.WriteInt32((line.lEndLineLength2));
+			writer.WriteInt32((line.lPrecision));
 			for (i = 0; i < SizeReserved; i ++)
-				writer.ႥႷ((line.lReserved[i]));
+				writer.WriteInt32((line.lReserved[i]));
 
             global::ImageGear.Core.ImGearPoint[] Buffer = line.ptPoint;
 			for (i = 0; i < SizePoints; i ++)
 			{
-				writer.ႥႷ((Buffer[i].X));
-				writer.ႥႷ((Buffer[i].Y));
+				writer.WriteInt32((Buffer[i].X));
+				writer.WriteInt32((Buffer[i].Y));
 			}
             
 		}
 
-		public override void Save(ႳႤ.ArchiveWriter writer)
+		public override void Save(ToolkitModules.FileHandle writer)
 		{
 			Write(this, writer);
 		}

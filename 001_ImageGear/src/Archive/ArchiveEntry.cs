@@ -1,4 +1,5 @@
 using PageCoordinates;
+using ToolkitModules;
 
 namespace Archive
 {
@@ -13,7 +14,7 @@ namespace Archive
             mData = data;
         }
 
-        public void WriteEntry(ArchiveWriter writer)
+        public void WriteEntry(FileHandle writer)
         {
             byte[] nameBytes = StringEncoder.GetBytes(Name);
             byte[] dataBytes = mData.ToBytes();

@@ -1,5 +1,6 @@
 using System;
 using PageCoordinates;
+using ToolkitModules;
 
 namespace Archive
 {
@@ -18,7 +19,7 @@ namespace Archive
             szPassword = new byte[SizePassword];
         }
 
-        public static EncryptionHeader Read(ArchiveWriter reader, uint size)
+        public static EncryptionHeader Read(FileHandle reader, uint size)
         {
             var header = new EncryptionHeader();
             header.lMethod = reader.ReadInt32();
@@ -36,7 +37,7 @@ namespace Archive
             return header;
         }
 
-        public static void WriteHeader(EncryptionHeader header, ArchiveWriter writer)
+        public static void WriteHeader(EncryptionHeader header, FileHandle writer)
         {
             writer.WriteInt32(header.lMethod);
             for (var index = 0; index < SizeReserved; index++)
@@ -59,7 +60,7 @@ namespace Archive
             }
         }
 
-        public override void Write(ArchiveWriter writer)
+        public override void Write(FileHandle writer)
         {
             WriteHeader(this, writer);
         }

@@ -8,6 +8,8 @@ using Archive;
 using Conversion;
 using Headers;
 using PageCoordinates;
+using FormatCapabilities;
+using ToolkitModules;
 
 namespace Utilities
 {
@@ -81,11 +83,11 @@ namespace Utilities
 
         public void LoadPages(ImGearARTPage page, Stream stream, int pageNumber)
         {
-            var reader = ArchiveWriter.FromStream(stream);
+            var reader = FileHandle.Wrap(stream);
             this.LoadPagesFrom(page, reader, pageNumber);
         }
 
-        internal void LoadPagesFrom(ImGearARTPage page, ArchiveWriter reader, int pageNumber)
+        internal void LoadPagesFrom(ImGearARTPage page, FileHandle reader, int pageNumber)
         {
             int i = 0;
             var flag = true;
@@ -103,7 +105,7 @@ namespace Utilities
 
                     for (i = 0; i < pageNumber; i++)
                     {
-                        reader.Seek(header.dwPageSize - 132, StreamSeekOrigin.Current);
+                        reader.Seek(header.dwPageSize - 132, StreamPosition.CURRENT);
                         header = ExportHeader.Read(reader);
                         if (!ExportHeader.IsValid(header))
                         {
@@ -127,7 +129,7 @@ namespace Utilities
         internal static void SetPageCount(Stream stream, int pageCount)
         {
             var position = stream.Position;
-            var writer = ArchiveWriter.FromStream(stream);
+            var writer = FileHandle.Wrap(stream);
             ExportHeader header = null;
             try
             {
@@ -135,7 +137,7 @@ namespace Utilities
                 if (ExportHeader.IsValid(header))
                 {
                     header.dwPageCount = pageCount;
-                    writer.SetPosition(position);
+                    writer.Position = position;
                     ExportHeader.Write(header, writer);
                 }
             }
@@ -150,7 +152,7 @@ namespace Utilities
         {
             PageIndex pageIndex = null;
             var position = stream.Position;
-            var reader = ArchiveWriter.FromStream(stream);
+            var reader = FileHandle.Wrap(stream);
             var i = 0;
             ExportHeader header = null;
             try
@@ -160,19 +162,19 @@ namespace Utilities
                 {
                     var dwPageCount = header.dwPageCount;
                     pageIndex = new PageIndex(dwPageCount);
-                    pageIndex.aOffsets[0] = (int)(reader.GetPosition() - 132);
+                    pageIndex.aOffsets[0] = (int)(reader.Position - 132);
                     pageIndex.aLengths[0] = header.dwPageSize;
                     i = 1;
                     while (i < dwPageCount)
                     {
-                        reader.Seek(header.dwPageSize - 132, StreamSeekOrigin.Current);
+                        reader.Seek(header.dwPageSize - 132, StreamPosition.CURRENT);
                         header = ExportHeader.Read(reader);
                         if (!ExportHeader.IsValid(header))
                         {
                             throw new Exception();
                         }
 
-                        pageIndex.aOffsets[i] = (int)(reader.GetPosition() - 132);
+                        pageIndex.aOffsets[i] = (int)(reader.Position - 132);
                         pageIndex.aLengths[i] = header.dwPageSize;
                         i++;
                     }
@@ -189,26 +191,26 @@ namespace Utilities
 
         public void SavePages(ImGearARTPage page, Stream stream, int pageNumber, ImGearSavingModes savingMode, bool flag)
         {
-            using (var writer = ArchiveWriter.FromStream(stream))
+            using (var writer = FileHandle.Wrap(stream))
             {
                 this.WritePageBlock(page, writer, pageNumber, savingMode, flag);
             }
         }
 
-        internal void WritePageBlock(ImGearARTPage page, ArchiveWriter writer, int pageNumber, ImGearSavingModes savingMode, bool flag)
+        internal void WritePageBlock(ImGearARTPage page, FileHandle writer, int pageNumber, ImGearSavingModes savingMode, bool flag)
         {
-            var num = writer.GetPosition();
+            var num = writer.Position;
             var num2 = num;
             ExportHeader header = new ExportHeader();
             header.dwPageSize = 0;
             ExportHeader.Write(header, writer);
             WriteMarks(page, writer, header, flag);
-            num2 = writer.GetPosition();
+            num2 = writer.Position;
             header.dwPageSize = (int)(num2 - num);
             header.dwPageCount = 1;
-            writer.Seek(num, StreamSeekOrigin.Begin);
+            writer.Seek(num, StreamPosition.BEGIN);
             ExportHeader.Write(header, writer);
-            writer.Seek(num2, StreamSeekOrigin.Begin);
+            writer.Seek(num2, StreamPosition.BEGIN);
         }
 
         public void ResetState()
@@ -416,7 +418,7 @@ namespace Utilities
             long position = stream.Position;
             try
             {
-                ArchiveWriter reader = ArchiveWriter.FromStream(stream);
+                FileHandle reader = FileHandle.Wrap(stream);
                 ExportHeader header = ExportHeader.Read(reader);
                 if (ExportHeader.IsValid(header))
                 {

@@ -35,35 +35,35 @@ namespace Utilities
 		}
 
 		#region Copy/Load/Save routines
-		public static void Write (ExportHeader header, ႳႤ.ArchiveWriter writer)
+		public static void Write (ExportHeader header, ToolkitModules.FileHandle writer)
 		{
 			int i;
 
-			writer.ႥႷ((header.lSize));
-			writer.ႥႰ(header.lMagic);
-			writer.ႥႷ((header.lVersion));
-			writer.ႥႷ((header.dwPageSize));
-			writer.ႥႷ((header.dwPageCount));
+			writer.WriteInt32((header.lSize));
+			writer.WriteUInt32(header.lMagic);
+			writer.WriteInt32((header.lVersion));
+			writer.WriteInt32((header.dwPageSize));
+			writer.WriteInt32((header.dwPageCount));
 
 			for (i = 0; i < SizeReserved; i ++)
-				writer.ႥႷ((header.lReserved[i]));
+				writer.WriteInt32((header.lReserved[i]));
 
 		}
 
-		public static ExportHeader Read (ႳႤ.ArchiveWriter reader)
+		public static ExportHeader Read (ToolkitModules.FileHandle reader)
 		{
 			ExportHeader res;
 			int i;
 
 			res = new ExportHeader();
 
-			res.lSize			= reader.ႳႼ();
-			res.lMagic			= (uint)reader.ႳႼ();
-			res.lVersion		= reader.ႳႼ();
-			res.dwPageSize		= reader.ႳႼ();
-			res.dwPageCount		= reader.ႳႼ();
+			res.lSize			= reader.ReadInt32();
+			res.lMagic			= (uint)reader.ReadInt32();
+			res.lVersion		= reader.ReadInt32();
+			res.dwPageSize		= reader.ReadInt32();
+			res.dwPageCount		= reader.ReadInt32();
 			for (i = 0; i < SizeReserved; i ++)
-				res.lReserved[i] = reader.ႳႼ();
+				res.lReserved[i] = reader.ReadInt32();
 
 			return res;
 		}

@@ -12,7 +12,7 @@ namespace ImageDataDescriptors
 		{
 			switch (flipMode)
 			{
-				case ImGearFlipModes.Horizontal:
+				case ImGearFlipModes.HORIZONTAL:
 					FlipHorizontal(buff);
 					break;
 				default:

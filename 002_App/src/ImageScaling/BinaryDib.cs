@@ -118,7 +118,7 @@ namespace ImageScaling
 		}
 
 		/// <summary>
-		/// Writes one byte per pixel, 1 for white and 0 for black.
+		/// Writes one byte per pixel, 1 for white and 0 for black. Collapsing keeps the low bit of each byte, as a 1-bit sample.
 		/// </summary>
 		private void ExpandRow(int[] runs, byte[] row)
 		{
@@ -150,7 +150,7 @@ namespace ImageScaling
 			int color = WhiteColor;
 			for (int x = 0; x < row.Length; x++)
 			{
-				int pixel = row[x] != 0 ? WhiteColor : BlackColor;
+				int pixel = (row[x] & 1) != 0 ? WhiteColor : BlackColor;
 				if (pixel != color)
 				{
 					buffer[count++] = x;

@@ -5,7 +5,7 @@ using ImageGear.Formats;
 using EncodedStrings;
 using RasterFormats;
 using ႳႭ;
-using ႳႤ;
+using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
@@ -14,6 +14,7 @@ using ႳႭႤ;
 using ႳႤႠ;
 using ႥႠ;
 using ႥႭ;
+using ImageDataDescriptors;
 
 namespace AfpPtoca
 {
@@ -77,7 +78,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Returns the number of pages in a CAL file, which is always one.
 		/// </summary>
-		public override int GetPageCount(DataStream s, LoadOptions options)
+		public override int GetPageCount(FileHandle s, LoadOptions options)
 		{
 			return 1;
 		}
@@ -85,7 +86,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Decodes the raster portions of a CAL page to create an ImGearPage.
 		/// </summary>
-		public override void ApplyFileHeader(ImGearRasterPage imagePage, DataStream s, CodecPage codecinfo)
+		public override void ApplyFileHeader(ImGearRasterPage imagePage, FileHandle s, CodecPage codecinfo)
 		{
 			ReadContext actioncode = (ReadContext)codecinfo;
 			// Prepare resulting page
@@ -140,7 +141,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Reads the CAL header records and derives the page size, orientation and resolution.
 		/// </summary>
-		public override CodecPage ParseHeader(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage ParseHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			ReadContext context = new ReadContext();
 			context.Header.Compression = 0;
@@ -157,7 +158,7 @@ namespace AfpPtoca
 			TagValues tClassTwoFields = new TagValues();
 			for (int index = 0; index < _tagIDNameConverterTable.Length; index++)
 			{
-				byte[] strField = stream.ႰႠ(128);
+				byte[] strField = stream.ReadBytes(128);
 				if (StartsWith(strField, ByteEncoding.ႼႠ(SourceDocIdName)))
 					tClassTwoFields.SourceDocId = strField;
 				else if (StartsWith(strField, ByteEncoding.ႼႠ(DestDocIdName)))
@@ -185,7 +186,7 @@ namespace AfpPtoca
 				else if (StartsWith(strField, ByteEncoding.ႼႠ(FosiPubIdName)))
 					tClassTwoFields.fosipubid = strField;
 			}
-			tClassTwoFields.Padding = stream.ႰႠ(128 * (16 - _tagIDNameConverterTable.Length));
+			tClassTwoFields.Padding = stream.ReadBytes(128 * (16 - _tagIDNameConverterTable.Length));
 
 			if (readMetadata)
 			{
@@ -275,13 +276,13 @@ namespace AfpPtoca
 			return writer;
 		}
 
-		public override bool CanLoad(DataStream stream)
+		public override bool CanLoad(FileHandle stream)
 		{
-			if (!stream.ႭႣ(256L))
+			if (!stream.CanReachPosition(256L))
 				return false;
 
-			stream.ႰႣ(StreamMode.Begin);
-			byte[] header = stream.ႰႠ(256);
+			stream.Order = ByteOrder.BIG_ENDIAN;
+			byte[] header = stream.ReadBytes(256);
 			return StartsWith(header, ByteEncoding.ႼႠ(StringTableThird.GetString(1263514817)))
 			       || StartsWith(header, ByteEncoding.ႼႠ(StringTableFirst.GetString(1263514798)))
 			       || StartsWith(header, ByteEncoding.ႼႠ(StringDecoderB.DecodeString(1263514842)));
@@ -304,7 +305,7 @@ namespace AfpPtoca
 			return page;
 		}
 
-		private void WriteHeaderFields(ImGearRasterPage page, DataStream stream, WriteContext context, PageWriter writer, ImGearCompressions compression)
+		private void WriteHeaderFields(ImGearRasterPage page, FileHandle stream, WriteContext context, PageWriter writer, ImGearCompressions compression)
 		{
 			bool hasCalMetadata = false;
 			ImGearMetadataNode metadata = page.Metadata.Child;
@@ -332,7 +333,7 @@ namespace AfpPtoca
 					{
 						if (leaf is ImGearMetadataLeaf)
 						{
-							stream.ႥႠ(
+							stream.WriteBytes(
 								(byte[])((ImGearMetadataLeaf)leaf).Data);
 							continue;
 						}
@@ -396,19 +397,19 @@ namespace AfpPtoca
 						strRepr += StringTableFirst.GetString(1263514837);
 						break;
 				}
-				stream.ႥႠ(ByteEncoding.ႼႠ(strRepr.PadRight(128, ' ')));
+				stream.WriteBytes(ByteEncoding.ႼႠ(strRepr.PadRight(128, ' ')));
 			}
 			for (int index = 0; index < 16 - _tagIDNameConverterTable.Length; index++)
 			{
 				string paddingBuf = new string(' ', 128);
-				stream.ႥႠ(ByteEncoding.ႼႠ(paddingBuf));
+				stream.WriteBytes(ByteEncoding.ႼႠ(paddingBuf));
 			}
 		}
 
 		/// <summary>
 		/// Encodes the raster portions of a CAL page.
 		/// </summary>
-		public override void SavePage(ImGearRasterPage page, DataStream stream,
+		public override void SavePage(ImGearRasterPage page, FileHandle stream,
 		                              int pageIndex, ImGearCompressions compression,
 		                              ImGearSavingModes savingMode,
 		                              ImGearSaveOptions saveOptions, LoadOptions options)

@@ -8,9 +8,9 @@ namespace AfpPtoca {
 
     using EncodedStrings;
     using RasterFormats;
-    using ႳႤ;
+    using ToolkitModules;
     using ႳႤႠ;
-    using ႳႤႤ;
+    using FormatCapabilities;
     using ႳႳ;
     using ႳႳႠ;
     using ႳႭ;
@@ -20,6 +20,7 @@ namespace AfpPtoca {
     using ChunkType = Codecs.Ioca.IocaCodec.ChunkType;
     using System.Drawing.Imaging;
     using System.Drawing;
+    using ImageDataDescriptors;
 
     /// <summary>
     /// Handles a PSEG raster page format
@@ -167,16 +168,16 @@ namespace AfpPtoca {
             m_DefaultExtension = StringTableFirst.GetString(0x4B4FB4D4);
         }
 
-        public override int CountPresentTextPages(DataStream stream, LoadOptions options) {
+        public override int CountPresentTextPages(FileHandle stream, LoadOptions options) {
             int count = 0;
 
-            stream.ႰႣ(StreamMode.BigEndian);
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
             try {
                 while (true) {
-                    ushort length = (ushort)stream.ႳႨ();
-                    ChunkType id = (ChunkType)stream.ႳႼ();
-                    stream.ႳႨ(); // skip bytes
+                    ushort length = (ushort)stream.ReadInt16();
+                    ChunkType id = (ChunkType)stream.ReadInt32();
+                    stream.ReadInt16(); // skip bytes
 
                     // each SF must contain at least 8 bytes in header
                     if (length < 8) {
@@ -186,11 +187,11 @@ namespace AfpPtoca {
                     switch (id) {
                         case ChunkType.BEGIN_PRESENT_TEXT:
                             count++;
-                            stream.ႤႠ(length - 8, SeekMode.Current); // Skip PT parameters
+                            stream.Seek(length - 8, StreamPosition.CURRENT); // Skip PT parameters
                             break;
 
                         default:
-                            stream.ႤႠ(length - 8, SeekMode.Current);
+                            stream.Seek(length - 8, StreamPosition.CURRENT);
                             break;
                     }
                 }
@@ -199,9 +200,9 @@ namespace AfpPtoca {
             return count;
         }
 
-        internal bool HasPtocaSignature(DataStream stream) {
-            ushort wSfLength = (ushort)stream.ႳႨ();
-            stream.ႤႠ(-2, SeekMode.Current);
+        internal bool HasPtocaSignature(FileHandle stream) {
+            ushort wSfLength = (ushort)stream.ReadInt16();
+            stream.Seek(-2, StreamPosition.CURRENT);
 
             // Control sequence escape prefix
             return wSfLength == 0x2BD3;
@@ -295,7 +296,7 @@ namespace AfpPtoca {
             g.DrawString(message, font, brush, coord.X, coord.Y, StringFormat.GenericTypographic);
         }
 
-        public override void ReadPageData(ImGearRasterPage rasterPage, DataStream stream, CodecPage codecPage) {
+        public override void ReadPageData(ImGearRasterPage rasterPage, FileHandle stream, CodecPage codecPage) {
             PtocaPageState page = (PtocaPageState)codecPage;
 
             Bitmap bitmap = new Bitmap(rasterPage.DIB.Width, rasterPage.DIB.Height, PixelFormat.Format24bppRgb);
@@ -308,19 +309,19 @@ namespace AfpPtoca {
             font = new Font(StringDecoderC.DecodeString(0x4B4FB4D2), 24, FontStyle.Regular, GraphicsUnit.Document);
 
             // Structured fields are read from the start of the stream
-            stream.ႤႠ(0, SeekMode.Begin);
-            stream.ႰႣ(StreamMode.BigEndian);
+            stream.Seek(0, StreamPosition.BEGIN);
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
             try {
                 do {
-                    ushort wSfLength = (ushort)stream.ႳႨ();
-                    ChunkType id = (ChunkType)stream.ႳႼ();
-                    stream.ႳႨ(); // skip flags
+                    ushort wSfLength = (ushort)stream.ReadInt16();
+                    ChunkType id = (ChunkType)stream.ReadInt32();
+                    stream.ReadInt16(); // skip flags
 
                     switch (id) {
 
                         case ChunkType.BEGIN_PRESENT_TEXT:
-                            stream.ႤႠ(wSfLength - 8, SeekMode.Current);
+                            stream.Seek(wSfLength - 8, StreamPosition.CURRENT);
                             break;
 
                         case ChunkType.PRESENT_TEXT_DATA:
@@ -340,7 +341,7 @@ namespace AfpPtoca {
                                     offset += (ushort)ReadTextRun(stream, page, wSfLength - offset);
                                 }
                                 else {
-                                    byte uiChar = stream.ႤႭ();
+                                    byte uiChar = stream.ReadByte();
                                     // Apply code page
                                     page.State.OutputString[page.State.OutputSize] = page.State.CodePage[uiChar];
                                     page.State.OutputSize++;
@@ -355,11 +356,11 @@ namespace AfpPtoca {
                             break;
 
                         default:
-                            stream.ႤႠ(wSfLength - 8, SeekMode.Current);
+                            stream.Seek(wSfLength - 8, StreamPosition.CURRENT);
                             break;
                     }
                 }
-                while (stream.ႳႳ().Position < stream.ႳႳ().Length);
+                while (stream.BaseStream.Position < stream.BaseStream.Length);
             } catch (EndOfStreamException) {
             }
 
@@ -371,24 +372,24 @@ namespace AfpPtoca {
             }
         }
 
-        internal void ReadPtocaDescriptor(DataStream stream, PtocaPageState page) {
-            page.State.PtocaDescr.XPBase = stream.ႤႭ();
-            page.State.PtocaDescr.YPBase = stream.ႤႭ();
-            page.State.PtocaDescr.XPUnitVl = (ushort)stream.ႳႨ();
-            page.State.PtocaDescr.YPUnitVl = (ushort)stream.ႳႨ();
+        internal void ReadPtocaDescriptor(FileHandle stream, PtocaPageState page) {
+            page.State.PtocaDescr.XPBase = stream.ReadByte();
+            page.State.PtocaDescr.YPBase = stream.ReadByte();
+            page.State.PtocaDescr.XPUnitVl = (ushort)stream.ReadInt16();
+            page.State.PtocaDescr.YPUnitVl = (ushort)stream.ReadInt16();
 
-            byte[] bytes = stream.ႰႠ(3);
+            byte[] bytes = stream.ReadBytes(3);
             page.State.PtocaDescr.XpExtent = (uint)(bytes[0] << 16 | bytes[1] << 8 | bytes[2]);
             page.State.PtocaDescr.XpExtent = (uint)(page.State.PtocaDescr.XpExtent * page.State.Factor);
 
-            byte[] bytes1 = stream.ႰႠ(3);
+            byte[] bytes1 = stream.ReadBytes(3);
             page.State.PtocaDescr.YpExtent = (uint)(bytes1[0] << 16 | bytes1[1] << 8 | bytes1[2]);
             page.State.PtocaDescr.YpExtent = (uint)(page.State.PtocaDescr.YpExtent * page.State.Factor);
 
-            page.State.PtocaDescr.TextFlags = stream.ႳႨ();
+            page.State.PtocaDescr.TextFlags = stream.ReadInt16();
         }
 
-        internal uint ReadTextRun(DataStream stream, PtocaPageState page, int length) {
+        internal uint ReadTextRun(FileHandle stream, PtocaPageState page, int length) {
             uint offset = 0;
             bool chained = false;
             byte seqLength = 0;
@@ -403,12 +404,12 @@ namespace AfpPtoca {
                     if (!HasPtocaSignature(stream)) {
                         break;
                     }
-                    stream.ႤႠ(2, SeekMode.Current); // skip escape prefix
+                    stream.Seek(2, StreamPosition.CURRENT); // skip escape prefix
                 }
 
-                long start = stream.ႳႭ();
-                seqLength = stream.ႤႭ();
-                byte type = stream.ႤႭ();
+                long start = stream.Position;
+                seqLength = stream.ReadByte();
+                byte type = stream.ReadByte();
                 chained = true;
 
                 switch (type) {
@@ -432,7 +433,7 @@ namespace AfpPtoca {
                         if (type == 0x74) {
                             chained = false;
                         }
-                        stream.ႳႨ();
+                        stream.ReadInt16();
                         break;
 
                     // Set inline margin
@@ -441,7 +442,7 @@ namespace AfpPtoca {
                         if (type == 0xC0) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.InlineMargin = (uint)(value * page.State.Factor);
                         }
@@ -454,7 +455,7 @@ namespace AfpPtoca {
                         if (type == 0xC6) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.XPos = (uint)(value * page.State.Factor);
                         }
@@ -467,7 +468,7 @@ namespace AfpPtoca {
                         if (type == 0xC8) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.XPos += (uint)(value * page.State.Factor);
                         }
@@ -480,7 +481,7 @@ namespace AfpPtoca {
                         if (type == 0xD0) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.BaselineInc = (int)(value * page.State.Factor);
                         }
@@ -493,7 +494,7 @@ namespace AfpPtoca {
                         if (type == 0xD2) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.YPos = (uint)(value * page.State.Factor);
                         }
@@ -506,7 +507,7 @@ namespace AfpPtoca {
                         if (type == 0xD4) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.YPos += (uint)(value * page.State.Factor);
                         }
@@ -529,8 +530,8 @@ namespace AfpPtoca {
                         if (type == 0xDA) {
                             chained = false;
                         }
-                        if (seqLength - 4 > 0 && stream.ႭႣ(stream.ႳႭ() + seqLength - 4L)) {
-                            page.State.OutputString = stream.ႰႠ(seqLength - 4);
+                        if (seqLength - 4 > 0 && stream.CanReachPosition(stream.Position + seqLength - 4L)) {
+                            page.State.OutputString = stream.ReadBytes(seqLength - 4);
                             page.State.OutputSize = seqLength - 4u;
                         }
                         else {
@@ -556,9 +557,9 @@ namespace AfpPtoca {
                         if (type == 0xEE) {
                             chained = false;
                         }
-                        ushort repeatLength = (ushort)stream.ႳႨ();
+                        ushort repeatLength = (ushort)stream.ReadInt16();
                         if (repeatLength <= 0x7FFF) {
-                            page.State.OutputString = stream.ႰႠ(seqLength - 6);
+                            page.State.OutputString = stream.ReadBytes(seqLength - 6);
                             page.State.OutputSize = seqLength - 6u;
                             if (page.State.OutputSize != 0) {
                                 for (int done = 0; done < repeatLength; done += seqLength - 6) {
@@ -575,7 +576,7 @@ namespace AfpPtoca {
                         if (type == 0xF0) {
                             chained = false;
                         }
-                        page.State.CodedFont = stream.ႤႭ();
+                        page.State.CodedFont = stream.ReadByte();
                         if (page.State.GridSize > page.State.CodedFont) {
                             page.State.IsFontChanged = true;
                         }
@@ -590,7 +591,7 @@ namespace AfpPtoca {
                         if (type == 0xF6) {
                             chained = false;
                         }
-                        ushort value = (ushort)stream.ႳႨ();
+                        ushort value = (ushort)stream.ReadInt16();
                         if (value <= 0x7FFF) {
                             page.State.Orient += (int)(value * page.State.Factor);
                             page.State.IsFontChanged = true;
@@ -599,7 +600,7 @@ namespace AfpPtoca {
                     break;
                 }
 
-                stream.ႤႠ(start + seqLength, SeekMode.Begin);
+                stream.Seek(start + seqLength, StreamPosition.BEGIN);
                 offset += seqLength;
             }
 
@@ -613,15 +614,15 @@ namespace AfpPtoca {
         /// <param name="stream">Stream</param>
         /// <param name="page">Page state</param>
         /// <param name="length">Data length to read</param>
-        internal void ReadCodedFontGrid(DataStream stream, PtocaPageState page, int length) {
+        internal void ReadCodedFontGrid(FileHandle stream, PtocaPageState page, int length) {
             int nBytes = 0;
 
             while (nBytes < length) {
-                ushort wSfLength = (ushort)stream.ႳႨ();
+                ushort wSfLength = (ushort)stream.ReadInt16();
                 nBytes += wSfLength;
 
-                if ((ChunkType)stream.ႳႼ() != ChunkType.FQN_TRIPLET) {
-                    stream.ႤႠ(wSfLength - 6, SeekMode.Current);
+                if ((ChunkType)stream.ReadInt32() != ChunkType.FQN_TRIPLET) {
+                    stream.Seek(wSfLength - 6, StreamPosition.CURRENT);
                     continue;
                 }
 
@@ -637,18 +638,18 @@ namespace AfpPtoca {
                     }
                 }
 
-                page.State.Grid[page.State.GridSize].GCSGID = (ushort)stream.ႳႨ();
-                page.State.Grid[page.State.GridSize].CPGID = (ushort)stream.ႳႨ();
-                page.State.Grid[page.State.GridSize].FGID = (ushort)stream.ႳႨ();
-                page.State.Grid[page.State.GridSize].wWidth = (ushort)stream.ႳႨ();
+                page.State.Grid[page.State.GridSize].GCSGID = (ushort)stream.ReadInt16();
+                page.State.Grid[page.State.GridSize].CPGID = (ushort)stream.ReadInt16();
+                page.State.Grid[page.State.GridSize].FGID = (ushort)stream.ReadInt16();
+                page.State.Grid[page.State.GridSize].wWidth = (ushort)stream.ReadInt16();
                 page.State.Grid[page.State.GridSize].wWidth = (ushort)(page.State.Grid[page.State.GridSize].wWidth * page.State.Factor);
                 page.State.GridSize++;
 
-                stream.ႤႠ(wSfLength - 14, SeekMode.Current);
+                stream.Seek(wSfLength - 14, StreamPosition.CURRENT);
             }
         }
 
-        public override CodecPage ReadPageStructure(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options) {
+        public override CodecPage ReadPageStructure(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
             FormatOptions image_params = (FormatOptions)options;
             PtocaPageState retval = new PtocaPageState();
 
@@ -659,16 +660,16 @@ namespace AfpPtoca {
             retval.State.IsFontChanged = false;
 
             int page = -1;
-            stream.ႰႣ(StreamMode.BigEndian);
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
             bool searching = true;
             while (searching) {
-                ushort wSfLength = (ushort)stream.ႳႨ();
-                ChunkType ID = (ChunkType)stream.ႳႼ();
-                stream.ႳႨ(); // 16 bits of flags
+                ushort wSfLength = (ushort)stream.ReadInt16();
+                ChunkType ID = (ChunkType)stream.ReadInt32();
+                stream.ReadInt16(); // 16 bits of flags
 
                 // 8 bytes for first 4 fields in header
-                long position = stream.ႳႭ();
+                long position = stream.Position;
 
                 switch (ID) {
 
@@ -695,7 +696,7 @@ namespace AfpPtoca {
                         break;
                 }
 
-                stream.ႤႠ(position + wSfLength - 8, SeekMode.Begin);
+                stream.Seek(position + wSfLength - 8, StreamPosition.BEGIN);
             }
 
             retval.State.Width = (short)retval.State.PtocaDescr.XpExtent;
@@ -727,9 +728,9 @@ namespace AfpPtoca {
             return ColorSpaceBuilder.ႷႠ(page, sfs, saveOptions, flag);
         }
 
-        public override bool DetectFormat(DataStream stream) {
-            if (stream.ႭႣ(5)) {
-                byte[] buf = stream.ႰႠ(5);
+        public override bool DetectFormat(FileHandle stream) {
+            if (stream.CanReachPosition(5)) {
+                byte[] buf = stream.ReadBytes(5);
                 if (buf[2] == 0xD3 && buf[3] == 0xA8) {
                     if (buf[4] == 0x9B || buf[4] == 0xA8)
                         return true;
@@ -773,7 +774,7 @@ namespace AfpPtoca {
             return page;
         }
 
-        public override void WriteRasterPage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options) {
+        public override void WriteRasterPage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options) {
             /* Empty implementation */
         }
 

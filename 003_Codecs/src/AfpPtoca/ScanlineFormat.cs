@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace AfpPtoca
 {
@@ -46,14 +49,14 @@ namespace AfpPtoca
 			return page;
 		}
 
-		public override Boolean IsFormat(DataStream stream)
+		public override Boolean IsFormat(FileHandle stream)
 		{
 			ImageHeader header = default;
 			Boolean result = false;
 
-			if (stream.CanRead(6))
+			if (stream.CanReachPosition(6))
 			{
-				stream.SetByteOrder(StreamMode.LittleEndian);
+				stream.Order = ByteOrder.LITTLE_ENDIAN;
 				header = new ImageHeader();
 				header.ReadFrom(stream);
 
@@ -67,7 +70,7 @@ namespace AfpPtoca
 			return result;
 		}
 
-		public override CodecPage ReadHeader(DataStream stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
+		public override CodecPage ReadHeader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
 		{
 			ImageHeader header = default;
 
@@ -88,12 +91,12 @@ namespace AfpPtoca
 			return null;
 		}
 
-		public override Int32 GetPageCount(DataStream stream, LoadOptions options)
+		public override Int32 GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		private void WriteHeader(ImGearRasterPage page, DataStream stream)
+		private void WriteHeader(ImGearRasterPage page, FileHandle stream)
 		{
 			ImageHeader header;
 
@@ -103,7 +106,7 @@ namespace AfpPtoca
 			header.WriteTo(stream);
 		}
 
-		private void WriteRasters(ImGearRasterPage page, DataStream stream, PageWriter writer)
+		private void WriteRasters(ImGearRasterPage page, FileHandle stream, PageWriter writer)
 		{
 			CompressionEncoder encoder;
 			UInt16 lineLength;
@@ -119,24 +122,24 @@ namespace AfpPtoca
 			{
 				raster = writer.GetRaster(page.DIB, row, writer);
 				data = (Byte[])raster.Content;
-				lengthPosition = stream.GetPosition();
+				lengthPosition = stream.Position;
 				stream.WriteUInt16(lineLength);
 
 				encoder.Encode(stream, data, raster.Offset, page.DIB.Width);
 				stream.WriteByte(ScanlineFormat.EndLineMark);
-				endPosition = stream.GetPosition();
+				endPosition = stream.Position;
 
 				if (endPosition - lengthPosition - 2 < UInt16.MaxValue)
 				{
 					lineLength = (UInt16)(endPosition - lengthPosition - 2);
-					stream.Seek(lengthPosition, SeekMode.Begin);
+					stream.Seek(lengthPosition, StreamPosition.BEGIN);
 					stream.WriteUInt16(lineLength);
-					stream.Seek(endPosition, SeekMode.Begin);
+					stream.Seek(endPosition, StreamPosition.BEGIN);
 				}
 			}
 		}
 
-		public override void Save(ImGearRasterPage page, DataStream stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void Save(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
 			{
@@ -163,7 +166,7 @@ namespace AfpPtoca
 			m_DetectionEnabled = false;
 		}
 
-		public override void Load(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void Load(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			UInt16 lineLength;
 			CompressionDecoder decoder;
@@ -196,14 +199,14 @@ namespace AfpPtoca
 			{
 			}
 
-			public void WriteTo(DataStream stream)
+			public void WriteTo(FileHandle stream)
 			{
 				stream.WriteInt16(Width);
 				stream.WriteInt16(Height);
 				stream.WriteInt16(Reserved);
 			}
 
-			public void ReadFrom(DataStream stream)
+			public void ReadFrom(FileHandle stream)
 			{
 				Width = stream.ReadInt16();
 				Height = stream.ReadInt16();

@@ -3,6 +3,9 @@ using ImageGear.Formats;
 using System;
 using System.Collections;
 using System.IO;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace AfpPtoca
 {
@@ -42,22 +45,22 @@ namespace AfpPtoca
 			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(0x4B4FB4D8);
 		}
 
-		public override bool IsValidHeader(DataStream stream)
+		public override bool IsValidHeader(FileHandle stream)
 		{
-			if (!stream.ႭႣ(80))
+			if (!stream.CanReachPosition(80))
 				return false;
 
-			stream.ႰႣ(StreamMode.Begin);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 
-			byte[] hdr = stream.ႰႠ(0x50);
+			byte[] hdr = stream.ReadBytes(0x50);
 			String s = FileNameHelper.ႭႠ(hdr);
 			s = s.ToLower();
 
 			if (s.IndexOf(EncodedStrings.StringTableFirst.GetString(0x4B4FB4AF)) < 0)
 				return false;
 
-			stream.ႤႠ(0x50L, SeekMode.Begin);
-			hdr = stream.ႰႠ(2);
+			stream.Seek(0x50L, StreamPosition.BEGIN);
+			hdr = stream.ReadBytes(2);
 
 			if (hdr[0] != 'C' ||	// header.nType == SCITEXTYPE_CT
 				hdr[1] != 'T')
@@ -75,19 +78,19 @@ namespace AfpPtoca
 			return empty;
 		}
 
-		public override int GetPageCount(DataStream stream, LoadOptions options)
+		public override int GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		private void WriteHeader(ImGearRasterPage page, DataStream stream, int pageIndex, ScitexSaveOptions options)
+		private void WriteHeader(ImGearRasterPage page, FileHandle stream, int pageIndex, ScitexSaveOptions options)
 		{
 			PageHeader hdr = new PageHeader();
 
 			if (stream is CompressedStream &&
-				stream.ႳႳ() is FileStream)
+				stream.BaseStream is FileStream)
 			{
-				string path = ((FileStream)stream.ႳႳ()).Name;
+				string path = ((FileStream)stream.BaseStream).Name;
 				int slashpos = path.LastIndexOf(EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4DB));
 				if (slashpos >= 0)
 					hdr.sFilename = FileNameHelper.ႭႤ(path.Remove(0, slashpos + 1));
@@ -107,27 +110,27 @@ namespace AfpPtoca
 			hdr.ctParam.WidthInPixels = (int)page.DIB.Width;
 			hdr.ctParam.ScanDirection = 0;
 
-			stream.ႰႣ(StreamMode.Begin);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 
-			stream.ႥႠ(hdr.sFilename);
-			stream.ႤႠ(0x50L, SeekMode.Begin);
-			stream.ႰႤ((short)hdr.nType);
+			stream.WriteBytes(hdr.sFilename);
+			stream.Seek(0x50L, StreamPosition.BEGIN);
+			stream.WriteInt16((short)hdr.nType);
 			FileNameHelper.ႤႤ(stream, hdr.nBlockSize);
-			stream.ႤႠ(0x400L, SeekMode.Begin);
-			stream.ႰႭ(hdr.ctParam.UnitsOfMeasurement);
-			stream.ႰႭ(hdr.ctParam.NumColorSeparations);
-			stream.ႰႤ((short)hdr.ctParam.SeparationsBitMask);
+			stream.Seek(0x400L, StreamPosition.BEGIN);
+			stream.WriteByte(hdr.ctParam.UnitsOfMeasurement);
+			stream.WriteByte(hdr.ctParam.NumColorSeparations);
+			stream.WriteInt16((short)hdr.ctParam.SeparationsBitMask);
 			FileNameHelper.ႤႠ(stream, hdr.ctParam.HeightInUnits);
 			FileNameHelper.ႤႠ(stream, hdr.ctParam.WidthInUnits);
 			FileNameHelper.ႤႤ(stream, hdr.ctParam.HeightInPixels);
 			FileNameHelper.ႤႤ(stream, hdr.ctParam.WidthInPixels);
-			stream.ႰႭ(hdr.ctParam.ScanDirection);
-			stream.ႤႠ(0x800L, SeekMode.Begin);
+			stream.WriteByte(hdr.ctParam.ScanDirection);
+			stream.Seek(0x800L, StreamPosition.BEGIN);
 
 			options.hdr = hdr;
 		}
 
-		private void WritePixels(ImGearRasterPage page, DataStream stream, ScitexSaveOptions options, PageWriter writer)
+		private void WritePixels(ImGearRasterPage page, FileHandle stream, ScitexSaveOptions options, PageWriter writer)
 		{
 			int width = ((int)page.DIB.Width);
 			int height = ((int)page.DIB.Height);
@@ -154,11 +157,11 @@ namespace AfpPtoca
 					buffer[i + thirdPlane] = (byte)(255 - source[index++]);
 				}
 
-				stream.ႥႠ(buffer);
+				stream.WriteBytes(buffer);
 			}
 		}
 
-		public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			ScitexSaveOptions hdr = (ScitexSaveOptions)options;
 
@@ -181,27 +184,27 @@ namespace AfpPtoca
 			return hdr;
 		}
 
-		public override CodecPage ReadPageHeader(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage ReadPageHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			PageHeader hdr = new PageHeader();
 
-			stream.ႤႠ(0x50L, SeekMode.Begin);
+			stream.Seek(0x50L, StreamPosition.BEGIN);
 
-			hdr.nType = (FileNameHelper.ScitexType)stream.ႳႨ();
+			hdr.nType = (FileNameHelper.ScitexType)stream.ReadInt16();
 
 			hdr.nBlockSize = FileNameHelper.ႭႷ(stream);
 
-			stream.ႤႠ(0x400L, SeekMode.Begin);
+			stream.Seek(0x400L, StreamPosition.BEGIN);
 
-			hdr.ctParam.UnitsOfMeasurement = stream.ႤႭ();
-			hdr.ctParam.NumColorSeparations = stream.ႤႭ();
-			hdr.ctParam.SeparationsBitMask = (ushort)stream.ႳႨ();
+			hdr.ctParam.UnitsOfMeasurement = stream.ReadByte();
+			hdr.ctParam.NumColorSeparations = stream.ReadByte();
+			hdr.ctParam.SeparationsBitMask = (ushort)stream.ReadInt16();
 			hdr.ctParam.SeparationsBitMask = FileNameHelper.ႭႳ(hdr.ctParam.SeparationsBitMask);
 			hdr.ctParam.HeightInUnits = FileNameHelper.ႭႭ(stream);
 			hdr.ctParam.WidthInUnits = FileNameHelper.ႭႭ(stream);
 			hdr.ctParam.HeightInPixels = FileNameHelper.ႭႷ(stream);
 			hdr.ctParam.WidthInPixels = FileNameHelper.ႭႷ(stream);
-			hdr.ctParam.ScanDirection = stream.ႤႭ();
+			hdr.ctParam.ScanDirection = stream.ReadByte();
 
 			if (hdr.ctParam.HeightInPixels <= 0 || hdr.ctParam.WidthInPixels <= 0)
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT);
@@ -225,7 +228,7 @@ namespace AfpPtoca
 			return hdr;
 		}
 
-		public override void DecodePixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void DecodePixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PageHeader hdr = (PageHeader)codecPage;
 			int width = hdr.ctParam.WidthInPixels;
@@ -243,7 +246,7 @@ namespace AfpPtoca
 				width > (int)page.DIB.Width || hdr.ctParam.HeightInPixels > (int)page.DIB.Height)
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS);
 
-			if ((int)stream.ႤႠ(0x800L, SeekMode.Begin) != 0x800)
+			if ((int)stream.Seek(0x800L, StreamPosition.BEGIN) != 0x800)
 				ImGearException.ThrowError(ImGearErrorCodes.DATA_STREAM_INCOMPLETE);
 
 			if (planeWidth % 2 != 0)
@@ -266,7 +269,7 @@ namespace AfpPtoca
 
 			for (int y = 0; y < hdr.ctParam.HeightInPixels; y++)
 			{
-				row = stream.ႰႠ(rowSize);
+				row = stream.ReadBytes(rowSize);
 				if (row == null || row.Length != rowSize)
 					ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS);
 

@@ -3,6 +3,9 @@ using System.IO;
 using ImageGear.Formats;
 using ImageGear.Core;
 using App.Psd;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace RasterFormats {
 
@@ -38,7 +41,7 @@ namespace RasterFormats {
 
         #region Interface Formatter Requests for Subformat Buffer
 
-        public override MetaDataBuffer CreateMetadata(DataStream streamHandler, bool readBuffer, LoadOptions formatBuffer) {
+        public override MetaDataBuffer CreateMetadata(FileHandle streamHandler, bool readBuffer, LoadOptions formatBuffer) {
             PageOffsetTable dcxInitBuffer = new PageOffsetTable();
             dcxInitBuffer.ReadPageOffsets(streamHandler);
             return dcxInitBuffer;
@@ -52,10 +55,10 @@ namespace RasterFormats {
 
         #region GetPageCount
 
-        public override int CountPages(DataStream streamHandler, LoadOptions initBuffer) {
+        public override int CountPages(FileHandle streamHandler, LoadOptions initBuffer) {
             int pageNum = 0;
             // Skips the 4-byte magic; the offset slots follow it as little-endian 32-bit values.
-            streamHandler.Seek(4L, SeekMode.Begin);
+            streamHandler.Seek(4L, StreamPosition.BEGIN);
             for (int i = 0; i < 1024; i++) {
                 // A zero slot ends the list; the uint cast means only zero stops the count.
                 if ((uint) streamHandler.ReadInt32() <= 0u) break;
@@ -70,7 +73,7 @@ namespace RasterFormats {
 
         #region SavePageList
 
-        private void SavePageList(ImGearRasterPage page, DataStream streamHandler, ImGearSavingModes savingMode) {
+        private void SavePageList(ImGearRasterPage page, FileHandle streamHandler, ImGearSavingModes savingMode) {
             DcxHeader list = new DcxHeader();
             	int i;
 	    for (i = 0; i < 1024; i++)
@@ -107,13 +110,13 @@ namespace RasterFormats {
 
 		// An appended page goes at the current end of the file, and that position becomes its
 		// offset in slot i.
-		streamHandler.Seek(0, SeekMode.End);
+		streamHandler.Seek(0, StreamPosition.END);
 		list.PageList[i] = (uint) streamHandler.Position;
 	}
 
 	// The whole 4100-byte header is rewritten in place at offset 0 before the page data is
 	// written.
-	streamHandler.Seek(0, SeekMode.Begin);
+	streamHandler.Seek(0, StreamPosition.BEGIN);
 	streamHandler.Write((int) list.Magic);
 	for (i = 0; i < 1024; i++) {
 		streamHandler.Write(list.PageList[i]);
@@ -121,19 +124,19 @@ namespace RasterFormats {
 	// In append mode the stream is moved back to the end so the PCX handler writes after the
 	// existing pages.
 	if (savingMode == ImGearSavingModes.APPEND)
-		streamHandler.Seek(0, SeekMode.End);
+		streamHandler.Seek(0, StreamPosition.END);
 }
 
 	#endregion
         #region Save
 
-        	public override void SavePage(ImGearRasterPage page, DataStream streamHandler, int page_num,
+        	public override void SavePage(ImGearRasterPage page, FileHandle streamHandler, int page_num,
         		ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions,
         		LoadOptions loaderBuffer) {
         		_ = page.DIB;
         		// The header is stored little-endian, so the byte order must be set before
         		// SavePageList reads or writes any slot.
-        		streamHandler.SetByteOrder(StreamMode.LowEndian);
+        		streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
         		SavePageList(page, streamHandler, savingMode);
         		FormatHandler03 pcx = new FormatHandler03();
         		pcx.SavePage(page, streamHandler, page_num, compression, savingMode, saveOptions, null);
@@ -142,10 +145,10 @@ namespace RasterFormats {
         	#endregion Save
 
         #region Interface Subformat Requests for Metadata Buffer
-        public override CodecPage ReadHeader(DataStream streamHandler, int active_page, bool readBuffer, LoadOptions formatBuffer) {
+        public override CodecPage ReadHeader(FileHandle streamHandler, int active_page, bool readBuffer, LoadOptions formatBuffer) {
             int i;
             DcxHeader buffer = new DcxHeader();
-            streamHandler.Seek(0, SeekMode.Begin);
+            streamHandler.Seek(0, StreamPosition.BEGIN);
             buffer.Magic = (uint)streamHandler.ReadInt32();
             buffer.Size = 0;
             for (i = 0; i < 1024; i++)
@@ -170,7 +173,7 @@ namespace RasterFormats {
             {
                 // Each page is an ordinary PCX image at its listed offset, so the single-page
                 // handler reads it from there.
-                streamHandler.Seek((long)buffer.PageList[active_page], SeekMode.Begin);
+                streamHandler.Seek((long)buffer.PageList[active_page], StreamPosition.BEGIN);
                 buffer.PCX = new FormatHandler03();
                 buffer.PCXHeader = buffer.PCX.ReadHeader(streamHandler, active_page, readBuffer, formatBuffer);
             }
@@ -178,12 +181,12 @@ namespace RasterFormats {
         }
 	#endregion
 	#region Validate
-	public override bool IsValidHeader(DataStream streamHandler) {
-		streamHandler.SetByteOrder(StreamMode.LowEndian);
-		streamHandler.Seek(0, SeekMode.Begin);
+	public override bool IsValidHeader(FileHandle streamHandler) {
+		streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
+		streamHandler.Seek(0, StreamPosition.BEGIN);
 
 		// Files shorter than 4 bytes are rejected without reading.
-		if (streamHandler.HasBytes(4L)) {
+		if (streamHandler.CanReachPosition(4L)) {
 			uint dcx_magic = (uint) streamHandler.ReadInt32();
 			if (dcx_magic == 987654321u)
 				return (true);
@@ -195,7 +198,7 @@ namespace RasterFormats {
 
 
         #region Load
-        public override void WritePcxData(ImGearRasterPage page, DataStream streamHandler, CodecPage loadBuffer) {
+        public override void WritePcxData(ImGearRasterPage page, FileHandle streamHandler, CodecPage loadBuffer) {
             
             DcxHeader buffer = (DcxHeader)loadBuffer;
             	
@@ -221,10 +224,10 @@ namespace RasterFormats {
             public PageOffsetTable() {
             }
 
-            public void ReadPageOffsets(DataStream streamHandler) {
-                streamHandler.SetByteOrder(StreamMode.LowEndian);
+            public void ReadPageOffsets(FileHandle streamHandler) {
+                streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
 
-                streamHandler.Seek(0, SeekMode.Begin);
+                streamHandler.Seek(0, StreamPosition.BEGIN);
                 Magic = (uint)streamHandler.ReadInt32();
 
                 int[] temp_buffer = new int[1024];

@@ -2,15 +2,16 @@ using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
 using EncodedStrings;
-using ႳႤ;
+using ToolkitModules;
 using ႳႤႠ;
-using ႳႤႤ;
+using FormatCapabilities;
 using ႳႭ;
 using ႳႭႤ;
 using ႳႭႥ;
 using ႳႭႨ;
 using ႳႳ;
 using ႳႳႳ;
+using ImageDataDescriptors;
 
 namespace RasterFormats
 {
@@ -74,19 +75,19 @@ namespace RasterFormats
       /// data if of that file format.
       /// </param>
       /// <returns>True if the stream holds data of this format.</returns>
-      public override bool IdentifyStream( DataStream stream )
+      public override bool IdentifyStream( FileHandle stream )
       {
          int tag1,
              tag2;
 
-         if( !stream.ႭႣ( 4L ) )
+         if( !stream.CanReachPosition( 4L ) )
             return false;
 
-         stream.ႰႣ( StreamMode.LittleEndian );
+         stream.Order = ByteOrder.LITTLE_ENDIAN;
 
          // read the two keys
-         tag1 = stream.ႳႨ();
-         tag2 = stream.ႳႨ();
+         tag1 = stream.ReadInt16();
+         tag2 = stream.ReadInt16();
 
          // return results
          return ( tag1 == Version1Key1 && tag2 == Version1Key2 ) ||
@@ -116,7 +117,7 @@ namespace RasterFormats
       /// <returns>
       /// Description of the page that has just been loaded.
       /// </returns> 
-      public override CodecPage ReadPageHeader( DataStream stream, int pageNumber, bool readMetadata, LoadOptions loadOpts )
+      public override CodecPage ReadPageHeader( FileHandle stream, int pageNumber, bool readMetadata, LoadOptions loadOpts )
       {
          int            dataSum;
          short[]        padding;
@@ -129,50 +130,50 @@ namespace RasterFormats
          state = new PageState();
 
          // seek to the start and save data to the structure
-         stream.ႤႠ( 0L, SeekMode.Begin );
+         stream.Seek( 0L, StreamPosition.BEGIN );
 
-         state.Header.Key1 = stream.ႳႨ();
+         state.Header.Key1 = stream.ReadInt16();
          dataSum = state.Header.Key1;
 
-         state.Header.Key2 = stream.ႳႨ();
+         state.Header.Key2 = stream.ReadInt16();
          dataSum ^= state.Header.Key2;
 
-         state.Header.Width = stream.ႳႨ();
+         state.Header.Width = stream.ReadInt16();
          dataSum ^= state.Header.Width;
 
-         state.Header.Height = stream.ႳႨ();
+         state.Header.Height = stream.ReadInt16();
          dataSum ^= state.Header.Height;
 
-         state.Header.XARBitmap = stream.ႳႨ();
+         state.Header.XARBitmap = stream.ReadInt16();
          dataSum ^= state.Header.XARBitmap;
 
-         state.Header.YARBitmap = stream.ႳႨ();
+         state.Header.YARBitmap = stream.ReadInt16();
          dataSum ^= state.Header.YARBitmap;
 
-         state.Header.XARPrinter = stream.ႳႨ();
+         state.Header.XARPrinter = stream.ReadInt16();
          dataSum ^= state.Header.XARPrinter;
 
-         state.Header.YARPrinter = stream.ႳႨ();
+         state.Header.YARPrinter = stream.ReadInt16();
          dataSum ^= state.Header.YARPrinter;
 
-         state.Header.PrinterWidth = stream.ႳႨ();
+         state.Header.PrinterWidth = stream.ReadInt16();
          dataSum ^= state.Header.PrinterWidth;
 
-         state.Header.PrinterHeight = stream.ႳႨ();
+         state.Header.PrinterHeight = stream.ReadInt16();
          dataSum ^= state.Header.PrinterHeight;
 
-         state.Header.XAspectCorr = stream.ႳႨ();
+         state.Header.XAspectCorr = stream.ReadInt16();
          dataSum ^= state.Header.XAspectCorr;
 
-         state.Header.YAspectCorr = stream.ႳႨ();
+         state.Header.YAspectCorr = stream.ReadInt16();
          dataSum ^= state.Header.YAspectCorr;
 
-         state.Header.Checksum = stream.ႳႨ();
+         state.Header.Checksum = stream.ReadInt16();
          dataSum ^= state.Header.Checksum;
 
-         padding[0] = stream.ႳႨ();
-         padding[1] = stream.ႳႨ();
-         padding[2] = stream.ႳႨ();
+         padding[0] = stream.ReadInt16();
+         padding[1] = stream.ReadInt16();
+         padding[2] = stream.ReadInt16();
          state.Header.Padding = padding;
 
          // a header whose checksum fails is returned as it is
@@ -226,14 +227,14 @@ namespace RasterFormats
       /// <returns>
       /// The number of pages in the opened file.
       /// </returns>
-      public override int GetPageCount( DataStream stream, LoadOptions loadOptions )
+      public override int GetPageCount( FileHandle stream, LoadOptions loadOptions )
       {
          return 1; 
       }
 
       #region SaveFormat overrides
     
-      public override void SavePage( ImGearRasterPage page, DataStream stream, int pageNumber, ImGearCompressions compr, ImGearSavingModes savingMode, ImGearSaveOptions saveOpts, LoadOptions loadOpts )
+      public override void SavePage( ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compr, ImGearSavingModes savingMode, ImGearSaveOptions saveOpts, LoadOptions loadOpts )
       {
       }
 
@@ -317,7 +318,7 @@ namespace RasterFormats
       /// <param name="codecPage">
       /// Description of the page to load, filled by ReadPageHeader. 
       /// </param>
-      public override void ReadRasters( ImGearRasterPage image, DataStream stream, CodecPage codecPage )
+      public override void ReadRasters( ImGearRasterPage image, FileHandle stream, CodecPage codecPage )
       {
          int            i;
          byte[]         buffer;
@@ -336,7 +337,7 @@ namespace RasterFormats
          if( state.Header.Version == 2 )
          {
             for( i=0; i<state.Header.Height; i++ )
-               runLengths[i] = stream.ႳႨ();
+               runLengths[i] = stream.ReadInt16();
          }
 
          dib = (DibImage)image.DIB;
@@ -349,7 +350,7 @@ namespace RasterFormats
             if( state.Header.Version == 2 )
             {
                encoded = new byte[ runLengths[i] ];
-               stream.ႤႠ( encoded, 0, runLengths[i] );
+               stream.ReadFully( encoded, 0, runLengths[i] );
                buffer = Decompress( encoded, bytesPerLine );
             }
 
@@ -359,7 +360,7 @@ namespace RasterFormats
                buffer = new byte[ bytesPerLine ];
 
                // read the line into the buffer
-               stream.ႤႠ( buffer, 0, bytesPerLine );
+               stream.ReadFully( buffer, 0, bytesPerLine );
             }
 
             RasterBuffer.ႳႤ( buffer, 0, lineBuffer, dib.Width );

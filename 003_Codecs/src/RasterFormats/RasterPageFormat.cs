@@ -1,12 +1,14 @@
 using System;
 using ImageGear.Core;
 using ImageGear.Formats;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace RasterFormats
 {
 	internal sealed class RasterPageFormat : FormatBase
 	{
-		private delegate void RowDecoder(ImGearRasterPage page, DataStream stream, FormatHeader header);
+		private delegate void RowDecoder(ImGearRasterPage page, FileHandle stream, FormatHeader header);
 
 		private class FormatHeader : CodecPage
 		{
@@ -34,19 +36,19 @@ namespace RasterFormats
 			{
 			}
 
-			public void ReadHeaderFields(DataStream stream)
+			public void ReadHeaderFields(FileHandle stream)
 			{
-				Version = stream.ႳႨ();
-				HeaderLength = stream.ႳႨ();
-				NumberOfPlanes = stream.ႳႨ();
-				PatternLength = stream.ႳႨ();
-				PixelWidth = stream.ႳႨ();
-				PixelHeight = stream.ႳႨ();
-				ScanLineWidth = stream.ႳႨ();
-				NumberOfLines = stream.ႳႨ();
+				Version = stream.ReadInt16();
+				HeaderLength = stream.ReadInt16();
+				NumberOfPlanes = stream.ReadInt16();
+				PatternLength = stream.ReadInt16();
+				PixelWidth = stream.ReadInt16();
+				PixelHeight = stream.ReadInt16();
+				ScanLineWidth = stream.ReadInt16();
+				NumberOfLines = stream.ReadInt16();
 				if (HeaderLength == 9)
 				{
-					BitImageFlag = stream.ႳႨ();
+					BitImageFlag = stream.ReadInt16();
 				}
 				else
 				{
@@ -92,11 +94,11 @@ namespace RasterFormats
 			return imGearRasterPage;
 		}
 
-		public override bool CanRead(DataStream stream)
+		public override bool CanRead(FileHandle stream)
 		{
 			bool result = false;
 			byte[] signature = new byte[4];
-			signature = stream.ႰႠ(signature.Length);
+			signature = stream.ReadBytes(signature.Length);
 			if (signature[0] == 0 && signature[1] == 1 && signature[2] == 0 && (signature[3] == 9 || signature[3] == 8))
 			{
 				result = true;
@@ -104,9 +106,9 @@ namespace RasterFormats
 			return result;
 		}
 
-		public override CodecPage ReadHeader(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
-			stream.ႰႣ(StreamMode.BeginningOfStream);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			FormatHeader header = new FormatHeader();
 			header.ReadHeaderFields(stream);
 			if (header.ScanLineWidth <= 0 || header.NumberOfLines <= 0 || header.PatternLength < 0)
@@ -210,12 +212,12 @@ namespace RasterFormats
 			return null;
 		}
 
-		public override int GetPageCount(DataStream stream, LoadOptions options)
+		public override int GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		public override void WritePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			using (PageWriter writer = ႤႳ(page, options, compression, saveOptions))
 			{
@@ -243,7 +245,7 @@ namespace RasterFormats
 			return (width * bitsPerPixel + 31 & -32) >> 3;
 		}
 
-		private void DecodeOneBitRows(ImGearRasterPage page, DataStream stream, FormatHeader header)
+		private void DecodeOneBitRows(ImGearRasterPage page, FileHandle stream, FormatHeader header)
 		{
 			DibImage dib = (DibImage)((ImGearPage)page).DIB;
 			int num12 = header.ScanLineWidth + 7 >> 3;
@@ -263,7 +265,7 @@ namespace RasterFormats
 			}
 		}
 
-		private void DecodeFourBitRows(ImGearRasterPage page, DataStream stream, FormatHeader header)
+		private void DecodeFourBitRows(ImGearRasterPage page, FileHandle stream, FormatHeader header)
 		{
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 4);
@@ -280,7 +282,7 @@ namespace RasterFormats
 			}
 		}
 
-		private void DecodeEightBitRows(ImGearRasterPage page, DataStream stream, FormatHeader header)
+		private void DecodeEightBitRows(ImGearRasterPage page, FileHandle stream, FormatHeader header)
 		{
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 8);
@@ -297,7 +299,7 @@ namespace RasterFormats
 			}
 		}
 
-		public override void DecodePage(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void DecodePage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			FormatHeader header = (FormatHeader)codecPage;
 			header.decoder(page, stream, header);

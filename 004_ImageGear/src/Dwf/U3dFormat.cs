@@ -124,7 +124,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // IsValidFormat.
         //-----------------------------------------------------------------------
-		public override bool IsValidFormat(Io.BinaryRecordReader reader)
+		public override bool IsValidFormat(ToolkitModules.FileHandle reader)
 		{
             //
             // Checks if it is file of the supported format.
@@ -147,19 +147,19 @@ namespace Dwf
 			}
 		}
 
-		private bool DetectFormat(Io.BinaryRecordReader reader)
+		private bool DetectFormat(ToolkitModules.FileHandle reader)
 		{
 			byte[] header = new byte[256];
-			reader.ႤႠ(header, 0, 256);
+			reader.ReadFully(header, 0, 256);
 			bool isValid = ! (U3dEngine.U3D_detect(System.IntPtr.Zero, header, 256) == 0);
-		    reader.ႤႠ(0, PlotInputEnums.SeekMode.Begin);
+		    reader.Seek(0, FormatCapabilities.StreamPosition.BEGIN);
 			return isValid; 
 		}
 
         //-----------------------------------------------------------------------
         // GetPageCount.
         //-----------------------------------------------------------------------
-		public override int GetPageCount(Io.BinaryRecordReader reader, ႳႳ.CodecContext context)
+		public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
 		{
             // 
             // Returns the number of pages in the file
@@ -170,7 +170,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadRasterPage.
         //-----------------------------------------------------------------------
-		public override ImGearRasterPage LoadRasterPage(Io.BinaryRecordReader reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
 		{
             //
             // This format doesn't support that kind of a page, so return null.
@@ -181,7 +181,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadPage.
         //-----------------------------------------------------------------------
-		public override ImGearPage LoadPage(Io.BinaryRecordReader reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
 		{
 			try
 			{
@@ -204,7 +204,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SavePage.
         //-----------------------------------------------------------------------
-		public override void SavePage(ImGearPage page, Io.BinaryRecordReader stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
 		{
 			try
 			{
@@ -226,7 +226,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadDocument.
         //-----------------------------------------------------------------------
-		public override ImGearDocument LoadDocument(Io.BinaryRecordReader reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
 		{
 			ImGearDocument document = new ImGearDocument();
 			document.Pages.Add(this.LoadPage(reader, 0, parameters, context));
@@ -236,7 +236,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SaveDocument.
         //-----------------------------------------------------------------------
-		public override void SaveDocument(ImGearDocument document, Io.BinaryRecordReader stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
 		{
             if (document.Pages.Count <= pageIndex)
                 return;
@@ -258,7 +258,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // WritePage.
         //-----------------------------------------------------------------------
-		private void WritePage(ImGearPage page, Io.BinaryRecordReader stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		private void WritePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
 		{
             //
             // Check license validity
@@ -282,7 +282,7 @@ namespace Dwf
 				U3dEngine.U3DBUF_copyto(buffer, output, bufferSize);
 				U3dEngine.U3DBUF_destroy(buffer);
 
-                stream.Ⴈ(output, 0, output.Length);	
+                stream.Write(output, 0, output.Length);	
 
 				break;
 			}
@@ -291,7 +291,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // ReadPage.
         //-----------------------------------------------------------------------
-        private ImGearPage ReadPage(Io.BinaryRecordReader reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
         {
             ImGearVectPage page = null;
             int result = -1;
@@ -303,8 +303,8 @@ namespace Dwf
             state.pdrwng = IntPtr.Zero;
             state.lpBuffer = IntPtr.Zero;
 
-            byte[] data = new byte[reader.ႳႳ().Length];
-            reader.ႳႳ().Read(data, 0, data.Length);
+            byte[] data = new byte[reader.BaseStream.Length];
+            reader.BaseStream.Read(data, 0, data.Length);
             result = U3dEngine.U3D_read_memory_dotnet(data, data.Length, settings.m_Width, settings.m_BkColor, settings.Scale, ref state);
 
             if (result == 0)

@@ -1017,13 +1017,13 @@ namespace ImageGear.ART
 			// whole buffer is then read back from the start.
 			ArtPageLoader.WritePageXml(pageOriginal, m);
 
-			ႳႤ.ArchiveWriter stream = ႳႤ.ArchiveWriter.FromStream(m);
+			ToolkitModules.FileHandle stream = ToolkitModules.FileHandle.Wrap(m);
 
-			stream.Seek(0, ႳႤႤ.StreamSeekOrigin.End);
+			stream.Seek(0, FormatCapabilities.StreamPosition.END);
 
-			int dataSize = (int) stream.GetPosition();
+			int dataSize = (int) stream.Position;
 
-			stream.Seek(0, ႳႤႤ.StreamSeekOrigin.Begin);
+			stream.Seek(0, FormatCapabilities.StreamPosition.BEGIN);
 
 			byte[] rgbData = stream.ReadBytes(dataSize);
 

@@ -4,12 +4,13 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ႥႤ;
 using ႥႭ;
-using ႳႤ;
+using ToolkitModules;
 using ႳႤႠ;
-using ႳႤႤ;
+using FormatCapabilities;
 using ႳႭ;
 using ႳႭႷ;
 using ႳႳ;
+using ImageDataDescriptors;
 
 namespace App.Psd
 {
@@ -30,7 +31,7 @@ namespace App.Psd
 		private const ImGearResolutionUnits InchUnits = (ImGearResolutionUnits)2;
 		private const ImGearResolutionUnits CentimeterUnits = (ImGearResolutionUnits)3;
 
-		public override CodecPage ReadPage(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage ReadPage(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			PsdSaveContext loadOptions = (PsdSaveContext)options;
 			int i, j;
@@ -66,8 +67,8 @@ namespace App.Psd
 			document.res.YDenominator = 1;
 			document.res.Units = InchUnits;
 			document.lLayer2Read = -1;
-			stream.ႰႣ(StreamMode.BigEndian);
-			startPosition = (int)stream.ႳႭ();
+			stream.Order = ByteOrder.BIG_ENDIAN;
+			startPosition = (int)stream.Position;
 			document.psdFileHdr.ႳႣ(stream);
 			if (readMetadata)
 			{
@@ -80,9 +81,9 @@ namespace App.Psd
 				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2104, document.psdFileHdr.wDepth, WordDataType, false));
 				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2105, document.psdFileHdr.wMode, WordDataType, false));
 			}
-			if (stream.ႳႭ() - startPosition != 26)
+			if (stream.Position - startPosition != 26)
 			{
-				ImGearException.ThrowError(HeaderSizeErrorCode, EncodedStrings.StringTableFirst.GetString(1263514865), (int)(stream.ႳႭ() - startPosition));
+				ImGearException.ThrowError(HeaderSizeErrorCode, EncodedStrings.StringTableFirst.GetString(1263514865), (int)(stream.Position - startPosition));
 			}
 			byte[] colorModeData;
 			ImGearMetadataTree colorModeTree;
@@ -133,11 +134,11 @@ namespace App.Psd
 				colorChannelCount = 1;
 				break;
 			}
-			colorModeDataLength = (uint)stream.ႳႼ();
-			startPosition = (int)stream.ႳႭ();
+			colorModeDataLength = (uint)stream.ReadInt32();
+			startPosition = (int)stream.Position;
 			if (colorModeDataLength != 0)
 			{
-				colorModeData = stream.ႰႠ((int)colorModeDataLength);
+				colorModeData = stream.ReadBytes((int)colorModeDataLength);
 				if (document.psdFileHdr.wMode == 2)
 				{
 					document.ႷႨ(new ImGearRGBQuad[256]);
@@ -169,17 +170,17 @@ namespace App.Psd
 				document.ႳႼ()[1].Reserved = 0;
 			}
 			resource = new PsdImageResource();
-			resourcesLength = (uint)stream.ႳႼ();
-			resourcesStart = (int)stream.ႳႭ();
+			resourcesLength = (uint)stream.ReadInt32();
+			resourcesStart = (int)stream.Position;
 			resourcesTree = MetadataWriter.ႳႭ(stream, PsdMetadataFormat, 2110, (int)resourcesLength);
 			if (readMetadata && resourcesTree != null)
 			{
 				document.ႳႥ().Children.Add(resourcesTree);
 			}
-			stream.ႤႠ((long)resourcesStart, SeekMode.Begin);
-			while (stream.ႳႭ() < resourcesStart + (long)resourcesLength)
+			stream.Seek((long)resourcesStart, StreamPosition.BEGIN);
+			while (stream.Position < resourcesStart + (long)resourcesLength)
 			{
-				startPosition = (int)stream.ႳႭ();
+				startPosition = (int)stream.Position;
 				if (!ReadImageResource(stream, ref resource))
 				{
 					break;
@@ -190,46 +191,46 @@ namespace App.Psd
 					if (resource.dwDataLen == 16)
 					{
 						resolutionFound = true;
-						resolutionInfo.hRes = (uint)stream.ႳႼ();
-						resolutionInfo.hResUnit = (ushort)stream.ႳႨ();
-						resolutionInfo.widthUnit = (ushort)stream.ႳႨ();
-						resolutionInfo.vRes = (uint)stream.ႳႼ();
-						resolutionInfo.vResUnit = (ushort)stream.ႳႨ();
-						resolutionInfo.heightUnit = (ushort)stream.ႳႨ();
+						resolutionInfo.hRes = (uint)stream.ReadInt32();
+						resolutionInfo.hResUnit = (ushort)stream.ReadInt16();
+						resolutionInfo.widthUnit = (ushort)stream.ReadInt16();
+						resolutionInfo.vRes = (uint)stream.ReadInt32();
+						resolutionInfo.vResUnit = (ushort)stream.ReadInt16();
+						resolutionInfo.heightUnit = (ushort)stream.ReadInt16();
 					}
 					break;
 				case 1033:
 				case 1036:
 					if (resource.dwDataLen > 28)
 					{
-						document.psdThumbnail.dwFormat = (uint)stream.ႳႼ();
-						document.psdThumbnail.dwWidth = (uint)stream.ႳႼ();
-						document.psdThumbnail.dwHeight = (uint)stream.ႳႼ();
-						document.psdThumbnail.dwWidthBytes = (uint)stream.ႳႼ();
-						document.psdThumbnail.dwSize = (uint)stream.ႳႼ();
-						document.psdThumbnail.dwCompSize = (uint)stream.ႳႼ();
-						document.psdThumbnail.wBpp = (ushort)stream.ႳႨ();
-						document.psdThumbnail.wPlans = (ushort)stream.ႳႨ();
-						document.psdThumbnail.lOffset = (int)stream.ႳႭ();
+						document.psdThumbnail.dwFormat = (uint)stream.ReadInt32();
+						document.psdThumbnail.dwWidth = (uint)stream.ReadInt32();
+						document.psdThumbnail.dwHeight = (uint)stream.ReadInt32();
+						document.psdThumbnail.dwWidthBytes = (uint)stream.ReadInt32();
+						document.psdThumbnail.dwSize = (uint)stream.ReadInt32();
+						document.psdThumbnail.dwCompSize = (uint)stream.ReadInt32();
+						document.psdThumbnail.wBpp = (ushort)stream.ReadInt16();
+						document.psdThumbnail.wPlans = (ushort)stream.ReadInt16();
+						document.psdThumbnail.lOffset = (int)stream.Position;
 					}
 					break;
 				case 1006:
 					if (resource.dwDataLen > 0)
 					{
-						channelNamesData = stream.ႰႠ((int)resource.dwDataLen);
+						channelNamesData = stream.ReadBytes((int)resource.dwDataLen);
 						document.ExtraChannelsNames = ExtraChannelParser.ExtraChannelHelper.ႤႠႥ(channelNamesData);
 					}
 					break;
 				case 1007:
 					if (resource.dwDataLen > 0)
 					{
-						document.ExtraChannelsInfo = stream.ႰႠ((int)resource.dwDataLen);
+						document.ExtraChannelsInfo = stream.ReadBytes((int)resource.dwDataLen);
 					}
 					break;
 				case 1039:
 					if (resource.dwDataLen > 0)
 					{
-						profileData = stream.ႰႠ((int)resource.dwDataLen);
+						profileData = stream.ReadBytes((int)resource.dwDataLen);
 						try
 						{
 							profile = new ImGearColorProfile(profileData);
@@ -242,16 +243,16 @@ namespace App.Psd
 					}
 					break;
 				default:
-					stream.ႰႠ((int)resource.dwDataLen);
+					stream.ReadBytes((int)resource.dwDataLen);
 					break;
 				}
 				resourceSize = 10 + (int)resource.dwNameLen + (int)resource.dwDataLen;
-				stream.ႭႨ((long)(startPosition + resourceSize));
+				stream.Position = (long)(startPosition + resourceSize);
 			}
-			stream.ႤႠ(resourcesStart + resourcesLength, SeekMode.Begin);
+			stream.Seek(resourcesStart + resourcesLength, StreamPosition.BEGIN);
 			layerCount = 0;
 			layerMaskInfoLength = ႤႼ(stream, document.psdFileHdr);
-			document.lBitmapOffset = (int)(stream.ႳႭ() + layerMaskInfoLength);
+			document.lBitmapOffset = (int)(stream.Position + layerMaskInfoLength);
 			if ((layerMaskInfoLength & 1) != 0)
 			{
 				document.lBitmapOffset++;
@@ -264,12 +265,11 @@ namespace App.Psd
 				bool layerInfoPresent = true;
 				if (layerInfoLength == 0)
 				{
-					stream.ႳႼ();
+					stream.ReadInt32();
 					remaining = layerMaskInfoLength - ႭႤ(document.psdFileHdr) - 4;
 					taggedBlocks = new ArrayList();
 					while (remaining > 4)
 					{
-						stream.ႳႭ();
 						block = new PsdTaggedBlock();
 						block.Ⴜ(stream, document.psdFileHdr);
 						string blockKey = block.ႤႨ();
@@ -286,9 +286,9 @@ namespace App.Psd
 							{
 								paddedLength += 4u - (block.dwLen & 3u);
 							}
-							nextPosition = stream.ႳႭ() + paddedLength;
-							layerCount = (ushort)stream.ႳႨ();
-							stream.ႭႨ(nextPosition);
+							nextPosition = stream.Position + paddedLength;
+							layerCount = (ushort)stream.ReadInt16();
+							stream.Position = nextPosition;
 							layerInfoBlock = block;
 						}
 						else
@@ -305,8 +305,8 @@ namespace App.Psd
 							{
 								otherPaddedLength += 4u - (block.dwLen & 3u);
 							}
-							otherNextPosition = stream.ႳႭ() + otherPaddedLength;
-							stream.ႭႨ(otherNextPosition);
+							otherNextPosition = stream.Position + otherPaddedLength;
+							stream.Position = otherNextPosition;
 						}
 						taggedBlocks.Add(block);
 					}
@@ -316,12 +316,12 @@ namespace App.Psd
 					}
 					else
 					{
-						stream.ႭႨ(layerInfoBlock.m_dataOffest + 2);
+						stream.Position = layerInfoBlock.m_dataOffest + 2;
 					}
 				}
 				else
 				{
-					layerCount = (ushort)stream.ႳႨ();
+					layerCount = (ushort)stream.ReadInt16();
 				}
 				if (layerInfoPresent)
 				{
@@ -358,7 +358,7 @@ namespace App.Psd
 							layer = new PsdLayer();
 							layer.dwLayerNum = (uint)(i + 1);
 							document.lpLayers[i] = layer;
-							startPosition = (int)stream.ႳႭ();
+							startPosition = (int)stream.Position;
 							ReadLayerRecords(stream, document, layer);
 							if (layer.dwRight - layer.dwLeft == 0 || layer.dwBottom - layer.dwTop == 0)
 							{
@@ -399,15 +399,15 @@ namespace App.Psd
 						{
 							for (j = 0; j < document.lpLayers[i].wChannels; j++)
 							{
-								document.lpLayers[i].lpChannels[j].wCompression = (ushort)stream.ႳႨ();
-								document.lpLayers[i].lpChannels[j].lOffset = (int)stream.ႳႭ();
+								document.lpLayers[i].lpChannels[j].wCompression = (ushort)stream.ReadInt16();
+								document.lpLayers[i].lpChannels[j].lOffset = (int)stream.Position;
 								skipLength = (long)document.lpLayers[i].lpChannels[j].dwLength64 - 2;
-								stream.ႤႠ((long)(int)skipLength, SeekMode.Current);
+								stream.Seek((long)(int)skipLength, StreamPosition.CURRENT);
 							}
 						}
 						if (layerInfoBlock != null && (layerInfoLength & 1) != 0)
 						{
-							stream.ႤႭ();
+							stream.ReadByte();
 						}
 						if (document.lpLayer != null && document.lpLayer.lpChannels[0].wCompression > 3)
 						{
@@ -430,7 +430,7 @@ namespace App.Psd
 						}
 						if (layerInfoBlock == null)
 						{
-							stream.ႳႼ();
+							stream.ReadInt32();
 						}
 					}
 				}
@@ -444,10 +444,10 @@ namespace App.Psd
 				document.lLayersCount = 0;
 				document.lNonEmptyLayersCount = 0;
 			}
-			stream.ႤႠ((long)document.lBitmapOffset, SeekMode.Begin);
+			stream.Seek((long)document.lBitmapOffset, StreamPosition.BEGIN);
 			if (document.lpLayer == null)
 			{
-				document.wCompression = (ushort)stream.ႳႨ();
+				document.wCompression = (ushort)stream.ReadInt16();
 			}
 			if (resolutionFound)
 			{
@@ -484,7 +484,7 @@ namespace App.Psd
 			return document;
 		}
 
-		public override void WritePage(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PsdDocument document = (PsdDocument)codecPage;
 			ႰႷ(stream, document, page);

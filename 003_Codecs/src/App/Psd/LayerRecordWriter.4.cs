@@ -5,14 +5,15 @@ using ImageGear.Formats;
 using ImageGear.Processing;
 using ႥႠ;
 using ႥႭ;
-using ႳႤ;
+using ToolkitModules;
 using ႳႤႠ;
-using ႳႤႤ;
+using FormatCapabilities;
 using ႳႭ;
 using ႳႭႨ;
 using ႳႭႷ;
 using ႳႳ;
 using ႳႳႳ;
+using ImageDataDescriptors;
 
 namespace App.Psd
 {
@@ -23,7 +24,7 @@ namespace App.Psd
 		/// the resource length is back-patched once the resources are written, so the stream must
 		/// be seekable.
 		/// </summary>
-		private void WritePsd(ImGearRasterPage page, DataStream stream, int pageIndex, PsdSaveContext context, LoadOptions loadOptions, ImGearSaveOptions saveOptions, PageWriter pageWriter, ImGearCompressions compression, int version)
+		private void WritePsd(ImGearRasterPage page, FileHandle stream, int pageIndex, PsdSaveContext context, LoadOptions loadOptions, ImGearSaveOptions saveOptions, PageWriter pageWriter, ImGearCompressions compression, int version)
 		{
 			int index;
 			uint colorMapLength;
@@ -36,11 +37,11 @@ namespace App.Psd
 			int resourcesEnd;
 			byte[] metadata;
 			ImGearRasterPage thumbnail;
-			DataStream thumbnailStream;
+			FileHandle thumbnailStream;
 			ImGearColorSpace colorSpace;
 			ImGearColorSpaceIDs color;
 
-			stream.ႰႣ(StreamMode.BigEndian);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			colorMapLength = 0u;
 			document = new PsdDocument();
 			document.psdFileHdr.aSignature = MetadataWriter.PsdConstants.PSD_FILE_SIGNATURE;
@@ -89,15 +90,15 @@ namespace App.Psd
 			document.psdFileHdr.dwColumns = (uint)((ImGearPage)page).DIB.Width;
 			// Mode 0 is written with depth 1; every other mode is written with depth 8.
 			document.psdFileHdr.wDepth = (ushort)((document.psdFileHdr.wMode == 0) ? 1 : 8);
-			stream.ႥႠ(document.psdFileHdr.aSignature);
-			stream.ႰႤ((short)document.psdFileHdr.wVersion);
-			stream.ႥႠ(document.psdFileHdr.aReserved);
-			stream.ႰႤ((short)document.psdFileHdr.wChannels);
-			stream.ႥႷ((int)document.psdFileHdr.dwRows);
-			stream.ႥႷ((int)document.psdFileHdr.dwColumns);
-			stream.ႰႤ((short)document.psdFileHdr.wDepth);
-			stream.ႰႤ((short)document.psdFileHdr.wMode);
-			stream.ႥႷ((int)colorMapLength);
+			stream.WriteBytes(document.psdFileHdr.aSignature);
+			stream.WriteInt16((short)document.psdFileHdr.wVersion);
+			stream.WriteBytes(document.psdFileHdr.aReserved);
+			stream.WriteInt16((short)document.psdFileHdr.wChannels);
+			stream.WriteInt32((int)document.psdFileHdr.dwRows);
+			stream.WriteInt32((int)document.psdFileHdr.dwColumns);
+			stream.WriteInt16((short)document.psdFileHdr.wDepth);
+			stream.WriteInt16((short)document.psdFileHdr.wMode);
+			stream.WriteInt32((int)colorMapLength);
 			if (document.psdFileHdr.wMode == 2)
 			{
 				colorMap = new byte[768];
@@ -122,18 +123,18 @@ namespace App.Psd
 					colorMap[index + 256] = palette[index].Green;
 					colorMap[index + 512] = palette[index].Blue;
 				}
-				stream.ႥႠ(colorMap);
+				stream.WriteBytes(colorMap);
 			}
 			uint placeholder = 0u;
 			// Remembers where the resource-section length goes; a zero is written now and
 			// overwritten after the resources are known.
-			lengthPosition = (int)stream.ႳႭ();
-			stream.ႥႷ((int)placeholder);
-			resourcesStart = (int)stream.ႳႭ();
+			lengthPosition = (int)stream.Position;
+			stream.WriteInt32((int)placeholder);
+			resourcesStart = (int)stream.Position;
 			metadata = BuildMetadata((((ImGearPage)page).Metadata != null) ? ((ImGearMetadataTree)((ImGearPage)page).Metadata.Child) : null, page);
 			if (metadata != null)
 			{
-				stream.ႥႠ(metadata);
+				stream.WriteBytes(metadata);
 			}
 			thumbnail = null;
 			if (saveOptions != null)
@@ -156,44 +157,44 @@ namespace App.Psd
 				document.psdThumbnail.dwWidthBytes = (document.psdThumbnail.dwWidth * document.psdThumbnail.wBpp + 31u) / 32u * 4u;
 				document.psdThumbnail.dwSize = document.psdThumbnail.dwWidthBytes * document.psdThumbnail.dwHeight * document.psdThumbnail.wPlans;
 				document.psdThumbnail.dwCompSize = 0u;
-				thumbnailStream = DataStream.ႳႥ();
+				thumbnailStream = FileHandle.CreateEmptyMemory();
 				ImGearSaveOptions thumbnailOptions = new ImGearSaveOptions();
 				PsdEncoder.PsdChannelMode channelMode = CreateSaveOptions(PsdEncoder.PsdChannelKind.Default);
 				PageWriter thumbnailWriter = PsdEncoder.ႷႭ((ImGearPage)thumbnail, channelMode, true, thumbnailOptions);
 				PsdEncoder.ႤႣ(thumbnail, thumbnailStream, thumbnailOptions, channelMode, thumbnailWriter);
 				// The compressed thumbnail is padded to an even length, and the padded length is
 				// what goes into dwCompSize.
-				if (thumbnailStream.ႳႷ() % 2L == 1L)
+				if (thumbnailStream.Length % 2L == 1L)
 				{
-					thumbnailStream.ႰႭ((byte)0);
+					thumbnailStream.WriteByte((byte)0);
 				}
-				document.psdThumbnail.dwCompSize = (uint)thumbnailStream.ႳႷ();
-				thumbnailStream.ႭႨ(0L);
-				byte[] aMemory = thumbnailStream.ႰႠ((int)thumbnailStream.ႳႷ());
+				document.psdThumbnail.dwCompSize = (uint)thumbnailStream.Length;
+				thumbnailStream.Position = 0L;
+				byte[] aMemory = thumbnailStream.ReadBytes((int)thumbnailStream.Length);
 				byte[] bytes = ByteEncoding.ႼႠ(StringDecoderB.DecodeString(1263514831));
-				stream.ႥႠ(bytes);
-				stream.ႰႼ((ushort)1036);
-				stream.ႰႼ((ushort)0);
+				stream.WriteBytes(bytes);
+				stream.WriteUInt16((ushort)1036);
+				stream.WriteUInt16((ushort)0);
 				// The resource length covers the 28-byte thumbnail header (six 4-byte fields and
 				// two 2-byte fields) plus the compressed data.
-				stream.ႥႰ(28u + document.psdThumbnail.dwCompSize);
-				stream.ႥႰ(document.psdThumbnail.dwFormat);
-				stream.ႥႰ(document.psdThumbnail.dwWidth);
-				stream.ႥႰ(document.psdThumbnail.dwHeight);
-				stream.ႥႰ(document.psdThumbnail.dwWidthBytes);
-				stream.ႥႰ(document.psdThumbnail.dwSize);
-				stream.ႥႰ(document.psdThumbnail.dwCompSize);
-				stream.ႰႼ(document.psdThumbnail.wBpp);
-				stream.ႰႼ(document.psdThumbnail.wPlans);
-				stream.ႥႠ(aMemory);
+				stream.WriteUInt32(28u + document.psdThumbnail.dwCompSize);
+				stream.WriteUInt32(document.psdThumbnail.dwFormat);
+				stream.WriteUInt32(document.psdThumbnail.dwWidth);
+				stream.WriteUInt32(document.psdThumbnail.dwHeight);
+				stream.WriteUInt32(document.psdThumbnail.dwWidthBytes);
+				stream.WriteUInt32(document.psdThumbnail.dwSize);
+				stream.WriteUInt32(document.psdThumbnail.dwCompSize);
+				stream.WriteUInt16(document.psdThumbnail.wBpp);
+				stream.WriteUInt16(document.psdThumbnail.wPlans);
+				stream.WriteBytes(aMemory);
 			}
 			context.hdr = document;
-			resourcesEnd = (int)stream.ႳႭ();
-			stream.ႤႠ((long)lengthPosition, SeekMode.Begin);
+			resourcesEnd = (int)stream.Position;
+			stream.Seek((long)lengthPosition, StreamPosition.BEGIN);
 			// Seeks back to patch the real resource length, then returns to the end so the layer
 			// records follow the resources.
-			stream.ႥႷ(resourcesEnd - resourcesStart);
-			stream.ႤႠ((long)resourcesEnd, SeekMode.Begin);
+			stream.WriteInt32(resourcesEnd - resourcesStart);
+			stream.Seek((long)resourcesEnd, StreamPosition.BEGIN);
 			WriteLayerRecords(page, stream, context, loadOptions, saveOptions, compression, document);
 			// Only the four known compression kinds are written as the trailing marker; any other
 			// value raises PARAMETER_HAS_INVALID_VALUE.
@@ -203,7 +204,7 @@ namespace App.Psd
 			case PsdCompression.RLE:
 			case PsdCompression.DEFLATE_STD:
 			case PsdCompression.DEFLATE_PRED:
-				stream.ႰႤ((short)context.nSaveCompressed);
+				stream.WriteInt16((short)context.nSaveCompressed);
 				return;
 			default:
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoderB.DecodeString(1263514830), 16, (int)context.nSaveCompressed);

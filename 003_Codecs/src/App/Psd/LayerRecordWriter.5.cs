@@ -4,7 +4,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Processing.Layers;
 using ႥႭ;
-using ႳႤ;
+using ToolkitModules;
 using ႳႭ;
 using ႳႭႨ;
 using ႳႭႷ;
@@ -14,7 +14,7 @@ namespace App.Psd
 {
     internal partial class LayerRecordWriter : FormatBase
     {
-        private void WriteLayerRecords(ImGearRasterPage page, DataStream io, PsdSaveContext options, LoadOptions loadOptions, ImGearSaveOptions saveOptions, ImGearCompressions compression, PsdDocument document)
+        private void WriteLayerRecords(ImGearRasterPage page, FileHandle io, PsdSaveContext options, LoadOptions loadOptions, ImGearSaveOptions saveOptions, ImGearCompressions compression, PsdDocument document)
         {
             long imageDataSizePos = io.Position;
 
@@ -246,7 +246,7 @@ namespace App.Psd
                                 io.WriteInt32(size);
                                 size = outName.Length;
                                 io.WriteInt32(size);
-                                io.Write(ByteEncoding.GetUnicodeBytes(outName, io.ByteOrder), 0, outName.Length * 2);
+                                io.Write(ByteEncoding.GetUnicodeBytes(outName, io.Order), 0, outName.Length * 2);
                             }
 
                             // Remember current position and fill in the layer size

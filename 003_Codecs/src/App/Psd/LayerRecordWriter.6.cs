@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using EncodedStrings;
 using ႥႤ;
 using ႥႭ;
-using ႳႤ;
-using ႳႤႤ;
+using ToolkitModules;
+using FormatCapabilities;
 using ႳႭ;
 using ႳႭႤ;
 using ႳႭႨ;
@@ -126,7 +126,7 @@ namespace App.Psd
     /// the literal stretch, because a two-byte repeat saves nothing. Both kinds are split into
     /// chunks of at most 127 bytes.
     /// </summary>
-    private static void WritePackBitsRow(DataStream stream, byte[] row)
+    private static void WritePackBitsRow(FileHandle stream, byte[] row)
     {
       int length = row.Length;
       int start = 0;
@@ -169,7 +169,7 @@ namespace App.Psd
       }
     }
 
-    private static long[] WriteChannels2(ImGearRasterPage page, DataStream stream, PsdSaveContext context, PageWriter writer)
+    private static long[] WriteChannels2(ImGearRasterPage page, FileHandle stream, PsdSaveContext context, PageWriter writer)
     {
       int countsPosition = 0;
       int width = page.DIB.Width;
@@ -198,14 +198,14 @@ namespace App.Psd
         // RLE needs one length per row per channel ahead of all the data. The table is first
         // written with zeros to reserve its space, then rewritten once the real lengths are known.
         rowLengths = new uint[length1 * height];
-        countsPosition = (int) stream.GetPosition();
+        countsPosition = (int) stream.Position;
         for (int index = 0; index < rowLengths.Length; ++index)
           WriteRowLength(stream, context.hdr.psdFileHdr, rowLengths[index]);
       }
       long[] numArray = new long[length1];
       for (int index = 0; index < length1; ++index)
       {
-        long num1 = stream.GetPosition();
+        long num1 = stream.Position;
         switch (context.nSaveCompressed)
         {
           case PsdCompression.NONE:
@@ -259,28 +259,28 @@ namespace App.Psd
             }
             if (context.nSaveCompressed == PsdCompression.RLE)
             {
-              int rowStart = (int) stream.GetPosition();
+              int rowStart = (int) stream.Position;
               WritePackBitsRow(stream, rowBuffer);
               // The index is channel-major, matching the order of the reserved table: all rows of
               // channel 0, then all rows of channel 1, and so on.
-              rowLengths[height * index + y] = (uint) (stream.GetPosition() - rowStart);
+              rowLengths[height * index + y] = (uint) (stream.Position - rowStart);
             }
             else
               stream.WriteBytes(rowBuffer);
           }
         }
         // Bytes written for this channel, including its two-byte tag.
-        numArray[index] = stream.GetPosition() - num1;
+        numArray[index] = stream.Position - num1;
       }
       if (context.nSaveCompressed == PsdCompression.RLE)
       {
-        int endPosition = (int) stream.GetPosition();
-        stream.Seek((long) countsPosition, SeekMode.Begin);
+        int endPosition = (int) stream.Position;
+        stream.Seek((long) countsPosition, StreamPosition.BEGIN);
         for (int index = 0; index < rowLengths.Length; ++index)
           WriteRowLength(stream, context.hdr.psdFileHdr, rowLengths[index]);
         // Returns to the end so that later writes follow the pixel data rather than overwriting
         // it.
-        stream.Seek((long) endPosition, SeekMode.Begin);
+        stream.Seek((long) endPosition, StreamPosition.BEGIN);
       }
       return numArray;
     }
@@ -291,7 +291,7 @@ namespace App.Psd
       return new byte[length];
     }
 
-    private static void WriteImageData(DataStream stream, PsdHeader header, ImGearRasterPage page, PageWriter writer, int channel, bool usePredictor)
+    private static void WriteImageData(FileHandle stream, PsdHeader header, ImGearRasterPage page, PageWriter writer, int channel, bool usePredictor)
     {
       ChannelWriter obj = new ChannelWriter(page.DIB, header, writer, usePredictor);
       obj.Write(stream, channel);

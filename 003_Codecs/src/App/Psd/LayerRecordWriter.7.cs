@@ -7,6 +7,8 @@ using ImageGear.Formats;
 using ImageGear.Processing;
 using ImageGear.Processing.Layers;
 using EncodedStrings;
+using FormatCapabilities;
+using ToolkitModules;
 
 namespace App.Psd
 {
@@ -14,7 +16,7 @@ namespace App.Psd
     {
 		#region PSD File Writing.
 
-		private static void WriteChannels( ImGearRasterPage page, DataStream writer, PsdSaveContext writePSDOptions, PageWriter saveOptions )
+		private static void WriteChannels( ImGearRasterPage page, FileHandle writer, PsdSaveContext writePSDOptions, PageWriter saveOptions )
 		{
             int i;
             byte[] scanline;
@@ -48,7 +50,7 @@ namespace App.Psd
 			{
 				height = totalChannels * hPage;
 				RLEData = new uint[ height ];
-				oldPosition = (int)writer.GetPosition();
+				oldPosition = (int)writer.Position;
 
 				for ( i = 0; i < RLEData.Length; i++ )
 				{
@@ -122,9 +124,9 @@ namespace App.Psd
                     
                     if ( writePSDOptions.nSaveCompressed == PsdCompression.RLE )
                     {
-                        int hold = (int)writer.GetPosition();
+                        int hold = (int)writer.Position;
 						WritePackBitsRow( writer, scanline );
-					    RLEData[ ( hPage * nChan ) + j ] = (uint)(writer.GetPosition() - hold);
+					    RLEData[ ( hPage * nChan ) + j ] = (uint)(writer.Position - hold);
 					}
 					else
 					{
@@ -135,27 +137,27 @@ namespace App.Psd
 
 			if ( writePSDOptions.nSaveCompressed == PsdCompression.RLE )
 			{
-				finalPosition = (int)writer.GetPosition();
+				finalPosition = (int)writer.Position;
 
-				writer.Seek( (long)oldPosition, SeekMode.Begin );
+				writer.Seek( (long)oldPosition, StreamPosition.BEGIN );
 
 				for ( i = 0; i < RLEData.Length; i++ )
 				{
                     WriteLength( writer, writePSDOptions.hdr.psdFileHdr, RLEData[ i ] );
 				}
 
-				writer.Seek( (long)finalPosition, SeekMode.Begin );
+				writer.Seek( (long)finalPosition, StreamPosition.BEGIN );
 			}
 		}
     
         #endregion
 
-        public override void Save( ImGearRasterPage page, DataStream io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions )
+        public override void Save( ImGearRasterPage page, FileHandle io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions )
         {
             SaveDocument( page, io, pageno, compression, mode, psdOptions, saveOptions, 1 );
         }
 
-        internal void SaveDocument( ImGearRasterPage page, DataStream io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions, int version )
+        internal void SaveDocument( ImGearRasterPage page, FileHandle io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions, int version )
         {
             ImGearRasterPage imagePage = page;
 
@@ -234,12 +236,12 @@ namespace App.Psd
 			return true;
 		}
 
-		private static bool ReadImageResource( DataStream fileStream, ref PsdImageResource thepsdres )
+		private static bool ReadImageResource( FileHandle fileStream, ref PsdImageResource thepsdres )
 		{
 			byte theLen;
 
 			bool rc = false;
-			int startPos = (int)fileStream.GetPosition();
+			int startPos = (int)fileStream.Position;
 
 			// Image Resource Format
 			//	OSType	 ImageResource Signature 	8BIM
@@ -274,19 +276,19 @@ namespace App.Psd
 				thepsdres.dwDataLen += 1;
 			}
 
-			if ( fileStream.GetPosition() - startPos == 11 + theLen )
+			if ( fileStream.Position - startPos == 11 + theLen )
 			{
 				rc = true;
 			}
 			else
 			{
-				ImGearException.ThrowError( (ImGearErrorCodes)10, StringTableFirst.GetString(1263514843), (int)(fileStream.GetPosition() - startPos) );
+				ImGearException.ThrowError( (ImGearErrorCodes)10, StringTableFirst.GetString(1263514843), (int)(fileStream.Position - startPos) );
 			}
 
 			return rc;
 		}
 
-		private static void ReadLayerRecords( DataStream fileStream, PsdDocument document, PsdLayer adjust )
+		private static void ReadLayerRecords( FileHandle fileStream, PsdDocument document, PsdLayer adjust )
 		{
 			byte bLen;
 			int dataSkip;
@@ -316,7 +318,7 @@ namespace App.Psd
             adjust.bPadding = fileStream.ReadByte();
 
 			adjust.dwExtDataSize = (uint)fileStream.ReadInt32();
-			int extraStart = (int)fileStream.GetPosition();
+			int extraStart = (int)fileStream.Position;
 			adjust.Mask.dwSize = (uint)fileStream.ReadInt32();
 
 			if ( adjust.Mask.dwSize > 0 )
@@ -375,9 +377,9 @@ namespace App.Psd
 
 			int dwalign = ( bLen + 1 ) % 4;
 			int dwResidual = ( 4 - dwalign ) % 4;
-			fileStream.Seek( dwResidual, SeekMode.Current );
+			fileStream.Seek( dwResidual, StreamPosition.CURRENT );
 
-			dataSkip = extraStart + (int)adjust.dwExtDataSize - (int)fileStream.GetPosition();
+			dataSkip = extraStart + (int)adjust.dwExtDataSize - (int)fileStream.Position;
 			if ( dataSkip >= 12 )
 			{
 				ArrayList alAdjust = new ArrayList();
@@ -392,14 +394,14 @@ namespace App.Psd
 					if ( theStr != null && theStr == StringTableFirst.GetString(1263514842) && adjustment.dwLen > 0 &&
 							adjustment.lpData != null && adjustment.lpData.Length >= 4 )
 					{
-						int nameLen = PixelReader.ReadInt32( adjustment.lpData, 0, fileStream.GetByteOrder() );
+						int nameLen = PixelReader.ReadInt32( adjustment.lpData, 0, fileStream.Order );
 						int maxNameLen = ( adjustment.lpData.Length - 4 ) / 2;
 						nameLen = Math.Max( 0, Math.Min( nameLen, maxNameLen ) );
 						char[] name = new char[ nameLen ];
 
 						for ( int k = 0; k < nameLen; k++ )
 						{
-							name[ k ] = (char)PixelReader.ReadUInt16( adjustment.lpData, 4 + k * 2, fileStream.GetByteOrder() );
+							name[ k ] = (char)PixelReader.ReadUInt16( adjustment.lpData, 4 + k * 2, fileStream.Order );
 						}
 						adjust.strUName = new string( name );
 					}
@@ -415,10 +417,10 @@ namespace App.Psd
 			}
 
 			// Discard any remaining data.
-			dataSkip = extraStart + (int)adjust.dwExtDataSize - (int)fileStream.GetPosition();
+			dataSkip = extraStart + (int)adjust.dwExtDataSize - (int)fileStream.Position;
 			if ( dataSkip != 0 )
 			{
-				fileStream.Seek( dataSkip, SeekMode.Current );
+				fileStream.Seek( dataSkip, StreamPosition.CURRENT );
 			}
 		}
 	}

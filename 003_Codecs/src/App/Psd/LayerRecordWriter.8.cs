@@ -8,6 +8,9 @@ using App.Core.Helpers;
 using App.IO;
 using App.IO.Binary;
 using App.IO.Streams;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace App.Psd
 {
@@ -17,7 +20,7 @@ namespace App.Psd
 
         private const int MaskChannelID = 65534;
 
-        private static void ReadChannelRow(DataStream stream, ref PsdChannel channel, PsdLayer layer, int row, int width, int bytesPerSample)
+        private static void ReadChannelRow(FileHandle stream, ref PsdChannel channel, PsdLayer layer, int row, int width, int bytesPerSample)
         {
             bool isMask = false;
             int rowLength = width;
@@ -41,7 +44,7 @@ namespace App.Psd
             if (data.wCompression < 2 && inBuffer < toRead && data.lSize != 0)
             {
                 Array.Copy(data.lpBuffer, data.lCurBuffPos, data.lpBuffer, 0, inBuffer);
-                stream.Seek(data.lFilePos, SeekMode.Begin);
+                stream.Seek(data.lFilePos, StreamPosition.BEGIN);
 
                 toRead = data.lBuffSize - inBuffer;
                 if (toRead > data.lSize)
@@ -49,7 +52,7 @@ namespace App.Psd
                     toRead = data.lSize;
                 }
 
-                if (stream.HasDataUpTo(stream.GetPosition() + toRead))
+                if (stream.CanReachPosition(stream.Position + toRead))
                 {
                     byte[] bytes = stream.ReadBytes(toRead);
                     Array.Copy(bytes, 0, data.lpBuffer, inBuffer, toRead);
@@ -119,13 +122,13 @@ namespace App.Psd
                     data.stateDeflate.nMode = Inflater.InflateMode.Header;
                 }
 
-                stream.SetPosition(data.lFilePos);
-                StreamMode mode = stream.GetMode();
-                stream.SetMode(StreamMode.Default);
+                stream.Position = data.lFilePos;
+                ByteOrder mode = stream.Order;
+                stream.Order = ByteOrder.BIG_ENDIAN;
                 InflateRead(stream, ref data.stateDeflate, ref data.lpImageBuff, rowLength);
-                stream.SetMode(mode);
-                data.lSize -= (int)(stream.GetPosition() - data.lFilePos);
-                data.lFilePos = (int)stream.GetPosition();
+                stream.Order = mode;
+                data.lSize -= (int)(stream.Position - data.lFilePos);
+                data.lFilePos = (int)stream.Position;
 
                 if (data.wCompression == 3)
                 {
@@ -141,7 +144,7 @@ namespace App.Psd
                         short[] samples = new short[data.lpImageBuff.Length / bytesPerSample];
                         for (int i = 0; i < samples.Length; i++)
                         {
-                            samples[i] = PixelReader.ReadInt16(data.lpImageBuff, i * bytesPerSample, stream.GetMode());
+                            samples[i] = PixelReader.ReadInt16(data.lpImageBuff, i * bytesPerSample, stream.Order);
                         }
                         for (int i = 1; i < samples.Length; i++)
                         {
@@ -149,7 +152,7 @@ namespace App.Psd
                         }
                         for (int i = 0; i < samples.Length; i++)
                         {
-                            PixelReader.WriteInt16(samples[i], data.lpImageBuff, i * bytesPerSample, stream.GetMode());
+                            PixelReader.WriteInt16(samples[i], data.lpImageBuff, i * bytesPerSample, stream.Order);
                         }
                     }
                 }
@@ -191,7 +194,7 @@ namespace App.Psd
             channel.maskData[0] = data;
         }
 
-        internal static int InflateRead(DataStream fs, ref Inflater.InflateState state, ref byte[] pDest, int destLen)
+        internal static int InflateRead(FileHandle fs, ref Inflater.InflateState state, ref byte[] pDest, int destLen)
         {
             long lAvailable = 0L;
             int nResult = 0;
@@ -241,14 +244,14 @@ namespace App.Psd
 
         private static int iobRead(ref Inflater.InflateState pState, byte[] pInDstPtr, int nOffset, long nReadBytes)
         {
-            int nStreamReadBytes = (int)Math.Min(nReadBytes, pState.iob.GetLength() - pState.iob.GetPosition());
+            int nStreamReadBytes = (int)Math.Min(nReadBytes, pState.iob.Length - pState.iob.Position);
 
             pState.iob.Read(pInDstPtr, nOffset, nStreamReadBytes);
 
             return nStreamReadBytes;
         }
 
-        private static int FlateParseZlibHdr(DataStream fs, ref Inflater.InflateState pState)
+        private static int FlateParseZlibHdr(FileHandle fs, ref Inflater.InflateState pState)
         {
             int nResult = 0;
             Inflater.InflateCode nWindowBits = default(Inflater.InflateCode);
@@ -325,7 +328,7 @@ namespace App.Psd
             }
         }
 
-        private static void ReadLayers(DataStream stream, PsdDocument document, ImGearRasterPage page)
+        private static void ReadLayers(FileHandle stream, PsdDocument document, ImGearRasterPage page)
         {
             ReadLayerRaster(stream, document, page.DIB, -1);
 

@@ -1,10 +1,12 @@
 using System;
 using ImageGear.Core;
 using ImageGear.Formats;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace App.Psd {
     internal partial class LayerRecordWriter : FormatBase {
-        private static void ReadLayerRaster(DataStream stream, PsdDocument document, ImageGear.Core.ImGearDIB dib, int layerIndex) {
+        private static void ReadLayerRaster(FileHandle stream, PsdDocument document, ImageGear.Core.ImGearDIB dib, int layerIndex) {
             int channelCount = 0;
             int colorMode = 0;
             int alphaChannel = -1;
@@ -108,7 +110,7 @@ namespace App.Psd {
                         channels[i].lSize = rowBytes * height;
                     }
                 }
-                channels[0].lFilePos = (int) stream.GetPosition();
+                channels[0].lFilePos = (int) stream.Position;
                 channels[0].wCompression = document.wCompression;
                 for (int i = 1; i < channelCount; i++) {
                     channels[i].wCompression = document.wCompression;
@@ -202,7 +204,7 @@ namespace App.Psd {
                         } else {
                             short[] shorts = (short[]) raster.Content;
                             for (int c = 0; c < channelCount; c++) {
-                                short value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
+                                short value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 shorts[offset + c] = channelMap[c] != -1 ? value : (short) 0;
                             }
                         }
@@ -212,7 +214,7 @@ namespace App.Psd {
                     } else {
                         short[] shorts = (short[]) raster.Content;
                         for (int x = 0; x < width; x++) {
-                            shorts[raster.Offset + x] = PixelReader.ReadInt16(channels[0].lpImageBuff, x * bytesPerSample, StreamMode.BigEndian);
+                            shorts[raster.Offset + x] = PixelReader.ReadInt16(channels[0].lpImageBuff, x * bytesPerSample, ByteOrder.BIG_ENDIAN);
                         }
                     }
                     break;
@@ -233,7 +235,7 @@ namespace App.Psd {
                             for (int c = 0; c < channelCount; c++) {
                                 short value = 0;
                                 if (channelMap[c] != -1) {
-                                    value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
+                                    value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 }
                                 shorts[offset + c] = value;
                             }
@@ -258,7 +260,7 @@ namespace App.Psd {
                             short[] shorts = (short[]) raster.Content;
                             for (int c = 0; c < dib.ColorSpace.ColorChannelCount; c++) {
                                 if (channelMap[c] != -1) {
-                                    value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
+                                    value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 }
                                 shorts[offset + c] = (short) (65535 - value);
                             }
@@ -276,9 +278,9 @@ namespace App.Psd {
                             greenRed = channelMap[1] != -1 ? (float) (channels[channelMap[1]].lpImageBuff[x * bytesPerSample] - 128d) : 0f;
                             blueYellow = channelMap[2] != -1 ? (float) (channels[channelMap[2]].lpImageBuff[x * bytesPerSample] - 128d) : 0f;
                         } else {
-                            ushort lValue = (ushort) PixelReader.ReadInt16(channels[channelMap[0]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
-                            ushort aValue = (ushort) PixelReader.ReadInt16(channels[channelMap[1]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
-                            ushort bValue = (ushort) PixelReader.ReadInt16(channels[channelMap[2]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
+                            ushort lValue = (ushort) PixelReader.ReadInt16(channels[channelMap[0]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort aValue = (ushort) PixelReader.ReadInt16(channels[channelMap[1]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort bValue = (ushort) PixelReader.ReadInt16(channels[channelMap[2]].lpImageBuff, x * bytesPerSample, stream.Order);
                             lightness = channelMap[0] != -1 ? (float) (lValue * 0.0015259) : 0f;
                             greenRed = channelMap[1] != -1 ? (float) (aValue - 32768d) : 0f;
                             blueYellow = channelMap[2] != -1 ? (float) (bValue - 32768d) : 0f;
@@ -333,7 +335,7 @@ namespace App.Psd {
                         if (bytesPerSample == 1) {
                             StorePixel(document, raster, offset, x, layer, channels, channelMap, dib.ChannelCount, hasAlpha, alphaChannel);
                         } else {
-                            StorePixel16(document, raster, offset, x, layer, channels, channelMap, dib.ChannelCount, hasAlpha, alphaChannel, stream.GetByteOrder());
+                            StorePixel16(document, raster, offset, x, layer, channels, channelMap, dib.ChannelCount, hasAlpha, alphaChannel, stream.Order);
                         }
                     }
                     break;
@@ -364,7 +366,7 @@ namespace App.Psd {
                     } else {
                         short[] shorts = (short[]) raster.Content;
                         for (int c = firstExtra; c < channelCount; c++) {
-                            ushort value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.GetByteOrder());
+                            ushort value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                             shorts[offset + c] = channelMap[c] == -1 ? (short) 0 : (short) value;
                         }
                     }

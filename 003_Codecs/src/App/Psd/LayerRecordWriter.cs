@@ -8,7 +8,7 @@ namespace App.Psd
     using PageWriting;
     using CodecModel;
     using DibModel;
-    using StreamIO;
+
     using System;
     using System.Collections;
 
@@ -128,14 +128,14 @@ namespace App.Psd
         /// </summary>
         /// <param name="stream"></param>
         /// <returns></returns>
-        public override bool IsPsdHeader(StreamIO.DataStream stream)
+        public override bool IsPsdHeader(ToolkitModules.FileHandle stream)
         {
             bool bResult = false;
             byte[] sSignature;
 
             // Only four bytes are checked for availability, yet six are read; the sixth byte must
             // equal 1 for the header to match.
-            if (stream.HasBytes(4))
+            if (stream.CanReachPosition(4))
             {
                 sSignature = stream.ReadBytes(6);
                 // The first bytes must equal the PSD signature constant and the byte at index 5
@@ -320,7 +320,7 @@ namespace App.Psd
         /// <param name="stream">Stream manipulator.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Number of pages.</returns>
-        public override int GetPageCount(StreamIO.DataStream stream, CodecModel.LoadOptions options)
+        public override int GetPageCount(ToolkitModules.FileHandle stream, CodecModel.LoadOptions options)
         {
             // This reader always reports one page, the composite.
             return 1;
@@ -334,7 +334,7 @@ namespace App.Psd
         /// <param name="autoCreate">Thumbnail request flag.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Thumbnail, or null if the file has none.</returns>
-        public override CodecModel.ThumbnailSource ReadThumbnail(StreamIO.DataStream stream, int index, bool autoCreate, CodecModel.LoadOptions options)
+        public override CodecModel.ThumbnailSource ReadThumbnail(ToolkitModules.FileHandle stream, int index, bool autoCreate, CodecModel.LoadOptions options)
         {
             PsdDocument document;
             PsdSaveContext context;
@@ -360,7 +360,7 @@ namespace App.Psd
         /// <param name="page">Destination page.</param>
         /// <param name="stream">Format instance.</param>
         /// <param name="thumbnail">Corresponding thumbnail.</param>
-        public override void ApplyMetadata(ImGearRasterPage page, StreamIO.DataStream stream, CodecModel.ThumbnailSource thumbnail)
+        public override void ApplyMetadata(ImGearRasterPage page, ToolkitModules.FileHandle stream, CodecModel.ThumbnailSource thumbnail)
         {
             PsdThumbnailReader reader;
             // A null thumbnail leaves the page untouched.

@@ -6,6 +6,9 @@ namespace App.Psd
     using System;
     using System.Collections;
     using System.IO;
+    using FormatCapabilities;
+    using ImageDataDescriptors;
+    using ToolkitModules;
 
     /// <summary>
     /// Reads and writes images in the PBM, PGM and PPM file formats.
@@ -62,7 +65,7 @@ namespace App.Psd
         /// </summary>
         internal class PnmAsciiReader
         {
-            private DataStream stream;
+            private FileHandle stream;
             private long endPosition;
             private byte current;
 
@@ -71,14 +74,14 @@ namespace App.Psd
                 endPosition = 0;
             }
 
-            public PnmAsciiReader(DataStream stream)
+            public PnmAsciiReader(FileHandle stream)
             {
-                long position = stream.ႳႭ();
-                stream.ႤႠ(0, SeekMode.IG_SEEK_END);
-                endPosition = stream.ႳႭ();
-                stream.ႤႠ(position, SeekMode.IG_SEEK_SET);
+                long position = stream.Position;
+                stream.Seek(0, StreamPosition.END);
+                endPosition = stream.Position;
+                stream.Seek(position, StreamPosition.BEGIN);
                 this.stream = stream;
-                current = stream.ႤႭ();
+                current = stream.ReadByte();
             }
 
             public int ReadValue()
@@ -88,18 +91,18 @@ namespace App.Psd
                 // skip everything up to the next digit
                 while (current < 48 || current > 57)
                 {
-                    if (current > 57 && stream.ႳႭ() >= endPosition)
+                    if (current > 57 && stream.Position >= endPosition)
                     {
                         break;
                     }
 
-                    current = stream.ႤႭ();
+                    current = stream.ReadByte();
                 }
 
-                while (current >= 48 && current <= 57 && stream.ႳႭ() < endPosition)
+                while (current >= 48 && current <= 57 && stream.Position < endPosition)
                 {
                     value = value * 10 + (current - 48);
-                    current = stream.ႤႭ();
+                    current = stream.ReadByte();
                 }
 
                 return value;
@@ -176,21 +179,21 @@ namespace App.Psd
             return page;
         }
 
-        public override bool IsValidHeader(DataStream stream)
+        public override bool IsValidHeader(FileHandle stream)
         {
-            if (!stream.ႭႣ(2))
+            if (!stream.CanReachPosition(2))
             {
                 return false;
             }
 
-            stream.ႰႣ(StreamMode.BigEndian);
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
-            if (stream.ႤႭ() != 80)
+            if (stream.ReadByte() != 80)
             {
                 return false;
             }
 
-            byte type = stream.ႤႭ();
+            byte type = stream.ReadByte();
             return type == 49 || type == 50 || type == 51 || type == 52 || type == 53 || type == 54;
         }
 
@@ -199,29 +202,29 @@ namespace App.Psd
         /// </summary>
         /// <param name="stream">State information.</param>
         /// <param name="endPosition">End file position.</param>
-        private void SkipWhitespace(DataStream stream, long endPosition)
+        private void SkipWhitespace(FileHandle stream, long endPosition)
         {
-            byte b = stream.ႤႭ();
+            byte b = stream.ReadByte();
 
-            if (b <= 32 && stream.ႳႭ() < endPosition)
+            if (b <= 32 && stream.Position < endPosition)
             {
                 do
                 {
-                    b = stream.ႤႭ();
+                    b = stream.ReadByte();
 
                     if (b == 35)
                     {
                         do
                         {
-                            b = stream.ႤႭ();
+                            b = stream.ReadByte();
                         }
-                        while (b != 10 && b != 13 && stream.ႳႭ() < endPosition);
+                        while (b != 10 && b != 13 && stream.Position < endPosition);
                     }
                 }
-                while (stream.ႳႭ() < endPosition && b <= 32);
+                while (stream.Position < endPosition && b <= 32);
             }
 
-            stream.ႤႠ(-1, SeekMode.IG_SEEK_CUR);
+            stream.Seek(-1, StreamPosition.CURRENT);
         }
 
         /// <summary>
@@ -230,35 +233,35 @@ namespace App.Psd
         /// <param name="stream">State information.</param>
         /// <param name="endPosition">End file position.</param>
         /// <returns>Read byte array.</returns>
-        private byte[] ReadComment(DataStream stream, long endPosition)
+        private byte[] ReadComment(FileHandle stream, long endPosition)
         {
             byte[] b = { 32 };
 
             SkipWhitespace(stream, endPosition);
 
-            byte r = stream.ႤႭ();
+            byte r = stream.ReadByte();
             if (r != 35)
             {
-                stream.ႤႠ(-1, SeekMode.IG_SEEK_CUR);
+                stream.Seek(-1, StreamPosition.CURRENT);
                 return b;
             }
 
-            long start = stream.ႳႭ();
+            long start = stream.Position;
             int count = 0;
 
             // Read char by char, till EOF or a line end encountered
             do
             {
-                r = stream.ႤႭ();
+                r = stream.ReadByte();
                 count++;
             }
-            while (r != 10 && r != 13 && stream.ႳႭ() < endPosition);
+            while (r != 10 && r != 13 && stream.Position < endPosition);
 
             if (count > 1)
             {
                 // seek back and read the whole comment
-                stream.ႤႠ(start, SeekMode.IG_SEEK_SET);
-                b = stream.ႰႠ(count - 1);
+                stream.Seek(start, StreamPosition.BEGIN);
+                b = stream.ReadBytes(count - 1);
             }
 
             SkipWhitespace(stream, endPosition);
@@ -272,13 +275,13 @@ namespace App.Psd
         /// <param name="stream">State information.</param>
         /// <param name="endPosition">End file position.</param>
         /// <returns>Read value.</returns>
-        private int ReadNumber(DataStream stream, long endPosition)
+        private int ReadNumber(FileHandle stream, long endPosition)
         {
             long b = 0;  // return value
 
             SkipWhitespace(stream, endPosition);
 
-            byte g = stream.ႤႭ();
+            byte g = stream.ReadByte();
 
             while (g >= 48 && g <= 57)
             {
@@ -289,12 +292,12 @@ namespace App.Psd
                     b += g - 48;
                 }
 
-                if (stream.ႳႭ() >= endPosition)
+                if (stream.Position >= endPosition)
                 {
                     break;
                 }
 
-                g = stream.ႤႭ();
+                g = stream.ReadByte();
             }
 
             return (int)Math.Min(b, int.MaxValue);
@@ -308,16 +311,16 @@ namespace App.Psd
         /// <param name="readMetadata">True if metadata has to be read.</param>
         /// <param name="options">Pointer to the decompressor object.</param>
         /// <returns>DIB information.</returns>
-        public override CodecPage ReadHeader(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+        public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
         {
             PnmImageData b = new PnmImageData();
 
-            stream.ႤႠ(0, SeekMode.IG_SEEK_END);
-            b.FileEndPosition = stream.ႳႭ();
+            stream.Seek(0, StreamPosition.END);
+            b.FileEndPosition = stream.Position;
 
-            stream.ႤႠ(1, SeekMode.IG_SEEK_SET);
+            stream.Seek(1, StreamPosition.BEGIN);
 
-            b.Header.nType = (char)stream.ႤႭ();
+            b.Header.nType = (char)stream.ReadByte();
 
             /*
              * Start reading the header
@@ -393,7 +396,7 @@ namespace App.Psd
             return null;
         }
 
-        public override int GetPageCount(DataStream stream, LoadOptions options)
+        public override int GetPageCount(FileHandle stream, LoadOptions options)
         {
             return 1;
         }
@@ -406,7 +409,7 @@ namespace App.Psd
         /// <param name="encoding">PBM format.</param>
         /// <param name="writer">Output format specification.</param>
         /// <param name="type">Type of PBM/PGM/PNM file.</param>
-        private void WriteHeader(ImGearRasterPage page, DataStream stream, PnmEncoding encoding, PageWriter writer, ref char type)
+        private void WriteHeader(ImGearRasterPage page, FileHandle stream, PnmEncoding encoding, PageWriter writer, ref char type)
         {
             ImGearMetadataNode node = page.Metadata == null ? null : page.Metadata.Child;
             PnmImageData data = new PnmImageData();   // local fileheader
@@ -460,44 +463,44 @@ namespace App.Psd
             data.Header.nWidth = page.DIB.Width;
             data.Header.nHeight = page.DIB.Height;
 
-            stream.ႰႣ(StreamMode.BigEndian);
-            stream.ႰႭ(80);
-            stream.ႰႭ((byte)data.Header.nType);
+            stream.Order = ByteOrder.BIG_ENDIAN;
+            stream.WriteByte(80);
+            stream.WriteByte((byte)data.Header.nType);
 
             if (data.Header.nType == '1' || data.Header.nType == '2' || data.Header.nType == '3')
             {
-                stream.ႰႭ(13);
+                stream.WriteByte(13);
             }
 
-            stream.ႰႭ(10);
+            stream.WriteByte(10);
 
             if (data.Header.nType == '1' || data.Header.nType == '2' || data.Header.nType == '3')
             {
-                stream.ႰႭ(35);
+                stream.WriteByte(35);
 
                 if (data.Header.Comments != null)
                 {
-                    stream.ႥႠ(data.Header.Comments);
+                    stream.WriteBytes(data.Header.Comments);
                 }
 
-                stream.ႰႭ(13);
-                stream.ႰႭ(10);
+                stream.WriteByte(13);
+                stream.WriteByte(10);
             }
 
             // write header
             byte[] db = ByteEncoding.ႼႳ(data.Header.nWidth);
-            stream.ႥႠ(db);
-            stream.ႰႭ(32);
+            stream.WriteBytes(db);
+            stream.WriteByte(32);
 
             db = ByteEncoding.ႼႳ(data.Header.nHeight);
-            stream.ႥႠ(db);
+            stream.WriteBytes(db);
 
             if (data.Header.nType == '1' || data.Header.nType == '2' || data.Header.nType == '3')
             {
-                stream.ႰႭ(13);
+                stream.WriteByte(13);
             }
 
-            stream.ႰႭ(10);
+            stream.WriteByte(10);
 
             // write maxcolor (255 or 65535), not required for "P1", "P4" formats
             if (data.Header.nType != '1' && data.Header.nType != '4')
@@ -511,14 +514,14 @@ namespace App.Psd
                     db = ByteEncoding.ႼႳ(65535);
                 }
 
-                stream.ႥႠ(db);
+                stream.WriteBytes(db);
 
                 if (data.Header.nType == '1' || data.Header.nType == '2' || data.Header.nType == '3')
                 {
-                    stream.ႰႭ(13);
+                    stream.WriteByte(13);
                 }
 
-                stream.ႰႭ(10);
+                stream.WriteByte(10);
             }
 
             type = data.Header.nType;
@@ -526,7 +529,7 @@ namespace App.Psd
 
         // writes grayscale and RGB samples, as text for "P2" and "P3",
         // otherwise as binary data
-        private void WriteSamples(ImGearRasterPage page, DataStream stream, char type, PageWriter writer)
+        private void WriteSamples(ImGearRasterPage page, FileHandle stream, char type, PageWriter writer)
         {
             int count = page.DIB.Width * writer.ChannelDepths.Length;
             byte[] digits;
@@ -549,20 +552,20 @@ namespace App.Psd
                             digits = ByteEncoding.ႼႳ(((byte[])raster.Content)[raster.Offset + index]);
                         }
 
-                        stream.ႥႠ(digits);
-                        stream.ႰႭ(32);
+                        stream.WriteBytes(digits);
+                        stream.WriteByte(32);
                     }
 
-                    stream.ႰႭ(13);
-                    stream.ႰႭ(10);
+                    stream.WriteByte(13);
+                    stream.WriteByte(10);
                 }
                 else if (writer.ChannelDepths[0] == 16)
                 {
-                    stream.ႨႷ((short[])raster.Content, raster.Offset, count);
+                    stream.WriteInt16Array((short[])raster.Content, raster.Offset, count);
                 }
                 else
                 {
-                    stream.Ⴈ((byte[])raster.Content, raster.Offset, count);
+                    stream.Write((byte[])raster.Content, raster.Offset, count);
                 }
             }
         }
@@ -580,7 +583,7 @@ namespace App.Psd
         }
 
         // writes a 1 bit image, as text for "P1", otherwise as binary data
-        private void WriteBilevel(ImGearRasterPage page, DataStream stream, char type, PageWriter writer)
+        private void WriteBilevel(ImGearRasterPage page, FileHandle stream, char type, PageWriter writer)
         {
             int rowLength = (page.DIB.Width * GetBitDepth(writer) + 7 & -8) >> 3;
             byte[] row = new byte[rowLength];
@@ -604,21 +607,21 @@ namespace App.Psd
                         {
                             if ((bits & 128) != 0)
                             {
-                                stream.ႰႭ(48);
+                                stream.WriteByte(48);
                             }
                             else
                             {
-                                stream.ႰႭ(49);
+                                stream.WriteByte(49);
                             }
 
                             bits <<= 1;
                             pixel++;
-                            stream.ႰႭ(32);
+                            stream.WriteByte(32);
                         }
                     }
 
-                    stream.ႰႭ(13);
-                    stream.ႰႭ(10);
+                    stream.WriteByte(13);
+                    stream.WriteByte(10);
                 }
                 else
                 {
@@ -627,12 +630,12 @@ namespace App.Psd
                         row[index] = (byte)~row[index];
                     }
 
-                    stream.ႥႠ(row);
+                    stream.WriteBytes(row);
                 }
             }
         }
 
-        private void WritePixels(ImGearRasterPage page, DataStream stream, char type, PageWriter writer)
+        private void WritePixels(ImGearRasterPage page, FileHandle stream, char type, PageWriter writer)
         {
             switch (type)
             {
@@ -672,7 +675,7 @@ namespace App.Psd
         /// <param name="savingMode">Saving mode.</param>
         /// <param name="saveOptions">Save parameters.</param>
         /// <param name="options">Pointer to the compressor object.</param>
-        public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
             char b = ' ';
 
@@ -719,7 +722,7 @@ namespace App.Psd
         /// <param name="data">Header information.</param>
         /// <param name="dib">Image to fill.</param>
         /// <param name="stream">State information.</param>
-        private void ReadGrayPixels(PnmImageData data, DibAccessor dib, DataStream stream)
+        private void ReadGrayPixels(PnmImageData data, DibAccessor dib, FileHandle stream)
         {
             PnmAsciiReader reader;
             if (data.Header.nType == '2') // P2 is the ASCII format.
@@ -747,11 +750,11 @@ namespace App.Psd
                         }
                         else if (data.Header.nBitsPerSample == 16)
                         {
-                            value = stream.ႳႨ();
+                            value = stream.ReadInt16();
                         }
                         else
                         {
-                            value = stream.ႤႭ();
+                            value = stream.ReadByte();
                         }
 
                         // fix out of range maxcolor
@@ -780,11 +783,11 @@ namespace App.Psd
             }
             finally
             {
-                stream.ႤႠ(0, SeekMode.IG_SEEK_SET);
+                stream.Seek(0, StreamPosition.BEGIN);
             }
         }
 
-        private void ReadRgbPixels(PnmImageData data, DibAccessor dib, DataStream stream)
+        private void ReadRgbPixels(PnmImageData data, DibAccessor dib, FileHandle stream)
         {
             int b = 0;
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
@@ -841,13 +844,13 @@ namespace App.Psd
                             {
                                 for (int channel = 0; channel < 3; channel++)
                                 {
-                                    ((short[])raster.Content)[raster.Offset + 3 * x + channel] = (short)(stream.ႳႨ() * 65535L / data.Header.nMaxColor);
+                                    ((short[])raster.Content)[raster.Offset + 3 * x + channel] = (short)(stream.ReadInt16() * 65535L / data.Header.nMaxColor);
                                 }
                             }
                         }
                         else
                         {
-                            stream.ႤႠ((byte[])raster.Content, raster.Offset, rowLength);
+                            stream.ReadFully((byte[])raster.Content, raster.Offset, rowLength);
                             for (int index = 0; index < rowLength; index++)
                             {
                                 ((byte[])raster.Content)[raster.Offset + index] = (byte)(((byte[])raster.Content)[raster.Offset + index] * 255 / data.Header.nMaxColor);
@@ -862,11 +865,11 @@ namespace App.Psd
             }
             finally
             {
-                stream.ႤႠ(0, SeekMode.IG_SEEK_SET);
+                stream.Seek(0, StreamPosition.BEGIN);
             }
         }
 
-        private void ReadAsciiBilevel(PnmImageData data, DibImage dib, DataStream stream)
+        private void ReadAsciiBilevel(PnmImageData data, DibImage dib, FileHandle stream)
         {
             int b;
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
@@ -919,11 +922,11 @@ namespace App.Psd
             }
             finally
             {
-                stream.ႤႠ(0, SeekMode.IG_SEEK_SET);
+                stream.Seek(0, StreamPosition.BEGIN);
             }
         }
 
-        private void ReadRawBilevel(PnmImageData data, DibImage dib, DataStream stream)
+        private void ReadRawBilevel(PnmImageData data, DibImage dib, FileHandle stream)
         {
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
             byte[] row = new byte[rowLength];
@@ -934,7 +937,7 @@ namespace App.Psd
                 // 1-bit per pixel - binary format.
                 for (int y = 0; y < dib.Height; y++)
                 {
-                    stream.ႤႠ(row, 0, rowLength);
+                    stream.ReadFully(row, 0, rowLength);
                     for (int index = 0; index < rowLength; index++)
                     {
                         row[index] = (byte)~(row[index]);
@@ -952,11 +955,11 @@ namespace App.Psd
             }
             finally
             {
-                stream.ႤႠ(0, SeekMode.IG_SEEK_SET);
+                stream.Seek(0, StreamPosition.BEGIN);
             }
         }
 
-        private void ReadBilevel(PnmImageData data, DibImage dib, DataStream stream)
+        private void ReadBilevel(PnmImageData data, DibImage dib, FileHandle stream)
         {
             if (data.Header.nType == '1')
             {
@@ -968,7 +971,7 @@ namespace App.Psd
             }
         }
 
-        public override void ReadPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        public override void ReadPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             PnmImageData data = (PnmImageData)codecPage;
 

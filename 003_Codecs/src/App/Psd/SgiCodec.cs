@@ -6,12 +6,13 @@ namespace App.Psd
     using ႳႭႥ;
     using ႳႭႨ;
     using ႳႳ;
-    using ႳႤ;
-    using ႳႤႤ;
+    using ToolkitModules;
+    using FormatCapabilities;
     using ႳႤႠ;
     using Ⴜ;
     using System;
     using System.Collections;
+    using ImageDataDescriptors;
 
     internal sealed class SgiCodec : FormatBase
     {
@@ -114,14 +115,14 @@ namespace App.Psd
             return;
         }
         
-        public override bool DetectFormat(DataStream stream)
+        public override bool DetectFormat(FileHandle stream)
         {
             bool result;
             result = false;
-            stream.ႰႣ(StreamMode.BigEndian);
-            if (stream.ႭႣ(2L))
+            stream.Order = ByteOrder.BIG_ENDIAN;
+            if (stream.CanReachPosition(2L))
             {
-                if (stream.ႳႨ() == SgiMagic)
+                if (stream.ReadInt16() == SgiMagic)
                 {
                     result = true;
                 }
@@ -134,7 +135,7 @@ namespace App.Psd
             {
                 result = false;
             }
-            stream.ႤႠ(0L, SeekMode.Begin);
+            stream.Seek(0L, StreamPosition.BEGIN);
             return result;
         }
         
@@ -213,7 +214,7 @@ namespace App.Psd
             return page;
         }
         
-        public override int GetPageCount(DataStream stream, LoadOptions options)
+        public override int GetPageCount(FileHandle stream, LoadOptions options)
         {
             return 1;
         }
@@ -322,7 +323,7 @@ namespace App.Psd
             return;
         }
         
-        private void WriteHeader(ImGearRasterPage page, DataStream stream, int pageIndex, SgiCodec.SgiSaveOptions options, PageWriter writer)
+        private void WriteHeader(ImGearRasterPage page, FileHandle stream, int pageIndex, SgiCodec.SgiSaveOptions options, PageWriter writer)
         {
             int channelCount;
             bool isGray;
@@ -330,7 +331,7 @@ namespace App.Psd
             SgiCodec.SgiHeader header;
             string fileName;
             int separatorIndex;
-            stream.ႰႣ(StreamMode.BigEndian);
+            stream.Order = ByteOrder.BIG_ENDIAN;
             header = new SgiCodec.SgiHeader();
             header.magic = SgiMagic;
             header.storage = (options.bSaveCompressed ? (byte)1 : (byte)0);
@@ -351,9 +352,9 @@ namespace App.Psd
             header.pix_max = 255;
             header.color_map = 0;
             this.ApplyMetadata(page, header);
-            if (stream.ႳႳ() is System.IO.FileStream)
+            if (stream.BaseStream is System.IO.FileStream)
             {
-                fileName = ((System.IO.FileStream)stream.ႳႳ()).Name;
+                fileName = ((System.IO.FileStream)stream.BaseStream).Name;
                 separatorIndex = fileName.LastIndexOf(EncodedStrings.StringDecoderC.DecodeString(1263514828));
                 if (separatorIndex >= 0)
                 {
@@ -364,24 +365,24 @@ namespace App.Psd
                     header.image_name = AfpPtoca.FileNameHelper.ႭႤ(fileName);
                 }
             }
-            stream.ႰႤ((short)header.magic);
-            stream.ႰႭ(header.storage);
-            stream.ႰႭ(header.bpc);
-            stream.ႰႤ((short)header.dimension);
-            stream.ႰႤ((short)header.x_size);
-            stream.ႰႤ((short)header.y_size);
-            stream.ႰႤ((short)header.z_size);
-            stream.ႥႷ((int)header.pix_min);
-            stream.ႥႷ((int)header.pix_max);
+            stream.WriteInt16((short)header.magic);
+            stream.WriteByte(header.storage);
+            stream.WriteByte(header.bpc);
+            stream.WriteInt16((short)header.dimension);
+            stream.WriteInt16((short)header.x_size);
+            stream.WriteInt16((short)header.y_size);
+            stream.WriteInt16((short)header.z_size);
+            stream.WriteInt32((int)header.pix_min);
+            stream.WriteInt32((int)header.pix_max);
             SgiConstants.WriteBytesPadded(stream, header.dummy1, 4);
             SgiConstants.WriteBytesPadded(stream, header.image_name, 80);
-            stream.ႥႷ((int)header.color_map);
+            stream.WriteInt32((int)header.color_map);
             SgiConstants.WriteBytesPadded(stream, header.dummy2, 404);
             options.hdr = header;
             return;
         }
         
-        private static void WriteRleRow(DataStream stream, byte[] row)
+        private static void WriteRleRow(FileHandle stream, byte[] row)
         {
             int literalCount;
             int runEnd;
@@ -414,10 +415,10 @@ namespace App.Psd
                         {
                             chunk = 127;
                         }
-                        stream.ႰႭ((byte)(chunk | 0x80));
+                        stream.WriteByte((byte)(chunk | 0x80));
                         for (written = 0; written < chunk; written++)
                         {
-                            stream.ႰႭ(row[offset++]);
+                            stream.WriteByte(row[offset++]);
                         }
                         pending = pending - 127;
                     }
@@ -432,8 +433,8 @@ namespace App.Psd
                         {
                             chunk = 127;
                         }
-                        stream.ႰႭ(chunk);
-                        stream.ႰႭ(row[offset]);
+                        stream.WriteByte(chunk);
+                        stream.WriteByte(row[offset]);
                         offset += chunk;
                         pending = pending - 127;
                     }
@@ -456,17 +457,17 @@ namespace App.Psd
                 {
                     chunk = 127;
                 }
-                stream.ႰႭ((byte)(chunk | 0x80));
+                stream.WriteByte((byte)(chunk | 0x80));
                 for (written = 0; written < chunk; written++)
                 {
-                    stream.ႰႭ(row[offset++]);
+                    stream.WriteByte(row[offset++]);
                 }
                 pending = pending - 127;
             }
             return;
         }
         
-        private static void WritePixelData(ImGearRasterPage page, DataStream stream, SgiCodec.SgiSaveOptions options, PageWriter writer)
+        private static void WritePixelData(ImGearRasterPage page, FileHandle stream, SgiCodec.SgiSaveOptions options, PageWriter writer)
         {
             int i;
             int channel;
@@ -497,7 +498,7 @@ namespace App.Psd
             GetChannelLayout(page, writer, out channelCount, out isGray, out hasAlpha);
             width = page.DIB.Width;
             height = page.DIB.Height;
-            headerEnd = (int)stream.ႳႭ();
+            headerEnd = (int)stream.Position;
             scanline = new byte[width];
             if (header.storage == 1)
             {
@@ -505,7 +506,7 @@ namespace App.Psd
                 lengthCount = (uint)(height * channelCount);
                 offsetTable = new uint[offsetCount];
                 lengthTable = new uint[lengthCount];
-                stream.ႤႠ((long)(height * channelCount * 4 * 2), SeekMode.Current);
+                stream.Seek((long)(height * channelCount * 4 * 2), StreamPosition.CURRENT);
             }
             tableIndex = 0;
             channelMap = new int[channelCount];
@@ -518,7 +519,7 @@ namespace App.Psd
             {
                 channelMap[i] = i;
             }
-            dataStart = (int)stream.ႳႭ();
+            dataStart = (int)stream.Position;
             for (channel = 0; channel < channelCount; channel++)
             {
                 for (row = 0; row < height; row++)
@@ -533,12 +534,12 @@ namespace App.Psd
                     }
                     if (header.storage != 1)
                     {
-                        stream.ႤႠ((long)(width * header.y_size * channel + width * row + dataStart), SeekMode.Begin);
-                        stream.ႥႠ(scanline);
+                        stream.Seek((long)(width * header.y_size * channel + width * row + dataStart), StreamPosition.BEGIN);
+                        stream.WriteBytes(scanline);
                     }
                     else
                     {
-                        dataStart = (int)stream.ႳႭ();
+                        dataStart = (int)stream.Position;
                         WriteRleRow(stream, scanline);
                         if (tableIndex != 0)
                         {
@@ -548,28 +549,28 @@ namespace App.Psd
                         {
                             offsetTable[tableIndex] = (uint)HeaderSize + offsetCount * 4u + lengthCount * 4u;
                         }
-                        lengthTable[tableIndex] = (uint)(stream.ႳႭ() - dataStart);
-                        dataStart = (int)stream.ႳႭ();
+                        lengthTable[tableIndex] = (uint)(stream.Position - dataStart);
+                        dataStart = (int)stream.Position;
                         tableIndex++;
                     }
                 }
             }
             if (header.storage == 1)
             {
-                stream.ႤႠ((long)headerEnd, SeekMode.Begin);
+                stream.Seek((long)headerEnd, StreamPosition.BEGIN);
                 for (i = 0; i < offsetCount; i++)
                 {
-                    stream.ႥႷ((int)offsetTable[i]);
+                    stream.WriteInt32((int)offsetTable[i]);
                 }
                 for (i = 0; i < lengthCount; i++)
                 {
-                    stream.ႥႷ((int)lengthTable[i]);
+                    stream.WriteInt32((int)lengthTable[i]);
                 }
             }
             return;
         }
         
-        public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
             SgiCodec.SgiSaveOptions sgiOptions;
             using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
@@ -593,26 +594,26 @@ namespace App.Psd
             return options;
         }
         
-        public override CodecPage ReadHeader(DataStream stream, int pageIndex, bool loadMetadata, LoadOptions options)
+        public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
         {
             SgiCodec.SgiHeader header;
             long position;
             header = new SgiCodec.SgiHeader();
-            stream.ႰႣ(StreamMode.BigEndian);
-            header.magic = (ushort)stream.ႳႨ();
-            header.storage = stream.ႤႭ();
-            header.bpc = stream.ႤႭ();
-            header.dimension = (ushort)stream.ႳႨ();
-            header.x_size = (ushort)stream.ႳႨ();
-            header.y_size = (ushort)stream.ႳႨ();
-            header.z_size = (ushort)stream.ႳႨ();
-            header.pix_min = (uint)stream.ႳႼ();
-            header.pix_max = (uint)stream.ႳႼ();
-            header.dummy1 = stream.ႰႠ(4);
-            header.image_name = stream.ႰႠ(80);
-            header.color_map = (uint)stream.ႳႼ();
-            header.dummy2 = stream.ႰႠ(404);
-            position = stream.ႳႭ();
+            stream.Order = ByteOrder.BIG_ENDIAN;
+            header.magic = (ushort)stream.ReadInt16();
+            header.storage = stream.ReadByte();
+            header.bpc = stream.ReadByte();
+            header.dimension = (ushort)stream.ReadInt16();
+            header.x_size = (ushort)stream.ReadInt16();
+            header.y_size = (ushort)stream.ReadInt16();
+            header.z_size = (ushort)stream.ReadInt16();
+            header.pix_min = (uint)stream.ReadInt32();
+            header.pix_max = (uint)stream.ReadInt32();
+            header.dummy1 = stream.ReadBytes(4);
+            header.image_name = stream.ReadBytes(80);
+            header.color_map = (uint)stream.ReadInt32();
+            header.dummy2 = stream.ReadBytes(404);
+            position = stream.Position;
             if (position != HeaderSize)
             {
                 ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringTableFirst.GetString(1263514822), (int)position);
@@ -708,7 +709,7 @@ namespace App.Psd
             return (int)Math.Min(length, limit);
         }
         
-        private static void ReadPlanarPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        private static void ReadPlanarPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             int channel;
             int row;
@@ -739,18 +740,18 @@ namespace App.Psd
                 {
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        stream.ႤႠ((long)header.entry_table[channel * header.y_size + row], SeekMode.Begin);
-                        packed[channel] = stream.ႰႠ(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
+                        stream.Seek((long)header.entry_table[channel * header.y_size + row], StreamPosition.BEGIN);
+                        packed[channel] = stream.ReadBytes(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
                         DecodeRleRow(packed[channel], planes[channel], packed[channel].Length, width);
                     }
                 }
                 else
                 {
-                    dataStart = (int)stream.ႳႭ();
+                    dataStart = (int)stream.Position;
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        planes[channel] = stream.ႰႠ(width);
-                        stream.ႤႠ((long)(dataStart + channel * width * header.y_size), SeekMode.Begin);
+                        planes[channel] = stream.ReadBytes(width);
+                        stream.Seek((long)(dataStart + channel * width * header.y_size), StreamPosition.BEGIN);
                     }
                 }
                 raster = page.DIB.GetRaster(height - row - 1);
@@ -763,7 +764,7 @@ namespace App.Psd
             return;
         }
         
-        private static void ReadInterleavedPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        private static void ReadInterleavedPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             int i;
             int channel;
@@ -800,7 +801,7 @@ namespace App.Psd
                 for (channel = 0; channel < header.z_size; channel++)
                 {
                     buffers[channel] = new ScanlineBuffer(stream);
-                    stream.ႤႠ((long)(width * header.y_size), SeekMode.Current);
+                    stream.Seek((long)(width * header.y_size), StreamPosition.CURRENT);
                 }
             }
             for (row = 0; row < height; row++)
@@ -809,8 +810,8 @@ namespace App.Psd
                 {
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        stream.ႤႠ((long)header.entry_table[channel * header.y_size + row], SeekMode.Begin);
-                        packed[channel] = stream.ႰႠ(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
+                        stream.Seek((long)header.entry_table[channel * header.y_size + row], StreamPosition.BEGIN);
+                        packed[channel] = stream.ReadBytes(GetPackedRowLength(header.length_table[channel * header.y_size + row], width));
                         DecodeRleRow(packed[channel], planes[channel], packed[channel].Length, width);
                     }
                 }
@@ -841,7 +842,7 @@ namespace App.Psd
             return;
         }
         
-        public override void ReadPixels(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        public override void ReadPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             int i;
             int row;
@@ -887,7 +888,7 @@ namespace App.Psd
                 {
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        header.entry_table[tableIndex++] = (uint)stream.ႳႼ();
+                        header.entry_table[tableIndex++] = (uint)stream.ReadInt32();
                     }
                 }
                 tableIndex = 0;
@@ -895,11 +896,10 @@ namespace App.Psd
                 {
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        header.length_table[tableIndex++] = (uint)stream.ႳႼ();
+                        header.length_table[tableIndex++] = (uint)stream.ReadInt32();
                     }
                 }
             }
-            stream.ႳႭ();
             if (((int)page.DIB.ColorSpace.Value & 255) == 3)
             {
                 ReadPlanarPixels(page, stream, codecPage);

@@ -3,6 +3,9 @@ using System.Collections;
 using ImageGear.Formats;
 using ImageGear.Core;
 using EncodedStrings;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace App.Psd
 {
@@ -72,7 +75,7 @@ namespace App.Psd
     /// example, with length 80 and 5 bytes of data, 5 bytes are written and the stream moves 75
     /// more.
     /// </summary>
-    public static void WriteBytesPadded( DataStream reader, byte[] data, int length )
+    public static void WriteBytesPadded( FileHandle reader, byte[] data, int length )
     {
       // Get length in bytes
       int copyLen;
@@ -87,7 +90,7 @@ namespace App.Psd
       }
 
       //Add fill style for rest of the block
-      reader.Seek( length - copyLen, SeekMode.Current );
+      reader.Seek( length - copyLen, StreamPosition.CURRENT );
     }
   } //SgiConstants
 
@@ -113,20 +116,20 @@ namespace App.Psd
 
     /////////////////////////////////////////////////////////////////////
 
-    public override int GetPageCount(DataStream reader, LoadOptions lOptions)
+    public override int GetPageCount(FileHandle reader, LoadOptions lOptions)
     {
       // The format holds one page only.
       return 1;
     }
 
-    public override void ReadPixels(ImGearRasterPage lPage, DataStream reader, CodecPage
+    public override void ReadPixels(ImGearRasterPage lPage, FileHandle reader, CodecPage
         lFormatData)
     {
       PageInfo wrtData = ( PageInfo )lFormatData;
       // Skips from the stream position saved at the end of ReadHeader to the pixel-data offset
       // read from the header, so ImgOffset is taken as an absolute position. This relies on the
       // stream still being where ReadHeader left it; any read in between would shift the target.
-      reader.Seek( wrtData.Header.ImgOffset - wrtData.Header.CurrOffset, SeekMode.Current );
+      reader.Seek( wrtData.Header.ImgOffset - wrtData.Header.CurrOffset, StreamPosition.CURRENT );
 
       //Write data
       BitPackEncoder enc = new BitPackEncoder( false, false );
@@ -135,7 +138,7 @@ namespace App.Psd
       enc.EncodeRLE( reader, 0, ( ( ImGearPage )lPage ).DIB, wrtData.Header.Height, 0 );
     }
 
-    public override CodecPage ReadHeader(DataStream reader, int readCurFile,
+    public override CodecPage ReadHeader(FileHandle reader, int readCurFile,
       bool lReadTextOnly, LoadOptions lLoadOptions )
     {
       //Read header
@@ -143,7 +146,7 @@ namespace App.Psd
 
       // Integer fields in this header are big-endian, so the mode must be set before the first
       // ReadInt.
-      reader.SetMode( StreamMode.BigEndian );
+      reader.Order = ByteOrder.BIG_ENDIAN;
 
       PageInfo rData = new PageInfo();
       rData.Header.BitCount = 0;
@@ -151,8 +154,8 @@ namespace App.Psd
 
       // Together with the next seek, this skips 28 bytes to reach the 8-byte characteristics
       // field. The field positions depend on the order of the skips and reads that follow.
-      reader.Seek( 8, SeekMode.Current );
-      reader.Seek( 20, SeekMode.Current );
+      reader.Seek( 8, StreamPosition.CURRENT );
+      reader.Seek( 20, StreamPosition.CURRENT );
 
       //Read characteristics
       data = reader.ReadBytes( 8 ); //[8]
@@ -168,9 +171,9 @@ namespace App.Psd
         rData.Header.Compression = ImGearCompressions.RLE;
       }
 
-      reader.Seek( 8, SeekMode.Current );
-      rData.Header.Width = reader.ReadInt();
-      rData.Header.Height = reader.ReadInt();
+      reader.Seek( 8, StreamPosition.CURRENT );
+      rData.Header.Width = reader.ReadInt32();
+      rData.Header.Height = reader.ReadInt32();
       // Zero or negative sizes are refused before any page is allocated.
       if( rData.Header.Width <= 0 || rData.Header.Height <= 0 )
       {
@@ -178,7 +181,7 @@ namespace App.Psd
           StringTableFirst.GetString( 1263514818 ), ( int )ImGearFormats.SGI, (int)rData.Header.Compression );
       }
 
-      reader.Seek( 4, SeekMode.Current );
+      reader.Seek( 4, StreamPosition.CURRENT );
 
       // Resolution
       byte[] units = reader.ReadBytes( 4 );
@@ -192,18 +195,18 @@ namespace App.Psd
 
       // Resolution values are whole numbers, so each denominator is 1. For example, a stored 300
       // gives 300/1.
-      rData.Header.Res.XNumerator = reader.ReadInt();
+      rData.Header.Res.XNumerator = reader.ReadInt32();
       rData.Header.Res.XDenominator = 1;
-      rData.Header.Res.YNumerator = reader.ReadInt();
+      rData.Header.Res.YNumerator = reader.ReadInt32();
       rData.Header.Res.YDenominator = 1;
 
       // Skip ID string
-      reader.Seek( 4, SeekMode.Current );
+      reader.Seek( 4, StreamPosition.CURRENT );
 
       // CurrOffset is saved right after this read. It is what ReadPixels subtracts from ImgOffset
       // to get its relative seek.
-      rData.Header.ImgOffset = reader.ReadInt();
-      rData.Header.CurrOffset = reader.Tell();
+      rData.Header.ImgOffset = reader.ReadInt32();
+      rData.Header.CurrOffset = reader.Position;
 
       // Two-entry palette for the 1-bit page: index 0 is black and index 1 is white.
       rData.SetPalette( new ImGearRGBQuad[2] );
@@ -228,11 +231,11 @@ namespace App.Psd
       return lWriter;
     } // SavePage(...)
 
-    public override bool IsSignatureValid( DataStream reader )
+    public override bool IsSignatureValid( FileHandle reader )
     {
       // Returns false on short streams instead of reading past the end. The eight bytes read here
       // are consumed from the stream.
-      if( !reader.CanRead( 8 ) )
+      if( !reader.CanReachPosition( 8 ) )
         return false;
 
       byte[] data = reader.ReadBytes( 8 );
@@ -261,7 +264,7 @@ namespace App.Psd
       return lPage;
     }
 
-    public override void WritePage(ImGearRasterPage lPage, DataStream writer,
+    public override void WritePage(ImGearRasterPage lPage, FileHandle writer,
       int lPageNumber, ImGearCompressions lCompression, ImGearSavingModes lSaveMode,
       ImGearSaveOptions lSaveOptions, LoadOptions lOptions)
     {

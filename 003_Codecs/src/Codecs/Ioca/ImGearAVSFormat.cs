@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using ImageGear.Core;
 using ImageGear.Formats;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace Codecs.Ioca
 {
@@ -20,7 +22,7 @@ namespace Codecs.Ioca
 			_save_info.rle_info = 0;
 		}
 
-		public override void Encode(DataStream stream, byte[] data, int offset, int count)
+		public override void Encode(FileHandle stream, byte[] data, int offset, int count)
 		{
 			int position = offset;
 			int remaining = count;
@@ -130,10 +132,10 @@ namespace Codecs.Ioca
 		private byte[]	write_buffer;
 		private long	block_count;
 		private ImGearRasterPage    _Page;
-		private DataStream _File;
+		private FileHandle _File;
 		private ImGearCompressions  _Compression;
 
-		public BlockStream(Stream stream, StreamMode mode, bool bPacket, ushort initialBlockSize, ushort remainingBytesInStrip) :
+		public BlockStream(Stream stream, ByteOrder mode, bool bPacket, ushort initialBlockSize, ushort remainingBytesInStrip) :
 			base(stream, mode, bPacket)
 		{
 			write_pos = 0;
@@ -145,7 +147,7 @@ namespace Codecs.Ioca
 			block_count = 0;
 		}
 
-		public BlockStream(Stream stream, StreamMode mode, bool bPacket, ushort initialBlockSize, ImGearRasterPage page, DataStream file, ImGearCompressions compression) :
+		public BlockStream(Stream stream, ByteOrder mode, bool bPacket, ushort initialBlockSize, ImGearRasterPage page, FileHandle file, ImGearCompressions compression) :
 			base(stream, mode, bPacket)
 		{
 			read_pos = 0;
@@ -165,13 +167,13 @@ namespace Codecs.Ioca
 				return;
 
 			read_pos = 0;
-			byte hi = (byte) GetStream().ReadByte();
-			byte lo = (byte) GetStream().ReadByte();
+			byte hi = (byte) BaseStream.ReadByte();
+			byte lo = (byte) BaseStream.ReadByte();
 			// The two-byte length includes itself and the six-byte introducer read below, so 8 is
 			// subtracted to get the number of data bytes in this field.
 			remaining_bytes_in_strip = (ushort) (((hi << 8) | lo) - 8);
 			byte[] introducer = new byte[6];
-			GetStream().Read(introducer, 0, 6);
+			BaseStream.Read(introducer, 0, 6);
 		}
 
 		/// <summary>
@@ -185,7 +187,7 @@ namespace Codecs.Ioca
 			ReadBlock();
 		}
 
-		public override byte ReadByte2()
+		public override byte ReadByte()
 		{
 			if(read_pos == remaining_bytes_in_strip)
 				ReadBlock();
@@ -198,12 +200,12 @@ namespace Codecs.Ioca
 				byte type = 0;
 				while(true)
 				{
-					marker = (byte) GetStream().ReadByte();
+					marker = (byte) BaseStream.ReadByte();
 					CountHeaderByte();
 					if(marker == 0xFE)
-						type = (byte) GetStream().ReadByte();
+						type = (byte) BaseStream.ReadByte();
 					CountHeaderByte();
-					if(GetStream().Length <= GetStream().Position)
+					if(BaseStream.Length <= BaseStream.Position)
 						break;
 					// Bytes are skipped until the 0xFE 0x92 pair or the end of the stream;
 					// reaching the end without the pair raises an error.
@@ -213,9 +215,9 @@ namespace Codecs.Ioca
 				if(marker != 0xFE || type != 0x92)
 					ImGearException.ThrowError(SegmentNotFoundError, EncodedStrings.StringTableFirst.GetString(1263514857));
 
-				byte hi = (byte) GetStream().ReadByte();
+				byte hi = (byte) BaseStream.ReadByte();
 				CountHeaderByte();
-				byte lo = (byte) GetStream().ReadByte();
+				byte lo = (byte) BaseStream.ReadByte();
 				CountHeaderByte();
 				write_pos = 0;
 				segment_size = (ushort) ((hi << 8) | lo);
@@ -223,7 +225,7 @@ namespace Codecs.Ioca
 
 			write_pos++;
 			read_pos++;
-			int value = GetStream().ReadByte();
+			int value = BaseStream.ReadByte();
 			if(value == -1)
 				throw new EndOfStreamException();
 			return (byte) value;
@@ -231,7 +233,7 @@ namespace Codecs.Ioca
 
 		public void FlushBlock(bool endFlag)
 		{
-			Stream stream = GetStream();
+			Stream stream = BaseStream;
 			// The first field is 35 bytes longer than its data, later fields 12, and 4 more are
 			// added when the end marker is appended; the result must fit in 16 bits.
 			ushort fieldLength = (ushort) (block_count == 0 ? write_pos + 35 : write_pos + 12);
@@ -280,7 +282,7 @@ namespace Codecs.Ioca
 			FlushBlock(false);
 		}
 
-		public override void Write2(byte[] bytes, int offset, int length)
+		public override void Write(byte[] bytes, int offset, int length)
 		{
 			// A full buffer is flushed before new bytes are copied; the copy assumes length never
 			// takes write_pos past block_size.
@@ -305,7 +307,7 @@ namespace Codecs.Ioca
 		{
 		}
 
-		public override void Decode(DataStream stream, byte[] buffer, int offset, int count)
+		public override void Decode(FileHandle stream, byte[] buffer, int offset, int count)
 		{
 			int remaining = count;
 			int position = offset;
@@ -332,9 +334,9 @@ namespace Codecs.Ioca
 			{
 				// Running out of input ends decoding early and leaves the remaining buffer bytes
 				// as they were.
-				if(stream.GetPosition() >= stream.GetLength())
+				if(stream.Position >= stream.Length)
 					return;
-				byte code = stream.ReadByte2();
+				byte code = stream.ReadByte();
 				if(code != 128)
 				{
 					remaining--;
@@ -342,9 +344,9 @@ namespace Codecs.Ioca
 					continue;
 				}
 
-				if(stream.GetPosition() >= stream.GetLength())
+				if(stream.Position >= stream.Length)
 					return;
-				byte repeat = stream.ReadByte2();
+				byte repeat = stream.ReadByte();
 				if(repeat == 0)
 				{
 					remaining--;
@@ -352,9 +354,9 @@ namespace Codecs.Ioca
 					continue;
 				}
 
-				if(stream.GetPosition() >= stream.GetLength())
+				if(stream.Position >= stream.Length)
 					return;
-				byte value = stream.ReadByte2();
+				byte value = stream.ReadByte();
 				// The stored count is one less than the run, so a repeat byte of 4 yields 5 bytes.
 				int runLength = repeat + 1;
 				if(remaining >= runLength)
@@ -385,7 +387,7 @@ namespace Codecs.Ioca
 		private int segment_size;
 		private byte[] write_buffer;
 
-		public LiteralStream(Stream stream, StreamMode mode, bool bPacket, ushort initialBlockSize) :
+		public LiteralStream(Stream stream, ByteOrder mode, bool bPacket, ushort initialBlockSize) :
 			base(stream, mode, bPacket)
 		{
 			write_pos = 0;
@@ -394,29 +396,29 @@ namespace Codecs.Ioca
 			write_buffer = new byte[block_size];
 		}
 
-		public override byte ReadByte3()
+		public override byte ReadByte()
 		{
 			// Each segment starts with a two-byte code and a two-byte big-endian length; the code
 			// is skipped and the length limits the segment.
 			if(write_pos == segment_size || write_pos == 0)
 			{
-				GetStream().ReadByte();
-				GetStream().ReadByte();
-				byte hi = (byte) GetStream().ReadByte();
-				byte lo = (byte) GetStream().ReadByte();
+				BaseStream.ReadByte();
+				BaseStream.ReadByte();
+				byte hi = (byte) BaseStream.ReadByte();
+				byte lo = (byte) BaseStream.ReadByte();
 				segment_size = (hi << 8) | lo;
 				write_pos = 0;
 			}
 			if(write_pos > block_size)
 			{
-				GetStream().ReadByte();
-				GetStream().ReadByte();
-				GetStream().ReadByte();
-				GetStream().ReadByte();
+				BaseStream.ReadByte();
+				BaseStream.ReadByte();
+				BaseStream.ReadByte();
+				BaseStream.ReadByte();
 				write_pos = 0;
 			}
 			write_pos++;
-			int value = GetStream().ReadByte();
+			int value = BaseStream.ReadByte();
 			if(value == -1)
 				throw new EndOfStreamException();
 			return (byte) value;
@@ -424,31 +426,31 @@ namespace Codecs.Ioca
 
 		public void FlushBlock(bool endFlag)
 		{
-			GetStream().WriteByte(0xFE);
-			GetStream().WriteByte(0x92);
-			GetStream().WriteByte((byte) (write_pos >> 8));
-			GetStream().WriteByte((byte) (write_pos & 0xFF));
-			GetStream().Write(write_buffer, 0, write_pos);
+			BaseStream.WriteByte(0xFE);
+			BaseStream.WriteByte(0x92);
+			BaseStream.WriteByte((byte) (write_pos >> 8));
+			BaseStream.WriteByte((byte) (write_pos & 0xFF));
+			BaseStream.Write(write_buffer, 0, write_pos);
 			write_pos = 0;
 			if(!endFlag)
 				return;
-			GetStream().WriteByte(0x93);
-			GetStream().WriteByte(0);
-			GetStream().WriteByte(0x71);
-			GetStream().WriteByte(0);
+			BaseStream.WriteByte(0x93);
+			BaseStream.WriteByte(0);
+			BaseStream.WriteByte(0x71);
+			BaseStream.WriteByte(0);
 		}
 
-		public override void Write3(byte[] bytes, int offset, int length)
+		public override void Write(byte[] bytes, int offset, int length)
 		{
 			// When the buffer is full it is written as one 0xFE 0x92 segment before the new bytes
 			// are appended.
 			if(write_pos == block_size)
 			{
-				GetStream().WriteByte(0xFE);
-				GetStream().WriteByte(0x92);
-				GetStream().WriteByte((byte) (write_pos >> 8));
-				GetStream().WriteByte((byte) (write_pos & 0xFF));
-				GetStream().Write(write_buffer, 0, write_pos);
+				BaseStream.WriteByte(0xFE);
+				BaseStream.WriteByte(0x92);
+				BaseStream.WriteByte((byte) (write_pos >> 8));
+				BaseStream.WriteByte((byte) (write_pos & 0xFF));
+				BaseStream.Write(write_buffer, 0, write_pos);
 				write_pos = 0;
 			}
 			Array.Copy(bytes, offset, write_buffer, write_pos, length);

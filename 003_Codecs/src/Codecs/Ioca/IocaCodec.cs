@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.IO;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace Codecs.Ioca
 {
@@ -27,13 +30,13 @@ namespace Codecs.Ioca
 			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514862);
 		}
 
-		public override int CountPages(DataStream stream, LoadOptions options)
+		public override int CountPages(FileHandle stream, LoadOptions options)
 		{
 			// Each structured field has an 8-byte introducer: a 2-byte length that includes
 			// itself, a 4-byte type and 2 more bytes. Any exception, including a truncated file,
 			// ends the count and returns the pages seen so far.
 			int count = 0;
-			stream.SetByteOrder(StreamMode.Big);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			PageState state = new PageState();
 			try
 			{
@@ -49,11 +52,11 @@ namespace Codecs.Ioca
 					if (chunkType == ChunkType.BEGIN_IMAGE_BIM)
 					{
 						count++;
-						stream.Seek(length - 8, SeekMode.Current);
+						stream.Seek(length - 8, StreamPosition.CURRENT);
 					}
 					else
 					{
-						stream.Seek(length - 8, SeekMode.Current);
+						stream.Seek(length - 8, StreamPosition.CURRENT);
 					}
 				}
 			}
@@ -63,7 +66,7 @@ namespace Codecs.Ioca
 			return count;
 		}
 
-		public override void ReadPage(ImageGear.Core.ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void ReadPage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PageState state = (PageState)codecPage;
 			_ = page.DIB;
@@ -89,26 +92,26 @@ namespace Codecs.Ioca
 				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
 				// Moves back 4 bytes so the block stream starts 4 bytes before where ReadHeader
 				// left the stream. All four fax decoders below rely on this start position.
-				stream.Seek(-4L, SeekMode.Current);
+				stream.Seek(-4L, StreamPosition.CURRENT);
 				// The first block is limited to the bytes left in the first MO:DCA segment, and
 				// later blocks may be up to 65535 bytes.
-				BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
+				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeIbmMmr(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
 			case 128:
 			{
 				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
-				stream.Seek(-4L, SeekMode.Current);
-				BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeModifiedHuffman(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
 				break;
 			}
 			case 129:
 			{
 				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
-				stream.Seek(-4L, SeekMode.Current);
-				BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeModifiedRead(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
@@ -119,8 +122,8 @@ namespace Codecs.Ioca
 				// cases do not reverse bits unless something else sets it.
 				bool reverseBits = state.IOCAHeader.Header.FillOrder != 1;
 				BitPackEncoder decoder = new BitPackEncoder(reverseBits, false);
-				stream.Seek(-4L, SeekMode.Current);
-				BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeModifiedModifiedRead(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
@@ -138,12 +141,12 @@ namespace Codecs.Ioca
 			}
 		}
 
-		internal bool HasImageData(DataStream stream)
+		internal bool HasImageData(FileHandle stream)
 		{
 			// CanRead has already consumed 5 bytes, so the stream is rewound before walking the
 			// fields.
-			stream.Seek(0L, SeekMode.Begin);
-			stream.SetByteOrder(StreamMode.Big);
+			stream.Seek(0L, StreamPosition.BEGIN);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			PageState state = new PageState();
 			try
 			{
@@ -160,7 +163,7 @@ namespace Codecs.Ioca
 					// Reaching the end or a malformed length gives false.
 					if (chunkType != ChunkType.BEGIN_IMAGE_BIM && chunkType != ChunkType.IMAGE_PICTURE_DATA_IPD)
 					{
-						stream.Seek(length - 8, SeekMode.Current);
+						stream.Seek(length - 8, StreamPosition.CURRENT);
 						continue;
 					}
 					return true;
@@ -172,7 +175,7 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override CodecPageIndex ReadPageIndex(DataStream stream, bool readMetadata, LoadOptions options)
+		public override CodecPageIndex ReadPageIndex(FileHandle stream, bool readMetadata, LoadOptions options)
 		{
 			PageIndex pageIndex = new PageIndex();
 			pageIndex.ReadPageOffsets(stream);
@@ -202,13 +205,13 @@ namespace Codecs.Ioca
 			return result;
 		}
 
-		public override CodecPage ReadPageState(DataStream stream, int pageNumber, bool readMetadata, LoadOptions options)
+		public override CodecPage ReadPageState(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
 		{
 			// Starts at -1 so the first BEGIN_IMAGE_BIM makes the index 0.
 			int pageIndex = -1;
-			stream.SetByteOrder(StreamMode.Big);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			PageState state = new PageState();
-			stream.Seek(0L, SeekMode.Begin);
+			stream.Seek(0L, StreamPosition.BEGIN);
 			bool searching = true;
 			while (searching)
 			{
@@ -230,7 +233,7 @@ namespace Codecs.Ioca
 					{
 						throw new EndOfStreamException();
 					}
-					state.Header.SizeUnits = stream.ReadByte2();
+					state.Header.SizeUnits = stream.ReadByte();
 					state.Header.XRes = (short)stream.ReadInt16();
 					state.Header.YRes = (short)stream.ReadInt16();
 					state.Header.Width = (short)stream.ReadInt16();
@@ -240,18 +243,18 @@ namespace Codecs.Ioca
 					state.Header.Res.YNumerator = state.Header.YRes;
 					state.Header.Res.YDenominator = 1;
 					state.Header.Res.Units = ToResolutionUnits(state.Header.SizeUnits);
-					stream.Seek(length - 17, SeekMode.Current);
+					stream.Seek(length - 17, StreamPosition.CURRENT);
 					continue;
 				}
 				if (chunkType == ChunkType.BEGIN_IMAGE_BIM)
 				{
 					pageIndex++;
-					stream.Seek(length - 8, SeekMode.Current);
+					stream.Seek(length - 8, StreamPosition.CURRENT);
 					continue;
 				}
 				if (chunkType != ChunkType.IMAGE_PICTURE_DATA_IPD)
 				{
-					stream.Seek(length - 8, SeekMode.Current);
+					stream.Seek(length - 8, StreamPosition.CURRENT);
 					continue;
 				}
 				if (pageNumber == 0)
@@ -267,14 +270,14 @@ namespace Codecs.Ioca
 				}
 				else if (pageIndex < pageNumber)
 				{
-					stream.Seek(length - 8, SeekMode.Current);
+					stream.Seek(length - 8, StreamPosition.CURRENT);
 				}
 			}
-			long headerStart = stream.GetPosition();
+			long headerStart = stream.Position;
 			state.IOCAHeader = IocaFormat.ReadHeader(stream);
 			state.Header.Width = state.IOCAHeader.Header.Width;
 			state.Header.Height = state.IOCAHeader.Header.Height;
-			long headerEnd = stream.GetPosition();
+			long headerEnd = stream.Position;
 			// The IPD length counted the whole first segment, so the bytes the IOCA header
 			// consumed are taken off to leave only picture data. For example, an IPD of length
 			// 1000 holds 992 data bytes, and a 20-byte header leaves 972. If nothing is left, the
@@ -318,9 +321,9 @@ namespace Codecs.Ioca
 			return ColorSpaceBuilder.CreateWriter(page, colorSpaces, saveOptions, convert);
 		}
 
-		public override bool CanRead(DataStream stream)
+		public override bool CanRead(FileHandle stream)
 		{
-			if (!stream.IsAvailable(5L))
+			if (!stream.CanReachPosition(5L))
 			{
 				return false;
 			}
@@ -357,21 +360,21 @@ namespace Codecs.Ioca
 			return rasterPage;
 		}
 
-		private bool SeekToDocumentEnd(DataStream stream)
+		private bool SeekToDocumentEnd(FileHandle stream)
 		{
-			stream.Seek(0L, SeekMode.End);
+			stream.Seek(0L, StreamPosition.END);
 			// An empty stream has no document to append to, so false sends the caller back to
 			// offset 0.
-			if (stream.GetPosition() == 0L)
+			if (stream.Position == 0L)
 			{
 				return false;
 			}
-			stream.Seek(0L, SeekMode.Begin);
+			stream.Seek(0L, StreamPosition.BEGIN);
 			uint chunkType = 0u;
 			// Walks the structured fields until END_DOCUMENT_EDT is found or fewer than 8 bytes
 			// remain. A field length below 8 stops the walk, because a field can never be shorter
 			// than its own introducer.
-			while (stream.IsAvailable(stream.GetPosition() + 8) && chunkType != 3551111168u)
+			while (stream.CanReachPosition(stream.Position + 8) && chunkType != 3551111168u)
 			{
 				ushort length = (ushort)stream.ReadInt16();
 				chunkType = (uint)stream.ReadInt32();
@@ -382,13 +385,13 @@ namespace Codecs.Ioca
 					{
 						break;
 					}
-					stream.Seek(length - 8, SeekMode.Current);
+					stream.Seek(length - 8, StreamPosition.CURRENT);
 				}
 				else
 				{
 					// Steps back over the EDT introducer so the next write overwrites the old
 					// document end and the new pages become part of the same document.
-					stream.Seek(-8L, SeekMode.Current);
+					stream.Seek(-8L, StreamPosition.CURRENT);
 				}
 			}
 			if (chunkType == 3551111168u)
@@ -400,18 +403,18 @@ namespace Codecs.Ioca
 				{
 					documentName[i] = byte.MaxValue;
 				}
-				long position = stream.GetPosition();
-				stream.Seek(8L, SeekMode.Begin);
+				long position = stream.Position;
+				stream.Seek(8L, StreamPosition.BEGIN);
 				stream.WriteBytes(documentName);
-				stream.Seek(position, SeekMode.Begin);
+				stream.Seek(position, StreamPosition.BEGIN);
 				return true;
 			}
 			return false;
 		}
 
-		public override void SavePage(ImageGear.Core.ImGearRasterPage page, DataStream stream, int pageNumber, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void SavePage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, int pageNumber, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			stream.SetByteOrder(StreamMode.Big);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaSaveOptions iocaOptions = (IocaSaveOptions)options;
 			using (PageWriter writer = GetPageWriter(page, options, compression, saveOptions))
 			{
@@ -424,7 +427,7 @@ namespace Codecs.Ioca
 				// WriteHeader then writes a new BDT.
 				if (savingMode != 0 && CanRead(stream) && !SeekToDocumentEnd(stream))
 				{
-					stream.Seek(0L, SeekMode.Begin);
+					stream.Seek(0L, StreamPosition.BEGIN);
 				}
 				WriteHeader(page, stream, iocaOptions, writer, compression);
 				switch (compression)
@@ -433,7 +436,7 @@ namespace Codecs.Ioca
 				case ImageGear.Formats.ImGearCompressions.CCITT_G3:
 				{
 					// Fax output is split into blocks of at most 8153 bytes.
-					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, 8153, page, stream, compression);
+					BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, 8153, page, stream, compression);
 					RunLengthEncoder encoder = new RunLengthEncoder(blockStream, false, false, page.DIB.Width, ScanlineMode.Current, false, false);
 					encoder.BeginEncoding();
 					for (int i = 0; i < page.DIB.Height; i++)
@@ -456,7 +459,7 @@ namespace Codecs.Ioca
 				}
 				case ImageGear.Formats.ImGearCompressions.CCITT_G4:
 				{
-					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, 8153, page, stream, compression);
+					BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, 8153, page, stream, compression);
 					HuffmanEncoder encoder = new HuffmanEncoder(blockStream, false, false, page.DIB.Width);
 					encoder.BeginEncoding();
 					for (int j = 0; j < page.DIB.Height; j++)
@@ -475,7 +478,7 @@ namespace Codecs.Ioca
 				}
 				case ImageGear.Formats.ImGearCompressions.IBM_MMR:
 				{
-					BlockStream blockStream = new BlockStream(stream.GetBaseStream(), stream.GetByteOrder(), false, IocaFormat.GetMaxWidth(), page, stream, compression);
+					BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, IocaFormat.GetMaxWidth(), page, stream, compression);
 					PackBitsEncoder encoder = new PackBitsEncoder(blockStream, false, false, page.DIB.Width);
 					encoder.BeginEncoding();
 					for (int k = 0; k < page.DIB.Height; k++)
@@ -497,7 +500,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		private void WriteTrailer(DataStream stream)
+		private void WriteTrailer(FileHandle stream)
 		{
 			// Closes the page with END_IMAGE_EIM and END_PAGE_EPG, then END_DOCUMENT_EDT. The EDT
 			// length is 16 = 8 introducer + 8 name bytes of 0xFF. SeekToDocumentEnd later finds
@@ -517,11 +520,11 @@ namespace Codecs.Ioca
 			stream.WriteBytes(documentName);
 		}
 
-		private void WriteHeader(ImageGear.Core.ImGearRasterPage page, DataStream stream, IocaSaveOptions options, PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
+		private void WriteHeader(ImageGear.Core.ImGearRasterPage page, FileHandle stream, IocaSaveOptions options, PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
 		{
 			// The BEGIN_DOCUMENT_BDT is written only at the start of the stream. Appended pages
 			// begin directly with BEGIN_PAGE_BPG.
-			if (stream.GetPosition() == 0)
+			if (stream.Position == 0)
 			{
 				new PageState();
 				// 29 = 8 introducer + 10 name bytes + 6 + 5 triplet bytes. The first 8 name bytes
@@ -569,8 +572,8 @@ namespace Codecs.Ioca
 			{
 				unitBase = 2;
 			}
-			stream.WriteUInt8(unitBase);
-			stream.WriteUInt8(unitBase);
+			stream.WriteByte(unitBase);
+			stream.WriteByte(unitBase);
 			ushort unitsPerBase = 14400;
 			stream.WriteUInt16(unitsPerBase);
 			stream.WriteUInt16(unitsPerBase);
@@ -580,14 +583,14 @@ namespace Codecs.Ioca
 			// pixels overflow.
 			uint pageWidth = (uint)((int)unitsPerBase * page.DIB.Width / ((resolution.XNumerator == 0) ? 1 : resolution.XNumerator));
 			byte[] widthBytes = new byte[4];
-			PixelReader.StoreUInt32(pageWidth, widthBytes, 0, StreamMode.Big);
+			EndianConverter.WriteUInt32(pageWidth, widthBytes, 0, ByteOrder.BIG_ENDIAN);
 			// Only the low 3 bytes of the big-endian value are written, so extents above 0xFFFFFF
 			// are truncated.
-			stream.Write2(widthBytes, 1, 3);
+			stream.Write(widthBytes, 1, 3);
 			uint pageHeight = (uint)((int)unitsPerBase * page.DIB.Height / ((resolution.YNumerator == 0) ? 1 : resolution.YNumerator));
 			byte[] heightBytes = new byte[4];
-			PixelReader.StoreUInt32(pageHeight, heightBytes, 0, StreamMode.Big);
-			stream.Write2(heightBytes, 1, 3);
+			EndianConverter.WriteUInt32(pageHeight, heightBytes, 0, ByteOrder.BIG_ENDIAN);
+			stream.Write(heightBytes, 1, 3);
 			byte[] buffer = new byte[3];
 			stream.WriteBytes(buffer);
 			stream.WriteUInt16(8);
@@ -606,36 +609,36 @@ namespace Codecs.Ioca
 			stream.WriteUInt16(0);
 			stream.WriteBytes(DescriptorPositionTriplet);
 			stream.WriteUInt16(2123);
-			stream.WriteUInt8(unitBase);
-			stream.WriteUInt8(unitBase);
+			stream.WriteByte(unitBase);
+			stream.WriteByte(unitBase);
 			stream.WriteUInt16(unitsPerBase);
 			stream.WriteUInt16(unitsPerBase);
 			stream.WriteBytes(ObjectAreaSizeTriplet);
-			stream.Write2(widthBytes, 1, 3);
-			stream.Write2(heightBytes, 1, 3);
+			stream.Write(widthBytes, 1, 3);
+			stream.Write(heightBytes, 1, 3);
 			// OBJECT_AREA_POSITION_OBP length 32 = 8 + 1 + 1 + 3 + 3 + 2 + 2 + 1 + 3 + 3 + 2 + 2 +
 			// 1.
 			stream.WriteUInt16(32);
 			stream.WriteUInt32(3551292160u);
 			stream.WriteUInt16(0);
-			stream.WriteUInt8(1);
-			stream.WriteUInt8(23);
+			stream.WriteByte(1);
+			stream.WriteByte(23);
 			stream.WriteBytes(buffer);
 			stream.WriteBytes(buffer);
 			stream.WriteUInt16(0);
 			stream.WriteUInt16(11520);
-			stream.WriteUInt8(0);
+			stream.WriteByte(0);
 			stream.WriteBytes(buffer);
 			stream.WriteBytes(buffer);
 			stream.WriteUInt16(0);
 			stream.WriteUInt16(11520);
-			stream.WriteUInt8(1);
+			stream.WriteByte(1);
 			// The IDD length of 17 matches the minimum that ReadPageState requires: 8 + 1 unit
 			// byte + four 2-byte values.
 			stream.WriteUInt16(17);
 			stream.WriteUInt32(3550935808u);
 			stream.WriteUInt16(0);
-			stream.WriteUInt8(unitBase);
+			stream.WriteByte(unitBase);
 			// The resolution, width and height are cast to ushort, so values above 65535 wrap.
 			stream.WriteUInt16((ushort)resolution.XNumerator);
 			stream.WriteUInt16((ushort)resolution.YNumerator);
@@ -676,11 +679,11 @@ namespace Codecs.Ioca
 			{
 			}
 
-			public void ReadPageOffsets(DataStream stream)
+			public void ReadPageOffsets(FileHandle stream)
 			{
 				ArrayList offsets = new ArrayList();
-				stream.Seek(0L, SeekMode.Begin);
-				stream.SetByteOrder(StreamMode.Big);
+				stream.Seek(0L, StreamPosition.BEGIN);
+				stream.Order = ByteOrder.BIG_ENDIAN;
 				new PageState();
 				try
 				{
@@ -698,12 +701,12 @@ namespace Codecs.Ioca
 							// Records the offset just past the BIM introducer. Only
 							// EndOfStreamException ends the walk, so any other read error
 							// propagates.
-							offsets.Add((int)stream.GetPosition());
-							stream.Seek(length - 8, SeekMode.Current);
+							offsets.Add((int)stream.Position);
+							stream.Seek(length - 8, StreamPosition.CURRENT);
 						}
 						else
 						{
-							stream.Seek(length - 8, SeekMode.Current);
+							stream.Seek(length - 8, StreamPosition.CURRENT);
 						}
 					}
 				}
@@ -716,7 +719,7 @@ namespace Codecs.Ioca
 					m_PageOffsets[i] = (int)offsets[i];
 				}
 				// Rewinds so later reads start from the beginning of the document.
-				stream.Seek(0L, SeekMode.Begin);
+				stream.Seek(0L, StreamPosition.BEGIN);
 			}
 
 			public void InitializeMetadata()

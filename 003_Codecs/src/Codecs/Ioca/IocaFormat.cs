@@ -1,6 +1,9 @@
 using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 namespace Codecs.Ioca
 {
 	  internal sealed partial class IocaFormat : FormatBase
@@ -23,12 +26,12 @@ namespace Codecs.Ioca
 			  m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514857);
 		  }
 
-		  public override int GetPageCount(DataStream stream, LoadOptions options)
+		  public override int GetPageCount(FileHandle stream, LoadOptions options)
 		  {
 			  	  return 1;
 		  }
 
-		  public override void DecodeRaster(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		  public override void DecodeRaster(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		  {
 			  	  IocaPage iocaPage = ((IocaPage)codecPage);
 			byte compressionType = iocaPage.Header.CompressionType;
@@ -38,14 +41,14 @@ namespace Codecs.Ioca
 			{
 			case 0x01:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
-				stream.SeekTo(-4L, SeekMode.Current);
-				data = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 8188);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8188);
 				decoder.DecodeMmr(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x03:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
-				stream.SeekTo(-4L, SeekMode.Current);
-				data = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, iocaPage.Header.FirstIOCASegmentSize);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				data = new LiteralStream(stream.BaseStream, stream.Order, false, iocaPage.Header.FirstIOCASegmentSize);
 				decoder.DecodeUncompressed(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x06:
@@ -62,20 +65,20 @@ namespace Codecs.Ioca
 				break;
 			case 0x80:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
-				stream.SeekTo(-4L, SeekMode.Current);
-				data = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 8153);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 				decoder.DecodeG3(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0, false, false, false);
 				break;
 			case 0x81:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
-				stream.SeekTo(-4L, SeekMode.Current);
-				data = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 8153);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 				decoder.DecodeG32D(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x82:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
-				stream.SeekTo(-4L, SeekMode.Current);
-				data = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 65535);
+				stream.Seek(-4L, StreamPosition.CURRENT);
+				data = new LiteralStream(stream.BaseStream, stream.Order, false, 65535);
 				decoder.DecodeG4(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x83:
@@ -88,20 +91,20 @@ namespace Codecs.Ioca
 			return;
 		  }
 
-		  public static IocaPage ReadHeader(DataStream stream)
+		  public static IocaPage ReadHeader(FileHandle stream)
 		  {
 			ushort segmentSize = 0;
-			stream.SetByteOrder(StreamMode.BigEndian);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaPage page = new IocaPage();
 			ICAMarkers marker;
 			do
 			{
-				marker = (ICAMarkers)stream.ReadUInt8();
-				byte length = stream.ReadUInt8();
+				marker = (ICAMarkers)stream.ReadByte();
+				byte length = stream.ReadByte();
 				if (marker == ICAMarkers.EXTENDED_CODE)
 				{
 					marker = (ICAMarkers)length;
-					segmentSize = (ushort)stream.ReadShort();
+					segmentSize = (ushort)stream.ReadInt16();
 				}
 				switch (marker)
 				{
@@ -110,49 +113,49 @@ namespace Codecs.Ioca
 				case ICAMarkers.ENDCONTENT:
 					break;
 				case ICAMarkers.BEGINCONTENT:
-					stream.SeekTo((long)length, SeekMode.Current);
+					stream.Seek((long)length, StreamPosition.CURRENT);
 					break;
 				case ICAMarkers.IMAGEDATA:
 					page.Header.FirstIOCASegmentSize = segmentSize;
 					break;
 				case ICAMarkers.IMAGESIZE:
-					page.Header.SizeUnits = stream.ReadUInt8();
-					page.Header.XRes = stream.ReadShort();
-					page.Header.YRes = stream.ReadShort();
+					page.Header.SizeUnits = stream.ReadByte();
+					page.Header.XRes = stream.ReadInt16();
+					page.Header.YRes = stream.ReadInt16();
 					page.Header.Res = new ImGearResolution(page.Header.SizeUnits == 0 ? ImGearResolutionUnits.TEN_INCHES : page.Header.SizeUnits == 1 ? ImGearResolutionUnits.TEN_CENTIMETERS : ImGearResolutionUnits.NO_ABS);
 					page.Header.Res.XNumerator = (int)page.Header.XRes;
 					page.Header.Res.XDenominator = 1;
 					page.Header.Res.YNumerator = (int)page.Header.YRes;
 					page.Header.Res.YDenominator = 1;
-					page.Header.Width = stream.ReadShort();
-					page.Header.Height = stream.ReadShort();
+					page.Header.Width = stream.ReadInt16();
+					page.Header.Height = stream.ReadInt16();
 					break;
 				case ICAMarkers.IMAGEENCODE:
-					page.Header.CompressionType = stream.ReadUInt8();
-					page.Header.CompressionRecordId = stream.ReadUInt8();
+					page.Header.CompressionType = stream.ReadByte();
+					page.Header.CompressionRecordId = stream.ReadByte();
 					switch (length)
 					{
 					case 0x02:
 						page.Header.FillOrder = 1;
 						break;
 					case 0x03:
-						page.Header.BitOrder = stream.ReadUInt8();
+						page.Header.BitOrder = stream.ReadByte();
 						page.Header.FillOrder = (byte)((page.Header.BitOrder == 0) ? 1 : 2);
 						break;
 					}
 					break;
 				case ICAMarkers.IDESIZE:
-					page.Header.IdeSize = stream.ReadUInt8();
+					page.Header.IdeSize = stream.ReadByte();
 					break;
 				case ICAMarkers.LUT:
-					stream.SeekTo((long)length, SeekMode.Current);
+					stream.Seek((long)length, StreamPosition.CURRENT);
 					break;
 				}
 			} while (marker != ICAMarkers.IMAGEDATA);
 			return page;
 		  }
 
-		  public override CodecPage CreatePageInfo(DataStream stream, int pageIndex, bool loadMetadata, LoadOptions options)
+		  public override CodecPage CreatePageInfo(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
 		  {
 			IocaPage page = ReadHeader(stream);
 			page.SetPalette(new ImGearRGBQuad[2]);
@@ -183,9 +186,9 @@ namespace Codecs.Ioca
 			return writer;
 		  }
 
-		  public override bool IsSignatureValid(DataStream stream)
+		  public override bool IsSignatureValid(FileHandle stream)
 		  {
-			if (!stream.CanRead(2L))
+			if (!stream.CanReachPosition(2L))
 			{
 				return false;
 			}
@@ -220,9 +223,9 @@ namespace Codecs.Ioca
 			return rasterPage;
 		  }
 
-		  public override void SavePage(ImGearRasterPage page, DataStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		  public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		  {
-			stream.SetByteOrder(StreamMode.BigEndian);
+			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaOptions iocaOptions = (IocaOptions)options;
 			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
 			{
@@ -237,7 +240,7 @@ namespace Codecs.Ioca
 				case ImGearCompressions.AUTO:
 				case ImGearCompressions.CCITT_G3:
 				{
-					LiteralStream segment = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 8153);
+					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 					ImageEncoder encoder = new RunLengthEncoder(segment, false, false, page.DIB.Width, ScanlineMode.EndOfLine, false, false);
 					encoder.StartEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
@@ -256,7 +259,7 @@ namespace Codecs.Ioca
 				}
 				case ImGearCompressions.CCITT_G4:
 				{
-					LiteralStream segment = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, 8153);
+					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 					ImageEncoder encoder = new HuffmanEncoder(segment, false, false, page.DIB.Width);
 					encoder.StartEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
@@ -275,7 +278,7 @@ namespace Codecs.Ioca
 				}
 				case ImGearCompressions.IBM_MMR:
 				{
-					LiteralStream segment = new LiteralStream(stream.GetSource(), stream.GetOffset(), false, GetMaxWidth());
+					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, GetMaxWidth());
 					ImageEncoder encoder = new PackBitsEncoder(segment, false, false, page.DIB.Width);
 					encoder.StartEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
@@ -300,15 +303,15 @@ namespace Codecs.Ioca
 			}
 		  }
 
-		  internal static void WriteFileHeader(ImGearRasterPage page, DataStream stream, ImGearCompressions compression)
+		  internal static void WriteFileHeader(ImGearRasterPage page, FileHandle stream, ImGearCompressions compression)
 		  {
-			stream.WriteUInt8(112);
-			stream.WriteUInt8(0);
-			stream.WriteUInt8(145);
-			stream.WriteUInt8(1);
-			stream.WriteUInt8(255);
-			stream.WriteUInt8(148);
-			stream.WriteUInt8(9);
+			stream.WriteByte(112);
+			stream.WriteByte(0);
+			stream.WriteByte(145);
+			stream.WriteByte(1);
+			stream.WriteByte(255);
+			stream.WriteByte(148);
+			stream.WriteByte(9);
 			ImGearResolution resolution = (ImGearResolution)((ImGearPage)page).DIB.ImageResolution;
 			byte unitBase;
 			if (resolution.Units == ImGearResolutionUnits.CENTIMETERS || resolution.Units == ImGearResolutionUnits.TEN_CENTIMETERS || resolution.Units == ImGearResolutionUnits.METERS)
@@ -325,7 +328,7 @@ namespace Codecs.Ioca
 			{
 				unitBase = 2;
 			}
-			stream.WriteUInt8(unitBase);
+			stream.WriteByte(unitBase);
 			stream.WriteUInt16((ushort)(resolution.XNumerator / resolution.XDenominator));
 			stream.WriteUInt16((ushort)(resolution.YNumerator / resolution.YDenominator));
 			stream.WriteUInt16((ushort)((ImGearPage)page).DIB.Width);
@@ -347,16 +350,16 @@ namespace Codecs.Ioca
 				compressionId = 0;
 				break;
 			}
-			stream.WriteUInt8(149);
-			stream.WriteUInt8(2);
-			stream.WriteUInt8(compressionId);
-			stream.WriteUInt8(1);
-			stream.WriteUInt8(150);
-			stream.WriteUInt8(1);
-			stream.WriteUInt8(1);
+			stream.WriteByte(149);
+			stream.WriteByte(2);
+			stream.WriteByte(compressionId);
+			stream.WriteByte(1);
+			stream.WriteByte(150);
+			stream.WriteByte(1);
+			stream.WriteByte(1);
 		  }
 
-		  private void WriteHeader(ImGearRasterPage page, DataStream stream, IocaOptions options, PageWriter writer, ImGearCompressions compression)
+		  private void WriteHeader(ImGearRasterPage page, FileHandle stream, IocaOptions options, PageWriter writer, ImGearCompressions compression)
 		  {
 			WriteFileHeader(page, stream, compression);
 		  }

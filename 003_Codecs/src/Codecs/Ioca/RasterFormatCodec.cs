@@ -14,6 +14,9 @@ using System.Collections;
 using System.Text;
 using System.Drawing.Imaging;
 using System.IO;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 namespace Codecs.Ioca
 { 
 internal sealed class RasterFormatCodec : FormatBase
@@ -31,12 +34,12 @@ internal sealed class RasterFormatCodec : FormatBase
         m_DefaultExtension = ImGearLocalisableResources.DefaultsResources.GetString("Defaults_EXT_ITMG");
     }
 
-    public override int GetPageCount(DataStream stream, LoadOptions options)
+    public override int GetPageCount(FileHandle stream, LoadOptions options)
     {
         return 1;
     }
 
-    void ReadBinary(ImGearRasterPage page, DataStream stream, FileHeaderContext ri)
+    void ReadBinary(ImGearRasterPage page, FileHandle stream, FileHeaderContext ri)
     {
         {
           int byteLine = 0;
@@ -56,7 +59,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    void Read16(ImGearRasterPage page, DataStream stream, FileHeaderContext ri)
+    void Read16(ImGearRasterPage page, FileHandle stream, FileHeaderContext ri)
     {
         // 16 gray
         {
@@ -67,7 +70,7 @@ internal sealed class RasterFormatCodec : FormatBase
           for (int y = 0; y < page.DIB.Height; ++y)
           {
             ImGearArrayRef line = page.DIB.GetRaster(y);
-            stream.ReadBytesToIntPtr(destLine, 0, byteLine);
+            stream.ReadFully(destLine, 0, byteLine);
             
             if(ri.Header.PMI == 0) 
             {
@@ -79,7 +82,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    void Read256(ImGearRasterPage page, DataStream stream, FileHeaderContext ri)
+    void Read256(ImGearRasterPage page, FileHandle stream, FileHeaderContext ri)
     {
         // 256 gray
         {
@@ -87,7 +90,7 @@ internal sealed class RasterFormatCodec : FormatBase
           for (int y = 0; y < page.DIB.Height; ++y)
           {
             ImGearArrayRef line = page.DIB.GetRaster(y);
-            stream.ReadBytesToIntPtr((byte[])(line.Content), line.Offset, byteLine);
+            stream.ReadFully((byte[])(line.Content), line.Offset, byteLine);
             
             if(ri.Header.PMI == 0)
             {
@@ -97,7 +100,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    void Read24(ImGearRasterPage page, DataStream stream, FileHeaderContext ri)
+    void Read24(ImGearRasterPage page, FileHandle stream, FileHeaderContext ri)
     {
         // RGB
         {
@@ -105,7 +108,7 @@ internal sealed class RasterFormatCodec : FormatBase
           for (int y = 0; y < page.DIB.Height; ++y)
           {
             ImGearArrayRef line = page.DIB.GetRaster(y);
-            stream.ReadBytesToIntPtr((byte[])(line.Content), line.Offset, byteLine);
+            stream.ReadFully((byte[])(line.Content), line.Offset, byteLine);
             
             if(ri.Header.PMI == 0)
             {
@@ -115,7 +118,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    public override void ApplyPageOrientation(ImGearRasterPage page, DataStream stream, CodecPage options)
+    public override void ApplyPageOrientation(ImGearRasterPage page, FileHandle stream, CodecPage options)
     {
         FileHeaderContext ri = (FileHeaderContext)options;
         switch (ri.Header.DataFormat)
@@ -159,68 +162,68 @@ internal sealed class RasterFormatCodec : FormatBase
         return;
     }
 
-    public override CodecPage ReadFileHeader(DataStream stream, int origin, bool mTree, LoadOptions loadOptions)
+    public override CodecPage ReadFileHeader(FileHandle stream, int origin, bool mTree, LoadOptions loadOptions)
     {
         {
-            stream.SetMode(StreamMode.Default);
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
             FileHeaderContext options = new FileHeaderContext();
             // Read
-            stream.SetStreamPos(76, SeekMode.Current);
+            stream.Seek(76, StreamPosition.CURRENT);
 
             // DataEndian
-            options.Header.DataEndian = stream.ReadS16();
-            stream.SetStreamPos(-58, SeekMode.Current);
+            options.Header.DataEndian = stream.ReadInt16();
+            stream.Seek(-58, StreamPosition.CURRENT);
             // DataFormat
-            options.Header.DataFormat = (ushort)stream.ReadS16();
+            options.Header.DataFormat = (ushort)stream.ReadInt16();
             // Options
-            options.Header.Options = stream.ReadS16();
+            options.Header.Options = stream.ReadInt16();
             // Encryption
-            options.Header.Encryption = stream.ReadS16();
+            options.Header.Encryption = stream.ReadInt16();
             // Authentication
-            options.Header.Authentication = stream.ReadS16();
+            options.Header.Authentication = stream.ReadInt16();
             // AuthMID
             options.Header.AuthMID = stream.ReadBytes(16);
             // AuthDate
             options.Header.AuthDate = stream.ReadBytes(8);
             // AuthMAC
-            options.Header.AuthMAC = stream.ReadS32();
+            options.Header.AuthMAC = stream.ReadInt32();
             // DataSize
-            options.Header.DataSize = stream.ReadS32();
+            options.Header.DataSize = stream.ReadInt32();
             // RealBpp
-            options.Header.RealBpp = stream.ReadS16();
+            options.Header.RealBpp = stream.ReadInt16();
             // StoreBpp
-            options.Header.StoreBpp = stream.ReadS16();
+            options.Header.StoreBpp = stream.ReadInt16();
             // RealWidth
-            options.Header.RealWidth = (ushort)stream.ReadS16();
+            options.Header.RealWidth = (ushort)stream.ReadInt16();
             // StoreWidth
-            options.Header.StoreWidth = (ushort)stream.ReadS16();
+            options.Header.StoreWidth = (ushort)stream.ReadInt16();
             // RealHeight
-            options.Header.RealHeight = (ushort)stream.ReadS16();
+            options.Header.RealHeight = (ushort)stream.ReadInt16();
             // StoreHeight
-            options.Header.StoreHeight = (ushort)stream.ReadS16();
+            options.Header.StoreHeight = (ushort)stream.ReadInt16();
             // Orientation
-            options.Header.Orient = stream.ReadS16();
+            options.Header.Orient = stream.ReadInt16();
             // PMI
-            options.Header.PMI = stream.ReadS16();
+            options.Header.PMI = stream.ReadInt16();
             // Padding
-            stream.SetStreamPos(2, SeekMode.Current);
+            stream.Seek(2, StreamPosition.CURRENT);
             // FillOrder
-            options.Header.FillOrder = stream.ReadS16();
+            options.Header.FillOrder = stream.ReadInt16();
             // Granularity
-            options.Header.Granularity = stream.ReadS16();
+            options.Header.Granularity = stream.ReadInt16();
             // MinPixValue
-            options.Header.MinPixValue = (ushort)stream.ReadS16();
+            options.Header.MinPixValue = (ushort)stream.ReadInt16();
             // MaxPixValue
-            options.Header.MaxPixValue = (ushort)stream.ReadS16();
+            options.Header.MaxPixValue = (ushort)stream.ReadInt16();
             // xRes
-            options.Header.xRes = (ushort)stream.ReadS16();
+            options.Header.xRes = (ushort)stream.ReadInt16();
             // yRes
-            options.Header.yRes = (ushort)stream.ReadS16();
+            options.Header.yRes = (ushort)stream.ReadInt16();
             // resUnit
-            options.Header.resUnit = stream.ReadS16();
+            options.Header.resUnit = stream.ReadInt16();
             // Error
-            options.Header.Error = stream.ReadS16();
+            options.Header.Error = stream.ReadInt16();
 
             switch (options.Header.StoreBpp)
             {
@@ -353,9 +356,9 @@ internal sealed class RasterFormatCodec : FormatBase
         return saveCaps;
     }
 
-    public override bool IsSignatureValid(DataStream stream)
+    public override bool IsSignatureValid(FileHandle stream)
     {
-        if (stream.IsEnoughData(4))
+        if (stream.CanReachPosition(4))
         {
             byte[] number = stream.ReadBytes(4); 
             if ((number[0] != 0x6E || number[1] != 0x6E || number[2] != 0x0a || number[3] != 0x00))
@@ -390,9 +393,9 @@ internal sealed class RasterFormatCodec : FormatBase
         return page;
     }
 
-    private delegate void RowProcessor(ImGearRasterPage Page, DataStream Stream, FileHeaderContext Options);
+    private delegate void RowProcessor(ImGearRasterPage Page, FileHandle Stream, FileHeaderContext Options);
 
-    void InvokeRead(ImGearRasterPage page, DataStream stream, FileHeaderContext options)
+    void InvokeRead(ImGearRasterPage page, FileHandle stream, FileHeaderContext options)
     {
         RowProcessor read;
         switch (page.DIB.BitDepth)
@@ -418,21 +421,21 @@ internal sealed class RasterFormatCodec : FormatBase
     }
 
     //Save.. 
-    void SaveOptions(ImGearRasterPage page, DataStream stream, EncodeContext opt, PageWriter colorCaps, ImGearCompressions comp)
+    void SaveOptions(ImGearRasterPage page, FileHandle stream, EncodeContext opt, PageWriter colorCaps, ImGearCompressions comp)
     {
         {
             if (comp == ImGearCompressions.AUTO) comp = ImGearCompressions.CCITT_G4;
             
             uint number = 683630;
-            stream.WriteU32(number);
+            stream.WriteUInt32(number);
             number = 94;
-            stream.WriteU32(number);
+            stream.WriteUInt32(number);
             number = 6702;
-            stream.WriteU32(number);
+            stream.WriteUInt32(number);
             number = 65537;
-            stream.WriteU32(number);
+            stream.WriteUInt32(number);
             number = 74;
-            stream.WriteU32(number);
+            stream.WriteUInt32(number);
 
             if (comp != ImGearCompressions.CCITT_G4) 
             {
@@ -495,35 +498,35 @@ internal sealed class RasterFormatCodec : FormatBase
             // resUnit
             hdr.resUnit = 2;
             // write
-            stream.WriteU16(hdr.DataFormat);
-            stream.WriteS16(hdr.Options);
-            stream.WriteS16(hdr.Encryption);
-            stream.WriteS16(hdr.Authentication);
+            stream.WriteUInt16(hdr.DataFormat);
+            stream.WriteInt16(hdr.Options);
+            stream.WriteInt16(hdr.Encryption);
+            stream.WriteInt16(hdr.Authentication);
             stream.WriteBytes(hdr.AuthMID);
             stream.WriteBytes(hdr.AuthDate);
-            stream.WriteS32(hdr.AuthMAC);
-            stream.SetStreamPos(sizeof(int), SeekMode.Current);
-            stream.WriteS16(hdr.RealBpp);
-            stream.WriteS16(hdr.StoreBpp);
-            stream.WriteU16(hdr.RealWidth);
-            stream.WriteU16(hdr.StoreWidth);
-            stream.WriteU16(hdr.RealHeight);
-            stream.WriteU16(hdr.StoreHeight);
-            stream.WriteS16(hdr.Orient);
-            stream.WriteS16(hdr.PMI);
-            stream.WriteS16(hdr.DataEndian);
-            stream.WriteS16(hdr.FillOrder);
-            stream.WriteS16(hdr.Granularity);
-            stream.WriteU16(hdr.MinPixValue);
-            stream.WriteU16(hdr.MaxPixValue);
-            stream.WriteU16(hdr.xRes);
-            stream.WriteU16(hdr.yRes);
-            stream.WriteS16(hdr.resUnit);
-            stream.WriteS16(hdr.Error);
+            stream.WriteInt32(hdr.AuthMAC);
+            stream.Seek(sizeof(int), StreamPosition.CURRENT);
+            stream.WriteInt16(hdr.RealBpp);
+            stream.WriteInt16(hdr.StoreBpp);
+            stream.WriteUInt16(hdr.RealWidth);
+            stream.WriteUInt16(hdr.StoreWidth);
+            stream.WriteUInt16(hdr.RealHeight);
+            stream.WriteUInt16(hdr.StoreHeight);
+            stream.WriteInt16(hdr.Orient);
+            stream.WriteInt16(hdr.PMI);
+            stream.WriteInt16(hdr.DataEndian);
+            stream.WriteInt16(hdr.FillOrder);
+            stream.WriteInt16(hdr.Granularity);
+            stream.WriteUInt16(hdr.MinPixValue);
+            stream.WriteUInt16(hdr.MaxPixValue);
+            stream.WriteUInt16(hdr.xRes);
+            stream.WriteUInt16(hdr.yRes);
+            stream.WriteInt16(hdr.resUnit);
+            stream.WriteInt16(hdr.Error);
         }
     }
 
-    public override void SavePage(ImGearRasterPage page, DataStream stream, int origin, ImGearCompressions comp,
+    public override void SavePage(ImGearRasterPage page, FileHandle stream, int origin, ImGearCompressions comp,
         ImGearSavingModes SaveMode, ImGearSaveOptions saveOpt, LoadOptions fo)
     {
         EncodeContext opt = (EncodeContext)fo;

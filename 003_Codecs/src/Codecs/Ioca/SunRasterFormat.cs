@@ -4,6 +4,8 @@ using System.Collections;
 using EncodedStrings;
 using ImageGear.Core;
 using ImageGear.Formats;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace Codecs.Ioca
 {
@@ -89,7 +91,7 @@ namespace Codecs.Ioca
             return ((width_in_pixels * pixel_depth + 31) & ~31) >> 3;
         }
 
-        public override int GetPageCount(DataStream stream, LoadOptions options)
+        public override int GetPageCount(FileHandle stream, LoadOptions options)
         {
             return 1;
         }
@@ -167,13 +169,13 @@ namespace Codecs.Ioca
             return (page);
         }
 
-        public override bool IsValidSignature(DataStream stream)
+        public override bool IsValidSignature(FileHandle stream)
         {
-            if (stream.CanRead(4) == true)
+            if (stream.CanReachPosition(4) == true)
             {
-                stream.SetBOSPos(StreamMode.Begin);
+                stream.Order = ByteOrder.BIG_ENDIAN;
 
-                int nMagicNumber = stream.ReadBE4();
+                int nMagicNumber = stream.ReadInt32();
 
                 if (nMagicNumber == RAS_MAGIC) 
                     return true;
@@ -181,7 +183,7 @@ namespace Codecs.Ioca
             return false;
         }
 
-        public override CodecPage LoadHeader(DataStream stream, int page_number, bool get_metadata, LoadOptions options)
+        public override CodecPage LoadHeader(FileHandle stream, int page_number, bool get_metadata, LoadOptions options)
         {
             RasterState pRasInfo = new RasterState();
 
@@ -210,7 +212,7 @@ namespace Codecs.Ioca
 
         #region 1-bit to 8-bit RAS writers
 
-        private void write_1bit_raster(ImGearRasterPage page, DataStream stream, PageWriter writer, ImGearCompressions comp)
+        private void write_1bit_raster(ImGearRasterPage page, FileHandle stream, PageWriter writer, ImGearCompressions comp)
         {
             int byte_width = ((page.DIB.Width + 7) / 8) + (((page.DIB.Width + 7) / 8) & 1);
             int buffer_length = Raster_Byte_Size(page.DIB.Width, 1);
@@ -235,7 +237,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void write_8bit_raster(ImGearRasterPage page, DataStream stream, PageWriter writer, ImGearCompressions comp)
+        private void write_8bit_raster(ImGearRasterPage page, FileHandle stream, PageWriter writer, ImGearCompressions comp)
         {
             RleEncoder encoder = new RleEncoder();
 
@@ -261,7 +263,7 @@ namespace Codecs.Ioca
         /// <summary>
         /// A function to write 24bit RGB dibs to file.
         /// </summary>
-        private void write_24bit_raster(ImGearRasterPage page, DataStream stream, PageWriter writer, ImGearCompressions comp)
+        private void write_24bit_raster(ImGearRasterPage page, FileHandle stream, PageWriter writer, ImGearCompressions comp)
         {
             int buffer_size = ((page.DIB.Width * 3) + ((page.DIB.Width * 3) & 1));
             byte[] buffer = new byte[buffer_size];
@@ -295,7 +297,7 @@ namespace Codecs.Ioca
 
         #endregion
 
-        public override void SavePage(ImGearRasterPage page, DataStream stream, int page_number, ImGearCompressions comp, ImGearSavingModes method, ImGearSaveOptions options, LoadOptions opt)
+        public override void SavePage(ImGearRasterPage page, FileHandle stream, int page_number, ImGearCompressions comp, ImGearSavingModes method, ImGearSaveOptions options, LoadOptions opt)
         {
             using (PageWriter writer = base.CreatePageWriter(page, opt, comp, options))
             {
@@ -304,7 +306,7 @@ namespace Codecs.Ioca
                     ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, ImGearImagingMessages.ImGear_Encoding_Message_10, 10, (int)comp);
                 }
 
-                stream.SetBOSPos(StreamMode.Begin);
+                stream.Order = ByteOrder.BIG_ENDIAN;
 
                 // Create the header information.
                 RasterState rasInfo = new RasterState();
@@ -316,7 +318,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void WriteSaveInfo(ImGearRasterPage page, DataStream stream, RasterState pRasInfo, PageWriter writer, ImGearCompressions comp)
+        private void WriteSaveInfo(ImGearRasterPage page, FileHandle stream, RasterState pRasInfo, PageWriter writer, ImGearCompressions comp)
         {
             switch (pRasInfo.depth)
             {
@@ -340,7 +342,7 @@ namespace Codecs.Ioca
             }
         }
 
-        public override void DecodeRows(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        public override void DecodeRows(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             RasterState pRasInfo = (RasterState)codecPage;
             pRasInfo.decoder.Invoke(stream, page, pRasInfo);
@@ -348,9 +350,9 @@ namespace Codecs.Ioca
 
         #region delegate and decoding methods
 
-        private delegate void RowDecoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo);
+        private delegate void RowDecoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo);
 
-        private void _1bit_decoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo)
+        private void _1bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
             DibImage dib = (DibImage)page.DIB;
             int read_length = (int)((pRasInfo.width + 7) / 8 + ((pRasInfo.width + 7) / 8 % 2));
@@ -366,7 +368,7 @@ namespace Codecs.Ioca
                 }
                 else
                 {
-                   raw_stream_buffer = stream.ReadCharsFromBOS(read_length);
+                   raw_stream_buffer = stream.ReadBytes(read_length);
                 }
 
                 RasterBuffer.Unpack(raw_stream_buffer, 0, raster_pixel_values, dib.Width);
@@ -374,7 +376,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void _4bit_decoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo)
+        private void _4bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
             DibAccessor dib = (DibAccessor)page.DIB;
             int read_length = (int)((pRasInfo.width + 1) / 2 + ((pRasInfo.width + 1) / 2 % 2));
@@ -397,7 +399,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void _8bit_decoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo)
+        private void _8bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
             DibAccessor dib = (DibAccessor)page.DIB;
             int read_length = (int)(pRasInfo.width + pRasInfo.width % 2);
@@ -418,7 +420,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void _24bit_decoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo)
+        private void _24bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
             DibAccessor dib = (DibAccessor)page.DIB;
             int read_length = (int)pRasInfo.width * 3 + (int)(pRasInfo.width * 3 % 2);
@@ -452,7 +454,7 @@ namespace Codecs.Ioca
             }
         }
 
-        private void _32bit_decoder(DataStream stream, ImGearRasterPage page, RasterState pRasInfo)
+        private void _32bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
             DibAccessor dib = (DibAccessor)page.DIB;
             int read_length = (int)pRasInfo.width * 4;
@@ -510,7 +512,7 @@ namespace Codecs.Ioca
                 res.XDenominator = res.YDenominator = 1;
             }
 
-            public void WriteHeader(ImGearRasterPage page, DataStream stream, PageWriter writer, ImGearCompressions comp)
+            public void WriteHeader(ImGearRasterPage page, FileHandle stream, PageWriter writer, ImGearCompressions comp)
             {
                 magic = RAS_MAGIC;
                 width = (uint)page.DIB.Width;
@@ -539,14 +541,14 @@ namespace Codecs.Ioca
                     color_map_length = 0;
                 }
 
-                stream.WriteBE4(magic);
-                stream.WriteBE4(width);
-                stream.WriteBE4(height);
-                stream.WriteBE4(depth);
-                stream.WriteBE4(length);
-                stream.WriteBE4(type);
-                stream.WriteBE4(color_map_type);
-                stream.WriteBE4(color_map_length);
+                stream.WriteUInt32(magic);
+                stream.WriteUInt32(width);
+                stream.WriteUInt32(height);
+                stream.WriteUInt32(depth);
+                stream.WriteUInt32(length);
+                stream.WriteUInt32(type);
+                stream.WriteUInt32(color_map_type);
+                stream.WriteUInt32(color_map_length);
 
                 if (color_map_type == RAS_CM_RGB)
                 {
@@ -570,22 +572,22 @@ namespace Codecs.Ioca
                 }
             }
 
-            public void ReadHeader(DataStream stream)
+            public void ReadHeader(FileHandle stream)
             {
                 int i;
 
-                stream.SetBOSPos(StreamMode.Begin);
+                stream.Order = ByteOrder.BIG_ENDIAN;
 
-                magic = (uint)stream.ReadBE4();
+                magic = (uint)stream.ReadInt32();
 
-                width = (uint)stream.ReadBE4();
-                height = (uint)stream.ReadBE4();
-                depth = (uint)stream.ReadBE4();
-                length = (uint)stream.ReadBE4();
-                type = (uint)stream.ReadBE4();
+                width = (uint)stream.ReadInt32();
+                height = (uint)stream.ReadInt32();
+                depth = (uint)stream.ReadInt32();
+                length = (uint)stream.ReadInt32();
+                type = (uint)stream.ReadInt32();
 
-                color_map_type = (uint)stream.ReadBE4();
-                color_map_length = (uint)stream.ReadBE4();
+                color_map_type = (uint)stream.ReadInt32();
+                color_map_length = (uint)stream.ReadInt32();
 
                 if (type == RAS_FORMAT_TIFF || type == RAS_FORMAT_IFF || type == RAS_EXPERIMENTAL)
                 {

@@ -4,6 +4,9 @@ using Codecs.Monochrome;
 using EncodedStrings;
 using ImageGear.Core;
 using ImageGear.Formats;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace Codecs.Ioca
 {
@@ -44,59 +47,59 @@ namespace Codecs.Ioca
 				this.Header.fileid = new byte[4];
 			}
 
-			public void ReadBitmapInfo(DataStream stream)
+			public void ReadBitmapInfo(FileHandle stream)
 			{
-				this.BitmapInfo.width = (ushort)stream.ႳႨ();
-				this.BitmapInfo.height = (ushort)stream.ႳႨ();
-				this.BitmapInfo.depth = (ushort)stream.ႳႨ();
-				this.BitmapInfo.hres = (ushort)stream.ႳႨ();
-				this.BitmapInfo.vres = (ushort)stream.ႳႨ();
+				this.BitmapInfo.width = (ushort)stream.ReadInt16();
+				this.BitmapInfo.height = (ushort)stream.ReadInt16();
+				this.BitmapInfo.depth = (ushort)stream.ReadInt16();
+				this.BitmapInfo.hres = (ushort)stream.ReadInt16();
+				this.BitmapInfo.vres = (ushort)stream.ReadInt16();
 			}
 
-			public void ReadRotatedInfo(DataStream stream)
+			public void ReadRotatedInfo(FileHandle stream)
 			{
-				this.RotatedInfo.angle = (ushort)stream.ႳႨ();
-				this.RotatedInfo.x1 = (ushort)stream.ႳႨ();
-				this.RotatedInfo.y2 = (ushort)stream.ႳႨ();
-				this.RotatedInfo.x2 = (ushort)stream.ႳႨ();
-				this.RotatedInfo.y1 = (ushort)stream.ႳႨ();
-				this.RotatedInfo.width = (ushort)stream.ႳႨ();
-				this.RotatedInfo.height = (ushort)stream.ႳႨ();
-				this.RotatedInfo.depth = (ushort)stream.ႳႨ();
-				this.RotatedInfo.hres = (ushort)stream.ႳႨ();
-				this.RotatedInfo.vres = (ushort)stream.ႳႨ();
+				this.RotatedInfo.angle = (ushort)stream.ReadInt16();
+				this.RotatedInfo.x1 = (ushort)stream.ReadInt16();
+				this.RotatedInfo.y2 = (ushort)stream.ReadInt16();
+				this.RotatedInfo.x2 = (ushort)stream.ReadInt16();
+				this.RotatedInfo.y1 = (ushort)stream.ReadInt16();
+				this.RotatedInfo.width = (ushort)stream.ReadInt16();
+				this.RotatedInfo.height = (ushort)stream.ReadInt16();
+				this.RotatedInfo.depth = (ushort)stream.ReadInt16();
+				this.RotatedInfo.hres = (ushort)stream.ReadInt16();
+				this.RotatedInfo.vres = (ushort)stream.ReadInt16();
 			}
 
-			public void ReadHeader(DataStream stream)
+			public void ReadHeader(FileHandle stream)
 			{
-				stream.ႰႣ(StreamMode.LittleEndian);
-				this.Header.fileid = stream.ႰႠ(this.Header.fileid.Length);
-				this.Header.start = (uint)stream.ႳႼ();
-				this.Header.product = stream.ႤႭ();
-				this.Header.filetype = stream.ႤႭ();
-				this.Header.major = stream.ႤႭ();
-				this.Header.minor = stream.ႤႭ();
-				this.Header.key = (ushort)stream.ႳႨ();
-				this.Header.reserved = (ushort)stream.ႳႨ();
-				uint num = (uint)stream.ႳႭ();
+				stream.Order = ByteOrder.LITTLE_ENDIAN;
+				this.Header.fileid = stream.ReadBytes(this.Header.fileid.Length);
+				this.Header.start = (uint)stream.ReadInt32();
+				this.Header.product = stream.ReadByte();
+				this.Header.filetype = stream.ReadByte();
+				this.Header.major = stream.ReadByte();
+				this.Header.minor = stream.ReadByte();
+				this.Header.key = (ushort)stream.ReadInt16();
+				this.Header.reserved = (ushort)stream.ReadInt16();
+				uint num = (uint)stream.Position;
 				this.bType = 0;
 				uint num2 = 0u;
 				byte[] array = new byte[1];
 				bool flag = false;
-				while (stream.ႳႭ() != stream.ႳႷ() - 1L)
+				while (stream.Position != stream.Length - 1L)
 				{
 					int num3 = 0;
 					WpgHeader.RecordInfo bR;
-					bR.type = stream.ႤႭ();
+					bR.type = stream.ReadByte();
 					if (bR.type == 16)
 					{
 						break;
 					}
-					bR.length = stream.ႤႭ();
-					bR.length2 = stream.ႤႭ();
-					bR.length3 = stream.ႤႭ();
-					bR.length4 = stream.ႤႭ();
-					bR.length5 = stream.ႤႭ();
+					bR.length = stream.ReadByte();
+					bR.length2 = stream.ReadByte();
+					bR.length3 = stream.ReadByte();
+					bR.length4 = stream.ReadByte();
+					bR.length5 = stream.ReadByte();
 					num += 2u;
 					if (bR.length == 255)
 					{
@@ -127,7 +130,7 @@ namespace Codecs.Ioca
 					{
 						num2 = bR.length;
 					}
-					stream.ႤႠ((long)num, SeekMode.Begin);
+					stream.Seek((long)num, StreamPosition.BEGIN);
 					switch (bR.type)
 					{
 					case 11:
@@ -143,15 +146,15 @@ namespace Codecs.Ioca
 					case 14:
 						if (num2 < 780u)
 						{
-							array = stream.ႰႠ((int)num2);
+							array = stream.ReadBytes((int)num2);
 							flag = true;
 						}
 						break;
 					case 15:
-						this.Extent.startdata = (ushort)stream.ႳႨ();
-						this.Extent.count = (ushort)stream.ႳႨ();
-						this.Extent.width = (ushort)stream.ႳႨ();
-						this.Extent.height = (ushort)stream.ႳႨ();
+						this.Extent.startdata = (ushort)stream.ReadInt16();
+						this.Extent.count = (ushort)stream.ReadInt16();
+						this.Extent.width = (ushort)stream.ReadInt16();
+						this.Extent.height = (ushort)stream.ReadInt16();
 						break;
 					case 20:
 						this.bPtr = num;
@@ -179,7 +182,7 @@ namespace Codecs.Ioca
 						}
 					}
 					num += num2;
-					stream.ႤႠ((long)num, SeekMode.Begin);
+					stream.Seek((long)num, StreamPosition.BEGIN);
 				}
 				if (this.bType == 0 || this.depth == 0 || this.width == 0 || this.height == 0)
 				{
@@ -322,12 +325,12 @@ namespace Codecs.Ioca
 			return imGearRasterPage;
 		}
 
-		public override bool IsSignatureValid(DataStream stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			byte[] array = new byte[10];
-			if (stream.ႭႣ(9L))
+			if (stream.CanReachPosition(9L))
 			{
-				array = stream.ႰႠ(array.Length);
+				array = stream.ReadBytes(array.Length);
 				if (array[0] == 255 && array[1] == 87 && array[2] == 80 && array[3] == 67 && array[8] == 1)
 				{
 					return array[9] == 22;
@@ -336,7 +339,7 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override CodecPage ReadHeaderInfo(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage ReadHeaderInfo(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			WpgHeader header = new WpgHeader();
 			header.ReadHeader(stream);
@@ -352,12 +355,12 @@ namespace Codecs.Ioca
 			return null;
 		}
 
-		public override int GetImageCount(DataStream stream, LoadOptions options)
+		public override int GetImageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		public override void SavePage(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
 			{
@@ -368,10 +371,10 @@ namespace Codecs.Ioca
 			}
 		}
 
-		public override void ReadImageData(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void ReadImageData(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			WpgHeader header = (WpgHeader)((object)codecPage);
-			stream.ႤႠ((long)header.bPtr, SeekMode.Begin);
+			stream.Seek((long)header.bPtr, StreamPosition.BEGIN);
 			if (header.bType == 1)
 			{
 				header.ReadBitmapInfo(stream);
@@ -420,7 +423,7 @@ namespace Codecs.Ioca
 			return num;
 		}
 
-		private void ReadMonochromeRows(DataStream stream, DibImage dib, WpgImageFormat.WpgHeader header)
+		private void ReadMonochromeRows(FileHandle stream, DibImage dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();
@@ -449,7 +452,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		private void ReadNibbleRows(DataStream stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		private void ReadNibbleRows(FileHandle stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();
@@ -479,7 +482,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		private void ReadByteRows(DataStream stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		private void ReadByteRows(FileHandle stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();

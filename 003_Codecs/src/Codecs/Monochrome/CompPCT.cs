@@ -3,6 +3,9 @@ using System.Collections;
 using System.IO;
 using ImageGear.Core;
 using ImageGear.Formats;
+using FormatCapabilities;
+using ImageDataDescriptors;
+using ToolkitModules;
 
 namespace Codecs.Monochrome
 {
@@ -25,7 +28,7 @@ namespace Codecs.Monochrome
 			this.state.buffer_index = 0;
 		}
 
-		public override void Decode(DataStream stream, Byte[] buffer, Int32 offset, Int32 length)
+		public override void Decode(FileHandle stream, Byte[] buffer, Int32 offset, Int32 length)
 		{
 			Byte[] dest;
 			Byte[] literal;
@@ -151,7 +154,7 @@ namespace Codecs.Monochrome
 			return page;
 		}
 
-		private static UInt32 ReadVarUInt(DataStream stream)
+		private static UInt32 ReadVarUInt(FileHandle stream)
 		{
 			UInt32 value;
 			Byte current;
@@ -167,24 +170,24 @@ namespace Codecs.Monochrome
 				}
 				value <<= 7;
 			}
-			while (stream.GetPosition() < stream.GetLength());
+			while (stream.Position < stream.Length);
 			return value;
 		}
 
-		public override Boolean IsFormat(DataStream stream)
+		public override Boolean IsFormat(FileHandle stream)
 		{
 			Boolean result;
 			UInt32 width, height;
 
 			result = false;
-			if (stream.GetLength() > 2)
+			if (stream.Length > 2)
 			{
-				stream.SetByteOrder(StreamMode.BigEndian);
-				stream.Seek(2, SeekMode.Begin);
+				stream.Order = ByteOrder.BIG_ENDIAN;
+				stream.Seek(2, StreamPosition.BEGIN);
 				width = ReadVarUInt(stream);
 				height = ReadVarUInt(stream);
 
-				if ((stream.GetLength() - stream.GetPosition()) == ((Int64)(width / 8) + (width % 8 > 0 ? 1 : 0)) * height)
+				if ((stream.Length - stream.Position) == ((Int64)(width / 8) + (width % 8 > 0 ? 1 : 0)) * height)
 				{
 					result = true;
 				}
@@ -192,7 +195,7 @@ namespace Codecs.Monochrome
 			return result;
 		}
 
-		public override CodecPage ReadHeader(DataStream stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
+		public override CodecPage ReadHeader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
 		{
 			MonochromeHeader header;
 
@@ -210,12 +213,12 @@ namespace Codecs.Monochrome
 			return null;
 		}
 
-		public override Int32 GetPageCount(DataStream stream, LoadOptions options)
+		public override Int32 GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		private void WriteHeader(ImGearRasterPage page, DataStream stream)
+		private void WriteHeader(ImGearRasterPage page, FileHandle stream)
 		{
 			MonochromeHeader header;
 
@@ -227,7 +230,7 @@ namespace Codecs.Monochrome
 			header.WriteTo(stream);
 		}
 
-		private void WriteRasters(ImGearRasterPage page, DataStream stream, PageWriter writer)
+		private void WriteRasters(ImGearRasterPage page, FileHandle stream, PageWriter writer)
 		{
 			Int32 rowStride, byteCount, row;
 			Byte[] rowBytes;
@@ -244,7 +247,7 @@ namespace Codecs.Monochrome
 			}
 		}
 
-		public override void Save(ImGearRasterPage page, DataStream stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void Save(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
 			{
@@ -271,7 +274,7 @@ namespace Codecs.Monochrome
 			m_MIMEType = EncodedStrings.StringTableSecond.GetString(1263514866);
 		}
 
-		public override void Load(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+		public override void Load(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			MonochromeHeader header;
 			DibImage dib;
@@ -303,7 +306,7 @@ namespace Codecs.Monochrome
 			}
 			finally
 			{
-				stream.Seek(0, SeekMode.Begin);
+				stream.Seek(0, StreamPosition.BEGIN);
 			}
 		}
 
@@ -318,7 +321,7 @@ namespace Codecs.Monochrome
 			{
 			}
 
-			private void WriteVarUInt(DataStream stream, UInt32 value)
+			private void WriteVarUInt(FileHandle stream, UInt32 value)
 			{
 				Double bits;
 				Int32 bitCount, byteCount, index, chunk;
@@ -345,7 +348,7 @@ namespace Codecs.Monochrome
 				}
 			}
 
-			public void WriteTo(DataStream stream)
+			public void WriteTo(FileHandle stream)
 			{
 				stream.WriteByte(this.bTypeField);
 				stream.WriteByte(this.bFixHeaderField);
@@ -353,9 +356,9 @@ namespace Codecs.Monochrome
 				this.WriteVarUInt(stream, this.Height);
 			}
 
-			public void ReadFrom(DataStream stream)
+			public void ReadFrom(FileHandle stream)
 			{
-				stream.SetByteOrder(StreamMode.BigEndian);
+				stream.Order = ByteOrder.BIG_ENDIAN;
 				this.bTypeField = stream.ReadByte();
 				this.bFixHeaderField = stream.ReadByte();
 				this.Width = MonochromeFormat.ReadVarUInt(stream);

@@ -3,6 +3,8 @@ using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
 using EncodedStrings;
+using FormatCapabilities;
+using ToolkitModules;
 
 namespace Codecs.Monochrome
 {
@@ -270,7 +272,7 @@ namespace Codecs.Monochrome
             m_MIMEType = StringTableSecond.GetString(1263514857);
         }
 
-        private static string ReadDimensionLine(DataStream stream)
+        private static string ReadDimensionLine(FileHandle stream)
         {
             string line = ReadDataLine(stream);
             bool found = false;
@@ -296,7 +298,7 @@ namespace Codecs.Monochrome
             return line;
         }
 
-        private static byte[] ReadNonEmptyLineBytes(DataStream stream)
+        private static byte[] ReadNonEmptyLineBytes(FileHandle stream)
         {
             string s;
             do
@@ -319,7 +321,7 @@ namespace Codecs.Monochrome
             return text;
         }
 
-        private static string ReadDataLine(DataStream stream)
+        private static string ReadDataLine(FileHandle stream)
         {
             string text = ReadLine(stream);
             if (text.IndexOf(StringTableSecond.GetString(1263514856)) != -1)
@@ -333,18 +335,18 @@ namespace Codecs.Monochrome
             return text;
         }
 
-        private static string ReadLine(DataStream stream)
+        private static string ReadLine(FileHandle stream)
         {
-            long start = stream.GetPosition();
+            long start = stream.Position;
             byte current = 0;
             byte previous = 0;
             while (true)
             {
-                if ((current == EOLN[0] || current == EOLN[1]) && stream.GetPosition() != start)
+                if ((current == EOLN[0] || current == EOLN[1]) && stream.Position != start)
                 {
                     break;
                 }
-                if (stream.GetPosition() >= stream.GetLength() - 1)
+                if (stream.Position >= stream.Length - 1)
                 {
                     break;
                 }
@@ -356,11 +358,11 @@ namespace Codecs.Monochrome
             {
                 terminatorLength = 2;
             }
-            long end = stream.GetPosition();
-            stream.Seek(start, SeekMode.Begin);
+            long end = stream.Position;
+            stream.Seek(start, StreamPosition.BEGIN);
             byte[] array = stream.ReadBytes((int)(end - start) - terminatorLength);
             string text = ByteEncoding.GetString(array.Length, array, 0);
-            stream.Seek(end, SeekMode.Begin);
+            stream.Seek(end, StreamPosition.BEGIN);
             return text;
         }
 
@@ -406,7 +408,7 @@ namespace Codecs.Monochrome
             return new XpmOptions();
         }
 
-        public override int GetPageCount(DataStream stream, LoadOptions options)
+        public override int GetPageCount(FileHandle stream, LoadOptions options)
         {
             return 1;
         }
@@ -447,7 +449,7 @@ namespace Codecs.Monochrome
             }
         }
 
-        private void WriteHeader(ImGearRasterPage page, DataStream stream, PageWriter writer, XpmImageState state)
+        private void WriteHeader(ImGearRasterPage page, FileHandle stream, PageWriter writer, XpmImageState state)
         {
             byte space = 32;
             string openingText = StringTableFirst.GetString(1263514851);
@@ -565,7 +567,7 @@ namespace Codecs.Monochrome
             return result;
         }
 
-        private void WritePixels(ImGearRasterPage page, DataStream stream, PageWriter writer, XpmImageState state)
+        private void WritePixels(ImGearRasterPage page, FileHandle stream, PageWriter writer, XpmImageState state)
         {
             int width = page.DIB.Width;
             int stride = GetStride(page.DIB.Width, 1);
@@ -626,7 +628,7 @@ namespace Codecs.Monochrome
             stream.WriteBytes(ByteEncoding.GetBytes(StringDecoderC.DecodeString(1263514861)));
         }
 
-        public override void SavePage(ImGearRasterPage page, DataStream stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
             using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
             {
@@ -679,7 +681,7 @@ namespace Codecs.Monochrome
             return page;
         }
 
-        public static bool MatchTextAt(DataStream stream, string text, int limit)
+        public static bool MatchTextAt(FileHandle stream, string text, int limit)
         {
             int remaining = limit;
             bool found = false;
@@ -711,17 +713,17 @@ namespace Codecs.Monochrome
                     }
                 }
             }
-            while (!found && stream.GetPosition() < stream.GetLength() - 1);
+            while (!found && stream.Position < stream.Length - 1);
             return found;
         }
 
-        public override bool IsXpmHeader(DataStream stream)
+        public override bool IsXpmHeader(FileHandle stream)
         {
             bool result = false;
             int headerLength = 7;
             byte[] header = new byte[headerLength];
             ByteArrayHelper.Fill(header, 0);
-            if (stream.GetLength() <= headerLength)
+            if (stream.Length <= headerLength)
             {
                 return result;
             }
@@ -736,7 +738,7 @@ namespace Codecs.Monochrome
             }
             if (header[0] == '#' && header[1] == 'd' && header[2] == 'e' && header[3] == 'f' && header[4] == 'i' && header[5] == 'n' && header[6] == 'e')
             {
-                stream.Seek(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
                 string first = StringTableFirst.GetString(1263514848);
                 string second = StringTableFirst.GetString(1263514861);
                 if (MatchTextAt(stream, first, 250) && MatchTextAt(stream, second, 250))
@@ -747,7 +749,7 @@ namespace Codecs.Monochrome
             return result;
         }
 
-        public override CodecPage CreatePageInfo(DataStream stream, int pageNumber, bool readMetadata, LoadOptions options)
+        public override CodecPage CreatePageInfo(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
         {
             XpmImageState state = new XpmImageState();
             state.ReadHeader(stream);
@@ -833,7 +835,7 @@ namespace Codecs.Monochrome
             return result;
         }
 
-        public override void WriteXpmContent(ImGearRasterPage page, DataStream stream, CodecPage codecPage)
+        public override void WriteXpmContent(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             XpmImageState state = (XpmImageState)codecPage;
             int bitsPerChannel;
@@ -1006,7 +1008,7 @@ namespace Codecs.Monochrome
                 return value;
             }
 
-            private void ReadDefineHeader(DataStream stream)
+            private void ReadDefineHeader(FileHandle stream)
             {
                 string line = FormatHandler25.ReadLine(stream);
                 while (line.IndexOf(StringTableFirst.GetString(1263514879)) != -1)
@@ -1132,7 +1134,7 @@ namespace Codecs.Monochrome
                 }
             }
 
-            private void ReadColors(DataStream stream)
+            private void ReadColors(FileHandle stream)
             {
                 Palettes = new XpmColorEntry[nColors];
                 string line = FormatHandler25.ReadDataLine(stream);
@@ -1250,9 +1252,9 @@ namespace Codecs.Monochrome
                 }
             }
 
-            public void ReadHeader(DataStream stream)
+            public void ReadHeader(FileHandle stream)
             {
-                stream.Seek(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
                 string line = FormatHandler25.ReadLine(stream);
                 if (StringTableSecond.GetString(1263514877).CompareTo(line) == 0)
                 {
@@ -1311,7 +1313,7 @@ namespace Codecs.Monochrome
                         {
                             Extensions = true;
                         }
-                        if (nColors < 0 || nColors > stream.GetLength())
+                        if (nColors < 0 || nColors > stream.Length)
                         {
                             ImGearException.ThrowError((ImGearErrorCodes)10, StringTableThird.GetString(1263514870));
                         }
@@ -1320,7 +1322,7 @@ namespace Codecs.Monochrome
                     case XpmFormatType.XPM_TYPE2:
                         break;
                 }
-                if (Height <= 0 || Width <= 0 || nColors < 0 || (long)Width * Height > stream.GetLength())
+                if (Height <= 0 || Width <= 0 || nColors < 0 || (long)Width * Height > stream.Length)
                 {
                     ImGearException.ThrowError((ImGearErrorCodes)10, StringTableThird.GetString(1263514870));
                 }

@@ -1,8 +1,8 @@
 using ImageGear.Core;
 using ImageGear.Formats;
-using ႳႤ;
+using ToolkitModules;
 using ႳႤႠ;
-using ႳႤႤ;
+using FormatCapabilities;
 using ႳႭ;
 using ႳႭႤ;
 using ႳႭႨ;
@@ -11,6 +11,7 @@ using ႳႳ;
 using ႳႳႳ;
 using System;
 using System.Collections;
+using ImageDataDescriptors;
 
 namespace Codecs.Monochrome
 {
@@ -183,15 +184,15 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// The file identifier is verified.
 		/// </remarks>
-		public override bool HasValidMagic(DataStream stream)
+		public override bool HasValidMagic(FileHandle stream)
 		{
 			bool is_interpress_file = false;
 
 			// Files shorter than the 36-byte signature are rejected without reading.
-			if (stream.ႭႣ(36))
+			if (stream.CanReachPosition(36))
 			{
 				// must have "Interpress/Xerox/2.0/ImgFormat/2.00" or "Interpress/Xerox/1.0/ImgFormat/1.00"
-				byte[] data = stream.ႰႠ(36);
+				byte[] data = stream.ReadBytes(36);
 				string temp = ByteEncoding.ႳႣ(36, data, 0);
 
                 // Check for xerox version 1.0
@@ -228,7 +229,7 @@ namespace Codecs.Monochrome
 		/// <returns>
 		/// A <b><see cref="InterpressFormat.ImageHeader"/></b> that contains the Xerox6 format information.
 		/// </returns>
-		public override CodecPage ReadHeader(DataStream stream , int pageIndex ,bool loadMetadata, LoadOptions options)
+		public override CodecPage ReadHeader(FileHandle stream , int pageIndex ,bool loadMetadata, LoadOptions options)
 		{
 			ImageHeader file = new ImageHeader();
 
@@ -265,7 +266,7 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// There is only one image per Xerox6 file.
 		/// </remarks>
-		public override int GetPageCount(DataStream stream , LoadOptions options)
+		public override int GetPageCount(FileHandle stream , LoadOptions options)
 		{
             return 1;
 		}
@@ -306,7 +307,7 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// Xerox6 format supports 1-bit color type.
 		/// </remarks>
-		public override void Save(ImGearRasterPage page, DataStream stream, int pageIndex, ImGearCompressions compression,
+		public override void Save(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression,
 								ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			using (PageWriter xerox_data = ႤႳ(page, options, compression, saveOptions))
@@ -331,7 +332,7 @@ namespace Codecs.Monochrome
 		/// <param name="header">
 		/// The file information of the image.
 		/// </param>
-		public override void DecodeRasterPage(ImGearRasterPage page, DataStream stream, CodecPage header)
+		public override void DecodeRasterPage(ImGearRasterPage page, FileHandle stream, CodecPage header)
 		{
 			ImageHeader file_header = (ImageHeader)header;
 			DibImage dib = (DibImage)page.DIB;
@@ -347,7 +348,7 @@ namespace Codecs.Monochrome
 			byte[] packed_row = new byte[row_bytes];
 
 			// read the image data header
-			byte[] data_header = stream.ႰႠ(12);
+			byte[] data_header = stream.ReadBytes(12);
 			// Header fields are big-endian 16-bit values; byte 10 must be the start-of-image
 			// marker and byte 11 gives the mode of the first row.
 			int version = (data_header[4] << 8) + data_header[5];
@@ -382,7 +383,7 @@ namespace Codecs.Monochrome
 					{
 						if (bit_count == 0)
 						{
-							bit_buffer = stream.ႤႭ();
+							bit_buffer = stream.ReadByte();
 							bit_count = 8;
 						}
 						// Bits are taken most significant first, one bit per entry of the row
@@ -413,7 +414,7 @@ namespace Codecs.Monochrome
 						{
 							if (bit_count == 0)
 							{
-								bit_buffer = stream.ႤႭ();
+								bit_buffer = stream.ReadByte();
 								bit_count = 8;
 							}
 							code <<= 4;
@@ -613,21 +614,21 @@ namespace Codecs.Monochrome
 			/// This information is then available for whomever wants to use
 			/// it via other routines.
 			/// </remarks>
-			public void ReadFromStream(DataStream stream)
+			public void ReadFromStream(FileHandle stream)
 			{
-				stream.ႰႣ(StreamMode.BigEndian);
+				stream.Order = ByteOrder.BIG_ENDIAN;
 				// Get image Height
-				stream.ႤႠ(TO_HEIGHT_UFFSET, SeekMode.Begin); Height = stream.ႳႨ();
+				stream.Seek(TO_HEIGHT_UFFSET, StreamPosition.BEGIN); Height = stream.ReadInt16();
 				// Get image Width
-				stream.ႤႠ(TO_WIDTH_UFFSET, SeekMode.Begin); Width = stream.ႳႨ();
+				stream.Seek(TO_WIDTH_UFFSET, StreamPosition.BEGIN); Width = stream.ReadInt16();
 				// Get Resolution
-                stream.ႤႠ(TO_NOMINATOR_UFFSET, SeekMode.Begin);
+                stream.Seek(TO_NOMINATOR_UFFSET, StreamPosition.BEGIN);
 				// The file stores one resolution value used for both axes, as a numerator then a
 				// denominator.
-				res.XNumerator = res.YNumerator = stream.ႳႨ();
-				res.XDenominator = res.YDenominator = stream.ႳႨ();
+				res.XNumerator = res.YNumerator = stream.ReadInt16();
+				res.XDenominator = res.YDenominator = stream.ReadInt16();
 				//Image DATA       
-				stream.ႤႠ(TO_IMAGE_DATA_UFFSET, SeekMode.Begin);     
+				stream.Seek(TO_IMAGE_DATA_UFFSET, StreamPosition.BEGIN);     
 				ႷႨ(new ImGearRGBQuad[2]);
 				// Palette entry 0 is white and entry 1 is black, so a set bit is drawn black.
 				ႳႼ()[0].Red = ႳႼ()[0].Green = ႳႼ()[0].Blue = Byte.MaxValue;

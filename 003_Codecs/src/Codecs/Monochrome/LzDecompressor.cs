@@ -21,7 +21,7 @@ namespace Codecs.Monochrome
         ///<param name="data">Data of the image row</param>
         ///<param name="offset">Offset into <paramref name="data"/> where the row data begins.</param>
         ///<param name="count">Number of bytes in the image row</param>
-        public override void Decode(ႳႤ.DataStream stream, byte[] data, int offset, int count)
+        public override void Decode(ToolkitModules.FileHandle stream, byte[] data, int offset, int count)
         {
             // A run or literal block never exceeds 128 bytes, the most one count byte can express.
             const int MAX_BUFFER_SIZE = 128;
@@ -44,7 +44,7 @@ namespace Codecs.Monochrome
                     // written as -4 (0xFC) followed by the byte.
                     temp_buffer[0] = (byte)(-(i - init - 1));
                     temp_buffer[1] = buffer[offset + init];
-                    stream.Ⴈ(temp_buffer,0,temp_buffer.Length);
+                    stream.Write(temp_buffer,0,temp_buffer.Length);
                 }
                 else
                 {
@@ -57,8 +57,8 @@ namespace Codecs.Monochrome
                         i--;
                     // A literal block starts with its length minus 1, so 3 literal bytes are
                     // preceded by 2.
-                    stream.ႰႭ((byte)(i - init - 1));
-                    stream.Ⴈ(buffer,offset+init,i - init);
+                    stream.WriteByte((byte)(i - init - 1));
+                    stream.Write(buffer,offset+init,i - init);
                 }
                 // An empty row (count of zero) writes nothing.
                 init = i;

@@ -38,7 +38,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream from which to read the file.</param>
 		/// <param name="options">The structure to hold parameters specified by the caller.</param>
 		/// <returns>The number of pages.</returns>
-		public override int GetPageCount(ႳႤ.DataStream stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
 		{
 			// The format holds exactly one page per file.
 			return 1;
@@ -50,7 +50,7 @@ namespace Codecs.Monochrome
         /// <param name="page">The raster page interface reference.</param>
         /// <param name="stream">The stream holding the image data.</param>
         /// <param name="pageData">The page record holding the header.</param>
-        public override void ExportPageData(ImageGear.Core.ImGearRasterPage page, ႳႤ.DataStream stream, ႳႳ.CodecPage pageData)
+        public override void ExportPageData(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage pageData)
         {
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
             ImageGear.Core.ImGearDIB dib = page.DIB;
@@ -79,28 +79,28 @@ namespace Codecs.Monochrome
 		/// <param name="readMetadata">True if the header fields are to be stored as metadata.</param>
 		/// <param name="options">The structure to hold miscellaneous parameters specified by the caller.</param>
 		/// <returns>The page record holding the header.</returns>
-		public override ႳႳ.CodecPage ReadPageHeader(ႳႤ.DataStream stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override ႳႳ.CodecPage ReadPageHeader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
 		{
 			PagedRasterFormat.PageRecord record = new PagedRasterFormat.PageRecord();
 
 			// Field order and widths must match WriteFileHeader exactly, since neither side stores
 			// offsets: byte, word, byte, word, word, byte, word, byte, byte, 16 bytes, 16 bytes,
 			// word, 81 bytes.
-			record.Header.Manufacturer = stream.ႤႭ();
-			record.Header.Version = (ushort)stream.ႳႨ();
-			record.Header.Type = stream.ႤႭ();
-			record.Header.Xres = (ushort)stream.ႳႨ();
-			record.Header.Yres = (ushort)stream.ႳႨ();
-			record.Header.Bitsperpixel = stream.ႤႭ();
-			record.Header.Width = (ushort)stream.ႳႨ();
-			record.Header.Storageformat = stream.ႤႭ();
-			record.Header.Transformat = stream.ႤႭ();
-			record.Header.Previouspage = stream.ႰႠ(16);
-			record.Header.Nextpage = stream.ႰႠ(16);
-			record.Header.Height = (ushort)stream.ႳႨ();
+			record.Header.Manufacturer = stream.ReadByte();
+			record.Header.Version = (ushort)stream.ReadInt16();
+			record.Header.Type = stream.ReadByte();
+			record.Header.Xres = (ushort)stream.ReadInt16();
+			record.Header.Yres = (ushort)stream.ReadInt16();
+			record.Header.Bitsperpixel = stream.ReadByte();
+			record.Header.Width = (ushort)stream.ReadInt16();
+			record.Header.Storageformat = stream.ReadByte();
+			record.Header.Transformat = stream.ReadByte();
+			record.Header.Previouspage = stream.ReadBytes(16);
+			record.Header.Nextpage = stream.ReadBytes(16);
+			record.Header.Height = (ushort)stream.ReadInt16();
 			// The header totals 1+2+1+2+2+1+2+1+1+16+16+2+81 = 128 bytes, so the compressed data
 			// starts at offset 128.
-			record.Header.Filler = stream.ႰႠ(81);
+			record.Header.Filler = stream.ReadBytes(81);
 
             // Resolution is read as whole dots per inch, so both denominators are 1; for example
             // Xres 200 and Yres 100 give 200/1 by 100/1 inches.
@@ -186,22 +186,22 @@ namespace Codecs.Monochrome
 		/// </summary>
 		/// <param name="stream">The stream from which to read the file header.</param>
 		/// <returns>Whether the file is of this format (true/false).</returns>
-		public override bool IsSignatureValid(ႳႤ.DataStream stream)
+		public override bool IsSignatureValid(ToolkitModules.FileHandle stream)
 		{
             // At least two bytes must be available, otherwise the stream is rejected without
             // reading.
-            if (!stream.ႭႣ(2L))
+            if (!stream.CanReachPosition(2L))
             {
                 return false;
             }
             // A file is accepted only when its first byte is 187 and its second is 1, the values
             // WriteFileHeader writes for Manufacturer and the low part of Version.
-            byte value = stream.ႤႭ();
+            byte value = stream.ReadByte();
             if (value != 187)
             {
                 return false;
             }
-            value = stream.ႤႭ();
+            value = stream.ReadByte();
             if (value != 1)
             {
                 return false;
@@ -253,7 +253,7 @@ namespace Codecs.Monochrome
 		/// <param name="savingMode">The saving mode.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
         /// <param name="options">The structure to hold parameters specified by the caller of the function.</param>
-        public override void SavePage(ImageGear.Core.ImGearRasterPage page, ႳႤ.DataStream stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        public override void SavePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
 		{
 			PagedRasterFormat.ReadState fh = (PagedRasterFormat.ReadState)options;
 
@@ -289,7 +289,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream on which to write the encoded data.</param>
 		/// <param name="page">The raster page from which to take the data.</param>
 		/// <param name="writer">The page buffer supplying the rasters.</param>
-		private void EncodeG3(ႳႤ.DataStream stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
+		private void EncodeG3(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
 		{
 			ႥႠ.RunLengthEncoder encoder = new ႥႠ.RunLengthEncoder(stream, false, false, page.DIB.Width, ႳႳႠ.ScanlineMode.Ⴐ, false, false);
 			// The encoder is started before the first row and finished after the last, with the
@@ -314,7 +314,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream on which to write the encoded data.</param>
 		/// <param name="page">The raster page from which to take the data.</param>
 		/// <param name="writer">The page buffer supplying the rasters.</param>
-		private void EncodeG3TwoDimensional(ႳႤ.DataStream stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
+		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
 		{
 			ႥႠ.Ⴈ encoder = new ႥႠ.Ⴈ(stream, ႳႳႠ.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
 			encoder.ႰႰ();
@@ -337,7 +337,7 @@ namespace Codecs.Monochrome
 		/// <param name="state">The structure to hold parameters specified by the caller of the SavePage function.</param>
 		/// <param name="writer">The page buffer.</param>
 		/// <param name="compression">The compression to use when saving.</param>
-        private void WriteFileHeader(ImageGear.Core.ImGearRasterPage page, ႳႤ.DataStream stream, PagedRasterFormat.ReadState state, ႳႭႨ.PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
+        private void WriteFileHeader(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, PagedRasterFormat.ReadState state, ႳႭႨ.PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
 		{
             PagedRasterFormat.PageRecord record = new PagedRasterFormat.PageRecord();
 
@@ -411,19 +411,19 @@ namespace Codecs.Monochrome
 
 			// Write order mirrors ReadPageHeader field for field; reordering either side shifts
 			// every later field.
-			stream.ႰႭ(record.Header.Manufacturer);
-			stream.ႰႼ(record.Header.Version);
-			stream.ႰႭ(record.Header.Type);
-			stream.ႰႼ(record.Header.Xres);
-			stream.ႰႼ(record.Header.Yres);
-			stream.ႰႭ(record.Header.Bitsperpixel);
-			stream.ႰႼ(record.Header.Width);
-			stream.ႰႭ(record.Header.Storageformat);
-			stream.ႰႭ(record.Header.Transformat);
-			stream.ႥႠ(record.Header.Previouspage);
-			stream.ႥႠ(record.Header.Nextpage);
-			stream.ႰႼ(record.Header.Height);
-			stream.ႥႠ(record.Header.Filler);
+			stream.WriteByte(record.Header.Manufacturer);
+			stream.WriteUInt16(record.Header.Version);
+			stream.WriteByte(record.Header.Type);
+			stream.WriteUInt16(record.Header.Xres);
+			stream.WriteUInt16(record.Header.Yres);
+			stream.WriteByte(record.Header.Bitsperpixel);
+			stream.WriteUInt16(record.Header.Width);
+			stream.WriteByte(record.Header.Storageformat);
+			stream.WriteByte(record.Header.Transformat);
+			stream.WriteBytes(record.Header.Previouspage);
+			stream.WriteBytes(record.Header.Nextpage);
+			stream.WriteUInt16(record.Header.Height);
+			stream.WriteBytes(record.Header.Filler);
 		}
 		#endregion
         #region Encode/Decode

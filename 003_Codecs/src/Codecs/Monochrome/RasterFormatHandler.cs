@@ -6,13 +6,13 @@ namespace Codecs.Monochrome
 {
 	internal sealed class RasterFormatHandler : ႳႭ.FormatBase
 	{
-		public override int GetPageCount(ႳႤ.DataStream stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
 		{
 			// The format holds a single page, so the stream is not inspected.
 			return 1;
 		}
 
-		public override void WriteImageData(ImGearRasterPage page, ႳႤ.DataStream stream, ႳႳ.CodecPage codecPage)
+		public override void WriteImageData(ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage codecPage)
 		{
 			RasterFormatHandler.PageRecord obj = (RasterFormatHandler.PageRecord)codecPage;
 			ImGearDIB dib = page.DIB;
@@ -32,35 +32,35 @@ namespace Codecs.Monochrome
 			}
 		}
 
-		public override ႳႳ.CodecPage ReadPageRecord(ႳႤ.DataStream stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override ႳႳ.CodecPage ReadPageRecord(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
 		{
 			// Rewinds to the start of the stream so the header is read from byte 0, even after the
 			// two signature bytes were consumed by IsValidSignature.
-			stream.ႰႣ((ႳႤႠ.StreamMode)0);
+			stream.Order = (ImageDataDescriptors.ByteOrder)0;
 			RasterFormatHandler.PageRecord record = new RasterFormatHandler.PageRecord();
 			// Field order here must match the on-disk header layout exactly; reading one field out
 			// of order shifts every later field.
-			record.Header.FileID = stream.ႳႨ();
-			record.Header.Yorg = stream.ႳႨ();
-			record.Header.Xorg = stream.ႳႨ();
-			record.Header.Height = stream.ႳႨ();
-			record.Header.Width = stream.ႳႨ();
-			record.Header.BitsPerPixel = stream.ႳႨ();
-			record.Header.Comp = stream.ႤႭ();
-			record.Header.Format = stream.ႤႭ();
-			record.Header.CompVers = stream.ႳႨ();
-			record.Header.YAspect = stream.ႳႨ();
-			record.Header.Xaxis = stream.ႳႨ();
-			record.Header.BlockType = stream.ႳႨ();
-			record.Header.DispMethod = stream.ႳႨ();
-			record.Header.XSeparator = stream.ႳႨ();
-			record.Header.YSeparator = stream.ႳႨ();
+			record.Header.FileID = stream.ReadInt16();
+			record.Header.Yorg = stream.ReadInt16();
+			record.Header.Xorg = stream.ReadInt16();
+			record.Header.Height = stream.ReadInt16();
+			record.Header.Width = stream.ReadInt16();
+			record.Header.BitsPerPixel = stream.ReadInt16();
+			record.Header.Comp = stream.ReadByte();
+			record.Header.Format = stream.ReadByte();
+			record.Header.CompVers = stream.ReadInt16();
+			record.Header.YAspect = stream.ReadInt16();
+			record.Header.Xaxis = stream.ReadInt16();
+			record.Header.BlockType = stream.ReadInt16();
+			record.Header.DispMethod = stream.ReadInt16();
+			record.Header.XSeparator = stream.ReadInt16();
+			record.Header.YSeparator = stream.ReadInt16();
 			// BlockLen is read with a different reader than the short fields, matching its int
 			// type in FileHeader.
-			record.Header.BlockLen = stream.ႳႼ();
+			record.Header.BlockLen = stream.ReadInt32();
 			// The header ends with a fixed 480-byte text block, so the pixel data begins after it
 			// no matter how much of the block is used.
-			record.Header.String = stream.ႰႠ(480);
+			record.Header.String = stream.ReadBytes(480);
 			// The two-entry palette maps index 0 to black and index 1 to white, matching the
 			// one-bit page built in BuildRasterPage.
 			record.ႷႨ(new ImGearRGBQuad[2]);
@@ -97,15 +97,15 @@ namespace Codecs.Monochrome
 			return ႳႭႥ.ColorSpaceBuilder.ႷႠ(page, arrayList, saveOptions, flag);
 		}
 
-		public override bool IsValidSignature(ႳႤ.DataStream stream)
+		public override bool IsValidSignature(ToolkitModules.FileHandle stream)
 		{
 			// Fewer than two bytes left means the signature cannot be present, so the check fails
 			// before reading.
-			if (!stream.ႭႣ(2L))
+			if (!stream.CanReachPosition(2L))
 			{
 				return false;
 			}
-			byte[] array = stream.ႰႠ(2);
+			byte[] array = stream.ReadBytes(2);
 			// Both signature bytes must equal 220; any other value in either byte rejects the
 			// file.
 			if (array[0] != 220)
@@ -139,7 +139,7 @@ namespace Codecs.Monochrome
 		/// <summary>
 		/// Intentionally empty: nothing is written when the page is closed.
 		/// </summary>
-		public override void ClosePage(ImGearRasterPage page, ႳႤ.DataStream stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void ClosePage(ImGearRasterPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
 		{
 		}
 

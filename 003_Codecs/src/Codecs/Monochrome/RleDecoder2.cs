@@ -1,5 +1,6 @@
 using System;
 using ImageGear.Core;
+using ToolkitModules;
 
 namespace Codecs.Monochrome
 {
@@ -9,14 +10,14 @@ namespace Codecs.Monochrome
 		{
 		}
 
-		public void Decode(DataStream stream, byte[] buffer, int offset, int count, ref int repeatCount)
+		public void Decode(FileHandle stream, byte[] buffer, int offset, int count, ref int repeatCount)
 		{
 			repeatCount = 0;
 			int num = 0;
 			int total = 0;
 			while (total < count)
 			{
-				byte b = stream.ႤႭ();
+				byte b = stream.ReadByte();
 				int num2;
 				if ((b & 128) > 0)
 				{
@@ -24,11 +25,11 @@ namespace Codecs.Monochrome
 					byte val;
 					if (num2 > 0)
 					{
-						val = stream.ႤႭ();
+						val = stream.ReadByte();
 					}
 					else
 					{
-						num2 = stream.ႤႭ() & 255;
+						num2 = stream.ReadByte() & 255;
 						val = 255;
 					}
 					ByteArrayHelper.ႭႳ(buffer, num + offset, RunSpace(buffer, num + offset, num2), val);
@@ -39,14 +40,14 @@ namespace Codecs.Monochrome
 					num2 = b & 127;
 					if (num2 <= 0)
 					{
-						repeatCount = stream.ႤႭ() & 255;
+						repeatCount = stream.ReadByte() & 255;
 						return;
 					}
 					int fit = RunSpace(buffer, num + offset, num2);
-					stream.ႤႠ(buffer, num + offset, fit);
+					stream.ReadFully(buffer, num + offset, fit);
 					for (int i = fit; i < num2; i++)
 					{
-						stream.ႤႭ();
+						stream.ReadByte();
 					}
 					num += num2;
 				}
@@ -59,7 +60,7 @@ namespace Codecs.Monochrome
 			return Math.Max(0, Math.Min(length, buffer.Length - position));
 		}
 
-		public override void Decode(DataStream stream, byte[] buffer, int offset, int count)
+		public override void Decode(FileHandle stream, byte[] buffer, int offset, int count)
 		{
 		}
 	}

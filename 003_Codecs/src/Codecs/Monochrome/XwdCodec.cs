@@ -4,6 +4,9 @@ namespace Codecs.Monochrome {
     using System.IO;
     using ImageGear.Core;
     using ImageGear.Formats;
+    using FormatCapabilities;
+    using ImageDataDescriptors;
+    using ToolkitModules;
 
 
     internal sealed class XwdCodec : FormatBase {
@@ -87,7 +90,7 @@ namespace Codecs.Monochrome {
                 res.XDenominator = res.YDenominator = 1;
             }
 
-            private void WritePalette (DataStream stream, PageWriter writer, ImGearRasterPage page) {
+            private void WritePalette (FileHandle stream, PageWriter writer, ImGearRasterPage page) {
                 ImGearRGBQuad [] palette;
                 ColorMapEntry    map;
 
@@ -102,49 +105,49 @@ namespace Codecs.Monochrome {
                         map.green        = (ushort)(palette[i].Green << 8);
                         map.blue         = (ushort)(palette[i].Blue  << 8);
 
-                        stream.ႥႰ(map.entry_number);
-                        stream.ႰႼ(map.red         );
-                        stream.ႰႼ(map.green       );
-                        stream.ႰႼ(map.blue        );
-                        stream.ႰႭ(map.flags       );
-                        stream.ႰႭ(map.padding     );
+                        stream.WriteUInt32(map.entry_number);
+                        stream.WriteUInt16(map.red         );
+                        stream.WriteUInt16(map.green       );
+                        stream.WriteUInt16(map.blue        );
+                        stream.WriteByte(map.flags       );
+                        stream.WriteByte(map.padding     );
                     }
                 }
             }
 
-            public void WriteHeaderFields (DataStream stream, PageWriter writer, ImGearRasterPage page) {
+            public void WriteHeaderFields (FileHandle stream, PageWriter writer, ImGearRasterPage page) {
                 const byte unpadding = 0x00;
 
                 // Header...
-                stream.ႥႰ(header_size               );
-                stream.ႥႰ(file_version              );
-                stream.ႥႰ(x11.pixmap_format         );
-                stream.ႥႰ(x11.pixmap_depth          );
-                stream.ႥႰ(x11.pixmap_width          );
-                stream.ႥႰ(x11.pixmap_height         );
-                stream.ႥႰ(x11.x_offset              );
-                stream.ႥႰ(x11.byte_order            );
-                stream.ႥႰ(x11.bitmap_unit           );
-                stream.ႥႰ(x11.bitmap_bit_order      );
-                stream.ႥႰ(x11.bitmap_pad            );
-                stream.ႥႰ(x11.bits_per_pixel        );
-                stream.ႥႰ(x11.bytes_per_line        );
-                stream.ႥႰ(x11.visual_class          );
-                stream.ႥႰ(x11.red_mask              );
-                stream.ႥႰ(x11.green_mask            );
-                stream.ႥႰ(x11.blue_mask             );
-                stream.ႥႰ(x11.bits_per_rgb          );
-                stream.ႥႰ(x11.number_of_colors      );
-                stream.ႥႰ(x11.color_map_entries     );
-                stream.ႥႰ(x11.window_width          );
-                stream.ႥႰ(x11.window_height         );
-                stream.ႥႰ(x11.window_x              );
-                stream.ႥႰ(x11.window_y              );
-                stream.ႥႰ(x11.window_border_width   );
+                stream.WriteUInt32(header_size               );
+                stream.WriteUInt32(file_version              );
+                stream.WriteUInt32(x11.pixmap_format         );
+                stream.WriteUInt32(x11.pixmap_depth          );
+                stream.WriteUInt32(x11.pixmap_width          );
+                stream.WriteUInt32(x11.pixmap_height         );
+                stream.WriteUInt32(x11.x_offset              );
+                stream.WriteUInt32(x11.byte_order            );
+                stream.WriteUInt32(x11.bitmap_unit           );
+                stream.WriteUInt32(x11.bitmap_bit_order      );
+                stream.WriteUInt32(x11.bitmap_pad            );
+                stream.WriteUInt32(x11.bits_per_pixel        );
+                stream.WriteUInt32(x11.bytes_per_line        );
+                stream.WriteUInt32(x11.visual_class          );
+                stream.WriteUInt32(x11.red_mask              );
+                stream.WriteUInt32(x11.green_mask            );
+                stream.WriteUInt32(x11.blue_mask             );
+                stream.WriteUInt32(x11.bits_per_rgb          );
+                stream.WriteUInt32(x11.number_of_colors      );
+                stream.WriteUInt32(x11.color_map_entries     );
+                stream.WriteUInt32(x11.window_width          );
+                stream.WriteUInt32(x11.window_height         );
+                stream.WriteUInt32(x11.window_x              );
+                stream.WriteUInt32(x11.window_y              );
+                stream.WriteUInt32(x11.window_border_width   );
 
                 // Header paddings...
-                while (stream.ႳႭ() < header_size) {
-                    stream.ႰႭ(unpadding);
+                while (stream.Position < header_size) {
+                    stream.WriteByte(unpadding);
                 }
                 // Palette next..
                 if (writer.ColorSpace.Value == IndexedColorSpace) {
@@ -153,12 +156,12 @@ namespace Codecs.Monochrome {
             } // WriteHeaderFields ()
 
             // Read file header and palette.
-            public void ReadHeaderFields(DataStream stream) {
-                stream.ႰႣ(StreamMode.BigEndian);
+            public void ReadHeaderFields(FileHandle stream) {
+                stream.Order = ByteOrder.BIG_ENDIAN;
 
                 // Read header in accordance to XWD file format specifications.
-                header_size                = (UInt32) stream.ႳႼ();
-                file_version               = (UInt32) stream.ႳႼ();
+                header_size                = (UInt32) stream.ReadInt32();
+                file_version               = (UInt32) stream.ReadInt32();
 
                 // check header version
                 if (file_version != 7) {
@@ -168,29 +171,29 @@ namespace Codecs.Monochrome {
                     return;
                 }
 
-                x11.pixmap_format          = (UInt32) stream.ႳႼ();
-                x11.pixmap_depth           = (UInt32) stream.ႳႼ();
-                x11.pixmap_width           = (UInt32) stream.ႳႼ();
-                x11.pixmap_height          = (UInt32) stream.ႳႼ();
-                x11.x_offset               = (UInt32) stream.ႳႼ();
-                x11.byte_order             = (UInt32) stream.ႳႼ();
-                x11.bitmap_unit            = (UInt32) stream.ႳႼ();
-                x11.bitmap_bit_order       = (UInt32) stream.ႳႼ();
-                x11.bitmap_pad             = (UInt32) stream.ႳႼ();
-                x11.bits_per_pixel         = (UInt32) stream.ႳႼ();
-                x11.bytes_per_line         = (UInt32) stream.ႳႼ();
-                x11.visual_class           = (UInt32) stream.ႳႼ();
-                x11.red_mask               = (UInt32) stream.ႳႼ();
-                x11.green_mask             = (UInt32) stream.ႳႼ();
-                x11.blue_mask              = (UInt32) stream.ႳႼ();
-                x11.bits_per_rgb           = (UInt32) stream.ႳႼ();
-                x11.number_of_colors       = (UInt32) stream.ႳႼ();
-                x11.color_map_entries      = (UInt32) stream.ႳႼ();
-                x11.window_width           = (UInt32) stream.ႳႼ();
-                x11.window_height          = (UInt32) stream.ႳႼ();
-                x11.window_x               = (UInt32) stream.ႳႼ();
-                x11.window_y               = (UInt32) stream.ႳႼ();
-                x11.window_border_width    = (UInt32) stream.ႳႼ();
+                x11.pixmap_format          = (UInt32) stream.ReadInt32();
+                x11.pixmap_depth           = (UInt32) stream.ReadInt32();
+                x11.pixmap_width           = (UInt32) stream.ReadInt32();
+                x11.pixmap_height          = (UInt32) stream.ReadInt32();
+                x11.x_offset               = (UInt32) stream.ReadInt32();
+                x11.byte_order             = (UInt32) stream.ReadInt32();
+                x11.bitmap_unit            = (UInt32) stream.ReadInt32();
+                x11.bitmap_bit_order       = (UInt32) stream.ReadInt32();
+                x11.bitmap_pad             = (UInt32) stream.ReadInt32();
+                x11.bits_per_pixel         = (UInt32) stream.ReadInt32();
+                x11.bytes_per_line         = (UInt32) stream.ReadInt32();
+                x11.visual_class           = (UInt32) stream.ReadInt32();
+                x11.red_mask               = (UInt32) stream.ReadInt32();
+                x11.green_mask             = (UInt32) stream.ReadInt32();
+                x11.blue_mask              = (UInt32) stream.ReadInt32();
+                x11.bits_per_rgb           = (UInt32) stream.ReadInt32();
+                x11.number_of_colors       = (UInt32) stream.ReadInt32();
+                x11.color_map_entries      = (UInt32) stream.ReadInt32();
+                x11.window_width           = (UInt32) stream.ReadInt32();
+                x11.window_height          = (UInt32) stream.ReadInt32();
+                x11.window_x               = (UInt32) stream.ReadInt32();
+                x11.window_y               = (UInt32) stream.ReadInt32();
+                x11.window_border_width    = (UInt32) stream.ReadInt32();
 
                 if (x11.color_map_entries > MaxColors) {
                     ImGearException.ThrowError(ErrorInvalidHeaderValue,
@@ -200,19 +203,19 @@ namespace Codecs.Monochrome {
                 }
 
                 // Skip the window name.
-                stream.ႤႠ((long)(header_size - 100u), SeekMode.Current);
+                stream.Seek((long)(header_size - 100u), StreamPosition.CURRENT);
 
                 // Read palette.
                 ႷႨ(new ImGearRGBQuad[x11.color_map_entries]);
 
                 ColorMapEntry xmap;
                 for (int i = 0; i < x11.color_map_entries; i++) {
-                    xmap.entry_number = (uint) stream.ႳႼ();
-                    xmap.red          = (ushort) stream.ႳႨ();
-                    xmap.green        = (ushort) stream.ႳႨ();
-                    xmap.blue         = (ushort) stream.ႳႨ();
-                    xmap.flags        = stream.ႤႭ();
-                    xmap.padding      = stream.ႤႭ();
+                    xmap.entry_number = (uint) stream.ReadInt32();
+                    xmap.red          = (ushort) stream.ReadInt16();
+                    xmap.green        = (ushort) stream.ReadInt16();
+                    xmap.blue         = (ushort) stream.ReadInt16();
+                    xmap.flags        = stream.ReadByte();
+                    xmap.padding      = stream.ReadByte();
 
                     ႳႼ()[i].Red       = (byte) (xmap.red   >> 8);
                     ႳႼ()[i].Green     = (byte) (xmap.green >> 8);
@@ -227,8 +230,8 @@ namespace Codecs.Monochrome {
         }
 
         private void SetupHeader(XwdCodec.XwdState state, ImGearRasterPage page,
-                                              DataStream stream, PageWriter writer) {
-            stream.ႰႣ(StreamMode.BigEndian);
+                                              FileHandle stream, PageWriter writer) {
+            stream.Order = ByteOrder.BIG_ENDIAN;
 
             state.header_size                = 100u;
             state.file_version               = (uint) 7;
@@ -378,13 +381,13 @@ namespace Codecs.Monochrome {
             } // FOR each node from the attributes.
         } // private void ReadFileAttributes()
 
-        private void Encoder (XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void Encoder (XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             state.encoder(state, page, stream, writer);
-        } // private void Encoder (XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) 
+        } // private void Encoder (XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) 
 
         public override void SaveImage(
                     ImGearRasterPage page, 
-                    DataStream stream, 
+                    FileHandle stream, 
                     int pageNumber, 
                     ImGearCompressions compression, 
                     ImGearSavingModes savingMode, 
@@ -448,11 +451,11 @@ namespace Codecs.Monochrome {
         #endregion
 
 
-        public override void DecodeImage(ImGearRasterPage page, DataStream stream, CodecPage codecPage) {
+        public override void DecodeImage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage) {
             XwdCodec.XwdState state = (XwdCodec.XwdState) codecPage;
             state.decoder(stream, page, state);
         }
-        public override CodecPage ReadHeaderMetadata(DataStream stream, int pageIndex, bool readMetadata, LoadOptions options) {
+        public override CodecPage ReadHeaderMetadata(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
             // Create XWD's header and initialize palette.
             XwdCodec.XwdState buffer = new XwdCodec.XwdState();
 
@@ -500,31 +503,31 @@ namespace Codecs.Monochrome {
         public override LoadOptions CreateDefaultOptions() { 
             return null;
         }
-        public override int GetPageCount(DataStream stream, LoadOptions options) {
+        public override int GetPageCount(FileHandle stream, LoadOptions options) {
             // Number of pages in the XWD file format is always 1.
             return 1;
         }
 
-        public override bool TryReadHeader(DataStream stream) {
+        public override bool TryReadHeader(FileHandle stream) {
             bool valid = false;
 
-            if (stream.ႭႣ(8L)) {
+            if (stream.CanReachPosition(8L)) {
                 XwdCodec.XwdState state = new XwdCodec.XwdState();
-                stream.ႰႣ(StreamMode.BigEndian);
-                state.header_size  = (uint) stream.ႳႼ();
-                state.file_version = (uint) stream.ႳႼ();
+                stream.Order = ByteOrder.BIG_ENDIAN;
+                state.header_size  = (uint) stream.ReadInt32();
+                state.file_version = (uint) stream.ReadInt32();
 
                 if (state.file_version == 6) {
                     valid = true;
                 } else if (state.file_version == 7) {
-                    state.x11.pixmap_format    = (uint) stream.ႳႼ();
-                    state.x11.pixmap_depth     = (uint) stream.ႳႼ();
-                    state.x11.pixmap_width     = (uint) stream.ႳႼ();
-                    state.x11.pixmap_height    = (uint) stream.ႳႼ();
-                    state.x11.x_offset         = (uint) stream.ႳႼ();
-                    state.x11.byte_order       = (uint) stream.ႳႼ();
-                    state.x11.bitmap_unit      = (uint) stream.ႳႼ();
-                    state.x11.bitmap_bit_order = (uint) stream.ႳႼ();
+                    state.x11.pixmap_format    = (uint) stream.ReadInt32();
+                    state.x11.pixmap_depth     = (uint) stream.ReadInt32();
+                    state.x11.pixmap_width     = (uint) stream.ReadInt32();
+                    state.x11.pixmap_height    = (uint) stream.ReadInt32();
+                    state.x11.x_offset         = (uint) stream.ReadInt32();
+                    state.x11.byte_order       = (uint) stream.ReadInt32();
+                    state.x11.bitmap_unit      = (uint) stream.ReadInt32();
+                    state.x11.bitmap_bit_order = (uint) stream.ReadInt32();
 
                     valid = state.x11.pixmap_format <= ZPixmap
                          && state.x11.byte_order <= 1
@@ -677,7 +680,7 @@ namespace Codecs.Monochrome {
             }
         }
 
-        private void DecodeMonochrome(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodeMonochrome(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibImage dib      = (DibImage) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int pad_size      = GetPaddedLineSize(dib.Width, 1);
@@ -686,7 +689,7 @@ namespace Codecs.Monochrome {
 
             try {
                 for (int row = 0; row < dib.Height; row++) {
-                    stream.ႤႠ(line, 0, line_size);
+                    stream.ReadFully(line, 0, line_size);
                     if (state.x11.bitmap_bit_order != MostSignificantFirst) {
                         ReverseBits(line, 0, line_size);
                     }
@@ -696,11 +699,11 @@ namespace Codecs.Monochrome {
             } catch (EndOfStreamException) {
                 ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
-                stream.ႤႠ(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
             }
         } // private void DecodeMonochrome()
 
-        private void DecodePlanes4(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodePlanes4(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int depth         = (int) state.x11.pixmap_depth;
@@ -712,13 +715,13 @@ namespace Codecs.Monochrome {
             }
 
             int plane;
-            long start = stream.ႳႭ();
+            long start = stream.Position;
             try {
                 for (int row = 0; row < dib.Height; row++) {
                     // Read the row of every bit plane.
                     for (plane = 0; plane < depth; plane++) {
-                        stream.ႤႠ(start + row * line_size + plane * line_size * dib.Height, SeekMode.Begin);
-                        stream.ႤႠ(planes, plane * stride, line_size);
+                        stream.Seek(start + row * line_size + plane * line_size * dib.Height, StreamPosition.BEGIN);
+                        stream.ReadFully(planes, plane * stride, line_size);
                     }
                     if (state.x11.byte_order != MostSignificantFirst) {
                         for (plane = 0; plane < depth; plane++) {
@@ -750,17 +753,17 @@ namespace Codecs.Monochrome {
             } catch (EndOfStreamException) {
                 ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
-                stream.ႤႠ(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
             }
         } // private void DecodePlanes4()
 
-        private void DecodePacked4(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodePacked4(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             byte [] line      = new byte[Math.Max(line_size, (dib.Width + 1) / 2)];
 
             for (int row = 0; row < dib.Height; row++) {
-                stream.ႤႠ(line, 0, line_size);
+                stream.ReadFully(line, 0, line_size);
                 if (state.x11.bitmap_bit_order != MostSignificantFirst) {
                     ReverseBits(line, 0, line_size);
                 }
@@ -769,7 +772,7 @@ namespace Codecs.Monochrome {
             } // FOR each row...
         } // private void DecodePacked4()
 
-        private void DecodePlanes8(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodePlanes8(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int depth         = (int) state.x11.pixmap_depth;
@@ -781,13 +784,13 @@ namespace Codecs.Monochrome {
             }
 
             int plane;
-            long start = stream.ႳႭ();
+            long start = stream.Position;
             try {
                 for (int row = 0; row < dib.Height; row++) {
                     // Read the row of every bit plane.
                     for (plane = 0; plane < depth; plane++) {
-                        stream.ႤႠ(start + row * line_size + plane * line_size * dib.Height, SeekMode.Begin);
-                        stream.ႤႠ(planes, plane * stride, line_size);
+                        stream.Seek(start + row * line_size + plane * line_size * dib.Height, StreamPosition.BEGIN);
+                        stream.ReadFully(planes, plane * stride, line_size);
                     }
                     if (state.x11.byte_order != MostSignificantFirst) {
                         for (plane = 0; plane < depth; plane++) {
@@ -822,11 +825,11 @@ namespace Codecs.Monochrome {
             } catch (EndOfStreamException) {
                 ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringDecoderC.DecodeString(1263514869));
             } finally {
-                stream.ႤႠ(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
             }
         } // private void DecodePlanes8()
 
-        private void DecodePacked8(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodePacked8(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             byte [] line      = new byte[line_size];
@@ -834,7 +837,7 @@ namespace Codecs.Monochrome {
 
             for (int row = 0; row < dib.Height; row++) {
                 ImGearArrayRef aref = dib.GetRaster(row);
-                stream.ႤႠ(line, 0, line_size);
+                stream.ReadFully(line, 0, line_size);
                 if (state.x11.bitmap_bit_order != MostSignificantFirst) {
                     ReverseBits(line, 0, copy_size);
                 }
@@ -842,7 +845,7 @@ namespace Codecs.Monochrome {
             } // FOR each row...
         } // private void DecodePacked8()
 
-        private void DecodeTrueColor(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state) {
+        private void DecodeTrueColor(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
             DibAccessor dib          = (DibAccessor) ((ImGearPage) page).DIB;
             XwdCodec.PixelMasks masks = GetPixelMasks(state);
             int line_size            = (int) state.x11.bytes_per_line;
@@ -854,7 +857,7 @@ namespace Codecs.Monochrome {
             try {
                 for (int row = 0; row < dib.Height; row++) {
                     ImGearArrayRef aref = dib.GetRaster(row);
-                    stream.ႤႠ(line, 0, line_size);
+                    stream.ReadFully(line, 0, line_size);
                     if (state.x11.byte_order != MostSignificantFirst) {
                         SwapBytes(state.x11.bits_per_pixel, line, 0, line_size);
                     }
@@ -870,12 +873,12 @@ namespace Codecs.Monochrome {
             } catch (EndOfStreamException) {
                 ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringDecoderB.DecodeString(1263514868));
             } finally {
-                stream.ႤႠ(0L, SeekMode.Begin);
+                stream.Seek(0L, StreamPosition.BEGIN);
             }
         } // private void DecodeTrueColor()
 
 
-        private void EncodeMonochrome(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodeMonochrome(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             int                   line_size, pad_size;
             byte                [] boutput;
             int                   i;
@@ -888,11 +891,11 @@ namespace Codecs.Monochrome {
             for (i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef aref = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
                 RasterBuffer.ႳႳ((int []) aref.Content, boutput, aref.Offset, pad_size);
-                stream.Ⴈ(boutput, 0, line_size);
+                stream.Write(boutput, 0, line_size);
             } // FOR each row...
         } // private void EncodeMonochrome ()
            
-        private void EncodePacked4(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodePacked4(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             int                   line_size, pad_size;
             byte                [] boutput;
             int                   i;
@@ -906,18 +909,18 @@ namespace Codecs.Monochrome {
             for (i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef aref = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
                 RasterBuffer.ႳႭ((byte []) aref.Content, aref.Offset, boutput, pad_size, ((ImGearPage)page).DIB.Width);
-                stream.Ⴈ(boutput, 0, line_size);
+                stream.Write(boutput, 0, line_size);
             } // FOR each row...
         } // private void EncodePacked4 ()
 
-        private void EncodePacked8(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodePacked8(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef mr = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
-                stream.Ⴈ((byte []) mr.Content, mr.Offset, (int)state.x11.bytes_per_line); 
+                stream.Write((byte []) mr.Content, mr.Offset, (int)state.x11.bytes_per_line); 
             } // FOR each row on one XWD page...
         } // private void EncodePacked8 ()
 
-        private void EncodePlanes4(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodePlanes4(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             int line_size, depth, k, i, j; 
             int pixel;
 
@@ -950,12 +953,12 @@ namespace Codecs.Monochrome {
 		            if (pos != 7) {
 		                boutput[ioutput] = (byte) pixel;
 		            }            
-                    stream.Ⴈ(boutput, 0, line_size);
+                    stream.Write(boutput, 0, line_size);
                 }  // FOR each row...
             }  // FOR each bit plane...
         } // private void EncodePlanes4
         
-        private void EncodePlanes8(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodePlanes8(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             int                   line_size, depth;
             int                   i, k, j;
             int                   pixel;
@@ -984,7 +987,7 @@ namespace Codecs.Monochrome {
 		            if (pos != 7) {
 		                boutput[ioutput] = (byte) pixel;
 		            }            
-                    stream.Ⴈ(boutput, 0, line_size);
+                    stream.Write(boutput, 0, line_size);
 
                 } // FOR each row...
 
@@ -992,7 +995,7 @@ namespace Codecs.Monochrome {
 
         } // private void EncodePlanes8 ()
 
-        private void EncodeTrueColor(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer) {
+        private void EncodeTrueColor(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) {
             byte[] boutput = new byte [3];
             for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef aref = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
@@ -1002,17 +1005,17 @@ namespace Codecs.Monochrome {
                     boutput[0] = (byte) braster[aref.Offset + 3 *j ];
                     boutput[1] = (byte) braster[aref.Offset + 3 *j + 1];
                     boutput[2] = (byte) braster[aref.Offset + 3 *j + 2];
-                    stream.ႰႭ((byte)0);
-                    stream.ႰႭ(boutput[0]);
-                    stream.ႰႭ(boutput[1]);
-                    stream.ႰႭ(boutput[2]);
+                    stream.WriteByte((byte)0);
+                    stream.WriteByte(boutput[0]);
+                    stream.WriteByte(boutput[1]);
+                    stream.WriteByte(boutput[2]);
                 } // FOR each pixel...
             } // FOR each row...
         } // private void EncodeTrueColor ()
 
-        private delegate void RowEncoder(XwdCodec.XwdState state, ImGearRasterPage page, DataStream stream, PageWriter writer);
+        private delegate void RowEncoder(XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer);
 
-        private delegate void RowDecoder(DataStream stream, ImGearRasterPage page, XwdCodec.XwdState state);
+        private delegate void RowDecoder(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state);
 
         public struct PixelMasks {
             public XwdCodec.ChannelMask Red;

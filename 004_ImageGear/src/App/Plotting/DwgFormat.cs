@@ -1,8 +1,8 @@
 using System;
 using ImageGear.Formats;
 using App.Strings;
-using Io;
-using PlotInputEnums;
+using ToolkitModules;
+using FormatCapabilities;
 
 namespace App.Plotting
 {
@@ -22,7 +22,7 @@ namespace App.Plotting
       m_MIMEType = LineNames.GetString(1539843565);
     }
 
-    public override bool IsFormatOf(BinaryRecordReader stream)
+    public override bool IsFormatOf(FileHandle stream)
     {
       // The lock keeps the read, detect and rewind steps of one call from interleaving with
       // another call on the same instance.
@@ -32,7 +32,7 @@ namespace App.Plotting
       }
     }
 
-    private bool IsDwgCode(BinaryRecordReader stream)
+    private bool IsDwgCode(FileHandle stream)
     {
       // Up to 256 bytes are sampled, and a shorter stream leaves the rest of the buffer zero. The
       // stream is then rewound to the start, not to its earlier position.
@@ -40,7 +40,7 @@ namespace App.Plotting
       stream.Read(buffDwg, 0, 256);
 
       bool returnValue = CadNative.DwgDetect(System.IntPtr.Zero, buffDwg, 256u) != 0; // 0 - false otherwise true
-      stream.Seek(0L, SeekMode.Begin);
+      stream.Seek(0L, StreamPosition.BEGIN);
 
       return returnValue;
     }

@@ -2,6 +2,8 @@ using App.Strings;
 using ImageGear.Formats;
 using System;
 using System.Threading;
+using FormatCapabilities;
+using ToolkitModules;
 
 namespace App.Plotting
 {
@@ -21,7 +23,7 @@ namespace App.Plotting
             this.m_MIMEType = LineNames.GetString(1539843562);
         }
 
-        public override bool DetectFormat(BinaryRecordReader reader)
+        public override bool DetectFormat(FileHandle reader)
         {
             object lockObj;
             bool result;
@@ -37,12 +39,12 @@ namespace App.Plotting
             return result;
         }
 
-        private bool DetectCore(BinaryRecordReader reader)
+        private bool DetectCore(FileHandle reader)
         {
             byte[] header = new byte[256];
             reader.Read(header, 0, 256);
             bool result = CadNative.DxfDetect(IntPtr.Zero, header, 256U) != 0;
-            reader.Seek(0L, SeekMode.Begin);
+            reader.Seek(0L, StreamPosition.BEGIN);
             return result;
         }
 

@@ -3,6 +3,7 @@ using ImageGear.Formats;
 using System;
 using System.IO;
 using System.Threading;
+using ToolkitModules;
 
 namespace App.Plotting
 {
@@ -49,12 +50,12 @@ namespace App.Plotting
             return settings;
         }
 
-        public override int GetPageCount(BinaryRecordReader reader, CodecContext options)
+        public override int GetPageCount(FileHandle reader, CodecContext options)
         {
             return 1;
         }
 
-        public override ImageGear.Core.ImGearPage LoadPage(BinaryRecordReader reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearPage LoadPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -70,13 +71,13 @@ namespace App.Plotting
             return result;
         }
 
-        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(BinaryRecordReader reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
             return null;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(BinaryRecordReader reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearDocument LoadDocument(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -97,7 +98,7 @@ namespace App.Plotting
             return true;
         }
 
-        public override void SavePage(ImageGear.Core.ImGearPage page, BinaryRecordReader writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        public override void SavePage(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -111,12 +112,12 @@ namespace App.Plotting
             }
         }
 
-        public override void SaveDocument(ImageGear.Core.ImGearDocument document, BinaryRecordReader writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
         }
 
-        private ImageGear.Core.ImGearPage LoadPageCore(BinaryRecordReader reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        private ImageGear.Core.ImGearPage LoadPageCore(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
         {
             ImageGear.Vector.ImGearVectPage imageGearPage = null;
             int status = -1;
@@ -126,14 +127,14 @@ namespace App.Plotting
             ViewerSettings settings = (ViewerSettings)options;
             state.pdrwng = IntPtr.Zero;
             state.lpBuffer = IntPtr.Zero;
-            if (reader.GetStream() is FileStream)
+            if (reader.BaseStream is FileStream)
             {
-                FileStream fileStream = (FileStream)reader.GetStream();
+                FileStream fileStream = (FileStream)reader.BaseStream;
                 status = CadNative.ReadDotnet(fileStream.Name, settings.m_Width, settings.m_FontPath, settings.m_ShowHidden ? -1 : 0, settings.m_BkColor, settings.m_Password, ref state);
             }
             else
             {
-                Stream stream = reader.GetStream();
+                Stream stream = reader.BaseStream;
                 byte[] data = new byte[stream.Length];
                 stream.Read(data, 0, data.Length);
                 status = CadNative.ReadMemoryDotnet(data, data.Length, settings.m_Width, settings.m_FontPath, settings.m_ShowHidden ? -1 : 0, settings.m_BkColor, settings.m_Password, ref state);
@@ -182,7 +183,7 @@ namespace App.Plotting
             return imageGearPage;
         }
 
-        private ImageGear.Core.ImGearDocument LoadDocumentCore(BinaryRecordReader reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
+        private ImageGear.Core.ImGearDocument LoadDocumentCore(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
         {
             ImageGear.Core.ImGearDocument imGearDocument = new ImageGear.Core.ImGearDocument();
             if (pageCount < 0)
@@ -206,7 +207,7 @@ namespace App.Plotting
             return 0;
         }
 
-        private void SavePageCore(ImageGear.Core.ImGearPage page, BinaryRecordReader writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        private void SavePageCore(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
         {
             ImageGear.Core.ImGearLicense.ValidateSaveLicense(true);
             if (page is ImageGear.Vector.ImGearVectPage)

@@ -1,13 +1,14 @@
 using System;
 using ImageGear.Vector;
+using ToolkitModules;
 
-using BinaryRecordReader = Io.BinaryRecordReader;
+using FileHandle = ToolkitModules.FileHandle;
 
 namespace App.Plotting
 {
 	internal partial class GearPlotter
 	{
-		void DrawArcSegment(BinaryRecordReader reader)
+		void DrawArcSegment(FileHandle reader)
 		{
 			float y1 = 0, y2 = 0, deg = 0;
 			nint newEnt = IntPtr.Zero;
@@ -128,7 +129,7 @@ namespace App.Plotting
 			}
 		}
 
-		void DrawCircularArc(BinaryRecordReader reader)
+		void DrawCircularArc(FileHandle reader)
 		{
 			float y1 = 0, y2 = 0, deg = 0;
 			nint newEnt = IntPtr.Zero;
@@ -256,7 +257,7 @@ namespace App.Plotting
 			return newEnt;
 		}
 
-		void ParsePlotCommands(BinaryRecordReader reader)
+		void ParsePlotCommands(FileHandle reader)
 		{
 			byte tempValue;
 			bool headDown = false;
@@ -505,7 +506,7 @@ namespace App.Plotting
 			m_bPenDown = bOldPenDown;
 		}
 
-		void HandlePageCommand(BinaryRecordReader reader)
+		void HandlePageCommand(FileHandle reader)
 		{
 			m_fXPos = 0.0f;
 			m_fYPos = 0.0f;
@@ -528,12 +529,12 @@ namespace App.Plotting
 			MoveCoordinate(0.0f, 0.0f);
 		}
 
-		void ResetPlotState(BinaryRecordReader reader)
+		void ResetPlotState(FileHandle reader)
 		{
 			ResetDefaults();
 		}
 
-		void SkipLabelText(BinaryRecordReader reader)
+		void SkipLabelText(FileHandle reader)
 		{
 			byte tempValue;
 			while (true)
@@ -559,12 +560,12 @@ namespace App.Plotting
 			}
 
 			// step back so that the next command starts at this character
-			reader.Seek(-1L, PlotInputEnums.SeekMode.Current);
+			reader.Seek(-1L, FormatCapabilities.StreamPosition.CURRENT);
 
 			return;
 		}
 
-		void DrawBezierSegment(BinaryRecordReader reader)
+		void DrawBezierSegment(FileHandle reader)
 		{
 			float fRealStartX = m_fXPos;
 			float fRealStartY = m_fYPos;
@@ -716,7 +717,7 @@ namespace App.Plotting
 			}
 		}
 
-		void DrawEllipse(BinaryRecordReader reader)
+		void DrawEllipse(FileHandle reader)
 		{
 			int type;
 			float real = 0;

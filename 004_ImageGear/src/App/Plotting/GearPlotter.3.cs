@@ -8,7 +8,7 @@ namespace App.Plotting
     partial class GearPlotter
     {
         #region Private functions
-        void SetLineStyle(Io.BinaryRecordReader reader)
+        void SetLineStyle(ToolkitModules.FileHandle reader)
         {
             // The ReadParameter results are read as follows here: 2 means no value was present, 1
             // means a value was read and it was the last one, and 0 means a value was read and
@@ -63,7 +63,7 @@ namespace App.Plotting
         /// This reads a custom dash pattern of up to 20 values, only to move the reader past it.
         /// The values are not applied to any entity here.
         /// </summary>
-        void ReadPenPattern(Io.BinaryRecordReader reader)
+        void ReadPenPattern(ToolkitModules.FileHandle reader)
         {
             int nPatternType;
             float fDialog = 0.0f;
@@ -108,7 +108,7 @@ namespace App.Plotting
         /// offsets. Each offset is added to the running position, so 10,0 followed by 0,10 from
         /// (5,5) passes through (15,5) and (15,15).
         /// </summary>
-        void DrawSplineCurve(Io.BinaryRecordReader reader)
+        void DrawSplineCurve(ToolkitModules.FileHandle reader)
         {
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero, hVertexes = IntPtr.Zero;
             ImGearVectorColorEx pen;
@@ -170,7 +170,7 @@ namespace App.Plotting
         /// This builds a Bezier curve through absolute x,y points, unlike the spline, whose offsets
         /// are relative.
         /// </summary>
-        void DrawBezierCurve(Io.BinaryRecordReader reader)
+        void DrawBezierCurve(ToolkitModules.FileHandle reader)
         {
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero;
             ImGearVectorColorEx pen;
@@ -228,7 +228,7 @@ namespace App.Plotting
         /// fifth vertex repeats the start point so that the polyline is closed. The current
         /// position is not moved.
         /// </summary>
-        void DrawPolylineStrip(Io.BinaryRecordReader reader)
+        void DrawPolylineStrip(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             int nDialog = 0;
@@ -287,7 +287,7 @@ namespace App.Plotting
         /// position. For example, from (100,100) with 50,20 the corners are (100,100), (150,100),
         /// (150,120) and (100,120), followed by the start point again.
         /// </summary>
-        void DrawPolylineBox(Io.BinaryRecordReader reader)
+        void DrawPolylineBox(ToolkitModules.FileHandle reader)
         {
             float fDialog, fDialog2;
             fDialog = 0.0f;
@@ -348,7 +348,7 @@ namespace App.Plotting
         /// This fills a rectangle with a relative width and height. Only the fill type and fill
         /// colour are set; no line type or line thickness is applied.
         /// </summary>
-        void DrawFilledRectangle(Io.BinaryRecordReader reader)
+        void DrawFilledRectangle(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             // The parameters are consumed regardless of the pen state.
@@ -406,7 +406,7 @@ namespace App.Plotting
         /// This is the same as the relative filled rectangle, except that the opposite corner is in
         /// absolute coordinates.
         /// </summary>
-        void DrawRectangleOutline(Io.BinaryRecordReader reader)
+        void DrawRectangleOutline(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero, hVertexes = IntPtr.Zero;
@@ -465,7 +465,7 @@ namespace App.Plotting
         /// already open. Nothing happens when no polygon is open or the pen is up. The reader is
         /// not read.
         /// </summary>
-        void BeginPolygon2(Io.BinaryRecordReader reader)
+        void BeginPolygon2(ToolkitModules.FileHandle reader)
         {
             ImGearVectorColorEx pen;
 
@@ -489,7 +489,7 @@ namespace App.Plotting
         /// The first parameter is a rotation in degrees. Drawing always returns to the top-level
         /// content first, so rotated blocks never nest inside one another.
         /// </summary>
-        void BeginRotatedBlock(Io.BinaryRecordReader reader)
+        void BeginRotatedBlock(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f;
             int nDialog = ReadParameter(reader, ref fDialog);
@@ -526,7 +526,7 @@ namespace App.Plotting
         /// radius, the start angle and the sweep, all angles in degrees. An optional fourth value
         /// is read only to keep the reader aligned.
         /// </summary>
-        void DrawArc(Io.BinaryRecordReader reader)
+        void DrawArc(ToolkitModules.FileHandle reader)
         {
             int nDialog;
 

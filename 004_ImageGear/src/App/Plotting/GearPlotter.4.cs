@@ -2,14 +2,14 @@ using System;
 using ImageGear.Vector;
 using Dwf;
 using App.Strings;
-using Io;
-using PlotInputEnums;
+using ToolkitModules;
+using FormatCapabilities;
 
 namespace App.Plotting
 {
   internal partial class GearPlotter
   {
-    void DrawArc2(BinaryRecordReader reader)
+    void DrawArc2(FileHandle reader)
     {
       float radius = 0f;
       float startAngle = 0f;
@@ -64,7 +64,7 @@ namespace App.Plotting
       NativeVectorMethods.ArcSetCloseType(arc, ImGearVectArcCloseType.SECTOR);
     }
 
-    void ReadTickLength(BinaryRecordReader reader)
+    void ReadTickLength(FileHandle reader)
     {
       float tickPos = 0f;
       float tickNeg = 0f;
@@ -87,7 +87,7 @@ namespace App.Plotting
       }
     }
 
-    void ReadFontAngle(BinaryRecordReader reader)
+    void ReadFontAngle(FileHandle reader)
     {
       float run = 0.0f;
       float rise = 0.0f;
@@ -97,7 +97,7 @@ namespace App.Plotting
       m_CurFont.angle = (float)(Math.Atan2(rise, run));
     }
 
-    void SetFontAngleFromScale(BinaryRecordReader reader)
+    void SetFontAngleFromScale(FileHandle reader)
     {
       float run;
       float rise;
@@ -122,7 +122,7 @@ namespace App.Plotting
       m_CurFont.angle = (float)(Math.Atan2(xRange * rise, yRange * run));
     }
 
-    void BeginPolygon(BinaryRecordReader reader)
+    void BeginPolygon(FileHandle reader)
     {
       float mode = 0.0f;
       IntPtr polygon = IntPtr.Zero;
@@ -180,7 +180,7 @@ namespace App.Plotting
       }
     }
 
-    void ReadFillPattern(BinaryRecordReader reader)
+    void ReadFillPattern(FileHandle reader)
     {
       int result;
       int pattern;
@@ -207,7 +207,7 @@ namespace App.Plotting
       }
     }
 
-    void FillPolygon(BinaryRecordReader reader)
+    void FillPolygon(FileHandle reader)
     {
       IntPtr polygon;
       ImGearVectorColorEx color;
@@ -225,7 +225,7 @@ namespace App.Plotting
       m_nFillPattern = 0;
     }
 
-    void AdvanceText(BinaryRecordReader reader)
+    void AdvanceText(FileHandle reader)
     {
       float spaces = 0.0f;
       float lines = 0.0f;
@@ -250,7 +250,7 @@ namespace App.Plotting
       m_fTextPrevYPos = m_fTextYPos;
     }
 
-    void ResetPlotter(BinaryRecordReader reader)
+    void ResetPlotter(FileHandle reader)
     {
       m_bPenDown = false;
 
@@ -274,7 +274,7 @@ namespace App.Plotting
       m_nYMaxScale = 10160f;
     }
 
-    void ReadPenSpacing(BinaryRecordReader reader)
+    void ReadPenSpacing(FileHandle reader)
     {
       if ((int)ReadNumber(reader, ref m_fPenSpace) == 2)
       {
@@ -282,7 +282,7 @@ namespace App.Plotting
       }
     }
 
-    void ReadPlotWindow(BinaryRecordReader reader)
+    void ReadPlotWindow(FileHandle reader)
     {
       float xMin;
       float yMin;
@@ -328,7 +328,7 @@ namespace App.Plotting
       m_nYMaxScale = m_nYMax;
     }
 
-    void ReadScale(BinaryRecordReader reader)
+    void ReadScale(FileHandle reader)
     {
       float xMin = 0;
       float yMin = 0;
@@ -388,7 +388,7 @@ namespace App.Plotting
       }
     }
 
-    void DrawHorizontalTicks(BinaryRecordReader reader)
+    void DrawHorizontalTicks(FileHandle reader)
     {
       IntPtr line = IntPtr.Zero;
       IntPtr entityCont = IntPtr.Zero;
@@ -434,7 +434,7 @@ namespace App.Plotting
       NativeVectorMethods.EasyLineSetEndPoint(line, ref point);
     }
 
-    void DrawVerticalTicks(BinaryRecordReader reader)
+    void DrawVerticalTicks(FileHandle reader)
     {
       IntPtr line = IntPtr.Zero;
       IntPtr entityCont = IntPtr.Zero;
@@ -480,7 +480,7 @@ namespace App.Plotting
       NativeVectorMethods.EasyLineSetEndPoint(line, ref point);
     }
 
-    void ReadLabel(BinaryRecordReader reader)
+    void ReadLabel(FileHandle reader)
     {
       byte current;
 
@@ -492,7 +492,7 @@ namespace App.Plotting
         //a command letter or an escape ends the field; step back so it is read again
         if ((current >= 'A' && current <= 'Z') || current == EscapeChar)
         {
-          reader.Seek(-1L, SeekMode.Current);
+          reader.Seek(-1L, StreamPosition.CURRENT);
           return;
         }
 
@@ -508,7 +508,7 @@ namespace App.Plotting
       }
     }
 
-    void SkipField(BinaryRecordReader reader)
+    void SkipField(FileHandle reader)
     {
       float first = 0f;
       float second = 0f;
@@ -519,7 +519,7 @@ namespace App.Plotting
       }
     }
 
-    void SetPaletteEntry(BinaryRecordReader reader)
+    void SetPaletteEntry(FileHandle reader)
     {
       float pen = 0f;
       float red = 0f;

@@ -1,4 +1,4 @@
-using Io;
+using ToolkitModules;
 
 namespace App.Plotting
 {
@@ -8,7 +8,7 @@ namespace App.Plotting
     /// Sets one pen's thickness. unit is the inverse length of the device-per-scale-unit diagonal,
     /// so with scaleX = 3 and scaleY = 4, unit = 0.2.
     /// </summary>
-    private void ComputePenThickness(BinaryRecordReader stream) {
+    private void ComputePenThickness(FileHandle stream) {
       float width = 0.0f;
       float penNumber = 0.0f;
       GetParamResult result = this.ReadFloatParam(stream, ref width);
@@ -52,7 +52,7 @@ namespace App.Plotting
     /// Needs both a width and a height. If only one or none is given, the font is left unchanged.
     /// The first parameter sets width and the second sets height.
     /// </summary>
-    private void ReadCharacterSize(BinaryRecordReader stream) {
+    private void ReadCharacterSize(FileHandle stream) {
       float Param1 = 0.0f;
       float Param2 = 0.0f;
       if (this.ReadFloatParam(stream, ref Param1) != GetParamResult.GETPARAM_READ_AND_CONTINUE)
@@ -64,7 +64,7 @@ namespace App.Plotting
       this.m_CurFont.width = (float) (Param1 * scaleY * 10f / 0.025);
     }
 
-    private void ReadCharacterSizePercent(BinaryRecordReader stream) {
+    private void ReadCharacterSizePercent(FileHandle stream) {
       float Param1 = 0.0f;
       float Param2 = 0.0f;
       if (this.ReadFloatParam(stream, ref Param1) != GetParamResult.GETPARAM_READ_AND_CONTINUE)
@@ -79,7 +79,7 @@ namespace App.Plotting
     /// Stores slant as an angle in radians from a run-over-rise value, so 1 gives about 0.785. With
     /// no parameter the slant resets to 0.
     /// </summary>
-    private void ReadFontSlant(BinaryRecordReader stream) {
+    private void ReadFontSlant(FileHandle stream) {
       float Param = 0.0f;
       if (this.ReadFloatParam(stream, ref Param) == GetParamResult.GETPARAM_NOT_READ)
         this.m_CurFont.slant = 0.0f;
@@ -91,7 +91,7 @@ namespace App.Plotting
     /// Width type becomes 1 only when a value of 0.5 or more is read; anything else, including no
     /// value, selects 0.
     /// </summary>
-    private void ReadWidthType(BinaryRecordReader stream) {
+    private void ReadWidthType(FileHandle stream) {
       float Param = 0.0f;
       if (this.ReadFloatParam(stream, ref Param) != GetParamResult.GETPARAM_NOT_READ && !((double) Param < 0.5))
         this.m_nWidthType = 1;
@@ -138,7 +138,7 @@ namespace App.Plotting
       /// the first byte least significant. The first byte at or above lowLimit ends the number and
       /// is its top digit. Throws once 1023 digit bytes have been read.
       /// </summary>
-      public int DecodeValue(BinaryRecordReader reader, byte value) {
+      public int DecodeValue(FileHandle reader, byte value) {
         int count = 0;
         while (value < this.lowLimit) {
           if (count >= this.buffer.Length - 1)

@@ -7,7 +7,7 @@ namespace App.Plotting
 {
 	internal partial class GearPlotter
 	{
-		private void ReadPage(Io.BinaryRecordReader gcObjIn)
+		private void ReadPage(ToolkitModules.FileHandle gcObjIn)
 		{
 			byte[] hpgl = new byte[2];
 			int retVal = 0;
@@ -38,7 +38,7 @@ namespace App.Plotting
 			{
 				do
 				{
-					hpgl[0] = gcObjIn.ႤႭ();
+					hpgl[0] = gcObjIn.ReadByte();
 					hpgl[0] = (byte)(char.ToUpper((char)hpgl[0]));
 
 					if(hpgl[0] != 27)
@@ -47,7 +47,7 @@ namespace App.Plotting
 						{
 							do
 							{
-								hpgl[0] = gcObjIn.ႤႭ();
+								hpgl[0] = gcObjIn.ReadByte();
 							}
 							while(hpgl[0] != '\n');
 						}
@@ -62,7 +62,7 @@ namespace App.Plotting
 							}
 							else
 							{
-								hpgl[1] = gcObjIn.ႤႭ();
+								hpgl[1] = gcObjIn.ReadByte();
 							}
 						}
 					}
@@ -99,7 +99,7 @@ namespace App.Plotting
 							break;
 
 						case 16:
-							m_Term = gcObjIn.ႤႭ();
+							m_Term = gcObjIn.ReadByte();
 							break;
 
 						case 17:
@@ -514,7 +514,7 @@ namespace App.Plotting
 		}
 
 		// gets one parameter
-		private GetParamResult ReadFloatParam(Io.BinaryRecordReader gcObjIn, ref float pFloatParam)
+		private GetParamResult ReadFloatParam(ToolkitModules.FileHandle gcObjIn, ref float pFloatParam)
 		{
 			char symb = '\0';
 			GetParamResult gprRes = GetParamResult.GETPARAM_NOT_READ;
@@ -522,7 +522,7 @@ namespace App.Plotting
 			
 			for(;;)
 			{
-				symb = (char)gcObjIn.ႤႭ();
+				symb = (char)gcObjIn.ReadByte();
 				if(symb == '\t' || symb == '\n' || symb == '\r' || symb == ' ' || symb == ',')
 					continue;
 
@@ -530,11 +530,11 @@ namespace App.Plotting
 			}
 
 			// Seek back one so the first non-separator character is read again below.
-			gcObjIn.ႤႠ(-1, PlotInputEnums.SeekMode.Current);
+			gcObjIn.Seek(-1, FormatCapabilities.StreamPosition.CURRENT);
 			
 			for ( len = 0 ; len < 1024 ; len++)
 			{
-				symb = (char)gcObjIn.ႤႭ();
+				symb = (char)gcObjIn.ReadByte();
 				symb = char.ToUpper(symb);
 				// Leading spaces do not count toward the length.
 				if(symb ==' ' && len == 0)
@@ -549,7 +549,7 @@ namespace App.Plotting
 				// Seems we hit the next command ...
 				if(symb >= 'A' && symb <= 'Z' )
 				{
-					gcObjIn.ႤႠ(-1, PlotInputEnums.SeekMode.Current);
+					gcObjIn.Seek(-1, FormatCapabilities.StreamPosition.CURRENT);
 					break;
 				}
 					
@@ -680,7 +680,7 @@ namespace App.Plotting
 			dS = 0f;
 		}
 
-		private void ProcessEscapeSequence(Io.BinaryRecordReader gcObjIn)
+		private void ProcessEscapeSequence(ToolkitModules.FileHandle gcObjIn)
 		{
 			char c = '\0';
 			int pos = 0;
@@ -689,13 +689,13 @@ namespace App.Plotting
 
 			for(; ; )
 			{
-				c = (char)gcObjIn.ႤႭ();
+				c = (char)gcObjIn.ReadByte();
 				c = char.ToUpper(c);
 
 				// Seek back one so ReadPage sees this ESC again and starts a new sequence from it.
 				if( c == 0x1B )
 				{
-					gcObjIn.ႤႠ( -1, PlotInputEnums.SeekMode.Current );
+					gcObjIn.Seek( -1, FormatCapabilities.StreamPosition.CURRENT );
 					return;
 				}
 
@@ -704,11 +704,11 @@ namespace App.Plotting
 
 				if( c == '%' )
 				{
-					pos = (int)gcObjIn.ႳႭ();
+					pos = (int)gcObjIn.Position;
 
 					for( i = 0; i < len; i++ )
 					{
-						c = (char)gcObjIn.ႤႭ();
+						c = (char)gcObjIn.ReadByte();
 						c = char.ToUpper(c);
 						if( c != this.commandName[i] )
 							break;
@@ -718,19 +718,19 @@ namespace App.Plotting
 					// 1, then 'A' to leave HP-GL mode or 'B' to enter it.
 					if( i < len )
 					{
-						gcObjIn.ႤႠ( pos, PlotInputEnums.SeekMode.Begin );
+						gcObjIn.Seek( pos, FormatCapabilities.StreamPosition.BEGIN );
 
-						c = (char)gcObjIn.ႤႭ();
+						c = (char)gcObjIn.ReadByte();
 						c = char.ToUpper(c);
 						if( c == '-' )
 						{
-							c = (char)gcObjIn.ႤႭ();
+							c = (char)gcObjIn.ReadByte();
 							c = char.ToUpper(c);
 						}
 
 						if( c == '1' || c == '0' )
 						{
-							c = (char)gcObjIn.ႤႭ();
+							c = (char)gcObjIn.ReadByte();
 							c = char.ToUpper(c);
 							if( c == 'A' )
 							{
@@ -746,13 +746,13 @@ namespace App.Plotting
 					}
 					else
 					{
-						c = (char)gcObjIn.ႤႭ();
+						c = (char)gcObjIn.ReadByte();
 						c = char.ToUpper(c);
 						if( c == '@' )
 						{
 							do
 							{
-								c = (char)gcObjIn.ႤႭ();
+								c = (char)gcObjIn.ReadByte();
 							}
 							while( c != '\n' );
 						}

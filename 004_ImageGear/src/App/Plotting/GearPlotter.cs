@@ -7,7 +7,7 @@ namespace App.Plotting
 {
     internal partial class GearPlotter
     {
-        private void ParseFontCommand(Io.BinaryRecordReader reader)
+        private void ParseFontCommand(ToolkitModules.FileHandle reader)
         {
             char ch = '\0';
             CommandBuffer[0] = '\0';
@@ -120,7 +120,7 @@ namespace App.Plotting
             }
         }
 
-        private void ParseVectorCommand(Io.BinaryRecordReader reader)
+        private void ParseVectorCommand(ToolkitModules.FileHandle reader)
         {
             float   xValue = 0f, 
                     yValue = 0f;
@@ -186,7 +186,7 @@ namespace App.Plotting
             m_bPenDown = true;
         }
 
-        private void ClosePolygon(Io.BinaryRecordReader reader)
+        private void ClosePolygon(ToolkitModules.FileHandle reader)
         {
             Int32 status;
             float xValue = 0f, 
@@ -218,7 +218,7 @@ namespace App.Plotting
             }
         }
 
-        private void SetPenNumber(Io.BinaryRecordReader reader)
+        private void SetPenNumber(ToolkitModules.FileHandle reader)
         {
             float value = 0.0f;
 
@@ -228,7 +228,7 @@ namespace App.Plotting
             m_fPenSpace = 0.35f;
         }
 
-        private void DrawText(Io.BinaryRecordReader reader)
+        private void DrawText(ToolkitModules.FileHandle reader)
         {
             Byte ch;
             Byte terminator;
@@ -248,7 +248,7 @@ namespace App.Plotting
                 if (ch == terminator || ch == 0x0A || ch == 0x0D)
                 {
                     // reset the read pointer to the begining...
-                    reader.Seek(-(count + 1), PlotInputEnums.SeekMode.Current);
+                    reader.Seek(-(count + 1), FormatCapabilities.StreamPosition.CURRENT);
                     textBytes = new Byte[count + 1];
                     reader.Read(textBytes, 0, count);
                     textBytes[count] = 0;
@@ -294,7 +294,7 @@ namespace App.Plotting
             m_fTextYPos += textWidth * (Single)Math.Sin(m_CurFont.angle);
         }
 
-        private void ParsePolygonCommand(Io.BinaryRecordReader reader)
+        private void ParsePolygonCommand(ToolkitModules.FileHandle reader)
         {
             float   xValue = 0f,
                     yValue = 0f;
@@ -353,7 +353,7 @@ namespace App.Plotting
             }
         }
 
-        private void ParseMoveDrawCommand(Io.BinaryRecordReader reader)
+        private void ParseMoveDrawCommand(ToolkitModules.FileHandle reader)
         {
             float   xOffset = 0f, 
                     yOffset = 0f;

@@ -52,7 +52,7 @@ namespace App.Dxf.Arcs
             buffer.m_ImageFormat = (ImGearFormats)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843553)).Value;
             return buffer;
         }
-        public override int GetPageCount(Io.BinaryRecordReader reader, ႳႳ.CodecContext context)
+        public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
         {
             // Every entry point that touches the native library goes through this one static lock,
             // so calls are serialised across all codec instances, not just per object.
@@ -62,14 +62,14 @@ namespace App.Dxf.Arcs
             }
         }
 
-        public override bool CanRead(Io.BinaryRecordReader reader)
+        public override bool CanRead(ToolkitModules.FileHandle reader)
         {
             lock (m_LockObject)
             {
                 return CanReadInternal(reader);
             }
         }
-        public override ImGearPage LoadPage(Io.BinaryRecordReader reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
         {
             lock (m_LockObject)
             {
@@ -80,12 +80,12 @@ namespace App.Dxf.Arcs
         /// <summary>
         /// Raster-only loading always yields null; pages come only from LoadPage or LoadDocument.
         /// </summary>
-        public override ImGearRasterPage LoadRasterPage(Io.BinaryRecordReader reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
         {
             return null;
         }
 
-        public override ImGearDocument LoadDocument(Io.BinaryRecordReader reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
         {
             lock (m_LockObject)
             {
@@ -98,7 +98,7 @@ namespace App.Dxf.Arcs
             // runs.
             return true;
         }
-        public override void SavePage(ImGearPage page, Io.BinaryRecordReader stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
         {
             lock (m_LockObject)
             {
@@ -106,7 +106,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        public override void SaveDocument(ImGearDocument document, Io.BinaryRecordReader stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
         {
             // Saving a whole document always fails with an invalid-parameter error; pages must be
             // saved one at a time through SavePage.
@@ -130,15 +130,15 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private ImGearDocument LoadDocumentInternal(Io.BinaryRecordReader reader, Int32 firstPage, Int32 pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
         {
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
             if (pageCount < 0)
                 pageCount = base.ႷႳ(reader);
             // Read the whole data once
-            Byte[] data = new Byte[reader.ႳႷ()];
-            reader.ႤႠ(data, 0, data.Length);
+            Byte[] data = new Byte[reader.Length];
+            reader.ReadFully(data, 0, data.Length);
             // Iterate by pages to be filled
             for (Int32 i = firstPage; i < pageCount; i++)
             {
@@ -151,7 +151,7 @@ namespace App.Dxf.Arcs
             }
             return buffer;
         }
-        private ImGearPage LoadPageInternal(Io.BinaryRecordReader reader, Int32 pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context, Byte[] data)
+        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context, Byte[] data)
         {
             ImGearPage buffer = null;
             IntPtr readerHandle = IntPtr.Zero;
@@ -165,8 +165,8 @@ namespace App.Dxf.Arcs
                 // Copy to memory and close docucument
                 if (data == null)
                 {
-                    data = new Byte[reader.ႳႷ()];
-                    reader.ႤႠ(data, 0, data.Length);
+                    data = new Byte[reader.Length];
+                    reader.ReadFully(data, 0, data.Length);
                 }
                 // Open imref memory file
                 readerHandle = NativeMethods.CreateReader(data, data.Length, metrics.m_Width);
@@ -227,7 +227,7 @@ namespace App.Dxf.Arcs
             return buffer;
         }
 
-        private void SavePageInternal(ImGearPage page, Io.BinaryRecordReader stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        private void SavePageInternal(ImGearPage page, ToolkitModules.FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
         {
             ImGearLicense.ValidateSaveLicense(true);
             IntPtr vectorData = IntPtr.Zero;
@@ -313,7 +313,7 @@ namespace App.Dxf.Arcs
                     // at offset, so offset must advance before the next pass.
                     NativeMethods.FlushInternalBuffer(memory_ptr, chunk, offset, chunkLength);
                     offset += chunkLength;
-                    stream.Ⴈ(chunk, 0, chunkLength);
+                    stream.Write(chunk, 0, chunkLength);
                 }
 
                 CheckErrors();
@@ -335,12 +335,12 @@ namespace App.Dxf.Arcs
                 }
             }
         }
-        private Boolean CanReadInternal(Io.BinaryRecordReader reader)
+        private Boolean CanReadInternal(ToolkitModules.FileHandle reader)
         {
             try
             {
                 // Check for enought data
-                if (reader.ႳႷ() <= 12)
+                if (reader.Length <= 12)
                 {
                     // File too small
                     return false;
@@ -350,7 +350,7 @@ namespace App.Dxf.Arcs
                     // Enouch data. Initialize buffer
                     Byte[] header = new Byte[12];
                     // Copy data from stream to buffer
-                    reader.ႤႠ(header, 0, header.Length);
+                    reader.ReadFully(header, 0, header.Length);
                     // Call DLL for recognition format
                     return NativeMethods.DWFDetect(header, header.Length) != 0;
                 }
@@ -366,7 +366,7 @@ namespace App.Dxf.Arcs
                 return false;
             }
         }
-        private Int32 GetPageCountInternal(Io.BinaryRecordReader reader, ႳႳ.CodecContext context)
+        private Int32 GetPageCountInternal(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
         {
             Int32 retValue = 0;
             IntPtr readerHandle = IntPtr.Zero;
@@ -377,8 +377,8 @@ namespace App.Dxf.Arcs
                 PageMetrics metrics = (PageMetrics)context;
                 // Page counting reads the whole stream, so its cost grows with the file size
                 // rather than the header size.
-                Byte[] data = new Byte[reader.ႳႷ()];
-                reader.ႤႠ(data, 0, data.Length);
+                Byte[] data = new Byte[reader.Length];
+                reader.ReadFully(data, 0, data.Length);
                 readerHandle = NativeMethods.CreateReader(data, data.Length, metrics.m_Width);
                 retValue = NativeMethods.GetPageCount(readerHandle);
                 CheckErrors();

@@ -15,7 +15,7 @@ namespace App.Dxf.Arcs
 		/// <param name="reader">Codestream</param>
 		/// <param name="length">Length of the segment</param>
 		/// <param name="userData">User defined user data</param>
-		private void ReadStringRecord(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadStringRecord(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -27,9 +27,9 @@ namespace App.Dxf.Arcs
 				m_stringList = null;
 				m_stringCount = 0;
 			}
-			long start = reader.GetPosition();
+			long start = reader.Position;
 			int count;
-			while (reader.GetPosition() - start < length)
+			while (reader.Position - start < length)
 			{
 				count = reader.ReadByte();
 				if (count != 0)
@@ -41,7 +41,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-        private void ReadSingleWord(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadSingleWord(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -50,7 +50,7 @@ namespace App.Dxf.Arcs
 			m_singleWord = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadFlagAndValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadFlagAndValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -63,7 +63,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-        private void ReadBackgroundColor(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadBackgroundColor(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -83,7 +83,7 @@ namespace App.Dxf.Arcs
 			m_hasBackground = true;
 		}
 
-        private void ReadVdcExtent(Io.BinaryRecordReader reader, int length, ref IntPtr userData)
+        private void ReadVdcExtent(ToolkitModules.FileHandle reader, int length, ref IntPtr userData)
 		{
 			IntPtr block, container;
 			{
@@ -123,7 +123,7 @@ namespace App.Dxf.Arcs
 			ApplySizeScaling(false);
 		}
 
-        private void ReadIntegerValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadIntegerValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -132,7 +132,7 @@ namespace App.Dxf.Arcs
 			m_integerValue = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadRunLengthRow(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadRunLengthRow(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			long start;
 			int index;
@@ -146,13 +146,13 @@ namespace App.Dxf.Arcs
 					length = (ushort) ReadInt16Value(reader);
 			}
 			length &= ~0x8000;
-			start = reader.GetPosition();
+			start = reader.Position;
 			index = ReadVariableInt(reader, m_indexPrecision);
 			size = ReadScaledFloat(reader);
 			dashes = new int[16];
 			count = 0;
 			total = 0;
-			while (reader.GetPosition() - start < length && count < 16)
+			while (reader.Position - start < length && count < 16)
 			{
 				value = ReadVariableInt(reader, m_integerPrecision);
 				if (value == 0)
@@ -179,7 +179,7 @@ namespace App.Dxf.Arcs
 			base.SetLinePattern(index, size, pattern);
 		}
 
-        private void ReadSecondValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadSecondValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -188,7 +188,7 @@ namespace App.Dxf.Arcs
 			m_secondValue = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadThirdValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadThirdValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -197,7 +197,7 @@ namespace App.Dxf.Arcs
 			m_thirdValue = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadIndexedValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+        private void ReadIndexedValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -206,7 +206,7 @@ namespace App.Dxf.Arcs
 			m_indexedValue = (ushort) ReadInt16Value(reader);
 		}
 
-		private void ReadLineList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadLineList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.LineStyle[] styles;
@@ -230,7 +230,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.linecount = index + 1; 
 		}
 
-		private void ReadMarkerList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadMarkerList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.MarkerStyle[] styles;
@@ -254,7 +254,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.markercount = index + 1;
 		}
 
-		private void ReadTextList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadTextList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.TextStyle[] styles;
@@ -280,7 +280,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.textcount = index + 1;
 		}
 
-		private void ReadFillList(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadFillList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.FillStyle[] styles;
@@ -305,7 +305,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.fillcount = index + 1;
 		}
 
-		private void ReadColor(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadColor(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.EdgeStyle[] styles;
@@ -329,7 +329,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.edgecount = index + 1;
 		}
 
-		private void ReadStyleCode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadStyleCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int form, exponent, mantissa;
 			{
@@ -352,7 +352,7 @@ namespace App.Dxf.Arcs
 							m_realPrecision = 0;
 		}
 
-		private void ReadIndexValue(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadIndexValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -361,7 +361,7 @@ namespace App.Dxf.Arcs
 			m_indexValue = ReadVariableInt(reader, m_integerPrecision);
 		}
 
-		private void ReadTypeCode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadTypeCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -370,7 +370,7 @@ namespace App.Dxf.Arcs
 			m_indexPrecision = ReadVariableInt(reader, m_integerPrecision);
 		}
 
-		private void ReadAttributeIndex(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadAttributeIndex(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -379,7 +379,7 @@ namespace App.Dxf.Arcs
 			this.m_attributeIndex = ReadVariableInt(reader, m_integerPrecision);
 		}
 
-		private void ReadHorizontalMode(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void ReadHorizontalMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int form = 0, exponent = 0, mantissa = 0;
 			{
@@ -407,7 +407,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void StoreColorEntry(Io.BinaryRecordReader reader, int length, IntPtr userData)
+		private void StoreColorEntry(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			ElementHandlerBase.ColorRef entry = new ElementHandlerBase.ColorRef();
 			int index;

@@ -3,15 +3,15 @@ using App.Strings;
 using Dwf;
 using ImageGear.Core;
 using ImageGear.Vector;
-using Io;
-using PlotInputEnums;
+using ToolkitModules;
+using FormatCapabilities;
 using System;
 
 namespace App.Dxf.Arcs
 {
 	internal partial class VectorEntityReader : ElementHandlerBase
 	{
-		private void ReadBaseBundleIndex(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadBaseBundleIndex(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -20,7 +20,7 @@ namespace App.Dxf.Arcs
 			this.colorPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadPalette(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadPalette(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -55,7 +55,7 @@ namespace App.Dxf.Arcs
 			maxColorIndex = count;
 		}
 
-		private void ReadBaseWidthAndApply(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadBaseWidthAndApply(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -65,7 +65,7 @@ namespace App.Dxf.Arcs
 			ResetViewportExtents();
 		}
 
-		private void ReadBundleAdjust(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadBundleAdjust(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -74,7 +74,7 @@ namespace App.Dxf.Arcs
 			integerPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadStateFlagAndFinish(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadStateFlagAndFinish(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -87,7 +87,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadFlaggedPass(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadFlaggedPass(FileHandle reader, int length, IntPtr parent)
 		{
 			flaggedPass = true;
 			if (length >= 31)
@@ -98,17 +98,17 @@ namespace App.Dxf.Arcs
 			flaggedPass = false;
 		}
 
-		private bool TryReadEntityRecords(BinaryRecordReader reader, int length, IntPtr parent)
+		private bool TryReadEntityRecords(FileHandle reader, int length, IntPtr parent)
 		{
 			currentAttributes = defaultAttributes;
-			reader.Seek(-2L, SeekMode.Current);
+			reader.Seek(-2L, StreamPosition.CURRENT);
 			int count = 0;
 			recordsScanned = true;
 			while (true)
 			{
 				ushort size = 0;
 				ushort code = ReadMaskedUInt16(reader, ref size);
-				long start = reader.GetPosition();
+				long start = reader.Position;
 				if (code == 0)
 				{
 					return false;
@@ -117,24 +117,24 @@ namespace App.Dxf.Arcs
 				if (size >= 31)
 				{
 					int total = 0;
-					reader.Seek(start, SeekMode.Begin);
+					reader.Seek(start, StreamPosition.BEGIN);
 					ushort header;
 					do
 					{
 						header = (ushort)ReadInt16Value(reader);
 						int partLength = header & 32767;
-						reader.Seek(partLength, SeekMode.Current);
+						reader.Seek(partLength, StreamPosition.CURRENT);
 						total += partLength;
 					}
 					while ((header & 32768) != 0);
 					if ((total & 1) != 0)
 					{
-						reader.Seek(1L, SeekMode.Current);
+						reader.Seek(1L, StreamPosition.CURRENT);
 					}
 				}
 				else
 				{
-					reader.Seek(start + size, SeekMode.Begin);
+					reader.Seek(start + size, StreamPosition.BEGIN);
 				}
 				if (code == 96)
 				{
@@ -147,7 +147,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void SkipRecordWord(BinaryRecordReader reader, int length, ref IntPtr parent)
+		private void SkipRecordWord(FileHandle reader, int length, ref IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -156,7 +156,7 @@ namespace App.Dxf.Arcs
 			ReadInt16Value(reader);
 		}
 
-		private void CreateFigure(BinaryRecordReader reader, int length, IntPtr parent)
+		private void CreateFigure(FileHandle reader, int length, IntPtr parent)
 		{
 			IntPtr refElm = IntPtr.Zero;
 			IntPtr elm = IntPtr.Zero;
@@ -168,12 +168,12 @@ namespace App.Dxf.Arcs
 			currentFigure = refElm;
 		}
 
-		private void ClearFigure(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ClearFigure(FileHandle reader, int length, IntPtr parent)
 		{
 			currentFigure = IntPtr.Zero;
 		}
 
-		private void ReadColorMap(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadColorMap(FileHandle reader, int length, IntPtr parent)
 		{
 			if (stateFlag != 1)
 			{
@@ -192,12 +192,12 @@ namespace App.Dxf.Arcs
 					header = length;
 				}
 				int partLength = header & 32767;
-				long start = reader.GetPosition();
+				long start = reader.Position;
 				if (index == -1)
 				{
 					index = ReadVariableInt(reader, colorIndexPrecision);
 				}
-				while (reader.GetPosition() - start < partLength)
+				while (reader.Position - start < partLength)
 				{
 					if (index < 0 || index > maxColorIndex)
 					{
@@ -219,14 +219,14 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadAttributeTable(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadAttributeTable(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			long start = reader.GetPosition();
-			while (reader.GetPosition() - start < length)
+			long start = reader.Position;
+			while (reader.Position - start < length)
 			{
 				ushort type = (ushort)ReadInt16Value(reader);
 				if (type < 18)
@@ -236,7 +236,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadLineWidth(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadLineWidth(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -252,7 +252,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadLineBundleIndex(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadLineBundleIndex(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -268,7 +268,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadLineType(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadLineType(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -284,7 +284,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadLineColor(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadLineColor(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -300,7 +300,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void EmitPolyline(BinaryRecordReader reader, int length, IntPtr parent, bool disjoint)
+		private void EmitPolyline(FileHandle reader, int length, IntPtr parent, bool disjoint)
 		{
 			IntPtr figure = currentFigure;
 			IntPtr polyline = IntPtr.Zero;
@@ -391,7 +391,7 @@ namespace App.Dxf.Arcs
 			NativeVectorMethods.EntSetDrawColor(polyline, ref color);
 		}
 
-		private void CreateConnection(BinaryRecordReader reader, int length, IntPtr parent)
+		private void CreateConnection(FileHandle reader, int length, IntPtr parent)
 		{
 			IntPtr figure = currentFigure;
 			IntPtr refElm = IntPtr.Zero;
@@ -405,7 +405,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void CreateViewportAndBlock(BinaryRecordReader reader, int length, IntPtr parent)
+		private void CreateViewportAndBlock(FileHandle reader, int length, IntPtr parent)
 		{
 			IntPtr viewport = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
@@ -442,7 +442,7 @@ namespace App.Dxf.Arcs
 			ParseElement(reader, block, -1);
 		}
 
-		private void ApplyFigureAttribute(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ApplyFigureAttribute(FileHandle reader, int length, IntPtr parent)
 		{
 			IntPtr figure = currentFigure;
 			int result = 0;
@@ -453,7 +453,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadTextBundleIndex(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadTextBundleIndex(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -469,7 +469,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void ReadTextColor(BinaryRecordReader reader, int length, IntPtr parent)
+		private void ReadTextColor(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{

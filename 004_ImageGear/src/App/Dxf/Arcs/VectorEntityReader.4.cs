@@ -3,7 +3,7 @@ using App.Plotting;
 using App.Strings;
 using Dwf;
 using ImageGear.Vector;
-using Io;
+using ToolkitModules;
 
 namespace App.Dxf.Arcs
 {
@@ -13,7 +13,7 @@ namespace App.Dxf.Arcs
         /// Text attribute readers store into Defaults while a defaults block is being read, and
         /// into Current otherwise.
         /// </summary>
-        private void ReadTextHeight(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextHeight(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             // A length of 31 or more signals a long-form record whose real length follows as a
             // 16-bit value. That value must be consumed before the parameters are read.
@@ -32,7 +32,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadTextFont(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextFont(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -49,7 +49,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadTextSpacing(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextSpacing(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -66,7 +66,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadTextExpansion(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextExpansion(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -83,7 +83,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadTextRestrictType(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextRestrictType(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -104,7 +104,7 @@ namespace App.Dxf.Arcs
         /// Reads horizontal and vertical alignment codes, then the continuous offsets used by codes
         /// 4 and 6 in RenderText.
         /// </summary>
-        private void ReadTextAlignment(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextAlignment(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -127,7 +127,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadTextPath(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextPath(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -148,7 +148,7 @@ namespace App.Dxf.Arcs
         /// Reads the up vector and then the base vector. RenderText derives the baseline rotation
         /// and the character up angle from these.
         /// </summary>
-        private void ReadTextOrientation(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadTextOrientation(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -177,7 +177,7 @@ namespace App.Dxf.Arcs
         /// to the entity held in PendingText, 16512 and 16544 read alignment and start point, and
         /// 16544 also reads a restriction box.
         /// </summary>
-        private void RenderText(BinaryRecordReader __Reader, int __Length, IntPtr __Block, UInt16 __Message)
+        private void RenderText(FileHandle __Reader, int __Length, IntPtr __Block, UInt16 __Message)
         {
             float __Cos;
             float __Sin;
@@ -524,7 +524,7 @@ namespace App.Dxf.Arcs
         /// <summary>
         /// Consumes only the long-form length word. The record's parameters are left unread here.
         /// </summary>
-        private void SkipIgnoredRecord(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void SkipIgnoredRecord(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -536,7 +536,7 @@ namespace App.Dxf.Arcs
         /// Polygon attribute readers follow the same rule: defaults blocks write into Defaults, and
         /// all other records write into Current.
         /// </summary>
-        private void ReadPolygonEdgeVisibility(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonEdgeVisibility(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -553,7 +553,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonEdgeWidth(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonEdgeWidth(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -570,7 +570,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonEdgeBundleIndex(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonEdgeBundleIndex(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -587,7 +587,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonEdgeType(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonEdgeType(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -604,7 +604,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonEdgeColor(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonEdgeColor(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -621,7 +621,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonFillBundleIndex(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonFillBundleIndex(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -638,7 +638,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonInteriorStyle(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonInteriorStyle(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -655,7 +655,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonFillColor(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonFillColor(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {
@@ -672,7 +672,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private void ReadPolygonHatchIndex(BinaryRecordReader __Reader, int __Length, IntPtr __Block)
+        private void ReadPolygonHatchIndex(FileHandle __Reader, int __Length, IntPtr __Block)
         {
             if (__Length >= 31)
             {

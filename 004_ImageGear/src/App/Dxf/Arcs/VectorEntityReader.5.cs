@@ -10,7 +10,7 @@ namespace App.Dxf.Arcs {
         /// (ads) when one is set, otherwise into the given block. Edge style is always applied, but
         /// fill only for block entities.
         /// </summary>
-        private void ParsePolylineRecords(Io.BinaryRecordReader reader, int header, IntPtr block) {
+        private void ParsePolylineRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
             IntPtr figure = ads;
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;
@@ -93,7 +93,7 @@ namespace App.Dxf.Arcs {
         /// and 2 hide the edge at that vertex. Codes 2 and 3 close the current contour back to its
         /// first vertex and start a new one.
         /// </summary>
-        private void ParsePolylineExRecords(Io.BinaryRecordReader reader, int header, IntPtr block) {
+        private void ParsePolylineExRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
             IntPtr figure = IntPtr.Zero;
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;
@@ -154,7 +154,7 @@ namespace App.Dxf.Arcs {
                 // next segment header is read.
                 remaining = (header & 32767) - consumed;
                 if (remaining < 2) {
-                    reader.ႤႠ(remaining, PlotInputEnums.SeekMode.SEEK_CURRENT);
+                    reader.Seek(remaining, FormatCapabilities.StreamPosition.CURRENT);
                     // With bit 15 clear there is no continuation segment, so the shape ends here
                     // and the point just added gets no edge code.
                     if ((header & 32768) == 0) {
@@ -204,7 +204,7 @@ namespace App.Dxf.Arcs {
         /// and line width come from the current line state (ada.line) and are not set by
         /// ApplyEdgeStyle.
         /// </summary>
-        private void ParseStyledPolylineRecords(Io.BinaryRecordReader reader, int header, IntPtr block) {
+        private void ParseStyledPolylineRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;
             IntPtr vertexCont = IntPtr.Zero;
@@ -229,12 +229,12 @@ namespace App.Dxf.Arcs {
             pointCount = ReadVariableInt(reader, adk);
             NativeVectorMethods.PolylineGetVertexCont(entity, ref vertexCont);
             while (true) {
-                long start = reader.ႳႭ();
+                long start = reader.Position;
                 int length = header & 32767;
                 // Points are read until either the segment's byte length is used up or pointCount
                 // is reached, whichever comes first. Extra bytes left in a segment are not skipped
                 // here.
-                while (reader.ႳႭ() - start < length && pointIndex < pointCount) {
+                while (reader.Position - start < length && pointIndex < pointCount) {
                     vertex.m_point.m_x = ReadScaledFloat(reader);
                     vertex.m_point.m_y = ReadScaledFloat(reader);
                     NativeVectorMethods.VertexContCreateVertexEx1(vertexCont, ref vertexIndex);
@@ -259,7 +259,7 @@ namespace App.Dxf.Arcs {
         /// left-top, right-top, right-bottom and then back to left-bottom, so the contour closes
         /// without a separate close flag.
         /// </summary>
-        private void ParseRectangleRecords(Io.BinaryRecordReader reader, int header, IntPtr block) {
+        private void ParseRectangleRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
             IntPtr figure = IntPtr.Zero;
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;
@@ -337,7 +337,7 @@ namespace App.Dxf.Arcs {
         /// The circle is stored as an ellipse whose X and Y radii are both set to the one radius
         /// read.
         /// </summary>
-        private void ParseEllipseRecords(Io.BinaryRecordReader reader, int header, IntPtr block) {
+        private void ParseEllipseRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
             IntPtr figure = IntPtr.Zero;
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;

@@ -13,7 +13,7 @@ namespace App.Dxf.Arcs {
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
-        private void ReadThreePointArc(Io.BinaryRecordReader reader, int length, nint parent, ushort elementId) {
+        private void ReadThreePointArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
             nint hFigure = m_currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
@@ -183,7 +183,7 @@ namespace App.Dxf.Arcs {
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
-        private void ReadCenterAngleArc(Io.BinaryRecordReader reader, int length, nint parent, ushort elementId) {
+        private void ReadCenterAngleArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
             nint hFigure = m_currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
@@ -277,7 +277,7 @@ namespace App.Dxf.Arcs {
         /// <param name="reader"> The record reader.</param>
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the ellipse outside a figure.</param>
-        private void ReadEllipse(Io.BinaryRecordReader reader, int length, nint parent) {
+        private void ReadEllipse(ToolkitModules.FileHandle reader, int length, nint parent) {
             nint hFigure = m_currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
@@ -397,7 +397,7 @@ namespace App.Dxf.Arcs {
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
-        private void ReadBulgeArc(Io.BinaryRecordReader reader, int length, nint parent, ushort elementId) {
+        private void ReadBulgeArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
             nint hFigure = m_currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
@@ -557,7 +557,7 @@ namespace App.Dxf.Arcs {
         /// <param name="reader"> The record reader.</param>
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The parent handle.</param>
-        private void SetMarkerBundleIndex(Io.BinaryRecordReader reader, int length, nint parent)
+        private void SetMarkerBundleIndex(ToolkitModules.FileHandle reader, int length, nint parent)
         {
             if (length >= 31)
                 length = (ushort)ReadInt16Value(reader);
@@ -576,7 +576,7 @@ namespace App.Dxf.Arcs {
         /// <param name="reader"> The record reader.</param>
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The parent handle.</param>
-        private void SetMarkerType(Io.BinaryRecordReader reader, int length, nint parent) {
+        private void SetMarkerType(ToolkitModules.FileHandle reader, int length, nint parent) {
             if (length >= 31)
                 length = (ushort)ReadInt16Value(reader);
 

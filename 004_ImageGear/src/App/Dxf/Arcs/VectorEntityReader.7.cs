@@ -7,7 +7,7 @@ namespace App.Dxf.Arcs
 	internal partial class VectorEntityReader : ElementHandlerBase
 	{
 		#region !--- Marker Attributes ---!
-		private void ReadMarkerSize(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadMarkerSize(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
@@ -22,7 +22,7 @@ namespace App.Dxf.Arcs
 				currentAttributes.marker.size = defaultAttributes.marker.size;
 		}
 
-		private void ReadMarkerColor(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadMarkerColor(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
@@ -34,7 +34,7 @@ namespace App.Dxf.Arcs
 		#endregion
 
 		#region !--- Marker Blocks ---!
-		private void ReadTimedBlock(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadTimedBlock(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr marker = CreateMarkerEntity();
 			IntPtr insert = IntPtr.Zero;
@@ -49,9 +49,9 @@ namespace App.Dxf.Arcs
 				length = (ushort)ReadInt16Value(reader);
 
 			while (true) {
-				long l = reader.GetPosition();
+				long l = reader.Position;
 				int n = length & 0x7FFF;
-				while (reader.GetPosition() - l < n) {
+				while (reader.Position - l < n) {
 					Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImageGear.Vector.ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843552), ref insert);
 					Dwf.NativeVectorMethods.BlockGetEntityCont(insert, ref blockContainer);
 					Dwf.NativeVectorMethods.EntContAddEntity(blockContainer, marker);
@@ -68,7 +68,7 @@ namespace App.Dxf.Arcs
 		#endregion
 
 		#region !--- Cell Array ---!
-		private void ReadRasterColors(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadRasterColors(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr raster = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
@@ -82,7 +82,7 @@ namespace App.Dxf.Arcs
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
 
-			long dataPosition = reader.GetPosition();
+			long dataPosition = reader.Position;
 			float xPage1 = ReadScaledFloat(reader);
 			float yPage1 = ReadScaledFloat(reader);
 			float xPage2 = ReadScaledFloat(reader);
@@ -134,16 +134,16 @@ namespace App.Dxf.Arcs
 			int colorIndex = 0;
 
 			while (colorIndex < pointsOnLine) {
-				int consumed = (int)(reader.GetPosition() - dataPosition);
+				int consumed = (int)(reader.Position - dataPosition);
 				if (runHeaderSize == 0)
 					runUnit = 1;
 				else {
 					if (consumed >= partLength - runHeaderSize) {
-						reader.Seek(dataPosition + partLength, PlotInputEnums.SeekMode.Begin);
+						reader.Seek(dataPosition + partLength, FormatCapabilities.StreamPosition.BEGIN);
 						if ((length & 0x8000) == 0)
 							break;
 						length = (ushort)ReadInt16Value(reader);
-						dataPosition = reader.GetPosition();
+						dataPosition = reader.Position;
 						consumed = 0;
 						partLength = length & 0x7FFF;
 					}
@@ -154,7 +154,7 @@ namespace App.Dxf.Arcs
 					if ((length & 0x8000) == 0)
 						break;
 					length = (ushort)ReadInt16Value(reader);
-					dataPosition = reader.GetPosition();
+					dataPosition = reader.Position;
 					partLength = length & 0x7FFF;
 					partLength += partLength % 2;
 				}
@@ -175,9 +175,9 @@ namespace App.Dxf.Arcs
 				column += runUnit;
 				if (column >= toltalWidth) {
 					column = 0;
-					consumed = (int)(reader.GetPosition() - dataPosition);
+					consumed = (int)(reader.Position - dataPosition);
 					if ((consumed & 1) != 0)
-						reader.Seek(1L, PlotInputEnums.SeekMode.Current);
+						reader.Seek(1L, FormatCapabilities.StreamPosition.CURRENT);
 				}
 			}
 
@@ -193,7 +193,7 @@ namespace App.Dxf.Arcs
 		#endregion
 
 		#region !--- Tile Array ---!
-		private void ReadLayoutSettings(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadLayoutSettings(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr block = IntPtr.Zero;
 			IntPtr insert = IntPtr.Zero;
@@ -249,7 +249,7 @@ namespace App.Dxf.Arcs
 			tileArray.curTile = 0;
 		}
 
-		private void RenderTileGrid(Io.BinaryRecordReader reader, int length, IntPtr handle, ushort elementId)
+		private void RenderTileGrid(ToolkitModules.FileHandle reader, int length, IntPtr handle, ushort elementId)
 		{
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
@@ -336,14 +336,14 @@ namespace App.Dxf.Arcs
 			tileArray.curTile++;
 		}
 
-		private void ClearArrayBlock(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ClearArrayBlock(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			tileArray.arrayBlock = IntPtr.Zero;
 		}
 		#endregion
 
 		#region !--- Named Blocks ---!
-		private void ReadEntryNames(Io.BinaryRecordReader reader, int length, IntPtr handle)
+		private void ReadEntryNames(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr block = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
@@ -355,7 +355,7 @@ namespace App.Dxf.Arcs
 
 			length &= ~0x8000;
 			length += length % 2;
-			long l = reader.GetPosition();
+			long l = reader.Position;
 			int count = reader.ReadByte();
 			reader.Read(nameBytes, 0, count);
 			nameBytes[count] = 0x0;
@@ -377,7 +377,7 @@ namespace App.Dxf.Arcs
 			entries[n].priority = -1;
 			this.entryCount++;
 
-			reader.Seek(l + length, PlotInputEnums.SeekMode.Begin);
+			reader.Seek(l + length, FormatCapabilities.StreamPosition.BEGIN);
 			ParseElement(reader, block, -1);
 			if (!attachEntries)
 				return;

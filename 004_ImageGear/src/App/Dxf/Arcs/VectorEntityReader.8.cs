@@ -3,8 +3,8 @@ using App.Plotting;
 using App.Strings;
 using Dwf;
 using ImageGear.Vector;
-using Io;
-using PlotInputEnums;
+using ToolkitModules;
+using FormatCapabilities;
 
 namespace App.Dxf.Arcs
 {
@@ -12,7 +12,7 @@ namespace App.Dxf.Arcs
 	{
 		#region Alias records
 
-		private void ReadAliasPriorities(BinaryRecordReader reader, int header, IntPtr param)
+		private void ReadAliasPriorities(FileHandle reader, int header, IntPtr param)
 		{
 			byte[] nameBytes = new byte[256];
 
@@ -21,12 +21,11 @@ namespace App.Dxf.Arcs
 
 			header &= -32769;
 			header += header % 2;
-			reader.GetPosition();
 			int length = reader.ReadByte();
 			reader.Read(nameBytes, 0, length);
 			nameBytes[length] = 0;
 			if (length % 2 != 0)
-				reader.Seek(1L, SeekMode.Current);
+				reader.Seek(1L, StreamPosition.CURRENT);
 
 			int priority = ReadVariableInt(reader, indexFormat);
 			for (int i = 0; i < aliasCount; i++)
@@ -39,7 +38,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void SelectTopPriorityEntry(BinaryRecordReader reader, int header, IntPtr param)
+		private void SelectTopPriorityEntry(FileHandle reader, int header, IntPtr param)
 		{
 			IntPtr entity = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;
@@ -82,7 +81,7 @@ namespace App.Dxf.Arcs
 
 		#region Block records
 
-		private void AddBlockEntity(BinaryRecordReader reader, int header, IntPtr param)
+		private void AddBlockEntity(FileHandle reader, int header, IntPtr param)
 		{
 			IntPtr entity = IntPtr.Zero;
 			IntPtr block = IntPtr.Zero;
@@ -95,7 +94,6 @@ namespace App.Dxf.Arcs
 
 			header &= -32769;
 			header += header % 2;
-			reader.GetPosition();
 			int length = reader.ReadByte();
 			reader.Read(nameBytes, 0, length);
 			nameBytes[length] = 0;
@@ -105,7 +103,7 @@ namespace App.Dxf.Arcs
 				index++;
 
 			if (length % 2 != 0)
-				reader.Seek(1L, SeekMode.Current);
+				reader.Seek(1L, StreamPosition.CURRENT);
 
 			if (index >= aliasCount)
 				return;
@@ -147,7 +145,7 @@ namespace App.Dxf.Arcs
 			NativeVectorMethods.EntContAddEntity(container, block);
 		}
 
-		private void SkipRecord(BinaryRecordReader reader, int header, IntPtr param)
+		private void SkipRecord(FileHandle reader, int header, IntPtr param)
 		{
 		}
 
@@ -155,7 +153,7 @@ namespace App.Dxf.Arcs
 
 		#region Curve records
 
-		private void AddBezierCurveEntity(BinaryRecordReader reader, int header, IntPtr param)
+		private void AddBezierCurveEntity(FileHandle reader, int header, IntPtr param)
 		{
 			IntPtr figure = currentFigure;
 			IntPtr curve = IntPtr.Zero;
@@ -207,7 +205,7 @@ namespace App.Dxf.Arcs
 			}
 		}
 
-		private void AddNurbsCurveEntity(BinaryRecordReader reader, int header, IntPtr param, ushort version)
+		private void AddNurbsCurveEntity(FileHandle reader, int header, IntPtr param, ushort version)
 		{
 			IntPtr curve = IntPtr.Zero;
 			IntPtr figure = currentFigure;
@@ -236,11 +234,11 @@ namespace App.Dxf.Arcs
 			NativeVectorMethods.NurbsCurveSetOrder(curve, order);
 			NativeVectorMethods.NurbsCurveGetVertexCont(curve, ref vertices);
 
-			long recordStart = reader.GetPosition();
+			long recordStart = reader.Position;
 			int recordLength = header & 0x7FFF;
 			while (true)
 			{
-				while (reader.GetPosition() - recordStart < recordLength && read < vertexCount)
+				while (reader.Position - recordStart < recordLength && read < vertexCount)
 				{
 					vertex.m_point.m_x = ReadScaledFloat(reader);
 					vertex.m_point.m_y = ReadScaledFloat(reader);
@@ -253,7 +251,7 @@ namespace App.Dxf.Arcs
 					break;
 
 				header = (ushort)ReadInt16Value(reader);
-				recordStart = reader.GetPosition();
+				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
 
@@ -262,7 +260,7 @@ namespace App.Dxf.Arcs
 			read = 0;
 			while (true)
 			{
-				while (reader.GetPosition() - recordStart < recordLength && read < knotCount)
+				while (reader.Position - recordStart < recordLength && read < knotCount)
 				{
 					value = ReadFloatValue(reader, coordinateFormat);
 					NativeVectorMethods.DblContAddValue(knots, value);
@@ -273,22 +271,22 @@ namespace App.Dxf.Arcs
 					break;
 
 				header = (ushort)ReadInt16Value(reader);
-				recordStart = reader.GetPosition();
+				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
 
-			if (reader.GetPosition() - recordStart >= recordLength && (header & 0x8000) != 0)
+			if (reader.Position - recordStart >= recordLength && (header & 0x8000) != 0)
 			{
 				header = (ushort)ReadInt16Value(reader);
-				recordStart = reader.GetPosition();
+				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
 			value = ReadFloatValue(reader, coordinateFormat);
 
-			if (reader.GetPosition() - recordStart >= recordLength && (header & 0x8000) != 0)
+			if (reader.Position - recordStart >= recordLength && (header & 0x8000) != 0)
 			{
 				header = (ushort)ReadInt16Value(reader);
-				recordStart = reader.GetPosition();
+				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
 			value = ReadFloatValue(reader, coordinateFormat);
@@ -298,7 +296,7 @@ namespace App.Dxf.Arcs
 				read = 0;
 				while (true)
 				{
-					while (reader.GetPosition() - recordStart < recordLength && read < vertexCount)
+					while (reader.Position - recordStart < recordLength && read < vertexCount)
 					{
 						value = ReadFloatValue(reader, coordinateFormat);
 						NativeVectorMethods.VertexContSetAttribEx1(vertices, read, ImGearVectVertexData.WEIGHT, value);
@@ -309,7 +307,7 @@ namespace App.Dxf.Arcs
 						break;
 
 					header = (ushort)ReadInt16Value(reader);
-					recordStart = reader.GetPosition();
+					recordStart = reader.Position;
 					recordLength = header & 0x7FFF;
 				}
 			}

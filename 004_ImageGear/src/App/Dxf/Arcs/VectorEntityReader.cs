@@ -1,5 +1,5 @@
-using Io;
-using PlotInputEnums;
+using ToolkitModules;
+using FormatCapabilities;
 
 namespace App.Dxf.Arcs
 {
@@ -11,7 +11,7 @@ namespace App.Dxf.Arcs
 		/// <param name="reader"> The input stream to use to read metafile records. </param>
 		/// <param name="handle"> Internal data handle to store retrieved information while reading the metafile. </param>
 		/// <param name="limit"> Number of bytes to read; a negative value reads until an end element. </param>
-		private void ParseElement(BinaryRecordReader reader, nint handle, int limit)
+		private void ParseElement(FileHandle reader, nint handle, int limit)
 		{
 			ushort length = 0;
 			int consumed = 0;
@@ -21,7 +21,7 @@ namespace App.Dxf.Arcs
 			{
 				bool skipParameters = true;
 				ushort code = ReadMaskedUInt16(reader, ref length);
-				int start = (int) reader.GetPosition();
+				int start = (int) reader.Position;
 				switch ((MetafileElementCode) code)
 				{
 				case MetafileElementCode.END_METAFILE:
@@ -140,7 +140,7 @@ namespace App.Dxf.Arcs
 					if (stopAtClipRectangle)
 					{
 						stopAtClipRectangle = false;
-						reader.Seek(-2L, SeekMode.Current);
+						reader.Seek(-2L, StreamPosition.CURRENT);
 						stopRequested = true;
 					}
 					else
@@ -319,7 +319,7 @@ namespace App.Dxf.Arcs
 
 				if (!skipParameters)
 				{
-					consumed += (int) (reader.GetPosition() - start);
+					consumed += (int) (reader.Position - start);
 				}
 				else
 				{
@@ -327,20 +327,20 @@ namespace App.Dxf.Arcs
 					length += (ushort) (length % 2);
 					if (length < 31)
 					{
-						reader.Seek(start + length, SeekMode.Begin);
+						reader.Seek(start + length, StreamPosition.BEGIN);
 						consumed += length;
 					}
 					else
 					{
 						// Long form: the parameters are split into partitions, each led by its own length word.
 						int total = 0;
-						reader.Seek(start, SeekMode.Begin);
+						reader.Seek(start, StreamPosition.BEGIN);
 						ushort partitionHeader;
 						do
 						{
 							partitionHeader = (ushort) ReadInt16Value(reader);
 							int partitionLength = partitionHeader & 0x7FFF;
-							reader.Seek(partitionLength, SeekMode.Current);
+							reader.Seek(partitionLength, StreamPosition.CURRENT);
 							total += partitionLength;
 						}
 						while ((partitionHeader & 0x8000) != 0);
@@ -348,7 +348,7 @@ namespace App.Dxf.Arcs
 						consumed += total;
 						if ((total & 1) != 0)
 						{
-							reader.Seek(1L, SeekMode.Current);
+							reader.Seek(1L, StreamPosition.CURRENT);
 							consumed++;
 						}
 					}

@@ -173,7 +173,7 @@ namespace App.Dxf.Arcs {
         /// Direct colours read three components at colorPrecision and truncate each to a byte, with
         /// alpha forced to 255. Indexed colours read a single index at colorIndexPrecision.
         /// </summary>
-        void ReadColor( Io.BinaryRecordReader reader, ref ElementHandlerBase.ColorRef color )
+        void ReadColor( ToolkitModules.FileHandle reader, ref ElementHandlerBase.ColorRef color )
         {
             if ( colorSelectionMode != 0 )
             {
@@ -330,7 +330,7 @@ namespace App.Dxf.Arcs {
         /// Reads a signed or unsigned integer of the given bit precision. Only 0, 1, 2, 4, 8, 16,
         /// 24 and 32 are read; any other precision consumes nothing and returns 0.
         /// </summary>
-        int ReadVariableInt(Io.BinaryRecordReader reader, int precision)
+        int ReadVariableInt(ToolkitModules.FileHandle reader, int precision)
         {
             var buffer = new byte [ 4 ];
             int value = 0;
@@ -379,7 +379,7 @@ namespace App.Dxf.Arcs {
         /// are fixed point: a signed whole part plus an unsigned fraction. Any other precision
         /// returns 0.
         /// </summary>
-        float ReadFloatValue(Io.BinaryRecordReader reader, int precision)
+        float ReadFloatValue(ToolkitModules.FileHandle reader, int precision)
         {
             float result = 0.0f;
             switch ( precision )
@@ -420,7 +420,7 @@ namespace App.Dxf.Arcs {
         /// VDC coordinates are real numbers when vdcType is nonzero, and integers of
         /// vdcIntegerPrecision otherwise.
         /// </summary>
-        float ReadScaledFloat(Io.BinaryRecordReader reader)
+        float ReadScaledFloat(ToolkitModules.FileHandle reader)
         {
             float result = 0f;
             if ( base.vdcType != 0 )
@@ -440,7 +440,7 @@ namespace App.Dxf.Arcs {
         /// were copied. Bytes are staged at the tail of the 12-byte bitBuffer, so byteCount must
         /// not exceed 12.
         /// </summary>
-        int ReadBits( Io.BinaryRecordReader reader, int bitCount, byte [ ] target )
+        int ReadBits( ToolkitModules.FileHandle reader, int bitCount, byte [ ] target )
         {
             int offset = bitOffset;
             // Bits needed from the current byte onward; for example, offset 7 and bitCount 16
@@ -452,7 +452,7 @@ namespace App.Dxf.Arcs {
             {
                 byteCount++;
             }
-            int start = ( int ) ( reader.GetPosition() );
+            int start = ( int ) ( reader.Position );
             reader.Read(bitBuffer, 12 - byteCount, byteCount );
             // Here offset becomes the count of unused low bits in the last byte read, which the
             // shift below drops to right-align the value.
@@ -507,11 +507,11 @@ namespace App.Dxf.Arcs {
             }
             // Repositions from the recorded start rather than the current position, because Read
             // always consumed whole bytes.
-            reader.Seek( ( long ) ( start + byteCount ), PlotInputEnums.SeekMode.Begin );
+            reader.Seek( ( long ) ( start + byteCount ), FormatCapabilities.StreamPosition.BEGIN );
             bitOffset = offset;
             return copied;
         }
-        short ReadInt16Value(Io.BinaryRecordReader reader)
+        short ReadInt16Value(ToolkitModules.FileHandle reader)
         {
             // Bytes arrive most significant first and are stored into ch1 then ch0, giving a
             // big-endian read.
@@ -523,7 +523,7 @@ namespace App.Dxf.Arcs {
             value.ch0 = bytes [ 1 ];
             return ( short ) ( value.w );
         }
-        int ReadInt32Value(Io.BinaryRecordReader reader)
+        int ReadInt32Value(ToolkitModules.FileHandle reader)
         {
             ElementHandlerBase.Int32Bytes value;
             value.dw = 0;
@@ -539,7 +539,7 @@ namespace App.Dxf.Arcs {
         /// Splits a 16-bit word: the low 5 bits are returned through lowBits, and the upper 11 bits
         /// are returned still in place, unshifted.
         /// </summary>
-        ushort ReadMaskedUInt16(Io.BinaryRecordReader reader, ref ushort lowBits )
+        ushort ReadMaskedUInt16(ToolkitModules.FileHandle reader, ref ushort lowBits )
         {
             ushort value = ( ushort ) ( ReadInt16Value(reader ) );
             lowBits = ( ushort ) ( value & 31 );

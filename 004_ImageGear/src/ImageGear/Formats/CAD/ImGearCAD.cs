@@ -2,7 +2,6 @@ using ImageGear.Core;
 using ImageGear.Formats.Common;
 using App.Plotting;
 using Dwf;
-using Io;
 
 namespace ImageGear.Formats.CAD
 {

@@ -1,7 +1,6 @@
 using ImageGear.Core;
 using App.Dxf.Arcs;
 using Dwf;
-using Io;
 
 namespace ImageGear.Formats.CGM
 {

@@ -1,7 +1,6 @@
 using ImageGear.Core;
 using App.Plotting;
 using Dwf;
-using Io;
 
 namespace ImageGear.Formats.HPGL
 {

@@ -1,6 +1,5 @@
 using ImageGear.Core;
 using Dwf;
-using Io;
 
 namespace ImageGear.Formats.U3D
 {

@@ -1,0 +1,13 @@
+using System;
+
+namespace ႳႤႠ
+{
+	/// <summary>
+	/// What a filter reads with a page besides its pixels.
+	/// </summary>
+	[Flags]
+	internal enum PageParameters
+	{
+		READ_METADATA = 1
+	}
+}

@@ -1,0 +1,77 @@
+using System.Collections;
+using ImageGear.Core;
+using ImageGear.Formats;
+using ImageTransforms;
+using ႳႭႨ;
+
+namespace ႳႭႥ
+{
+	/// <summary>
+	/// Picks, from the colour spaces a codec can write, the one a page is written in.
+	/// </summary>
+	internal static class ColorSpaceBuilder
+	{
+		/// <summary>
+		/// A writer for the page in the first of the supported entries (ColorSpaceEntry) that
+		/// matches its colour space, channel depths and extra channels; null if none does, which
+		/// tells the codec it cannot save the page. The rows are the page's own. forSaving is false
+		/// when the caller only asks whether the page can be saved.
+		/// </summary>
+		public static PageWriter Build(ImGearPage page, ArrayList supported, ImGearSaveOptions options, bool forSaving)
+		{
+			ImGearDIB dib = page.DIB;
+			if (dib == null)
+			{
+				return null;
+			}
+
+			ImGearColorSpaceIDs pageSpace = dib.ColorSpace.Value;
+			int colorChannels = dib.ColorSpace.ColorChannelCount;
+
+			foreach (ColorSpaceEntry entry in supported)
+			{
+				if (entry.ColorSpace != pageSpace || dib.ChannelCount - colorChannels != entry.ExtraChannels)
+				{
+					continue;
+				}
+
+				bool depthsMatch = true;
+				foreach (int channelDepth in dib.ChannelDepths)
+				{
+					if (channelDepth != entry.Depth)
+					{
+						depthsMatch = false;
+					}
+				}
+
+				if (!depthsMatch)
+				{
+					continue;
+				}
+
+				ImGearRGBQuad[] palette = entry.Palette;
+				if (palette == null && (pageSpace & ImGearColorSpaceIDs.ColorMask) == ImGearColorSpaceIDs.I)
+				{
+					palette = dib.Palette;
+				}
+
+				return new PageWriter(dib.ColorSpace, (int[])dib.ChannelDepths.Clone(), palette, GetPageRaster, true);
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// The page's own row; a 1-bit row not yet written is given as a white one.
+		/// </summary>
+		private static ImGearArrayRef GetPageRaster(ImGearDIB dib, int row, PageWriter writer)
+		{
+			ImGearArrayRef raster = dib.GetRaster(row);
+			if (raster.Content == null && dib.BitDepth == 1)
+			{
+				raster = new ImGearArrayRef(RasterHelper.CreateBlankRaster(dib.Width), 0);
+			}
+			return raster;
+		}
+	}
+}

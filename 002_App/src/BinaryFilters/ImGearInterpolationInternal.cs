@@ -1,5 +1,4 @@
 using ImageGear.Core;
-using ImageGear.Utility;
 using ImageGear.Processing;
 
 namespace BinaryFilters

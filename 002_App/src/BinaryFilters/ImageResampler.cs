@@ -54,7 +54,7 @@ namespace BinaryFilters
                 // The fill pixel is written once and then repeatedly doubled. For example, with 3
                 // channels and a 12-element row, the filled length goes 3, 6, 12, so the row needs
                 // only about log2(n) copies.
-                Array.Copy(fillPixel.RawValues, 0, fillRow, 0, fillPixel.ChannelCount);
+                Array.Copy(fillPixel.m_Channels, 0, fillRow, 0, fillPixel.ChannelCount);
                 int filled = fillPixel.ChannelCount;
                 while (filled < rowLength)
                 {

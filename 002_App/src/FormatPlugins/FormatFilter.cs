@@ -129,6 +129,16 @@ namespace FormatPlugins
 		#endregion
 
 		/// <summary>
+		/// The number of pages in the stream, counted from its start with the format's default
+		/// options.
+		/// </summary>
+		protected int GetTotalPages(ToolkitModules.FileHandle file)
+		{
+			file.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
+			return GetPageCount(file, CreateDefaultOptions());
+		}
+
+		/// <summary>
 		/// The pages to load: from firstPage, pageCount of them or, when pageCount is negative, all
 		/// the rest. A first page outside the stream is refused.
 		/// </summary>

@@ -520,7 +520,7 @@ namespace ImageScaling
                 int sourceRow = Round(verticalScale * row);
                 if ((sourceRow > (sourceHeight - 1))) sourceRow = sourceHeight - 1;
 
-                int[] sourceRaster = source.GetRaster(sourceRow).Content;
+                int[] sourceRaster = (int[])source.GetRaster(sourceRow).Content;
 
                 if ((horizontalScale == 1))
                 {

@@ -9,7 +9,7 @@ namespace ScanlineBuffers
 			this.pixels = (byte[])this.m_Opt.m_pixels;
 		}
 
-		public override void SelectRow(int row)
+		public override void SelectBuffer(int row)
 		{
 			this.currentRow = (byte[])this.m_Opt.RowBuffers[row];
 		}
@@ -27,12 +27,12 @@ namespace ScanlineBuffers
 			}
 		}
 
-		public override int ReadValue(int offset)
+		public override int GetPixel(int offset)
 		{
 			return (int)((sbyte)this.pixels[offset]);
 		}
 
-		public override void WriteValue(int offset, int value)
+		public override void SetPixel(int offset, int value)
 		{
 			// Only the low 8 bits of value are kept.
 			this.pixels[offset] = (byte)((sbyte)value);

@@ -9,7 +9,7 @@ namespace ScanlineBuffers
 			this.pixels = (short[])this.m_Opt.m_pixels;
 		}
 
-		public override void SelectRow(int row)
+		public override void SelectBuffer(int row)
 		{
 			this.currentRow = (short[])this.m_Opt.RowBuffers[row];
 		}
@@ -28,12 +28,12 @@ namespace ScanlineBuffers
 			}
 		}
 
-		public override int ReadValue(int offset)
+		public override int GetPixel(int offset)
 		{
 			return (int)(ushort)this.pixels[offset];
 		}
 
-		public override void WriteValue(int offset, int value)
+		public override void SetPixel(int offset, int value)
 		{
 			// Only the low 16 bits of value are kept.
 			ushort num = (ushort)value;

@@ -233,6 +233,23 @@ namespace ToolkitModules
             for (int i = 0; i < count; i++)
                 values[offset + i] = ReadInt32();
         }
+
+        /// <summary>
+        /// Skips the separators of a plotter command text (tab, line feed, carriage return, space
+        /// and comma) and stops before the first other byte, or at the end of the data.
+        /// </summary>
+        public void SkipSeparators()
+        {
+            while (CanReachPosition(Position + 1))
+            {
+                byte value = ReadByte();
+                if (value != '\t' && value != '\n' && value != '\r' && value != ' ' && value != ',')
+                {
+                    Seek(-1, FormatCapabilities.StreamPosition.CURRENT);
+                    break;
+                }
+            }
+        }
         #endregion // Reading methods
 
         #region Writing Methods

@@ -4,7 +4,6 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using EncodedStrings;
 using RasterFormats;
-using ႳႭ;
 using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
@@ -21,7 +20,7 @@ namespace AfpPtoca
 	/// <summary>
 	/// Internal class used for handling the CAL image format.
 	/// </summary>
-	internal sealed class CalFormat : FormatBase
+	internal sealed class CalFormat : App.Imaging.Resampling.RasterCodec
 	{
 		public CalFormat()
 		{
@@ -86,7 +85,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Decodes the raster portions of a CAL page to create an ImGearPage.
 		/// </summary>
-		public override void ApplyFileHeader(ImGearRasterPage imagePage, FileHandle s, CodecPage codecinfo)
+		public override void FillPage(ImGearRasterPage imagePage, FileHandle s, CodecPage codecinfo)
 		{
 			ReadContext actioncode = (ReadContext)codecinfo;
 			// Prepare resulting page
@@ -141,7 +140,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Reads the CAL header records and derives the page size, orientation and resolution.
 		/// </summary>
-		public override CodecPage ParseHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			ReadContext context = new ReadContext();
 			context.Header.Compression = 0;
@@ -190,33 +189,33 @@ namespace AfpPtoca
 
 			if (readMetadata)
 			{
-				context.ႷႷ(new ImGearMetadataTree((ImGearMetadataFormats)2, (int)ImGearFormats.CAL));
+				context.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats)2, (int)ImGearFormats.CAL));
 				if (tClassTwoFields.SourceDocId != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceDocID, tClassTwoFields.SourceDocId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceDocID, tClassTwoFields.SourceDocId, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.DestDocId != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DestDocID, tClassTwoFields.DestDocId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DestDocID, tClassTwoFields.DestDocId, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.TextFileId != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.TextFileID, tClassTwoFields.TextFileId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.TextFileID, tClassTwoFields.TextFileId, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.FigureId != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FigureID, tClassTwoFields.FigureId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FigureID, tClassTwoFields.FigureId, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.SourceGraph != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceGraph, tClassTwoFields.SourceGraph, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceGraph, tClassTwoFields.SourceGraph, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.DocClass != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DocClass, tClassTwoFields.DocClass, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DocClass, tClassTwoFields.DocClass, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.RasterType != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.RasterType, tClassTwoFields.RasterType, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.RasterType, tClassTwoFields.RasterType, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.Orientation != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Orientation, tClassTwoFields.Orientation, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Orientation, tClassTwoFields.Orientation, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.PelCount != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.PelCount, tClassTwoFields.PelCount, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.PelCount, tClassTwoFields.PelCount, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.Density != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Density, tClassTwoFields.Density, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Density, tClassTwoFields.Density, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.Notes != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Notes, tClassTwoFields.Notes, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Notes, tClassTwoFields.Notes, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.SpecVersion != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.ApplicationData, tClassTwoFields.SpecVersion, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.ApplicationData, tClassTwoFields.SpecVersion, (ImGearNativeDataTypes)8, false));
 				if (tClassTwoFields.fosipubid != null)
-					context.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FOSIPubID, tClassTwoFields.fosipubid, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FOSIPubID, tClassTwoFields.fosipubid, (ImGearNativeDataTypes)8, false));
 			}
 
 			// Orientation: rotation angle followed by line direction
@@ -260,23 +259,23 @@ namespace AfpPtoca
 				context.Header.Res.YNumerator = context.Header.Res.XNumerator;
 			}
 
-			context.ႷႨ(new ImGearRGBQuad[2]);
-			ImGearRGBQuad[] palette = context.ႳႼ();
+			context.SetPalette(new ImGearRGBQuad[2]);
+			ImGearRGBQuad[] palette = context.GetPalette();
 			palette[0].Red = palette[0].Green = palette[0].Blue = 0;
 			palette[1].Red = palette[1].Green = palette[1].Blue = 255;
 			palette[0].Reserved = palette[1].Reserved = 0;
 			return context;
 		}
 
-		public override PageWriter CompressPage(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			ArrayList colorSpaces = new ArrayList();
 			colorSpaces.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
-			PageWriter writer = ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
+			PageWriter writer = ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
 
-		public override bool CanLoad(FileHandle stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			if (!stream.CanReachPosition(256L))
 				return false;
@@ -288,20 +287,20 @@ namespace AfpPtoca
 			       || StartsWith(header, ByteEncoding.ႼႠ(StringDecoderB.DecodeString(1263514842)));
 		}
 
-		public override LoadOptions CreateWriteContext()
+		public override LoadOptions CreateDefaultOptions()
 		{
 			WriteContext context = new WriteContext();
 			return context;
 		}
 
-		public override ImGearRasterPage CreatePage(CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			ReadContext context = (ReadContext)codecPage;
 			int[] bitDepths = new int[] { 1 };
 			ImGearRasterPage page = new ImGearRasterPage(context.Header.Width, context.Header.Height,
 			                                             new ImGearColorSpace((ImGearColorSpaceIDs)2), bitDepths, false);
 			page.DIB.ImageResolution = context.Header.Res;
-			page.Metadata.Child = context.ႳႥ();
+			page.Metadata.Child = context.GetMetadata();
 			return page;
 		}
 
@@ -409,13 +408,13 @@ namespace AfpPtoca
 		/// <summary>
 		/// Encodes the raster portions of a CAL page.
 		/// </summary>
-		public override void SavePage(ImGearRasterPage page, FileHandle stream,
+		public override void WritePage(ImGearRasterPage page, FileHandle stream,
 		                              int pageIndex, ImGearCompressions compression,
 		                              ImGearSavingModes savingMode,
 		                              ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			WriteContext context = (WriteContext)options;
-			using (PageWriter outBuffer = base.ႤႳ(page, options, compression, saveOptions))
+			using (PageWriter outBuffer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (outBuffer == null)
 				{
@@ -496,7 +495,7 @@ namespace AfpPtoca
 			public FileHeader Header;
 
 			[System.Runtime.CompilerServices.SpecialName]
-			public override ImGearCompressions GetCompressionType()
+			public override ImGearCompressions GetCompression()
 			{
 				return ImGearCompressions.CCITT_G4;
 			}

@@ -13,7 +13,6 @@ namespace AfpPtoca {
     using FormatCapabilities;
     using ႳႳ;
     using ႳႳႠ;
-    using ႳႭ;
     using ႳႭႥ;
     using ႳႭႨ;
     using ႳႭႷ;
@@ -25,7 +24,7 @@ namespace AfpPtoca {
     /// <summary>
     /// Handles a PSEG raster page format
     /// </summary>
-    internal sealed class PtocaFormatPlugin : FormatBase {
+    internal sealed class PtocaFormatPlugin : App.Imaging.Resampling.RasterCodec {
         /// <summary>
         /// EBCDIC to PC code page translation table, followed by the reverse table
         /// </summary>
@@ -168,7 +167,7 @@ namespace AfpPtoca {
             m_DefaultExtension = StringTableFirst.GetString(0x4B4FB4D4);
         }
 
-        public override int CountPresentTextPages(FileHandle stream, LoadOptions options) {
+        public override int GetPageCount(FileHandle stream, LoadOptions options) {
             int count = 0;
 
             stream.Order = ByteOrder.BIG_ENDIAN;
@@ -296,7 +295,7 @@ namespace AfpPtoca {
             g.DrawString(message, font, brush, coord.X, coord.Y, StringFormat.GenericTypographic);
         }
 
-        public override void ReadPageData(ImGearRasterPage rasterPage, FileHandle stream, CodecPage codecPage) {
+        public override void FillPage(ImGearRasterPage rasterPage, FileHandle stream, CodecPage codecPage) {
             PtocaPageState page = (PtocaPageState)codecPage;
 
             Bitmap bitmap = new Bitmap(rasterPage.DIB.Width, rasterPage.DIB.Height, PixelFormat.Format24bppRgb);
@@ -649,7 +648,7 @@ namespace AfpPtoca {
             }
         }
 
-        public override CodecPage ReadPageStructure(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
+        public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
             FormatOptions image_params = (FormatOptions)options;
             PtocaPageState retval = new PtocaPageState();
 
@@ -702,33 +701,33 @@ namespace AfpPtoca {
             retval.State.Width = (short)retval.State.PtocaDescr.XpExtent;
             retval.State.Height = (short)retval.State.PtocaDescr.YpExtent;
 
-            retval.ႷႨ(new ImGearRGBQuad[256]);
+            retval.SetPalette(new ImGearRGBQuad[256]);
             for(int index = 0; index < 256; index++) {
                 int offset = index * 3;
 
-                retval.ႳႼ()[index].Red = PtocaFormatPlugin.ShadePalette[offset];
-                retval.ႳႼ()[index].Green = PtocaFormatPlugin.ShadePalette[offset + 1];
-                retval.ႳႼ()[index].Blue = PtocaFormatPlugin.ShadePalette[offset + 2];
+                retval.GetPalette()[index].Red = PtocaFormatPlugin.ShadePalette[offset];
+                retval.GetPalette()[index].Green = PtocaFormatPlugin.ShadePalette[offset + 1];
+                retval.GetPalette()[index].Blue = PtocaFormatPlugin.ShadePalette[offset + 2];
             }
             retval.State.Res = new ImGearResolution(ImGearResolutionUnits.INCHES);
 
             if (readMetadata) {
-                retval.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.ImGearMetadataPSEG, 8));
-                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1001, retval.State.Width, ImGearNativeDataTypes.INT32, false));
-                retval.ႳႥ().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1002, retval.State.Height, ImGearNativeDataTypes.INT32, false));
+                retval.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.ImGearMetadataPSEG, 8));
+                retval.GetMetadata().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1001, retval.State.Width, ImGearNativeDataTypes.INT32, false));
+                retval.GetMetadata().Children.Add((ImGearMetadataNode)new ImGearMetadataLeaf(ImGearMetadataFormats.ImGearMetadataPSEG, 1002, retval.State.Height, ImGearNativeDataTypes.INT32, false));
             }
 
             return retval;
         }
 
-        public override PageWriter SaveRasterPage(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag) {
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag) {
             ArrayList sfs = new ArrayList();
 
             sfs.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.CMYK, 1, 0, null));
-            return ColorSpaceBuilder.ႷႠ(page, sfs, saveOptions, flag);
+            return ColorSpaceBuilder.Build(page, sfs, saveOptions, flag);
         }
 
-        public override bool DetectFormat(FileHandle stream) {
+        public override bool IsSignatureValid(FileHandle stream) {
             if (stream.CanReachPosition(5)) {
                 byte[] buf = stream.ReadBytes(5);
                 if (buf[2] == 0xD3 && buf[3] == 0xA8) {
@@ -740,17 +739,17 @@ namespace AfpPtoca {
         }
 
         private void InitParameters() {
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringDecoderB.DecodeString(0x4B4FB4DE), 1.0));
+            m_Parameters.Add(new ImGearControlParameter(StringDecoderB.DecodeString(0x4B4FB4DE), 1.0));
         }
 
-        public override LoadOptions CreateOptions() {
+        public override LoadOptions CreateDefaultOptions() {
             FormatOptions retval = new FormatOptions();
 
             retval.Factor = (double)m_Parameters.GetByName(StringTableThird.GetString(0x4B4FB4C7)).Value;
             return retval;
         }
 
-        public override ImGearRasterPage CreateBlankPage(CodecPage codecPage) {
+        public override ImGearRasterPage ReadPage(CodecPage codecPage) {
             /* Dummy image to obtain proportions from system */
             Bitmap b = new Bitmap(10, 10, PixelFormat.Format24bppRgb);
 
@@ -769,12 +768,12 @@ namespace AfpPtoca {
                                                         new ImGearColorSpace(ImGearColorSpaceIDs.RGB), depths, false);
 
             page.DIB.ImageResolution = state.State.Res;
-            page.Metadata.Child = (ImGearMetadataNode)codecPage.ႳႥ();
+            page.Metadata.Child = (ImGearMetadataNode)codecPage.GetMetadata();
 
             return page;
         }
 
-        public override void WriteRasterPage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options) {
+        public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options) {
             /* Empty implementation */
         }
 

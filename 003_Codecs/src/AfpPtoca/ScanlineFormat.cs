@@ -5,10 +5,13 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace AfpPtoca
 {
-	internal sealed class ScanlineFormat : FormatBase
+	internal sealed class ScanlineFormat : App.Imaging.Resampling.RasterCodec
 	{
 		public const Byte EndLineMark = 0;
 
@@ -29,7 +32,7 @@ namespace AfpPtoca
 			return writer;
 		}
 
-		public override ImGearRasterPage CreatePage(CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			ImageHeader header;
 			Int32[] depths;
@@ -49,7 +52,7 @@ namespace AfpPtoca
 			return page;
 		}
 
-		public override Boolean IsFormat(FileHandle stream)
+		public override Boolean IsSignatureValid(FileHandle stream)
 		{
 			ImageHeader header = default;
 			Boolean result = false;
@@ -70,7 +73,7 @@ namespace AfpPtoca
 			return result;
 		}
 
-		public override CodecPage ReadHeader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
 		{
 			ImageHeader header = default;
 
@@ -139,9 +142,9 @@ namespace AfpPtoca
 			}
 		}
 
-		public override void Save(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
+			using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (null == writer)
 				{
@@ -166,7 +169,7 @@ namespace AfpPtoca
 			m_DetectionEnabled = false;
 		}
 
-		public override void Load(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			UInt16 lineLength;
 			CompressionDecoder decoder;

@@ -6,19 +6,22 @@ using System.IO;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace AfpPtoca
 {
-	internal sealed class ScitexCtHandler : FormatBase
+	internal sealed class ScitexCtHandler : App.Imaging.Resampling.RasterCodec
 	{
 		public ScitexCtHandler()
 		{
 			Initialize();
 		}
 
-		#region FormatBase implementation
+		#region RasterCodec implementation
 
-		public override PageWriter CompressPage(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool convert)
+		public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool convert)
 		{
 			switch (compression)
 			{
@@ -32,7 +35,7 @@ namespace AfpPtoca
 
 			ArrayList raf = new ArrayList();
 			raf.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.CMYK, 8, 0, null));
-			PageWriter decOrEnc = ColorSpaceBuilder.ႷႠ(page, raf, saveOptions, convert);
+			PageWriter decOrEnc = ColorSpaceBuilder.Build(page, raf, saveOptions, convert);
 
 			return decOrEnc;
 		}
@@ -45,7 +48,7 @@ namespace AfpPtoca
 			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(0x4B4FB4D8);
 		}
 
-		public override bool IsValidHeader(FileHandle stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			if (!stream.CanReachPosition(80))
 				return false;
@@ -69,7 +72,7 @@ namespace AfpPtoca
 			return true;
 		}
 
-		public override ImGearRasterPage CreateRasterPage(CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			int[] cbpp = { 8, 8, 8, 8 };
 			ImGearColorSpace colSpace = new ImGearColorSpace(ImGearColorSpaceIDs.CMYK);
@@ -161,14 +164,14 @@ namespace AfpPtoca
 			}
 		}
 
-		public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			ScitexSaveOptions hdr = (ScitexSaveOptions)options;
 
 			if (compression == ImGearCompressions.AUTO)
 				compression = ImGearCompressions.NONE;
 
-			using (PageWriter enc = ႤႳ(page, options, compression, saveOptions))
+			using (PageWriter enc = BeginSave(page, options, compression, saveOptions))
 			{
 				if (enc == null)
 					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringTableFirst.GetString(0x4B4FB4C2), (int)ImGearFormats.SCI, (int)compression);
@@ -178,13 +181,13 @@ namespace AfpPtoca
 			}
 		}
 
-		public override LoadOptions CreateSaveOptions()
+		public override LoadOptions CreateDefaultOptions()
 		{
 			ScitexSaveOptions hdr = new ScitexSaveOptions();
 			return hdr;
 		}
 
-		public override CodecPage ReadPageHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			PageHeader hdr = new PageHeader();
 
@@ -209,26 +212,26 @@ namespace AfpPtoca
 			if (hdr.ctParam.HeightInPixels <= 0 || hdr.ctParam.WidthInPixels <= 0)
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT);
 
-			hdr.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.SCI, 0x0011));	// SCI Tree root
+			hdr.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.SCI, 0x0011));	// SCI Tree root
 
 			if (readMetadata)
 			{
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4100, hdr.nType, ImGearNativeDataTypes.INT32, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4101, hdr.nBlockSize, ImGearNativeDataTypes.INT32, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4102, hdr.ctParam.UnitsOfMeasurement, ImGearNativeDataTypes.INT8S, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4103, hdr.ctParam.NumColorSeparations, ImGearNativeDataTypes.INT8S, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4104, hdr.ctParam.SeparationsBitMask, ImGearNativeDataTypes.NDT_INT16, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4105, hdr.ctParam.HeightInUnits, ImGearNativeDataTypes.FLOAT64, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4106, hdr.ctParam.WidthInUnits, ImGearNativeDataTypes.FLOAT64, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4107, hdr.ctParam.HeightInPixels, ImGearNativeDataTypes.INT32, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4108, hdr.ctParam.WidthInPixels, ImGearNativeDataTypes.INT32, false));
-				hdr.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4109, hdr.ctParam.ScanDirection, ImGearNativeDataTypes.INT8S, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4100, hdr.nType, ImGearNativeDataTypes.INT32, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4101, hdr.nBlockSize, ImGearNativeDataTypes.INT32, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4102, hdr.ctParam.UnitsOfMeasurement, ImGearNativeDataTypes.INT8S, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4103, hdr.ctParam.NumColorSeparations, ImGearNativeDataTypes.INT8S, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4104, hdr.ctParam.SeparationsBitMask, ImGearNativeDataTypes.NDT_INT16, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4105, hdr.ctParam.HeightInUnits, ImGearNativeDataTypes.FLOAT64, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4106, hdr.ctParam.WidthInUnits, ImGearNativeDataTypes.FLOAT64, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4107, hdr.ctParam.HeightInPixels, ImGearNativeDataTypes.INT32, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4108, hdr.ctParam.WidthInPixels, ImGearNativeDataTypes.INT32, false));
+				hdr.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.SCI, 4109, hdr.ctParam.ScanDirection, ImGearNativeDataTypes.INT8S, false));
 			}
 
 			return hdr;
 		}
 
-		public override void DecodePixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PageHeader hdr = (PageHeader)codecPage;
 			int width = hdr.ctParam.WidthInPixels;

@@ -6,10 +6,12 @@ using App.Psd;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
 
 namespace RasterFormats {
 
-    internal sealed class MultiPageRasterFormat : FormatBase {
+    internal sealed class MultiPageRasterFormat : App.Imaging.Resampling.RasterCodec {
 
         #region Constructor
 
@@ -21,10 +23,10 @@ namespace RasterFormats {
 
         #region Format Signatur    e
 
-        public override PageWriter CreateSaver(ImGearRasterPage page, LoadOptions options,
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options,
             ImGearCompressions compression, ImGearSaveOptions saveOptions, bool throwExceptions) {
             FormatHandler03 PCXForm = new FormatHandler03();
-            return PCXForm.CreateSaver(page, options, compression, saveOptions, throwExceptions);
+            return PCXForm.CreateWriter(page, options, compression, saveOptions, throwExceptions);
         }
 
         #endregion
@@ -41,13 +43,13 @@ namespace RasterFormats {
 
         #region Interface Formatter Requests for Subformat Buffer
 
-        public override MetaDataBuffer CreateMetadata(FileHandle streamHandler, bool readBuffer, LoadOptions formatBuffer) {
+        public override FormatPlugins.ProgressiveDecoder CreateDecoder(FileHandle streamHandler, bool readBuffer, LoadOptions formatBuffer) {
             PageOffsetTable dcxInitBuffer = new PageOffsetTable();
             dcxInitBuffer.ReadPageOffsets(streamHandler);
             return dcxInitBuffer;
         }
 
-        public override LoadOptions CreatePageOptions() {
+        public override LoadOptions CreateDefaultOptions() {
             PcxPageOptions dcxSaveBuffer = new PcxPageOptions();
             return dcxSaveBuffer;
         }
@@ -55,7 +57,7 @@ namespace RasterFormats {
 
         #region GetPageCount
 
-        public override int CountPages(FileHandle streamHandler, LoadOptions initBuffer) {
+        public override int GetPageCount(FileHandle streamHandler, LoadOptions initBuffer) {
             int pageNum = 0;
             // Skips the 4-byte magic; the offset slots follow it as little-endian 32-bit values.
             streamHandler.Seek(4L, StreamPosition.BEGIN);
@@ -80,9 +82,9 @@ namespace RasterFormats {
 		list.PageList[i] = 0;
     i = 0;
 	// When appending to a file that already has a valid header, the existing offsets are read so
-	// they survive the rewrite; IsValidHeader leaves the stream just after the magic, at the first
+	// they survive the rewrite; IsSignatureValid leaves the stream just after the magic, at the first
 	// slot.
-	if (savingMode == ImGearSavingModes.APPEND && this.IsValidHeader(streamHandler)) {
+	if (savingMode == ImGearSavingModes.APPEND && this.IsSignatureValid(streamHandler)) {
 		try {
 			for (i = 0; i < 1024; i++) {
 				list.PageList[i] = (uint) streamHandler.ReadInt32();
@@ -95,7 +97,7 @@ namespace RasterFormats {
 		}
 	}
 
-	// Each page's offset is what the matching ReadHeader seeks to, so the table always reflects
+	// Each page's offset is what the matching CreateReader seeks to, so the table always reflects
 	// where the PCX data starts.
 	list.Magic = 987654321;
 	if (i == 0) {
@@ -130,7 +132,7 @@ namespace RasterFormats {
 	#endregion
         #region Save
 
-        	public override void SavePage(ImGearRasterPage page, FileHandle streamHandler, int page_num,
+        	public override void WritePage(ImGearRasterPage page, FileHandle streamHandler, int page_num,
         		ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions,
         		LoadOptions loaderBuffer) {
         		_ = page.DIB;
@@ -139,13 +141,13 @@ namespace RasterFormats {
         		streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
         		SavePageList(page, streamHandler, savingMode);
         		FormatHandler03 pcx = new FormatHandler03();
-        		pcx.SavePage(page, streamHandler, page_num, compression, savingMode, saveOptions, null);
+        		pcx.WritePage(page, streamHandler, page_num, compression, savingMode, saveOptions, null);
         	}
 
         	#endregion Save
 
         #region Interface Subformat Requests for Metadata Buffer
-        public override CodecPage ReadHeader(FileHandle streamHandler, int active_page, bool readBuffer, LoadOptions formatBuffer) {
+        public override CodecPage CreateReader(FileHandle streamHandler, int active_page, bool readBuffer, LoadOptions formatBuffer) {
             int i;
             DcxHeader buffer = new DcxHeader();
             streamHandler.Seek(0, StreamPosition.BEGIN);
@@ -175,13 +177,13 @@ namespace RasterFormats {
                 // handler reads it from there.
                 streamHandler.Seek((long)buffer.PageList[active_page], StreamPosition.BEGIN);
                 buffer.PCX = new FormatHandler03();
-                buffer.PCXHeader = buffer.PCX.ReadHeader(streamHandler, active_page, readBuffer, formatBuffer);
+                buffer.PCXHeader = buffer.PCX.CreateReader(streamHandler, active_page, readBuffer, formatBuffer);
             }
             return buffer;
         }
 	#endregion
 	#region Validate
-	public override bool IsValidHeader(FileHandle streamHandler) {
+	public override bool IsSignatureValid(FileHandle streamHandler) {
 		streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
 		streamHandler.Seek(0, StreamPosition.BEGIN);
 
@@ -198,19 +200,19 @@ namespace RasterFormats {
 
 
         #region Load
-        public override void WritePcxData(ImGearRasterPage page, FileHandle streamHandler, CodecPage loadBuffer) {
+        public override void FillPage(ImGearRasterPage page, FileHandle streamHandler, CodecPage loadBuffer) {
             
             DcxHeader buffer = (DcxHeader)loadBuffer;
             	
-            buffer.PCX.WritePcxData(page, streamHandler, buffer.PCXHeader);
+            buffer.PCX.FillPage(page, streamHandler, buffer.PCXHeader);
         }
         #endregion Load
 
         #region LoadImage
-        public override ImGearRasterPage ReadPcxPage(CodecPage loadBuffer) {
+        public override ImGearRasterPage ReadPage(CodecPage loadBuffer) {
             DcxHeader buffer = (DcxHeader) loadBuffer;
             ImGearRasterPage page = null;
-            page = buffer.PCX.ReadPcxPage(buffer.PCXHeader);
+            page = buffer.PCX.ReadPage(buffer.PCXHeader);
             // The PCX header's metadata is cleared once the page has been read.
             buffer.ClearBuffer(buffer.PCXHeader.MetaDataFormat);
             return (page);
@@ -218,7 +220,7 @@ namespace RasterFormats {
         #endregion LoadImage
 
         #region Inner Buffer Classes
-        private class PageOffsetTable : MetaDataBuffer {
+        private class PageOffsetTable : FormatPlugins.ProgressiveDecoder {
             public uint Magic;
             public uint DCXPageCount;
             public PageOffsetTable() {

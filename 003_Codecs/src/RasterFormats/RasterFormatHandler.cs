@@ -5,7 +5,6 @@ using EncodedStrings;
 using ToolkitModules;
 using ႳႤႠ;
 using FormatCapabilities;
-using ႳႭ;
 using ႳႭႤ;
 using ႳႭႥ;
 using ႳႭႨ;
@@ -16,7 +15,7 @@ using ImageDataDescriptors;
 namespace RasterFormats
 {
 
-   internal sealed class RasterFormatHandler : FormatBase
+   internal sealed class RasterFormatHandler : App.Imaging.Resampling.RasterCodec
    {
       private const int Version1Key1 = 24900;
       private const int Version1Key2 = 19822;
@@ -35,18 +34,18 @@ namespace RasterFormats
       /// <summary>
       /// Prepares a page for saving with a single 8-bit color space entry.
       /// </summary>
-      public override PageWriter CreateSaver( ImGearRasterPage page, LoadOptions loadOpts, ImGearCompressions compr, ImGearSaveOptions saveOpts, bool bWriteDefaultEOL )
+      public override PageWriter CreateWriter( ImGearRasterPage page, LoadOptions loadOpts, ImGearCompressions compr, ImGearSaveOptions saveOpts, bool bWriteDefaultEOL )
       {
          ArrayList   savingParameters = new ArrayList();
 
          savingParameters.Add( new ColorSpaceEntry( ImGearColorSpaceIDs.I, 8, 0, null ) );
-         return ColorSpaceBuilder.ႷႠ( page, savingParameters, saveOpts, bWriteDefaultEOL );
+         return ColorSpaceBuilder.Build( page, savingParameters, saveOpts, bWriteDefaultEOL );
       }
 
       /// <summary>
       /// Creates a one-bit page at 300 dpi from a loaded page header.
       /// </summary>
-      public override ImGearRasterPage BuildPage( CodecPage codecPage )
+      public override ImGearRasterPage ReadPage( CodecPage codecPage )
       {
          PageState          state = (PageState)codecPage;
          ImGearRasterPage   page;
@@ -63,7 +62,7 @@ namespace RasterFormats
 
          page = new ImGearRasterPage( state.Header.Width, state.Header.Height, new ImGearColorSpace( ImGearColorSpaceIDs.I ), channelDepths, false );
          page.DIB.ImageResolution = resolution;
-         page.Metadata.Child = state.ႳႥ();
+         page.Metadata.Child = state.GetMetadata();
          return page;
       }
 
@@ -75,7 +74,7 @@ namespace RasterFormats
       /// data if of that file format.
       /// </param>
       /// <returns>True if the stream holds data of this format.</returns>
-      public override bool IdentifyStream( FileHandle stream )
+      public override bool IsSignatureValid( FileHandle stream )
       {
          int tag1,
              tag2;
@@ -117,7 +116,7 @@ namespace RasterFormats
       /// <returns>
       /// Description of the page that has just been loaded.
       /// </returns> 
-      public override CodecPage ReadPageHeader( FileHandle stream, int pageNumber, bool readMetadata, LoadOptions loadOpts )
+      public override CodecPage CreateReader( FileHandle stream, int pageNumber, bool readMetadata, LoadOptions loadOpts )
       {
          int            dataSum;
          short[]        padding;
@@ -190,22 +189,22 @@ namespace RasterFormats
             return state;
 
          mTree = new ImGearMetadataTree( ImGearMetadataFormats.MSP, 9 );
-         state.ႷႷ( mTree );
+         state.SetMetadata( mTree );
 
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1800, state.Header.Key1, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1801, state.Header.Key2, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1802, state.Header.Width, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1803, state.Header.Height, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1804, state.Header.XARBitmap, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1805, state.Header.YARBitmap, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1806, state.Header.XARPrinter, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1807, state.Header.YARPrinter, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1808, state.Header.PrinterWidth, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1809, state.Header.PrinterHeight, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1810, state.Header.XAspectCorr, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1811, state.Header.YAspectCorr, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1812, state.Header.Checksum, ImGearNativeDataTypes.INT32, false ) );
-         state.ႳႥ().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1813, state.Header.Padding, ImGearNativeDataTypes.WORD, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1800, state.Header.Key1, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1801, state.Header.Key2, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1802, state.Header.Width, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1803, state.Header.Height, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1804, state.Header.XARBitmap, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1805, state.Header.YARBitmap, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1806, state.Header.XARPrinter, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1807, state.Header.YARPrinter, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1808, state.Header.PrinterWidth, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1809, state.Header.PrinterHeight, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1810, state.Header.XAspectCorr, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1811, state.Header.YAspectCorr, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1812, state.Header.Checksum, ImGearNativeDataTypes.INT32, false ) );
+         state.GetMetadata().Children.Add( new ImGearMetadataLeaf( ImGearMetadataFormats.MSP, 1813, state.Header.Padding, ImGearNativeDataTypes.WORD, false ) );
 
          return state;
       }
@@ -234,7 +233,7 @@ namespace RasterFormats
 
       #region SaveFormat overrides
     
-      public override void SavePage( ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compr, ImGearSavingModes savingMode, ImGearSaveOptions saveOpts, LoadOptions loadOpts )
+      public override void WritePage( ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compr, ImGearSavingModes savingMode, ImGearSaveOptions saveOpts, LoadOptions loadOpts )
       {
       }
 
@@ -316,9 +315,9 @@ namespace RasterFormats
       /// </param> 
       /// 
       /// <param name="codecPage">
-      /// Description of the page to load, filled by ReadPageHeader. 
+      /// Description of the page to load, filled by CreateReader. 
       /// </param>
-      public override void ReadRasters( ImGearRasterPage image, FileHandle stream, CodecPage codecPage )
+      public override void FillPage( ImGearRasterPage image, FileHandle stream, CodecPage codecPage )
       {
          int            i;
          byte[]         buffer;
@@ -374,10 +373,8 @@ namespace RasterFormats
       {
          public PageHeader Header;
 
-         public override ImGearCompressions Compression
+         public override ImGearCompressions GetCompression()
          {
-            get
-            {
                switch( Header.Version )
                {
                   case 1:
@@ -386,7 +383,6 @@ namespace RasterFormats
                      return ImGearCompressions.RLE;
                }
                return ImGearCompressions.AUTO;
-            }
          }
       }
 

@@ -3,10 +3,12 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
 
 namespace RasterFormats
 {
-	internal sealed class RasterPageFormat : FormatBase
+	internal sealed class RasterPageFormat : App.Imaging.Resampling.RasterCodec
 	{
 		private delegate void RowDecoder(ImGearRasterPage page, FileHandle stream, FormatHeader header);
 
@@ -90,11 +92,11 @@ namespace RasterFormats
 			imGearResolution.YNumerator = (imGearResolution.XNumerator = 0);
 			imGearResolution.YDenominator = (imGearResolution.XDenominator = 1);
 			((ImGearPage)imGearRasterPage).DIB.ImageResolution = imGearResolution;
-			((ImGearPage)imGearRasterPage).Metadata.Child = header.ႳႥ();
+			((ImGearPage)imGearRasterPage).Metadata.Child = header.GetMetadata();
 			return imGearRasterPage;
 		}
 
-		public override bool CanRead(FileHandle stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			bool result = false;
 			byte[] signature = new byte[4];
@@ -106,7 +108,7 @@ namespace RasterFormats
 			return result;
 		}
 
-		public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			FormatHeader header = new FormatHeader();
@@ -117,30 +119,30 @@ namespace RasterFormats
 			}
 			if (readMetadata)
 			{
-				header.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.PIX, 36));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 0, header.Version, ImGearNativeDataTypes.INT32, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 1, header.HeaderLength, ImGearNativeDataTypes.INT32, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 2, header.NumberOfPlanes, ImGearNativeDataTypes.INT32, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 3, header.PatternLength, ImGearNativeDataTypes.INT32, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 4, header.ScanLineWidth, ImGearNativeDataTypes.INT32, true));
-				header.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 5, header.NumberOfLines, ImGearNativeDataTypes.INT32, true));
+				header.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.PIX, 36));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 0, header.Version, ImGearNativeDataTypes.INT32, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 1, header.HeaderLength, ImGearNativeDataTypes.INT32, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 2, header.NumberOfPlanes, ImGearNativeDataTypes.INT32, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 3, header.PatternLength, ImGearNativeDataTypes.INT32, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 4, header.ScanLineWidth, ImGearNativeDataTypes.INT32, true));
+				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 5, header.NumberOfLines, ImGearNativeDataTypes.INT32, true));
 			}
-			header.ႷႨ(new ImGearRGBQuad[LineBuffer.ႥႳ(header.NumberOfPlanes)]);
+			header.SetPalette(new ImGearRGBQuad[LineBuffer.ႥႳ(header.NumberOfPlanes)]);
 			switch (header.NumberOfPlanes)
 			{
 			case 1:
 				header.decoder = DecodeOneBitRows;
 				for (int i = 0; i < 2; i++)
 				{
-					header.ႳႼ()[i].Red = (byte)(255 * (1 - i));
-					header.ႳႼ()[i].Green = (byte)(255 * (1 - i));
-					header.ႳႼ()[i].Blue = (byte)(255 * (1 - i));
+					header.GetPalette()[i].Red = (byte)(255 * (1 - i));
+					header.GetPalette()[i].Green = (byte)(255 * (1 - i));
+					header.GetPalette()[i].Blue = (byte)(255 * (1 - i));
 				}
 				break;
 			case 4:
 			{
 				header.decoder = DecodeFourBitRows;
-				ImGearRGBQuad[] obj = header.ႳႼ();
+				ImGearRGBQuad[] obj = header.GetPalette();
 				obj[0].Red = byte.MaxValue;
 				obj[1].Red = byte.MaxValue;
 				obj[2].Red = 0;
@@ -156,7 +158,7 @@ namespace RasterFormats
 				obj[13].Red = 182;
 				obj[14].Red = 0;
 				obj[15].Red = 0;
-				ImGearRGBQuad[] obj2 = header.ႳႼ();
+				ImGearRGBQuad[] obj2 = header.GetPalette();
 				obj2[0].Green = byte.MaxValue;
 				obj2[1].Green = 0;
 				obj2[2].Green = byte.MaxValue;
@@ -172,7 +174,7 @@ namespace RasterFormats
 				obj2[13].Green = 0;
 				obj2[14].Green = 182;
 				obj2[15].Green = 0;
-				ImGearRGBQuad[] obj3 = header.ႳႼ();
+				ImGearRGBQuad[] obj3 = header.GetPalette();
 				obj3[0].Blue = byte.MaxValue;
 				obj3[1].Blue = 0;
 				obj3[2].Blue = 0;
@@ -195,9 +197,9 @@ namespace RasterFormats
 				header.decoder = DecodeEightBitRows;
 				for (int j = 0; j < 256; j++)
 				{
-					header.ႳႼ()[j].Red = (byte)(255 - j);
-					header.ႳႼ()[j].Green = (byte)(255 - j);
-					header.ႳႼ()[j].Blue = (byte)(255 - j);
+					header.GetPalette()[j].Red = (byte)(255 - j);
+					header.GetPalette()[j].Green = (byte)(255 - j);
+					header.GetPalette()[j].Blue = (byte)(255 - j);
 				}
 				break;
 			default:
@@ -207,7 +209,7 @@ namespace RasterFormats
 			return header;
 		}
 
-		public override LoadOptions CreateOptions()
+		public override LoadOptions CreateDefaultOptions()
 		{
 			return null;
 		}
@@ -219,7 +221,7 @@ namespace RasterFormats
 
 		public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			using (PageWriter writer = ႤႳ(page, options, compression, saveOptions))
+			using (PageWriter writer = BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 				{
@@ -299,7 +301,7 @@ namespace RasterFormats
 			}
 		}
 
-		public override void DecodePage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			FormatHeader header = (FormatHeader)codecPage;
 			header.decoder(page, stream, header);

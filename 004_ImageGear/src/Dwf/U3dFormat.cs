@@ -10,7 +10,7 @@ using App.Plotting;
 
 namespace Dwf
 {
-	internal class U3dFormat : ႳႳ.ImageCodecBase
+	internal class U3dFormat : FormatPlugins.FormatFilter
     {
         //---------------------------------------------------------------------
         // Data
@@ -100,8 +100,8 @@ namespace Dwf
             //
             // Supported collection parameters.
             //
-            m_Parameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843557), (object)0));
-            m_Parameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843556), (object)512));
+            m_Parameters.Add(new ImGearControlParameter(LineNames.GetString(1539843557), (object)0));
+            m_Parameters.Add(new ImGearControlParameter(LineNames.GetString(1539843556), (object)512));
 
             //
             // Internal parameters.
@@ -110,9 +110,9 @@ namespace Dwf
         }
 
         //---------------------------------------------------------------------
-        // CreateRenderSettings.
+        // CreateDefaultOptions.
         //---------------------------------------------------------------------
-		public override ႳႳ.CodecContext CreateRenderSettings()
+		public override ႳႳ.LoadOptions CreateDefaultOptions()
 		{
 			RenderSettings settings = new RenderSettings();
             settings.m_BkColor = (int)m_Parameters.GetByName(LineNames.GetString(1539843557)).Value;
@@ -122,9 +122,9 @@ namespace Dwf
         }
 
         //-----------------------------------------------------------------------
-        // IsValidFormat.
+        // IsSignatureValid.
         //-----------------------------------------------------------------------
-		public override bool IsValidFormat(ToolkitModules.FileHandle reader)
+		public override bool IsSignatureValid(ToolkitModules.FileHandle reader)
 		{
             //
             // Checks if it is file of the supported format.
@@ -159,7 +159,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // GetPageCount.
         //-----------------------------------------------------------------------
-		public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
+		public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
 		{
             // 
             // Returns the number of pages in the file
@@ -170,7 +170,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadRasterPage.
         //-----------------------------------------------------------------------
-		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
             //
             // This format doesn't support that kind of a page, so return null.
@@ -181,7 +181,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadPage.
         //-----------------------------------------------------------------------
-		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
 			try
 			{
@@ -204,7 +204,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SavePage.
         //-----------------------------------------------------------------------
-		public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
 		{
 			try
 			{
@@ -226,7 +226,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadDocument.
         //-----------------------------------------------------------------------
-		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
 			ImGearDocument document = new ImGearDocument();
 			document.Pages.Add(this.LoadPage(reader, 0, parameters, context));
@@ -236,7 +236,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SaveDocument.
         //-----------------------------------------------------------------------
-		public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
 		{
             if (document.Pages.Count <= pageIndex)
                 return;
@@ -258,7 +258,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // WritePage.
         //-----------------------------------------------------------------------
-		private void WritePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+		private void WritePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
 		{
             //
             // Check license validity
@@ -291,7 +291,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // ReadPage.
         //-----------------------------------------------------------------------
-        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             ImGearVectPage page = null;
             int result = -1;
@@ -493,7 +493,7 @@ namespace Dwf
 		//-----------------------------------------------------------------------
 		// Page description structure.
 		//-----------------------------------------------------------------------
-		private class RenderSettings : ႳႳ.CodecContext
+		private class RenderSettings : ႳႳ.LoadOptions
 		{
 			public int m_Width;
 			public int m_BkColor;

@@ -30,7 +30,7 @@ namespace App.Flags {
         }
         private void InitImageSource() {
             // The deeper of source and target sets the storage kind, so both proxies hold the same
-            // element type and CopyRows can copy between them directly.
+            // element type and Convert can copy between them directly.
             imageSource.ValueStore = ImageTransforms.RasterHelper.GetValueStoreKind(System.Math.Max(FormatPlugins.BitDepthUtil.GetMaxChannelDepth(source.Channels), FormatPlugins.BitDepthUtil.GetMaxChannelDepth(target.Channels)));
             imageSource.ColorDepth = -1;
         }
@@ -80,7 +80,7 @@ namespace App.Flags {
                 ImageScaling.Checks.Fail(null, StringDecoding.StringDecryptor2.GetDecodedString(492986880));
             }
         }
-        public override void CopyRows(ImageGear.Core.ImGearArrayRef sourceRow, ImageGear.Core.ImGearArrayRef targetRow, int count) {
+        public override void Convert(ImageGear.Core.ImGearArrayRef sourceRow, ImageGear.Core.ImGearArrayRef targetRow, int count) {
             // Both rows are attached before decoding so each codec sizes its line for count
             // pixels.
             source.Proxy.Attach(sourceRow, count);

@@ -8,7 +8,11 @@ namespace ImageGear.Core
 	[Serializable]
 	public class ImGearPixel
 	{
-		private int[] values;
+		/// <summary>
+		/// The samples, in the element type that holds them in a DIB of the same depth: byte[] up
+		/// to 8 bits, short[] up to 16, int[] beyond.
+		/// </summary>
+		internal Array m_Channels;
 		private int bitsPerChannel;
 
 		/// <summary>
@@ -18,7 +22,7 @@ namespace ImageGear.Core
 		{
 			if (channelCount < 1)
 				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, string.Empty, channelCount);
-			values = new int[channelCount];
+			m_Channels = ImGearPixelArray.CreateStorage(channelCount, bitsPerChannel);
 			this.bitsPerChannel = bitsPerChannel;
 		}
 
@@ -27,8 +31,27 @@ namespace ImageGear.Core
 		/// </summary>
 		public int this[int channel]
 		{
-			get { return values[channel]; }
-			set { values[channel] = value; }
+			get
+			{
+				byte[] bytes = m_Channels as byte[];
+				if (bytes != null)
+					return bytes[channel];
+				short[] shorts = m_Channels as short[];
+				if (shorts != null)
+					return (ushort)shorts[channel];
+				return ((int[])m_Channels)[channel];
+			}
+			set
+			{
+				byte[] bytes = m_Channels as byte[];
+				short[] shorts = m_Channels as short[];
+				if (bytes != null)
+					bytes[channel] = (byte)value;
+				else if (shorts != null)
+					shorts[channel] = (short)value;
+				else
+					((int[])m_Channels)[channel] = value;
+			}
 		}
 
 		/// <summary>
@@ -36,7 +59,7 @@ namespace ImageGear.Core
 		/// </summary>
 		public int ChannelCount
 		{
-			get { return values.Length; }
+			get { return m_Channels.Length; }
 		}
 
 		/// <summary>
@@ -52,8 +75,8 @@ namespace ImageGear.Core
 		/// </summary>
 		public ImGearPixel Clone()
 		{
-			ImGearPixel copy = new ImGearPixel(values.Length, bitsPerChannel);
-			Array.Copy(values, copy.values, values.Length);
+			ImGearPixel copy = new ImGearPixel(m_Channels.Length, bitsPerChannel);
+			Array.Copy(m_Channels, copy.m_Channels, m_Channels.Length);
 			return copy;
 		}
 	}

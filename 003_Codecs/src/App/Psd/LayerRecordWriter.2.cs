@@ -7,14 +7,13 @@ using ႥႭ;
 using ToolkitModules;
 using ႳႤႠ;
 using FormatCapabilities;
-using ႳႭ;
 using ႳႭႷ;
 using ႳႳ;
 using ImageDataDescriptors;
 
 namespace App.Psd
 {
-	internal partial class LayerRecordWriter : FormatBase
+	internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
 	{
 		private const ImGearFormats PsdFormatId = (ImGearFormats)16;
 		private const ImGearMetadataFormats PsdMetadataFormat = (ImGearMetadataFormats)16;
@@ -31,7 +30,7 @@ namespace App.Psd
 		private const ImGearResolutionUnits InchUnits = (ImGearResolutionUnits)2;
 		private const ImGearResolutionUnits CentimeterUnits = (ImGearResolutionUnits)3;
 
-		public override CodecPage ReadPage(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			PsdSaveContext loadOptions = (PsdSaveContext)options;
 			int i, j;
@@ -41,7 +40,7 @@ namespace App.Psd
 			MetadataWriter.ႰႨႼ resolutionInfo;
 			bool resolutionFound = false;
 			int colorChannelCount = 0;
-			document.ႷႨ((ImGearRGBQuad[])null);
+			document.SetPalette((ImGearRGBQuad[])null);
 			document.bLoadFirstExtraChannelAsAlpha = loadOptions.bLoadFirstExtraChannelAsAlpha;
 			bool noLayerRequested = false;
 			int layerIndex = -1;
@@ -59,9 +58,9 @@ namespace App.Psd
 			resolutionInfo.vResUnit = 0;
 			resolutionInfo.heightUnit = 0;
 			resolutionInfo.widthUnit = 0;
-			document.ႷႷ(new ImGearMetadataTree(PsdMetadataFormat, 16));
+			document.SetMetadata(new ImGearMetadataTree(PsdMetadataFormat, 16));
 			ImGearMetadataTree headerTree = new ImGearMetadataTree(PsdMetadataFormat, 2150);
-			document.ႳႥ().Children.Add(headerTree);
+			document.GetMetadata().Children.Add(headerTree);
 			document.lpbRGBLUT = null;
 			document.res.XDenominator = 1;
 			document.res.YDenominator = 1;
@@ -141,33 +140,33 @@ namespace App.Psd
 				colorModeData = stream.ReadBytes((int)colorModeDataLength);
 				if (document.psdFileHdr.wMode == 2)
 				{
-					document.ႷႨ(new ImGearRGBQuad[256]);
+					document.SetPalette(new ImGearRGBQuad[256]);
 					for (i = 0; i + 512 < (long)colorModeDataLength && i < 256; i++)
 					{
-						document.ႳႼ()[i].Red = colorModeData[i];
-						document.ႳႼ()[i].Green = colorModeData[i + 256];
-						document.ႳႼ()[i].Blue = colorModeData[i + 512];
-						document.ႳႼ()[i].Reserved = 0;
+						document.GetPalette()[i].Red = colorModeData[i];
+						document.GetPalette()[i].Green = colorModeData[i + 256];
+						document.GetPalette()[i].Blue = colorModeData[i + 512];
+						document.GetPalette()[i].Reserved = 0;
 					}
 				}
 				if (readMetadata)
 				{
 					colorModeTree = new ImGearMetadataTree(PsdMetadataFormat, 2109);
-					document.ႳႥ().Children.Add(colorModeTree);
+					document.GetMetadata().Children.Add(colorModeTree);
 					colorModeTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2109, colorModeData, ColorDataType, false));
 				}
 			}
 			if (document.psdFileHdr.wMode == 0)
 			{
-				document.ႷႨ(new ImGearRGBQuad[2]);
-				document.ႳႼ()[0].Red = 255;
-				document.ႳႼ()[0].Green = 255;
-				document.ႳႼ()[0].Blue = 255;
-				document.ႳႼ()[0].Reserved = 0;
-				document.ႳႼ()[1].Red = 0;
-				document.ႳႼ()[1].Green = 0;
-				document.ႳႼ()[1].Blue = 0;
-				document.ႳႼ()[1].Reserved = 0;
+				document.SetPalette(new ImGearRGBQuad[2]);
+				document.GetPalette()[0].Red = 255;
+				document.GetPalette()[0].Green = 255;
+				document.GetPalette()[0].Blue = 255;
+				document.GetPalette()[0].Reserved = 0;
+				document.GetPalette()[1].Red = 0;
+				document.GetPalette()[1].Green = 0;
+				document.GetPalette()[1].Blue = 0;
+				document.GetPalette()[1].Reserved = 0;
 			}
 			resource = new PsdImageResource();
 			resourcesLength = (uint)stream.ReadInt32();
@@ -175,7 +174,7 @@ namespace App.Psd
 			resourcesTree = MetadataWriter.ႳႭ(stream, PsdMetadataFormat, 2110, (int)resourcesLength);
 			if (readMetadata && resourcesTree != null)
 			{
-				document.ႳႥ().Children.Add(resourcesTree);
+				document.GetMetadata().Children.Add(resourcesTree);
 			}
 			stream.Seek((long)resourcesStart, StreamPosition.BEGIN);
 			while (stream.Position < resourcesStart + (long)resourcesLength)
@@ -343,14 +342,14 @@ namespace App.Psd
 						if (readMetadata)
 						{
 							layersTree = new ImGearMetadataTree(PsdMetadataFormat, 2111);
-							document.ႳႥ().Children.Add(layersTree);
+							document.GetMetadata().Children.Add(layersTree);
 							layersTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2154, layerCount, WordDataType, false));
 						}
 						additionalInfoTree = null;
 						if (readMetadata && taggedBlocks != null)
 						{
 							additionalInfoTree = new ImGearMetadataTree(PsdMetadataFormat, 2112);
-							document.ႳႥ().Children.Add(additionalInfoTree);
+							document.GetMetadata().Children.Add(additionalInfoTree);
 							AddAdditionalInfoMetadata(additionalInfoTree, taggedBlocks);
 						}
 						for (i = 0; i < layerCount; i++)
@@ -484,7 +483,7 @@ namespace App.Psd
 			return document;
 		}
 
-		public override void WritePage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PsdDocument document = (PsdDocument)codecPage;
 			ႰႷ(stream, document, page);
@@ -501,8 +500,8 @@ namespace App.Psd
 
 		private void AddControlParameters()
 		{
-			m_Parameters.ႨႷ(new ImGearControlParameter(EncodedStrings.StringDecoderB.DecodeString(1263514825), -1));
-			m_Parameters.ႨႷ(new ImGearControlParameter(EncodedStrings.StringDecoderC.DecodeString(1263514826), false));
+			m_Parameters.Add(new ImGearControlParameter(EncodedStrings.StringDecoderB.DecodeString(1263514825), -1));
+			m_Parameters.Add(new ImGearControlParameter(EncodedStrings.StringDecoderC.DecodeString(1263514826), false));
 		}
 
 		private static void AddAdditionalInfoMetadata(ImGearMetadataTree tree, ArrayList blocks)

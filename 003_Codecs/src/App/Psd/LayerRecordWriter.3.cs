@@ -4,7 +4,7 @@ using System;
 #pragma warning disable 1591
 namespace App.Psd
 {
-	internal partial class LayerRecordWriter : ႳႭ.FormatBase
+	internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
 	{
 		/// <summary>
 		/// Adds one layer's record to the parent tree as metadata; nothing is written when parent

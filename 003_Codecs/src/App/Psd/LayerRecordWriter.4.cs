@@ -8,7 +8,6 @@ using ႥႭ;
 using ToolkitModules;
 using ႳႤႠ;
 using FormatCapabilities;
-using ႳႭ;
 using ႳႭႨ;
 using ႳႭႷ;
 using ႳႳ;
@@ -17,7 +16,7 @@ using ImageDataDescriptors;
 
 namespace App.Psd
 {
-	internal partial class LayerRecordWriter : FormatBase
+	internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
 	{
 		/// <summary>
 		/// Writes header, palette, resources, layer records and compression marker in that order;
@@ -139,7 +138,7 @@ namespace App.Psd
 			thumbnail = null;
 			if (saveOptions != null)
 			{
-				thumbnail = FormatBase.ႤႰ((ImGearPage)page, saveOptions.Thumbnail);
+				thumbnail = App.Imaging.Resampling.RasterCodec.CreateThumbnail((ImGearPage)page, saveOptions.Thumbnail);
 			}
 			if (thumbnail != null)
 			{

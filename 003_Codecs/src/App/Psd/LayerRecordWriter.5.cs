@@ -5,14 +5,13 @@ using ImageGear.Formats;
 using ImageGear.Processing.Layers;
 using ႥႭ;
 using ToolkitModules;
-using ႳႭ;
 using ႳႭႨ;
 using ႳႭႷ;
 using ႳႳ;
 
 namespace App.Psd
 {
-    internal partial class LayerRecordWriter : FormatBase
+    internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
     {
         private void WriteLayerRecords(ImGearRasterPage page, FileHandle io, PsdSaveContext options, LoadOptions loadOptions, ImGearSaveOptions saveOptions, ImGearCompressions compression, PsdDocument document)
         {

@@ -5,7 +5,6 @@ using ႥႤ;
 using ႥႭ;
 using ToolkitModules;
 using FormatCapabilities;
-using ႳႭ;
 using ႳႭႤ;
 using ႳႭႨ;
 using ႳႳႳ;
@@ -15,7 +14,7 @@ using ImageGear.Core;
 #pragma warning disable
 namespace App.Psd
 {
-  partial class LayerRecordWriter : FormatBase
+  partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
   {
     /// <summary>
     /// Builds the image resource section. Each resource written here (XMP, ICC profile entry, ids

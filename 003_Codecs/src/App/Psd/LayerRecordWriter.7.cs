@@ -9,10 +9,12 @@ using ImageGear.Processing.Layers;
 using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
 
 namespace App.Psd
 {
-    internal partial class LayerRecordWriter : FormatBase
+    internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
     {
 		#region PSD File Writing.
 
@@ -152,7 +154,7 @@ namespace App.Psd
     
         #endregion
 
-        public override void Save( ImGearRasterPage page, FileHandle io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions )
+        public override void WritePage( ImGearRasterPage page, FileHandle io, int pageno, ImGearCompressions compression, ImGearSavingModes mode, ImGearSaveOptions psdOptions, LoadOptions saveOptions )
         {
             SaveDocument( page, io, pageno, compression, mode, psdOptions, saveOptions, 1 );
         }

@@ -14,7 +14,7 @@ using ToolkitModules;
 
 namespace App.Psd
 {
-    internal partial class LayerRecordWriter : FormatBase
+    internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
     {
         #region Reading
 

@@ -5,7 +5,7 @@ using ImageDataDescriptors;
 using ToolkitModules;
 
 namespace App.Psd {
-    internal partial class LayerRecordWriter : FormatBase {
+    internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec {
         private static void ReadLayerRaster(FileHandle stream, PsdDocument document, ImageGear.Core.ImGearDIB dib, int layerIndex) {
             int channelCount = 0;
             int colorMode = 0;

@@ -3,16 +3,14 @@ namespace App.Psd
     using ImageGear.Core;
     using ImageGear.Formats;
     using ImageGear.Processing.Layers;
-    using FormatCore;
     using ColorConversion;
-    using PageWriting;
-    using CodecModel;
     using DibModel;
 
     using System;
     using System.Collections;
+    using ႳႭႥ;
 
-    internal partial class LayerRecordWriter : FormatCore.FormatBase
+    internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
     {
         /// <summary>
         /// Default constructor.
@@ -25,7 +23,7 @@ namespace App.Psd
             // Add parameters
             InitializeFormatInfo();
 
-            // Control parameters must be added after format info so that CreateLoadOptions can
+            // Control parameters must be added after format info so that CreateDefaultOptions can
             // look them up by name.
             AddControlParameters();
         }
@@ -40,14 +38,14 @@ namespace App.Psd
         /// <param name="saveOptions">Save options.</param>
         /// <param name="completeConstruction">Set to false for getting sidecar segment.</param>
         /// <returns>Page writer, or null if the compression is not supported.</returns>
-        public override PageWriting.PageWriter ConvertForSave(ImGearRasterPage page, CodecModel.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
+        public override ႳႭႨ.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
         {
             PsdSaveContext context;
             ArrayList formats;
             ImGearColorSpace colorSpace;
             ImGearColorSpace alphaColorSpace;
             bool addGray;
-            PageWriting.PageWriter.SaveConversionOptions conversion = new PageWriting.PageWriter.SaveConversionOptions();
+            ႳႭႨ.PageWriter.SaveConversionOptions conversion = new ႳႭႨ.PageWriter.SaveConversionOptions();
             // get format specific save options
             context = (PsdSaveContext)options;
 
@@ -128,7 +126,7 @@ namespace App.Psd
         /// </summary>
         /// <param name="stream"></param>
         /// <returns></returns>
-        public override bool IsPsdHeader(ToolkitModules.FileHandle stream)
+        public override bool IsSignatureValid(ToolkitModules.FileHandle stream)
         {
             bool bResult = false;
             byte[] sSignature;
@@ -153,7 +151,7 @@ namespace App.Psd
         /// </summary>
         /// <param name="page">Stream manipulator.</param>
         /// <returns>Image page or segment.</returns>
-        public override ImGearRasterPage ReadPage(CodecModel.CodecPage page)
+        public override ImGearRasterPage ReadPage(ႳႳ.CodecPage page)
         {
             PsdDocument document = (PsdDocument)page;
             int[] channelDepths = null;
@@ -320,7 +318,7 @@ namespace App.Psd
         /// <param name="stream">Stream manipulator.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Number of pages.</returns>
-        public override int GetPageCount(ToolkitModules.FileHandle stream, CodecModel.LoadOptions options)
+        public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
         {
             // This reader always reports one page, the composite.
             return 1;
@@ -334,14 +332,14 @@ namespace App.Psd
         /// <param name="autoCreate">Thumbnail request flag.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Thumbnail, or null if the file has none.</returns>
-        public override CodecModel.ThumbnailSource ReadThumbnail(ToolkitModules.FileHandle stream, int index, bool autoCreate, CodecModel.LoadOptions options)
+        public override FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle stream, int index, bool autoCreate, ႳႳ.LoadOptions options)
         {
             PsdDocument document;
             PsdSaveContext context;
 
             // The header is read as a page and kept in the context so the thumbnail reader and
             // later calls can use it.
-            document = (PsdDocument)ReadPage(stream, index, true, options);
+            document = (PsdDocument)CreateReader(stream, index, true, options);
             context = (PsdSaveContext)options;
             context.hdr = document;
 
@@ -360,7 +358,7 @@ namespace App.Psd
         /// <param name="page">Destination page.</param>
         /// <param name="stream">Format instance.</param>
         /// <param name="thumbnail">Corresponding thumbnail.</param>
-        public override void ApplyMetadata(ImGearRasterPage page, ToolkitModules.FileHandle stream, CodecModel.ThumbnailSource thumbnail)
+        public override void PrepareWriter(ImGearRasterPage page, ToolkitModules.FileHandle stream, FormatPlugins.PartialImage thumbnail)
         {
             PsdThumbnailReader reader;
             // A null thumbnail leaves the page untouched.
@@ -375,10 +373,10 @@ namespace App.Psd
         /// </summary>
         /// <param name="thumbnail">Corresponding thumbnail.</param>
         /// <returns>Filled image page.</returns>
-        public override ImGearRasterPage ToRasterPage(CodecModel.ThumbnailSource thumbnail)
+        public override ImGearRasterPage DecodePage(FormatPlugins.PartialImage thumbnail)
         {
             ImGearRasterPage page;
-            // The thumbnail must come from ReadThumbnail of this format, or the cast throws.
+            // The thumbnail must come from CreateAlternateReader of this format, or the cast throws.
             PsdThumbnailReader reader = (PsdThumbnailReader)thumbnail;
             page = reader.CreatePage();
             return page;
@@ -388,7 +386,7 @@ namespace App.Psd
         /// This method allocates space for a format-specific settings.
         /// </summary>
         /// <returns>Default settings.</returns>
-        public override CodecModel.LoadOptions CreateLoadOptions()
+        public override ႳႳ.LoadOptions CreateDefaultOptions()
         {
             PsdSaveContext options = new PsdSaveContext();
             // Default layer index and first-extra-channel-as-alpha flag are taken from the control

@@ -9,11 +9,14 @@ namespace App.Psd
     using FormatCapabilities;
     using ImageDataDescriptors;
     using ToolkitModules;
+    using ႳႳ;
+    using ႳႭႨ;
+    using ႳႭႥ;
 
     /// <summary>
     /// Reads and writes images in the PBM, PGM and PPM file formats.
     /// </summary>
-    internal sealed class PnmFormat : FormatBase
+    internal sealed class PnmFormat : App.Imaging.Resampling.RasterCodec
     {
         /// <summary>
         /// This enumeration contains the supported PBM formats.
@@ -125,10 +128,10 @@ namespace App.Psd
 
         private void InitializeParameters()
         {
-            m_Parameters.ႨႷ(new ImGearControlParameter(StringTableFirst.GetString(1263514829), PnmEncoding.ASCII));
+            m_Parameters.Add(new ImGearControlParameter(StringTableFirst.GetString(1263514829), PnmEncoding.ASCII));
         }
 
-        public override PageWriter BuildSaveInfo(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
         {
             ArrayList colorSpaces = new ArrayList();
             colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
@@ -136,7 +139,7 @@ namespace App.Psd
             colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 16, 0, null));
             colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
             colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 16, 0, null));
-            PageWriter writer = ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
+            PageWriter writer = ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
             return writer;
         }
 
@@ -175,11 +178,11 @@ namespace App.Psd
             }
 
             page.DIB.ImageResolution = resolution;
-            page.Metadata.Child = data.ႳႥ();
+            page.Metadata.Child = data.GetMetadata();
             return page;
         }
 
-        public override bool IsValidHeader(FileHandle stream)
+        public override bool IsSignatureValid(FileHandle stream)
         {
             if (!stream.CanReachPosition(2))
             {
@@ -311,7 +314,7 @@ namespace App.Psd
         /// <param name="readMetadata">True if metadata has to be read.</param>
         /// <param name="options">Pointer to the decompressor object.</param>
         /// <returns>DIB information.</returns>
-        public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+        public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
         {
             PnmImageData b = new PnmImageData();
 
@@ -374,17 +377,17 @@ namespace App.Psd
 
             if (readMetadata)
             {
-                b.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.IG_FMT_IG_PNM, 10));
+                b.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.IG_FMT_IG_PNM, 10));
 
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAGIC, b.Header.nType, ImGearNativeDataTypes.S, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_WIDTH, b.Header.nWidth, ImGearNativeDataTypes.INT32, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_HEIGHT, b.Header.nHeight, ImGearNativeDataTypes.INT32, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAXCOLOR, b.Header.nMaxColor, ImGearNativeDataTypes.INT32, true));
-                b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_BITSPERSAMPLE, b.Header.nBitsPerSample, ImGearNativeDataTypes.INT32, true));
+                b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAGIC, b.Header.nType, ImGearNativeDataTypes.S, true));
+                b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_WIDTH, b.Header.nWidth, ImGearNativeDataTypes.INT32, true));
+                b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_IMAGE_HEIGHT, b.Header.nHeight, ImGearNativeDataTypes.INT32, true));
+                b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_MAXCOLOR, b.Header.nMaxColor, ImGearNativeDataTypes.INT32, true));
+                b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_BITSPERSAMPLE, b.Header.nBitsPerSample, ImGearNativeDataTypes.INT32, true));
 
                 if (b.Header.nType == '1' || b.Header.nType == '2' || b.Header.nType == '3')
                 {
-                    b.ႳႥ().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_COMMENTS, b.Header.Comments, ImGearNativeDataTypes.X, false));
+                    b.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IG_FMT_IG_PNM, (int)ImGearPBMTagIDs.IG_TAG_PNM_COMMENTS, b.Header.Comments, ImGearNativeDataTypes.X, false));
                 }
             }
 
@@ -675,7 +678,7 @@ namespace App.Psd
         /// <param name="savingMode">Saving mode.</param>
         /// <param name="saveOptions">Save parameters.</param>
         /// <param name="options">Pointer to the compressor object.</param>
-        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
             char b = ' ';
 
@@ -694,7 +697,7 @@ namespace App.Psd
                     break;
             }
 
-            PageWriter writer = ႤႳ(page, options, compression, saveOptions);
+            PageWriter writer = BeginSave(page, options, compression, saveOptions);
 
             try
             {
@@ -971,7 +974,7 @@ namespace App.Psd
             }
         }
 
-        public override void ReadPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+        public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             PnmImageData data = (PnmImageData)codecPage;
 

@@ -2,7 +2,6 @@ namespace App.Psd
 {
     using ImageGear.Core;
     using ImageGear.Formats;
-    using ႳႭ;
     using ႳႭႥ;
     using ႳႭႨ;
     using ႳႳ;
@@ -14,7 +13,7 @@ namespace App.Psd
     using System.Collections;
     using ImageDataDescriptors;
 
-    internal sealed class SgiCodec : FormatBase
+    internal sealed class SgiCodec : App.Imaging.Resampling.RasterCodec
     {
         private const ushort SgiMagic = 474;
         private const int HeaderSize = 512;
@@ -83,7 +82,7 @@ namespace App.Psd
             return;
         }
         
-        public override PageWriter PrepareSaveInfo(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
         {
             SgiCodec.SgiSaveOptions sgiOptions;
             PageWriter writer;
@@ -101,7 +100,7 @@ namespace App.Psd
                 colorSpaces.Add(new ColorSpaceEntry(ColorSpaceGrayAlpha, 8, 0, null));
                 colorSpaces.Add(new ColorSpaceEntry(ColorSpaceRgb, 8, 0, null));
                 colorSpaces.Add(new ColorSpaceEntry(ColorSpaceRgbAlpha, 8, 0, null));
-                writer = ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
+                writer = ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
             }
             return writer;
         }
@@ -115,7 +114,7 @@ namespace App.Psd
             return;
         }
         
-        public override bool DetectFormat(FileHandle stream)
+        public override bool IsSignatureValid(FileHandle stream)
         {
             bool result;
             result = false;
@@ -139,7 +138,7 @@ namespace App.Psd
             return result;
         }
         
-        public override ImGearRasterPage LoadRasterPage(CodecPage codecPage)
+        public override ImGearRasterPage ReadPage(CodecPage codecPage)
         {
             int i;
             ImGearRasterPage page;
@@ -210,7 +209,7 @@ namespace App.Psd
                 channelDepths[i] = 8;
             }
             page = new ImGearRasterPage(header.x_size, header.y_size, colorSpace, channelDepths, false);
-            page.Metadata.Child = (ImGearMetadataNode)header.ႳႥ();
+            page.Metadata.Child = (ImGearMetadataNode)header.GetMetadata();
             return page;
         }
         
@@ -570,10 +569,10 @@ namespace App.Psd
             return;
         }
         
-        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
             SgiCodec.SgiSaveOptions sgiOptions;
-            using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
+            using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
             {
                 if (writer == null)
                 {
@@ -587,14 +586,14 @@ namespace App.Psd
             return;
         }
         
-        public override LoadOptions CreateSaveOptions()
+        public override LoadOptions CreateDefaultOptions()
         {
             SgiCodec.SgiSaveOptions options;
             options = new SgiCodec.SgiSaveOptions();
             return options;
         }
         
-        public override CodecPage ReadHeader(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
+        public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
         {
             SgiCodec.SgiHeader header;
             long position;
@@ -627,22 +626,22 @@ namespace App.Psd
                 ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
                 return header;
             }
-            header.ႷႷ(new ImGearMetadataTree(SgiMetadataFormat, SgiMetadataTag));
+            header.SetMetadata(new ImGearMetadataTree(SgiMetadataFormat, SgiMetadataTag));
             if (loadMetadata)
             {
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1400, header.magic, NativeUShort, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1401, header.storage, NativeByte, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1402, header.bpc, NativeByte, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1403, header.dimension, NativeUShort, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1404, header.x_size, NativeUShort, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1405, header.y_size, NativeUShort, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1406, header.z_size, NativeUShort, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1407, header.pix_min, NativeUInt, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1408, header.pix_max, NativeUInt, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1409, header.dummy1, NativeByteArray, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1410, header.image_name, NativeByteArray, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1411, header.color_map, NativeUInt, false));
-                header.ႳႥ().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1412, header.dummy2, NativeByteArray, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1400, header.magic, NativeUShort, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1401, header.storage, NativeByte, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1402, header.bpc, NativeByte, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1403, header.dimension, NativeUShort, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1404, header.x_size, NativeUShort, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1405, header.y_size, NativeUShort, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1406, header.z_size, NativeUShort, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1407, header.pix_min, NativeUInt, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1408, header.pix_max, NativeUInt, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1409, header.dummy1, NativeByteArray, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1410, header.image_name, NativeByteArray, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1411, header.color_map, NativeUInt, false));
+                header.GetMetadata().Children.Add(new ImGearMetadataLeaf(SgiMetadataFormat, 1412, header.dummy2, NativeByteArray, false));
             }
             return header;
         }
@@ -842,7 +841,7 @@ namespace App.Psd
             return;
         }
         
-        public override void ReadPixels(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+        public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             int i;
             int row;

@@ -6,6 +6,9 @@ using EncodedStrings;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace App.Psd
 {
@@ -97,7 +100,7 @@ namespace App.Psd
   ///<summary>
   ///SGI File Format Class for ImageGear object model.
   ///</summary>
-  internal sealed class SgiFormat : FormatBase
+  internal sealed class SgiFormat : App.Imaging.Resampling.RasterCodec
   {
     /// <summary>
     /// Public constructor.
@@ -122,23 +125,23 @@ namespace App.Psd
       return 1;
     }
 
-    public override void ReadPixels(ImGearRasterPage lPage, FileHandle reader, CodecPage
+    public override void FillPage(ImGearRasterPage lPage, FileHandle reader, CodecPage
         lFormatData)
     {
       PageInfo wrtData = ( PageInfo )lFormatData;
-      // Skips from the stream position saved at the end of ReadHeader to the pixel-data offset
+      // Skips from the stream position saved at the end of CreateReader to the pixel-data offset
       // read from the header, so ImgOffset is taken as an absolute position. This relies on the
-      // stream still being where ReadHeader left it; any read in between would shift the target.
+      // stream still being where CreateReader left it; any read in between would shift the target.
       reader.Seek( wrtData.Header.ImgOffset - wrtData.Header.CurrOffset, StreamPosition.CURRENT );
 
       //Write data
       BitPackEncoder enc = new BitPackEncoder( false, false );
       // Decodes Height rows into the page DIB. The page is one channel of one bit, as built in
-      // CreateRasterPage.
+      // ReadPage.
       enc.EncodeRLE( reader, 0, ( ( ImGearPage )lPage ).DIB, wrtData.Header.Height, 0 );
     }
 
-    public override CodecPage ReadHeader(FileHandle reader, int readCurFile,
+    public override CodecPage CreateReader(FileHandle reader, int readCurFile,
       bool lReadTextOnly, LoadOptions lLoadOptions )
     {
       //Read header
@@ -203,7 +206,7 @@ namespace App.Psd
       // Skip ID string
       reader.Seek( 4, StreamPosition.CURRENT );
 
-      // CurrOffset is saved right after this read. It is what ReadPixels subtracts from ImgOffset
+      // CurrOffset is saved right after this read. It is what FillPage subtracts from ImgOffset
       // to get its relative seek.
       rData.Header.ImgOffset = reader.ReadInt32();
       rData.Header.CurrOffset = reader.Position;
@@ -218,7 +221,7 @@ namespace App.Psd
       return rData;
     }
 
-    public override PageWriter SavePage( ImGearRasterPage lPage, LoadOptions lOptions,
+    public override PageWriter CreateWriter( ImGearRasterPage lPage, LoadOptions lOptions,
       ImGearCompressions lCompression, ImGearSaveOptions lSaveOptions, bool lAllowConversion )
     {
       ArrayList arr = new ArrayList();
@@ -229,7 +232,7 @@ namespace App.Psd
       PageWriter lWriter = ColorSpaceBuilder.Build( ( ImGearPage )lPage, arr,
             lSaveOptions, lAllowConversion );
       return lWriter;
-    } // SavePage(...)
+    } // CreateWriter(...)
 
     public override bool IsSignatureValid( FileHandle reader )
     {
@@ -245,13 +248,13 @@ namespace App.Psd
         return false;
     }
 
-    public override LoadOptions CreateLoadOptions()
+    public override LoadOptions CreateDefaultOptions()
     {
       LoadContext data = new LoadContext();
       return data;
     }
 
-    public override ImGearRasterPage CreateRasterPage(CodecPage
+    public override ImGearRasterPage ReadPage(CodecPage
         lformatData)
     {
       PageInfo imD = ( PageInfo )lformatData;
@@ -305,7 +308,7 @@ namespace App.Psd
       public ImGearResolution Res;
       public int ImgOffset;
       /// <summary>
-      /// Stream position just after ImgOffset was read; see ReadPixels.
+      /// Stream position just after ImgOffset was read; see FillPage.
       /// </summary>
       public long CurrOffset;
     } //SgiHeader

@@ -4,10 +4,13 @@ using System.IO;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace Codecs.Ioca
 {
-	internal sealed class IocaCodec : FormatBase
+	internal sealed class IocaCodec : App.Imaging.Resampling.RasterCodec
 	{
 		public IocaCodec()
 		{
@@ -30,7 +33,7 @@ namespace Codecs.Ioca
 			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514862);
 		}
 
-		public override int CountPages(FileHandle stream, LoadOptions options)
+		public override int GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			// Each structured field has an 8-byte introducer: a 2-byte length that includes
 			// itself, a 4-byte type and 2 more bytes. Any exception, including a truncated file,
@@ -66,7 +69,7 @@ namespace Codecs.Ioca
 			return count;
 		}
 
-		public override void ReadPage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PageState state = (PageState)codecPage;
 			_ = page.DIB;
@@ -143,7 +146,7 @@ namespace Codecs.Ioca
 
 		internal bool HasImageData(FileHandle stream)
 		{
-			// CanRead has already consumed 5 bytes, so the stream is rewound before walking the
+			// IsSignatureValid has already consumed 5 bytes, so the stream is rewound before walking the
 			// fields.
 			stream.Seek(0L, StreamPosition.BEGIN);
 			stream.Order = ByteOrder.BIG_ENDIAN;
@@ -175,7 +178,7 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override CodecPageIndex ReadPageIndex(FileHandle stream, bool readMetadata, LoadOptions options)
+		public override FormatPlugins.ProgressiveDecoder CreateDecoder(FileHandle stream, bool readMetadata, LoadOptions options)
 		{
 			PageIndex pageIndex = new PageIndex();
 			pageIndex.ReadPageOffsets(stream);
@@ -205,7 +208,7 @@ namespace Codecs.Ioca
 			return result;
 		}
 
-		public override CodecPage ReadPageState(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
 		{
 			// Starts at -1 so the first BEGIN_IMAGE_BIM makes the index 0.
 			int pageIndex = -1;
@@ -291,7 +294,7 @@ namespace Codecs.Ioca
 				state.Header.FirstMODCASegmentSize = (ushort)((long)state.Header.FirstMODCASegmentSize - (headerEnd - headerStart));
 			}
 			// Index 0 is black and index 1 is white, matching the 1-bit I page built
-			// in CreateRasterPage.
+			// in ReadPage.
 			state.SetPalette(new ImageGear.Core.ImGearRGBQuad[2]);
 			ref ImageGear.Core.ImGearRGBQuad black = ref state.GetPalette()[0];
 			black.Red = (black.Green = (black.Blue = 0));
@@ -314,14 +317,14 @@ namespace Codecs.Ioca
 			return state;
 		}
 
-		public override PageWriter CreateSaveSource(ImageGear.Core.ImGearRasterPage page, LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool convert)
+		public override PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool convert)
 		{
 			ArrayList colorSpaces = new ArrayList();
 			colorSpaces.Add(new ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
-			return ColorSpaceBuilder.CreateWriter(page, colorSpaces, saveOptions, convert);
+			return ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, convert);
 		}
 
-		public override bool CanRead(FileHandle stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			if (!stream.CanReachPosition(5L))
 			{
@@ -345,12 +348,12 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override LoadOptions CreateSaveOptions()
+		public override LoadOptions CreateDefaultOptions()
 		{
 			return new IocaSaveOptions();
 		}
 
-		public override ImageGear.Core.ImGearRasterPage CreateRasterPage(CodecPage codecPage)
+		public override ImageGear.Core.ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			PageState state = (PageState)codecPage;
 			int[] sampleBits = new int[1] { 1 };
@@ -412,7 +415,7 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override void SavePage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, int pageNumber, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImageGear.Core.ImGearRasterPage page, FileHandle stream, int pageNumber, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, LoadOptions options)
 		{
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaSaveOptions iocaOptions = (IocaSaveOptions)options;
@@ -425,7 +428,7 @@ namespace Codecs.Ioca
 				// This is append mode. If the stream is a readable IOCA document that has an EDT,
 				// writing continues at the EDT. Otherwise writing restarts at offset 0, and
 				// WriteHeader then writes a new BDT.
-				if (savingMode != 0 && CanRead(stream) && !SeekToDocumentEnd(stream))
+				if (savingMode != 0 && IsSignatureValid(stream) && !SeekToDocumentEnd(stream))
 				{
 					stream.Seek(0L, StreamPosition.BEGIN);
 				}
@@ -633,7 +636,7 @@ namespace Codecs.Ioca
 			stream.WriteUInt16(0);
 			stream.WriteUInt16(11520);
 			stream.WriteByte(1);
-			// The IDD length of 17 matches the minimum that ReadPageState requires: 8 + 1 unit
+			// The IDD length of 17 matches the minimum that CreateReader requires: 8 + 1 unit
 			// byte + four 2-byte values.
 			stream.WriteUInt16(17);
 			stream.WriteUInt32(3550935808u);
@@ -662,7 +665,7 @@ namespace Codecs.Ioca
 
 			public override ImageGear.Formats.ImGearCompressions GetCompression()
 			{
-				return IOCAHeader.GetCompressionMethod();
+				return IOCAHeader.GetCompression();
 			}
 		}
 
@@ -673,7 +676,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		public class PageIndex : CodecPageIndex
+		public class PageIndex : FormatPlugins.ProgressiveDecoder
 		{
 			public PageIndex()
 			{

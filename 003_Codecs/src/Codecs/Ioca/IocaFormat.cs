@@ -4,9 +4,12 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 namespace Codecs.Ioca
 {
-	  internal sealed partial class IocaFormat : FormatBase
+	  internal sealed partial class IocaFormat : App.Imaging.Resampling.RasterCodec
 	  {
 	  	  public  IocaFormat()
 		  {
@@ -31,7 +34,7 @@ namespace Codecs.Ioca
 			  	  return 1;
 		  }
 
-		  public override void DecodeRaster(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		  public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		  {
 			  	  IocaPage iocaPage = ((IocaPage)codecPage);
 			byte compressionType = iocaPage.Header.CompressionType;
@@ -155,7 +158,7 @@ namespace Codecs.Ioca
 			return page;
 		  }
 
-		  public override CodecPage CreatePageInfo(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
+		  public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool loadMetadata, LoadOptions options)
 		  {
 			IocaPage page = ReadHeader(stream);
 			page.SetPalette(new ImGearRGBQuad[2]);
@@ -182,7 +185,7 @@ namespace Codecs.Ioca
 		  {
 			ArrayList colorSpaces = new ArrayList();
 			colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
-			PageWriter writer = ColorSpaceBuilder.CreatePageWriter(page, colorSpaces, saveOptions, flag);
+			PageWriter writer = ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		  }
 
@@ -210,7 +213,7 @@ namespace Codecs.Ioca
 			return options;
 		  }
 
-		  public override ImGearRasterPage CreateRasterPage(CodecPage codecPage)
+		  public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		  {
 			IocaPage page = (IocaPage)codecPage;
 			int[] bitDepths = new int[1]
@@ -223,11 +226,11 @@ namespace Codecs.Ioca
 			return rasterPage;
 		  }
 
-		  public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		  public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		  {
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaOptions iocaOptions = (IocaOptions)options;
-			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
+			using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 				{
@@ -379,7 +382,7 @@ namespace Codecs.Ioca
 			{
 			}
 
-			public override ImGearCompressions GetCompressionMethod()
+			public override ImGearCompressions GetCompression()
 			{
 				ImGearCompressions compression;
 				byte compressionType = Header.CompressionType;

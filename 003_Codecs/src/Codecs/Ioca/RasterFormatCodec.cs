@@ -17,9 +17,12 @@ using System.IO;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 namespace Codecs.Ioca
 { 
-internal sealed class RasterFormatCodec : FormatBase
+internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
 {
     public RasterFormatCodec()
     {
@@ -118,7 +121,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    public override void ApplyPageOrientation(ImGearRasterPage page, FileHandle stream, CodecPage options)
+    public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage options)
     {
         FileHeaderContext ri = (FileHeaderContext)options;
         switch (ri.Header.DataFormat)
@@ -162,7 +165,7 @@ internal sealed class RasterFormatCodec : FormatBase
         return;
     }
 
-    public override CodecPage ReadFileHeader(FileHandle stream, int origin, bool mTree, LoadOptions loadOptions)
+    public override CodecPage CreateReader(FileHandle stream, int origin, bool mTree, LoadOptions loadOptions)
     {
         {
             stream.Order = ByteOrder.BIG_ENDIAN;
@@ -340,14 +343,14 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    public override PageWriter CreateRasterEncoder(ImGearRasterPage page, LoadOptions fo, ImGearCompressions comp, ImGearSaveOptions save, bool forceComp)
+    public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions fo, ImGearCompressions comp, ImGearSaveOptions save, bool forceComp)
     {
         ArrayList colorsCaps = new ArrayList();
 
         colorsCaps.Add(new ColorSpaceEntry((ImGearColorSpaceIDs.I), 1, 0, null));
 
         // Get cooperative save caps
-        PageWriter saveCaps = ColorSpaceBuilder.SaveCaps(page, colorsCaps, save, forceComp);
+        PageWriter saveCaps = ColorSpaceBuilder.Build(page, colorsCaps, save, forceComp);
         if (forceComp && saveCaps != null && saveCaps.ColorSpaceAttribs.Palette == null)
         {
             ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, fo.OptionName);
@@ -369,7 +372,7 @@ internal sealed class RasterFormatCodec : FormatBase
         return false;
     }
 
-    public override ImGearRasterPage CreatePageFromHeader(CodecPage fo)
+    public override ImGearRasterPage ReadPage(CodecPage fo)
     {
         FileHeaderContext opt = (FileHeaderContext)fo;
 
@@ -414,7 +417,7 @@ internal sealed class RasterFormatCodec : FormatBase
         if (read != null) read(page, stream, options);
     }
 
-    public override LoadOptions CreateSaveContext()
+    public override LoadOptions CreateDefaultOptions()
     {
         EncodeContext options = new EncodeContext();
         return options;
@@ -526,7 +529,7 @@ internal sealed class RasterFormatCodec : FormatBase
         }
     }
 
-    public override void SavePage(ImGearRasterPage page, FileHandle stream, int origin, ImGearCompressions comp,
+    public override void WritePage(ImGearRasterPage page, FileHandle stream, int origin, ImGearCompressions comp,
         ImGearSavingModes SaveMode, ImGearSaveOptions saveOpt, LoadOptions fo)
     {
         EncodeContext opt = (EncodeContext)fo;

@@ -6,13 +6,16 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace Codecs.Ioca
 {
     /// <summary>
     /// class SunRasterFormat -  Sun Raster File Format
     /// </summary>
-    internal sealed class SunRasterFormat : FormatBase
+    internal sealed class SunRasterFormat : App.Imaging.Resampling.RasterCodec
     {
         #region RAS_* constants
         public const int    RAS_MAGIC                   = 0x59a66a95;
@@ -96,7 +99,7 @@ namespace Codecs.Ioca
             return 1;
         }
 
-        public override PageWriter CreateSaveDescriptor(ImGearRasterPage page, LoadOptions options, ImGearCompressions comp, ImGearSaveOptions saveOptions, bool validate)
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions comp, ImGearSaveOptions saveOptions, bool validate)
         {
             ArrayList supported = new ArrayList();
             supported.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
@@ -115,7 +118,7 @@ namespace Codecs.Ioca
             return writer;
         }
 
-        public override ImGearRasterPage LoadPage(CodecPage codecPage)
+        public override ImGearRasterPage ReadPage(CodecPage codecPage)
         {
             ImGearRasterPage page = null;
             RasterState pRasInfo = (RasterState)codecPage;
@@ -164,12 +167,12 @@ namespace Codecs.Ioca
 
             page = new ImGearRasterPage((int)pRasInfo.width, (int)pRasInfo.height, color_space, samples, false);
             page.DIB.ImageResolution = pRasInfo.res;
-            page.Metadata.Child = pRasInfo.Tree;
+            page.Metadata.Child = pRasInfo.GetMetadata();
 
             return (page);
         }
 
-        public override bool IsValidSignature(FileHandle stream)
+        public override bool IsSignatureValid(FileHandle stream)
         {
             if (stream.CanReachPosition(4) == true)
             {
@@ -183,7 +186,7 @@ namespace Codecs.Ioca
             return false;
         }
 
-        public override CodecPage LoadHeader(FileHandle stream, int page_number, bool get_metadata, LoadOptions options)
+        public override CodecPage CreateReader(FileHandle stream, int page_number, bool get_metadata, LoadOptions options)
         {
             RasterState pRasInfo = new RasterState();
 
@@ -191,21 +194,21 @@ namespace Codecs.Ioca
 
             if (get_metadata == true)
             {
-                pRasInfo.Tree = new ImGearMetadataTree(ImGearMetadataFormats.IMG_META_RAS, (int)ImGearMetadataFormats.IMG_META_RAS);
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 0, pRasInfo.magic, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 1, pRasInfo.width, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 2, pRasInfo.height, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 3, pRasInfo.depth, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 4, pRasInfo.length, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 5, pRasInfo.type, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 6, pRasInfo.color_map_type, ImGearNativeDataTypes.DT_BE_LONG, true));
-                pRasInfo.Tree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 7, pRasInfo.color_map_length, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.IMG_META_RAS, (int)ImGearMetadataFormats.IMG_META_RAS));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 0, pRasInfo.magic, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 1, pRasInfo.width, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 2, pRasInfo.height, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 3, pRasInfo.depth, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 4, pRasInfo.length, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 5, pRasInfo.type, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 6, pRasInfo.color_map_type, ImGearNativeDataTypes.DT_BE_LONG, true));
+                pRasInfo.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.IMG_META_RAS, 7, pRasInfo.color_map_length, ImGearNativeDataTypes.DT_BE_LONG, true));
             }
 
             return(pRasInfo);
         }
 
-        public override LoadOptions CreateEmptyState()
+        public override LoadOptions CreateDefaultOptions()
         {
             return null; // do nothing returns null.
         }
@@ -297,9 +300,9 @@ namespace Codecs.Ioca
 
         #endregion
 
-        public override void SavePage(ImGearRasterPage page, FileHandle stream, int page_number, ImGearCompressions comp, ImGearSavingModes method, ImGearSaveOptions options, LoadOptions opt)
+        public override void WritePage(ImGearRasterPage page, FileHandle stream, int page_number, ImGearCompressions comp, ImGearSavingModes method, ImGearSaveOptions options, LoadOptions opt)
         {
-            using (PageWriter writer = base.CreatePageWriter(page, opt, comp, options))
+            using (PageWriter writer = base.BeginSave(page, opt, comp, options))
             {
                 if (writer == null)
                 {
@@ -342,7 +345,7 @@ namespace Codecs.Ioca
             }
         }
 
-        public override void DecodeRows(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+        public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             RasterState pRasInfo = (RasterState)codecPage;
             pRasInfo.decoder.Invoke(stream, page, pRasInfo);
@@ -606,12 +609,12 @@ namespace Codecs.Ioca
                         return;
 
                     case RAS_CM_NONE:
-                        this.Palette = new ImGearRGBQuad[1 << (int)depth];
+                        this.SetPalette(new ImGearRGBQuad[1 << (int)depth]);
 
                         if (depth == 1)
                         {
-                            this.Palette[0].Red = this.Palette[0].Green = this.Palette[0].Blue = 255;
-                            this.Palette[1].Red = this.Palette[1].Green = this.Palette[1].Blue = 0;
+                            this.GetPalette()[0].Red = this.GetPalette()[0].Green = this.GetPalette()[0].Blue = 255;
+                            this.GetPalette()[1].Red = this.GetPalette()[1].Green = this.GetPalette()[1].Blue = 0;
 
                             return;
                         }
@@ -621,28 +624,28 @@ namespace Codecs.Ioca
 
                         for (i = 0; i < 256; i++)
                         {
-                            this.Palette[i].Red = this.Palette[i].Green = this.Palette[i].Blue = (byte)i;
+                            this.GetPalette()[i].Red = this.GetPalette()[i].Green = this.GetPalette()[i].Blue = (byte)i;
                         }
 
                         return; 
 
                     case RAS_CM_RGB:
                         int colors = (int)color_map_length / 3;
-                        this.Palette = new ImGearRGBQuad[1 << (int)depth];
+                        this.SetPalette(new ImGearRGBQuad[1 << (int)depth]);
 
-                        for (i = 0; i < this.Palette.Length && i < colors; i++)
+                        for (i = 0; i < this.GetPalette().Length && i < colors; i++)
                         {
-                            this.Palette[i].Red = stream.ReadByte();
+                            this.GetPalette()[i].Red = stream.ReadByte();
                         }
 
-                        for (i = 0; i < this.Palette.Length && i < colors; i++)
+                        for (i = 0; i < this.GetPalette().Length && i < colors; i++)
                         {
-                            this.Palette[i].Green = stream.ReadByte();
+                            this.GetPalette()[i].Green = stream.ReadByte();
                         }
 
-                        for (i = 0; i < this.Palette.Length && i < colors; i++)
+                        for (i = 0; i < this.GetPalette().Length && i < colors; i++)
                         {
-                            this.Palette[i].Blue = stream.ReadByte();
+                            this.GetPalette()[i].Blue = stream.ReadByte();
                         }
 
                         return;
@@ -650,13 +653,13 @@ namespace Codecs.Ioca
                     case RAS_CM_RAW:
 
                         colors = (int)color_map_length / 3;
-                        this.Palette = new ImGearRGBQuad[1 << (int)depth];
+                        this.SetPalette(new ImGearRGBQuad[1 << (int)depth]);
 
-                        for (i = 0; i < this.Palette.Length && i < colors; i++)
+                        for (i = 0; i < this.GetPalette().Length && i < colors; i++)
                         {
-                            this.Palette[i].Red = stream.ReadByte();
-                            this.Palette[i].Green = stream.ReadByte();
-                            this.Palette[i].Blue = stream.ReadByte();
+                            this.GetPalette()[i].Red = stream.ReadByte();
+                            this.GetPalette()[i].Green = stream.ReadByte();
+                            this.GetPalette()[i].Blue = stream.ReadByte();
                         }
 
                         return;

@@ -7,10 +7,12 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
 
 namespace Codecs.Ioca
 {
-	internal sealed class WpgImageFormat : FormatBase
+	internal sealed class WpgImageFormat : App.Imaging.Resampling.RasterCodec
 	{
 		private class WpgHeader : CodecPage
 		{
@@ -191,25 +193,25 @@ namespace Codecs.Ioca
 				}
 				if (this.depth == 1)
 				{
-					this.ႷႨ(new ImGearRGBQuad[2]);
-					this.ႳႼ()[0].Red = 0;
-					this.ႳႼ()[0].Green = 0;
-					this.ႳႼ()[0].Blue = 0;
-					this.ႳႼ()[1].Red = byte.MaxValue;
-					this.ႳႼ()[1].Green = byte.MaxValue;
-					this.ႳႼ()[1].Blue = byte.MaxValue;
+					this.SetPalette(new ImGearRGBQuad[2]);
+					this.GetPalette()[0].Red = 0;
+					this.GetPalette()[0].Green = 0;
+					this.GetPalette()[0].Blue = 0;
+					this.GetPalette()[1].Red = byte.MaxValue;
+					this.GetPalette()[1].Green = byte.MaxValue;
+					this.GetPalette()[1].Blue = byte.MaxValue;
 					return;
 				}
 				if ((this.depth == 4 || this.depth == 8) && flag)
 				{
-					this.ႷႨ(new ImGearRGBQuad[LineBuffer.ႥႳ((int)this.depth)]);
+					this.SetPalette(new ImGearRGBQuad[LineBuffer.ႥႳ((int)this.depth)]);
 					int i = 0;
 					int num5 = 4;
-					while (i < this.ႳႼ().Length && array.Length > num5 - 1)
+					while (i < this.GetPalette().Length && array.Length > num5 - 1)
 					{
-						this.ႳႼ()[i].Red = array[num5++];
-						this.ႳႼ()[i].Green = array[num5++];
-						this.ႳႼ()[i].Blue = array[num5++];
+						this.GetPalette()[i].Red = array[num5++];
+						this.GetPalette()[i].Green = array[num5++];
+						this.GetPalette()[i].Blue = array[num5++];
 						i++;
 					}
 				}
@@ -308,7 +310,7 @@ namespace Codecs.Ioca
 			return null;
 		}
 
-		public override ImGearRasterPage CreatePage(CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			ImGearRasterPage imGearRasterPage = null;
 			WpgHeader bInfo = (WpgHeader)((object)codecPage);
@@ -321,7 +323,7 @@ namespace Codecs.Ioca
 			imGearResolution.YNumerator = (int)bInfo.vres;
 			imGearResolution.XDenominator = (imGearResolution.YDenominator = 1);
 			imGearRasterPage.DIB.ImageResolution = imGearResolution;
-			imGearRasterPage.Metadata.Child = bInfo.ႳႥ();
+			imGearRasterPage.Metadata.Child = bInfo.GetMetadata();
 			return imGearRasterPage;
 		}
 
@@ -339,13 +341,13 @@ namespace Codecs.Ioca
 			return false;
 		}
 
-		public override CodecPage ReadHeaderInfo(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{
 			WpgHeader header = new WpgHeader();
 			header.ReadHeader(stream);
 			if (readMetadata)
 			{
-				header.ႷႷ(new ImGearMetadataTree(ImGearMetadataFormats.IG_META_PC_PAINTBRUSH, 39));
+				header.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.IG_META_PC_PAINTBRUSH, 39));
 			}
 			return (CodecPage)((object)header);
 		}
@@ -355,14 +357,14 @@ namespace Codecs.Ioca
 			return null;
 		}
 
-		public override int GetImageCount(FileHandle stream, LoadOptions options)
+		public override int GetPageCount(FileHandle stream, LoadOptions options)
 		{
 			return 1;
 		}
 
-		public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
+			using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 				{
@@ -371,7 +373,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		public override void ReadImageData(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			WpgHeader header = (WpgHeader)((object)codecPage);
 			stream.Seek((long)header.bPtr, StreamPosition.BEGIN);

@@ -6,6 +6,9 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace Codecs.Monochrome
 {
@@ -115,7 +118,7 @@ namespace Codecs.Monochrome
 		}
 	}
 
-	internal sealed class MonochromeFormat : FormatBase
+	internal sealed class MonochromeFormat : App.Imaging.Resampling.RasterCodec
 	{
 		public MonochromeFormat()
 		{
@@ -134,7 +137,7 @@ namespace Codecs.Monochrome
 			return writer;
 		}
 
-		public override ImGearRasterPage CreatePage(CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecPage codecPage)
 		{
 			MonochromeHeader header;
 			Int32[] depths;
@@ -174,7 +177,7 @@ namespace Codecs.Monochrome
 			return value;
 		}
 
-		public override Boolean IsFormat(FileHandle stream)
+		public override Boolean IsSignatureValid(FileHandle stream)
 		{
 			Boolean result;
 			UInt32 width, height;
@@ -195,7 +198,7 @@ namespace Codecs.Monochrome
 			return result;
 		}
 
-		public override CodecPage ReadHeader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream, Int32 pageIndex, Boolean readMetadata, LoadOptions options)
 		{
 			MonochromeHeader header;
 
@@ -247,9 +250,9 @@ namespace Codecs.Monochrome
 			}
 		}
 
-		public override void Save(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
+			using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (null == writer)
 				{
@@ -274,7 +277,7 @@ namespace Codecs.Monochrome
 			m_MIMEType = EncodedStrings.StringTableSecond.GetString(1263514866);
 		}
 
-		public override void Load(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			MonochromeHeader header;
 			DibImage dib;

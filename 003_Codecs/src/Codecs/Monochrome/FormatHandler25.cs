@@ -5,10 +5,13 @@ using ImageGear.Formats;
 using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
+using ႳႳ;
+using ႳႭႨ;
+using ႳႭႥ;
 
 namespace Codecs.Monochrome
 {
-    internal sealed class FormatHandler25 : FormatBase
+    internal sealed class FormatHandler25 : App.Imaging.Resampling.RasterCodec
     {
         public FormatHandler25()
         {
@@ -403,7 +406,7 @@ namespace Codecs.Monochrome
             return b;
         }
 
-        public override LoadOptions CreateOptions()
+        public override LoadOptions CreateDefaultOptions()
         {
             return new XpmOptions();
         }
@@ -628,9 +631,9 @@ namespace Codecs.Monochrome
             stream.WriteBytes(ByteEncoding.GetBytes(StringDecoderC.DecodeString(1263514861)));
         }
 
-        public override void SavePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
+        public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, LoadOptions options)
         {
-            using (PageWriter writer = base.GetPageWriter(page, options, compression, saveOptions))
+            using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
             {
                 if (writer == null)
                 {
@@ -717,7 +720,7 @@ namespace Codecs.Monochrome
             return found;
         }
 
-        public override bool IsXpmHeader(FileHandle stream)
+        public override bool IsSignatureValid(FileHandle stream)
         {
             bool result = false;
             int headerLength = 7;
@@ -749,7 +752,7 @@ namespace Codecs.Monochrome
             return result;
         }
 
-        public override CodecPage CreatePageInfo(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
+        public override CodecPage CreateReader(FileHandle stream, int pageNumber, bool readMetadata, LoadOptions options)
         {
             XpmImageState state = new XpmImageState();
             state.ReadHeader(stream);
@@ -835,7 +838,7 @@ namespace Codecs.Monochrome
             return result;
         }
 
-        public override void WriteXpmContent(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
+        public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
         {
             XpmImageState state = (XpmImageState)codecPage;
             int bitsPerChannel;

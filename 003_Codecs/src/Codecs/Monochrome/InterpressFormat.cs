@@ -3,7 +3,6 @@ using ImageGear.Formats;
 using ToolkitModules;
 using ႳႤႠ;
 using FormatCapabilities;
-using ႳႭ;
 using ႳႭႤ;
 using ႳႭႨ;
 using ႳႭႷ;
@@ -18,7 +17,7 @@ namespace Codecs.Monochrome
 	/// <summary>
 	/// Class to manage the loading format of Xerox images.
 	/// </summary>
-	internal sealed class InterpressFormat : FormatBase
+	internal sealed class InterpressFormat : App.Imaging.Resampling.RasterCodec
 	{
 		#region Constants specific to Xerox6 image format.
 
@@ -75,7 +74,7 @@ namespace Codecs.Monochrome
         public const int ERRORP = 0x10;
 		
 		/// <summary>
-		/// The trailing space is part of the 36-character signature compared in HasValidMagic.
+		/// The trailing space is part of the 36-character signature compared in IsSignatureValid.
 		/// </summary>
 		public const string MAGIC_STR1_0 = "Interpress/Xerox/1.0/ImgFormat/1.00 ";
 		public const string MAGIC_STR2_0 = "Interpress/Xerox/2.0/ImgFormat/2.00 ";
@@ -122,7 +121,7 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// This function has no code.
 		/// </remarks>
-		public override PageWriter BeginSave(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool morePages)
+		public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool morePages)
 		{
 			ArrayList xerox_data_list = new ArrayList();
 			PageWriter file_header = null;
@@ -141,7 +140,7 @@ namespace Codecs.Monochrome
 		/// <returns>
 		/// A valid <b><see cref="ImGearRasterPage"/></b> instance.
 		/// </returns>
-		public override ImGearRasterPage CreateRasterPage(CodecPage header)
+		public override ImGearRasterPage ReadPage(CodecPage header)
 		{
 			ImageHeader file_header = (ImageHeader)header;
 
@@ -162,7 +161,7 @@ namespace Codecs.Monochrome
 
 
 			// retrieve attached meta data
-			raster_page.Metadata.Child = file_header.ႳႥ();
+			raster_page.Metadata.Child = file_header.GetMetadata();
 
 
 			return raster_page;
@@ -184,7 +183,7 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// The file identifier is verified.
 		/// </remarks>
-		public override bool HasValidMagic(FileHandle stream)
+		public override bool IsSignatureValid(FileHandle stream)
 		{
 			bool is_interpress_file = false;
 
@@ -229,7 +228,7 @@ namespace Codecs.Monochrome
 		/// <returns>
 		/// A <b><see cref="InterpressFormat.ImageHeader"/></b> that contains the Xerox6 format information.
 		/// </returns>
-		public override CodecPage ReadHeader(FileHandle stream , int pageIndex ,bool loadMetadata, LoadOptions options)
+		public override CodecPage CreateReader(FileHandle stream , int pageIndex ,bool loadMetadata, LoadOptions options)
 		{
 			ImageHeader file = new ImageHeader();
 
@@ -238,7 +237,7 @@ namespace Codecs.Monochrome
 
 			if (loadMetadata)
 			{
-				file.ႷႷ(new ImGearMetadataTree((ImGearMetadataFormats)42, 42));
+				file.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats)42, 42));
 			}
 
 			// return file information to calling application
@@ -246,7 +245,7 @@ namespace Codecs.Monochrome
 		}
 
  
-        public override LoadOptions GetDefaultOptions()
+        public override LoadOptions CreateDefaultOptions()
         {
             return null;
         }
@@ -307,10 +306,10 @@ namespace Codecs.Monochrome
 		/// <remarks>
 		/// Xerox6 format supports 1-bit color type.
 		/// </remarks>
-		public override void Save(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression,
+		public override void WritePage(ImGearRasterPage page, FileHandle stream, int pageIndex, ImGearCompressions compression,
 								ImGearSavingModes mode, ImGearSaveOptions saveOptions, LoadOptions options)
 		{
-			using (PageWriter xerox_data = ႤႳ(page, options, compression, saveOptions))
+			using (PageWriter xerox_data = BeginSave(page, options, compression, saveOptions))
 			{
 				if (xerox_data == null)
 					ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringTableThird.GetString(0x4B4FB4EA), 42, (int)compression);
@@ -332,7 +331,7 @@ namespace Codecs.Monochrome
 		/// <param name="header">
 		/// The file information of the image.
 		/// </param>
-		public override void DecodeRasterPage(ImGearRasterPage page, FileHandle stream, CodecPage header)
+		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage header)
 		{
 			ImageHeader file_header = (ImageHeader)header;
 			DibImage dib = (DibImage)page.DIB;
@@ -629,19 +628,19 @@ namespace Codecs.Monochrome
 				res.XDenominator = res.YDenominator = stream.ReadInt16();
 				//Image DATA       
 				stream.Seek(TO_IMAGE_DATA_UFFSET, StreamPosition.BEGIN);     
-				ႷႨ(new ImGearRGBQuad[2]);
+				SetPalette(new ImGearRGBQuad[2]);
 				// Palette entry 0 is white and entry 1 is black, so a set bit is drawn black.
-				ႳႼ()[0].Red = ႳႼ()[0].Green = ႳႼ()[0].Blue = Byte.MaxValue;
-				ႳႼ()[1].Red = ႳႼ()[1].Green = ႳႼ()[1].Blue = 0;
+				GetPalette()[0].Red = GetPalette()[0].Green = GetPalette()[0].Blue = Byte.MaxValue;
+				GetPalette()[1].Red = GetPalette()[1].Green = GetPalette()[1].Blue = 0;
 			}
 			#endregion
 			#region Properties
 			/// <summary>
 			/// Compression of the image.
 			/// </summary>
-			public override ImGearCompressions Compression
+			public override ImGearCompressions GetCompression()
 			{
-				get{return (ImGearCompressions)1;}
+				return (ImGearCompressions)1;
 			}
 	 
 			#endregion

@@ -5,7 +5,7 @@ namespace Codecs.Monochrome
 	/// <summary>
 	/// Formats Plugin for BTR file format.
 	/// </summary>
-	internal sealed class PagedRasterFormat : ႳႭ.FormatBase
+	internal sealed class PagedRasterFormat : App.Imaging.Resampling.RasterCodec
 	{
 		/// <summary>
 		/// Initializes a new instance of this class.
@@ -50,7 +50,7 @@ namespace Codecs.Monochrome
         /// <param name="page">The raster page interface reference.</param>
         /// <param name="stream">The stream holding the image data.</param>
         /// <param name="pageData">The page record holding the header.</param>
-        public override void ExportPageData(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage pageData)
+        public override void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage pageData)
         {
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
             ImageGear.Core.ImGearDIB dib = page.DIB;
@@ -79,7 +79,7 @@ namespace Codecs.Monochrome
 		/// <param name="readMetadata">True if the header fields are to be stored as metadata.</param>
 		/// <param name="options">The structure to hold miscellaneous parameters specified by the caller.</param>
 		/// <returns>The page record holding the header.</returns>
-		public override ႳႳ.CodecPage ReadPageHeader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
 		{
 			PagedRasterFormat.PageRecord record = new PagedRasterFormat.PageRecord();
 
@@ -109,10 +109,10 @@ namespace Codecs.Monochrome
 
             // The palette is fixed at two entries: index 0 black and index 1 white, with Reserved
             // cleared on both.
-            record.ႷႨ(new ImageGear.Core.ImGearRGBQuad[2]);
-			record.ႳႼ()[0].Red = record.ႳႼ()[0].Green = record.ႳႼ()[0].Blue = 0x0;
-            record.ႳႼ()[1].Red = record.ႳႼ()[1].Green = record.ႳႼ()[1].Blue = 0xFF;
-            record.ႳႼ()[0].Reserved = record.ႳႼ()[1].Reserved = 0x0;
+            record.SetPalette(new ImageGear.Core.ImGearRGBQuad[2]);
+			record.GetPalette()[0].Red = record.GetPalette()[0].Green = record.GetPalette()[0].Blue = 0x0;
+            record.GetPalette()[1].Red = record.GetPalette()[1].Green = record.GetPalette()[1].Blue = 0xFF;
+            record.GetPalette()[0].Reserved = record.GetPalette()[1].Reserved = 0x0;
 
             // Metadata tags 900 to 911 follow header order; 909 and 910 are skipped because the
             // page-link fields are not exported.
@@ -120,35 +120,35 @@ namespace Codecs.Monochrome
             {
                 // The tree's format and tag must stay BTR, because WriteFileHeader only reads page
                 // links back from a tree matching both.
-                record.ႷႷ(new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.BTR, (int)ImageGear.Formats.ImGearFormats.BTR));
-                record.ႳႥ().Children.Add
+                record.SetMetadata(new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.BTR, (int)ImageGear.Formats.ImGearFormats.BTR));
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 900,
                     record.Header.Manufacturer, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 901,
                     record.Header.Version, ImageGear.Formats.ImGearNativeDataTypes.WORD, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 902,
                     record.Header.Type, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 903,
                     record.Header.Xres, ImageGear.Formats.ImGearNativeDataTypes.WORD, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 904,
                     record.Header.Yres, ImageGear.Formats.ImGearNativeDataTypes.WORD, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 905,
                     record.Header.Bitsperpixel, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 906,
                     record.Header.Width, ImageGear.Formats.ImGearNativeDataTypes.WORD, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 907,
                     record.Header.Storageformat, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 908,
                     record.Header.Transformat, ImageGear.Formats.ImGearNativeDataTypes.BYTE, false));
-                record.ႳႥ().Children.Add
+                record.GetMetadata().Children.Add
                     (new ImageGear.Core.ImGearMetadataLeaf(ImageGear.Formats.ImGearMetadataFormats.BTR, 911,
                     record.Header.Height, ImageGear.Formats.ImGearNativeDataTypes.WORD, false));
             }
@@ -168,12 +168,12 @@ namespace Codecs.Monochrome
 		/// <param name="compression">The compression to use when saving.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
 		/// <param name="flag">The flag passed on to the page buffer builder.</param>
-		public override ႳႭႨ.PageWriter CreateEncoder(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
+		public override ႳႭႨ.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
 		{
             System.Collections.ArrayList colorSpaces = new System.Collections.ArrayList();
             // Pages are converted to linear monochrome at one bit per pixel before saving.
             colorSpaces.Add(new ႳႭႥ.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
-            ႳႭႨ.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.ႷႠ(page, colorSpaces, saveOptions, flag);
+            ႳႭႨ.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
 
@@ -213,7 +213,7 @@ namespace Codecs.Monochrome
 		/// Allocate a Decode Params object for this format.
 		/// </summary>
 		/// <returns>The allocated parameters object.</returns>
-		public override ႳႳ.LoadOptions CreatePageState()
+		public override ႳႳ.LoadOptions CreateDefaultOptions()
 		{
 			PagedRasterFormat.ReadState state = new PagedRasterFormat.ReadState();
 			return state;
@@ -224,7 +224,7 @@ namespace Codecs.Monochrome
 		/// </summary>
 		/// <param name="pageData">The structure containing miscellaneous parameters specified by the caller of the function.</param>
 		/// <returns>The raster page object.</returns>
-		public override ImageGear.Core.ImGearRasterPage CreatePage(ႳႳ.CodecPage pageData)
+		public override ImageGear.Core.ImGearRasterPage ReadPage(ႳႳ.CodecPage pageData)
 		{
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
 
@@ -234,7 +234,7 @@ namespace Codecs.Monochrome
             ImageGear.Core.ImGearRasterPage page = new ImageGear.Core.ImGearRasterPage(record.Header.Width, record.Header.Height, new ImageGear.Core.ImGearColorSpace(ImageGear.Core.ImGearColorSpaceIDs.I), channelDepths, false);
             page.DIB.ImageResolution = record.Header.Res;
             // The tree is null when the header was read without metadata.
-            page.Metadata.Child = pageData.ႳႥ();
+            page.Metadata.Child = pageData.GetMetadata();
 
 			return page;
 		}
@@ -253,11 +253,11 @@ namespace Codecs.Monochrome
 		/// <param name="savingMode">The saving mode.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
         /// <param name="options">The structure to hold parameters specified by the caller of the function.</param>
-        public override void SavePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        public override void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
 		{
 			PagedRasterFormat.ReadState fh = (PagedRasterFormat.ReadState)options;
 
-			using (ႳႭႨ.PageWriter writer = base.ႤႳ(page, options, compression, saveOptions))
+			using (ႳႭႨ.PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderB.DecodeString(1263514860), (int)ImageGear.Formats.ImGearFormats.BTR, (int)compression);
@@ -334,7 +334,7 @@ namespace Codecs.Monochrome
 		/// </summary>
 		/// <param name="page">The raster page reference.</param>
 		/// <param name="stream">The stream in which to save the page.</param>
-		/// <param name="state">The structure to hold parameters specified by the caller of the SavePage function.</param>
+		/// <param name="state">The structure to hold parameters specified by the caller of the WritePage function.</param>
 		/// <param name="writer">The page buffer.</param>
 		/// <param name="compression">The compression to use when saving.</param>
         private void WriteFileHeader(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, PagedRasterFormat.ReadState state, ႳႭႨ.PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
@@ -369,7 +369,7 @@ namespace Codecs.Monochrome
 			// G3 on reload.
 			switch (selected)
 			{
-				// Uncompressed saving is stored and encoded as 1D fax, since SavePage sends every
+				// Uncompressed saving is stored and encoded as 1D fax, since WritePage sends every
 				// compression other than CCITT_G32D to EncodeG3.
 				case ImageGear.Formats.ImGearCompressions.NONE:
                     record.Header.Storageformat = PagedRasterFormat.BTR_COMP_G3;
@@ -409,7 +409,7 @@ namespace Codecs.Monochrome
 			record.Header.Nextpage = new byte[16];
 			record.Header.Filler = new byte[81];
 
-			// Write order mirrors ReadPageHeader field for field; reordering either side shifts
+			// Write order mirrors CreateReader field for field; reordering either side shifts
 			// every later field.
 			stream.WriteByte(record.Header.Manufacturer);
 			stream.WriteUInt16(record.Header.Version);

@@ -4,7 +4,7 @@ using ImageGear.Formats;
 
 namespace Codecs.Monochrome
 {
-	internal sealed class RasterFormatHandler : ႳႭ.FormatBase
+	internal sealed class RasterFormatHandler : App.Imaging.Resampling.RasterCodec
 	{
 		public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
 		{
@@ -12,7 +12,7 @@ namespace Codecs.Monochrome
 			return 1;
 		}
 
-		public override void WriteImageData(ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage codecPage)
 		{
 			RasterFormatHandler.PageRecord obj = (RasterFormatHandler.PageRecord)codecPage;
 			ImGearDIB dib = page.DIB;
@@ -32,10 +32,10 @@ namespace Codecs.Monochrome
 			}
 		}
 
-		public override ႳႳ.CodecPage ReadPageRecord(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
 		{
 			// Rewinds to the start of the stream so the header is read from byte 0, even after the
-			// two signature bytes were consumed by IsValidSignature.
+			// two signature bytes were consumed by IsSignatureValid.
 			stream.Order = (ImageDataDescriptors.ByteOrder)0;
 			RasterFormatHandler.PageRecord record = new RasterFormatHandler.PageRecord();
 			// Field order here must match the on-disk header layout exactly; reading one field out
@@ -62,42 +62,42 @@ namespace Codecs.Monochrome
 			// no matter how much of the block is used.
 			record.Header.String = stream.ReadBytes(480);
 			// The two-entry palette maps index 0 to black and index 1 to white, matching the
-			// one-bit page built in BuildRasterPage.
-			record.ႷႨ(new ImGearRGBQuad[2]);
-			record.ႳႼ()[0].Red = record.ႳႼ()[0].Green = record.ႳႼ()[0].Blue = 0;
-			record.ႳႼ()[1].Red = record.ႳႼ()[1].Green = record.ႳႼ()[1].Blue = byte.MaxValue;
-			record.ႳႼ()[0].Reserved = record.ႳႼ()[1].Reserved = 0;
-			// Metadata is built only on request; without it, BuildRasterPage attaches whatever
+			// one-bit page built in ReadPage.
+			record.SetPalette(new ImGearRGBQuad[2]);
+			record.GetPalette()[0].Red = record.GetPalette()[0].Green = record.GetPalette()[0].Blue = 0;
+			record.GetPalette()[1].Red = record.GetPalette()[1].Green = record.GetPalette()[1].Blue = byte.MaxValue;
+			record.GetPalette()[0].Reserved = record.GetPalette()[1].Reserved = 0;
+			// Metadata is built only on request; without it, ReadPage attaches whatever
 			// tree the record already holds.
 			if (readMetadata)
 			{
-				record.ႷႷ(new ImGearMetadataTree((ImGearMetadataFormats)33, 33));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1104, record.Header.BitsPerPixel, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1114, record.Header.BlockLen, (ImGearNativeDataTypes)6, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1106, record.Header.Format, (ImGearNativeDataTypes)2, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1105, record.Header.Comp, (ImGearNativeDataTypes)2, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, ႳႭႷ.ByteEncoding.ႳႣ(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1100, record.Header.Yorg, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1113, record.Header.YSeparator, (ImGearNativeDataTypes)4, false));
-				record.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1112, record.Header.XSeparator, (ImGearNativeDataTypes)4, false));
+				record.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats)33, 33));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1104, record.Header.BitsPerPixel, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1114, record.Header.BlockLen, (ImGearNativeDataTypes)6, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1106, record.Header.Format, (ImGearNativeDataTypes)2, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1105, record.Header.Comp, (ImGearNativeDataTypes)2, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, ႳႭႷ.ByteEncoding.ႳႣ(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1100, record.Header.Yorg, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1113, record.Header.YSeparator, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1112, record.Header.XSeparator, (ImGearNativeDataTypes)4, false));
 			}
 			return record;
 		}
 
-		public override ႳႭႨ.PageWriter SavePage(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		public override ႳႭႨ.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 			arrayList.Add(new ႳႭႥ.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
-			return ႳႭႥ.ColorSpaceBuilder.ႷႠ(page, arrayList, saveOptions, flag);
+			return ႳႭႥ.ColorSpaceBuilder.Build(page, arrayList, saveOptions, flag);
 		}
 
-		public override bool IsValidSignature(ToolkitModules.FileHandle stream)
+		public override bool IsSignatureValid(ToolkitModules.FileHandle stream)
 		{
 			// Fewer than two bytes left means the signature cannot be present, so the check fails
 			// before reading.
@@ -115,12 +115,12 @@ namespace Codecs.Monochrome
 			return array[1] == 220;
 		}
 
-		public override ႳႳ.LoadOptions CreateReaderState()
+		public override ႳႳ.LoadOptions CreateDefaultOptions()
 		{
 			return new RasterFormatHandler.ReaderState();
 		}
 
-		public override ImGearRasterPage BuildRasterPage(ႳႳ.CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(ႳႳ.CodecPage codecPage)
 		{
 			RasterFormatHandler.PageRecord record = (RasterFormatHandler.PageRecord)codecPage;
 			// Height and Width are signed shorts in the header, so a negative stored value is
@@ -132,14 +132,14 @@ namespace Codecs.Monochrome
 			imGearResolution.XNumerator = imGearResolution.YNumerator = 0;
 			imGearResolution.XDenominator = imGearResolution.YDenominator = 1;
 			imGearRasterPage.DIB.ImageResolution = imGearResolution;
-			imGearRasterPage.Metadata.Child = codecPage.ႳႥ();
+			imGearRasterPage.Metadata.Child = codecPage.GetMetadata();
 			return imGearRasterPage;
 		}
 
 		/// <summary>
 		/// Intentionally empty: nothing is written when the page is closed.
 		/// </summary>
-		public override void ClosePage(ImGearRasterPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
 		{
 		}
 
@@ -168,7 +168,7 @@ namespace Codecs.Monochrome
 			public override ImGearCompressions GetCompression()
 			{
 				// Format 2 reports compression 4 and every other value reports 3, the same split
-				// WriteImageData uses to pick Ⴓ over Ⴅ.
+				// FillPage uses to pick Ⴓ over Ⴅ.
 				if (Header.Format != 2)
 				{
 					return (ImGearCompressions)3;

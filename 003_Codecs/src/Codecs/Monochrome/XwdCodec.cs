@@ -7,9 +7,12 @@ namespace Codecs.Monochrome {
     using FormatCapabilities;
     using ImageDataDescriptors;
     using ToolkitModules;
+    using ႳႳ;
+    using ႳႭႨ;
+    using ႳႭႥ;
 
 
-    internal sealed class XwdCodec : FormatBase {
+    internal sealed class XwdCodec : App.Imaging.Resampling.RasterCodec {
 
         #region Constructor
 
@@ -206,7 +209,7 @@ namespace Codecs.Monochrome {
                 stream.Seek((long)(header_size - 100u), StreamPosition.CURRENT);
 
                 // Read palette.
-                ႷႨ(new ImGearRGBQuad[x11.color_map_entries]);
+                SetPalette(new ImGearRGBQuad[x11.color_map_entries]);
 
                 ColorMapEntry xmap;
                 for (int i = 0; i < x11.color_map_entries; i++) {
@@ -217,9 +220,9 @@ namespace Codecs.Monochrome {
                     xmap.flags        = stream.ReadByte();
                     xmap.padding      = stream.ReadByte();
 
-                    ႳႼ()[i].Red       = (byte) (xmap.red   >> 8);
-                    ႳႼ()[i].Green     = (byte) (xmap.green >> 8);
-                    ႳႼ()[i].Blue      = (byte) (xmap.blue  >> 8);
+                    GetPalette()[i].Red       = (byte) (xmap.red   >> 8);
+                    GetPalette()[i].Green     = (byte) (xmap.green >> 8);
+                    GetPalette()[i].Blue      = (byte) (xmap.blue  >> 8);
                 } // FOR each entry...
             } // ReadHeaderFields()
 
@@ -385,7 +388,7 @@ namespace Codecs.Monochrome {
             state.encoder(state, page, stream, writer);
         } // private void Encoder (XwdCodec.XwdState state, ImGearRasterPage page, FileHandle stream, PageWriter writer) 
 
-        public override void SaveImage(
+        public override void WritePage(
                     ImGearRasterPage page, 
                     FileHandle stream, 
                     int pageNumber, 
@@ -393,7 +396,7 @@ namespace Codecs.Monochrome {
                     ImGearSavingModes savingMode, 
                     ImGearSaveOptions saveOptions, 
                     LoadOptions options) {
-            using (PageWriter writer = base.ႤႳ(page, options, compression, saveOptions)) {
+            using (PageWriter writer = base.BeginSave(page, options, compression, saveOptions)) {
                 if (writer == null) {
                     ImGearException.ThrowError(ErrorNullWriter, EncodedStrings.StringTableSecond.GetString(1263514862), (int)ImGearFormats.XWD, (int)compression);
                 }
@@ -405,16 +408,16 @@ namespace Codecs.Monochrome {
                 SetupHeader(buffer, page, stream, writer);
                 Encoder(buffer, page, stream, writer);
             }
-        } // SaveImage()
+        } // WritePage()
 
-        public override PageWriter CreateSaveRaster(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool validate) {
+        public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool validate) {
             ArrayList spaces = new ArrayList();
             spaces.Add(new ColorSpaceEntry(IndexedColorSpace, 1, 0, null));
             spaces.Add(new ColorSpaceEntry(IndexedColorSpace, 4, 0, null));
             spaces.Add(new ColorSpaceEntry(IndexedColorSpace, 8, 0, null));
             spaces.Add(new ColorSpaceEntry(RgbColorSpace, 8, 0, null));
 
-            PageWriter writer = ColorSpaceBuilder.ႷႠ(page, spaces, saveOptions, validate);
+            PageWriter writer = ColorSpaceBuilder.Build(page, spaces, saveOptions, validate);
 
             // A paletted image must carry its palette.
             if (validate && writer != null
@@ -423,7 +426,7 @@ namespace Codecs.Monochrome {
                 ImGearException.ThrowError(ErrorMissingPalette, EncodedStrings.StringDecoderB.DecodeString(1263514862));
             }
             return writer;
-        } // CreateSaveRaster()
+        } // CreateWriter()
 
         #endregion
 
@@ -451,11 +454,11 @@ namespace Codecs.Monochrome {
         #endregion
 
 
-        public override void DecodeImage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage) {
+        public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage) {
             XwdCodec.XwdState state = (XwdCodec.XwdState) codecPage;
             state.decoder(stream, page, state);
         }
-        public override CodecPage ReadHeaderMetadata(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
+        public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options) {
             // Create XWD's header and initialize palette.
             XwdCodec.XwdState buffer = new XwdCodec.XwdState();
 
@@ -464,32 +467,32 @@ namespace Codecs.Monochrome {
 
             if (readMetadata) {
                 // Generate metadata.
-                buffer.ႷႷ(new ImGearMetadataTree((ImGearMetadataFormats) ImGearFormats.XWD, (int) ImGearFormats.XWD));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.header_size,        buffer.header_size    , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.file_version,       buffer.file_version   , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_format,      buffer.x11.pixmap_format , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_depth,       buffer.x11.pixmap_depth  , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_width,       buffer.x11.pixmap_width  , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_height,      buffer.x11.pixmap_height , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.x_offset,           buffer.x11.x_offset      , UInt32DataType, false));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.byte_order,         buffer.x11.byte_order    , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_unit,        buffer.x11.bitmap_unit   , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_bit_order,   buffer.x11.bitmap_bit_order, UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_pad,         buffer.x11.bitmap_pad    , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bits_per_pixel,     buffer.x11.bits_per_pixel, UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bytes_per_line,     buffer.x11.bytes_per_line, UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.visual_class,       buffer.x11.visual_class  , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.red_mask,           buffer.x11.red_mask      , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.green_mask,         buffer.x11.green_mask    , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.blue_mask,          buffer.x11.blue_mask     , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bits_per_rgb,       buffer.x11.bits_per_rgb  , UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.number_of_colors,   buffer.x11.number_of_colors, UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.color_map_entries,  buffer.x11.color_map_entries, UInt32DataType, true));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_width,       buffer.x11.window_width  , UInt32DataType, false));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_height,      buffer.x11.window_height , UInt32DataType, false));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_x,           buffer.x11.window_x      , UInt32DataType, false));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_y,           buffer.x11.window_y      , UInt32DataType, false));
-                buffer.ႳႥ().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_border_width,buffer.x11.window_border_width, UInt32DataType, false));
+                buffer.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats) ImGearFormats.XWD, (int) ImGearFormats.XWD));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.header_size,        buffer.header_size    , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.file_version,       buffer.file_version   , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_format,      buffer.x11.pixmap_format , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_depth,       buffer.x11.pixmap_depth  , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_width,       buffer.x11.pixmap_width  , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.pixmap_height,      buffer.x11.pixmap_height , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.x_offset,           buffer.x11.x_offset      , UInt32DataType, false));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.byte_order,         buffer.x11.byte_order    , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_unit,        buffer.x11.bitmap_unit   , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_bit_order,   buffer.x11.bitmap_bit_order, UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bitmap_pad,         buffer.x11.bitmap_pad    , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bits_per_pixel,     buffer.x11.bits_per_pixel, UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bytes_per_line,     buffer.x11.bytes_per_line, UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.visual_class,       buffer.x11.visual_class  , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.red_mask,           buffer.x11.red_mask      , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.green_mask,         buffer.x11.green_mask    , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.blue_mask,          buffer.x11.blue_mask     , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.bits_per_rgb,       buffer.x11.bits_per_rgb  , UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.number_of_colors,   buffer.x11.number_of_colors, UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.color_map_entries,  buffer.x11.color_map_entries, UInt32DataType, true));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_width,       buffer.x11.window_width  , UInt32DataType, false));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_height,      buffer.x11.window_height , UInt32DataType, false));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_x,           buffer.x11.window_x      , UInt32DataType, false));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_y,           buffer.x11.window_y      , UInt32DataType, false));
+                buffer.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats) ImGearFormats.XWD, (int) MetadataTag.window_border_width,buffer.x11.window_border_width, UInt32DataType, false));
             }
 
             return buffer;
@@ -508,7 +511,7 @@ namespace Codecs.Monochrome {
             return 1;
         }
 
-        public override bool TryReadHeader(FileHandle stream) {
+        public override bool IsSignatureValid(FileHandle stream) {
             bool valid = false;
 
             if (stream.CanReachPosition(8L)) {
@@ -536,9 +539,9 @@ namespace Codecs.Monochrome {
                 }
             }
             return valid;
-        } // TryReadHeader()
+        } // IsSignatureValid()
 
-        public override ImGearRasterPage ReadRasterPage(CodecPage codecPage) {
+        public override ImGearRasterPage ReadPage(CodecPage codecPage) {
             XwdCodec.XwdState state = (XwdCodec.XwdState) codecPage;
             int [] depths = new int[1];
             ImGearColorSpace colorSpace = new ImGearColorSpace(DefaultColorSpace);
@@ -571,9 +574,9 @@ namespace Codecs.Monochrome {
 
             ImGearRasterPage result = new ImGearRasterPage((int) state.x11.pixmap_width, (int) state.x11.pixmap_height, colorSpace, depths, false);
             ((ImGearPage) result).DIB.ImageResolution = state.res;
-            ((ImGearPage) result).Metadata.Child = state.ႳႥ();
+            ((ImGearPage) result).Metadata.Child = state.GetMetadata();
             return result;
-        } // ReadRasterPage()
+        } // ReadPage()
 
         private XwdCodec.RowDecoder GetDecoder(uint format, uint depth) {
             XwdCodec.RowDecoder decoder = null;

@@ -22,7 +22,7 @@ namespace App.Plotting
       m_MIMEType = LineNames.GetString(1539843565);
     }
 
-    public override bool IsFormatOf(FileHandle stream)
+    public override bool IsSignatureValid(FileHandle stream)
     {
       // The lock keeps the read, detect and rewind steps of one call from interleaving with
       // another call on the same instance.

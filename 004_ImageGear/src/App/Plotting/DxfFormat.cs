@@ -23,7 +23,7 @@ namespace App.Plotting
             this.m_MIMEType = LineNames.GetString(1539843562);
         }
 
-        public override bool DetectFormat(FileHandle reader)
+        public override bool IsSignatureValid(FileHandle reader)
         {
             object lockObj;
             bool result;

@@ -4,10 +4,11 @@ using System;
 using System.IO;
 using System.Threading;
 using ToolkitModules;
+using ႳႤႠ;
 
 namespace App.Plotting
 {
-    internal abstract class FormatLocks : ImageCodecBase
+    internal abstract class FormatLocks : FormatPlugins.FormatFilter
     {
         public static object m_LockObject = new object();
 
@@ -38,7 +39,7 @@ namespace App.Plotting
             parameters6.Add(parameter6);
         }
 
-        public override CodecContext CreateOptions()
+        public override ႳႳ.LoadOptions CreateDefaultOptions()
         {
             ViewerSettings settings = new ViewerSettings();
             settings.m_Width = (int)this.m_Parameters.GetByName(LineNames.GetString(1539843555)).Value;
@@ -50,12 +51,12 @@ namespace App.Plotting
             return settings;
         }
 
-        public override int GetPageCount(FileHandle reader, CodecContext options)
+        public override int GetPageCount(FileHandle reader, ႳႳ.LoadOptions options)
         {
             return 1;
         }
 
-        public override ImageGear.Core.ImGearPage LoadPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearPage LoadPage(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -71,13 +72,13 @@ namespace App.Plotting
             return result;
         }
 
-        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
             return null;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
+        public override ImageGear.Core.ImGearDocument LoadDocument(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, ႳႳ.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -93,12 +94,12 @@ namespace App.Plotting
             return result;
         }
 
-        public override bool CanSave(ImageGear.Core.ImGearPage page, ImGearCompressions compression, ImGearSaveOptions saveOptions)
+        public override bool CanSavePage(ImageGear.Core.ImGearPage page, ImGearCompressions compression, ImGearSaveOptions saveOptions)
         {
             return true;
         }
 
-        public override void SavePage(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        public override void SavePage(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -112,12 +113,12 @@ namespace App.Plotting
             }
         }
 
-        public override void SaveDocument(ImageGear.Core.ImGearDocument document, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
         }
 
-        private ImageGear.Core.ImGearPage LoadPageCore(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecContext options)
+        private ImageGear.Core.ImGearPage LoadPageCore(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
         {
             ImageGear.Vector.ImGearVectPage imageGearPage = null;
             int status = -1;
@@ -183,7 +184,7 @@ namespace App.Plotting
             return imageGearPage;
         }
 
-        private ImageGear.Core.ImGearDocument LoadDocumentCore(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecContext options)
+        private ImageGear.Core.ImGearDocument LoadDocumentCore(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, ႳႳ.LoadOptions options)
         {
             ImageGear.Core.ImGearDocument imGearDocument = new ImageGear.Core.ImGearDocument();
             if (pageCount < 0)
@@ -207,7 +208,7 @@ namespace App.Plotting
             return 0;
         }
 
-        private void SavePageCore(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecContext options)
+        private void SavePageCore(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
         {
             ImageGear.Core.ImGearLicense.ValidateSaveLicense(true);
             if (page is ImageGear.Vector.ImGearVectPage)

@@ -3,10 +3,10 @@ using Codecs;
 namespace App.Plotting
 {
   /// <summary>
-  /// Filled by CreateOptions. The loaders cast their options to this type, so no other CodecContext
+  /// Filled by CreateDefaultOptions. The loaders cast their options to this type, so no other LoadOptions
   /// can be passed.
   /// </summary>
-  internal class PlotterOptions : CodecContext
+  internal class PlotterOptions : ႳႳ.LoadOptions
   {
     public int m_Width;
     public int m_BkColor;

@@ -12,7 +12,7 @@ namespace App.Imaging.Accumulation {
         /// <summary>
         /// Must be called before Accumulate, because Accumulate reads from tempRow.
         /// </summary>
-        public override void SelectTempRow(int row) {
+        public override void SelectBuffer(int row) {
             this.tempRow = (int[])m_Opt.RowBuffers[row];
         }
 

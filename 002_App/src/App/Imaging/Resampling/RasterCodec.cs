@@ -8,11 +8,11 @@ namespace App.Imaging.Resampling
     {
         #region Abstract Methods
 
-        public abstract FormatPlugins.DecodedImage CreateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context);
-        public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, FormatPlugins.DecodedImage decoded);
-        public abstract ImageGear.Core.ImGearRasterPage ReadPage(FormatPlugins.DecodedImage decoded);
-        public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context);
-        public abstract ColorConversion.ImageEncoder CreateWriter(ImageGear.Core.ImGearRasterPage page, FormatPlugins.FilterContext context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
+        public abstract ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context);
+        public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded);
+        public abstract ImageGear.Core.ImGearRasterPage ReadPage(ႳႳ.CodecPage decoded);
+        public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context);
+        public abstract ႳႭႨ.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
 
         #endregion
 
@@ -22,38 +22,38 @@ namespace App.Imaging.Resampling
 
         #region virtual methods
 
-        public virtual FormatPlugins.DecodedImage OpenReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public virtual ႳႳ.CodecPage OpenReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             return CreateReader(file, pageIndex, readMetadata, context);
         }
 
-        public virtual void ApplyCompression(ImageGear.Core.ImGearRasterPage page, FormatPlugins.DecodedImage decoded)
+        public virtual void ApplyCompression(ImageGear.Core.ImGearRasterPage page, ႳႳ.CodecPage decoded)
         {
             if (page.Metadata != null)
             {
-                page.Metadata.Common.Compression = new ImageGear.Formats.ImGearCompressions?(decoded.Compression);
+                page.Metadata.Common.Compression = new ImageGear.Formats.ImGearCompressions?(decoded.GetCompression());
             }
         }
 
-        public virtual void SaveRegion(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, FormatPlugins.DecodedImage decoded, ImageGear.Core.IImGearPoint origin)
+        public virtual void SaveRegion(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ImageGear.Core.IImGearPoint origin)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, StringDecoding.StringDecoder5.GetString(492986932));
         }
 
-        public virtual bool SupportsMultiplePages(FormatPlugins.DecodedImage decoded)
+        public virtual bool SupportsMultiplePages(ႳႳ.CodecPage decoded)
         {
             return false;
         }
-        public virtual ImageGear.Core.ImGearSize GetFrameSize(FormatPlugins.DecodedImage decoded)
+        public virtual ImageGear.Core.ImGearSize GetFrameSize(ႳႳ.CodecPage decoded)
         {
             return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
         }
-        public virtual ImageGear.Core.ImGearSize GetPageSize(FormatPlugins.DecodedImage decoded)
+        public virtual ImageGear.Core.ImGearSize GetPageSize(ႳႳ.CodecPage decoded)
         {
             return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
         }
 
-        public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, FormatPlugins.FilterContext context)
+        public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context)
         {
             return null;
         }
@@ -68,7 +68,7 @@ namespace App.Imaging.Resampling
         {
             return false;
         }
-        public virtual FormatPlugins.ProgressiveDecoder CreateDecoder(ToolkitModules.FileHandle file, bool readMetadata, FormatPlugins.FilterContext context)
+        public virtual FormatPlugins.ProgressiveDecoder CreateDecoder(ToolkitModules.FileHandle file, bool readMetadata, ႳႳ.LoadOptions context)
         {
             return null;
         }
@@ -80,7 +80,7 @@ namespace App.Imaging.Resampling
 
         #region Helper functions
 
-        public ImageGear.Core.ImGearSize ComputeRegionTiles(FormatPlugins.DecodedImage decoded, ImageGear.Core.ImGearRectangle region)
+        public ImageGear.Core.ImGearSize ComputeRegionTiles(ႳႳ.CodecPage decoded, ImageGear.Core.ImGearRectangle region)
         {
             ImageGear.Core.ImGearSize size;
             int rows, columns;
@@ -116,22 +116,22 @@ namespace App.Imaging.Resampling
         }
 
 
-        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context)
+        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context)
         {
-            FormatPlugins.DecodedImage decoded = OpenReader(file, pageIndex, scope.HasFlag(ImageDataDescriptors.ReadScope.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
+            ႳႳ.CodecPage decoded = OpenReader(file, pageIndex, scope.HasFlag(ႳႤႠ.PageParameters.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
 
             return CreatePage(file, decoded, scope);
         }
 
-        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             if (loadOptions != null && !loadOptions.ValueEquals(new ImageGear.Formats.ImGearLoadOptions()))
             {
                 detectData = new ImageGear.Formats.IGDetectData();
             }
 
-            FormatPlugins.DecodedImage decoded;
-            decoded = OpenReader(file, pageIndex, scope.HasFlag(ImageDataDescriptors.ReadScope.READ_METADATA), context, detectData, loadOptions);
+            ႳႳ.CodecPage decoded;
+            decoded = OpenReader(file, pageIndex, scope.HasFlag(ႳႤႠ.PageParameters.READ_METADATA), context, detectData, loadOptions);
 
             ImageGear.Core.ImGearPage result;
             result = null;
@@ -160,11 +160,35 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public virtual void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, FormatPlugins.DecodedImage decoded)
+        public virtual void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, ႳႳ.CodecPage decoded)
         {
         }
 
-        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context, ColorConversion.ImageEncoder encoder)
+        /// <summary>
+        /// The page that the header describes, with the palette read with the header (for an
+        /// indexed page), its pixels read from the file and the compression it was stored with.
+        /// </summary>
+        public ImageGear.Core.ImGearRasterPage CreatePage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ႳႤႠ.PageParameters scope)
+        {
+            ImageGear.Core.ImGearRasterPage page = ReadPage(decoded);
+            if (decoded.GetPalette() != null && (page.DIB.ColorSpace.Value & ImageGear.Core.ImGearColorSpaceIDs.ColorMask) == ImageGear.Core.ImGearColorSpaceIDs.I)
+            {
+                page.DIB.Palette = decoded.GetPalette();
+            }
+            FillPage(page, file, decoded);
+            ApplyCompression(page, decoded);
+            return page;
+        }
+
+        /// <summary>
+        /// The page of a header that holds several frames, read whole.
+        /// </summary>
+        public ImageGear.Core.ImGearRasterPage CreateDictionaryPage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ႳႤႠ.PageParameters scope, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        {
+            return CreatePage(file, decoded, scope);
+        }
+
+        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context, ႳႭႨ.PageWriter encoder)
         {
         }
 
@@ -192,7 +216,7 @@ namespace App.Imaging.Resampling
         }
         #endregion
 
-        public override void SavePage(ImageGear.Core.ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context)
+        public override void SavePage(ImageGear.Core.ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context)
         {
             ImageGear.Core.ImGearPage rasterPage;
             rasterPage = ToRasterPage(page);
@@ -221,7 +245,7 @@ namespace App.Imaging.Resampling
             WritePage(((ImageGear.Core.ImGearRasterPage)target), file, pageIndex, compression, savingMode, options, context);
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context)
+        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();
@@ -241,7 +265,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, ImageDataDescriptors.ReadScope scope, FormatPlugins.FilterContext context, ImageGear.Formats.IGDetectData detectData)
+        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();
@@ -261,7 +285,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public override void SaveDocument(ImageGear.Core.ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, FormatPlugins.FilterContext context)
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context)
         {
             int index;
             index = 0;
@@ -287,9 +311,9 @@ namespace App.Imaging.Resampling
 
             if (page is ImageGear.Core.ImGearRasterPage)
             {
-                FormatPlugins.FilterContext context;
-                context = CreateContext();
-                using (ColorConversion.ImageEncoder encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
+                ႳႳ.LoadOptions context;
+                context = CreateDefaultOptions();
+                using (ႳႭႨ.PageWriter encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
                 {
                     result = (encoder != null);
                 }
@@ -298,7 +322,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public ColorConversion.ImageEncoder BeginSave(ImageGear.Core.ImGearRasterPage page, FormatPlugins.FilterContext context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
+        public ႳႭႨ.PageWriter BeginSave(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
         {
             return CreateWriter(page, context, compression, options != null ? options : ImageGear.Formats.ImGearSaveOptions.Default, true);
         }

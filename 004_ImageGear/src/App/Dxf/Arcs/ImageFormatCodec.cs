@@ -7,7 +7,7 @@ using App.Strings;
 using Dwf;
 namespace App.Dxf.Arcs
 {
-    internal class ImageFormatCodec : ႳႳ.ImageCodecBase
+    internal class ImageFormatCodec : FormatPlugins.FormatFilter
     {
         private const ImGearFormats FormatId = (ImGearFormats)64;
         private const ImGearErrorCodes InvalidParameterError = (ImGearErrorCodes)2;
@@ -39,11 +39,11 @@ namespace App.Dxf.Arcs
         private void InitializeParameters()
         {
             // new Add ImGearControlParameters:
-            m_Parameters.ႨႷ(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843552), 512));
-            m_Parameters.ႨႷ(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843557), 14));
+            m_Parameters.Add(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843552), 512));
+            m_Parameters.Add(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843557), 14));
         }
 
-        public override ႳႳ.CodecContext CreateOptions()
+        public override ႳႳ.LoadOptions CreateDefaultOptions()
         {
             // The options are rebuilt from the current parameter values each time, so changes to
             // the parameters apply to the next load or save.
@@ -52,7 +52,7 @@ namespace App.Dxf.Arcs
             buffer.m_ImageFormat = (ImGearFormats)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843553)).Value;
             return buffer;
         }
-        public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
+        public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
         {
             // Every entry point that touches the native library goes through this one static lock,
             // so calls are serialised across all codec instances, not just per object.
@@ -62,14 +62,14 @@ namespace App.Dxf.Arcs
             }
         }
 
-        public override bool CanRead(ToolkitModules.FileHandle reader)
+        public override bool IsSignatureValid(ToolkitModules.FileHandle reader)
         {
             lock (m_LockObject)
             {
                 return CanReadInternal(reader);
             }
         }
-        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -80,12 +80,12 @@ namespace App.Dxf.Arcs
         /// <summary>
         /// Raster-only loading always yields null; pages come only from LoadPage or LoadDocument.
         /// </summary>
-        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             return null;
         }
 
-        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -98,7 +98,7 @@ namespace App.Dxf.Arcs
             // runs.
             return true;
         }
-        public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -106,7 +106,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
         {
             // Saving a whole document always fails with an invalid-parameter error; pages must be
             // saved one at a time through SavePage.
@@ -130,7 +130,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context)
+        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
@@ -151,7 +151,7 @@ namespace App.Dxf.Arcs
             }
             return buffer;
         }
-        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.CodecContext context, Byte[] data)
+        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context, Byte[] data)
         {
             ImGearPage buffer = null;
             IntPtr readerHandle = IntPtr.Zero;
@@ -227,7 +227,7 @@ namespace App.Dxf.Arcs
             return buffer;
         }
 
-        private void SavePageInternal(ImGearPage page, ToolkitModules.FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.CodecContext context)
+        private void SavePageInternal(ImGearPage page, ToolkitModules.FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
         {
             ImGearLicense.ValidateSaveLicense(true);
             IntPtr vectorData = IntPtr.Zero;
@@ -366,7 +366,7 @@ namespace App.Dxf.Arcs
                 return false;
             }
         }
-        private Int32 GetPageCountInternal(ToolkitModules.FileHandle reader, ႳႳ.CodecContext context)
+        private Int32 GetPageCountInternal(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
         {
             Int32 retValue = 0;
             IntPtr readerHandle = IntPtr.Zero;

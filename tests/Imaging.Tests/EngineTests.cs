@@ -1,7 +1,15 @@
+using System;
+using App.Contrast;
+using App.Imaging;
+using App.Imaging.Accumulation;
+using BinaryFilters;
 using DisplayRendering;
 using FormatCapabilities;
 using FormatCodecs;
+using ImageDataDescriptors;
 using ImageGear.Core;
+using ImageGear.Formats;
+using ImageGear.Processing;
 using ImageScaling;
 using Xunit;
 
@@ -31,6 +39,11 @@ namespace Imaging.Tests
 				dib.UpdateRowFrom(0, blackXY[i + 1], row);
 			}
 			return dib;
+		}
+
+		public static byte Px(ColorDib dib, int x, int y)
+		{
+			return ((byte[])dib.m_Pixels)[dib.GetRowOffset(y) + x];
 		}
 
 		public static byte[] Bytes(ImGearDIB dib)
@@ -82,11 +95,11 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C5: rotate a 1-bit page by right angles.
-	public class BinaryRotationTests
+	// C5: rotate by right angles and flip.
+	public class RotationTests
 	{
 		[Fact]
-		public void QuarterTurnMovesAKnownPixel()
+		public void QuarterTurnMovesAKnownPixelOfA1BitPage()
 		{
 			BinaryDib dib = Pages.Binary(4, 2, 0, 0);
 			BinaryDib turned = (BinaryDib)ImageRotator.RotateByRightAngle(dib, ImGearRotationValues.VALUE_90);
@@ -96,6 +109,240 @@ namespace Imaging.Tests
 			Assert.Equal(BinaryDib.WhiteColor, turned.GetPixelColor(0, 0));
 			BinaryDib back = (BinaryDib)ImageRotator.RotateByRightAngle(turned, ImGearRotationValues.VALUE_270);
 			Assert.Equal(Pages.Bytes(dib), Pages.Bytes(back));
+		}
+
+		[Fact]
+		public void GrayPageTurnsEachWay()
+		{
+			ColorDib d = Pages.Gray8(3, 2);
+			ColorDib r = (ColorDib)ImageTransformer.RotateImage(d, ImGearRotationValues.VALUE_90);
+			ColorDib l = (ColorDib)ImageTransformer.RotateImage(d, ImGearRotationValues.VALUE_270);
+			ColorDib h = Pages.Gray8(3, 2);
+			ImageTransformer.RotateImage(h, ImGearRotationValues.VALUE_180);
+			Assert.Equal(3, r.Height);
+			for (int y = 0; y < 2; y++)
+				for (int x = 0; x < 3; x++)
+				{
+					Assert.Equal(Pages.Px(d, x, y), Pages.Px(r, 1 - y, x));
+					Assert.Equal(Pages.Px(d, x, y), Pages.Px(l, y, 2 - x));
+					Assert.Equal(Pages.Px(d, x, y), Pages.Px(h, 2 - x, 1 - y));
+				}
+		}
+
+		[Fact]
+		public void FlipsMirrorGrayAndRunLengthRows()
+		{
+			ColorDib d = Pages.Gray8(3, 2);
+			Flipper.FlipEx(d, ImGearFlipModes.HORIZONTAL);
+			Assert.Equal(2, Pages.Px(d, 0, 0));
+			Flipper.FlipEx(d, ImGearFlipModes.VERTICAL);
+			Assert.Equal(18, Pages.Px(d, 0, 0));
+			// A run that starts at the left edge lands at the right edge.
+			BinaryDib e = Pages.Binary(6, 1, 0, 0, 1, 0);
+			MaskOperations.ApplyFlip(e, ImGearFlipModes.HORIZONTAL);
+			for (int x = 0; x < 6; x++)
+				Assert.Equal(x >= 4 ? BinaryDib.BlackColor : BinaryDib.WhiteColor, e.GetPixelColor(x, 0));
+		}
+	}
+
+	// C4: resize, crop, resize canvas.
+	public class ResizeTests
+	{
+		[Fact]
+		public void NearestNeighbourDoublesEachPixel()
+		{
+			ColorDib r = (ColorDib)ImageResampler.ResizeWithOptions(Pages.Gray8(2, 2), 4, 4, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.NEAREST_NEIGHBOR));
+			Assert.Equal(0, Pages.Px(r, 1, 1));
+			Assert.Equal(1, Pages.Px(r, 2, 0));
+			Assert.Equal(17, Pages.Px(r, 3, 3));
+		}
+
+		[Fact]
+		public void CanvasIsFilledAroundTheOffsetImageAndCropKeepsTheArea()
+		{
+			ImGearPixel fill = new ImGearPixel(1, 8);
+			fill[0] = 200;
+			ColorDib c = (ColorDib)ImageResampler.CopyRegion(Pages.Gray8(2, 2), 4, 3, 1, 1, fill);
+			Assert.Equal(200, Pages.Px(c, 0, 0));
+			Assert.Equal(0, Pages.Px(c, 1, 1));
+			Assert.Equal(17, Pages.Px(c, 2, 2));
+			Assert.Equal(200, Pages.Px(c, 3, 2));
+			ColorDib s = (ColorDib)ImageResampler.ExtractSubImage(Pages.Gray8(4, 4), 1, 1, 2, 2);
+			Assert.Equal(17, Pages.Px(s, 0, 0));
+			Assert.Equal(34, Pages.Px(s, 1, 1));
+		}
+
+		[Fact]
+		public void BlendingMethodsRefuseAColourPalette()
+		{
+			ColorDib d = new ColorDib(2, 2, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 8 }, true);
+			ImGearRGBQuad[] palette = new ImGearRGBQuad[256];
+			palette[1] = new ImGearRGBQuad(255, 0, 0);
+			d.Palette = palette;
+			ImGearException e = Assert.Throws<ImGearException>(() => ImageResampler.ResizeWithOptions(d, 4, 4, ImGearInterpolationOptions.GetDefault(ImGearInterpolations.BILINEAR)));
+			Assert.Equal(ImGearErrorCodes.IP_FUNCTION_NOT_APPLICABLE_TO_DIB, e.ErrorCode);
+		}
+	}
+
+	// C6: local threshold on 8-bit gray only.
+	public class BinarizeTests
+	{
+		[Fact]
+		public void LocalThresholdChecksItsInput()
+		{
+			Assert.Throws<ImGearException>(() => SauvolaBinarizer.ApplySauvolaThreshold(Pages.Binary(8, 8), 3, 3, 0.5, 128, null));
+			Assert.Throws<ImGearException>(() => SauvolaBinarizer.ApplySauvolaThreshold(Pages.Gray8(8, 8), 4, 3, 0.5, 128, null));
+			ColorDib d = Pages.Gray8(8, 8);
+			SauvolaBinarizer.ApplySauvolaThreshold(d, 3, 3, 0.5, 128, null);
+			Assert.Equal(8, d.Width);
+		}
+	}
+
+	// C7: find, add and remove tilt.
+	public class TiltTests
+	{
+		[Fact]
+		public void AddedTiltIsFoundAndRemoved()
+		{
+			ColorDib d = new ColorDib(9, 9, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			byte[] p = (byte[])d.m_Pixels;
+			for (int i = 0; i < p.Length; i++)
+				p[i] = 100;
+			ShadingCorrection.ApplyWeightedFilter(d, 3, 0, null);
+			Assert.Equal(88, Pages.Px(d, 0, 4));
+			Assert.Equal(112, Pages.Px(d, 8, 4));
+			double slopeX, slopeY, offset;
+			ShadingCorrection.FitPlaneCoefficients(d, out slopeX, out slopeY, out offset, null);
+			Assert.Equal(3.0, slopeX, 6);
+			Assert.Equal(0.0, slopeY, 6);
+			ShadingCorrection.RemoveFittedPlane(d, false, null);
+			for (int x = 0; x < 9; x++)
+				Assert.Equal(100, Pages.Px(d, x, 4));
+		}
+	}
+
+	// C8: merge two pages.
+	public class MergeTests
+	{
+		[Fact]
+		public void ModesCombineTheRegionIntoTheTarget()
+		{
+			ColorDib target = Pages.Gray8(4, 4);
+			ColorDib source = Pages.Gray8(4, 4);
+			ImageMerger.MergeImages(target, source, 0, 0, ImGearMergeModes.ADD, 0, 0, new ImGearRectangle(0, 0, 4, 4));
+			Assert.Equal(2 * 17, Pages.Px(target, 1, 1));
+			ImageMerger.MergeImages(target, Pages.Gray8(4, 4), 0, 0, ImGearMergeModes.SUB, 0, 0, new ImGearRectangle(0, 0, 4, 4));
+			Assert.Equal(17, Pages.Px(target, 1, 1));
+			ColorDib big = Pages.Gray8(4, 4);
+			byte[] b = (byte[])big.m_Pixels;
+			for (int i = 0; i < b.Length; i++)
+				b[i] = 200;
+			ImageMerger.MergeImages(big, big, 0, 0, ImGearMergeModes.ADD, 0, 0, new ImGearRectangle(0, 0, 4, 4));
+			Assert.Equal(255, Pages.Px(big, 2, 2));
+		}
+
+		[Fact]
+		public void ANegativeOriginDropsTheLeadingSourceColumns()
+		{
+			ColorDib target = new ColorDib(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			ImageMerger.MergeImages(target, Pages.Gray8(4, 4), -1, 0, ImGearMergeModes.OVER, 0, 0, new ImGearRectangle(0, 0, 4, 4));
+			Assert.Equal(1, Pages.Px(target, 0, 0));
+			Assert.Equal(3, Pages.Px(target, 2, 0));
+		}
+	}
+
+	// C13: white balance and the RAW colour matrix.
+	public class WhiteBalanceTests
+	{
+		[Fact]
+		public void TemperatureRoundTripsThroughTheWhitePoint()
+		{
+			ImGearWhiteBalance wb = new ImGearWhiteBalance(6500, 0);
+			ImGearDoublePoint w = wb.GetWhiteXY();
+			Assert.InRange(w.X, 0.30, 0.33);
+			ImGearWhiteBalance back = new ImGearWhiteBalance(w);
+			Assert.InRange(back.Temperature, 6400, 6600);
+			Assert.InRange(back.Tint, -1, 1);
+			double[] xyz = IGDCRawColorMatrixBuilder.XYToXYZ(new ImGearDoublePoint(0.3127, 0.3290));
+			Assert.InRange(xyz[1], 0.999, 1.001);
+		}
+	}
+
+	// C14: the metadata dictionary.
+	public class MetadataDictionaryTests
+	{
+		[Fact]
+		public void ALaterRecordReplacesTheEarlierOne()
+		{
+			ImGearMetadataDictionary.Reset();
+			ImGearMetadataDictionary.AddRecord(ImGearMetadataFormats.TIF, new ImGearCommonMetadataDictRecord(256, "W"));
+			ImGearMetadataDictionary.AddRecord(ImGearMetadataFormats.TIF, new ImGearCommonMetadataDictRecord(256, "X"));
+			Assert.Equal("X", ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 256).Name);
+			Assert.Equal(0, ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 257).Tag);
+		}
+	}
+}
+
+namespace Imaging.Tests
+{
+	// C12: colour reduction to a palette of the asked size.
+	public class ReductionTests
+	{
+		// Four flat blocks of red, green, blue and white, 8 by 8 pixels in all.
+		static ColorDib FourColours()
+		{
+			ColorDib dib = new ColorDib(8, 8, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
+			byte[] p = (byte[])dib.m_Pixels;
+			byte[][] colours = { new byte[] { 255, 0, 0 }, new byte[] { 0, 255, 0 }, new byte[] { 0, 0, 255 }, new byte[] { 255, 255, 255 } };
+			for (int y = 0; y < 8; y++)
+				for (int x = 0; x < 8; x++)
+					Array.Copy(colours[(y / 4) * 2 + x / 4], 0, p, dib.GetRowOffset(y) + 3 * x, 3);
+			return dib;
+		}
+
+		[Theory]
+		[InlineData(ImGearReductionMethods.OCTREE)]
+		[InlineData(ImGearReductionMethods.MEDIAN)]
+		[InlineData(ImGearReductionMethods.POPULARITY)]
+		public void AdaptiveMethodsKeepFourColoursExactly(ImGearReductionMethods method)
+		{
+			ImGearDIB reduced = ReductionHelper.Reduce(FourColours(), method, 4, null);
+			Assert.Equal(4, reduced.Palette.Length);
+			ImGearPixelArray row = reduced.GetRowCopy(0, 5, 8);
+			ImGearRGBQuad blue = reduced.Palette[Convert.ToInt32(row.Data.GetValue(0))];
+			ImGearRGBQuad white = reduced.Palette[Convert.ToInt32(row.Data.GetValue(7))];
+			Assert.Equal(255, blue.Blue);
+			Assert.Equal(0, blue.Red);
+			Assert.Equal(765, white.Red + white.Green + white.Blue);
+		}
+
+		[Fact]
+		public void FixedPaletteMethodsGiveThePaletteSizeAsked()
+		{
+			foreach (ImGearReductionMethods method in new[] { ImGearReductionMethods.SCALE, ImGearReductionMethods.HALFTONE, ImGearReductionMethods.BAYER, ImGearReductionMethods.DIFFUSE })
+				Assert.Equal(16, ReductionHelper.Reduce(FourColours(), method, 16, null).Palette.Length);
+			ImGearDIB bitonal = ReductionHelper.Reduce(Pages.Gray8(16, 16), ImGearReductionMethods.BITONAL, 2, null);
+			Assert.Equal(2, bitonal.Palette.Length);
+		}
+
+		[Fact]
+		public void CountsOutsideTheRangeAreRefused()
+		{
+			Assert.Throws<ImGearException>(() => ReductionHelper.Reduce(FourColours(), ImGearReductionMethods.OCTREE, 1, null));
+			Assert.Throws<ImGearException>(() => ReductionHelper.Reduce(FourColours(), ImGearReductionMethods.BITONAL, 4, null));
+		}
+	}
+
+	// The public start of the engines refuses without a licence.
+	public class ProcessingStartTests
+	{
+		[Fact]
+		public void StartCallsRefuseWithoutALicence()
+		{
+			ImGearRasterPage page = new ImGearRasterPage(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			ImGearException e = Assert.Throws<ImGearException>(() => ImGearProcessing.Flip(page, ImGearFlipModes.HORIZONTAL));
+			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
+			Assert.Throws<ImGearException>(() => ImGearProcessing.Rotate(page, ImGearRotationValues.VALUE_90));
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace Compositing
     using ImageGear.Core;
     using System;
 
-    internal abstract class ByteCompositionBase : PixelCompositor
+    internal abstract class ByteCompositionBase : AlphaCompositeKernel
     {
         public ByteCompositionBase(int pixelSize, int alphaIndex, int destinationPixelSize, int destinationAlphaIndex, int length) : base(pixelSize, alphaIndex, destinationPixelSize, destinationAlphaIndex, length)
         {

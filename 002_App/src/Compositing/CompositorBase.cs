@@ -70,10 +70,10 @@ namespace Compositing
             switch (source.ValueStore)
             {
                 case RasterHelper.ValueStoreKind.BYTE:
-                return new ByteDeltaCompositor(pixelSize, alphaIndex, source.ColorDepth, background);
+                return new ByteAlphaCompositor(pixelSize, alphaIndex, source.ColorDepth, background);
 
                 case RasterHelper.ValueStoreKind.SHORT:
-                return new Int16Compositor(pixelSize, alphaIndex, source.ColorDepth, background);
+                return new Int16DeltaAlphaCompositor(pixelSize, alphaIndex, source.ColorDepth, background);
 
                 case RasterHelper.ValueStoreKind.INT:
                 return new Int32Compositor(pixelSize, alphaIndex, source.ColorDepth, background);

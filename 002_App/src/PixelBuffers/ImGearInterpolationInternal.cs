@@ -1,7 +1,6 @@
 using System;
 using ImageGear.Core;
 using ImageGear.Processing;
-using ImageGear.Utility;
 
 namespace PixelBuffers
 {

@@ -10,10 +10,10 @@ namespace PixelCompositing
         }
 
         /// <summary>
-        /// Matches the byte step but calls ApplyAlpha instead of Apply. Channels before the alpha
+        /// Matches the byte step but calls ScaleRounded instead of ScaleAndAdd. Channels before the alpha
         /// slot are written, and the alpha slot and any later slots are stepped over.
         /// </summary>
-        protected override void Compose()
+        protected override void PrepareSource()
         {
             byte[] source = (byte[])source_.Content;
             byte[] composition = (byte[])composition_.Content;
@@ -29,7 +29,7 @@ namespace PixelCompositing
                 for (int channel = sourceAlphaIndex_ - 1; channel >= 0; channel--)
                 {
                     // Only the low 8 bits of the uint result are stored.
-                    composition[compositionIndex++] = (byte)alphaManipulator_.ApplyAlpha(source[sourceIndex++], alpha);
+                    composition[compositionIndex++] = (byte)alphaManipulator_.ScaleRounded(source[sourceIndex++], alpha);
                 }
                 // skip equals the pixel size minus the alpha index. With 4 and 3 it is 1.
                 compositionIndex += skip;

@@ -9,7 +9,7 @@ namespace PixelCompositing
         {
         }
 
-        protected override void Compose()
+        protected override void PrepareSource()
         {
             // Same per-pixel walk as the short step, over unsigned 8-bit samples. The source and
             // composition buffers must share the pixel size and the alpha index.
@@ -28,7 +28,7 @@ namespace PixelCompositing
                 {
                     // The manipulator works in uint, and the cast keeps only the low 8 bits of its
                     // result.
-                    composition[compositionIndex++] = (byte)alphaManipulator_.Apply(source[sourceIndex++], alpha);
+                    composition[compositionIndex++] = (byte)alphaManipulator_.ScaleAndAdd(source[sourceIndex++], alpha);
                 }
                 // With 4 bytes per pixel and alpha at index 3, skip is 1, so the alpha byte is
                 // never written.

@@ -8,10 +8,10 @@ namespace PixelCompositing
         }
 
         /// <summary>
-        /// This is the 32-bit variant with ApplyAlpha. Reading through uint makes negative ints
+        /// This is the 32-bit variant of the premultiplying step. Reading through uint makes negative ints
         /// count as large unsigned values. For example, -1 becomes 0xFFFFFFFF.
         /// </summary>
-        protected override void Compose()
+        protected override void PrepareSource()
         {
             int[] source = (int[])source_.Content;
             int[] composition = (int[])composition_.Content;
@@ -27,7 +27,7 @@ namespace PixelCompositing
                 for (int channel = sourceAlphaIndex_ - 1; channel >= 0; channel--)
                 {
                     // The cast back to int keeps all 32 bits of the result unchanged.
-                    composition[compositionIndex++] = (int)alphaManipulator_.ApplyAlpha((uint)source[sourceIndex++], alpha);
+                    composition[compositionIndex++] = (int)alphaManipulator_.ScaleAndAdd((uint)source[sourceIndex++], alpha);
                 }
                 // This moves past the alpha slot and any slots after it, to the next pixel.
                 compositionIndex += skip;

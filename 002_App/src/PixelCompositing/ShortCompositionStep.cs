@@ -7,7 +7,7 @@ namespace PixelCompositing
         {
         }
 
-        protected override void Compose()
+        protected override void PrepareSource()
         {
             // Each pixel's channels below the alpha slot go through the manipulator with that
             // pixel's alpha, and the slots from the alpha index to the pixel end are stepped over.
@@ -30,7 +30,7 @@ namespace PixelCompositing
                 {
                     // Reading a sample as ushort keeps it unsigned, and casting the result back to
                     // short stores the low 16 bits unchanged.
-                    composition[compositionIndex++] = (short)(ushort)alphaManipulator_.Apply((ushort)source[sourceIndex++], alpha);
+                    composition[compositionIndex++] = (short)(ushort)alphaManipulator_.ScaleAndAdd((ushort)source[sourceIndex++], alpha);
                 }
                 // skip is the alpha slot plus any slots after it. With a pixel size of 4 and alpha
                 // index 3, skip is 1.

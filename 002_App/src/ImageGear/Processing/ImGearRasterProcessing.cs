@@ -87,8 +87,7 @@ namespace ImageGear.Processing
       if (page == null || password == null || !verifier.HasImageData(page) || !verifier.CanApplyCrypt(page, password))
         Refuse();
 
-      ImGearRectangle area = (page.ROI == null) ? new ImGearRectangle() : page.ROI.BoundRectangle;
-      ImageScrambler scrambler = new ImageScrambler(page.DIB, password, area);
+      ImageScrambler scrambler = new ImageScrambler(page.DIB, password, GetBounds(page));
       page.DIB = encrypt ? scrambler.Encrypt() : scrambler.Decrypt();
     }
 

@@ -14,7 +14,7 @@ namespace App.Compositing.Kernels
         /// Composition buffer, set by SetComposition. Used by primitive data compositors
         /// to hold data temporarily while doing compositing operations.
         /// </summary>
-        protected ImGearArrayRef composition_;
+        protected ImGearArrayRef composition_ = new ImGearArrayRef();
 
         /// <summary>
         /// Number of elements in the composition buffer

@@ -54,7 +54,7 @@ namespace App.Imaging.Buffers
 
         public override void Fill(int start, int count, uint value)
         {
-            App.Imaging.ArrayHelper.FillBytes(values, start, count, (byte)value);
+            App.Imaging.ArrayHelper.Fill(values, start, count, (byte)value);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace App.Imaging.Buffers
 
         public override void Fill(int start, int count, uint value)
         {
-            App.Imaging.ArrayHelper.FillShorts(values, start, count, (short)(ushort)value);
+            App.Imaging.ArrayHelper.Fill(values, start, count, (short)(ushort)value);
         }
     }
 }

@@ -4,6 +4,8 @@ namespace App.Imaging.Buffers {
 
   internal sealed class IntBuffer : PixelBuffer {
 
+    private int[] me;
+
     public IntBuffer() {
       // Start empty, so Length is 0 and ArrayRef wraps a zero-length array.
       me = new int[0];
@@ -40,7 +42,7 @@ namespace App.Imaging.Buffers {
     }
 
     public override void Fill(int start, int count, uint value) {
-      ArrayHelper.ႭႨ(me, start, count, (int) value);
+      ArrayHelper.Fill(me, start, count, (int) value);
     }
   }
 }

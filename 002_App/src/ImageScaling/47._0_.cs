@@ -714,7 +714,7 @@ namespace ImageScaling
             InterpolationContext context = (InterpolationContext)InterpolatorFactory.Create(source, options, InterpolationMode.NONE);
             ImGearRectangle sourceBounds = source.GetBounds();
             ImGearRectangle targetBounds = target.GetBounds();
-            context.Setup(sourceBounds, targetBounds, targetBounds, options);
+            context.Resample(sourceBounds, targetBounds, targetBounds, options);
 
             DibCacheFactory.Process(DibAccessor.FromDib(target), context);
             if (source.Palette != (null))

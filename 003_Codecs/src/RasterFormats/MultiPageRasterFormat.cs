@@ -119,9 +119,9 @@ namespace RasterFormats {
 	// The whole 4100-byte header is rewritten in place at offset 0 before the page data is
 	// written.
 	streamHandler.Seek(0, StreamPosition.BEGIN);
-	streamHandler.Write((int) list.Magic);
+	streamHandler.WriteInt32((int) list.Magic);
 	for (i = 0; i < 1024; i++) {
-		streamHandler.Write(list.PageList[i]);
+		streamHandler.WriteUInt32(list.PageList[i]);
 	}
 	// In append mode the stream is moved back to the end so the PCX handler writes after the
 	// existing pages.
@@ -214,7 +214,7 @@ namespace RasterFormats {
             ImGearRasterPage page = null;
             page = buffer.PCX.ReadPage(buffer.PCXHeader);
             // The PCX header's metadata is cleared once the page has been read.
-            buffer.ClearBuffer(buffer.PCXHeader.MetaDataFormat);
+            buffer.PCXHeader.SetMetadata(null);
             return (page);
         }
         #endregion LoadImage

@@ -16,7 +16,7 @@ namespace Archive
 
         public void WriteEntry(FileHandle writer)
         {
-            byte[] nameBytes = StringEncoder.GetBytes(Name);
+            byte[] nameBytes = ႳႭႷ.ByteEncoding.GetBytes(Name);
             byte[] dataBytes = mData.ToBytes();
             int length = 0;
             if (dataBytes != null)

@@ -45,7 +45,7 @@ namespace Compositing
         protected readonly uint[] background_;
         protected InterpolatorBase alphaManipulator_;
 
-        public static CompositorBase Create(ColorConverter.ImageSource source, int pixelSize, int alphaIndex, ImGearPixel background)
+        public static CompositorBase Create(App.Flags.ColorConverter.ImageSource source, int pixelSize, int alphaIndex, ImGearPixel background)
         {
             SourceValidator.Validate(source);
             // Create and CreateByDepth pick different classes for each value store. Any other
@@ -64,7 +64,7 @@ namespace Compositing
             return null;
         }
 
-        public static CompositorBase CreateByDepth(ColorConverter.ImageSource source, int pixelSize, int alphaIndex, ImGearPixel background)
+        public static CompositorBase CreateByDepth(App.Flags.ColorConverter.ImageSource source, int pixelSize, int alphaIndex, ImGearPixel background)
         {
             SourceValidator.Validate(source);
             switch (source.ValueStore)

@@ -18,16 +18,40 @@ namespace ImageDataDescriptors
 			public ImGearRGBQuad Color;
 			public uint Opacity;
 		}
+
+		/// <summary>
+		/// What the compositor was made for: the storage kind and depth of the samples.
+		/// </summary>
+		private struct CompositionParameters
+		{
+			public App.Flags.ColorConverter.ImageSource Source;
+		}
 		
 		private static readonly ImGearColorSpace RgbColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
 
 		private ChannelInfo[] channels;
 		private ImGearColorSpace colorSpace;
-		private ImGearArrayRef compositionBuffer;
+		private ImGearArrayRef compositionBuffer = new ImGearArrayRef();
 		private int compositionPixelSize;
 		private ColorTransform toComposition, fromComposition;
 		private InterpolatorBase interpolator;
 		private uint[] colorValues;
+		private CompositionParameters Parameters;
+
+		/// <summary>
+		/// Composes the colour and spot extra channels described by infos into the colour
+		/// channels of pixels of colorSpace, pixelSize samples each.
+		/// </summary>
+		public ExtraChannelCompositor(App.Flags.ColorConverter.ImageSource source, ImGearColorSpace colorSpace, ImGearExtraChannelInfo[] infos, int pixelSize)
+			: base(pixelSize, colorSpace.AlphaIndex, pixelSize, colorSpace.AlphaIndex)
+		{
+			Parameters.Source = source;
+			colorValues = new uint[RgbColorSpace.ColorChannelCount];
+			SetColorSpace(colorSpace);
+			SetExtraChannels(infos);
+			InitializeTransforms();
+			InitializeInterpolator();
+		}
 		
 		private void SetColorSpace(ImGearColorSpace value)
 		{
@@ -48,8 +72,8 @@ namespace ImageDataDescriptors
 		{
 			if (RgbColorSpace.Value == colorSpace.Color)
 			{
-				toComposition = ColorConverters.ConverterFactory.Create(Parameters.Source, RgbColorSpace.ColorChannelCount);
-			    fromComposition = ColorConverters.ConverterBuilder.Build();
+				toComposition = ColorTransform.Create(Parameters.Source, RgbColorSpace, null, RgbColorSpace);
+			    fromComposition = ColorTransform.Create(Parameters.Source, RgbColorSpace, null, RgbColorSpace);
 			}
 			else
 			{
@@ -152,7 +176,7 @@ namespace ImageDataDescriptors
 		{
 		}
 
-		private static ChannelInfo CreateChannelInfo(ImGearExtraChannelInfo info)
+		private ChannelInfo CreateChannelInfo(ImGearExtraChannelInfo info)
 		{
 			// Mask channels and any other kind get the default inactive info, so Compose skips
 			// them.
@@ -165,7 +189,7 @@ namespace ImageDataDescriptors
 			return new ChannelInfo();
 		}
 
-		private static ChannelInfo FromColorChannel(ImGearColorChannelInfo channel)
+		private ChannelInfo FromColorChannel(ImGearColorChannelInfo channel)
 		{
 			return new ChannelInfo
 			{
@@ -175,7 +199,7 @@ namespace ImageDataDescriptors
 					(uint) channel.Opacity)};
 		}
 		
-		private static ChannelInfo FromSpotChannel(ImGearSpotChannelInfo channel)
+		private ChannelInfo FromSpotChannel(ImGearSpotChannelInfo channel)
 		{
 			ChannelInfo info = new ChannelInfo();
 
@@ -229,13 +253,13 @@ namespace ImageDataDescriptors
 				source[i] = (byte) value[i];
 			}
 
-			ColorConverter command = ColorConverter.Create(colorSpace.Color, 1, source.Length, cache == null ? null : cache.Converters);
-			command.Prepare(source, 0, 0, 0);
-			command.Convert(source, 0, target, 0);
+			ColorConverter command = ColorConverter.CreateProfileConverter(colorSpace.Color, null, 1, source.Length, cache == null ? null : cache.Converters);
+			command.SetPosition(source, 0, 0, 0);
+			command.ConvertPixel(source, 0, target, 0);
 			return new ImGearRGBQuad(target[2], target[1], target[0]);
 		}
 
-		private static uint ScaleOpacity(uint opacity)
+		private uint ScaleOpacity(uint opacity)
 		{
 			// Converts a percentage into the depth's range. Multiplying before dividing keeps
 			// precision, e.g. 50 with a highest value of 255 gives 127.

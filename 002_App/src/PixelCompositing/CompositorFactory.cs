@@ -14,7 +14,7 @@ namespace PixelCompositing
         /// Picks a composition step that matches the sample storage of the source. Any other
         /// storage kind returns null, so callers must check the result.
         /// </summary>
-        public static CompositionStep Create(ColorConverter.ImageSource source, int first, int second, int third, int fourth)
+        public static CompositionStep Create(App.Flags.ColorConverter.ImageSource source, int first, int second, int third, int fourth)
         {
             // Validation runs before the switch, so a source that fails it never reaches a
             // constructor.

@@ -21,7 +21,7 @@ namespace PixelCompositing
         /// Picks the step for the sample storage of the source. Any other storage kind returns
         /// null, so callers must check the result.
         /// </summary>
-        public static CompositionStep Create(ColorConverter.ImageSource source, int first, int second, int third, int fourth)
+        public static CompositionStep Create(App.Flags.ColorConverter.ImageSource source, int first, int second, int third, int fourth)
         {
             SourceValidator.Validate(source);
             switch (source.ValueStore)

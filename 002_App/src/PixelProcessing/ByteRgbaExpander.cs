@@ -17,7 +17,7 @@ namespace PixelProcessing
         }
 
 
-        protected override void ExpandRow(int index)
+        protected override void WriteSpan(int index)
         {
             int extra;
 

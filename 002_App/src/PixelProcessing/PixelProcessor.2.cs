@@ -1,5 +1,5 @@
 using ImageGear.Core;
-using RasterData;
+using FormatCodecs;
 using ႳႭႭ;
 
 namespace PixelProcessing
@@ -9,7 +9,8 @@ namespace PixelProcessing
         /// <summary>
         /// Reads the layout of the DIB: a row is m_RasterLength elements apart and a pixel
         /// m_PixelLegth elements wide. The LUT is kept as given; a multichannel LUT becomes the
-        /// per-channel contrast table, its first three LUTs taken as red, green and blue.
+        /// per-channel contrast table, its first three LUTs taken as red, green and blue. The
+        /// extra channels of a space that has them are blended by a PixelBlender.
         /// </summary>
         protected PixelProcessor(ColorDib dib, ImGearLUT lut, ImGearMultichannelLUT multiLut, ImGearDisplayChannels channels, ColorConversion.DibCacheFactory.CacheSource cache)
         {
@@ -29,6 +30,10 @@ namespace PixelProcessing
 
             m_ContainsExtra = dib.ColorSpace.ContainsExtra;
             m_ExtraChannelsInfo = dib.ExtraChannelInfo;
+            if (m_ContainsExtra && m_ExtraChannelsInfo != null)
+            {
+                m_Blender = new PixelBlender(dib.ColorSpace, m_ExtraChannelsInfo, dib.ColorSpace.GetExtraChannelCount(dib.ChannelDepths));
+            }
         }
     }
 }

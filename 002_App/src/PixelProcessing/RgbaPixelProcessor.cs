@@ -16,7 +16,7 @@ namespace PixelProcessing
         public RgbaPixelProcessor(ColorDib dib, ImGearColorProfile profile, ImGearLUT lut, ImGearMultichannelLUT multiLut, ImGearDisplayChannels channels, ColorConversion.DibCacheFactory.CacheSource cache) : base(dib, lut, multiLut, channels, cache)
         {
             pixels = (byte[])dib.m_Pixels;
-            this.converter = ColorConverter.Create (dib.ColorSpace.Value, profile, dib.Width, dib.ChannelCount, (cache == null)? null: cache.Converters);
+            this.converter = ColorConverter.CreateProfileConverter (dib.ColorSpace.Value, profile, dib.Width, dib.ChannelCount, (cache == null)? null: cache.Converters);
         }
 
         #region PixelProcessor Members

@@ -158,31 +158,31 @@ namespace AfpPtoca
 			for (int index = 0; index < _tagIDNameConverterTable.Length; index++)
 			{
 				byte[] strField = stream.ReadBytes(128);
-				if (StartsWith(strField, ByteEncoding.ႼႠ(SourceDocIdName)))
+				if (StartsWith(strField, ByteEncoding.GetBytes(SourceDocIdName)))
 					tClassTwoFields.SourceDocId = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(DestDocIdName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(DestDocIdName)))
 					tClassTwoFields.DestDocId = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(TextFileIdName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(TextFileIdName)))
 					tClassTwoFields.TextFileId = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(FigureIdName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(FigureIdName)))
 					tClassTwoFields.FigureId = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(SourceGraphName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(SourceGraphName)))
 					tClassTwoFields.SourceGraph = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(DocClassName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(DocClassName)))
 					tClassTwoFields.DocClass = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(RasterTypeName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(RasterTypeName)))
 					tClassTwoFields.RasterType = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(OrientationName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(OrientationName)))
 					tClassTwoFields.Orientation = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(PelCountName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(PelCountName)))
 					tClassTwoFields.PelCount = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(DensityName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(DensityName)))
 					tClassTwoFields.Density = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(NotesName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(NotesName)))
 					tClassTwoFields.Notes = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(ApplicationDataName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(ApplicationDataName)))
 					tClassTwoFields.SpecVersion = strField;
-				else if (StartsWith(strField, ByteEncoding.ႼႠ(FosiPubIdName)))
+				else if (StartsWith(strField, ByteEncoding.GetBytes(FosiPubIdName)))
 					tClassTwoFields.fosipubid = strField;
 			}
 			tClassTwoFields.Padding = stream.ReadBytes(128 * (16 - _tagIDNameConverterTable.Length));
@@ -282,9 +282,9 @@ namespace AfpPtoca
 
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			byte[] header = stream.ReadBytes(256);
-			return StartsWith(header, ByteEncoding.ႼႠ(StringTableThird.GetString(1263514817)))
-			       || StartsWith(header, ByteEncoding.ႼႠ(StringTableFirst.GetString(1263514798)))
-			       || StartsWith(header, ByteEncoding.ႼႠ(StringDecoderB.DecodeString(1263514842)));
+			return StartsWith(header, ByteEncoding.GetBytes(StringTableThird.GetString(1263514817)))
+			       || StartsWith(header, ByteEncoding.GetBytes(StringTableFirst.GetString(1263514798)))
+			       || StartsWith(header, ByteEncoding.GetBytes(StringDecoderB.DecodeString(1263514842)));
 		}
 
 		public override LoadOptions CreateDefaultOptions()
@@ -396,12 +396,12 @@ namespace AfpPtoca
 						strRepr += StringTableFirst.GetString(1263514837);
 						break;
 				}
-				stream.WriteBytes(ByteEncoding.ႼႠ(strRepr.PadRight(128, ' ')));
+				stream.WriteBytes(ByteEncoding.GetBytes(strRepr.PadRight(128, ' ')));
 			}
 			for (int index = 0; index < 16 - _tagIDNameConverterTable.Length; index++)
 			{
 				string paddingBuf = new string(' ', 128);
-				stream.WriteBytes(ByteEncoding.ႼႠ(paddingBuf));
+				stream.WriteBytes(ByteEncoding.GetBytes(paddingBuf));
 			}
 		}
 

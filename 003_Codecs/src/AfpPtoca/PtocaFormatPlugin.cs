@@ -290,7 +290,7 @@ namespace AfpPtoca {
             }
 
             page.State.OutputSize = Math.Min(text_index, page.State.OutputSize);
-            string message = ByteEncoding.ႳႣ((int)page.State.OutputSize, page.State.OutputString, 0);
+            string message = ByteEncoding.GetString((int)page.State.OutputSize, page.State.OutputString, 0);
 
             g.DrawString(message, font, brush, coord.X, coord.Y, StringFormat.GenericTypographic);
         }
@@ -333,7 +333,7 @@ namespace AfpPtoca {
                                     FlushTextRun(page);
 
                                     page.State.OutputSize = 0;
-                                    ByteArrayHelper.ႭႣ(page.State.OutputString, 0);
+                                    ByteArrayHelper.Fill(page.State.OutputString, 0);
                                 }
 
                                 if (is_control) {
@@ -364,7 +364,7 @@ namespace AfpPtoca {
             }
 
             ImGearRasterPage rendered = ႳႭႥ.ImageConverter.ႠႥ(bitmap);
-            DibAccessor dst = (DibAccessor)rasterPage.DIB;
+            FormatCodecs.ColorDib dst = (FormatCodecs.ColorDib)rasterPage.DIB;
 
             for (int y = 0; y < rendered.DIB.Height; y++) {
                 dst.UpdateRowFrom(0, y, rendered.DIB.GetRowCopy(0, y, rendered.DIB.Width));
@@ -534,7 +534,7 @@ namespace AfpPtoca {
                             page.State.OutputSize = seqLength - 4u;
                         }
                         else {
-                            ByteArrayHelper.ႭႣ(page.State.OutputString, 0);
+                            ByteArrayHelper.Fill(page.State.OutputString, 0);
                         }
 
                         // Apply code page

@@ -93,7 +93,7 @@ namespace RasterFormats {
 			}
 			// i contains the current page count
 		} catch (EndOfStreamException e) {
-			ImGearWarning.ThrowWarning(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, new Object[] { null });
+			ImGearWarning.ႳႳ(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, null);
 		}
 	}
 

@@ -323,7 +323,7 @@ namespace RasterFormats
          byte[]         buffer;
          byte[]         encoded;
          int[]          lineBuffer;
-         DibImage       dib;
+         ImageScaling.BinaryDib       dib;
          PageState      state;
 
          state = (PageState)codecPage;
@@ -339,8 +339,8 @@ namespace RasterFormats
                runLengths[i] = stream.ReadInt16();
          }
 
-         dib = (DibImage)image.DIB;
-         lineBuffer = RasterBuffer.ႼႥ( dib.Width );
+         dib = (ImageScaling.BinaryDib)image.DIB;
+         lineBuffer = ImageTransforms.RasterHelper.AllocateRaster( dib.Width );
          for( i=0; i<state.Header.Height; i++ )
          {
             // if it is version 2 of the file format, the run lengths
@@ -362,8 +362,8 @@ namespace RasterFormats
                stream.ReadFully( buffer, 0, bytesPerLine );
             }
 
-            RasterBuffer.ႳႤ( buffer, 0, lineBuffer, dib.Width );
-            dib.Rasters[i] = RasterBuffer.ႼႣ( lineBuffer );
+            ImageTransforms.RasterHelper.EncodeRuns( buffer, 0, lineBuffer, dib.Width );
+            dib.Rasters[i] = ImageTransforms.RasterHelper.CopyRaster( lineBuffer );
          }
       }
 

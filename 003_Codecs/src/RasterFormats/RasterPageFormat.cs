@@ -249,7 +249,7 @@ namespace RasterFormats
 
 		private void DecodeOneBitRows(ImGearRasterPage page, FileHandle stream, FormatHeader header)
 		{
-			DibImage dib = (DibImage)((ImGearPage)page).DIB;
+			ImageScaling.BinaryDib dib = (ImageScaling.BinaryDib)((ImGearPage)page).DIB;
 			int num12 = header.ScanLineWidth + 7 >> 3;
 			ScanLinePacker packer = new ScanLinePacker(((ImGearPage)page).DIB.BitDepth, num12, header.PatternLength);
 			byte[] array = new byte[num12];
@@ -259,9 +259,9 @@ namespace RasterFormats
 				packer.DecodeRows(stream, array, 0, ((ImGearPage)page).DIB.Width);
 				for (int i = 0; i < packer.m_RepeatCount; i++)
 				{
-					int[] raster = RasterBuffer.ႼႥ(((ImGearDIB)dib).Width);
-					RasterBuffer.ႳႤ(array, 0, raster, ((ImGearDIB)dib).Width);
-					dib.Rasters[row] = RasterBuffer.ႼႣ(raster);
+					int[] raster = ImageTransforms.RasterHelper.AllocateRaster(((ImGearDIB)dib).Width);
+					ImageTransforms.RasterHelper.EncodeRuns(array, 0, raster, ((ImGearDIB)dib).Width);
+					dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(raster);
 				}
 				row++;
 			}
@@ -272,7 +272,7 @@ namespace RasterFormats
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 4);
 			Ⴈ decoder = new Ⴈ(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
-			DibAccessor DIB = (DibAccessor)((ImGearPage)page).DIB;
+			FormatCodecs.ColorDib DIB = (FormatCodecs.ColorDib)((ImGearPage)page).DIB;
 			byte[] array = new byte[((ImGearPage)page).DIB.Width];
 			for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++)
 			{
@@ -289,7 +289,7 @@ namespace RasterFormats
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 8);
 			Ⴅ decoder = new Ⴅ(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
-			DibAccessor DIB = (DibAccessor)((ImGearPage)page).DIB;
+			FormatCodecs.ColorDib DIB = (FormatCodecs.ColorDib)((ImGearPage)page).DIB;
 			byte[] array = new byte[((ImGearPage)page).DIB.Width];
 			for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++)
 			{

@@ -6,6 +6,7 @@ namespace ImageGear.Core
     public class ImGearMetadataHead
     {
         private ImGearMetadataNode m_child;
+        private ImGearCommonMetadata m_common = new ImGearCommonMetadata();
 
         /// <summary>
         /// Gets or sets the root node (null when the page has no metadata).
@@ -14,6 +15,14 @@ namespace ImageGear.Core
         {
             get { return m_child; }
             set { m_child = value; }
+        }
+
+        /// <summary>
+        /// The properties every format shares, whatever its own metadata tree holds.
+        /// </summary>
+        public ImGearCommonMetadata Common
+        {
+            get { return m_common; }
         }
     }
 }

@@ -77,7 +77,7 @@ namespace App.Psd
 					AdjustmentEntry entry = (AdjustmentEntry)layer.lppAdjust[j];
 					ImGearMetadataTree entryTree = new ImGearMetadataTree((ImGearMetadataFormats)1128, 1128);
 					adjustTree.Children.Add(entryTree);
-					string key = ႳႭႷ.ByteEncoding.ႳႣ(entry.Key.Length, entry.Key, 0);
+					string key = ႳႭႷ.ByteEncoding.GetString(entry.Key.Length, entry.Key, 0);
 					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 0, key, (ImGearNativeDataTypes)6, false));
 					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 1, entry.lpData, (ImGearNativeDataTypes)2, false));
 				}

@@ -65,7 +65,7 @@ namespace App.Psd
 			case ImGearColorSpaceIDs.I:
 				// A DibImage indexed page is written as mode 0 with no colour map; other indexed
 				// pages get mode 2 and a 768-byte map.
-				if (((ImGearPage)page).DIB is DibImage)
+				if (((ImGearPage)page).DIB is ImageScaling.BinaryDib)
 				{
 					document.psdFileHdr.wMode = 0;
 				}
@@ -170,7 +170,7 @@ namespace App.Psd
 				document.psdThumbnail.dwCompSize = (uint)thumbnailStream.Length;
 				thumbnailStream.Position = 0L;
 				byte[] aMemory = thumbnailStream.ReadBytes((int)thumbnailStream.Length);
-				byte[] bytes = ByteEncoding.ႼႠ(StringDecoderB.DecodeString(1263514831));
+				byte[] bytes = ByteEncoding.GetBytes(StringDecoderB.DecodeString(1263514831));
 				stream.WriteBytes(bytes);
 				stream.WriteUInt16((ushort)1036);
 				stream.WriteUInt16((ushort)0);

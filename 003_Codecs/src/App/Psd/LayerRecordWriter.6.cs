@@ -178,7 +178,7 @@ namespace App.Psd
       // then >>3 gives 2 bytes; width 10 at depth 8 gives 10 bytes.
       int length2 = (width * depth + 7 & -8) >> 3;
       bool flag = false;
-      if (page.DIB is DibImage && page.DIB.Palette != null)
+      if (page.DIB is ImageScaling.BinaryDib && page.DIB.Palette != null)
       {
         ImGearRGBQuad[] palette = page.DIB.Palette;
         // When palette entry 0 is darker than entry 1, the bits are inverted so that a set bit is
@@ -231,7 +231,7 @@ namespace App.Psd
             // Interleaved byte rasters are read one channel at a time: start at the channel index
             // and step by the channel count.
             int offset = rasterPixels.Offset + index;
-            if (page.DIB is DibImage)
+            if (page.DIB is ImageScaling.BinaryDib)
             {
               RasterBuffer.CopyToBytes((int[]) rasterPixels.Content, rowBuffer, 0, length2);
             }

@@ -34,7 +34,7 @@ namespace App.Psd
 
 			ImGearRGBQuad[] map = page.DIB.Palette;
 
-			if ( ( page.DIB is DibImage ) &&
+			if ( ( page.DIB is ImageScaling.BinaryDib ) &&
 					( ( page.DIB.Palette != null ) &&
 					( ( map[ 0 ].Red + map[ 0 ].Green + map[ 0 ].Blue ) <
 					( map[ 1 ].Red + map[ 1 ].Green + map[ 1 ].Blue ) ) ) ) blackwhite = true;
@@ -76,7 +76,7 @@ namespace App.Psd
 
 					int raster;
 					byte[] workRaster = null;
-					if ( page.DIB is DibImage )
+					if ( page.DIB is ImageScaling.BinaryDib )
 					{
 						raster = imagearray.Offset + nChan;
 					}
@@ -86,7 +86,7 @@ namespace App.Psd
 						raster = imagearray.Offset + nChan;
 					}
 
-					if ( page.DIB is DibImage )
+					if ( page.DIB is ImageScaling.BinaryDib )
 					{
                         RasterBuffer.Copy( (int[])imagearray.Content, scanline, 0, rowLen );
                     }
@@ -392,7 +392,7 @@ namespace App.Psd
 					AdjustmentEntry adjustment = new AdjustmentEntry();
 					adjustment.Read( fileStream, document.psdFileHdr );
 
-					string theStr = ByteEncoding.KeyToString( adjustment.Key );
+					string theStr = ByteEncoding.ႼႭ( adjustment.Key );
 					if ( theStr != null && theStr == StringTableFirst.GetString(1263514842) && adjustment.dwLen > 0 &&
 							adjustment.lpData != null && adjustment.lpData.Length >= 4 )
 					{

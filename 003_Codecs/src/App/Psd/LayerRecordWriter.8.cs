@@ -60,7 +60,7 @@ namespace App.Psd
                 else
                 {
                     ByteArrayHelper.Fill(data.lpBuffer, inBuffer, toRead, 0);
-                    ImGearWarning.Add(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
+                    ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
                 }
 
                 data.lFilePos += toRead;
@@ -364,7 +364,7 @@ namespace App.Psd
                 }
                 else if (layer.lpName != null)
                 {
-                    newLayer.Name = ByteEncoding.Decode(layer.lpName);
+                    newLayer.Name = ByteEncoding.ႼႭ(layer.lpName);
                 }
 
                 newLayer.Visible = (layer.bFlags & 2) == 0;

@@ -25,8 +25,8 @@ namespace App.Psd {
             ImageGear.Core.ImGearArrayRef raster = null;
             ImageGear.Core.ImGearColorSpace colorSpace = null;
 
-            if (dib is DibImage) {
-                rowBits = RasterBuffer.CreateRow(dib.Width);
+            if (dib is ImageScaling.BinaryDib) {
+                rowBits = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
             }
             colorSpace = dib.ColorSpace;
             colorChannels = colorSpace.ColorChannelCount;
@@ -185,8 +185,8 @@ namespace App.Psd {
                 }
 
                 if (rowBits != null) {
-                    RasterBuffer.Unpack(channels[0].lpImageBuff, 0, rowBits, width);
-                    ((DibImage) dib).Rasters[row] = RasterBuffer.Pack(rowBits);
+                    ImageTransforms.RasterHelper.EncodeRuns(channels[0].lpImageBuff, 0, rowBits, width);
+                    ((ImageScaling.BinaryDib) dib).Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(rowBits);
                     continue;
                 }
 

@@ -4,7 +4,7 @@ namespace App.Psd
     using ImageGear.Formats;
     using ImageGear.Processing.Layers;
     using ColorConversion;
-    using DibModel;
+    using FormatCodecs;
 
     using System;
     using System.Collections;
@@ -222,7 +222,7 @@ namespace App.Psd
                             }
                             catch (Exception ex)
                             {
-                                ImGearWarning.Report(
+                                ImGearWarning.ႳႳ(
                                     ImGearErrorCodes.CANT_READ_PROFILE,
                                     ex.Message);
                             }
@@ -302,7 +302,7 @@ namespace App.Psd
                 // is a DibAccessor; otherwise it is dropped.
                 if (((layeredPage.DIB != null) &&
                     (document.nExtraChannels > 0) &&
-                    (layeredPage.DIB is DibModel.DibAccessor)))
+                    (layeredPage.DIB is FormatCodecs.ColorDib)))
                 {
                     layeredPage.DIB.ExtraChannelInfo = extraChannels;
                 }

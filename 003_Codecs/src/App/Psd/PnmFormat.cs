@@ -12,6 +12,7 @@ namespace App.Psd
     using ႳႳ;
     using ႳႭႨ;
     using ႳႭႥ;
+    using ႳႭႷ;
 
     /// <summary>
     /// Reads and writes images in the PBM, PGM and PPM file formats.
@@ -102,10 +103,10 @@ namespace App.Psd
                     current = stream.ReadByte();
                 }
 
-                while (current >= 48 && current <= 57 && stream.Position < endPosition)
+                while (current >= 48 && current <= 57)
                 {
                     value = value * 10 + (current - 48);
-                    current = stream.ReadByte();
+                    current = stream.Position < endPosition ? stream.ReadByte() : (byte)32;
                 }
 
                 return value;
@@ -440,7 +441,7 @@ namespace App.Psd
 
                         if (tag == ImGearPBMTagIDs.IG_TAG_PNM_COMMENTS && leaf.Data is string)
                         {
-                            data.Header.Comments = ByteEncoding.ႼႠ((string)leaf.Data);
+                            data.Header.Comments = ByteEncoding.GetBytes((string)leaf.Data);
                         }
                     }
                 }
@@ -595,7 +596,7 @@ namespace App.Psd
             {
                 ImGearArrayRef raster = writer.GetRaster(page.DIB, y, writer);
 
-                RasterBuffer.ႳႳ((int[])raster.Content, row, raster.Offset, rowLength);
+                ImageTransforms.RasterHelper.UnpackRuns((int[])raster.Content, row, 0, -1);
 
                 if (type == '1') // .PBM produce
                 {
@@ -725,7 +726,7 @@ namespace App.Psd
         /// <param name="data">Header information.</param>
         /// <param name="dib">Image to fill.</param>
         /// <param name="stream">State information.</param>
-        private void ReadGrayPixels(PnmImageData data, DibAccessor dib, FileHandle stream)
+        private void ReadGrayPixels(PnmImageData data, FormatCodecs.ColorDib dib, FileHandle stream)
         {
             PnmAsciiReader reader;
             if (data.Header.nType == '2') // P2 is the ASCII format.
@@ -753,7 +754,7 @@ namespace App.Psd
                         }
                         else if (data.Header.nBitsPerSample == 16)
                         {
-                            value = stream.ReadInt16();
+                            value = (ushort)stream.ReadInt16();
                         }
                         else
                         {
@@ -790,7 +791,7 @@ namespace App.Psd
             }
         }
 
-        private void ReadRgbPixels(PnmImageData data, DibAccessor dib, FileHandle stream)
+        private void ReadRgbPixels(PnmImageData data, FormatCodecs.ColorDib dib, FileHandle stream)
         {
             int b = 0;
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
@@ -847,7 +848,7 @@ namespace App.Psd
                             {
                                 for (int channel = 0; channel < 3; channel++)
                                 {
-                                    ((short[])raster.Content)[raster.Offset + 3 * x + channel] = (short)(stream.ReadInt16() * 65535L / data.Header.nMaxColor);
+                                    ((short[])raster.Content)[raster.Offset + 3 * x + channel] = (short)((ushort)stream.ReadInt16() * 65535L / data.Header.nMaxColor);
                                 }
                             }
                         }
@@ -872,13 +873,13 @@ namespace App.Psd
             }
         }
 
-        private void ReadAsciiBilevel(PnmImageData data, DibImage dib, FileHandle stream)
+        private void ReadAsciiBilevel(PnmImageData data, ImageScaling.BinaryDib dib, FileHandle stream)
         {
             int b;
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
             byte[] row = new byte[rowLength];
             PnmAsciiReader reader = new PnmAsciiReader(stream);
-            int[] buffer = RasterBuffer.ႼႥ(dib.Width);
+            int[] buffer = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
 
             try
             {
@@ -914,10 +915,10 @@ namespace App.Psd
                     }
 
                     // align each row to dword boundaries
-                    RasterBuffer.ႳႤ(row, 0, buffer, dib.Width);
+                    ImageTransforms.RasterHelper.EncodeRuns(row, 0, buffer, dib.Width);
 
                     // fill dib row-by-row
-                    dib.Rasters[y] = RasterBuffer.ႼႣ(buffer);
+                    dib.Rasters[y] = ImageTransforms.RasterHelper.CopyRaster(buffer);
                 }
             }
             catch (EndOfStreamException)
@@ -929,11 +930,11 @@ namespace App.Psd
             }
         }
 
-        private void ReadRawBilevel(PnmImageData data, DibImage dib, FileHandle stream)
+        private void ReadRawBilevel(PnmImageData data, ImageScaling.BinaryDib dib, FileHandle stream)
         {
             int rowLength = ((dib.Width * dib.BitDepth) + 7 & ~7) >> 3;
             byte[] row = new byte[rowLength];
-            int[] buffer = RasterBuffer.ႼႥ(dib.Width);
+            int[] buffer = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
 
             try
             {
@@ -947,10 +948,10 @@ namespace App.Psd
                     }
 
                     // align each row to dword boundaries
-                    RasterBuffer.ႳႤ(row, 0, buffer, dib.Width);
+                    ImageTransforms.RasterHelper.EncodeRuns(row, 0, buffer, dib.Width);
 
                     // fill dib row-by-row
-                    dib.Rasters[y] = RasterBuffer.ႼႣ(buffer);
+                    dib.Rasters[y] = ImageTransforms.RasterHelper.CopyRaster(buffer);
                 }
             }
             catch (EndOfStreamException)
@@ -962,7 +963,7 @@ namespace App.Psd
             }
         }
 
-        private void ReadBilevel(PnmImageData data, DibImage dib, FileHandle stream)
+        private void ReadBilevel(PnmImageData data, ImageScaling.BinaryDib dib, FileHandle stream)
         {
             if (data.Header.nType == '1')
             {
@@ -981,27 +982,27 @@ namespace App.Psd
             switch (data.Header.nType)
             {
                 case '1':
-                    ReadBilevel(data, (DibImage)page.DIB, stream);
+                    ReadBilevel(data, (ImageScaling.BinaryDib)page.DIB, stream);
                     break;
 
                 case '2':
-                    ReadGrayPixels(data, (DibAccessor)page.DIB, stream);
+                    ReadGrayPixels(data, (FormatCodecs.ColorDib)page.DIB, stream);
                     break;
 
                 case '3':
-                    ReadRgbPixels(data, (DibAccessor)page.DIB, stream);
+                    ReadRgbPixels(data, (FormatCodecs.ColorDib)page.DIB, stream);
                     break;
 
                 case '4':
-                    ReadBilevel(data, (DibImage)page.DIB, stream);
+                    ReadBilevel(data, (ImageScaling.BinaryDib)page.DIB, stream);
                     break;
 
                 case '5':
-                    ReadGrayPixels(data, (DibAccessor)page.DIB, stream);
+                    ReadGrayPixels(data, (FormatCodecs.ColorDib)page.DIB, stream);
                     break;
 
                 case '6':
-                    ReadRgbPixels(data, (DibAccessor)page.DIB, stream);
+                    ReadRgbPixels(data, (FormatCodecs.ColorDib)page.DIB, stream);
                     break;
             }
         }

@@ -9,6 +9,7 @@ using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
+using ႳႭႷ;
 
 namespace App.Psd
 {

@@ -450,7 +450,7 @@ namespace Codecs.Ioca
 						// width.
 						if (row == null)
 						{
-							row = RasterBuffer.CreateRow(page.DIB.Width);
+							row = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						// The last-row flag lets the encoder finish the image on the final
 						// scanline.
@@ -471,7 +471,7 @@ namespace Codecs.Ioca
 						int[] row = (int[])rasterRef.Content;
 						if (row == null)
 						{
-							row = RasterBuffer.CreateRow(page.DIB.Width);
+							row = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						encoder.EncodeRow(stream, row, page.DIB.Width, j == page.DIB.Height - 1);
 					}
@@ -490,7 +490,7 @@ namespace Codecs.Ioca
 						int[] row = (int[])rasterRef.Content;
 						if (row == null)
 						{
-							row = RasterBuffer.CreateRow(page.DIB.Width);
+							row = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						encoder.EncodeRow(stream, row, page.DIB.Width, k == page.DIB.Height - 1);
 					}

@@ -252,7 +252,7 @@ namespace Codecs.Ioca
 						int[] pixels = (int[])raster.Content;
 						if (pixels == null)
 						{
-							pixels = RasterBuffer.CreateZeroedRow(page.DIB.Width);
+							pixels = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}
@@ -271,7 +271,7 @@ namespace Codecs.Ioca
 						int[] pixels = (int[])raster.Content;
 						if (pixels == null)
 						{
-							pixels = RasterBuffer.CreateZeroedRow(page.DIB.Width);
+							pixels = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}
@@ -290,7 +290,7 @@ namespace Codecs.Ioca
 						int[] pixels = (int[])raster.Content;
 						if (pixels == null)
 						{
-							pixels = RasterBuffer.CreateZeroedRow(page.DIB.Width);
+							pixels = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}

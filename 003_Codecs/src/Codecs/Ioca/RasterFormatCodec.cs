@@ -57,7 +57,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
               for (int k = 0; k < byteLine; ++k) srcLine[k] = (byte)~srcLine[k];
             }
             RasterBuffer.Copy(srcLine, 0, destLine, page.DIB.Width);
-            ((DibImage)(page.DIB)).Rasters[y] = RasterBuffer.ToByteArray(destLine);
+            ((ImageScaling.BinaryDib)(page.DIB)).Rasters[y] = RasterBuffer.ToByteArray(destLine);
           }
         }
     }

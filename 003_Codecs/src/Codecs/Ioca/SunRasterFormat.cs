@@ -225,7 +225,7 @@ namespace Codecs.Ioca
             for (int i = 0; i < page.DIB.Height; i++)
             {
                 ImGearArrayRef raster = writer.GetRaster.Invoke(page.DIB, i, writer);
-                RasterBuffer.Pack((int[])raster.Content, buffer, raster.Offset, buffer_length);
+                ImageTransforms.RasterHelper.UnpackRuns((int[])raster.Content, buffer, 0, -1);
 
                 byte[] pBuffer = buffer;
                 if (comp == ImGearCompressions.RLE)
@@ -234,29 +234,33 @@ namespace Codecs.Ioca
                 }
                 else
                 {
-                    stream.WriteBytes(pBuffer, 0, byte_width);
+                    stream.Write(pBuffer, 0, byte_width);
                 }
                 
             }
+            encoder.Encode(stream, buffer, 0, 0);
         }
 
         private void write_8bit_raster(ImGearRasterPage page, FileHandle stream, PageWriter writer, ImGearCompressions comp)
         {
             RleEncoder encoder = new RleEncoder();
+            byte[] buffer = new byte[page.DIB.Width + (page.DIB.Width & 1)];
 
             for (int i = 0; i < page.DIB.Height; i++)
             {
                 ImGearArrayRef raster = writer.GetRaster.Invoke(page.DIB, i, writer);
+                Array.Copy((byte[])raster.Content, raster.Offset, buffer, 0, page.DIB.Width);
 
                 if (comp == ImGearCompressions.RLE)
                 {
-                    encoder.Encode(stream, (byte[])raster.Content, raster.Offset, (page.DIB.Width + (page.DIB.Width & 1)) );
+                    encoder.Encode(stream, buffer, 0, buffer.Length);
                 }
                 else
                 {
-                    stream.WriteBytes((byte[])raster.Content, raster.Offset, (page.DIB.Width + (page.DIB.Width & 1)) );
+                    stream.Write(buffer, 0, buffer.Length);
                 }
             }
+            encoder.Encode(stream, buffer, 0, 0);
         }
 
         #endregion
@@ -293,9 +297,10 @@ namespace Codecs.Ioca
                 }
                 else
                 {
-                   stream.WriteBytes(buffer, 0, buffer_size);
+                   stream.Write(buffer, 0, buffer_size);
                 }
             }
+            encoder.Encode(stream, buffer, 0, 0);
         }
 
         #endregion
@@ -357,9 +362,9 @@ namespace Codecs.Ioca
 
         private void _1bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
-            DibImage dib = (DibImage)page.DIB;
+            ImageScaling.BinaryDib dib = (ImageScaling.BinaryDib)page.DIB;
             int read_length = (int)((pRasInfo.width + 7) / 8 + ((pRasInfo.width + 7) / 8 % 2));
-            int[] raster_pixel_values = RasterBuffer.CreateInt(dib.Width);
+            int[] raster_pixel_values = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
             byte[] raw_stream_buffer = new byte[read_length];
             RleDecoder decoder = new RleDecoder();
 
@@ -374,14 +379,14 @@ namespace Codecs.Ioca
                    raw_stream_buffer = stream.ReadBytes(read_length);
                 }
 
-                RasterBuffer.Unpack(raw_stream_buffer, 0, raster_pixel_values, dib.Width);
-                dib.Rasters[c] = RasterBuffer.ToByteArray(raster_pixel_values);
+                ImageTransforms.RasterHelper.EncodeRuns(raw_stream_buffer, 0, raster_pixel_values, dib.Width);
+                dib.Rasters[c] = ImageTransforms.RasterHelper.CopyRaster(raster_pixel_values);
             }
         }
 
         private void _4bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             int read_length = (int)((pRasInfo.width + 1) / 2 + ((pRasInfo.width + 1) / 2 % 2));
             byte[] raw_stream_buffer = new byte[read_length];
             RleDecoder decoder = new RleDecoder();
@@ -394,19 +399,20 @@ namespace Codecs.Ioca
                 }
                 else
                 {
-                    stream.ReadBytes(raw_stream_buffer, 0, read_length);
+                    stream.ReadFully(raw_stream_buffer, 0, read_length);
                 }
 
                 ImGearArrayRef raster = dib.GetRaster(c);
-                RasterBuffer.Pack(raw_stream_buffer, 0, (byte[])raster.Content, raster.Offset, dib.Width);
+                Array.Copy(raw_stream_buffer, 0, (byte[])raster.Content, raster.Offset, (dib.Width + 1) / 2);
             }
         }
 
         private void _8bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             int read_length = (int)(pRasInfo.width + pRasInfo.width % 2);
             RleDecoder decoder = new RleDecoder();
+            byte[] row = new byte[read_length];
 
             for (int c = 0; c < dib.Height; c++)
             {
@@ -414,21 +420,23 @@ namespace Codecs.Ioca
 
                 if (pRasInfo.type == RAS_BYTE_ENCODED)
                 {
-                   decoder.Decode(stream, (byte[])raster.Content, raster.Offset, read_length);
+                   decoder.Decode(stream, row, 0, read_length);
                 }
                 else
                 {
-                   stream.ReadBytes((byte[])raster.Content, raster.Offset, read_length);
+                   stream.ReadFully(row, 0, read_length);
                 }
+                Array.Copy(row, 0, (byte[])raster.Content, raster.Offset, dib.Width);
             }
         }
 
         private void _24bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             int read_length = (int)pRasInfo.width * 3 + (int)(pRasInfo.width * 3 % 2);
             RleDecoder decoder = new RleDecoder();
             byte[] raw_stream_buffer = null;
+            byte[] row = new byte[read_length];
 
             // Rasters for RGB images are always stored in BGR order.
             for (int c = 0; c < dib.Height; c++)
@@ -437,12 +445,13 @@ namespace Codecs.Ioca
 
                 if (pRasInfo.type == RAS_BYTE_ENCODED)
                 {
-                   decoder.Decode(stream, (byte[])raster.Content, raster.Offset, read_length);
+                   decoder.Decode(stream, row, 0, read_length);
                 }
                 else
                 {
-                   stream.ReadBytes((byte[])raster.Content, raster.Offset, read_length);
+                   stream.ReadFully(row, 0, read_length);
                 }
+                Array.Copy(row, 0, (byte[])raster.Content, raster.Offset, dib.Width * 3);
 
                 raw_stream_buffer = (byte[])raster.Content;
 
@@ -459,7 +468,7 @@ namespace Codecs.Ioca
 
         private void _32bit_decoder(FileHandle stream, ImGearRasterPage page, RasterState pRasInfo)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             int read_length = (int)pRasInfo.width * 4;
             RleDecoder decoder = new RleDecoder();
             byte[] raw_stream_buffer = new byte[read_length];
@@ -474,7 +483,7 @@ namespace Codecs.Ioca
                 }
                 else
                 {
-                    stream.ReadBytes(raw_stream_buffer, 0, read_length);
+                    stream.ReadFully(raw_stream_buffer, 0, read_length);
                 }
 
                 temp = (byte[])raster.Content;
@@ -483,9 +492,9 @@ namespace Codecs.Ioca
                     //// the four colors are stored with changing order
                     //// output rasters contain only 3 colors and have a concrete order
                     int target = raster.Offset + nColumn / 4 * 3;
-                    temp[target + 0] = raw_stream_buffer[nColumn + 1];
+                    temp[target + 0] = raw_stream_buffer[nColumn + 3];
                     temp[target + 1] = raw_stream_buffer[nColumn + 2];
-                    temp[target + 2] = raw_stream_buffer[nColumn + 3];
+                    temp[target + 2] = raw_stream_buffer[nColumn + 1];
                 }
             }
         }

@@ -388,19 +388,19 @@ namespace Codecs.Ioca
 			int num = (int)((ImGearPage)page).DIB.ChannelDepths[0];
 			if (num == 1)
 			{
-				this.ReadMonochromeRows(stream, (DibImage)((ImGearPage)page).DIB, header);
+				this.ReadMonochromeRows(stream, (ImageScaling.BinaryDib)((ImGearPage)page).DIB, header);
 				return;
 			}
 			if (num == 4)
 			{
-				this.ReadNibbleRows(stream, (DibAccessor)((ImGearPage)page).DIB, header);
+				this.ReadNibbleRows(stream, (FormatCodecs.ColorDib)((ImGearPage)page).DIB, header);
 				return;
 			}
 			if (num != 8)
 			{
 				return;
 			}
-			this.ReadByteRows(stream, (DibAccessor)((ImGearPage)page).DIB, header);
+			this.ReadByteRows(stream, (FormatCodecs.ColorDib)((ImGearPage)page).DIB, header);
 		}
 
 		private void InitializeOptions()
@@ -425,28 +425,28 @@ namespace Codecs.Ioca
 			return num;
 		}
 
-		private void ReadMonochromeRows(FileHandle stream, DibImage dib, WpgImageFormat.WpgHeader header)
+		private void ReadMonochromeRows(FileHandle stream, ImageScaling.BinaryDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();
 			byte[] rowData = new byte[num];
 			int repeatCount = 0;
-			int[] array = RasterBuffer.ႼႥ(((ImGearDIB)dib).Width);
+			int[] array = ImageTransforms.RasterHelper.AllocateRaster(((ImGearDIB)dib).Width);
 			int row = 0;
 			while (row < header.height)
 			{
 				decoder.Decode(stream, rowData, 0, num, ref repeatCount);
 				if (repeatCount <= 0)
 				{
-					RasterBuffer.ႳႤ(rowData, 0, array, ((ImGearDIB)dib).Width);
-					dib.Rasters[row] = RasterBuffer.ႼႣ(array);
+					ImageTransforms.RasterHelper.EncodeRuns(rowData, 0, array, ((ImGearDIB)dib).Width);
+					dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(array);
 					row++;
 				}
 				else
 				{
 					while (row < header.height && repeatCount > 0)
 					{
-						dib.Rasters[row] = RasterBuffer.ႼႣ(array);
+						dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(array);
 						repeatCount--;
 						row++;
 					}
@@ -454,7 +454,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		private void ReadNibbleRows(FileHandle stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		private void ReadNibbleRows(FileHandle stream, FormatCodecs.ColorDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();
@@ -484,7 +484,7 @@ namespace Codecs.Ioca
 			}
 		}
 
-		private void ReadByteRows(FileHandle stream, DibAccessor dib, WpgImageFormat.WpgHeader header)
+		private void ReadByteRows(FileHandle stream, FormatCodecs.ColorDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
 			RleDecoder2 decoder = new RleDecoder2();

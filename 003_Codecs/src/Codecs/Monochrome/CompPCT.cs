@@ -245,7 +245,7 @@ namespace Codecs.Monochrome
 			for (row = 0; row < page.DIB.Height; row++)
 			{
 				raster = writer.GetRaster(page.DIB, row, writer);
-				RasterBuffer.PackRow((Int32[])raster.Content, rowBytes, raster.Offset, rowStride);
+				ImageTransforms.RasterHelper.UnpackRuns((Int32[])raster.Content, rowBytes, 0, -1);
 				stream.Write(rowBytes, 0, byteCount);
 			}
 		}
@@ -280,17 +280,17 @@ namespace Codecs.Monochrome
 		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			MonochromeHeader header;
-			DibImage dib;
+			ImageScaling.BinaryDib dib;
 			Int32 rowStride, byteCount, row;
 			Byte[] rowBytes;
 			Int32[] rowBits;
 
 			header = (MonochromeHeader)codecPage;
-			dib = (DibImage)page.DIB;
+			dib = (ImageScaling.BinaryDib)page.DIB;
 			rowStride = (Int32)(((header.Width + 31u) & ~31u) >> 3);
 			rowBytes = new Byte[rowStride];
 			byteCount = (Int32)(header.Width / 8 + (header.Width % 8 > 0 ? 1u : 0u));
-			rowBits = RasterBuffer.CreateRow(dib.Width);
+			rowBits = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
 			try
 			{
 				try
@@ -298,13 +298,13 @@ namespace Codecs.Monochrome
 					for (row = 0; row < dib.Height; row++)
 					{
 						stream.Read(rowBytes, 0, byteCount);
-						RasterBuffer.UnpackRow(rowBytes, 0, rowBits, dib.Width);
-						dib.Rasters[row] = RasterBuffer.ToRaster(rowBits);
+						ImageTransforms.RasterHelper.EncodeRuns(rowBytes, 0, rowBits, dib.Width);
+						dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(rowBits);
 					}
 				}
 				catch (EndOfStreamException)
 				{
-					ImGearWarning.Raise(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableThird.GetString(1263514826));
+					ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableThird.GetString(1263514826));
 				}
 			}
 			finally

@@ -8,6 +8,7 @@ using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
+using ႳႭႷ;
 
 namespace Codecs.Monochrome
 {
@@ -467,14 +468,14 @@ namespace Codecs.Monochrome
             stream.WriteBytes(bytes);
             stream.WriteBytes(EOLN);
             stream.WriteBytes(opening);
-            bytes = ByteEncoding.FromInt(page.DIB.Width);
+            bytes = ByteEncoding.ႼႳ(page.DIB.Width);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
-            bytes = ByteEncoding.FromInt(page.DIB.Height);
+            bytes = ByteEncoding.ႼႳ(page.DIB.Height);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
             state.nColors = palette.Length;
-            bytes = ByteEncoding.FromInt(state.nColors);
+            bytes = ByteEncoding.ႼႳ(state.nColors);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
             int limit = 1;
@@ -484,7 +485,7 @@ namespace Codecs.Monochrome
                 state.CharsPerPix++;
                 limit *= 10;
             }
-            bytes = ByteEncoding.FromInt(state.CharsPerPix);
+            bytes = ByteEncoding.ႼႳ(state.CharsPerPix);
             stream.WriteBytes(bytes);
             bytes = ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514854));
             stream.WriteBytes(bytes);
@@ -794,15 +795,15 @@ namespace Codecs.Monochrome
 
         private void DecodeMonoRow(ImGearRasterPage page, int row, byte[] data)
         {
-            DibImage dib = (DibImage)page.DIB;
-            int[] pixels = RasterBuffer.CreateIntRow(dib.Width);
-            RasterBuffer.BytesToInts(data, 0, pixels, dib.Width);
-            dib.Rasters[row] = RasterBuffer.ToRaster(pixels);
+            ImageScaling.BinaryDib dib = (ImageScaling.BinaryDib)page.DIB;
+            int[] pixels = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
+            ImageTransforms.RasterHelper.EncodeRuns(data, 0, pixels, dib.Width);
+            dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(pixels);
         }
 
         private void DecodeIndexedRow(ImGearRasterPage page, int row, byte[] data)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             ImGearArrayRef imGearArrayRef = ((ImGearDIB)dib).GetRaster(row);
             byte[] array = (byte[])imGearArrayRef.Content;
             for (int num = 0; num < data.Length; num++)
@@ -813,7 +814,7 @@ namespace Codecs.Monochrome
 
         private void DecodeRgbRow(ImGearRasterPage page, int row, byte[] data)
         {
-            DibAccessor dib = (DibAccessor)page.DIB;
+            FormatCodecs.ColorDib dib = (FormatCodecs.ColorDib)page.DIB;
             ImGearArrayRef imGearArrayRef = ((ImGearDIB)dib).GetRaster(row);
             byte[] array = (byte[])imGearArrayRef.Content;
             for (int num = 0; num < data.Length; num++)

@@ -192,7 +192,7 @@ namespace Codecs.Monochrome
 			{
 				// must have "Interpress/Xerox/2.0/ImgFormat/2.00" or "Interpress/Xerox/1.0/ImgFormat/1.00"
 				byte[] data = stream.ReadBytes(36);
-				string temp = ByteEncoding.ႳႣ(36, data, 0);
+				string temp = ByteEncoding.GetString(36, data, 0);
 
                 // Check for xerox version 1.0
                 if (temp.CompareTo(EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4E8)) == 0)
@@ -334,7 +334,7 @@ namespace Codecs.Monochrome
 		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage header)
 		{
 			ImageHeader file_header = (ImageHeader)header;
-			DibImage dib = (DibImage)page.DIB;
+			ImageScaling.BinaryDib dib = (ImageScaling.BinaryDib)page.DIB;
 			int zero_count = 0;
 			int pattern = 0;
 			int bit_count = 0;
@@ -343,7 +343,7 @@ namespace Codecs.Monochrome
 
 			// Rows are padded to a 32-bit boundary, so a width of 33 gives 64 bits, or 8 bytes.
 			int row_bytes = ((dib.Width + 31) & -32) >> 3;
-			int[] pixels = RasterBuffer.ႼႥ(dib.Width);
+			int[] pixels = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
 			byte[] packed_row = new byte[row_bytes];
 
 			// read the image data header
@@ -484,7 +484,7 @@ namespace Codecs.Monochrome
 						// rather than writing past the buffer.
 						if (zero_count < 0 || zero_count + 4 > row_bits - position)
 							ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(0x4B4FB4ED));
-						ByteArrayHelper.ႭႳ(current_row, position, zero_count, (byte)0);
+						ByteArrayHelper.Fill(current_row, position, zero_count, (byte)0);
 						position += zero_count;
 						for (int bit = 3; bit >= 0; bit--)
 							current_row[position++] = (byte)((pattern >> bit) & 1);
@@ -492,7 +492,7 @@ namespace Codecs.Monochrome
 
 					// Bits after the last code of the row are cleared so data from the previous
 					// row does not remain.
-					ByteArrayHelper.ႭႳ(current_row, position, row_bits - position, (byte)0);
+					ByteArrayHelper.Fill(current_row, position, row_bits - position, (byte)0);
 				}
 
 				// undo the XOR prediction
@@ -517,15 +517,15 @@ namespace Codecs.Monochrome
 				Array.Copy(current_row, 0, previous_row, 0, row_bits);
 
 				// pack the bits of the row
-				ByteArrayHelper.ႭႣ(packed_row, (byte)0);
+				ByteArrayHelper.Fill(packed_row, (byte)0);
 				// Only as many bits as fit in the padded row are packed; any surplus row_bits are
 				// dropped.
 				int packed_bits = Math.Min(row_bits, row_bytes * 8);
 				for (position = 0; position < packed_bits; position++)
 					packed_row[position / 8] = (byte)(packed_row[position / 8] | current_row[position] << (7 - position % 8));
 
-				RasterBuffer.ႳႤ(packed_row, 0, pixels, dib.Width);
-				dib.Rasters[row] = RasterBuffer.ႼႣ(pixels);
+				ImageTransforms.RasterHelper.EncodeRuns(packed_row, 0, pixels, dib.Width);
+				dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(pixels);
 				mode = next_mode;
 			}
 		}

@@ -3,7 +3,7 @@ namespace Codecs.Monochrome
     /// <summary>
     /// Class for compression method
     /// </summary>
-    internal sealed class LzDecompressor : ႳႤႼ.CompressionEncoder
+    internal sealed class LzDecompressor : ToolkitModules.CompressionDecoder
     {
         #region Constructors
         /// <summary>

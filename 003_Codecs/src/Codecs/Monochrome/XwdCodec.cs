@@ -684,11 +684,11 @@ namespace Codecs.Monochrome {
         }
 
         private void DecodeMonochrome(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibImage dib      = (DibImage) ((ImGearPage) page).DIB;
+            ImageScaling.BinaryDib dib      = (ImageScaling.BinaryDib) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int pad_size      = GetPaddedLineSize(dib.Width, 1);
             byte [] line      = new byte[Math.Max(pad_size, line_size)];
-            int [] raster     = RasterBuffer.ႼႥ(dib.Width);
+            int [] raster     = ImageTransforms.RasterHelper.AllocateRaster(dib.Width);
 
             try {
                 for (int row = 0; row < dib.Height; row++) {
@@ -696,8 +696,8 @@ namespace Codecs.Monochrome {
                     if (state.x11.bitmap_bit_order != MostSignificantFirst) {
                         ReverseBits(line, 0, line_size);
                     }
-                    RasterBuffer.ႳႤ(line, 0, raster, dib.Width);
-                    dib.Rasters[row] = RasterBuffer.ႼႣ(raster);
+                    ImageTransforms.RasterHelper.EncodeRuns(line, 0, raster, dib.Width);
+                    dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(raster);
                 } // FOR each row...
             } catch (EndOfStreamException) {
                 ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
@@ -707,7 +707,7 @@ namespace Codecs.Monochrome {
         } // private void DecodeMonochrome()
 
         private void DecodePlanes4(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
+            FormatCodecs.ColorDib dib   = (FormatCodecs.ColorDib) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int depth         = (int) state.x11.pixmap_depth;
             int stride        = Math.Max(line_size, (dib.Width + 7) / 8);
@@ -761,7 +761,7 @@ namespace Codecs.Monochrome {
         } // private void DecodePlanes4()
 
         private void DecodePacked4(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
+            FormatCodecs.ColorDib dib   = (FormatCodecs.ColorDib) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             byte [] line      = new byte[Math.Max(line_size, (dib.Width + 1) / 2)];
 
@@ -776,7 +776,7 @@ namespace Codecs.Monochrome {
         } // private void DecodePacked4()
 
         private void DecodePlanes8(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
+            FormatCodecs.ColorDib dib   = (FormatCodecs.ColorDib) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             int depth         = (int) state.x11.pixmap_depth;
             int stride        = Math.Max(line_size, (dib.Width + 7) / 8);
@@ -833,7 +833,7 @@ namespace Codecs.Monochrome {
         } // private void DecodePlanes8()
 
         private void DecodePacked8(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibAccessor dib   = (DibAccessor) ((ImGearPage) page).DIB;
+            FormatCodecs.ColorDib dib   = (FormatCodecs.ColorDib) ((ImGearPage) page).DIB;
             int line_size     = (int) state.x11.bytes_per_line;
             byte [] line      = new byte[line_size];
             int copy_size     = Math.Min(line_size, dib.Width);
@@ -849,7 +849,7 @@ namespace Codecs.Monochrome {
         } // private void DecodePacked8()
 
         private void DecodeTrueColor(FileHandle stream, ImGearRasterPage page, XwdCodec.XwdState state) {
-            DibAccessor dib          = (DibAccessor) ((ImGearPage) page).DIB;
+            FormatCodecs.ColorDib dib          = (FormatCodecs.ColorDib) ((ImGearPage) page).DIB;
             XwdCodec.PixelMasks masks = GetPixelMasks(state);
             int line_size            = (int) state.x11.bytes_per_line;
             byte [] line             = new byte[line_size];
@@ -893,7 +893,7 @@ namespace Codecs.Monochrome {
 
             for (i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef aref = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
-                RasterBuffer.ႳႳ((int []) aref.Content, boutput, aref.Offset, pad_size);
+                ImageTransforms.RasterHelper.UnpackRuns((int []) aref.Content, boutput, 0, -1);
                 stream.Write(boutput, 0, line_size);
             } // FOR each row...
         } // private void EncodeMonochrome ()

@@ -71,9 +71,9 @@ namespace App.Compositing.Writers
             // The offset is the row start plus whole pixels. With a raster length of 300, a pixel
             // length of 3, row 2 and column 5, it is 600 + 15 = 615.
             int sourceOffset = row * m_RasterLength + column * m_PixelLegth;
-            // The pixels must be loaded before ConvertPixels reads them.
-            m_SourceConverter.LoadPixels(m_SourcePixels, sourceOffset, row, column);
-            m_SourceConverter.ConvertPixels(m_SourcePixels, sourceOffset, destination, offset);
+            // The pixels must be loaded before ConvertPixel reads them.
+            m_SourceConverter.SetPosition(m_SourcePixels, sourceOffset, row, column);
+            m_SourceConverter.ConvertPixel(m_SourcePixels, sourceOffset, destination, offset);
 
             if (m_Blender != null)
             {

@@ -3,7 +3,7 @@ using FormatPlugins;
 using ImageGear.Core;
 using ImageTransforms;
 using PixelProcessing;
-using RasterData;
+using FormatCodecs;
 
 namespace App.Compositing.Writers
 {

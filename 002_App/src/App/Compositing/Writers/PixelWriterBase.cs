@@ -78,7 +78,7 @@ namespace App.Compositing.Writers
             // the pixel length.
             m_Converter.LoadFromWriter(this, row * m_RasterLength, m_PixelLegth, row, column);
             // Conversion reads m_Pixel from index 0, so the load above must come first.
-            m_Converter.ConvertPixels(m_Pixel, 0, destination, offset);
+            m_Converter.ConvertPixel(m_Pixel, 0, destination, offset);
 
             if (m_Blender != null)
             {

@@ -130,8 +130,9 @@ namespace App.Imaging.Accumulation
         /// filter, run forwards and backwards along rows with smoothingX and along columns with
         /// smoothingY (each in (0, 1), larger is smoother), minus the image gives a band-limited
         /// Laplacian. Its zero crossings, taken on the positive (darker) side, are the candidates;
-        /// their strength is the adaptive gradient: in a windowSize square around the pixel, the
-        /// mean of the image where the Laplacian is negative minus the mean where it is positive.
+        /// their strength is the adaptive gradient: in a square of side windowSize (the next odd
+        /// side for an even one) centred on the pixel, the mean of the image where the Laplacian
+        /// is negative minus the mean where it is positive.
         /// </summary>
         public static ImGearDIB ApplyRegionBlur(ImGearDIB dib, float smoothingX, float smoothingY, int lowThreshold, int highThreshold, int windowSize, int minEdgeLength, IImGearRectangle rect)
         {
@@ -157,7 +158,7 @@ namespace App.Imaging.Accumulation
                 float laplacian = smooth[i] - image[i];
                 sign[i] = (sbyte)(laplacian > 0.01f ? 1 : (laplacian < -0.01f ? -1 : 0));
             }
-            int before = windowSize / 2;
+            int half = windowSize / 2;
             float[] strength = new float[width * height];
             for (int y = region.Top; y <= region.Bottom; y++)
             {
@@ -171,9 +172,9 @@ namespace App.Imaging.Accumulation
                     double negativeSum = 0.0;
                     int positiveCount = 0;
                     int negativeCount = 0;
-                    for (int wy = Math.Max(0, y - before); wy < Math.Min(height, y - before + windowSize); wy++)
+                    for (int wy = Math.Max(0, y - half); wy <= Math.Min(height - 1, y + half); wy++)
                     {
-                        for (int wx = Math.Max(0, x - before); wx < Math.Min(width, x - before + windowSize); wx++)
+                        for (int wx = Math.Max(0, x - half); wx <= Math.Min(width - 1, x + half); wx++)
                         {
                             int w = wy * width + wx;
                             if (sign[w] > 0)

@@ -46,11 +46,11 @@ namespace App.Imaging.Resampling
         }
         public virtual ImageGear.Core.ImGearSize GetFrameSize(ႳႳ.CodecPage decoded)
         {
-            return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
+            return new ImageGear.Core.ImGearSize() { Width = 0, Height = 0 };
         }
         public virtual ImageGear.Core.ImGearSize GetPageSize(ႳႳ.CodecPage decoded)
         {
-            return new ImageGear.Core.ImGearSize() { cX = 0, cY = 0 };
+            return new ImageGear.Core.ImGearSize() { Width = 0, Height = 0 };
         }
 
         public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context)
@@ -89,27 +89,27 @@ namespace App.Imaging.Resampling
             size = GetFrameSize(decoded);
             tile = GetPageSize(decoded);
 
-            if (tile.cY != 0)
-                rows = size.cY / tile.cY + (size.cY % tile.cY > 0 ? 1 : 0);
+            if (tile.Height != 0)
+                rows = size.Height / tile.Height + (size.Height % tile.Height > 0 ? 1 : 0);
             else
                 rows = 0;
 
-            if (tile.cX != 0)
-                columns = size.cX / tile.cX + (size.cX % tile.cX > 0 ? 1 : 0);
+            if (tile.Width != 0)
+                columns = size.Width / tile.Width + (size.Width % tile.Width > 0 ? 1 : 0);
             else
                 columns = 0;
 
             if (region.Left != 0 || region.Right != 0 || region.Top != 0 || region.Bottom != 0)
             {
                 if (region.Bottom + 1 < rows)
-                    size.cY = (region.Bottom + 1) * tile.cY;
+                    size.Height = (region.Bottom + 1) * tile.Height;
 
-                size.cY -= region.Top * tile.cY;
+                size.Height -= region.Top * tile.Height;
 
                 if (region.Right + 1 < columns)
-                    size.cX = (region.Right + 1) * tile.cX;
+                    size.Width = (region.Right + 1) * tile.Width;
 
-                size.cX -= region.Left * tile.cX;
+                size.Width -= region.Left * tile.Width;
             }
 
             return size;

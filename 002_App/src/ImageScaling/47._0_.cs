@@ -716,7 +716,7 @@ namespace ImageScaling
             ImGearRectangle targetBounds = target.GetBounds();
             context.Resample(sourceBounds, targetBounds, targetBounds, options);
 
-            DibCacheFactory.Process(DibAccessor.FromDib(target), context);
+            DibCacheFactory.Process(target, context);
             if (source.Palette != (null))
             {
                 target.Palette = context.m_InterpolatedPalette;

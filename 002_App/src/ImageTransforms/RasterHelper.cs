@@ -134,6 +134,30 @@ namespace ImageTransforms
 		}
 
 		/// <summary>
+		/// Copies a row of width 4-bit pixels, packed two a byte with the first pixel in the high
+		/// nibble, from source at sourceOffset to target at targetOffset: (width + 1) / 2 bytes.
+		/// </summary>
+		public static void CopyNibbles(byte[] source, int sourceOffset, byte[] target, int targetOffset, int width)
+		{
+			Array.Copy(source, sourceOffset, target, targetOffset, (width + 1) >> 1);
+		}
+
+		/// <summary>
+		/// Swaps the first and third samples of count 3-byte pixels from offset on, turning
+		/// blue-green-red pixels into red-green-blue ones and back.
+		/// </summary>
+		public static void SwapRedBlue(byte[] data, int offset, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				int first = offset + i * 3;
+				byte swap = data[first];
+				data[first] = data[first + 2];
+				data[first + 2] = swap;
+			}
+		}
+
+		/// <summary>
 		/// The element type for samples of the given depth.
 		/// </summary>
 		public static ValueStoreKind GetValueStoreKind(int depth)

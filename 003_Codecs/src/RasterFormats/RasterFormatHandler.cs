@@ -5,11 +5,9 @@ using EncodedStrings;
 using ToolkitModules;
 using ႳႤႠ;
 using FormatCapabilities;
-using ႳႭႤ;
 using ႳႭႥ;
 using ႳႭႨ;
 using ႳႳ;
-using ႳႳႳ;
 using ImageDataDescriptors;
 
 namespace RasterFormats

@@ -86,7 +86,7 @@ namespace RasterFormats
 			{
 				imGearColorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
 			}
-			imGearRasterPage = new ImGearRasterPage(header.ScanLineWidth, header.NumberOfLines, imGearColorSpace, array, raster: false);
+			imGearRasterPage = new ImGearRasterPage(header.ScanLineWidth, header.NumberOfLines, imGearColorSpace, array, initialize: false);
 			ImGearResolution imGearResolution = default(ImGearResolution);
 			imGearResolution.Units = ImGearResolutionUnits.NO_ABS;
 			imGearResolution.YNumerator = (imGearResolution.XNumerator = 0);
@@ -257,13 +257,13 @@ namespace RasterFormats
 			while (row < ((ImGearPage)page).DIB.Height)
 			{
 				packer.DecodeRows(stream, array, 0, ((ImGearPage)page).DIB.Width);
-				for (int i = 0; i < packer.m_RepeatCount; i++)
+				for (int i = 0; i < packer.m_RepeatCount && row + i < ((ImGearPage)page).DIB.Height; i++)
 				{
 					int[] raster = ImageTransforms.RasterHelper.AllocateRaster(((ImGearDIB)dib).Width);
 					ImageTransforms.RasterHelper.EncodeRuns(array, 0, raster, ((ImGearDIB)dib).Width);
-					dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(raster);
+					dib.Rasters[row + i] = ImageTransforms.RasterHelper.CopyRaster(raster);
 				}
-				row++;
+				row += packer.m_RepeatCount;
 			}
 		}
 
@@ -280,7 +280,7 @@ namespace RasterFormats
 				decoder.m_RepeatCount = 1;
 				ImGearArrayRef rasterRef = ((ImGearDIB)DIB).GetRaster(i);
 				byte[] array2 = (byte[])rasterRef.Content;
-				RasterBuffer.ႳႳ(array, 0, array2, rasterRef.Offset, ((ImGearDIB)DIB).Width);
+				ImageTransforms.RasterHelper.CopyNibbles(array, 0, array2, rasterRef.Offset, ((ImGearDIB)DIB).Width);
 			}
 		}
 

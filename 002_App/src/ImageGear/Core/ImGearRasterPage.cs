@@ -9,6 +9,7 @@ namespace ImageGear.Core
 	public class ImGearRasterPage : ImGearPage
 	{
 		private ImGearROI roi;
+		private ImGearTransparency transparency;
 
 		/// <summary>
 		/// A page with a new image of the given size, colour space and channel depths: a 1-bit
@@ -27,6 +28,15 @@ namespace ImageGear.Core
 		{
 			get { return roi; }
 			set { roi = value; }
+		}
+
+		/// <summary>
+		/// The colour that marks transparent pixels, or null for an opaque page.
+		/// </summary>
+		public ImGearTransparency Transparency
+		{
+			get { return transparency; }
+			set { transparency = value; }
 		}
 
 		/// <summary>

@@ -55,19 +55,19 @@ namespace ImageGear.Formats
 	public enum ImGearCALTagIDs
 	{
 		FORMAT						=		2,
-		SPECVERSION				=		300,
-		SRCDOCID					=		301,
-		DSTDOCID					=		302,
-		TXTFILID					=		303,
-		FIGID							=		304,
-		RTYPE							=		305,
-		RORIENT						=		306,
-		RPELCNT						=		307,
-		RDENSITY					=		308,
-		SRCGPH						=		309,
-		DOCCLS						=		310,	
-		FOSIPUBID					=		311,
-		NOTES							=		312
+		ApplicationData				=		300,
+		SourceDocID					=		301,
+		DestDocID					=		302,
+		TextFileID					=		303,
+		FigureID							=		304,
+		RasterType							=		305,
+		Orientation						=		306,
+		PelCount						=		307,
+		Density					=		308,
+		SourceGraph						=		309,
+		DocClass						=		310,	
+		FOSIPubID					=		311,
+		Notes							=		312
 	}
 
 	

@@ -8,7 +8,6 @@ namespace App.Psd
     using ToolkitModules;
     using FormatCapabilities;
     using ႳႤႠ;
-    using Ⴜ;
     using System;
     using System.Collections;
     using ImageDataDescriptors;
@@ -357,11 +356,11 @@ namespace App.Psd
                 separatorIndex = fileName.LastIndexOf(EncodedStrings.StringDecoderC.DecodeString(1263514828));
                 if (separatorIndex >= 0)
                 {
-                    header.image_name = AfpPtoca.FileNameHelper.ႭႤ(fileName.Remove(0, separatorIndex + 1));
+                    header.image_name = ႳႭႷ.ByteEncoding.GetBytes(fileName.Remove(0, separatorIndex + 1));
                 }
                 else
                 {
-                    header.image_name = AfpPtoca.FileNameHelper.ႭႤ(fileName);
+                    header.image_name = ႳႭႷ.ByteEncoding.GetBytes(fileName);
                 }
             }
             stream.WriteInt16((short)header.magic);

@@ -467,7 +467,7 @@ namespace Codecs.Ioca
 				if (repeatCount <= 0)
 				{
 					ImGearArrayRef raster = ((ImGearDIB)dib).GetRaster(row);
-					RasterBuffer.ႳႳ(array, 0, (byte[])raster.Content, raster.Offset, ((ImGearDIB)dib).Width);
+					Array.Copy(array, 0, (byte[])raster.Content, raster.Offset, num);
 					row++;
 				}
 				else
@@ -476,7 +476,7 @@ namespace Codecs.Ioca
 					{
 						ImGearArrayRef raster2 = ((ImGearDIB)dib).GetRaster(row - 1);
 						ImGearArrayRef raster3 = ((ImGearDIB)dib).GetRaster(row);
-						Array.Copy((byte[])raster3.Content, raster2.Offset, (byte[])raster3.Content, raster3.Offset, ((ImGearDIB)dib).Width);
+						Array.Copy((byte[])raster3.Content, raster2.Offset, (byte[])raster3.Content, raster3.Offset, num);
 						repeatCount--;
 						row++;
 					}

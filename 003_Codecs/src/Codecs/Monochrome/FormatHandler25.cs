@@ -584,7 +584,7 @@ namespace Codecs.Monochrome
                 switch (depth)
                 {
                     case 1:
-                        RasterBuffer.IntsToBytes((int[])raster.Content, unpacked, raster.Offset, stride);
+                        ImageTransforms.RasterHelper.UnpackRuns((int[])raster.Content, unpacked, raster.Offset, -1);
                         source = unpacked;
                         break;
                     case 2:
@@ -821,7 +821,7 @@ namespace Codecs.Monochrome
             {
                 array[imGearArrayRef.Offset + num] = data[num];
             }
-            RasterBuffer.SwapRedBlue(array, imGearArrayRef.Offset, ((ImGearDIB)dib).Width);
+            ImageTransforms.RasterHelper.SwapRedBlue(array, imGearArrayRef.Offset, ((ImGearDIB)dib).Width);
         }
 
         public XpmColorEntry FindPaletteEntry(byte[] code, XpmImageState state)

@@ -743,8 +743,7 @@ namespace Codecs.Monochrome {
                             high |= ShiftBits(planes[stride * plane + position] & (1 << bit), bit - 7 + plane);
                             low  |= ShiftBits(planes[stride * plane + position] & (1 << (bit - 1)), bit - 4 + plane);
                         }
-                        raster[r++] = (byte) (high >> 4);
-                        raster[r++] = (byte) low;
+                        raster[r++] = (byte) (high | low);
                         if (bit > 1) {
                             bit -= 2;
                         } else {
@@ -771,7 +770,7 @@ namespace Codecs.Monochrome {
                     ReverseBits(line, 0, line_size);
                 }
                 ImGearArrayRef aref = dib.GetRaster(row);
-                RasterBuffer.ႳႳ(line, 0, (byte []) aref.Content, aref.Offset, dib.Width);
+                ImageTransforms.RasterHelper.CopyNibbles(line, 0, (byte []) aref.Content, aref.Offset, dib.Width);
             } // FOR each row...
         } // private void DecodePacked4()
 
@@ -911,7 +910,7 @@ namespace Codecs.Monochrome {
         
             for (i = 0; i < ((ImGearPage)page).DIB.Height; i++) {
                 ImGearArrayRef aref = writer.GetRaster(((ImGearPage) page).DIB, i, writer);
-                RasterBuffer.ႳႭ((byte []) aref.Content, aref.Offset, boutput, pad_size, ((ImGearPage)page).DIB.Width);
+                ImageTransforms.RasterHelper.CopyNibbles((byte []) aref.Content, aref.Offset, boutput, 0, ((ImGearPage)page).DIB.Width);
                 stream.Write(boutput, 0, line_size);
             } // FOR each row...
         } // private void EncodePacked4 ()
@@ -943,9 +942,9 @@ namespace Codecs.Monochrome {
 		            int pos                = 7;
 		            int pbyte;
                     for (j = 0; j < ((ImGearPage)page).DIB.Width; j += 2) {
-                        pbyte         = raster[r + j] << 4;
+                        pbyte         = raster[r + j / 2];
                         pixel        |= ((pbyte >> (7 - k)) & 0x01) << pos;
-                        pixel        |= ((raster[r + j + 1] >> (3 - k)) & 0x01) << (pos - 1);
+                        pixel        |= ((raster[r + j / 2] >> (3 - k)) & 0x01) << (pos - 1);
 			            if (pos == 1) {
                            boutput[ioutput ++] = (byte) pixel; pixel = 0; pos  = 7;
 			            } else {

@@ -1,0 +1,16 @@
+namespace ToolkitModules
+{
+	/// <summary>
+	/// Sizes that follow from the bit depth of a row of pixels.
+	/// </summary>
+	internal static class LineBuffer
+	{
+		/// <summary>
+		/// The number of palette entries of an indexed image with pixels of the given bit depth.
+		/// </summary>
+		public static int ႥႳ(int bitDepth)
+		{
+			return 1 << bitDepth;
+		}
+	}
+}

@@ -30,7 +30,7 @@ namespace PageCoordinates
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Next convert from Upright "World Coordinates" to (raw) ImGearPage coordinates!
-            pageDisplay.ႭႰ(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Subtract converter origin from result
             int iLeft = Math.Min(ImGearPointArray[0].X, ImGearPointArray[1].X);
@@ -91,12 +91,12 @@ namespace PageCoordinates
             // conversion. ToImagePoints runs the same three steps in reverse order, so any
             // reordering here must be mirrored there.
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
-            pageDisplay.ႭႰ(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
         }
 
         public override void ToImagePoints(Array points)
         {
-            pageDisplay.ႭႰ(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             if (scaleFactor != 1.0)
             {
@@ -147,7 +147,7 @@ namespace PageCoordinates
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Next convert from Upright "World Coordinates" to (raw) ImGearPage coordinates!
-            pageDisplay.ႭႰ(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Subtract converter origin from result
             return new ImGearPoint(ImGearPointArray[0].X - converterOrigin.X, ImGearPointArray[0].Y - converterOrigin.Y);

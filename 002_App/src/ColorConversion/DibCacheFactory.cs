@@ -22,6 +22,101 @@ namespace ColorConversion
         }
 
         /// <summary>
+        /// Reads converted rows of one DIB for the display: Ⴗ attaches the DIB, ႳႣ picks the
+        /// source rectangle (a row) and the output rectangle it is scaled to, DibCacheFactory.Ⴃ
+        /// converts it. The pixel processor is made on the first conversion and kept.
+        /// </summary>
+        internal class DibCacheReader
+        {
+            private ImageGear.Core.ImGearDIB dib;
+            private ImageGear.Core.ImGearRectangle sourceRect;
+            private ImageGear.Core.ImGearRectangle outputRect;
+            internal PixelProcessing.PixelProcessor Processor;
+
+            /// <summary>
+            /// The converters shared with the other readers of the image.
+            /// </summary>
+            public CacheSource Ⴀ;
+
+            public ImageGear.Core.ImGearDIB DIB
+            {
+                get { return dib; }
+            }
+
+            public ImageGear.Core.ImGearRectangle SourceRect
+            {
+                get { return sourceRect; }
+            }
+
+            public ImageGear.Core.ImGearRectangle OutputRect
+            {
+                get { return outputRect; }
+            }
+
+            /// <summary>
+            /// Attaches the DIB and picks the first rectangles. Rows are taken nearest-neighbour,
+            /// which is what the display asks for.
+            /// </summary>
+            public void Ⴗ(ImageGear.Core.ImGearDIB dib, ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output, ImageGear.Processing.ImGearInterpolationOptions options, ImageResampling.InterpolationMode mode, int startChannel, int channelCount)
+            {
+                this.dib = dib;
+                Processor = null;
+                ႳႣ(source, line, output);
+            }
+
+            /// <summary>
+            /// Picks the source rectangle and the output rectangle (inside the line) it fills.
+            /// </summary>
+            public void ႳႣ(ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output)
+            {
+                sourceRect = source;
+                outputRect = output;
+            }
+        }
+
+        /// <summary>
+        /// A reader that may keep the DIB reader between calls.
+        /// </summary>
+        internal sealed class DibCacheConfig : DibCacheReader
+        {
+            public bool _CacheDIBReader;
+        }
+
+        /// <summary>
+        /// A new reader.
+        /// </summary>
+        internal static DibCacheReader ႣႨ()
+        {
+            return new DibCacheConfig();
+        }
+
+        /// <summary>
+        /// Converts the picked rectangle of the reader to 24-bit blue, green, red rows of the output
+        /// size, through the LUT, the multichannel LUT and the colour profile; alpha is blended
+        /// over background.
+        /// </summary>
+        internal static App.Contrast.ChannelBuffer Ⴃ(DibCacheReader reader, ImageGear.Core.ImGearLUT lut, ImageGear.Core.ImGearMultichannelLUT multiLut, ImageGear.Core.IImGearRGBQuad background, ImageGear.Core.ImGearDisplayChannels channels, ImageGear.Core.ImGearColorProfile profile)
+        {
+            ImageGear.Core.ImGearRectangle source = reader.SourceRect;
+            ImageGear.Core.ImGearRectangle output = reader.OutputRect;
+            if (reader.Processor == null)
+                reader.Processor = PixelProcessing.PixelProcessor.Create((FormatCodecs.ColorDib)reader.DIB, profile, lut, multiLut, background, channels, reader.Ⴀ);
+            App.Contrast.ChannelBuffer result = new App.Contrast.ChannelBuffer(output.Width, output.Height, 24, null, 0, 0);
+            int[] columns = FormatCapabilities.IndexMapper.BuildIndexMap(output.Width, source.Width);
+            int[] rows = FormatCapabilities.IndexMapper.BuildIndexMap(output.Height, source.Height);
+            for (int y = 0; y < output.Height; y++)
+            {
+                result.SeekRow(y);
+                for (int x = 0; x < output.Width; x++)
+                {
+                    reader.Processor.ProcessPixels(result.Content, result.Carriage, source.Top + rows[y], source.Left + columns[x]);
+                    result.Carriage += 3;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Fills target from the 1-bit source of the context by its infill tables: for each pixel
         /// of the clip the black pixels of its source block (ColumnsMap and RowsMap, end excluded)
         /// are counted, and the table of the block's size turns the count into a 4-bit level, 15

@@ -8,7 +8,7 @@ namespace FormatPlugins
 	/// The base of every file format filter: its identity, its parameters, detection, page count and
 	/// the page and document reading and writing that ImGearFileFormats calls.
 	/// </summary>
-	internal abstract class FormatFilter
+	internal abstract class FormatFilter : IImGearFormat
 	{
 		/// <summary>
 		/// The format id; the registry finds a filter by it.

@@ -41,7 +41,7 @@ namespace ImageResampling
 			this.sourceBytesPerPixel = ResampleRenderer.GetPixelBitDepth(this.sourceDib) / 8;
 			this.sourceWidth = this.sourceRect.Width;
 			this.sourceHeight = this.sourceRect.Height;
-			this.rowMap = IndexMapper.ႤႥ(targetRectangle.Height, sourceRectangle.Height);
+			this.rowMap = IndexMapper.BuildIndexMap(targetRectangle.Height, sourceRectangle.Height);
 			this.firstSourceRow = this.rowMap[skippedRows] + rowOffset;
 			this.lastSourceRow = this.rowMap[skippedRows + this.clipRect.Height - 1] + rowOffset;
 			this.sourceRowCount = this.lastSourceRow - this.firstSourceRow + 1;
@@ -135,7 +135,7 @@ namespace ImageResampling
 					{
 						this.fractionCursor.ႭႼ(col, (short)(this.fraction * 65536.0));
 					}
-					this.indexCursor.ႷႤ(col, index);
+					this.indexCursor.SetInt(col, index);
 				}
 			}
 			else if (this.scaleX > 1.0)
@@ -147,7 +147,7 @@ namespace ImageResampling
 					this.position = (double)(col + this.clipRect.Left + 1) * this.scaleX;
 					int index = (int)this.position;
 					this.positionCursor.ႷႳ(col, this.position);
-					this.indexCursor.ႷႤ(col, index);
+					this.indexCursor.SetInt(col, index);
 					this.fractionCursor.ႭႼ(col, (byte)((this.position - (double)index) * 256.0));
 				}
 			}
@@ -159,13 +159,13 @@ namespace ImageResampling
 				this.rowRefs[0] = BufferCursor.ႷႰ(this.lineBuffer, this.sourceRect.Left * this.bytesPerPixel);
 				// Move back before writing so that this row's slot lies inside the buffer. Writing
 				// first and then moving would overrun the end.
-				this.output.Ⴄ -= this.rowStride;
+				this.output.Offset -= this.rowStride;
 				this.position = 0.0;
 				if (this.scaleX > 1.0)
 				{
 					for (int ch = 0; ch < this.bytesPerPixel; ch++)
 					{
-						this.firstPixel[ch] = ((BufferCursor)this.rowRefs[0]).ႷႭ(ch, (byte)0);
+						this.firstPixel[ch] = ((BufferCursor)this.rowRefs[0]).Read(ch, (byte)0);
 					}
 				}
 				// At unit horizontal scale, the row is copied byte for byte with no blending.
@@ -173,14 +173,14 @@ namespace ImageResampling
 				{
 					for (int i = 0; i < this.rowStride; i++)
 					{
-						this.output.ႭႣ(i, ((BufferCursor)this.rowRefs[0]).ႷႭ(i, (byte)0));
+						this.output.Write(i, ((BufferCursor)this.rowRefs[0]).Read(i, (byte)0));
 					}
 				}
 				else if (this.scaleX < 1.0)
 				{
 					for (int col = 0; col < this.clipWidth; col++)
 					{
-						int left = this.indexCursor.ႷႭ(col, 0);
+						int left = this.indexCursor.Read(col, 0);
 						int right;
 						// The last source column blends with itself, so the read never passes the
 						// row end.
@@ -192,7 +192,7 @@ namespace ImageResampling
 						{
 							right = left;
 						}
-						this.weight = this.fractionCursor.ႷႭ(col, (short)0);
+						this.weight = this.fractionCursor.Read(col, (short)0);
 						switch (this.bitDepth)
 						{
 						case 8U:
@@ -200,11 +200,11 @@ namespace ImageResampling
 						case 32U:
 							for (int ch = 0; ch < this.bytesPerPixel; ch++)
 							{
-								int a = ((BufferCursor)this.rowRefs[0]).ႷႭ(left * this.bytesPerPixel + ch, (byte)0);
-								int b = ((BufferCursor)this.rowRefs[0]).ႷႭ(right * this.bytesPerPixel + ch, (byte)0);
+								int a = ((BufferCursor)this.rowRefs[0]).Read(left * this.bytesPerPixel + ch, (byte)0);
+								int b = ((BufferCursor)this.rowRefs[0]).Read(right * this.bytesPerPixel + ch, (byte)0);
 								// Linear blend in 8-bit fixed point. With a = 100, b = 200 and
 								// weight 64, the result is 100 + (64 * 100 >> 8) = 125.
-								this.output.ႭႣ(col * this.bytesPerPixel + ch, (byte)(a + (this.weight * (b - a) >> 8)));
+								this.output.Write(col * this.bytesPerPixel + ch, (byte)(a + (this.weight * (b - a) >> 8)));
 							}
 							break;
 						case 9U:
@@ -216,8 +216,8 @@ namespace ImageResampling
 						case 15U:
 						case 16U:
 						{
-							int a = ((BufferCursor)this.rowRefs[0]).ႷႭ(left, (short)0);
-							int b = ((BufferCursor)this.rowRefs[0]).ႷႭ(right, (short)0);
+							int a = ((BufferCursor)this.rowRefs[0]).Read(left, (short)0);
+							int b = ((BufferCursor)this.rowRefs[0]).Read(right, (short)0);
 							// Samples are read as shorts, so the column index counts samples
 							// rather than bytes.
 							this.output.ႭႼ(col, (short)(a + (this.weight * (b - a) >> 16)));
@@ -236,11 +236,11 @@ namespace ImageResampling
 				{
 					if (this.scaleX <= 1.0 || this.scaleX > 255.0)
 					{
-						this.pixelValues[j] = ((BufferCursor)this.rowRefs[0]).ႷႭ(j, (byte)0);
+						this.pixelValues[j] = ((BufferCursor)this.rowRefs[0]).Read(j, (byte)0);
 					}
 					else
 					{
-						this.pixelValues[j] = ((BufferCursor)this.rowRefs[0]).ႷႭ(j, (short)0);
+						this.pixelValues[j] = ((BufferCursor)this.rowRefs[0]).Read(j, (short)0);
 					}
 				}
 			}
@@ -485,14 +485,14 @@ namespace ImageResampling
 			{
 				return;
 			}
-			this.output = BufferCursor.ႠႰ(target);
+			this.output = BufferCursor.FromArrayRef(target);
 			int destRow = row;
 			if (this.scaleY == 1.0)
 			{
 				this.rowRefs[0] = BufferCursor.ႷႰ(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride);
 				// At unit vertical scale, the stored row is copied directly. The bottom padding
 				// row is skipped in the index.
-				Array.Copy(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride, this.output.Ⴀ, this.output.Ⴄ, this.rowStride);
+				Array.Copy(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride, this.output.Ⴀ, this.output.Offset, this.rowStride);
 				return;
 			}
 			if (!(this.scaleY < 1.0))
@@ -533,9 +533,9 @@ namespace ImageResampling
 			case 8U:
 				for (int i = 0; i < this.clipRowBytes; i += this.bytesPerPixel)
 				{
-					int a = ((BufferCursor)this.rowRefs[0]).ႷႭ(i, (byte)0);
-					int b = ((BufferCursor)this.rowRefs[1]).ႷႭ(i, (byte)0);
-					this.output.ႭႣ(i, (byte)(a + (this.weight * (b - a) >> 8)));
+					int a = ((BufferCursor)this.rowRefs[0]).Read(i, (byte)0);
+					int b = ((BufferCursor)this.rowRefs[1]).Read(i, (byte)0);
+					this.output.Write(i, (byte)(a + (this.weight * (b - a) >> 8)));
 				}
 				return;
 			case 9U:
@@ -548,8 +548,8 @@ namespace ImageResampling
 			case 16U:
 				for (int i = 0; i < this.clipWidth; i++)
 				{
-					int a = ((BufferCursor)this.rowRefs[0]).ႷႭ(i, (short)0);
-					int b = ((BufferCursor)this.rowRefs[1]).ႷႭ(i, (short)0);
+					int a = ((BufferCursor)this.rowRefs[0]).Read(i, (short)0);
+					int b = ((BufferCursor)this.rowRefs[1]).Read(i, (short)0);
 					this.output.ႭႼ(i, (short)(a + (this.weight * (b - a) >> 16)));
 				}
 				return;
@@ -559,9 +559,9 @@ namespace ImageResampling
 				{
 					for (int i = 0; i < this.clipRowBytes; i += this.bytesPerPixel)
 					{
-						int a = ((BufferCursor)this.rowRefs[0]).ႷႭ(i + ch, (byte)0);
-						int b = ((BufferCursor)this.rowRefs[1]).ႷႭ(i + ch, (byte)0);
-						this.output.ႭႣ(i + ch, (byte)(a + (this.weight * (b - a) >> 8)));
+						int a = ((BufferCursor)this.rowRefs[0]).Read(i + ch, (byte)0);
+						int b = ((BufferCursor)this.rowRefs[1]).Read(i + ch, (byte)0);
+						this.output.Write(i + ch, (byte)(a + (this.weight * (b - a) >> 8)));
 					}
 				}
 				return;
@@ -655,7 +655,7 @@ namespace ImageResampling
 				}
 				return;
 			}
-			BufferCursor raster = BufferCursor.ႠႰ(dib.GetRaster(row));
+			BufferCursor raster = BufferCursor.FromArrayRef(dib.GetRaster(row));
 			// Palette expansion writes bytes in red, green, blue order, three per pixel, indexed
 			// by the first channel of each pixel.
 			if (!directCopy)
@@ -674,7 +674,7 @@ namespace ImageResampling
 			if (!(dib is BinaryDib))
 			{
 				// Copies length bytes from the raster's current offset without conversion.
-				Array.Copy(raster.Ⴀ, raster.Ⴄ, buffer, 0, length);
+				Array.Copy(raster.Ⴀ, raster.Offset, buffer, 0, length);
 				return;
 			}
 			BinaryDib binaryDib = (BinaryDib)dib;

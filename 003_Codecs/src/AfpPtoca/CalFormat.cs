@@ -9,7 +9,6 @@ using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
 using ႳႭႷ;
-using ႳႭႤ;
 using ႳႤႠ;
 using ႥႠ;
 using ႥႭ;
@@ -424,18 +423,18 @@ namespace AfpPtoca
 				WriteHeaderFields(page, stream, context, outBuffer, compression);
 				HuffmanEncoder g4Encoder = new HuffmanEncoder(stream, false, false,
 				                                              page.DIB.Width);
-				g4Encoder.ႰႰ();
+				g4Encoder.BeginEncoding();
 				for (int line = 0; line < page.DIB.Height; line++)
 				{
 					ImGearArrayRef raster = outBuffer.GetRaster(page.DIB, line,
 					                                            outBuffer);
 					int[] pixels = (int[])raster.Content;
 					if (pixels == null) // blank line
-						pixels = RasterBuffer.ႼႰ(page.DIB.Width);
-					g4Encoder.ႤႥ(stream, pixels, page.DIB.Width,
+						pixels = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
+					g4Encoder.EncodeLine(stream, pixels, page.DIB.Width,
 					             line == (page.DIB.Height - 1));
 				} // for lines
-				g4Encoder.ႰႨ();
+				g4Encoder.FinishEncoding();
 			} // using
 		}
 

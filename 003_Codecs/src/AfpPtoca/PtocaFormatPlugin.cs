@@ -324,7 +324,7 @@ namespace AfpPtoca {
                             break;
 
                         case ChunkType.PRESENT_TEXT_DATA:
-                            for (ushort offset = 0; offset < wSfLength; ) {
+                            for (ushort offset = 0; offset < wSfLength - 8; ) {
                                 // Check whether a control sequence starts here
                                 bool is_control = HasPtocaSignature(stream);
 

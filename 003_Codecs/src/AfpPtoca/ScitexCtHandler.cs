@@ -264,7 +264,7 @@ namespace AfpPtoca
 			int rowSize = planeCount * planeWidth;
 			int RowWidth = ((int)page.DIB.Width * (int)page.DIB.BitDepth + 31 & ~31) >> 3;
 			const int bpp = 4;	// cmyk
-			raw_source = (byte[])page.DIB.GetImage().Content;
+			raw_source = (byte[])((FormatCodecs.ColorDib)page.DIB).GetImage().Content;
 
 			int rowOffset = 0;
 			if ((hdr.ctParam.ScanDirection & 1) != 0)

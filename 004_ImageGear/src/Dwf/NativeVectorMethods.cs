@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using App.Strings;
 using ImageGear.Vector;
+using ႳႳႳ;
 namespace Dwf
 {
     /// <summary>

@@ -272,7 +272,7 @@ namespace Dwf
             }
 
 			ImGearVectPage vectPage = (ImGearVectPage)page;
-			IntPtr drawing = vectPage.VectorData.Ⴀ;
+			IntPtr drawing = vectPage.VectorData.Handle;
 			while (drawing != IntPtr.Zero)
 			{
 				RenderSettings settings = (RenderSettings)context;
@@ -318,7 +318,7 @@ namespace Dwf
                     }
 
                     page = new ImGearVectPage(state.Width, state.Height, new ImGearColorSpace((ImGearColorSpaceIDs)state.ColorSpaceID), channelDepths);
-                    page.acl.Ⴀ = state.pdrwng;
+                    page.VectorData.Handle = state.pdrwng;
                 }
             }
             else

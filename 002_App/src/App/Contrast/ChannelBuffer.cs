@@ -69,6 +69,21 @@ namespace App.Contrast
 			System.Array.Copy(Content, StreamLoc, buffer, 0, buffer.Length);
 		}			
 
+		/// <summary>
+		/// Copies the pixel rows, top row first, to buffer from offset on, as far as the buffer
+		/// holds them.
+		/// </summary>
+		public void ႤႠ(byte[] buffer, int offset)
+		{
+			int rowCount = m_RasterLength == 0 ? 0 : m_DibBitsSize / m_RasterLength;
+			for (int row = 0; row < rowCount && offset < buffer.Length; row++)
+			{
+				int length = System.Math.Min(m_RasterLength, buffer.Length - offset);
+				System.Array.Copy(Content, m_FileSize - (row + 1) * m_RasterLength, buffer, offset, length);
+				offset += length;
+			}
+		}
+
 		protected void WriteByte(byte v)
 		{
 			Content[Carriage++] = v;

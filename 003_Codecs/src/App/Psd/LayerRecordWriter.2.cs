@@ -217,7 +217,7 @@ namespace App.Psd
 					if (resource.dwDataLen > 0)
 					{
 						channelNamesData = stream.ReadBytes((int)resource.dwDataLen);
-						document.ExtraChannelsNames = ExtraChannelParser.ExtraChannelHelper.ႤႠႥ(channelNamesData);
+						document.ExtraChannelsNames = ExtraChannelParser.ExtraChannelHelper.ParseChannelNames(channelNamesData);
 					}
 					break;
 				case 1007:
@@ -486,7 +486,7 @@ namespace App.Psd
 		public override void FillPage(ImGearRasterPage page, FileHandle stream, CodecPage codecPage)
 		{
 			PsdDocument document = (PsdDocument)codecPage;
-			ႰႷ(stream, document, page);
+			ReadLayers(stream, document, page);
 		}
 
 		internal virtual void InitializeFormatInfo()

@@ -10,6 +10,7 @@ using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
 using ႳႭႷ;
+using ႥႭ;
 
 namespace App.Psd
 {

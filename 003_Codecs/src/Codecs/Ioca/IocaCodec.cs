@@ -7,6 +7,9 @@ using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
+using ႥႠ;
+using ႥႭ;
+using ႳႳႠ;
 
 namespace Codecs.Ioca
 {
@@ -99,7 +102,7 @@ namespace Codecs.Ioca
 				// The first block is limited to the bytes left in the first MO:DCA segment, and
 				// later blocks may be up to 65535 bytes.
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.DecodeIbmMmr(blockStream, 0, page.DIB, state.Header.Height, 0);
+				decoder.Ⴅ(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
 			case 128:
@@ -107,7 +110,7 @@ namespace Codecs.Ioca
 				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.DecodeModifiedHuffman(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
+				decoder.Ⴓ(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
 				break;
 			}
 			case 129:
@@ -127,7 +130,7 @@ namespace Codecs.Ioca
 				BitPackEncoder decoder = new BitPackEncoder(reverseBits, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.DecodeModifiedModifiedRead(blockStream, 0, page.DIB, state.Header.Height, 0);
+				decoder.Ⴅ(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
 			case 131:
@@ -419,7 +422,7 @@ namespace Codecs.Ioca
 		{
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			IocaSaveOptions iocaOptions = (IocaSaveOptions)options;
-			using (PageWriter writer = GetPageWriter(page, options, compression, saveOptions))
+			using (PageWriter writer = BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 				{
@@ -440,7 +443,7 @@ namespace Codecs.Ioca
 				{
 					// Fax output is split into blocks of at most 8153 bytes.
 					BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, 8153, page, stream, compression);
-					RunLengthEncoder encoder = new RunLengthEncoder(blockStream, false, false, page.DIB.Width, ScanlineMode.Current, false, false);
+					RunLengthEncoder encoder = new RunLengthEncoder(blockStream, false, false, page.DIB.Width, ScanlineMode.EndOfLine, false, false);
 					encoder.BeginEncoding();
 					for (int i = 0; i < page.DIB.Height; i++)
 					{
@@ -454,7 +457,7 @@ namespace Codecs.Ioca
 						}
 						// The last-row flag lets the encoder finish the image on the final
 						// scanline.
-						encoder.EncodeRow(stream, row, page.DIB.Width, i == page.DIB.Height - 1);
+						encoder.EncodeLine(stream, row, page.DIB.Width, i == page.DIB.Height - 1);
 					}
 					encoder.FinishEncoding(true);
 					blockStream.FlushBlock(true);
@@ -473,7 +476,7 @@ namespace Codecs.Ioca
 						{
 							row = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
-						encoder.EncodeRow(stream, row, page.DIB.Width, j == page.DIB.Height - 1);
+						encoder.EncodeLine(stream, row, page.DIB.Width, j == page.DIB.Height - 1);
 					}
 					encoder.FinishEncoding();
 					blockStream.FlushBlock(true);
@@ -482,7 +485,7 @@ namespace Codecs.Ioca
 				case ImageGear.Formats.ImGearCompressions.IBM_MMR:
 				{
 					BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, IocaFormat.GetMaxWidth(), page, stream, compression);
-					PackBitsEncoder encoder = new PackBitsEncoder(blockStream, false, false, page.DIB.Width);
+					HuffmanEncoder encoder = new HuffmanEncoder(blockStream, false, false, page.DIB.Width);
 					encoder.BeginEncoding();
 					for (int k = 0; k < page.DIB.Height; k++)
 					{
@@ -492,7 +495,7 @@ namespace Codecs.Ioca
 						{
 							row = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
 						}
-						encoder.EncodeRow(stream, row, page.DIB.Width, k == page.DIB.Height - 1);
+						encoder.EncodeLine(stream, row, page.DIB.Width, k == page.DIB.Height - 1);
 					}
 					encoder.FinishEncoding();
 					blockStream.FlushBlock(true);
@@ -727,7 +730,7 @@ namespace Codecs.Ioca
 
 			public void InitializeMetadata()
 			{
-				SetMetadata(new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.IOCA, 6));
+				MetaDataTree = new ImageGear.Core.ImGearMetadataTree(ImageGear.Formats.ImGearMetadataFormats.IOCA, 6);
 			}
 		}
 

@@ -7,6 +7,9 @@ using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
+using ႥႠ;
+using ႥႭ;
+using ႳႳႠ;
 namespace Codecs.Ioca
 {
 	  internal sealed partial class IocaFormat : App.Imaging.Resampling.RasterCodec
@@ -46,7 +49,7 @@ namespace Codecs.Ioca
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8188);
-				decoder.DecodeMmr(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
+				decoder.Ⴅ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x03:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
@@ -70,19 +73,19 @@ namespace Codecs.Ioca
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
-				decoder.DecodeG3(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0, false, false, false);
+				decoder.Ⴓ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0, false, false, false);
 				break;
 			case 0x81:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
-				decoder.DecodeG32D(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
+				decoder.DecodeModifiedRead(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x82:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 65535);
-				decoder.DecodeG4(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
+				decoder.Ⴅ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x83:
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
@@ -245,7 +248,7 @@ namespace Codecs.Ioca
 				{
 					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 					ImageEncoder encoder = new RunLengthEncoder(segment, false, false, page.DIB.Width, ScanlineMode.EndOfLine, false, false);
-					encoder.StartEncoding();
+					encoder.BeginEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
 					{
 						ImGearArrayRef raster = writer.GetRaster(page.DIB, row, writer);
@@ -256,7 +259,7 @@ namespace Codecs.Ioca
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}
-					encoder.EndEncoding(true);
+					encoder.FinishEncoding(true);
 					segment.FlushBlock(true);
 					break;
 				}
@@ -264,7 +267,7 @@ namespace Codecs.Ioca
 				{
 					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
 					ImageEncoder encoder = new HuffmanEncoder(segment, false, false, page.DIB.Width);
-					encoder.StartEncoding();
+					encoder.BeginEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
 					{
 						ImGearArrayRef raster = writer.GetRaster(page.DIB, row, writer);
@@ -275,15 +278,15 @@ namespace Codecs.Ioca
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}
-					encoder.Complete();
+					encoder.FinishEncoding();
 					segment.FlushBlock(true);
 					break;
 				}
 				case ImGearCompressions.IBM_MMR:
 				{
 					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, GetMaxWidth());
-					ImageEncoder encoder = new PackBitsEncoder(segment, false, false, page.DIB.Width);
-					encoder.StartEncoding();
+					ImageEncoder encoder = new HuffmanEncoder(segment, false, false, page.DIB.Width);
+					encoder.BeginEncoding();
 					for (int row = 0; row < page.DIB.Height; row++)
 					{
 						ImGearArrayRef raster = writer.GetRaster(page.DIB, row, writer);
@@ -294,7 +297,7 @@ namespace Codecs.Ioca
 						}
 						encoder.EncodeLine(stream, pixels, page.DIB.Width, row == page.DIB.Height - 1);
 					}
-					encoder.Complete();
+					encoder.FinishEncoding();
 					segment.FlushBlock(true);
 					break;
 				}

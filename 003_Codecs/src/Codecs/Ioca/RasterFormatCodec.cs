@@ -20,6 +20,8 @@ using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
+using ႥႠ;
+using ႥႭ;
 namespace Codecs.Ioca
 { 
 internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
@@ -46,7 +48,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
     {
         {
           int byteLine = 0;
-          int[] destLine = RasterBuffer.CreateInt32Array(page.DIB.Width);
+          int[] destLine = ImageTransforms.RasterHelper.AllocateRaster(page.DIB.Width);
           if ((page.DIB.Width % 8) != 0) byteLine = page.DIB.Width / 8 + 1;
           else byteLine = page.DIB.Width / 8;
           for (int y = 0; y < page.DIB.Height; ++y)
@@ -56,8 +58,8 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
             {
               for (int k = 0; k < byteLine; ++k) srcLine[k] = (byte)~srcLine[k];
             }
-            RasterBuffer.Copy(srcLine, 0, destLine, page.DIB.Width);
-            ((ImageScaling.BinaryDib)(page.DIB)).Rasters[y] = RasterBuffer.ToByteArray(destLine);
+            ImageTransforms.RasterHelper.EncodeRuns(srcLine, 0, destLine, page.DIB.Width);
+            ((ImageScaling.BinaryDib)(page.DIB)).Rasters[y] = ImageTransforms.RasterHelper.CopyRaster(destLine);
           }
         }
     }
@@ -77,10 +79,10 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
             
             if(ri.Header.PMI == 0) 
             {
-              for (int k = 0; k < byteLine; ++k) ((byte[])(line.Content))[line.Offset + k] ^= 0xff;
+              for (int k = 0; k < byteLine; ++k) destLine[k] ^= 0xff;
             }
             
-            RasterBuffer.Copy(destLine, 0, (byte[])(line.Content), line.Offset, page.DIB.Width);
+            System.Array.Copy(destLine, 0, (byte[])(line.Content), line.Offset, byteLine);
           }
         }
     }
@@ -134,7 +136,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
                   bool reverseBits = ri.Header.FillOrder != 1;
                   bool invert = ri.Header.PMI == 0;
                   BitPackEncoder decoder = new BitPackEncoder(reverseBits, invert);
-                  decoder.Decode(stream, 0, page.DIB, (int)ri.Header.RealHeight, 0);
+                  decoder.Ⴅ(stream, 0, page.DIB, (int)ri.Header.RealHeight, 0);
                 }
                 break;
             case 2:
@@ -176,6 +178,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
 
             // DataEndian
             options.Header.DataEndian = stream.ReadInt16();
+            stream.Order = options.Header.DataEndian == 0 ? ByteOrder.LITTLE_ENDIAN : ByteOrder.BIG_ENDIAN;
             stream.Seek(-58, StreamPosition.CURRENT);
             // DataFormat
             options.Header.DataFormat = (ushort)stream.ReadInt16();
@@ -241,101 +244,100 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
                     break;
             }
 
-            options.CreateRasterOptions(LineBuffer.DIBScanLineSize((int)options.Header.StoreBpp));
             if(mTree) 
             {
-                options.InfoTree = new ImGearMetadataTree(ImGearMetadataFormats.TITAN, (int)ImGearFormats.TITAN);
+                options.SetMetadata(new ImGearMetadataTree(ImGearMetadataFormats.TITAN, (int)ImGearFormats.TITAN));
 
                 // Information for the metadata tree
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2001, options.Header.DataFormat,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2002, options.Header.Options,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2003, options.Header.Encryption,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2004, options.Header.Authentication,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2005, options.Header.AuthMAC,
                     ImGearNativeDataTypes.NDT_AsciiString, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2006, options.Header.DataSize,
                     ImGearNativeDataTypes.NDT_AsciiString, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2007, options.Header.RealBpp,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2008, options.Header.StoreBpp,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2009, options.Header.RealWidth,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2010, options.Header.StoreWidth,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2011, options.Header.RealHeight,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2012, options.Header.StoreHeight,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2013, options.Header.Orient,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2014, options.Header.PMI,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2015, options.Header.DataEndian,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2016, options.Header.FillOrder,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2017, options.Header.Granularity,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2018, options.Header.MinPixValue,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2019, options.Header.MaxPixValue,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2020, options.Header.xRes,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2021, options.Header.yRes,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2022, options.Header.resUnit,
                     ImGearNativeDataTypes.NDT_INT16, false));
 
-                options.InfoTree.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
+                options.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.TITAN,
                     2023, options.Header.Error,
                     ImGearNativeDataTypes.NDT_INT16, false));
             }
@@ -353,7 +355,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
         PageWriter saveCaps = ColorSpaceBuilder.Build(page, colorsCaps, save, forceComp);
         if (forceComp && saveCaps != null && saveCaps.ColorSpaceAttribs.Palette == null)
         {
-            ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, fo.OptionName);
+            ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, m_FullName);
         }
 
         return saveCaps;
@@ -391,7 +393,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
         page.DIB.ImageResolution = res;
 
         // Metadata Options
-        page.Metadata.Child = opt.InfoTree;
+        page.Metadata.Child = opt.GetMetadata();
 
         return page;
     }
@@ -429,6 +431,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
         {
             if (comp == ImGearCompressions.AUTO) comp = ImGearCompressions.CCITT_G4;
             
+            stream.Order = ByteOrder.LITTLE_ENDIAN;
             uint number = 683630;
             stream.WriteUInt32(number);
             number = 94;
@@ -449,7 +452,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
             // Write
             FileHeader hdr = new FileHeader();
             // DataFormat
-            hdr.DataFormat = (ushort)comp;
+            hdr.DataFormat = 4;
             // Options
             hdr.Options = 0;
             // Encryption
@@ -534,15 +537,15 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
     {
         EncodeContext opt = (EncodeContext)fo;
 
-        using (PageWriter colorCaps = this.GetEffectiveCaps(page, fo, comp, saveOpt))
+        using (PageWriter colorCaps = this.BeginSave(page, fo, comp, saveOpt))
         {
-            if (colorCaps == null) ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, this.FullName, (int)ImGearFormats.TITAN, (int)comp);
+            if (colorCaps == null) ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, this.m_FullName, (int)ImGearFormats.TITAN, (int)comp);
 
             // Header
             SaveOptions(page, stream, opt, colorCaps, comp);
 
             HuffmanEncoder codec = new HuffmanEncoder(stream, false, false, page.DIB.Width);
-            codec.Init();
+            codec.BeginEncoding();
             for (int y = 0; y < page.DIB.Height; ++y)
             {
                 ImGearArrayRef line = colorCaps.GetRaster(page.DIB, y, colorCaps);
@@ -550,7 +553,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
                 codec.EncodeLine(stream, srcLine, page.DIB.Width, y == (page.DIB.Height - 1));
             }
             // flush the compression buffer
-            codec.Flush();
+            codec.FinishEncoding();
         }
     }
 

@@ -609,6 +609,10 @@ namespace Codecs.Monochrome
                         case 5:
                         case 6:
                         case 7:
+                            // Pixels of fewer than 8 bits are packed, the first in the high bits.
+                            int bit = raster.Offset * 8 + x * depth;
+                            index = (byte)(source[bit >> 3] >> (8 - depth - (bit & 7)) & ((1 << depth) - 1));
+                            break;
                         case 8:
                             index = source[raster.Offset + x];
                             break;

@@ -66,7 +66,7 @@ namespace Codecs.Monochrome
             {
                 if (2 == record.Header.Storageformat)
                 {
-                    encoder.ႤႠ(stream, 0, page.DIB, record.Header.Height, 0);
+                    encoder.DecodeModifiedRead(stream, 0, page.DIB, record.Header.Height, 0);
                 }
             }
         }
@@ -86,6 +86,9 @@ namespace Codecs.Monochrome
 			// Field order and widths must match WriteFileHeader exactly, since neither side stores
 			// offsets: byte, word, byte, word, word, byte, word, byte, byte, 16 bytes, 16 bytes,
 			// word, 81 bytes.
+			// Words are little-endian (the version's low byte is the second byte that
+			// IsSignatureValid checks), whatever order an earlier reader left on the stream.
+			stream.Order = ImageDataDescriptors.ByteOrder.LITTLE_ENDIAN;
 			record.Header.Manufacturer = stream.ReadByte();
 			record.Header.Version = (ushort)stream.ReadInt16();
 			record.Header.Type = stream.ReadByte();
@@ -291,10 +294,10 @@ namespace Codecs.Monochrome
 		/// <param name="writer">The page buffer supplying the rasters.</param>
 		private void EncodeG3(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
 		{
-			ႥႠ.RunLengthEncoder encoder = new ႥႠ.RunLengthEncoder(stream, false, false, page.DIB.Width, ႳႳႠ.ScanlineMode.Ⴐ, false, false);
+			ႥႠ.RunLengthEncoder encoder = new ႥႠ.RunLengthEncoder(stream, false, false, page.DIB.Width, ႳႳႠ.ScanlineMode.EndOfLine, false, false);
 			// The encoder is started before the first row and finished after the last, with the
 			// final row flagged so it can close the data.
-			encoder.ႰႰ();
+			encoder.BeginEncoding();
 
 			for (int row = 0; row < page.DIB.Height; row++)
 			{
@@ -302,10 +305,10 @@ namespace Codecs.Monochrome
 				int[] data = (int[])raster.Content;
 				// The last-row flag is true only for row Height - 1; with zero height no row is
 				// encoded.
-				encoder.ႤႥ(stream, data, page.DIB.Width, row == page.DIB.Height - 1);
+				encoder.EncodeLine(stream, data, page.DIB.Width, row == page.DIB.Height - 1);
 			}
 
-			encoder.ႥႠ(true);
+			encoder.FinishEncoding(true);
 		}
 
 		/// <summary>
@@ -317,16 +320,16 @@ namespace Codecs.Monochrome
 		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
 		{
 			ႥႠ.Ⴈ encoder = new ႥႠ.Ⴈ(stream, ႳႳႠ.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
-			encoder.ႰႰ();
+			encoder.BeginEncoding();
 
 			for (int row = 0; row < page.DIB.Height; row++)
 			{
                 ImageGear.Core.ImGearArrayRef raster = writer.GetRaster(page.DIB, row, writer);
 				int[] data = (int[])raster.Content;
-				encoder.ႤႥ(stream, data, page.DIB.Width, row == page.DIB.Height - 1);
+				encoder.EncodeLine(stream, data, page.DIB.Width, row == page.DIB.Height - 1);
 			}
 
-			encoder.ႰႨ();
+			encoder.FinishEncoding();
 		}
 
 		/// <summary>
@@ -411,6 +414,7 @@ namespace Codecs.Monochrome
 
 			// Write order mirrors CreateReader field for field; reordering either side shifts
 			// every later field.
+			stream.Order = ImageDataDescriptors.ByteOrder.LITTLE_ENDIAN;
 			stream.WriteByte(record.Header.Manufacturer);
 			stream.WriteUInt16(record.Header.Version);
 			stream.WriteByte(record.Header.Type);

@@ -104,9 +104,11 @@ namespace Codecs.Monochrome {
 
                     for (int i = 0; i < x11.color_map_entries; i++) {
                         map.entry_number = (uint) i;
-                        map.red          = (ushort)(palette[i].Red   << 8);
-                        map.green        = (ushort)(palette[i].Green << 8);
-                        map.blue         = (ushort)(palette[i].Blue  << 8);
+                        // A page with fewer colours than the map has gets black entries after them.
+                        ImGearRGBQuad entry = i < palette.Length ? palette[i] : new ImGearRGBQuad(0);
+                        map.red          = (ushort)(entry.Red   << 8);
+                        map.green        = (ushort)(entry.Green << 8);
+                        map.blue         = (ushort)(entry.Blue  << 8);
 
                         stream.WriteUInt32(map.entry_number);
                         stream.WriteUInt16(map.red         );

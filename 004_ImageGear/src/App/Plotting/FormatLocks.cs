@@ -145,7 +145,7 @@ namespace App.Plotting
                 int errorCode = 0;
                 byte[] message = new byte[1024];
                 CadNative.GetError(CadNative.GetErrorCount() - 1, ref errorCode, message, message.Length);
-                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, Dwf.NativeText.FromBytes(message));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, Dwf.NativeText.ႠႥ(message));
             }
             if (state.pdrwng != IntPtr.Zero)
             {
@@ -165,7 +165,7 @@ namespace App.Plotting
                     channel++;
                 }
                 imageGearPage = new ImageGear.Vector.ImGearVectPage(state.Width, state.Height, new ImageGear.Core.ImGearColorSpace((ImageGear.Core.ImGearColorSpaceIDs)state.ColorSpaceID), bitDepths);
-                imageGearPage.vectorData.Handle = state.pdrwng;
+                imageGearPage.VectorData.Handle = state.pdrwng;
                 if (state.ColorSpaceID == 3)
                 {
                     imageGearPage.DIB.Palette = new ImageGear.Core.ImGearRGBQuad[256];

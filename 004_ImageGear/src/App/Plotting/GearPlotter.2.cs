@@ -26,9 +26,9 @@ namespace App.Plotting
 				[dd] - chord angle (optional)
 			*/
 
-			ReadNumber(reader, ref y1);
-			ReadNumber(reader, ref y2);
-			intType = (int)ReadNumber(reader, ref deg);
+			ReadFloatParam(reader, ref y1);
+			ReadFloatParam(reader, ref y2);
+			intType = (int)ReadFloatParam(reader, ref deg);
 
 			// calculate relative origins
 			var relX = m_fXPos - y1;
@@ -82,14 +82,14 @@ namespace App.Plotting
 						}
 						else
 						{
-							ReadNumber(reader, ref angle);
+							ReadFloatParam(reader, ref angle);
 							angle = (float)(angle * Math.PI / 180);
 						}
 
 						var numPoints = 0;
 						Dwf.NativeVectorMethods.VertexContCreateVertexEx1(tempPolygon, ref numPoints);  //get num of points
 
-						GetPieData(y1, y2, alpha, beta, ref lPointInfo.m_point.m_x, ref lPointInfo.m_point.m_y, ref lPointInfo.m_point.m_z);
+						ComputeDirectionOffsets(y1, y2, alpha, beta, ref lPointInfo.m_point.m_x, ref lPointInfo.m_point.m_y, ref lPointInfo.m_point.m_z);
 					}
 					else
 					{
@@ -113,9 +113,9 @@ namespace App.Plotting
 						}
 						Dwf.NativeVectorMethods.ArcSetStartAngle(newEnt, (float)alpha);
 						Dwf.NativeVectorMethods.ArcSetEndAngle(newEnt, (float)beta);
-						Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLineTypeIndex());
+						Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLinePattern());
 						Dwf.NativeVectorMethods.EntSetLineThickness(newEnt, m_fPenThickness[PenIndex]);
-						lColor = GetPenColor();
+						lColor = CurrentColor();
 						Dwf.NativeVectorMethods.EntSetDrawColor(newEnt, ref lColor);
 					}
 				}
@@ -124,8 +124,8 @@ namespace App.Plotting
 			{
 				float x = 0, y = 0, z = 0;
 				// This moves the pen to the arc's end even when nothing is drawn.
-				GetPieData(len, len, alpha, beta, ref x, ref y, ref z);
-				MoveCoordinate(m_fXPos + x, m_fYPos + y);
+				ComputeDirectionOffsets(len, len, alpha, beta, ref x, ref y, ref z);
+				MoveTo(m_fXPos + x, m_fYPos + y);
 			}
 		}
 
@@ -147,9 +147,9 @@ namespace App.Plotting
 				[dd] - chord angle (optional)
 			*/
 
-			ReadNumber(reader, ref y1);
-			ReadNumber(reader, ref y2);
-			intType = (int)ReadNumber(reader, ref deg);
+			ReadFloatParam(reader, ref y1);
+			ReadFloatParam(reader, ref y2);
+			intType = (int)ReadFloatParam(reader, ref deg);
 
 			var len = (float)Math.Sqrt(y1 * y1 + y2 * y2);
 
@@ -190,7 +190,7 @@ namespace App.Plotting
 						}
 						else
 						{
-							ReadNumber(reader, ref angle);
+							ReadFloatParam(reader, ref angle);
 							angle = (float)(angle * Math.PI / 180);
 						}
 					}
@@ -217,9 +217,9 @@ namespace App.Plotting
 
 						Dwf.NativeVectorMethods.ArcSetStartAngle(newEnt, (float)alpha);
 						Dwf.NativeVectorMethods.ArcSetEndAngle(newEnt, (float)beta);
-						Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLineTypeIndex());
+						Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLinePattern());
 						Dwf.NativeVectorMethods.EntSetLineThickness(newEnt, m_fPenThickness[PenIndex]);
-						lColor = GetPenColor();
+						lColor = CurrentColor();
 						Dwf.NativeVectorMethods.EntSetDrawColor(newEnt, ref lColor);
 					}
 				}
@@ -227,8 +227,8 @@ namespace App.Plotting
 
 			{
 				float x = 0, y = 0, z = 0;
-				GetPieData(len, len, alpha, beta, ref x, ref y, ref z);
-				MoveCoordinate(m_fXPos + x, m_fYPos + y);
+				ComputeDirectionOffsets(len, len, alpha, beta, ref x, ref y, ref z);
+				MoveTo(m_fXPos + x, m_fYPos + y);
 			}
 		}
 
@@ -237,7 +237,7 @@ namespace App.Plotting
 			nint newEnt = IntPtr.Zero;
 			nint viewBlock = IntPtr.Zero;
 
-			ImGearVectorColorEx lColor = GetPenColor();
+			ImGearVectorColorEx lColor = CurrentColor();
 			Dwf.NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref viewBlock);
 
 			Dwf.NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843563), ref newEnt);
@@ -250,7 +250,7 @@ namespace App.Plotting
 				Dwf.NativeVectorMethods.EntSetFillColor(newEnt, ref lColor);
 			}
 
-			Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLineTypeIndex());
+			Dwf.NativeVectorMethods.EntSetLineTypeIndex(newEnt, GetLinePattern());
 			Dwf.NativeVectorMethods.EntSetLineThickness(newEnt, m_fPenThickness[PenIndex]);
 			Dwf.NativeVectorMethods.EntSetDrawColor(newEnt, ref lColor);
 
@@ -318,7 +318,7 @@ namespace App.Plotting
 							checkFill = true;
 							break;
 						case 55:
-							used.SetMode(7);
+							used.SetCodeParameters(7);
 							break;
 						case 58:
 							//select pen
@@ -352,7 +352,7 @@ namespace App.Plotting
 							// A byte outside the digit range ends the coordinate pair, lifts the
 							// pen and clears firstPoint, so the next polyline does not begin with
 							// a leg from the old position.
-							if (tempValue > used.GetMaxDigit() || tempValue < 63)
+							if (tempValue > used.GetHighLimit() || tempValue < 63)
 							{
 								m_bPenDown = false;
 								firstPoint = false;
@@ -373,7 +373,7 @@ namespace App.Plotting
 							}
 
 							tempValue = reader.ReadByte();
-							if (tempValue > used.GetMaxDigit() || tempValue < 63)
+							if (tempValue > used.GetHighLimit() || tempValue < 63)
 							{
 								m_bPenDown = false;
 								break;
@@ -487,7 +487,7 @@ namespace App.Plotting
 									Dwf.NativeVectorMethods.VertexContSetVertexValue(viewBlock, vectorID, ref lPointInfo);
 								}
 
-								MoveCoordinate(x, y);
+								MoveTo(x, y);
 							}
 
 							// Each decoded point puts the pen down again, so a pen-up lasts for
@@ -515,7 +515,8 @@ namespace App.Plotting
 
 			// The value 65535 selects every page; any other value draws only the page with that
 			// number. Pages are counted from 1, because the counter is raised before the test.
-			if (m_nPageToRead == 65535 || m_nPageToRead == m_nCurrentPage)
+			// Without a drawing (page counting) nothing is drawn.
+			if (DrawingHandle != IntPtr.Zero && (m_nPageToRead == 65535 || m_nPageToRead == m_nCurrentPage))
 			{
 				//we need to read from this page
 				m_bIgnore = false;
@@ -526,7 +527,7 @@ namespace App.Plotting
 				m_bIgnore = true;
 			}
 
-			MoveCoordinate(0.0f, 0.0f);
+			MoveTo(0.0f, 0.0f);
 		}
 
 		void ResetPlotState(FileHandle reader)
@@ -599,10 +600,10 @@ namespace App.Plotting
 			x1 = fRealStartX;
 			y1 = fRealStartY;
 
-			ReadNumber(reader, ref x2);
-			ReadNumber(reader, ref y2);
-			ReadNumber(reader, ref x3);
-			ReadNumber(reader, ref y3);
+			ReadFloatParam(reader, ref x2);
+			ReadFloatParam(reader, ref y2);
+			ReadFloatParam(reader, ref x3);
+			ReadFloatParam(reader, ref y3);
 
 			xDiff1 = x2 - x1;
 			xDiff2 = x3 - x2;
@@ -669,7 +670,7 @@ namespace App.Plotting
 			EndAngle = (float)Math.Atan2(y3 - yCenter, x3 - xCenter);
 			// Equal start and end angles would give an empty or full circle, so the segment is
 			// dropped.
-			if (AreEqual(StartAngle, EndAngle))
+			if (IsEqual(StartAngle, EndAngle))
 			{
 				// no arc if start angle == end angle
 				return;
@@ -695,9 +696,9 @@ namespace App.Plotting
 					Dwf.NativeVectorMethods.ArcSetStartAngle(arcEnt, (float)StartAngle);
 					Dwf.NativeVectorMethods.ArcSetEndAngle(arcEnt, (float)EndAngle);
 
-					Dwf.NativeVectorMethods.EntSetLineTypeIndex(arcEnt, GetLineTypeIndex());
+					Dwf.NativeVectorMethods.EntSetLineTypeIndex(arcEnt, GetLinePattern());
 					Dwf.NativeVectorMethods.EntSetLineThickness(arcEnt, m_fPenThickness[PenIndex]);
-					lColor = GetPenColor();
+					lColor = CurrentColor();
 					Dwf.NativeVectorMethods.EntSetDrawColor(arcEnt, ref lColor);
 
 					//clockwise or counter-clockwise
@@ -712,8 +713,8 @@ namespace App.Plotting
 				float x = 0, y = 0, z = 0;
 				// The end point is found from the arc angles even when nothing is drawn, so the
 				// position stays in step on pages that are skipped and while the pen is up.
-				GetPieData(Radius, Radius, StartAngle, EndAngle, ref x, ref y, ref z);
-				MoveCoordinate(m_fXPos + x, m_fYPos + y);
+				ComputeDirectionOffsets(Radius, Radius, StartAngle, EndAngle, ref x, ref y, ref z);
+				MoveTo(m_fXPos + x, m_fYPos + y);
 			}
 		}
 
@@ -725,7 +726,7 @@ namespace App.Plotting
 			nint polyCircleEnt = IntPtr.Zero;
 			nint viewBlock = IntPtr.Zero;
 
-			type = (int)ReadNumber(reader, ref real);
+			type = (int)ReadFloatParam(reader, ref real);
 
 			// Only the size of the radius is used, so a negative value draws the same circle.
 			if (real < 0)
@@ -754,7 +755,7 @@ namespace App.Plotting
 				else
 				{
 					//exists the sweep angle
-					ReadNumber(reader, ref angle);
+					ReadFloatParam(reader, ref angle);
 					angle = (float)(angle * Math.PI / 180);
 				}
 
@@ -776,10 +777,10 @@ namespace App.Plotting
 			}
 
 			Dwf.NativeVectorMethods.EllipseSetRadiusY(polyCircleEnt, (float)real);
-			Dwf.NativeVectorMethods.EntSetLineTypeIndex(polyCircleEnt, GetLineTypeIndex());
+			Dwf.NativeVectorMethods.EntSetLineTypeIndex(polyCircleEnt, GetLinePattern());
 			Dwf.NativeVectorMethods.EntSetLineThickness(polyCircleEnt, m_fPenThickness[PenIndex]);
 
-			ImGearVectorColorEx lColor = GetPenColor();
+			ImGearVectorColorEx lColor = CurrentColor();
 			Dwf.NativeVectorMethods.EntSetDrawColor(polyCircleEnt, ref lColor);
 		}
 	}

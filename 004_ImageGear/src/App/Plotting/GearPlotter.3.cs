@@ -16,7 +16,7 @@ namespace App.Plotting
             float nXSize, nDashLen, xTemp, yTemp;
 
             float fDialog = 0.0f;
-            int i = ReadParameter(reader, ref fDialog);
+            int i = (int)ReadFloatParam(reader, ref fDialog);
             // With no parameter at all, the style becomes 100. Neither the previous style nor the
             // pattern length is touched.
             if (i == 2)
@@ -54,7 +54,7 @@ namespace App.Plotting
                 nXSize = (float)Math.Sqrt(xTemp * xTemp + yTemp * yTemp);
                 // The 0.04 default is used only if the following read leaves nDashLen unchanged.
                 nDashLen = 0.04f;
-                ReadParameter(reader, ref nDashLen);
+                ReadFloatParam(reader, ref nDashLen);
                 m_fLinePatternLen = nDashLen * nXSize;
             }
         }
@@ -70,14 +70,14 @@ namespace App.Plotting
 
             float[] fCustomPattern = new float[20];
 
-            int i = ReadParameter(reader, ref fDialog);
+            int i = (int)ReadFloatParam(reader, ref fDialog);
             // A lone selector, or no selector at all, means there is no pattern to consume.
             if (i == 2 || i == 1)
                 return;
 
             for (nPatternType = 0; nPatternType < 20; nPatternType += 1)
             {
-                i = ReadParameter(reader, ref fCustomPattern[nPatternType]);
+                i = (int)ReadFloatParam(reader, ref fCustomPattern[nPatternType]);
                 // If a value is missing partway through the pattern, the command ends there.
                 if (i == 2)
                     return;
@@ -97,7 +97,7 @@ namespace App.Plotting
                 return;
 
             // After 20 values, any further values are read and discarded until the command ends.
-            while (ReadParameter(reader, ref fDialog) == 0)
+            while (ReadFloatParam(reader, ref fDialog) == 0)
             {
                 ;
             }
@@ -131,9 +131,9 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.NURBS_CURVE, LineNames.GetString(1539843552), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
+                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLinePattern());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
-                    pen = GetPenColor();
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetDrawColor(hRect, ref pen);
                     NativeVectorMethods.NurbsCurveGetVertexCont(hRect, ref hVertexes);
                     NativeVectorMethods.VertexContCreateVertexEx1(hVertexes, ref nDialog);
@@ -145,12 +145,12 @@ namespace App.Plotting
             NativeVectorMethods.NurbsCurveGetVertexCont(hRect, ref hVertexes);
             while (true)
             {
-                i = ReadParameter(reader, ref fDialog);
+                i = (int)ReadFloatParam(reader, ref fDialog);
                 // A dx,dy pair is processed only when dx was followed by more data. The loop ends
                 // as soon as any read reports the last value or no value.
                 if (i == 0)
                 {
-                    i = ReadParameter(reader, ref fDialog2);
+                    i = (int)ReadFloatParam(reader, ref fDialog2);
                     // The position is updated even when nothing is being drawn.
                     MoveTo(m_fXPos + fDialog, m_fYPos + fDialog2);
                     if (m_bPenDown && !m_bIgnore)
@@ -188,9 +188,9 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.BEZIER_CURVE, LineNames.GetString(1539843559), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
+                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLinePattern());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
-                    pen = GetPenColor();
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetDrawColor(hRect, ref pen);
                     vertexes.m_x = m_fXPos;
                     vertexes.m_y = m_fYPos;
@@ -199,10 +199,10 @@ namespace App.Plotting
             }
             while (true)
             {
-                nDialog = ReadParameter(reader, ref fDialog);
+                nDialog = (int)ReadFloatParam(reader, ref fDialog);
                 if (nDialog == 0)
                 {
-                    nDialog = ReadParameter(reader, ref fDialog2);
+                    nDialog = (int)ReadFloatParam(reader, ref fDialog2);
                     // The coordinates are absolute: MoveTo receives the values exactly as read.
                     MoveTo(fDialog, fDialog2);
                     if (m_bPenDown && !m_bIgnore)
@@ -243,8 +243,8 @@ namespace App.Plotting
 
             // Both corner values are read even when nothing is drawn, so that the reader stays
             // aligned.
-            ReadParameter(reader, ref fDialog);
-            ReadParameter(reader, ref fDialog2);
+            ReadFloatParam(reader, ref fDialog);
+            ReadFloatParam(reader, ref fDialog2);
 
             if (m_bPenDown)
             {
@@ -253,9 +253,9 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843564), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
+                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLinePattern());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
-                    pen = GetPenColor();
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetDrawColor(hRect, ref pen);
                     NativeVectorMethods.PolylineGetVertexCont(hRect, ref hVertexes);
                     NativeVectorMethods.VertexContCreateVertexEx1(hVertexes, ref nDialog);
@@ -305,8 +305,8 @@ namespace App.Plotting
             int nDialog = 0;
 
             // The parameters are consumed before the pen check so that they are never left unread.
-            ReadParameter(reader, ref fDialog);
-            ReadParameter(reader, ref fDialog2);
+            ReadFloatParam(reader, ref fDialog);
+            ReadFloatParam(reader, ref fDialog2);
 
             if (m_bPenDown)
             {
@@ -315,9 +315,9 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843559), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLineTypeIndex());
+                    NativeVectorMethods.EntSetLineTypeIndex(hRect, GetLinePattern());
                     NativeVectorMethods.EntSetLineThickness(hRect, m_fPenThickness[PenIndex]);
-                    pen = GetPenColor();
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetDrawColor(hRect, ref pen);
                     NativeVectorMethods.PolylineGetVertexCont(hRect, ref hVertexes);
                     NativeVectorMethods.VertexContCreateVertexEx1(hVertexes, ref nDialog);
@@ -352,8 +352,8 @@ namespace App.Plotting
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             // The parameters are consumed regardless of the pen state.
-            ReadParameter(reader, ref fDialog);
-            ReadParameter(reader, ref fDialog2);
+            ReadFloatParam(reader, ref fDialog);
+            ReadFloatParam(reader, ref fDialog2);
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero, hVertexes = IntPtr.Zero;
             ImGearVectorVertex vertexes;
 
@@ -371,8 +371,8 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillTypeIndex());
-                    pen = GetPenColor();
+                    NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillStyle());
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetFillColor(hRect, ref pen);
                     NativeVectorMethods.PolylineGetVertexCont(hRect, ref hVertexes);
                     NativeVectorMethods.VertexContCreateVertexEx1(hVertexes, ref nDialog);
@@ -418,8 +418,8 @@ namespace App.Plotting
 
             int nDialog = 0;
 
-            ReadParameter(reader, ref fDialog);
-            ReadParameter(reader, ref fDialog2);
+            ReadFloatParam(reader, ref fDialog);
+            ReadFloatParam(reader, ref fDialog2);
 
             ImGearVectorColorEx pen;
 
@@ -430,8 +430,8 @@ namespace App.Plotting
                     NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref hBlocks);
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINE, LineNames.GetString(1539843563), ref hRect);
                     NativeVectorMethods.EntContAddEntity(hBlocks, hRect);
-                    NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillTypeIndex());
-                    pen = GetPenColor();
+                    NativeVectorMethods.EntSetFillTypeIndex(hRect, GetFillStyle());
+                    pen = CurrentColor();
                     NativeVectorMethods.EntSetFillColor(hRect, ref pen);
                     NativeVectorMethods.PolylineGetVertexCont(hRect, ref hVertexes);
                     NativeVectorMethods.VertexContCreateVertexEx1(hVertexes, ref nDialog);
@@ -476,9 +476,9 @@ namespace App.Plotting
                     if (!m_bIgnore)
                     {
                         IntPtr hVectPolygon = m_hCurpolygon;
-                        NativeVectorMethods.EntSetLineTypeIndex(hVectPolygon, GetLineTypeIndex());
+                        NativeVectorMethods.EntSetLineTypeIndex(hVectPolygon, GetLinePattern());
                         NativeVectorMethods.EntSetLineThickness(hVectPolygon, m_fPenThickness[PenIndex]);
-                        pen = GetPenColor();
+                        pen = CurrentColor();
                         NativeVectorMethods.EntSetDrawColor(hVectPolygon, ref pen);
                     }
                 }
@@ -492,7 +492,7 @@ namespace App.Plotting
         void BeginRotatedBlock(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f;
-            int nDialog = ReadParameter(reader, ref fDialog);
+            int nDialog = (int)ReadFloatParam(reader, ref fDialog);
 
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero;
 
@@ -543,13 +543,13 @@ namespace App.Plotting
             pen = new ImGearVectorColorEx();
             center = new ImGearVectorPoint3D();
 
-            ReadParameter(reader, ref fRadius);
-            ReadParameter(reader, ref fPenPosition);
+            ReadFloatParam(reader, ref fRadius);
+            ReadFloatParam(reader, ref fPenPosition);
             // The fourth value is present only when the third was not the last parameter.
-            nDialog = ReadParameter(reader, ref fPenThickness);
+            nDialog = (int)ReadFloatParam(reader, ref fPenThickness);
             if (nDialog == 0)
             {
-                ReadParameter(reader, ref fPenDetail);
+                ReadFloatParam(reader, ref fPenDetail);
             }
 
             if (m_bPenDown)
@@ -561,9 +561,9 @@ namespace App.Plotting
                     NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, LineNames.GetString(1539843564), ref hCurPaletteEntry);
                     {
                         NativeVectorMethods.EntContAddEntity(hCurPaletteOne, hCurPaletteEntry);
-                        NativeVectorMethods.EntSetLineTypeIndex(hCurPaletteEntry, GetLineTypeIndex());
+                        NativeVectorMethods.EntSetLineTypeIndex(hCurPaletteEntry, GetLinePattern());
                         NativeVectorMethods.EntSetLineThickness(hCurPaletteEntry, m_fPenThickness[PenIndex]);
-                        pen = GetPenColor();
+                        pen = CurrentColor();
                         NativeVectorMethods.EntSetDrawColor(hCurPaletteEntry, ref pen);
                         center.m_x = m_fXPos;
                         center.m_y = m_fYPos;

@@ -19,11 +19,11 @@ namespace App.Plotting
       IntPtr entityCont = IntPtr.Zero;
 
       //read the wedge parameters
-      ReadNumber(reader, ref radius);
-      ReadNumber(reader, ref startAngle);
-      if ((int)ReadNumber(reader, ref sweepAngle) == 0)
+      ReadFloatParam(reader, ref radius);
+      ReadFloatParam(reader, ref startAngle);
+      if ((int)ReadFloatParam(reader, ref sweepAngle) == 0)
       {
-        ReadNumber(reader, ref chordAngle);
+        ReadFloatParam(reader, ref chordAngle);
       }
 
       if (!m_bPenDown || m_bIgnore)
@@ -35,14 +35,14 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new Arc entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.ARC, LineNames.GetString(1539843559), ref arc);
+      NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.ARC, LineNames.GetString(1539843559), ref arc);
 
       //append the new arc to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, arc);
 
-      NativeVectorMethods.EntSetFillTypeIndex(arc, GetLineTypeIndex());
+      NativeVectorMethods.EntSetFillTypeIndex(arc, GetLinePattern());
 
-      ImGearVectorColorEx color = GetPenColor();
+      ImGearVectorColorEx color = CurrentColor();
       NativeVectorMethods.EntSetFillColor(arc, ref color);
 
       //move the arc to the pen position
@@ -70,7 +70,7 @@ namespace App.Plotting
       float tickNeg = 0f;
       int result;
 
-      result = (int)ReadNumber(reader, ref tickPos);
+      result = (int)ReadFloatParam(reader, ref tickPos);
       if (result == 2)
       {
         m_fTicklen = 1.0f;
@@ -81,7 +81,7 @@ namespace App.Plotting
         m_fTicklen = tickPos;
         if (result == 0)
         {
-          ReadNumber(reader, ref tickNeg);
+          ReadFloatParam(reader, ref tickNeg);
           m_fTicklenneg = tickNeg;
         }
       }
@@ -91,8 +91,8 @@ namespace App.Plotting
     {
       float run = 0.0f;
       float rise = 0.0f;
-      ReadNumber(reader, ref run);
-      ReadNumber(reader, ref rise);
+      ReadFloatParam(reader, ref run);
+      ReadFloatParam(reader, ref rise);
 
       m_CurFont.angle = (float)(Math.Atan2(rise, run));
     }
@@ -106,8 +106,8 @@ namespace App.Plotting
 
       run = 1.0f;
       rise = 0.0f;
-      ReadNumber(reader, ref run);
-      ReadNumber(reader, ref rise);
+      ReadFloatParam(reader, ref run);
+      ReadFloatParam(reader, ref rise);
 
       xRange = m_nXMaxScale - m_nXMinScale;
       yRange = m_nYMaxScale - m_nYMinScale;
@@ -131,7 +131,7 @@ namespace App.Plotting
       int vertexCount = 0;
       int contourCount;
 
-      ReadNumber(reader, ref mode);
+      ReadFloatParam(reader, ref mode);
       if (m_bIgnore)
       {
         return;
@@ -143,7 +143,7 @@ namespace App.Plotting
       {
         case 0:
           //start a new polygon
-          NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.POLYLINEEX, LineNames.GetString(1539843552), ref polygon);
+          NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.POLYLINEEX, LineNames.GetString(1539843552), ref polygon);
           NativeVectorMethods.EntContAddEntity(entityCont, polygon);
           m_hCurpolygon = polygon;
 
@@ -186,7 +186,7 @@ namespace App.Plotting
       int pattern;
       float value = 0.0f;
 
-      result = (int)ReadNumber(reader, ref value);
+      result = (int)ReadFloatParam(reader, ref value);
 
       m_nFillPattern = (int)value;
       pattern = m_nFillPattern;
@@ -194,15 +194,15 @@ namespace App.Plotting
       {
         if (result == 0)
         {
-          ReadNumber(reader, ref m_fFillSpacing);
-          ReadNumber(reader, ref m_fFillAngle);
+          ReadFloatParam(reader, ref m_fFillSpacing);
+          ReadFloatParam(reader, ref m_fFillAngle);
         }
       }
       else
       {
         if (pattern == 10 && result == 0)
         {
-          ReadNumber(reader, ref m_fFillSpacing);
+          ReadFloatParam(reader, ref m_fFillSpacing);
         }
       }
     }
@@ -218,9 +218,9 @@ namespace App.Plotting
         return;
       }
       polygon = m_hCurpolygon;
-      NativeVectorMethods.EntSetFillTypeIndex(polygon, GetFillTypeIndex());
+      NativeVectorMethods.EntSetFillTypeIndex(polygon, GetFillStyle());
 
-      color = GetPenColor();
+      color = CurrentColor();
       NativeVectorMethods.EntSetFillColor(polygon, ref color);
       m_nFillPattern = 0;
     }
@@ -231,7 +231,7 @@ namespace App.Plotting
       float lines = 0.0f;
       float charWidth;
 
-      if ((int)ReadNumber(reader, ref spaces) == 2)
+      if ((int)ReadFloatParam(reader, ref spaces) == 2)
       {
         //no parameters: carriage return and line feed
         m_fTextXPos = m_fTextPrevXPos;
@@ -241,7 +241,7 @@ namespace App.Plotting
       }
 
       charWidth = (float)(1.5 * m_CurFont.width);
-      ReadNumber(reader, ref lines);
+      ReadFloatParam(reader, ref lines);
 
       m_fTextXPos += spaces * charWidth;
       m_fTextPrevXPos = m_fTextXPos;
@@ -257,8 +257,8 @@ namespace App.Plotting
       m_fXPos = 0;
       m_fYPos = 0;
       m_nWidthType = 0;
-      m_fPenThickness[m_nPen] = 0.35f;
-      m_nPen = 1;
+      m_fPenThickness[PenIndex] = 0.35f;
+      PenIndex = 1;
 
       m_CurFont.height = 140f;
       m_CurFont.width = (float)(m_CurFont.height * 10.0 / 12.0);
@@ -276,7 +276,7 @@ namespace App.Plotting
 
     void ReadPenSpacing(FileHandle reader)
     {
-      if ((int)ReadNumber(reader, ref m_fPenSpace) == 2)
+      if ((int)ReadFloatParam(reader, ref m_fPenSpace) == 2)
       {
         m_fPenSpace = 0.35f;
       }
@@ -298,8 +298,8 @@ namespace App.Plotting
         return;
       }
 
-      ReadNumber(reader, ref xMin);
-      if ((int)ReadNumber(reader, ref yMin) == 2)
+      ReadFloatParam(reader, ref xMin);
+      if ((int)ReadFloatParam(reader, ref yMin) == 2)
       {
         //no parameters, use the default window
         m_nXMin = 0;
@@ -314,8 +314,8 @@ namespace App.Plotting
         m_nYMin = yMin;
 
         //read in the maximums
-        ReadNumber(reader, ref xMax);
-        if ((int)ReadNumber(reader, ref yMax) != 2)
+        ReadFloatParam(reader, ref xMax);
+        if ((int)ReadFloatParam(reader, ref yMax) != 2)
         {
           m_nXMax = xMax;
           m_nYMax = yMax;
@@ -345,17 +345,17 @@ namespace App.Plotting
         return;
       }
 
-      ReadNumber(reader, ref xMin);
-      if ((int)ReadNumber(reader, ref xMax) != 2)
+      ReadFloatParam(reader, ref xMin);
+      if ((int)ReadFloatParam(reader, ref xMax) != 2)
       {
         m_nXMinScale = xMin;
         m_nXMaxScale = xMax;
-        ReadNumber(reader, ref yMin);
-        if ((int)ReadNumber(reader, ref yMax) != 2)
+        ReadFloatParam(reader, ref yMin);
+        if ((int)ReadFloatParam(reader, ref yMax) != 2)
         {
           m_nYMinScale = yMin;
           m_nYMaxScale = yMax;
-          ReadNumber(reader, ref scaleType);
+          ReadFloatParam(reader, ref scaleType);
         }
       }
 
@@ -406,18 +406,18 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new line entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843552), ref line);
+      NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843552), ref line);
 
       //append the new line to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, line);
 
-      NativeVectorMethods.EntSetLineTypeIndex(line, GetLineTypeIndex());
+      NativeVectorMethods.EntSetLineTypeIndex(line, GetLinePattern());
 
       //set it's thickness
-      NativeVectorMethods.EntSetLineThickness(line, m_fPenThickness[m_nPen]);
+      NativeVectorMethods.EntSetLineThickness(line, m_fPenThickness[PenIndex]);
 
       //set the line's color
-      color = GetPenColor();
+      color = CurrentColor();
       NativeVectorMethods.EntSetDrawColor(line, ref color);
 
       range = m_nXMaxScale - m_nXMinScale;
@@ -452,18 +452,18 @@ namespace App.Plotting
       NativeVectorMethods.BlockGetEntityCont(m_hCurBlock, ref entityCont);
 
       //create a new line entity
-      NativeVectorMethods.DrwngCreateEntity(m_hDrwng, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843557), ref line);
+      NativeVectorMethods.DrwngCreateEntity(DrawingHandle, ImGearVectEntities.EASYLINE, LineNames.GetString(1539843557), ref line);
 
       //append the new line to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, line);
 
-      NativeVectorMethods.EntSetLineTypeIndex(line, GetLineTypeIndex());
+      NativeVectorMethods.EntSetLineTypeIndex(line, GetLinePattern());
 
       //set it's thickness
-      NativeVectorMethods.EntSetLineThickness(line, m_fPenThickness[m_nPen]);
+      NativeVectorMethods.EntSetLineThickness(line, m_fPenThickness[PenIndex]);
 
       //set the line's color
-      color = GetPenColor();
+      color = CurrentColor();
       NativeVectorMethods.EntSetDrawColor(line, ref color);
 
       range = m_nXMaxScale - m_nXMinScale;
@@ -513,9 +513,9 @@ namespace App.Plotting
       float first = 0f;
       float second = 0f;
 
-      if ((int)ReadNumber(reader, ref first) == 0)
+      if ((int)ReadFloatParam(reader, ref first) == 0)
       {
-        ReadNumber(reader, ref second);
+        ReadFloatParam(reader, ref second);
       }
     }
 
@@ -528,7 +528,7 @@ namespace App.Plotting
       int index;
       byte level;
 
-      if ((int)ReadNumber(reader, ref pen) == 2)
+      if ((int)ReadFloatParam(reader, ref pen) == 2)
       {
         return;
       }
@@ -549,15 +549,15 @@ namespace App.Plotting
         return;
       }
 
-      if ((int)ReadNumber(reader, ref red) == 2)
+      if ((int)ReadFloatParam(reader, ref red) == 2)
       {
         return;
       }
       m_Palette[index].Red = (byte)red;
-      if ((int)ReadNumber(reader, ref green) != 2)
+      if ((int)ReadFloatParam(reader, ref green) != 2)
       {
         m_Palette[index].Green = (byte)green;
-        if ((int)ReadNumber(reader, ref blue) != 2)
+        if ((int)ReadFloatParam(reader, ref blue) != 2)
         {
           m_Palette[index].Blue = (byte)blue;
         }

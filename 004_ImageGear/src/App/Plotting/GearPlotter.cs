@@ -2,6 +2,7 @@ using System;
 using App.Strings;
 using Dwf;
 using ImageGear;
+using Vector = ImageGear.Vector;
 
 namespace App.Plotting
 {
@@ -27,12 +28,12 @@ namespace App.Plotting
                 length = 0;
                 if (expectKey == 1)
                 {
-                    kind = System.Convert.ToInt32(BufferToString(CommandBuffer));
+                    kind = System.Convert.ToInt32(ToNullTerminatedString(CommandBuffer));
                     expectKey = 0;
                     continue;
                 }
 
-                Int32 value = System.Convert.ToInt32(BufferToString(CommandBuffer));
+                Int32 value = System.Convert.ToInt32(ToNullTerminatedString(CommandBuffer));
 
                 expectKey = 1;
                 switch (kind)
@@ -138,9 +139,9 @@ namespace App.Plotting
             vert.m_point.m_z = 0f;
             vert.m_flags = 0;
 
-            for (; (status = (int)ReadNumber(reader, ref xValue)) == 0;)
+            for (; (status = (int)ReadFloatParam(reader, ref xValue)) == 0;)
             {
-                status = (int)ReadNumber(reader, ref yValue);
+                status = (int)ReadFloatParam(reader, ref yValue);
                 if (!m_bAbsolute)
                 {
                     xValue += m_fXPos;
@@ -160,9 +161,9 @@ namespace App.Plotting
                         {
                             NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
-                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());
+                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLinePattern());
                             NativeVectorMethods.EntSetLineThickness(entity, m_fPenThickness[PenIndex]);
-                            colorEx = GetPenColor();
+                            colorEx = CurrentColor();
                             NativeVectorMethods.EntSetDrawColor(entity, ref colorEx);
                             NativeVectorMethods.PolylineGetVertexCont(entity, ref vertexCont);
                         }
@@ -204,9 +205,9 @@ namespace App.Plotting
                 if (count > 0)
                     NativeVectorMethods.VertexContSetHiddenEx1(vertexCont, count - 1, -1);
             }
-            for (; (status = (int)ReadNumber(reader, ref xValue)) == 0;)
+            for (; (status = (int)ReadFloatParam(reader, ref xValue)) == 0;)
             {
-                status = (int)ReadNumber(reader, ref yValue);
+                status = (int)ReadFloatParam(reader, ref yValue);
                 if (!m_bAbsolute)
                 {
                     xValue += m_fXPos;
@@ -222,7 +223,7 @@ namespace App.Plotting
         {
             float value = 0.0f;
 
-            ReadNumber(reader, ref value);
+            ReadFloatParam(reader, ref value);
 
             PenIndex = (int)value;
             m_fPenSpace = 0.35f;
@@ -283,7 +284,7 @@ namespace App.Plotting
                 NativeVectorMethods.TextObjSetFontWidth(textObj, (float)((double)m_CurFont.width / 1.24));
                 NativeVectorMethods.TextObjSetText(textObj, textBytes);
                 NativeVectorMethods.TextObjSetCharUp(textObj, -m_CurFont.angle + m_CurFont.slant);
-                NativeVectorMethods.TextObjSetColor(textObj, GetPenColor());
+                NativeVectorMethods.TextObjSetColor(textObj, CurrentColor());
                 NativeVectorMethods.TextObjSetCharBase(textObj, m_CurFont.angle);
                 NativeVectorMethods.TextSetBaseline(entity, m_CurFont.angle);
                 NativeVectorMethods.TextObjGetTextWidth(textObj, textBytes, ref textWidth);
@@ -312,9 +313,9 @@ namespace App.Plotting
             vert.m_flags = 0;
             m_bAbsolute = true;
 
-            for (; (status = (int)ReadNumber(reader, ref xValue)) == 0;)
+            for (; (status = (int)ReadFloatParam(reader, ref xValue)) == 0;)
             {
-                status = (int)ReadNumber(reader, ref yValue);
+                status = (int)ReadFloatParam(reader, ref yValue);
                 if (status == 2)
                     return;
                 if (m_bPenDown && !m_bIgnore)
@@ -331,9 +332,9 @@ namespace App.Plotting
                         {
                             NativeVectorMethods.DrwngCreateEntity(DrawingHandle, Vector.ImGearVectEntities.POLYLINE, LineNames.GetString(1539843567), ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
-                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());
+                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLinePattern());
                             NativeVectorMethods.EntSetLineThickness(entity, m_fPenThickness[PenIndex]);
-                            colorEx = GetPenColor();
+                            colorEx = CurrentColor();
                             NativeVectorMethods.EntSetDrawColor(entity, ref colorEx);
                             NativeVectorMethods.PolylineGetVertexCont(entity, ref vertexCont);
                         }
@@ -371,9 +372,9 @@ namespace App.Plotting
             vert.m_point.m_z = 0f;
             vert.m_flags = 0;
 
-            for (; (status = (int)ReadNumber(reader, ref xOffset)) == 0;)
+            for (; (status = (int)ReadFloatParam(reader, ref xOffset)) == 0;)
             {
-                status = (int)ReadNumber(reader, ref yOffset);
+                status = (int)ReadFloatParam(reader, ref yOffset);
                 if (status == 2)
                     break;
                 if (m_bPenDown && !m_bIgnore)
@@ -392,9 +393,9 @@ namespace App.Plotting
                                     LineNames.GetString(1539843563),
                                     ref entity);
                             NativeVectorMethods.EntContAddEntity(entityCont, entity);
-                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLineTypeIndex());
+                            NativeVectorMethods.EntSetLineTypeIndex(entity, GetLinePattern());
                             NativeVectorMethods.EntSetLineThickness(entity, m_fPenThickness[PenIndex]);
-                            colorEx = GetPenColor();
+                            colorEx = CurrentColor();
                             NativeVectorMethods.EntSetDrawColor(entity, ref colorEx);
                             NativeVectorMethods.PolylineGetVertexCont(entity, ref vertexCont);
                         }

@@ -205,7 +205,7 @@ namespace App.Plotting
           bits = new int[1];
         for (i = 0; i < bits.Length; bits[i++] = 8) ;
         vPage = new ImGearVectPage(pf.m_nWidth, pf.m_nHeight, new ImGearColorSpace(pf.m_ColorSpaceID), bits);
-        vPage.IMGVECT.pData = imgData;
+        vPage.VectorData.Handle = imgData;
 
         // fill palette
         if (pf.m_ColorSpaceID == ImGearColorSpaceIDs.I)

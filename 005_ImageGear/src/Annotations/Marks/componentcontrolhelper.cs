@@ -129,6 +129,16 @@ namespace Annotations.Marks
         }
 
         /// <summary>
+        /// Hands the request data to this node's image component. The node renders it on its
+        /// next pass, which TryDrainWorkers starts and waits for.
+        /// </summary>
+        /// <param name="imageData">The request to render</param>
+        internal void CreateImage(ImageComponentData imageData)
+        {
+            imageData.ThreadRef = m_totalTasks;
+            DataRequest = imageData;
+        }
+        /// <summary>
         /// This method attaches a handler that gets notified each time this node has finished a task or has shut down.
         /// </summary>
         /// <param name="handler">The handler to attach</param>
@@ -166,7 +176,7 @@ namespace Annotations.Marks
                         if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                         {
                             MessageString = string.Format(CultureInfo.InvariantCulture, "Node[{0}] LocalNodeArray::ThreadProc WaitingToWork...", m_totalTasksTemp.ToString());
-                            WorkerPool.GetLogger().Write(MessageString);
+                            WorkerPool.GetLogger().TraceVerbose(MessageString);
                         }
                     }
 
@@ -178,7 +188,7 @@ namespace Annotations.Marks
                     if (WorkerPool.GetLogger() != null && WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                     {
                         MessageString1 = string.Format(CultureInfo.InvariantCulture, "Node[{0}] LocalNodeArray::ThreadProc FinishedWaiting->WorkingOn {1} comp#{2} m_imageType={3}", m_totalTasksTemp.ToString(), m_count, m_ComponentControl, m_index);
-                        WorkerPool.GetLogger().Write(MessageString1);
+                        WorkerPool.GetLogger().TraceVerbose(MessageString1);
                     }
 
                     // The flag is checked again after waking, because a drain sets the event only
@@ -209,7 +219,7 @@ namespace Annotations.Marks
                     {
                         TraceID = 1000;
                         ExceptionMessage = string.Format(CultureInfo.InvariantCulture, "Node[{0}] ex:{1}", m_totalTasksTemp.ToString(), ex.Message);
-                        WorkerPool.GetLogger().WriteError(TraceID, ExceptionMessage);
+                        WorkerPool.GetLogger().TraceError(TraceID, ExceptionMessage);
                     }
                 }
                 finally
@@ -222,7 +232,7 @@ namespace Annotations.Marks
                         if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                         {
                             Message = string.Format(CultureInfo.InvariantCulture, "Node[{0}] LocalNodeArray::ThreadProc SUCCESS with {1}, m_result={2}", m_totalTasksTemp.ToString(), m_ComponentControl, m_result);
-                            WorkerPool.GetLogger().Write(Message);
+                            WorkerPool.GetLogger().TraceVerbose(Message);
                         }
                     }
 
@@ -236,7 +246,7 @@ namespace Annotations.Marks
                 if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                 {
                     MessageString2 = string.Format(CultureInfo.InvariantCulture, "Node[{0}] Shutting down...{1}", m_totalTasksTemp.ToString(), m_result);
-                    WorkerPool.GetLogger().Write(MessageString2);
+                    WorkerPool.GetLogger().TraceVerbose(MessageString2);
                 }
             }
 
@@ -254,7 +264,7 @@ namespace Annotations.Marks
                     if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                     {
                         MessageString3 = string.Format(CultureInfo.InvariantCulture, "Node[{0}] Notifying Fire_onThreadComplete...{1}", m_totalTasksTemp.ToString(), m_result);
-                        WorkerPool.GetLogger().Write(MessageString3);
+                        WorkerPool.GetLogger().TraceVerbose(MessageString3);
                     }
                 }
 
@@ -279,7 +289,7 @@ namespace Annotations.Marks
                     if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                     {
                         string MessageString = string.Format(CultureInfo.InvariantCulture, "Skipping Close Node {0}.", m_totalTasksTemp.ToString());
-                        WorkerPool.GetLogger().Write(MessageString);
+                        WorkerPool.GetLogger().TraceVerbose(MessageString);
                     }
                 }
 
@@ -295,7 +305,7 @@ namespace Annotations.Marks
                 if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                 {
                     string str = string.Format(CultureInfo.InvariantCulture, "Closing/Setting node {0}.", m_totalTasksTemp.ToString());
-                    WorkerPool.GetLogger().Write(str);
+                    WorkerPool.GetLogger().TraceVerbose(str);
                 }
             }
 
@@ -312,7 +322,7 @@ namespace Annotations.Marks
                 if (WorkerPool.GetLogger().IsEnabled(SourceLevels.Verbose))
                 {
                     string str = string.Format(CultureInfo.InvariantCulture, "Closed Node {0}. m_count:{1}", m_totalTasksTemp.ToString(), m_count);
-                    WorkerPool.GetLogger().Write(str);
+                    WorkerPool.GetLogger().TraceVerbose(str);
                 }
             }
 
@@ -423,10 +433,10 @@ namespace Annotations.Marks
             }
             catch (Exception ex)
             {
-                Logger logger = Logger.GetCurrent();
+                Logger logger = Logger.GetInstance();
                 if (logger != null)
                 {
-                    logger.LogError(-1, ex.Message);
+                    logger.TraceError(-1, ex.Message);
                 }
                 else
                 {

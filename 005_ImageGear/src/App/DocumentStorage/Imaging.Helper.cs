@@ -60,7 +60,7 @@ namespace App.DocumentStorage
             catch (System.Exception exc)
             {
                 string message = String.Format(System.Globalization.CultureInfo.InvariantCulture, "An exception message occurred while trying to Load the document:\r\n {0}", exc.Message);
-                Logger.GetLog().LogTrace(100, message);
+                Logger.GetInstance().TraceError(100, message);
 
             }
             // This is null when the stream was empty or when deserialization failed; failures are
@@ -133,7 +133,7 @@ namespace App.DocumentStorage
             catch (System.Exception exc)
             {
                 string message = String.Format(System.Globalization.CultureInfo.InvariantCulture, "An exception message occurred while trying to XML:\r\n {0}", exc.Message);
-                Logger.GetLog().LogTrace(100, message);
+                Logger.GetInstance().TraceError(100, message);
 
             }
             return defaultValue;
@@ -367,12 +367,12 @@ namespace App.DocumentStorage
         {
             object artObject = ArtDocumentCodec.ReadDocument(data);
             string serialized = ArtDocumentCodec.ExportPagesText(artObject, pageIndex);
-            Logger logger = Logger.GetLog();
+            Logger logger = Logger.GetInstance();
             // The full serialized page is logged only when the trace level is above Information.
-            if (logger.IsTraceLevelGreaterThan(SourceLevels.Information))
+            if (logger.IsEnabled(SourceLevels.Verbose))
             {
                 String message = "XML Data Retrieved: " + serialized;
-                logger.LogTrace(message);
+                logger.TraceVerbose(message);
             }
             return serialized;
         }

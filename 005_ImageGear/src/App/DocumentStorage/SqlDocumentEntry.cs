@@ -21,8 +21,8 @@ namespace App.DocumentStorage
 		string PictureName;
 		SqlConnection cls_SColl;
 		/// <summary>
-		/// A null connection is kept as given; getPictureObject then returns null and
-		/// setPictureObject does nothing.
+		/// A null connection is kept as given; GetStream then returns null and
+		/// SetStream does nothing.
 		/// </summary>
 		internal SqlDocumentEntry(string fName, bool isPObj, SqlConnection cls_MyCol)
 		{
@@ -35,7 +35,7 @@ namespace App.DocumentStorage
 		/// empty when no row or a null value comes back, or else the first column of the first row
 		/// as UTF-8 text.
 		/// </summary>
-		internal System.IO.Stream getPictureObject()
+		internal System.IO.Stream GetStream()
 		{
 			if (cls_SColl == null)
 				return null;
@@ -138,7 +138,7 @@ namespace App.DocumentStorage
 		/// Does nothing when there is no connection. The stream is read to its end as text and sent
 		/// with the name in one non-query command.
 		/// </summary>
-		internal void setPictureObject(System.IO.Stream stm)
+		internal void SetStream(System.IO.Stream stm)
 		{
 			if (cls_SColl == null)
 				return;
@@ -213,12 +213,12 @@ namespace App.DocumentStorage
 		/// <summary>
 		/// Commit and revert both only clear the flag. Neither touches the database.
 		/// </summary>
-		internal void CommitStream()
+		internal void AfterCommit()
 		{
 			isPersistent = false;
 		}
 
-		internal void RevertStream()
+		internal void AfterRollback()
 		{
 			isPersistent = false;
 		}

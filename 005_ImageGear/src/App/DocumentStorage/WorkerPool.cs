@@ -54,7 +54,7 @@ namespace App.DocumentStorage
 
                         if (logger != null)
                         {
-                            if (logger.ShouldTrace(SourceLevels.Information))
+                            if (logger.IsEnabled(SourceLevels.Information))
                                 logger.TraceInformation("GetSessionResourcePool() - created new unmanaged resource pool.");
                         }
 
@@ -67,7 +67,7 @@ namespace App.DocumentStorage
 
             // This only logs when creation left no instance; in the normal path instance is set
             // and nothing is traced.
-            if ((logger != null) && (logger.ShouldTrace(SourceLevels.Error)) && (instance == null))
+            if ((logger != null) && (logger.IsEnabled(SourceLevels.Error)) && (instance == null))
             {
                 string s;
                 s = string.Format(CultureInfo.InvariantCulture,
@@ -177,7 +177,7 @@ namespace App.DocumentStorage
                 availableEvent = new AutoResetEvent(false);  // Un-Signaled State.  Main thread will Block
                                                 // on this while waiting for threads.
 
-                logger = Logger.Create();
+                logger = Logger.GetInstance();
             }
 
         }
@@ -218,7 +218,7 @@ namespace App.DocumentStorage
             while (true)
             {
 
-              if (logger.ShouldTrace(SourceLevels.Information))
+              if (logger.IsEnabled(SourceLevels.Information))
               {
                   logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                                   "SessionUnmanagedResourcePool.ReAttemptSecondaireThread() " +
@@ -348,7 +348,7 @@ namespace App.DocumentStorage
                         // CreateWorker can sleep in a loop until an existing worker is idle.
                         worker = CreateWorker(control);    // may block here.
 
-                        if (logger.ShouldTrace(SourceLevels.Verbose))
+                        if (logger.IsEnabled(SourceLevels.Verbose))
                         {
                             logger.TraceVerbose(string.Format(CultureInfo.InvariantCulture,
                                 "SessionUnmanagedResourcePool.GetSessionResourcePool - Allocating session unmanaged resource pool... {0}:{1}",
@@ -359,7 +359,7 @@ namespace App.DocumentStorage
 
                         if (logger != null)
                         {
-                            if (logger.ShouldTrace(SourceLevels.Warning))
+                            if (logger.IsEnabled(SourceLevels.Warning))
                                 logger.TraceWarning(
                                 0,
                                 string.Format(CultureInfo.InvariantCulture,
@@ -426,7 +426,7 @@ namespace App.DocumentStorage
                 slot.ThreadId = threads[0].ManagedThreadId;
                 first.ThreadIdentity = slot.ThreadId;
 
-                if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+                if (logger != null && logger.IsEnabled(SourceLevels.Information))
                 {
                     logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                         StringDecoder2.GetString(454671097),
@@ -442,7 +442,7 @@ namespace App.DocumentStorage
             // in use.
             if (slot == null)
             {
-                if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+                if (logger != null && logger.IsEnabled(SourceLevels.Information))
                 {
                     logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                         StringDecryptor.Decrypt(454671080),
@@ -468,7 +468,7 @@ namespace App.DocumentStorage
                     // workers.
                     activeCount--;
 
-                    if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+                    if (logger != null && logger.IsEnabled(SourceLevels.Information))
                     {
                         logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                             StringDecoder.DecodeString(454671097),
@@ -482,7 +482,7 @@ namespace App.DocumentStorage
                 // taken in AcquireWorker stays held the whole time.
                 while (existing.ActiveCount > 0)
                 {
-                    if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+                    if (logger != null && logger.IsEnabled(SourceLevels.Information))
                     {
                         logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                             StringDecoder2.GetString(454671098),
@@ -492,7 +492,7 @@ namespace App.DocumentStorage
                     Thread.Sleep(10);
                 }
 
-                if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+                if (logger != null && logger.IsEnabled(SourceLevels.Information))
                 {
                     logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                         StringDecoder.DecodeString(454671098),
@@ -521,7 +521,7 @@ namespace App.DocumentStorage
 
             activeCount++;
 
-            if (logger != null && logger.ShouldTrace(SourceLevels.Information))
+            if (logger != null && logger.IsEnabled(SourceLevels.Information))
             {
                 logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                     StringDecryptor.Decrypt(454671084),
@@ -546,7 +546,7 @@ namespace App.DocumentStorage
             {
                 int remaining;
 
-                if (logger.ShouldTrace(SourceLevels.Information))
+                if (logger.IsEnabled(SourceLevels.Information))
                     logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                                     "Session Unmanaged Resource pool - thread id: {0} - received call from {1}",
                                     args.GetWidth(), args.GetComponent()));
@@ -583,7 +583,7 @@ namespace App.DocumentStorage
                 {
                     // recovery needed: replace the blocked thread
 
-                    if (logger.ShouldTrace(SourceLevels.Information))
+                    if (logger.IsEnabled(SourceLevels.Information))
                     {
                         logger.TraceInformation(string.Format(CultureInfo.InvariantCulture,
                                         "Session Unmanaged Resource pool - Call Return Signal - {0} - " +
@@ -597,7 +597,7 @@ namespace App.DocumentStorage
                         StartWorkerThread(args.GetTop(), args.GetComponent(), args.GetLeft());
                 }
 
-                if (logger.ShouldTrace(SourceLevels.Information))
+                if (logger.IsEnabled(SourceLevels.Information))
                 {
                     // This value is only used for the log line and never changes activeCount.
                     remaining = activeCount > 0 ? activeCount - 1 : activeCount;

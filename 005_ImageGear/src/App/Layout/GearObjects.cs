@@ -25,52 +25,28 @@ namespace App.Layout
         {
         }
         
-        [System.Runtime.CompilerServices.SpecialName()]
-        public decimal Left()
+        public decimal Left
         {
-            return this.left;
+            get { return this.left; }
+            set { this.left = value; }
         }
         
-        [System.Runtime.CompilerServices.SpecialName()]
-        public void Left(decimal value)
+        public decimal Top
         {
-            this.left = value;
+            get { return this.top; }
+            set { this.top = value; }
         }
         
-        [System.Runtime.CompilerServices.SpecialName()]
-        public decimal Top()
+        public decimal Right
         {
-            return this.top;
+            get { return this.right; }
+            set { this.right = value; }
         }
         
-        [System.Runtime.CompilerServices.SpecialName()]
-        public void Top(decimal value)
+        public decimal Bottom
         {
-            this.top = value;
-        }
-        
-        [System.Runtime.CompilerServices.SpecialName()]
-        public decimal Right()
-        {
-            return this.right;
-        }
-        
-        [System.Runtime.CompilerServices.SpecialName()]
-        public void Right(decimal value)
-        {
-            this.right = value;
-        }
-        
-        [System.Runtime.CompilerServices.SpecialName()]
-        public decimal Bottom()
-        {
-            return this.bottom;
-        }
-        
-        [System.Runtime.CompilerServices.SpecialName()]
-        public void Bottom(decimal value)
-        {
-            this.bottom = value;
+            get { return this.bottom; }
+            set { this.bottom = value; }
         }
     }
 }

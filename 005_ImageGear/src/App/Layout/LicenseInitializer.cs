@@ -25,7 +25,7 @@ namespace App.Layout
 		/// </summary>
 		LicenseInitializer()
 		{
-			Logger logger = Logger.GetLogger();
+			Logger logger = Logger.GetInstance();
 
 			try
 			{
@@ -42,13 +42,13 @@ namespace App.Layout
 				{
 
 					if (logger != null && logger.IsEnabled(SourceLevels.Information))
-						logger.LogInformation(StringDecoder.DecodeString(454670968));
+						logger.TraceInformation(StringDecoder.DecodeString(454670968));
 				}
 				else
 				{
 
 					if (logger != null && logger.IsEnabled(SourceLevels.Information))
-						logger.LogInformation(StringDecoder2.GetString(454670969));
+						logger.TraceInformation(StringDecoder2.GetString(454670969));
 				}
 
 				// An empty or missing setting falls back to a built-in solution name, so a name is
@@ -70,7 +70,7 @@ namespace App.Layout
 					if (logger != null && logger.IsEnabled(SourceLevels.Information))
 					{
 						string message = string.Format(CultureInfo.InvariantCulture, StringDecoder.DecodeString(454670971), solutionName);
-						logger.LogInformation(message);
+						logger.TraceInformation(message);
 					}
 
 					ImGearLicense.SetSolutionName(solutionName);
@@ -109,7 +109,7 @@ namespace App.Layout
 						// Only the mask is logged, never the key parts themselves.
 						string message = string.Format(CultureInfo.InvariantCulture, StringDecryptor.Decrypt(454670963),
 							MaskedValue, MaskedValue, MaskedValue, MaskedValue);
-						logger.LogInformation(message);
+						logger.TraceInformation(message);
 					}
 
 					// Negative parsed values become large unsigned values through the cast rather
@@ -123,7 +123,7 @@ namespace App.Layout
 					if (logger != null && logger.IsEnabled(SourceLevels.Information))
 					{
 						string message = string.Format(CultureInfo.InvariantCulture, StringDecryptor.Decrypt(454670964), MaskedValue);
-						logger.LogInformation(message);
+						logger.TraceInformation(message);
 					}
 
 					ImGearLicense.SetOEMLicenseKey(oemLicenseKey);
@@ -133,7 +133,7 @@ namespace App.Layout
 				{
 					string message =
 						string.Format(CultureInfo.InvariantCulture, StringDecoder2.GetString(454670970));
-					logger.LogVerbose(message);
+					logger.TraceVerbose(message);
 				}
 
 				// Only the web viewer feature decides isInitialized; the annotation feature is
@@ -146,7 +146,7 @@ namespace App.Layout
 				{
 					string message = string.Format(CultureInfo.InvariantCulture, StringDecoder2.GetString(454670971),
 						isInitialized.ToString(CultureInfo.InvariantCulture));
-					logger.LogVerbose(message);
+					logger.TraceVerbose(message);
 				}
 			}
 			catch (Exception exception)
@@ -156,7 +156,7 @@ namespace App.Layout
 					int eventId = 0;
 					string message =
 						string.Format(CultureInfo.InvariantCulture, StringDecoder.DecodeString(454670972), exception.Message);
-					logger.LogError(eventId, message);
+					logger.TraceError(eventId, message);
 				}
 			}
 
@@ -218,7 +218,7 @@ namespace App.Layout
 		{
 			// Runs setup first if needed, but re-checks the annotation feature on every call
 			// instead of caching it.
-			Logger logger = Logger.GetLogger();
+			Logger logger = Logger.GetInstance();
 
 			if (instance == null)
 			{
@@ -249,7 +249,7 @@ namespace App.Layout
 				{
 					string message = string.Format(CultureInfo.InvariantCulture, StringDecoder.DecodeString(454670950),
 						isLicenseValid.ToString(CultureInfo.InvariantCulture));
-					logger.LogVerbose(message);
+					logger.TraceVerbose(message);
 				}
 			}
 			catch (Exception exception)
@@ -259,7 +259,7 @@ namespace App.Layout
 					int eventId = 0;
 					string message = string.Format(CultureInfo.InvariantCulture, StringDecryptor.Decrypt(454670960),
 						exception.Message);
-					logger.LogError(eventId, message);
+					logger.TraceError(eventId, message);
 				}
 			}
 

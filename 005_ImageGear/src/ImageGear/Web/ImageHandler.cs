@@ -56,7 +56,7 @@ namespace ImageGear.Web
 
                 if (logger != null && logger.IsEnabled(SourceLevels.Information))
                 {
-                    logger.WriteLine(String.Format(CultureInfo.InvariantCulture, "Processing Request imgid:{0} pagenum:{1}", identifier, pageIndex));
+                    logger.TraceInformation(String.Format(CultureInfo.InvariantCulture, "Processing Request imgid:{0} pagenum:{1}", identifier, pageIndex));
                 }
 
                 requestAborted = true;
@@ -91,11 +91,11 @@ namespace ImageGear.Web
             {
                 int debugLevelErr = -1;
                 string errmessage = String.Format(CultureInfo.InvariantCulture, "ImageHandler.ProcessRequest request exception - '{0}'", ex.Message);
-                logger.WriteLine(debugLevelErr, errmessage);
+                logger.TraceError(debugLevelErr, errmessage);
                 if (ex.InnerException != null && !String.IsNullOrEmpty(ex.InnerException.Message))
                 {
                     errmessage = String.Format(CultureInfo.InvariantCulture, "    Inner-Exception: '{0}'", ex.InnerException.Message);
-                    logger.WriteLine(debugLevelErr, errmessage);
+                    logger.TraceError(debugLevelErr, errmessage);
                 }
 
                 if (!requestAborted)
@@ -144,7 +144,7 @@ namespace ImageGear.Web
                                 if (logger != null)
                                 {
                                     string message = String.Format(CultureInfo.InvariantCulture, "Creating a maximum {0} simultaneous image request-handlers per type of component.", componentCount);
-                                    logger.WriteLine(message);
+                                    logger.TraceInformation(message);
                                 }
                             }
                         }
@@ -155,7 +155,7 @@ namespace ImageGear.Web
                         if (logger != null)
                         {
                             string errmessage = String.Format(CultureInfo.InvariantCulture, "ImageHandler component initialization exception - '{0}'", ex.Message);
-                            logger.WriteLine(-1, errmessage);
+                            logger.TraceError(-1, errmessage);
                         }
                     }
                 }
@@ -291,19 +291,19 @@ namespace ImageGear.Web
                 if (data == null)
                 {
                     string message = String.Format(CultureInfo.InvariantCulture, "Cound not find an instance of the imaging component{0} for processing", componentControl);
-                    Logger.GetInstance().WriteEntry(-1, message);
+                    Logger.GetInstance().TraceError(-1, message);
                     throw new HttpException(500, message);
                 }
 
                 // Set the ThreadIdentity so that the Data knows what thread it's running on.
-                cd.ThreadIdentity = data.DataRequest().ThreadIdentity;
+                cd.ThreadIdentity = data.DataRequest.ThreadIdentity;
                 data.CreateImage(cd);
                 data.TryDrainWorkers();
             }
             catch
             {
                 if (data != null)
-                    WorkerPool.SelectSlot(data.Control(), data.QueueIndex()).ReleaseComponent(false);
+                    WorkerPool.SelectSlot(data.Control, data.QueueIndex).ReleaseComponent(false);
             }
         }
     }

@@ -193,7 +193,7 @@ namespace App.Dxf.Arcs
                     NativeMethods.ReadVectorPage(readerHandle, pageIndex, ref vectorData, ref width, ref height);
                     CheckErrors();
                     buffer = new ImGearVectPage(width, height, new ImGearColorSpace(VectorPageColorSpaceId), bitdepth);
-                    ((ImGearVectPage)buffer).acl.Ⴀ = vectorData;
+                    ((ImGearVectPage)buffer).VectorData.Handle = vectorData;
                 }
             }
             catch (Exception ex)
@@ -241,7 +241,7 @@ namespace App.Dxf.Arcs
                 if (page is ImGearVectPage)
                 {
                     ImGearVectPage vectorPage = (ImGearVectPage)page;
-                    vectorData = vectorPage.VectorData.Ⴀ;
+                    vectorData = vectorPage.VectorData.Handle;
                     // Check that vector data is not empty
                     if (vectorData == IntPtr.Zero)
                         ImGearException.ThrowError(NullParameterError, App.Plotting.LineNames.GetString(1539843555));

@@ -149,7 +149,7 @@ namespace App.Dxf.Arcs {
                 ushort closeType = (ushort)ReadInt16Value(reader);
 
                 NativeVectorMethods.ArcSetCloseType(
-                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.PIE : ImGearVectArcCloseType.CHORD);
+                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.SECTOR : ImGearVectArcCloseType.SEGMENT);
 
                 ApplyEdgeStyle(hArcAbv);
 
@@ -252,7 +252,7 @@ namespace App.Dxf.Arcs {
                 ushort closeType = (ushort)ReadInt16Value(reader);
 
                 NativeVectorMethods.ArcSetCloseType(
-                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.PIE : ImGearVectArcCloseType.CHORD);
+                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.SECTOR : ImGearVectArcCloseType.SEGMENT);
             }
 
             // Inside a figure, only the edge style applies and the line attributes are left
@@ -529,7 +529,7 @@ namespace App.Dxf.Arcs {
                 ushort closeType = (ushort)ReadInt16Value(reader);
 
                 NativeVectorMethods.ArcSetCloseType(
-                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.PIE : ImGearVectArcCloseType.CHORD);
+                    hArcAbv, closeType == 0 ? ImGearVectArcCloseType.SECTOR : ImGearVectArcCloseType.SEGMENT);
 
                 ApplyEdgeStyle(hArcAbv);
 

@@ -1,5 +1,4 @@
 using ImageGear.Core;
-using ImageGear.Formats.Common;
 using App.Plotting;
 using Dwf;
 

@@ -86,7 +86,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				traceTypeID = 2;
 				reasorDescription = string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageDataProviderParamArtDRootDirectoryInvalidTrace));
-				trace.AddTraceData(traceTypeID, reasorDescription);
+				trace.TraceError(traceTypeID, reasorDescription);
 				// When no root is configured, the value falls back to a resource string rather
 				// than throwing.
 				this.m_rootDirectory = Resources.GetRequired(Resources.Keys.FileImageDataProviderDescription);
@@ -104,7 +104,7 @@ namespace ImageGear.Web.DataProviders
 				{
 					traceTypeID = 2;
 					reasorDescription = string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageDataProviderParamArtDRootDirectoryInvalidTrace));
-					trace.AddTraceData(traceTypeID, reasorDescription);
+					trace.TraceError(traceTypeID, reasorDescription);
 
 					throw new ConfigurationErrorsException(reasorDescription);
 				}
@@ -232,7 +232,7 @@ namespace ImageGear.Web.DataProviders
 		{
 			if (string.IsNullOrEmpty(documentIdentifier))
 			{
-				trace.AddTraceData(2, string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageProviderMethodGetImageDocumentIDNullOrEmptyTrace)));
+				trace.TraceError(2, string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageProviderMethodGetImageDocumentIDNullOrEmptyTrace)));
 				return null;
 			}
 
@@ -246,7 +246,7 @@ namespace ImageGear.Web.DataProviders
 			if (!IsWithinDirectory(this.m_rootDirectory, filePath) || !File.Exists(filePath))
 			{
 				reasonDescription = string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageDataProviderMethodGetImageNoFilePathTrace) + documentIdentifier);
-				trace.AddTraceData(2, reasonDescription);
+				trace.TraceError(2, reasonDescription);
 
 				return null;
 			}
@@ -268,7 +268,7 @@ namespace ImageGear.Web.DataProviders
 
 			try
 			{
-				if (trace != null && trace.IsLevelEnabled(SourceLevels.Information))
+				if (trace != null && trace.IsEnabled(SourceLevels.Information))
 				{
 					string information = string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageDataProviderMethodGetImageBeginReadFromFileTrace), filePath);
 
@@ -289,7 +289,7 @@ namespace ImageGear.Web.DataProviders
 					HttpContext.Current.Cache.Insert(filePath, cachedImage, null, DateTime.MaxValue, TimeSpan.FromMinutes(this.m_cacheMinutes));
 				}
 
-				if (trace != null && trace.IsLevelEnabled(SourceLevels.Information))
+				if (trace != null && trace.IsEnabled(SourceLevels.Information))
 				{
 					trace.TraceInformation(string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageProviderMethodGetImageFinishReadFromFileTrace), filePath));
 				}

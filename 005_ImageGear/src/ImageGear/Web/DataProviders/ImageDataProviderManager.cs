@@ -84,7 +84,7 @@ namespace ImageGear.Web.DataProviders
                 {
                     const int traceTypeID = -1;
                     var reasorDescription = string.Format(CultureInfo.InvariantCulture, ErrorMessages.GetRequired(ErrorMessages.TraceProviderNotFound));
-                    Logger.GetInstance().AddTraceData(traceTypeID, reasorDescription);
+                    Logger.GetInstance().TraceError(traceTypeID, reasorDescription);
 
                     throw new ArgumentException(ErrorMessages.GetRequired(ErrorMessages.ProviderNotFound));
                 }
@@ -93,7 +93,7 @@ namespace ImageGear.Web.DataProviders
             {
                 const int traceTypeID = -1;
                 var reasorDescription = string.Format(CultureInfo.InvariantCulture, ErrorMessages.GetRequired(ErrorMessages.TraceProviderInitialize));
-                Logger.GetInstance().AddTraceData(traceTypeID, reasorDescription);
+                Logger.GetInstance().TraceError(traceTypeID, reasorDescription);
                 // The failure is traced and then rethrown with its original stack.
                 throw;
             }

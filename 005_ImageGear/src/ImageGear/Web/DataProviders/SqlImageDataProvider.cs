@@ -42,7 +42,7 @@ namespace ImageGear.Web.DataProviders
         /// Sliding expiration in minutes for cached images, passed to TimeSpan.FromMinutes.
         /// </summary>
         private int expirationTime = 5; // minutes
-        private Logger logger = Logger.GetCurrent();
+        private Logger logger = Logger.GetInstance();
         private bool imagesInDatabase = true;
         private string pageServerPath = String.Empty;
 
@@ -525,12 +525,12 @@ namespace ImageGear.Web.DataProviders
                         if (_ParameterSizeIsSet)
                         {
                             sqlCmd.Parameters.Add(_DefaultConfigurationStore, _DefaultConfigurationParameterType, _DefaultConfigurationParameterSize);
-                            sqlCmd.Parameters[_DefaultConfigurationStore].SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetValue();
+                            sqlCmd.Parameters[_DefaultConfigurationStore].SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetConvertedValue();
                         }
                         else
                         {
                             SqlParameter sqlParam = new SqlParameter(_DefaultConfigurationStore, (object)documentIdentifier);
-                            sqlCmd.Parameters[_DefaultConfigurationStore].SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetValue();
+                            sqlCmd.Parameters[_DefaultConfigurationStore].SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetConvertedValue();
                             sqlCmd.Parameters.Add(sqlParam);
                         }
                     }
@@ -584,7 +584,7 @@ namespace ImageGear.Web.DataProviders
                             {
                                 int traceValueRows = 2;
                                 string msgRows = String.Format(CultureInfo.InvariantCulture, ResourceStrings.ImageDataProvider_DocumentIDNotFound + documentIdentifier);
-                                Logger.GetCurrent().TraceError(traceValueRows, msgRows);
+                                Logger.GetInstance().TraceError(traceValueRows, msgRows);
                                 return null;
                             }
                             if (connectionOpen)
@@ -629,7 +629,7 @@ namespace ImageGear.Web.DataProviders
                             {
                                 int traceValue = 0;
                                 string msg = String.Format(CultureInfo.InvariantCulture, ResourceStrings.ConfigurationAttributeErrMsg_AttributeNotSpecified, this.outputColumnName);
-                                Logger.GetCurrent().TraceError(traceValue, msg);
+                                Logger.GetInstance().TraceError(traceValue, msg);
                             }
                             // The connection is closed before the file is opened, so no database
                             // connection stays open during file IO.
@@ -661,7 +661,7 @@ namespace ImageGear.Web.DataProviders
                             {
                                 int traceValue = 0;
                                 string msg = String.Format(CultureInfo.InvariantCulture, ResourceStrings.ConfigurationAttributeErrMsg_AttributeNotSpecified, this.outputColumnName);
-                                Logger.GetCurrent().TraceError(traceValue, msg);
+                                Logger.GetInstance().TraceError(traceValue, msg);
                             }
                         }
                         catch (Exception E)
@@ -673,7 +673,7 @@ namespace ImageGear.Web.DataProviders
                             }
                             int traceValue = 0;
                             string msg = String.Format(CultureInfo.InvariantCulture, ResourceStrings.SqlImageDataProvider_ErrMsgReadPage + E.Message);
-                            Logger.GetCurrent().TraceError(traceValue, msg);
+                            Logger.GetInstance().TraceError(traceValue, msg);
                             return null;
                         }
                         return pageStream;

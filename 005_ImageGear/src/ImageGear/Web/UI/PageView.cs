@@ -58,14 +58,14 @@ namespace ImageGear.Web.UI
                 if (this.Width.IsEmpty)
                     this.Width = Unit.Pixel(254);
 
-                Logger logger = Logger.GetLogger();
+                Logger logger = Logger.GetInstance();
                 if (logger != null && logger.IsEnabled(SourceLevels.Information))
                 {
                     var userAgent = string.Format(System.Globalization.CultureInfo.InvariantCulture , "[ImageGear.Web.UI.PageView.Constructor] Browser Identifier {0}", Context.Request.UserAgent);
-                    logger.Write(userAgent);
+                    logger.TraceInformation(userAgent);
                     var browserCapabilities = Context.Request.Browser;
                     var capabilities = String.Format(CultureInfo.InvariantCulture, "[ImageGear.Web.UI.PageView.Constructor] Browser : {0} EcmaScriptVersion {1} Crawler {2} "  , browserCapabilities.Browser, browserCapabilities.EcmaScriptVersion, browserCapabilities.Crawler);
-                    logger.Write(capabilities);
+                    logger.TraceInformation(capabilities);
                 }
             }
             else
@@ -774,7 +774,7 @@ namespace ImageGear.Web.UI
                 imageGearPageView.Append(StringDecryptor.Decrypt(454671011));
                 ArtConnection conn = new ArtConnection();
                 string marks = conn.Read(DocumentIdentifier, PageNumber);
-                imageGearPageView.Append(DocumentIdentifierEncoder.EncodeArt(marks));
+                imageGearPageView.Append(DocumentIdentifierEncoder.Encode(marks));
                 conn.Close();
             }
 

@@ -386,7 +386,7 @@ namespace ImageGear.Web.UI
         /// Gets or sets a value indicating the amount of information to return from the client side.
         /// </summary>
         [Category("Clientside Error logging Properties")]
-        [DefaultValue(ClientDebugErrorLevel.Normal)]
+        [DefaultValue(ClientDebugErrorLevel.Production)]
         [Description("An enumeration value representing the amount of information the Client PageView control will log.")]
         [Browsable(true)]
         public ClientDebugErrorLevel ClientDebugErrorLevel
@@ -397,7 +397,7 @@ namespace ImageGear.Web.UI
             }
             set
             {
-                if (value == ClientDebugErrorLevel.Normal || value == ClientDebugErrorLevel.Detailed || value == ClientDebugErrorLevel.Development)
+                if (value == ClientDebugErrorLevel.Production || value == ClientDebugErrorLevel.Detailed || value == ClientDebugErrorLevel.Development)
                 {
                     this.clientDebugErrorLevel = value;
                     return;
@@ -497,7 +497,7 @@ namespace ImageGear.Web.UI
                 sb.Append("&art=");
                 ArtConnection artConnection = new ArtConnection();
                 string readString = artConnection.Read(this.DocumentIdentifier, this.PageNumber);
-                string encodedString = DocumentIdentifierEncoder.EncodeAnnotations(readString);
+                string encodedString = DocumentIdentifierEncoder.Encode(readString);
                 sb.Append(encodedString);
                 artConnection.Close();
             }
@@ -708,7 +708,7 @@ namespace ImageGear.Web.UI
         #region Private Members
         private string documentIdentifier = null;
         private ArtEnableOption artEnableMode = ArtEnableOption.ReadWrite;
-        private ClientDebugErrorLevel clientDebugErrorLevel = ClientDebugErrorLevel.Normal;
+        private ClientDebugErrorLevel clientDebugErrorLevel = ClientDebugErrorLevel.Production;
         private string outputParameters;
         private string postedState;
         private string onPropertyChanged = string.Empty;

@@ -1,0 +1,1143 @@
+using System;
+using ImageGear.Core;
+using ImageGear.ART.XML;
+
+namespace ImageGear.ART
+{
+	using Archive;
+	using Headers;
+	using Utilities;
+
+	public abstract partial class ImGearARTMark
+	{
+		internal ImGearARTBorder m_border;
+
+		/// <summary>
+		/// Border, fill and opacity of the kinds drawn as a box or polygon.
+		/// </summary>
+		internal void FromBoxXml(ImGearARTXMLline border, ImGearARTXMLrgb fill, int opacity)
+		{
+			m_border = ArtPageMapper.ToBorder(border);
+			m_fillColor = ArtPageMapper.ToRgbQuad(fill);
+			m_opacity = opacity;
+		}
+
+		internal void FromLine(ImGearARTXMLline line)
+		{
+			if (line == null)
+				return;
+			m_width = line.Width;
+			m_style = (ImGearARTPenStyle)line.Style;
+			m_color = ArtPageMapper.ToRgbQuad(line.Color) ?? m_color;
+		}
+
+		internal ImGearARTXMLline ToLineXmlOfPen()
+		{
+			return ArtPageMapper.CreateLineXml(m_width, (int)m_style, m_color);
+		}
+
+		/// <summary>
+		/// Fills the parts shared by the mark kinds of the box family.
+		/// </summary>
+		internal T ToBoxXml<T>(T xml) where T : ImGearARTMarkBaseXML
+		{
+			xml.Mark = ToMarkXml();
+			xml.Bounds = ArtPageMapper.ToRectangleXml(m_bounds);
+			return xml;
+		}
+
+		/// <summary>
+		/// The text blocks of the binary format, read back as a string.
+		/// </summary>
+		internal static string TextOf(ArtMarkData markData)
+		{
+			BinaryAnnotation text = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANTEXT) as BinaryAnnotation;
+			return text == null ? null : text.Text;
+		}
+
+		/// <summary>
+		/// Draws the mark with the painter; each kind draws its own shape.
+		/// </summary>
+		internal abstract void m_Draw(PageCoordinates.MarkPainter painter);
+
+		/// <summary>
+		/// Draws the selection handles at the corners of the bounds.
+		/// </summary>
+		internal virtual void m_Selection(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawSelection(m_bounds);
+		}
+
+		/// <summary>
+		/// Where the point (in the mark's coordinates) lies against the mark. The tolerance is
+		/// the distance from an outline still counted as on it.
+		/// </summary>
+		internal virtual ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
+		{
+			if (m_points != null && m_points.Length > 0)
+			{
+				for (int i = 1; i < m_points.Length; i++)
+					if (PageCoordinates.MarkPainter.DistanceToSegment(point, m_points[i - 1], m_points[i]) <= tolerance + m_width / 2.0)
+						return ImGearARTMarkHitTest.ONMARK;
+				if (m_points.Length == 1 && new ImGearDoublePoint(point, new ImGearDoublePoint(m_points[0].X, m_points[0].Y)).GetLength() <= tolerance + m_width)
+					return ImGearARTMarkHitTest.ONMARK;
+				return ImGearARTMarkHitTest.OUTSIDE;
+			}
+			bool inside = point.X >= m_bounds.Left - tolerance && point.X <= m_bounds.Right + tolerance
+				&& point.Y >= m_bounds.Top - tolerance && point.Y <= m_bounds.Bottom + tolerance;
+			if (!inside)
+				return ImGearARTMarkHitTest.OUTSIDE;
+			bool inner = point.X > m_bounds.Left + tolerance && point.X < m_bounds.Right - tolerance
+				&& point.Y > m_bounds.Top + tolerance && point.Y < m_bounds.Bottom - tolerance;
+			return inner ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
+		}
+	}
+
+	/// <summary>
+	/// Outline of a box, ellipse, polygon or text mark.
+	/// </summary>
+	public class ImGearARTBorder
+	{
+		int m_width;
+		ImGearARTPenStyle m_style;
+		IImGearRGBQuad m_color;
+
+		public ImGearARTBorder(int width, ImGearARTPenStyle style, IImGearRGBQuad color)
+		{
+			m_width = width;
+			m_style = style;
+			m_color = color;
+		}
+
+		internal ImGearARTBorder(ImGearARTXMLline lineXml)
+			: this(lineXml.Width, (ImGearARTPenStyle)lineXml.Style, ArtPageMapper.ToRgbQuad(lineXml.Color))
+		{
+		}
+
+		public int Width { get { return m_width; } set { m_width = value; } }
+		public ImGearARTPenStyle Style { get { return m_style; } set { m_style = value; } }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; } }
+	}
+
+	/// <summary>
+	/// Where the base point of a text mark sits.
+	/// </summary>
+	public class ImGearARTPin
+	{
+		internal ImGearARTPin(ImGearARTXMLpin pinXml)
+		{
+			Alignment = (ImGearARTPinAlignment)pinXml.Alignment;
+			Color = ArtPageMapper.ToRgbQuad(pinXml.Color);
+		}
+
+		public ImGearARTPinAlignment Alignment { get; set; }
+		public IImGearRGBQuad Color { get; set; }
+	}
+
+	/// <summary>
+	/// The pointer of a text mark: its kind, tip and line.
+	/// </summary>
+	public class ImGearARTCallout
+	{
+		internal ImGearARTCallout(ImGearARTXMLcallout calloutXml)
+		{
+			Type = (ImGearARTCalloutType)calloutXml.Type;
+			Point = new ImGearPoint(calloutXml.X, calloutXml.Y);
+			Border = ArtPageMapper.ToBorder(calloutXml.Line);
+		}
+
+		public ImGearARTCalloutType Type { get; set; }
+		public ImGearPoint Point { get; set; }
+		public ImGearARTBorder Border { get; set; }
+	}
+
+	#region Box kinds
+
+	public class ImGearARTRectangle : ImGearARTMark
+	{
+		public ImGearARTRectangle() : this(ImGearARTMarkType.RECTANGLE) { }
+
+		public ImGearARTRectangle(ImGearRectangle bounds, IImGearRGBQuad fillColor) : this(ImGearARTMarkType.RECTANGLE)
+		{
+			m_bounds = new ImGearRectangle(bounds);
+			m_fillColor = fillColor;
+		}
+
+		internal ImGearARTRectangle(ImGearARTMarkType type) : base(type)
+		{
+			m_border = new ImGearARTBorder(1, ImGearARTPenStyle.SOLID, new ImGearRGBQuad(0, 0, 0));
+		}
+
+		internal ImGearARTRectangle(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData) { }
+
+		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
+		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.RECTANGLE; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTRectangleXML xml = ToBoxXml(ArtPageMapper.NewRectangleMarkXml());
+			xml.Border = ArtPageMapper.ToLineXml(m_border);
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			if (m_border != null)
+				markData.uLineSize = m_border.Width;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (m_fillColor != null)
+				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
+			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
+				painter.DrawRectangle(m_bounds, m_border.Color, m_border.Width, m_opacity);
+		}
+	}
+
+	public class ImGearARTFilledRectangle : ImGearARTRectangle
+	{
+		public ImGearARTFilledRectangle() : base(ImGearARTMarkType.FILLED_RECTANGLE) { m_border = null; m_fillColor = new ImGearRGBQuad(0, 0, 0); }
+		internal ImGearARTFilledRectangle(ArtMarkData markData) : base(ImGearARTMarkType.FILLED_RECTANGLE, markData) { m_fillColor = m_color; }
+	}
+
+	public class ImGearARTHollowRectangle : ImGearARTRectangle
+	{
+		public ImGearARTHollowRectangle() : base(ImGearARTMarkType.HOLLOW_RECTANGLE) { }
+		internal ImGearARTHollowRectangle(ArtMarkData markData) : base(ImGearARTMarkType.HOLLOW_RECTANGLE, markData)
+		{
+			m_fillColor = null;
+			m_border = new ImGearARTBorder(m_width, ImGearARTPenStyle.SOLID, m_color);
+		}
+	}
+
+	public class ImGearARTHighlighter : ImGearARTRectangle
+	{
+		public ImGearARTHighlighter() : base(ImGearARTMarkType.HIGHLIGHTER) { m_border = null; m_fillColor = new ImGearRGBQuad(255, 255, 0); m_opacity = 128; }
+		internal ImGearARTHighlighter(ArtMarkData markData) : base(ImGearARTMarkType.HIGHLIGHTER, markData) { m_fillColor = m_color; m_opacity = 128; }
+	}
+
+	public class ImGearARTRedaction : ImGearARTRectangle
+	{
+		public ImGearARTRedaction() : base(ImGearARTMarkType.REDACTION) { m_border = null; m_fillColor = new ImGearRGBQuad(0, 0, 0); }
+		internal ImGearARTRedaction(ArtMarkData markData) : base(ImGearARTMarkType.REDACTION, markData) { m_fillColor = m_color; }
+	}
+
+	public class ImGearARTEllipse : ImGearARTMark
+	{
+		public ImGearARTEllipse() : this(ImGearARTMarkType.ELLIPSE) { }
+		internal ImGearARTEllipse(ImGearARTMarkType type) : base(type)
+		{
+			m_border = new ImGearARTBorder(1, ImGearARTPenStyle.SOLID, new ImGearRGBQuad(0, 0, 0));
+		}
+		internal ImGearARTEllipse(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData) { }
+
+		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
+		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
+		/// <summary>Full horizontal diameter: the width of the bounds.</summary>
+		public int Width { get { return m_bounds.Width; } }
+		/// <summary>Full vertical diameter: the height of the bounds.</summary>
+		public int Height { get { return m_bounds.Height; } }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.ELLIPSE; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTEllipseXML xml = ToBoxXml(ArtPageMapper.NewEllipseXml());
+			xml.Border = ArtPageMapper.ToLineXml(m_border);
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (m_fillColor != null)
+				painter.FillEllipse(m_bounds, m_fillColor, m_opacity);
+			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
+				painter.DrawEllipse(m_bounds, m_border.Color, m_border.Width, m_opacity);
+		}
+
+		internal override ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
+		{
+			double rx = m_bounds.Width / 2.0, ry = m_bounds.Height / 2.0;
+			double cx = m_bounds.Left + rx - 0.5, cy = m_bounds.Top + ry - 0.5;
+			double outer = Math.Pow((point.X - cx) / (rx + tolerance), 2) + Math.Pow((point.Y - cy) / (ry + tolerance), 2);
+			if (outer > 1)
+				return ImGearARTMarkHitTest.OUTSIDE;
+			if (rx <= tolerance || ry <= tolerance)
+				return ImGearARTMarkHitTest.INBOUNDARY;
+			double inner = Math.Pow((point.X - cx) / (rx - tolerance), 2) + Math.Pow((point.Y - cy) / (ry - tolerance), 2);
+			return inner < 1 ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
+		}
+	}
+
+	public class ImGearARTFilledEllipse : ImGearARTEllipse
+	{
+		public ImGearARTFilledEllipse() : base(ImGearARTMarkType.FILLED_ELLIPSE) { m_border = null; m_fillColor = new ImGearRGBQuad(0, 0, 0); }
+		internal ImGearARTFilledEllipse(ArtMarkData markData) : base(ImGearARTMarkType.FILLED_ELLIPSE, markData) { m_fillColor = m_color; }
+	}
+
+	public class ImGearARTHollowEllipse : ImGearARTEllipse
+	{
+		public ImGearARTHollowEllipse() : base(ImGearARTMarkType.HOLLOW_ELLIPSE) { }
+		internal ImGearARTHollowEllipse(ArtMarkData markData) : base(ImGearARTMarkType.HOLLOW_ELLIPSE, markData)
+		{
+			m_fillColor = null;
+			m_border = new ImGearARTBorder(m_width, ImGearARTPenStyle.SOLID, m_color);
+		}
+	}
+
+	public class ImGearARTText : ImGearARTMark
+	{
+		public ImGearARTText() : this(ImGearARTMarkType.TEXT) { }
+		internal ImGearARTText(ImGearARTMarkType type) : base(type)
+		{
+			Text = String.Empty;
+			FontName = "Arial";
+			FontSize = 12;
+			TextColor = new ImGearRGBQuad(0, 0, 0);
+			TextOpacity = 255;
+		}
+		internal ImGearARTText(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			Text = TextOf(markData) ?? String.Empty;
+			TextColor = m_color;
+			TextOpacity = 255;
+			FontName = "Arial";
+			FontSize = 12;
+			FontDisablePPM = markData.lReserved3[9] == 1;
+		}
+
+		public string Text { get; set; }
+		public ImGearARTTextType TextType { get; set; }
+		public IImGearRGBQuad TextColor { get; set; }
+		public int TextOpacity { get; set; }
+		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
+		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
+		public string FontName { get; set; }
+		public float FontSize { get; set; }
+		public ImGearARTFontStyles FontStyleART { get; set; }
+		public bool FontDisablePPM { get; set; }
+		public ImGearARTPin Pin { get; set; }
+		public ImGearARTCallout Callout { get; set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.TEXT; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTTextXML xml = ToBoxXml(ArtPageMapper.NewTextXml());
+			xml.Border = ArtPageMapper.ToLineXml(m_border);
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.TextColor = ArtPageMapper.ToRgbXml(TextColor);
+			xml.Text = Text;
+			xml.TextType = (int)TextType;
+			xml.Font.Name = FontName;
+			xml.Font.Size = FontSize;
+			xml.Font.Style = (int)FontStyleART;
+			xml.Font.DisablePPM = FontDisablePPM;
+			if (Pin != null)
+				xml.Pin = ArtPageMapper.CreatePinXml((int)Pin.Alignment, Pin.Color);
+			if (Callout != null)
+				xml.Callout = ArtPageMapper.CreateCalloutWithBorder((int)Callout.Type, Callout.Point.X, Callout.Point.Y, Callout.Border);
+			xml.Opacity = m_opacity;
+			xml.TextOpacity = TextOpacity;
+			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			markData.rgbColor1 = ArtMarkData.FromColor(TextColor);
+			if (FontDisablePPM)
+				markData.lReserved3[9] = 1;
+			markData.SetText(ArtPageWriter.ART_BLOCK_ANTEXT, new BinaryAnnotation(Text ?? String.Empty));
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (m_fillColor != null)
+				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
+			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
+				painter.DrawRectangle(m_bounds, m_border.Color, m_border.Width, m_opacity);
+			if (!String.IsNullOrEmpty(Text) && TextType == ImGearARTTextType.DIRECT_TEXT)
+				painter.DrawText(m_bounds, Text, FontName, FontSize, FontStyleART, TextColor, TextOpacity);
+		}
+	}
+
+	public class ImGearARTTypedText : ImGearARTText
+	{
+		public ImGearARTTypedText() : base(ImGearARTMarkType.TYPED_TEXT) { }
+		internal ImGearARTTypedText(ArtMarkData markData) : base(ImGearARTMarkType.TYPED_TEXT, markData) { }
+	}
+
+	public class ImGearARTTextFromFile : ImGearARTText
+	{
+		public ImGearARTTextFromFile() : base(ImGearARTMarkType.TEXT_FROM_FILE) { }
+		internal ImGearARTTextFromFile(ArtMarkData markData) : base(ImGearARTMarkType.TEXT_FROM_FILE, markData) { }
+	}
+
+	public class ImGearARTTextStamp : ImGearARTText
+	{
+		public ImGearARTTextStamp() : base(ImGearARTMarkType.TEXT_STAMP) { }
+		internal ImGearARTTextStamp(ArtMarkData markData) : base(ImGearARTMarkType.TEXT_STAMP, markData) { }
+	}
+
+	public class ImGearARTNote : ImGearARTText
+	{
+		public ImGearARTNote() : base(ImGearARTMarkType.ATTACH_A_NOTE) { m_fillColor = new ImGearRGBQuad(255, 255, 0); }
+		internal ImGearARTNote(ArtMarkData markData) : base(ImGearARTMarkType.ATTACH_A_NOTE, markData) { }
+	}
+
+	public class ImGearARTPinUpText : ImGearARTText
+	{
+		public ImGearARTPinUpText() : base(ImGearARTMarkType.PIN_UP_TEXT) { }
+		internal ImGearARTPinUpText(ArtMarkData markData) : base(ImGearARTMarkType.PIN_UP_TEXT, markData) { }
+	}
+
+	public class ImGearARTTextCallout : ImGearARTText
+	{
+		public ImGearARTTextCallout() : base(ImGearARTMarkType.CALLOUT) { }
+		internal ImGearARTTextCallout(ArtMarkData markData) : base(ImGearARTMarkType.CALLOUT, markData) { }
+	}
+
+	public class ImGearARTImage : ImGearARTMark
+	{
+		public ImGearARTImage() : this(ImGearARTMarkType.IMAGE) { }
+		internal ImGearARTImage(ImGearARTMarkType type) : base(type) { }
+		internal ImGearARTImage(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			StringAnnotation name = markData.GetBlock(ArtPageWriter.ART_BLOCK_FILNAM) as StringAnnotation;
+			BinaryAnnotation data = markData.GetBlock(ArtPageWriter.ART_BLOCK_FILNAM) as BinaryAnnotation;
+			if (name != null)
+				FileName = name.Value;
+			else if (data != null)
+				FileName = data.Text;
+			BinaryAnnotation dib = markData.GetBlock(ArtPageWriter.ART_BLOCK_DIB) as BinaryAnnotation;
+			if (dib != null)
+				Data = dib.RawData;
+		}
+
+		public string FileName { get; set; }
+		public byte[] Data { get; set; }
+
+		/// <summary>
+		/// Colour drawn behind the image, as 0x00BBGGRR; white unless a fill colour is set.
+		/// </summary>
+		internal int GetViewBkColor()
+		{
+			if (m_fillColor == null)
+				return 0x00FFFFFF;
+			return m_fillColor.Red | (m_fillColor.Green << 8) | (m_fillColor.Blue << 16);
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.IMAGE; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTImageXML xml = ToBoxXml(ArtPageMapper.NewImageXml());
+			xml.FileName = FileName;
+			xml.Data = Data;
+			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			if (FileName != null)
+				markData.SetText(ArtPageWriter.ART_BLOCK_FILNAM, new StringAnnotation(FileName));
+			if (Data != null)
+				markData.SetText(ArtPageWriter.ART_BLOCK_DIB, new BinaryAnnotation() { RawData = Data });
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (Data != null)
+				painter.DrawImage(m_bounds, Data);
+			else
+				painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
+		}
+	}
+
+	public class ImGearARTImageEmb : ImGearARTImage
+	{
+		public ImGearARTImageEmb() : base(ImGearARTMarkType.IMAGE_EMBEDDED) { }
+		internal ImGearARTImageEmb(ArtMarkData markData) : base(ImGearARTMarkType.IMAGE_EMBEDDED, markData) { }
+	}
+
+	public class ImGearARTImageRef : ImGearARTImage
+	{
+		public ImGearARTImageRef() : base(ImGearARTMarkType.IMAGE_REFERENCE) { }
+		internal ImGearARTImageRef(ArtMarkData markData) : base(ImGearARTMarkType.IMAGE_REFERENCE, markData) { }
+	}
+
+	public class ImGearARTHotSpot : ImGearARTMark
+	{
+		public ImGearARTHotSpot() : base(ImGearARTMarkType.HOTSPOT) { }
+		internal ImGearARTHotSpot(ArtMarkData markData) : base(ImGearARTMarkType.HOTSPOT, markData) { }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.HOTSPOT; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTHotSpotXML xml = ToBoxXml(ArtPageMapper.NewHotSpotXml());
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			// A hot spot is an active area; only its fill, when one is set, is drawn.
+			if (m_fillColor != null)
+				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
+		}
+	}
+
+	/// <summary>
+	/// A region of the image scrambled with a password when the marks are applied to it.
+	/// </summary>
+	public class ImGearARTEncryption : ImGearARTMark
+	{
+		public ImGearARTEncryption() : base(ImGearARTMarkType.ENCRYPTION) { Password = String.Empty; }
+		public ImGearARTEncryption(ImGearRectangle bounds, string password) : this()
+		{
+			m_bounds = new ImGearRectangle(bounds);
+			Password = password;
+		}
+		internal ImGearARTEncryption(ArtMarkData markData) : base(ImGearARTMarkType.ENCRYPTION, markData)
+		{
+			EncryptionHeader header = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANODAT) as EncryptionHeader;
+			Password = header == null ? String.Empty : ႳႭႷ.ByteEncoding.GetString(Array.IndexOf(header.szPassword, (byte)0) < 0 ? header.szPassword.Length : Array.IndexOf(header.szPassword, (byte)0), header.szPassword, 0);
+		}
+
+		public string Password { get; set; }
+
+		/// <summary>
+		/// Scrambles the part of the image under the mark.
+		/// </summary>
+		internal void Encrypt(ImGearPage image)
+		{
+			ImGearRectangle area = new ImGearRectangle(m_bounds);
+			DisplayRendering.ImageScrambler scrambler = new DisplayRendering.ImageScrambler(image.DIB, Password, area);
+			scrambler.Encrypt();
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.ENCRYPTION; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTEncryptionXML xml = ToBoxXml(ArtPageMapper.NewEncryptionMarkXml());
+			xml.Data.Password = Password;
+			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			EncryptionHeader header = new EncryptionHeader();
+			byte[] password = ႳႭႷ.ByteEncoding.GetBytes(Password ?? String.Empty);
+			Array.Copy(password, header.szPassword, Math.Min(password.Length, EncryptionHeader.SizePassword));
+			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, header);
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
+		}
+	}
+
+	public class ImGearARTAudio : ImGearARTMark
+	{
+		public ImGearARTAudio() : base(ImGearARTMarkType.AUDIO) { }
+		internal ImGearARTAudio(ArtMarkData markData) : base(ImGearARTMarkType.AUDIO, markData)
+		{
+			StringAnnotation name = markData.GetBlock(ArtPageWriter.ART_BLOCK_FILNAM) as StringAnnotation;
+			if (name != null)
+				FileName = name.Value;
+		}
+
+		public string FileName { get; set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.AUDIO; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTAudioXML xml = ToBoxXml(ArtPageMapper.NewAudioXml());
+			xml.FileName = FileName;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawRectangle(m_bounds, m_color, 1, m_opacity);
+		}
+	}
+
+	public class ImGearARTButton : ImGearARTMark
+	{
+		public ImGearARTButton() : base(ImGearARTMarkType.BUTTON) { m_fillColor = new ImGearRGBQuad(192, 192, 192); TextColor = new ImGearRGBQuad(0, 0, 0); }
+		internal ImGearARTButton(ArtMarkData markData) : base(ImGearARTMarkType.BUTTON, markData) { Text = TextOf(markData); TextColor = m_color; }
+
+		public string Text { get; set; }
+		public IImGearRGBQuad TextColor { get; set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.BUTTON; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTButtonXML xml = ToBoxXml(ArtPageMapper.NewButtonXml());
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.TextColor = ArtPageMapper.ToRgbXml(TextColor);
+			xml.Text = Text;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (m_fillColor != null)
+				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
+			painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
+			if (!String.IsNullOrEmpty(Text))
+				painter.DrawText(m_bounds, Text, "Arial", 10, ImGearARTFontStyles.Regular, TextColor, m_opacity);
+		}
+	}
+
+	public class ImGearARTRichText : ImGearARTMark
+	{
+		public ImGearARTRichText() : base(ImGearARTMarkType.RICH_TEXT) { }
+		internal ImGearARTRichText(ArtMarkData markData) : base(ImGearARTMarkType.RICH_TEXT, markData) { RTF = TextOf(markData); }
+
+		public string RTF { get; set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.RICH_TEXT; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTRichTextXML xml = ToBoxXml(ArtPageMapper.NewRichTextXml());
+			xml.RTF = RTF;
+			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			if (RTF != null)
+				markData.SetText(ArtPageWriter.ART_BLOCK_ANTEXT, new BinaryAnnotation(RTF));
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawRectangle(m_bounds, m_color, 1, m_opacity);
+		}
+	}
+
+	/// <summary>
+	/// A mark whose drawing is left to the controller registered for its user type.
+	/// </summary>
+	public class ImGearARTCustomMark : ImGearARTMark
+	{
+		public ImGearARTCustomMark(string userType) : base(ImGearARTMarkType.CUSTOM) { UserType = userType; }
+
+		public string UserType { get; private set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.CUSTOM; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTCustomMarkXML xml = ToBoxXml(ArtPageMapper.NewCustomMarkXml());
+			xml.UserType = UserType;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			ImGearARTCustomDrawingController controller = ImGearARTCustomDrawingController.GetCustomController(UserType);
+			if (controller != null)
+				controller.Draw(this, painter, painter.m_gr.GetGraphics(), false);
+		}
+	}
+
+	#endregion
+
+	#region Point kinds
+
+	public class ImGearARTLine : ImGearARTMark
+	{
+		public ImGearARTLine() : this(ImGearARTMarkType.LINE) { }
+
+		public ImGearARTLine(ImGearPoint startPoint, ImGearPoint endPoint, IImGearRGBQuad color) : this(ImGearARTMarkType.LINE)
+		{
+			m_points = new ImGearPoint[] { startPoint, endPoint };
+			m_color = color;
+			UpdateBounds();
+		}
+
+		internal ImGearARTLine(ImGearARTMarkType type) : base(type)
+		{
+			m_points = new ImGearPoint[2];
+			StartHead = new ImGearARTXMLhead() { Type = (int)ImGearARTLineHeadType.NONE, Angle = 30, Length = 30 };
+			EndHead = new ImGearARTXMLhead() { Type = (int)ImGearARTLineHeadType.NONE, Angle = 30, Length = 30 };
+			UpdateBounds();
+		}
+
+		internal ImGearARTLine(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			StartHead = new ImGearARTXMLhead() { Type = (int)ImGearARTLineHeadType.NONE, Angle = 30, Length = 30 };
+			EndHead = new ImGearARTXMLhead() { Type = (int)ImGearARTLineHeadType.NONE, Angle = 30, Length = 30 };
+			ArrowAnnotation arrow = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANODAT) as ArrowAnnotation;
+			if (arrow != null)
+			{
+				m_points = new ImGearPoint[arrow.apPoints.lPoints];
+				Array.Copy(arrow.apPoints.ptPoint, m_points, m_points.Length);
+				EndHead.Type = (int)ImGearARTLineHeadType.OPEN;
+				EndHead.Angle = arrow.lArrowAngle;
+				EndHead.Length = arrow.lArrowLength;
+				UpdateBounds();
+			}
+			if (m_points == null || m_points.Length < 2)
+				SetPointCount(2);
+		}
+
+		internal ImGearARTLine(ArtMarkData markData) : this(ImGearARTMarkType.LINE, markData) { }
+
+		internal override bool UsesPoints { get { return true; } }
+
+		internal ImGearARTXMLhead StartHead;
+		internal ImGearARTXMLhead EndHead;
+
+		public ImGearPoint StartPoint { get { return m_points[0]; } set { SetPointAt(0, value); OnPropertyChanged("StartPoint"); } }
+		public ImGearPoint EndPoint { get { return m_points[m_points.Length - 1]; } set { SetPointAt(m_points.Length - 1, value); OnPropertyChanged("EndPoint"); } }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
+		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
+		public ImGearARTPenStyle Style { get { return m_style; } set { m_style = value; OnPropertyChanged("Style"); } }
+		public ImGearARTLineHeadType StartHeadType { get { return (ImGearARTLineHeadType)StartHead.Type; } set { StartHead.Type = (int)value; } }
+		public ImGearARTLineHeadType EndHeadType { get { return (ImGearARTLineHeadType)EndHead.Type; } set { EndHead.Type = (int)value; } }
+
+		internal void FromLineXml(ImGearARTLineXML xml)
+		{
+			FromXml(xml.Mark, xml.Bounds);
+			m_points = FromPointsXml(xml.Points);
+			FromLine(xml.Line);
+			if (xml.StartHead != null)
+				StartHead = xml.StartHead;
+			if (xml.EndHead != null)
+				EndHead = xml.EndHead;
+			m_fillColor = ArtPageMapper.ToRgbQuad(xml.FillColor);
+			m_opacity = xml.Opacity;
+			UpdateBounds();
+		}
+
+		internal ImGearARTLineXML ToLineMarkXml(ImGearARTLineXML xml)
+		{
+			ToBoxXml(xml);
+			xml.Line = ToLineXmlOfPen();
+			xml.StartHead = StartHead;
+			xml.EndHead = EndHead;
+			xml.Points = ToPointsXml(m_points);
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.LINE; }
+
+		internal override object Ⴄ()
+		{
+			return ToLineMarkXml(ArtPageMapper.NewLineMarkXml());
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			if (EndHeadType != ImGearARTLineHeadType.NONE)
+			{
+				ArrowAnnotation arrow = new ArrowAnnotation();
+				arrow.lArrowAngle = EndHead.Angle;
+				arrow.lArrowLength = EndHead.Length;
+				Array.Copy(m_points, arrow.apPoints.ptPoint, 2);
+				markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, arrow);
+			}
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawLines(m_points, m_color, m_width, m_style, m_opacity, false);
+			if (EndHeadType != ImGearARTLineHeadType.NONE)
+				painter.DrawHead(m_points[0], m_points[1], EndHead.Angle, EndHead.Length, m_color, m_width, m_opacity);
+			if (StartHeadType != ImGearARTLineHeadType.NONE)
+				painter.DrawHead(m_points[1], m_points[0], StartHead.Angle, StartHead.Length, m_color, m_width, m_opacity);
+		}
+	}
+
+	public class ImGearARTArrow : ImGearARTLine
+	{
+		public ImGearARTArrow() : base(ImGearARTMarkType.ARROW) { EndHead.Type = (int)ImGearARTLineHeadType.OPEN; }
+		internal ImGearARTArrow(ArtMarkData markData) : base(ImGearARTMarkType.ARROW, markData) { EndHead.Type = (int)ImGearARTLineHeadType.OPEN; }
+	}
+
+	public class ImGearARTPolyline : ImGearARTMark
+	{
+		public ImGearARTPolyline() : this(ImGearARTMarkType.POLYLINE) { }
+		internal ImGearARTPolyline(ImGearARTMarkType type) : base(type) { m_points = new ImGearPoint[0]; }
+		internal ImGearARTPolyline(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			if (m_points == null)
+				m_points = new ImGearPoint[0];
+		}
+		internal ImGearARTPolyline(ArtMarkData markData) : this(ImGearARTMarkType.POLYLINE, markData) { }
+
+		internal override bool UsesPoints { get { return true; } }
+
+		public ImGearPoint[] Points { get { return PointList; } }
+		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
+		public ImGearPoint GetPoint(int index) { return PointAt(index); }
+		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
+		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
+		public void RemovePoints() { RemoveAllPoints(); }
+		public bool IsClosed { get; set; }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
+		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
+		public ImGearARTPenStyle Style { get { return m_style; } set { m_style = value; OnPropertyChanged("Style"); } }
+
+		internal void FromLineXml(ImGearARTPolylineXML xml)
+		{
+			FromXml(xml.Mark, xml.Bounds);
+			m_points = FromPointsXml(xml.Points);
+			FromLine(xml.Line);
+			m_opacity = xml.Opacity;
+			UpdateBounds();
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYLINE; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTPolylineXML xml = ToBoxXml(ArtPageMapper.NewPolylineXml(m_points.Length));
+			xml.Line = ToLineXmlOfPen();
+			xml.Points = ToPointsXml(m_points);
+			xml.Opacity = m_opacity;
+			xml.Closed = IsClosed;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawLines(m_points, m_color, m_width, m_style, m_opacity, IsClosed);
+		}
+	}
+
+	public class ImGearARTFreeLine : ImGearARTPolyline
+	{
+		public ImGearARTFreeLine() : base(ImGearARTMarkType.FREEHAND_LINE) { }
+		internal ImGearARTFreeLine(ArtMarkData markData) : base(ImGearARTMarkType.FREEHAND_LINE, markData) { }
+	}
+
+	public class ImGearARTPolygon : ImGearARTMark
+	{
+		public ImGearARTPolygon() : this(ImGearARTMarkType.POLYGON) { }
+		internal ImGearARTPolygon(ImGearARTMarkType type) : base(type)
+		{
+			m_points = new ImGearPoint[0];
+			m_border = new ImGearARTBorder(1, ImGearARTPenStyle.SOLID, new ImGearRGBQuad(0, 0, 0));
+		}
+		internal ImGearARTPolygon(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			if (m_points == null)
+				m_points = new ImGearPoint[0];
+		}
+
+		internal override bool UsesPoints { get { return true; } }
+
+		public ImGearPoint[] Points { get { return PointList; } }
+		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
+		public ImGearPoint GetPoint(int index) { return PointAt(index); }
+		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
+		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
+		public void RemovePoints() { RemoveAllPoints(); }
+		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
+		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYGON; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTPolygonXML xml = ToBoxXml(ArtPageMapper.NewPolygonXml(m_points.Length));
+			xml.Border = ArtPageMapper.ToLineXml(m_border);
+			xml.Points = ToPointsXml(m_points);
+			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			if (m_fillColor != null)
+				painter.FillPolygon(m_points, m_fillColor, m_opacity);
+			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
+				painter.DrawLines(m_points, m_border.Color, m_border.Width, m_border.Style, m_opacity, true);
+		}
+
+		internal override ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
+		{
+			for (int i = 0; i < m_points.Length; i++)
+				if (PageCoordinates.MarkPainter.DistanceToSegment(point, m_points[i], m_points[(i + 1) % m_points.Length]) <= tolerance)
+					return ImGearARTMarkHitTest.INBOUNDARY;
+			// Even-odd rule: a ray to the right crosses the outline an odd number of times from inside.
+			bool inside = false;
+			for (int i = 0, j = m_points.Length - 1; i < m_points.Length; j = i++)
+				if ((m_points[i].Y > point.Y) != (m_points[j].Y > point.Y)
+					&& point.X < (m_points[j].X - m_points[i].X) * (point.Y - m_points[i].Y) / (double)(m_points[j].Y - m_points[i].Y) + m_points[i].X)
+					inside = !inside;
+			return inside ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.OUTSIDE;
+		}
+	}
+
+	public class ImGearARTFilledPolygon : ImGearARTPolygon
+	{
+		public ImGearARTFilledPolygon() : base(ImGearARTMarkType.FILLED_POLYGON) { m_border = null; m_fillColor = new ImGearRGBQuad(0, 0, 0); }
+		internal ImGearARTFilledPolygon(ArtMarkData markData) : base(ImGearARTMarkType.FILLED_POLYGON, markData) { m_fillColor = m_color; }
+	}
+
+	public class ImGearARTHollowPolygon : ImGearARTPolygon
+	{
+		public ImGearARTHollowPolygon() : base(ImGearARTMarkType.HOLLOW_POLYGON) { }
+		internal ImGearARTHollowPolygon(ArtMarkData markData) : base(ImGearARTMarkType.HOLLOW_POLYGON, markData)
+		{
+			m_fillColor = null;
+			m_border = new ImGearARTBorder(m_width, ImGearARTPenStyle.SOLID, m_color);
+		}
+	}
+
+	public class ImGearARTRuler : ImGearARTMark
+	{
+		public ImGearARTRuler() : this(ImGearARTMarkType.RULER) { m_points = new ImGearPoint[2]; UpdateBounds(); }
+		internal ImGearARTRuler(ImGearARTMarkType type) : base(type) { FontName = "Arial"; FontSize = 10; Precision = 2; }
+		internal ImGearARTRuler(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData)
+		{
+			FontName = "Arial";
+			FontSize = 10;
+			LineAnnotation line = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANODAT) as LineAnnotation;
+			if (line != null)
+			{
+				m_points = (ImGearPoint[])line.ptPoint.Clone();
+				Precision = line.lPrecision;
+				UpdateBounds();
+			}
+		}
+		internal ImGearARTRuler(ArtMarkData markData) : this(ImGearARTMarkType.RULER, markData)
+		{
+			if (m_points == null || m_points.Length < 2)
+				SetPointCount(2);
+		}
+
+		internal override bool UsesPoints { get { return true; } }
+
+		public ImGearPoint StartPoint { get { return m_points[0]; } set { SetPointAt(0, value); OnPropertyChanged("StartPoint"); } }
+		public ImGearPoint EndPoint { get { return m_points[m_points.Length - 1]; } set { SetPointAt(m_points.Length - 1, value); OnPropertyChanged("EndPoint"); } }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
+		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
+		public int Precision { get; set; }
+		public string FontName { get; set; }
+		public float FontSize { get; set; }
+
+		internal void FromRulerXml(ImGearARTRulerXML xml)
+		{
+			FromXml(xml.Mark, xml.Bounds);
+			m_points = FromPointsXml(xml.Points);
+			FromLine(xml.Line);
+			m_opacity = xml.Opacity;
+			Precision = xml.Precision;
+			if (xml.Font != null)
+			{
+				FontName = xml.Font.Name;
+				FontSize = (float)xml.Font.Size;
+			}
+			UpdateBounds();
+		}
+
+		internal T ToRulerXml<T>(T xml) where T : ImGearARTRulerXML
+		{
+			ToBoxXml(xml);
+			xml.Line = ToLineXmlOfPen();
+			xml.Points = ToPointsXml(m_points);
+			xml.Opacity = m_opacity;
+			xml.Precision = Precision;
+			xml.Font.Name = FontName;
+			xml.Font.Size = FontSize;
+			return xml;
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.RULER; }
+
+		internal override object Ⴄ()
+		{
+			return ToRulerXml(ArtPageMapper.NewRulerXml());
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			if (m_points.Length == LineAnnotation.SizePoints)
+			{
+				LineAnnotation line = new LineAnnotation();
+				line.lAspectNumeratorX = line.lAspectDenominatorX = line.lAspectNumeratorY = line.lAspectDenominatorY = 1;
+				line.lPrecision = Precision;
+				Array.Copy(m_points, line.ptPoint, LineAnnotation.SizePoints);
+				markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, line);
+			}
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawLines(m_points, m_color, m_width, ImGearARTPenStyle.SOLID, m_opacity, false);
+		}
+	}
+
+	public class ImGearARTPolyRuler : ImGearARTRuler
+	{
+		public ImGearARTPolyRuler() : base(ImGearARTMarkType.POLYRULER) { m_points = new ImGearPoint[0]; }
+		internal ImGearARTPolyRuler(ArtMarkData markData) : base(ImGearARTMarkType.POLYRULER, markData)
+		{
+			if (m_points == null)
+				m_points = new ImGearPoint[0];
+		}
+
+		public ImGearPoint[] Points { get { return PointList; } }
+		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
+		public ImGearPoint GetPoint(int index) { return PointAt(index); }
+		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
+		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYRULER; }
+
+		internal override object Ⴄ()
+		{
+			return ToRulerXml(ArtPageMapper.CreatePolyRulerXml(m_points.Length));
+		}
+	}
+
+	public class ImGearARTProtractor : ImGearARTRuler
+	{
+		public ImGearARTProtractor() : base(ImGearARTMarkType.PROTRACTOR) { m_points = new ImGearPoint[3]; UpdateBounds(); }
+		internal ImGearARTProtractor(ArtMarkData markData) : base(ImGearARTMarkType.PROTRACTOR, markData)
+		{
+			if (m_points == null || m_points.Length < 3)
+				SetPointCount(3);
+		}
+
+		/// <summary>The vertex where the two arms meet.</summary>
+		public ImGearPoint HeadPoint { get { return m_points[1]; } set { SetPointAt(1, value); OnPropertyChanged("HeadPoint"); } }
+
+		/// <summary>The angle between the arms in degrees, from 0 to 180.</summary>
+		public double Angle
+		{
+			get
+			{
+				double a1 = Math.Atan2(StartPoint.Y - HeadPoint.Y, StartPoint.X - HeadPoint.X);
+				double a2 = Math.Atan2(EndPoint.Y - HeadPoint.Y, EndPoint.X - HeadPoint.X);
+				double angle = Math.Abs(a1 - a2) * 180.0 / Math.PI;
+				return angle > 180 ? 360 - angle : angle;
+			}
+		}
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.PROTRACTOR; }
+
+		internal override object Ⴄ()
+		{
+			return ToRulerXml(ArtPageMapper.NewProtractorXml());
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			markData.rgbColor1 = ArtMarkData.FromColor(m_color);
+			markData.uLineSize = m_width;
+			markData.bVisible = Visible ? 1 : 0;
+			PointSet points = new PointSet(m_points.Length);
+			Array.Copy(m_points, points.ptPoint, m_points.Length);
+			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, points);
+		}
+	}
+
+	public class ImGearARTCurve : ImGearARTMark
+	{
+		public ImGearARTCurve() : base(ImGearARTMarkType.CURVE) { m_points = new ImGearPoint[0]; Tension = 0.5f; }
+		internal ImGearARTCurve(ArtMarkData markData) : base(ImGearARTMarkType.CURVE, markData)
+		{
+			if (m_points == null)
+				m_points = new ImGearPoint[0];
+			Tension = 0.5f;
+		}
+
+		internal override bool UsesPoints { get { return true; } }
+
+		public ImGearPoint[] Points { get { return PointList; } }
+		public int NumberOfPoints { get { return m_points.Length; } }
+		public ImGearPoint GetPoint(int index) { return PointAt(index); }
+		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
+		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
+		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
+		public float Tension { get; set; }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.CURVE; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTCurveXML xml = ToBoxXml(ArtPageMapper.CreateCurveXml(m_points.Length));
+			xml.Line = ToLineXmlOfPen();
+			xml.Points = ToPointsXml(m_points);
+			xml.Tension = Tension;
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			painter.DrawCurve(m_points, Tension, m_color, m_width, m_opacity);
+		}
+	}
+
+	public class ImGearARTPoint : ImGearARTMark
+	{
+		public ImGearARTPoint() : base(ImGearARTMarkType.POINT) { m_points = new ImGearPoint[1]; UpdateBounds(); }
+		internal ImGearARTPoint(ArtMarkData markData) : base(ImGearARTMarkType.POINT, markData)
+		{
+			if (m_points == null || m_points.Length < 1)
+				m_points = new ImGearPoint[] { new ImGearPoint(markData.rcBounds_left, markData.rcBounds_top) };
+			UpdateBounds();
+		}
+
+		internal override bool UsesPoints { get { return true; } }
+
+		public int X { get { return m_points[0].X; } set { SetPointAt(0, new ImGearPoint(value, m_points[0].Y)); } }
+		public int Y { get { return m_points[0].Y; } set { SetPointAt(0, new ImGearPoint(m_points[0].X, value)); } }
+		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
+		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
+
+		internal override ArtObjectType Ⴍ() { return ArtObjectType.POINT; }
+
+		internal override object Ⴄ()
+		{
+			ImGearARTPointXML xml = ArtPageMapper.NewPointMarkXml();
+			xml.Mark = ToMarkXml();
+			xml.Point = ArtPageMapper.ToPointXml(m_points[0]);
+			xml.Color = ArtPageMapper.ToRgbXml(m_color);
+			xml.Width = m_width;
+			xml.Opacity = m_opacity;
+			return xml;
+		}
+
+		internal override void m_Draw(PageCoordinates.MarkPainter painter)
+		{
+			int size = Math.Max(1, m_width);
+			painter.FillEllipse(new ImGearRectangle(m_points[0].X - size / 2, m_points[0].Y - size / 2, size, size), m_color, m_opacity);
+		}
+	}
+
+	#endregion
+}

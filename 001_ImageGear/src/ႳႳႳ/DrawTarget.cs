@@ -1,0 +1,9 @@
+namespace ႳႳႳ
+{
+	/// <summary>
+	/// A surface marks are drawn on.
+	/// </summary>
+	internal abstract class DrawTarget
+	{
+	}
+}

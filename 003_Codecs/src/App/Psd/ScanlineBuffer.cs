@@ -1,0 +1,56 @@
+namespace App.Psd
+{
+    using ToolkitModules;
+    using FormatCapabilities;
+
+    /// <summary>
+    /// A read position of its own on a stream shared with other buffers: the SGI codec keeps one
+    /// for each channel plane of an uncompressed file and reads the planes row by row in turn.
+    /// </summary>
+    internal sealed class ScanlineBuffer
+    {
+        private readonly FileHandle m_Stream;
+        private long m_Position;
+
+        /// <summary>
+        /// A buffer that starts reading at the stream's present position.
+        /// </summary>
+        public ScanlineBuffer(FileHandle stream)
+        {
+            m_Stream = stream;
+            m_Position = stream.Position;
+        }
+
+        /// <summary>
+        /// Moves the stream to this buffer's read position.
+        /// </summary>
+        public void ႤႨ()
+        {
+            m_Stream.Seek(m_Position, StreamPosition.BEGIN);
+        }
+
+        /// <summary>
+        /// The buffer, for reading at its position (after ႤႨ).
+        /// </summary>
+        public ScanlineBuffer ႤႣ()
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// Reads the next count bytes from the stream.
+        /// </summary>
+        public byte[] ႰႠ(int count)
+        {
+            return m_Stream.ReadBytes(count);
+        }
+
+        /// <summary>
+        /// Keeps the stream's present position as this buffer's read position.
+        /// </summary>
+        public void ႤႥ()
+        {
+            m_Position = m_Stream.Position;
+        }
+    }
+}

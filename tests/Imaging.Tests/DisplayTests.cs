@@ -1,0 +1,194 @@
+using System;
+using System.Drawing;
+using FormatCodecs;
+using ImageGear.Core;
+using ImageGear.Display;
+using Xunit;
+
+namespace Imaging.Tests
+{
+	// C15: display a page.
+	public class DisplayTests
+	{
+		// A view whose client area is a fixed rectangle; it keeps the scroll bars it is given.
+		sealed class View : IImGearScrollableView
+		{
+			public ImGearRectangle Client;
+			public ImGearScrollInfo Bars;
+			public View(int width, int height) { Client = new ImGearRectangle(0, 0, width, height); }
+			public void GetScrollParams(ImGearScrollBarType scrollBarType, ref ImGearScrollInfo scrollInfo) { scrollInfo = Bars; }
+			public void SetScrollParams(ImGearScrollBarType scrollBarType, ImGearScrollInfo scrollInfo, bool redraw) { Bars = scrollInfo; }
+			public bool IsScrollBarVisible(ImGearScrollBarType scrollBarType) { return true; }
+			public void ShowScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
+			public void EnableScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
+			public ImGearSize GetScrollBarDimensions(ImGearScrollBarType scrollBarType) { return new ImGearSize(); }
+			public ImGearRectangle ClientRectangle { get { return Client; } }
+		}
+
+		// A gray page whose pixel (x, y) is 16 * x + 64 * y.
+		static ImGearRasterPage GrayPage(int width, int height)
+		{
+			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			ColorDib dib = (ColorDib)page.DIB;
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+					((byte[])dib.m_Pixels)[dib.GetRowOffset(y) + x] = (byte)(16 * x + 64 * y);
+			return page;
+		}
+
+		static Bitmap DrawOn(IImGearPageDisplay display, View view)
+		{
+			Bitmap bitmap = new Bitmap(view.Client.Width, view.Client.Height);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				graphics.Clear(Color.Red);
+				((ImGearPageDisplay)display.InternalUseOnly()).Draw(graphics, view);
+			}
+			return bitmap;
+		}
+
+		[Fact]
+		public void FittedGrayPageDrawsEachPixelAsABlockAndALutMapsRgbColours()
+		{
+			IImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4));
+			Bitmap bitmap = DrawOn(display, new View(8, 8));
+			for (int y = 0; y < 8; y++)
+				for (int x = 0; x < 8; x++)
+				{
+					int gray = 16 * (x / 2) + 64 * (y / 2);
+					Assert.Equal(Color.FromArgb(gray, gray, gray), bitmap.GetPixel(x, y));
+				}
+
+			ImGearRasterPage rgb = new ImGearRasterPage(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
+			byte[] pixels = (byte[])((ColorDib)rgb.DIB).m_Pixels;
+			pixels[0] = 10; pixels[1] = 20; pixels[2] = 30; pixels[3] = 200; pixels[4] = 100; pixels[5] = 50;
+			display.Page = rgb;
+			ImGearMultichannelLUT lut = new ImGearMultichannelLUT(3);
+			for (int v = 0; v < 256; v++)
+			{
+				lut[0][v] = 255 - v;
+				lut[1][v] = v / 2;
+				lut[2][v] = v;
+			}
+			display.LUT = lut;
+			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
+			bitmap = DrawOn(display, new View(4, 4));
+			Assert.Equal(Color.FromArgb(245, 10, 30), bitmap.GetPixel(0, 0));
+			Assert.Equal(Color.FromArgb(55, 50, 50), bitmap.GetPixel(1, 0));
+			// Outside the image the surface is left as it was.
+			Assert.Equal(Color.FromArgb(255, 0, 0), bitmap.GetPixel(2, 0));
+		}
+
+		[Fact]
+		public void ContrastSettingsBuildTheLutAndBackgroundFillsBeyondTheImage()
+		{
+			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(2, 2));
+			bool updated = false;
+			display.LUTUpdated += delegate { updated = true; };
+			display.UpdateLUT(null, new Contrast { Contrast = 1, Brightness = 0, Gamma = 1 });
+			Assert.True(updated);
+			Assert.Equal(3, display.LUT.ChannelLUTs.Length);
+			Assert.Equal(77, display.LUT[1][77]);
+			display.UpdateLUT(null, new Contrast { Contrast = -1, Brightness = 0, Gamma = 1 });
+			Assert.Equal(255, display.LUT[0][0]);
+			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
+			display.Background.Mode = ImGearBackgroundModes.BEYOND_IMAGE;
+			display.Background.Color.Red = 0;
+			display.Background.Color.Green = 0;
+			display.Background.Color.Blue = 255;
+			Bitmap bitmap = DrawOn(display, new View(3, 3));
+			// Inverted: pixel (1, 1) = 80 shows as 175.
+			Assert.Equal(Color.FromArgb(175, 175, 175), bitmap.GetPixel(1, 1));
+			Assert.Equal(Color.FromArgb(0, 0, 255), bitmap.GetPixel(2, 2));
+		}
+
+		sealed class Contrast : IImGearContrastSettings
+		{
+			public double Contrast { get; set; }
+			public double Brightness { get; set; }
+			public double Gamma { get; set; }
+		}
+
+		[Fact]
+		public void ImageAndDevicePointsConvertBothWays()
+		{
+			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4));
+			View view = new View(8, 8);
+			ImGearPoint[] points = { new ImGearPoint(1, 2), new ImGearPoint(3, 3) };
+			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+			Assert.Equal(new ImGearPoint(2, 4), points[0]);
+			Assert.Equal(new ImGearPoint(6, 6), points[1]);
+			display.ConvertCoordinates(view, null, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+			Assert.Equal(new ImGearPoint(1, 2), points[0]);
+			Assert.Equal(new ImGearPoint(3, 3), points[1]);
+
+			// Device pixel 5 lies in the block of image pixel 2.
+			ImGearPoint[] device = { new ImGearPoint(5, 5) };
+			display.ConvertCoordinates(view, ImGearCoordConvModes.DEVICE_TO_IMAGE, device);
+			Assert.Equal(new ImGearPoint(2, 2), device[0]);
+
+			ImGearDoublePoint[] positions = { new ImGearDoublePoint(1.25, 3.5) };
+			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, positions);
+			Assert.Equal(2.5, positions[0].X, 6);
+			Assert.Equal(7.0, positions[0].Y, 6);
+
+			// Turned a right angle clockwise, the first row runs down the right-hand column.
+			display.Orientation.Value = ImGearOrientationModes.RIGHT_TOP;
+			ImGearPoint[] turned = { new ImGearPoint(1, 0) };
+			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, turned);
+			Assert.Equal(new ImGearPoint(6, 2), turned[0]);
+			display.ConvertCoordinates(view, ImGearCoordConvModes.DEVICE_TO_IMAGE, turned);
+			Assert.Equal(new ImGearPoint(1, 0), turned[0]);
+
+			Assert.Throws<ImGearException>(() => display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, new int[2]));
+		}
+
+		[Fact]
+		public void FitModesZoomAlignmentAndScrollFollowTheLayout()
+		{
+			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 2));
+			View view = new View(16, 16);
+			ImGearZoomInfo zoom = display.GetZoomInfo(view);
+			// Fit to the device keeps the aspect ratio: the width decides.
+			Assert.Equal(4.0, zoom.Horizontal.Value);
+			Assert.Equal(4.0, zoom.Vertical.Value);
+			display.Layout.FitMode = ImGearFitModes.FIT_TO_HEIGHT;
+			Assert.Equal(8.0, display.GetZoomInfo(view).Horizontal.Value);
+			display.Layout.AspectRatio.Fixed = false;
+			display.Layout.FitMode = ImGearFitModes.FIT_TO_DEVICE;
+			zoom = display.GetZoomInfo(view);
+			Assert.Equal(4.0, zoom.Horizontal.Value);
+			Assert.Equal(8.0, zoom.Vertical.Value);
+			display.Layout.AspectRatio.Fixed = true;
+
+			// Actual size, centred: the 4 x 2 image sits at (6, 7).
+			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
+			display.Layout.Alignment.Horizontal = ImGearAlignmentHModes.CENTER;
+			display.Layout.Alignment.Vertical = ImGearAlignmentVModes.CENTER;
+			ImGearPoint[] corner = { new ImGearPoint(0, 0) };
+			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, corner);
+			Assert.Equal(new ImGearPoint(6, 7), corner[0]);
+
+			// A fixed zoom wins over the fit mode; a larger image scrolls, inside its range.
+			zoom.Horizontal.Fixed = zoom.Vertical.Fixed = true;
+			zoom.Horizontal.Value = zoom.Vertical.Value = 10;
+			bool zoomed = false;
+			display.PageZoomed += delegate { zoomed = true; };
+			display.UpdateZoomFrom(zoom);
+			Assert.True(zoomed);
+			ImGearScrollInfo bars = display.ScrollTo(view, 100, 3);
+			Assert.Equal(39, bars.Horizontal.Max);
+			Assert.Equal(16, bars.Horizontal.Page);
+			Assert.Equal(24, bars.Horizontal.Pos);
+			Assert.Equal(3, bars.Vertical.Pos);
+			Assert.Equal(24, view.Bars.Horizontal.Pos);
+			corner[0] = new ImGearPoint(3, 1);
+			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, corner);
+			Assert.Equal(new ImGearPoint(6, 7), corner[0]);
+
+			ImGearPageDisplay copy = (ImGearPageDisplay)display.Clone();
+			Assert.Equal(10.0, copy.GetZoomInfo(view).Horizontal.Value);
+			Assert.Equal(ImGearAlignmentHModes.CENTER, copy.Layout.Alignment.Horizontal);
+		}
+	}
+}

@@ -1,0 +1,358 @@
+using System.IO;
+using AfpPtoca;
+using App.Imaging.Resampling;
+using Codecs.Ioca;
+using ImageGear.Core;
+using ImageGear.Formats;
+using ToolkitModules;
+using Xunit;
+
+namespace Imaging.Tests
+{
+	// F8 WPG, F11 CUT, F13 Scitex CT, F15 CALS, F16 IOCA, F17 IOCA in MO:DCA, F20 ITMG, F23 PTOCA:
+	// files built here are read through the registered filters where detection can find them (or
+	// through the codec, past detection), written from just behind the save licence check and
+	// read back.
+	[Collection("File formats")]
+	public class IocaAfpCodecTests
+	{
+		static readonly object registering = new object();
+
+		static void Register()
+		{
+			lock (registering)
+			{
+				if (ImGearFileFormats.Filters.Get(ImGearFormats.IOCA) == null)
+					ImGearFileFormats.Filters.Add(new IocaFormat());
+				if (ImGearFileFormats.Filters.Get(ImGearFormats.TITAN) == null)
+					ImGearFileFormats.Filters.Add(new RasterFormatCodec());
+				if (ImGearFileFormats.Filters.Get(ImGearFormats.IG_FORMAT_AURORA_PAINT) == null)
+					ImGearFileFormats.Filters.Add(new WpgImageFormat());
+			}
+		}
+
+		static ImGearPage Load(byte[] file)
+		{
+			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
+		}
+
+		// Reads a page through the codec itself, past detection.
+		static ImGearPage Read(RasterCodec codec, byte[] file, int pageIndex = 0, ႳႳ.LoadOptions options = null, ImageDataDescriptors.ByteOrder? order = null)
+		{
+			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
+			if (order.HasValue)
+				handle.Order = order.Value;
+			return codec.CreatePage(handle, codec.CreateReader(handle, pageIndex, true, options ?? codec.CreateDefaultOptions()), ႳႤႠ.PageParameters.READ_METADATA);
+		}
+
+		static byte[] Row(ImGearPage page, int y)
+		{
+			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
+		}
+
+		static void Save(RasterCodec codec, ImGearPage page, MemoryStream saved, ImGearCompressions compression, ImGearSavingModes mode)
+		{
+			FileHandle handle = FileHandle.Wrap(saved);
+			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, mode, null, codec.CreateDefaultOptions());
+			handle.Flush();
+		}
+
+		static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
+		{
+			MemoryStream saved = new MemoryStream();
+			Save(codec, page, saved, compression, ImGearSavingModes.OVERWRITE);
+			return saved.ToArray();
+		}
+
+		static void AssertSameRows(ImGearPage expected, ImGearPage actual)
+		{
+			Assert.Equal(expected.DIB.Width, actual.DIB.Width);
+			Assert.Equal(expected.DIB.Height, actual.DIB.Height);
+			for (int y = 0; y < expected.DIB.Height; y++)
+				Assert.Equal(Row(expected, y), Row(actual, y));
+		}
+
+		static ImGearRasterPage Page(int width, int height, ImGearColorSpaceIDs space, int[] depths, byte[][] rows)
+		{
+			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(space), depths, true);
+			int depth = 0;
+			foreach (int d in depths)
+				depth += d;
+			for (int y = 0; y < height; y++)
+				page.DIB.UpdateRowFrom(0, y, new ImGearPixelArray(width, 1, depth, rows[y]));
+			return page;
+		}
+
+		// 20 x 3, 1-bit: stripes and a solid row (1 is white).
+		static ImGearRasterPage Bitonal()
+		{
+			byte[][] rows = new byte[3][];
+			for (int y = 0; y < 3; y++)
+			{
+				rows[y] = new byte[20];
+				for (int x = 0; x < 20; x++)
+					rows[y][x] = (byte)(y == 1 ? 0 : ((x / (y + 2)) & 1));
+			}
+			ImGearRasterPage page = Page(20, 3, ImGearColorSpaceIDs.I, new[] { 1 }, rows);
+			page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
+			page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;
+			return page;
+		}
+
+		static byte[] Cut(byte[] file, int length)
+		{
+			byte[] cut = new byte[length];
+			System.Array.Copy(file, cut, length);
+			return cut;
+		}
+
+		// ---- F16 IOCA ----
+
+		[Fact]
+		public void IocaSavesAndReadsBackEachFaxCoding()
+		{
+			Register();
+			ImGearRasterPage page = Bitonal();
+			foreach (ImGearCompressions compression in new[] { ImGearCompressions.CCITT_G3, ImGearCompressions.CCITT_G4, ImGearCompressions.IBM_MMR })
+			{
+				byte[] file = Save(new IocaFormat(), page, compression);
+				Assert.Equal(0x70, file[0]);
+				ImGearPage back = Load(file);
+				AssertSameRows(page, back);
+			}
+		}
+
+		[Fact]
+		public void IocaRefusesOtherSignaturesAndCodings()
+		{
+			IocaFormat codec = new IocaFormat();
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 0x70, 0x01 }))));
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 0x70 }))));
+			// An image data field after an encoding field that names JPEG (0x83).
+			byte[] jpeg = { 0x70, 0x00, 0x94, 0x09, 0x00, 0, 100, 0, 100, 0, 8, 0, 1, 0x95, 0x02, 0x83, 0x01, 0xFE, 0x92, 0x00, 0x00 };
+			ImGearException e = Assert.Throws<ImGearException>(() => Read(codec, jpeg));
+			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, e.ErrorCode);
+		}
+
+		// ---- F17 IOCA in MO:DCA ----
+
+		[Fact]
+		public void ModcaAppendsPagesAndReadsEach()
+		{
+			IocaCodec codec = new IocaCodec();
+			ImGearRasterPage first = Bitonal();
+			ImGearRasterPage second = Page(9, 2, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { new byte[] { 0, 0, 1, 1, 0, 0, 1, 1, 0 }, new byte[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 } });
+			MemoryStream saved = new MemoryStream();
+			Save(codec, first, saved, ImGearCompressions.CCITT_G4, ImGearSavingModes.OVERWRITE);
+			saved.Position = 0;
+			Save(codec, second, saved, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND);
+			byte[] file = saved.ToArray();
+
+			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
+			Assert.Equal(2, codec.GetPageCount(FileHandle.Wrap(new MemoryStream(file)), null));
+			AssertSameRows(first, Read(codec, file, 0));
+			AssertSameRows(second, Read(codec, file, 1));
+		}
+
+		[Fact]
+		public void ModcaWithoutImageDataIsNotDetectedAndCutPagesEnd()
+		{
+			IocaCodec codec = new IocaCodec();
+			// A begin document field alone.
+			byte[] document = { 0x00, 0x08, 0xD3, 0xA8, 0xA8, 0x00, 0x00, 0x00 };
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(document))));
+			byte[] file = Save(codec, Bitonal(), ImGearCompressions.CCITT_G4);
+			Assert.Throws<EndOfStreamException>(() => Read(codec, Cut(file, 40)));
+		}
+
+		// ---- F20 ITMG ----
+
+		[Fact]
+		public void ItmgSavesGroup4AndReadsBack()
+		{
+			Register();
+			ImGearRasterPage page = Bitonal();
+			byte[] file = Save(new RasterFormatCodec(), page, ImGearCompressions.AUTO);
+			Assert.Equal(new byte[] { 0x6E, 0x6E, 0x0A, 0x00 }, Cut(file, 4));
+			ImGearPage back = Load(file);
+			AssertSameRows(page, back);
+		}
+
+		[Fact]
+		public void ItmgReadsUncompressedRowsAndRefusesOtherCodings()
+		{
+			RasterFormatCodec codec = new RasterFormatCodec();
+			byte[] file = Save(codec, Bitonal(), ImGearCompressions.AUTO);
+			// Data format 1 (uncompressed), black is zero: one byte a row of 8 pixels.
+			byte[] plain = Cut(file, 94);
+			plain[20] = 1;
+			plain[64] = 8; plain[66] = 8; plain[68] = 2; plain[70] = 2;
+			plain = Join(plain, new byte[] { 0xF0, 0x0F });
+			ImGearPage page = Read(codec, plain);
+			Assert.Equal(new byte[] { 1, 1, 1, 1, 0, 0, 0, 0 }, Row(page, 0));
+			Assert.Equal(new byte[] { 0, 0, 0, 0, 1, 1, 1, 1 }, Row(page, 1));
+
+			byte[] lzw = (byte[])plain.Clone();
+			lzw[20] = 5;
+			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, Assert.Throws<ImGearException>(() => Read(codec, lzw)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, Assert.Throws<ImGearException>(() => Save(codec, Bitonal(), ImGearCompressions.CCITT_G3)).ErrorCode);
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 0x6E, 0x6E, 0x0A, 0x01 }))));
+		}
+
+		static byte[] Join(params byte[][] parts)
+		{
+			MemoryStream ms = new MemoryStream();
+			foreach (byte[] p in parts)
+				ms.Write(p, 0, p.Length);
+			return ms.ToArray();
+		}
+
+		// ---- F15 CALS ----
+
+		[Fact]
+		public void CalsSavesAndReadsBack()
+		{
+			CalFormat codec = new CalFormat();
+			ImGearRasterPage page = Bitonal();
+			byte[] file = Save(codec, page, ImGearCompressions.CCITT_G4);
+			// Sixteen 128-byte header records, then the Group 4 data.
+			Assert.True(file.Length > 2048);
+			// The record names are hidden strings, so whether the reader finds the pel count in
+			// them stays as the decoded text falls; the pixels are read here past the records.
+			CalFormat.ReadContext context = new CalFormat.ReadContext();
+			context.Header.Width = 20;
+			context.Header.Height = 3;
+			context.Header.Orient = ImGearOrientationModes.TOP_LEFT;
+			ImGearRasterPage back = codec.ReadPage(context);
+			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
+			handle.Seek(2048, FormatCapabilities.StreamPosition.BEGIN);
+			codec.FillPage(back, handle, context);
+			AssertSameRows(page, back);
+			Assert.Equal(ImGearOrientationModes.TOP_LEFT, back.Orientation.Value);
+		}
+
+		// ---- F11 CUT ----
+
+		[Fact]
+		public void CutSavesRunsAndReadsBack()
+		{
+			ScanlineFormat codec = new ScanlineFormat();
+			ImGearRasterPage page = Page(6, 2, ImGearColorSpaceIDs.I, new[] { 8 }, new[] { new byte[] { 7, 7, 7, 7, 1, 2 }, new byte[] { 0, 9, 9, 0, 5, 5 } });
+			byte[] file = Save(codec, page, ImGearCompressions.RLE);
+			// Header, then for each row its length, its packets and a zero.
+			Assert.Equal(new byte[] { 6, 0, 2, 0, 0, 0, 6, 0, 0x84, 7, 2, 1, 2, 0 }, Cut(file, 14));
+			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
+			ImGearPage back = Read(codec, file);
+			Assert.Equal(new byte[] { 7, 7, 7, 7, 1, 2 }, Row(back, 0));
+			Assert.Equal(new byte[] { 0, 9, 9, 0, 5, 5 }, Row(back, 1));
+		}
+
+		[Fact]
+		public void CutRowsEndAtTheirMarkOrLength()
+		{
+			ScanlineFormat codec = new ScanlineFormat();
+			// Row 0 ends early at its zero mark; row 1 runs past the width (the rest is dropped).
+			byte[] file = { 4, 0, 2, 0, 0, 0, 3, 0, 0x82, 5, 0, 3, 0, 0x86, 8, 0 };
+			ImGearPage page = Read(codec, file);
+			Assert.Equal(new byte[] { 5, 5, 0, 0 }, Row(page, 0));
+			Assert.Equal(new byte[] { 8, 8, 8, 8 }, Row(page, 1));
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 4, 0, 2, 0, 1, 0 }))));
+			Assert.Throws<EndOfStreamException>(() => Read(codec, Cut(file, 10)));
+		}
+
+		// ---- F13 Scitex CT ----
+
+		[Fact]
+		public void ScitexSavesCmykPlanesAndReadsBack()
+		{
+			ScitexCtHandler codec = new ScitexCtHandler();
+			ImGearRasterPage page = Page(3, 2, ImGearColorSpaceIDs.CMYK, new[] { 8, 8, 8, 8 }, new[]
+			{
+				new byte[] { 1, 2, 3, 4, 10, 20, 30, 40, 250, 0, 0, 255 },
+				new byte[] { 0, 0, 0, 0, 255, 255, 255, 255, 9, 8, 7, 6 }
+			});
+			byte[] file = Save(codec, page, ImGearCompressions.NONE);
+			Assert.Equal((byte)'C', file[0x50]);
+			Assert.Equal((byte)'T', file[0x51]);
+			// Height and width in pixels as signed 12-digit text; rows of 4 planes of 4 bytes.
+			Assert.Equal("+00000000002+00000000003", System.Text.Encoding.ASCII.GetString(file, 0x420, 24));
+			Assert.Equal("+.00000000e+00", System.Text.Encoding.ASCII.GetString(file, 0x404, 14));
+			Assert.Equal(0x800 + 2 * 16, file.Length);
+			Assert.Equal(255 - 1, file[0x800]);
+			// The header is big-endian; detection (which compares a hidden string) leaves it so.
+			ImGearPage back = Read(codec, file, 0, null, ImageDataDescriptors.ByteOrder.BIG_ENDIAN);
+			AssertSameRows(page, back);
+		}
+
+		[Fact]
+		public void ScitexRefusesEmptyAndShortFiles()
+		{
+			ScitexCtHandler codec = new ScitexCtHandler();
+			byte[] file = new byte[0x800];
+			file[0x50] = (byte)'C';
+			file[0x51] = (byte)'T';
+			System.Text.Encoding.ASCII.GetBytes("+00000000000+00000000004").CopyTo(file, 0x420);
+			Assert.Equal(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Assert.Throws<ImGearException>(() => Read(codec, file, 0, null, ImageDataDescriptors.ByteOrder.BIG_ENDIAN)).ErrorCode);
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[79]))));
+		}
+
+		// ---- F8 WPG ----
+
+		// A WPG file: the 16-byte header, a bitmap record (type 11) and the end record (16).
+		static byte[] Wpg(ushort width, ushort height, ushort depth, byte[] rle)
+		{
+			byte[] info = { (byte)width, (byte)(width >> 8), (byte)height, (byte)(height >> 8), (byte)depth, (byte)(depth >> 8), 75, 0, 75, 0 };
+			return Join(new byte[] { 0xFF, 0x57, 0x50, 0x43, 16, 0, 0, 0, 1, 22, 1, 0, 0, 0, 0, 0 },
+				new byte[] { 11, (byte)(info.Length + rle.Length) }, info, rle, new byte[] { 16, 0, 0, 0 });
+		}
+
+		[Fact]
+		public void WpgReadsRunLengthBitmaps()
+		{
+			Register();
+			// 16 x 3, 1-bit: a literal row, a run row, then that row repeated once.
+			byte[] file = Wpg(16, 3, 1, new byte[] { 0x02, 0xF0, 0x0F, 0x82, 0xAA, 0x00, 0x01 });
+			ImGearPage page = Load(file);
+			Assert.Equal(16, page.DIB.Width);
+			Assert.Equal(new byte[] { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1 }, Row(page, 0));
+			Assert.Equal(Row(page, 1), Row(page, 2));
+			Assert.Equal(new byte[] { 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0 }, Row(page, 1));
+		}
+
+		[Fact]
+		public void WpgWithoutABitmapIsRefused()
+		{
+			WpgImageFormat codec = new WpgImageFormat();
+			byte[] file = Join(new byte[] { 0xFF, 0x57, 0x50, 0x43, 16, 0, 0, 0, 1, 22, 1, 0, 0, 0, 0, 0 }, new byte[] { 16, 0, 0, 0 });
+			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
+			Assert.Equal(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, Assert.Throws<ImGearException>(() => Read(codec, file)).ErrorCode);
+			file[9] = 23;
+			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
+		}
+
+		// ---- F23 PTOCA ----
+
+		static byte[] Field(uint type, params byte[] data)
+		{
+			int length = data.Length + 8;
+			return Join(new byte[] { (byte)(length >> 8), (byte)length, (byte)(type >> 24), (byte)(type >> 16), (byte)(type >> 8), (byte)type, 0, 0 }, data);
+		}
+
+		[Fact]
+		public void PtocaDrawsTextOnAPage()
+		{
+			PtocaFormatPlugin codec = new PtocaFormatPlugin();
+			// Page descriptor: 1440 units a base, 720 x 360 units (half an inch by a quarter).
+			byte[] descriptor = { 0, 0, 0x05, 0xA0, 0x05, 0xA0, 0x00, 0x02, 0xD0, 0x00, 0x01, 0x68, 0, 0 };
+			// Text: move to (72, 200), then "HI" in EBCDIC.
+			byte[] text = { 0x2B, 0xD3, 0x04, 0xC7, 0x00, 0x48, 0x04, 0xD2, 0x00, 0xC8, 0xC8, 0xC9 };
+			byte[] file = Join(Field(0xD3A8A800, new byte[8]), Field(0xD3A6AF00, descriptor), Field(0xD3A89B00, new byte[8]), Field(0xD3EE9B00, text));
+			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
+			Assert.Equal(1, codec.GetPageCount(FileHandle.Wrap(new MemoryStream(file)), null));
+			PtocaFormatPlugin.FormatOptions options = new PtocaFormatPlugin.FormatOptions();
+			options.Factor = 1.0;
+			ImGearPage page = Read(codec, file, 0, options);
+			Assert.True(page.DIB.Width > 0 && page.DIB.Height > 0);
+		}
+	}
+}

@@ -85,11 +85,11 @@ namespace Imaging.Tests
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(2, 2));
 			bool updated = false;
 			display.LUTUpdated += delegate { updated = true; };
-			display.UpdateLUT(null, new Contrast { Contrast = 1, Brightness = 0, Gamma = 1 });
+			display.UpdateLUT(null, new ContrastSettings { Contrast = 1, Brightness = 0, Gamma = 1 });
 			Assert.True(updated);
 			Assert.Equal(3, display.LUT.ChannelLUTs.Length);
 			Assert.Equal(77, display.LUT[1][77]);
-			display.UpdateLUT(null, new Contrast { Contrast = -1, Brightness = 0, Gamma = 1 });
+			display.UpdateLUT(null, new ContrastSettings { Contrast = -1, Brightness = 0, Gamma = 1 });
 			Assert.Equal(255, display.LUT[0][0]);
 			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
 			display.Background.Mode = ImGearBackgroundModes.BEYOND_IMAGE;
@@ -102,7 +102,7 @@ namespace Imaging.Tests
 			Assert.Equal(Color.FromArgb(0, 0, 255), bitmap.GetPixel(2, 2));
 		}
 
-		sealed class Contrast : IImGearContrastSettings
+		sealed class ContrastSettings : IImGearContrastSettings
 		{
 			public double Contrast { get; set; }
 			public double Brightness { get; set; }

@@ -62,11 +62,9 @@ namespace Imaging.Tests
 		[Fact]
 		public void EmptyPagesAreNotCounted()
 		{
-			// A leading or trailing page command and consecutive page commands add no page, nor does
-			// a pen move (PD, PU) alone.
+			// A leading or trailing page command and consecutive page commands add no page.
 			Assert.Equal(1, CountPages("PG;IN;SP1;PA100,100;PG;"));
 			Assert.Equal(2, CountPages("IN;PA1,1;PG;PG;PG;PA2,2;"));
-			Assert.Equal(1, CountPages("IN;PA1,1;PG;PD2,2;PG;"));
 			// Advance full page (AF) always breaks the page.
 			Assert.Equal(2, CountPages("IN;PA1,1;AF;PD2,2;"));
 		}

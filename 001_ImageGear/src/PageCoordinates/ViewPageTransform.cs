@@ -16,6 +16,22 @@ namespace PageCoordinates
         private int storedY;
         private double scaleFactor;
 
+        /// <summary>
+        /// The offsets are where the page is drawn on the surface; the scale multiplies image
+        /// coordinates before the display conversion.
+        /// </summary>
+        public ViewPageTransform(IImGearScrollableView view, ImGearPageDisplay display, ImGearARTPage page, System.Drawing.Graphics context, int offsetX, int offsetY, double scale)
+        {
+            scrollableView = view;
+            pageDisplay = display;
+            artPage = page;
+            _context = context;
+            storedX = offsetX;
+            storedY = offsetY;
+            converterOrigin = new ImGearPoint(-offsetX, -offsetY);
+            scaleFactor = scale;
+        }
+
         public override IImGearRectangle ToDisplayRectangle(IImGearRectangle rectangle)
         {
             ImGearPoint[] ImGearPointArray = new ImGearPoint[2];
@@ -276,7 +292,7 @@ namespace PageCoordinates
         internal void MapPointsByOrientation(ImGearPage page, IImGearScrollableView view, ImGearCoordConvModes mode, ImGearPoint[] points)
         {
             ImGearOrientationModes orientation = ArtOrientation;
-            ImGearRectangle bounds = artPage.ႷႤ(page, view);
+            ImGearRectangle bounds = artPage.ComputeBoundsRectangle(page, view);
             int width = bounds.Width;
             int height = bounds.Height;
             for (int i = 0; i < points.Length; i++)
@@ -340,7 +356,7 @@ namespace PageCoordinates
         private void UnmapPointsByOrientation(ImGearPage page, IImGearScrollableView view, ImGearCoordConvModes mode, ImGearPoint[] points)
         {
             ImGearOrientationModes orientation = ArtOrientation;
-            ImGearRectangle bounds = artPage.ႷႤ(page, view);
+            ImGearRectangle bounds = artPage.ComputeBoundsRectangle(page, view);
             int width = bounds.Width;
             int height = bounds.Height;
             for (int i = 0; i < points.Length; i++)

@@ -153,6 +153,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				value = new TempFileStream(fileName, false, GetDirectory(), GetStoragePath());
 				value.SetContent(stream);
+				return;
 			}
 			if (!this.m_documents.TryGetValue(fileName, out value))
 			{

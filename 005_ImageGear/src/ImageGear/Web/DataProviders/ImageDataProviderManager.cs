@@ -69,7 +69,7 @@ namespace ImageGear.Web.DataProviders
 
                 //Init the providerCollection
                 _imageDataProviders = new ImageDataProviderCollection();
-                ProvidersHelper.InstantiateProviders(dataConfiguration.Providers, _imageDataProviders, typeof(IImageDataProvider));
+                ProvidersHelper.InstantiateProviders(dataConfiguration.Providers, _imageDataProviders, typeof(ImageDataProvider));
                 // The collection is made read-only after loading, so no providers can be added at
                 // run time.
                 _imageDataProviders.SetReadOnly();

@@ -134,6 +134,7 @@ namespace ImageGear.Web.DataProviders
 			{
 				value = new SqlDocumentEntry(name, false, this.m_sqlConnection);
 				value.SetStream(stream);
+				return;
 			}
 			if (!this.m_documents.TryGetValue(name, out value))
 			{

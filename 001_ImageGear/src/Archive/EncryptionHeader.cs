@@ -28,7 +28,7 @@ namespace Archive
                 header.lReserved[index] = reader.ReadInt32();
             }
 
-            reader.ReadBytes(header.szPassword, 0, SizePassword);
+            reader.ReadFully(header.szPassword, 0, SizePassword);
             for (var index = 0; index < SizePassword; index++)
             {
                 header.szPassword[index] ^= 0xFF;
@@ -60,7 +60,7 @@ namespace Archive
             }
         }
 
-        public override void Write(FileHandle writer)
+        public override void Save(FileHandle writer)
         {
             WriteHeader(this, writer);
         }

@@ -46,7 +46,7 @@ namespace PageCoordinates
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Next convert from Upright "World Coordinates" to (raw) ImGearPage coordinates!
-            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, ImGearPointArray);
 
             // Subtract converter origin from result
             int iLeft = Math.Min(ImGearPointArray[0].X, ImGearPointArray[1].X);
@@ -107,12 +107,12 @@ namespace PageCoordinates
             // conversion. ToImagePoints runs the same three steps in reverse order, so any
             // reordering here must be mirrored there.
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
-            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
         }
 
         public override void ToImagePoints(Array points)
         {
-            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
             if (scaleFactor != 1.0)
             {
@@ -163,7 +163,7 @@ namespace PageCoordinates
             DispatchConversion(pageDisplay.Page, scrollableView, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
 
             // Next convert from Upright "World Coordinates" to (raw) ImGearPage coordinates!
-            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.DEVICE_TO_IMAGE, ImGearPointArray);
+            pageDisplay.ConvertCoordinates(scrollableView, _context, ImGearCoordConvModes.IMAGE_TO_DEVICE, ImGearPointArray);
 
             // Subtract converter origin from result
             return new ImGearPoint(ImGearPointArray[0].X - converterOrigin.X, ImGearPointArray[0].Y - converterOrigin.Y);
@@ -255,7 +255,9 @@ namespace PageCoordinates
                 return (Int32)(StandardDisplayDpi);
             else if (pageDisplay.Page == null)
                 return (Int32)(StandardDisplayDpi);
-            Int32 resolution = pageDisplay.Page.DIB.ႠႭ();
+            ImGearResolution pageResolution = pageDisplay.Page.DIB.ImageResolution;
+            pageResolution.ConvertUnits(ImGearResolutionUnits.INCHES);
+            Int32 resolution = pageResolution.XNumerator / Math.Max(1, pageResolution.XDenominator);
             if (resolution <= 0)
                 return (Int32)(StandardDisplayDpi);
             return resolution;

@@ -512,7 +512,7 @@ namespace Utilities
 			groupXml.Objects = new ImGearARTMarkObjectXML[group.Count];
 			for (int index = 0; index < group.Count; index++)
 			{
-				MarkEntry entry = group.ႳႠ(index);
+				MarkEntry entry = group.m_fGetMarkByIndex(index);
 				groupXml.Objects[index] = ToMarkObjectXml(entry);
 			}
 			return groupXml;

@@ -8,7 +8,7 @@ namespace PixelProcessing
     /// its remainder is kept in uncomplete and finished at the start of the next call, so a caller
     /// can request one row at a time.
     /// </summary>
-    class RleDecoder : FormatPlugins.BasePixelProcessor
+    class RleDecoder : CompressionDecoder
     {
         private ImGearFormats format;
         private UncompleteInfo uncomplete;
@@ -43,7 +43,7 @@ namespace PixelProcessing
             this.uncomplete.UncompletePacked = new byte[this.pixelSize];
         }
 
-        public override void DecodeRows(FileHandle stream, byte[] buffer, int offset, int count)
+        public override void Decode(FileHandle stream, byte[] buffer, int offset, int count)
         {
             sbyte header;
             int length;

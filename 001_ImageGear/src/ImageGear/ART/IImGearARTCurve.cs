@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ImageGear.Core;
 using ImageGear.Formats;
-using ImageGear.Formats.Vector;
 
 
 namespace ImageGear.ART

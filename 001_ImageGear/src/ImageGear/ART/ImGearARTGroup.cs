@@ -117,7 +117,7 @@ namespace ImageGear.ART
 		public void Add(ImGearARTGroup group)
 		{
 			if (group == null || (group.Page != null && group.Page != m_page))
-				throw new ImageGear.Core.ImGearException(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
+				ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "group");
 			if (m_groups.Contains(group))
 				return;
 			group.Page = m_page;

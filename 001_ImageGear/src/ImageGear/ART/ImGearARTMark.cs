@@ -5,6 +5,7 @@ using ImageGear.ART.XML;
 
 namespace ImageGear.ART
 {
+	using Archive;
 	using Conversion;
 	using Headers;
 	using Utilities;
@@ -116,7 +117,7 @@ namespace ImageGear.ART
 			set
 			{
 				if (value < 0 || value > 255)
-					throw new ImGearException(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
+					ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
 				m_opacity = value;
 				OnPropertyChanged("Opacity");
 			}
@@ -161,14 +162,14 @@ namespace ImageGear.ART
 		internal ImGearPoint PointAt(int index)
 		{
 			if (m_points == null || index < 0 || index >= m_points.Length)
-				throw new ImGearException(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
 			return m_points[index];
 		}
 
 		internal void SetPointAt(int index, ImGearPoint point)
 		{
 			if (m_points == null || index < 0 || index >= m_points.Length)
-				throw new ImGearException(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
 			m_points[index] = point;
 			UpdateBounds();
 			ImGearARTMarkPointEventHandler handler = PointChanged;
@@ -203,7 +204,7 @@ namespace ImageGear.ART
 		internal void SetPointCount(int count)
 		{
 			if (count < 0)
-				throw new ImGearException(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
+				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
 			ImGearPoint[] points = new ImGearPoint[count];
 			int old = m_points == null ? 0 : m_points.Length;
 			for (int i = 0; i < count; i++)

@@ -78,7 +78,7 @@ namespace ImageGear.ART
         public static ImGearARTMarkStat Create(ImGearARTMark mark)
         {
             // Runs before the switch so the library is set up before any stats object is built.
-            ImGearART.EnsureInitialized();
+            ImGearART.m_init();
 
             ImGearARTMarkStat stat = null;
 
@@ -204,18 +204,18 @@ namespace ImageGear.ART
 
         /// <summary>This method will be removed from the public API in a future release.</summary>
         [Obsolete("PolygonPerimeter is an internal method which will be removed from the public API in a future release.")]
-        protected static double PolygonPerimeter(ImGearPoint[] points, bool isClosed)
+        protected static double PolygonPerimeter(ImGearPoint[] points, bool close)
         {
             double perimeter = 0;
             // Sums only the edges between consecutive points; zero or one point gives 0.
             for (int i = 1; i < points.Length; i++)
             {
                 ImGearPoint diff = new ImGearPoint(points[i], points[i - 1]);
-                perimeter += diff.Length();
+                perimeter += diff.GetLength();
             }
 
             // An open polyline has no closing edge back to the start.
-            if (!isClosed)
+            if (!close)
             {
                 return perimeter;
             }
@@ -225,7 +225,7 @@ namespace ImageGear.ART
                 points[points.Length - 1], points[0]);
             // Closing edge from the last point back to the first. An empty array reaches this line
             // and fails on indexing when isClosed is true.
-            perimeter += diff2.Length();
+            perimeter += diff2.GetLength();
             return perimeter;
         }
     }

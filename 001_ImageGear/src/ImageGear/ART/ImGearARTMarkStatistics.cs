@@ -466,7 +466,7 @@ namespace ImageGear.ART
             // cardinal spline algorithm
             // 1 segment for 2 points
             if (points.Length == 2)
-                return new ImageGear.Core.ImGearPoint(points[0], points[1]).ToUnit();
+                return this.ToUnit(points[0], points[1]);
 
             int count = points.Length;
             // Each pass covers the segment from point i to point i+1; neighbours outside the array
@@ -503,7 +503,7 @@ namespace ImageGear.ART
                     // Samples are converted to units before measuring so that unequal X and Y
                     // factors are applied to each chord.
                     ImageGear.Core.ImGearDoublePoint p = new ImageGear.Core.ImGearDoublePoint(this.ToXUnits(Xt), this.ToYUnits(Yt));
-                    sum += new ImageGear.Core.ImGearDoublePoint(lastPoint, p).ToUnit();
+                    sum += new ImageGear.Core.ImGearDoublePoint(lastPoint, p).GetLength();
                     lastPoint = p;
                 }
             }

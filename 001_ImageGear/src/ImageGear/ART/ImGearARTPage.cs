@@ -17,7 +17,7 @@ namespace ImageGear.ART
 	/// <summary>
 	/// Represents a page that can hold annotation marks.
 	/// </summary>
-	public class ImGearARTPage : ImGearAnnotationPage, IImGearARTMarkIDEnumerable, IEnumerable
+	public partial class ImGearARTPage : ImGearAnnotationPage, IImGearARTMarkIDEnumerable, IEnumerable
 	{
 
 		#region Internal Members
@@ -46,7 +46,7 @@ namespace ImageGear.ART
 		/// </summary>
 		IGRectangle m_bounds = null;
 
-		IGOrientation m_orientation;
+		ImGearOrientation m_orientation;
 
         /// <summary>
         /// Drawing order across all groups, from back to front.
@@ -73,7 +73,7 @@ namespace ImageGear.ART
 			// Called by the constructor and by RemoveMarks. nLastMarkID is not reset here.
 			m_arrGroups = new ImGearARTGroupArray(this);
 			markEntries = new MarkEntryCollection();
-			m_orientation = new IGOrientation(ImGearOrientationModes.TOP_LEFT);
+			m_orientation = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
 			m_bounds = null;
 			m_bMarksChanged = false;
 		}
@@ -669,7 +669,7 @@ namespace ImageGear.ART
 			else
 				return;
 
-            PointConverter pageIterator = new ViewPageTransform(pageView, tmp, this, null, 0, 0, 1.0);
+            k pageIterator = new ViewPageTransform(pageView, tmp, this, null, 0, 0, 1.0);
 
 			switch (mode)
 			{
@@ -1333,7 +1333,7 @@ namespace ImageGear.ART
 				// Compares orientation values, not objects. A null value throws here.
 				if (m_orientation.Value != value.Value)
 				{
-					m_orientation = new IGOrientation(value.Value);
+					m_orientation = new ImGearOrientation(value.Value);
 
 					base.OnPropertyChanged( TextResolver.DecodeString(305715168) );
 				}

@@ -20,7 +20,7 @@ namespace ImageGear.Display
 		private readonly byte[][] rows;
 		private readonly int bytesPerPixel;
 
-		public DisplayRaster(ImGearDIB dib, ImGearMultichannelLUT lut, ImGearLUT summaryLUT, IImGearRGBQuad background, ImGearDisplayChannels channels)
+		public DisplayRaster(ImGearDIB dib, ImGearMultichannelLUT lut, ImGearLUT summaryLUT, ImGearColorProfile profile, IImGearRGBQuad background, ImGearDisplayChannels channels)
 		{
 			this.dib = dib;
 			rows = new byte[dib.Height][];
@@ -32,7 +32,7 @@ namespace ImageGear.Display
 			bytesPerPixel = ImageResampling.ResampleRenderer.GetPixelBitDepth(dib) == 8 && channelLUTs == null ? 1 : 3;
 			bool indexed = (dib.ColorSpace.Value & ImGearColorSpaceIDs.ColorMask) == ImGearColorSpaceIDs.I;
 			if (!(dib is BinaryDib) && !indexed)
-				processor = PixelProcessing.PixelProcessor.Create((ColorDib)dib, null, summaryLUT, null, background, channels, new ColorConversion.DibCacheFactory.CacheSource());
+				processor = PixelProcessing.PixelProcessor.Create((ColorDib)dib, profile, summaryLUT, null, background, channels, new ColorConversion.DibCacheFactory.CacheSource());
 		}
 
 		/// <summary>
@@ -78,7 +78,10 @@ namespace ImageGear.Display
 			}
 		}
 
-		private byte[] GetRow(int y)
+		/// <summary>
+		/// The shown bytes of row y, three a pixel: blue, green, red.
+		/// </summary>
+		internal byte[] GetRow(int y)
 		{
 			if (rows[y] != null)
 				return rows[y];

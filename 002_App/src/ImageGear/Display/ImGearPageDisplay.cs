@@ -666,7 +666,11 @@ namespace ImageGear.Display
 		private Bitmap Render(Placement place, ImGearRectangle area)
 		{
 			ImGearDIB dib = page.DIB;
-			DisplayRaster raster = new DisplayRaster(dib, lut, dicomSettings == null ? null : dicomSettings.DisplaySummaryLUT, background.Color, channels);
+			// Enlarging with blending, upright and with at most one table, goes through the
+			// resample renderer.
+			if (resampling.Method == ImGearResampleModes.BILINEAR && place.Mode == ImGearOrientationModes.TOP_LEFT && place.ZoomX > 1 && place.ZoomY > 1 && (lut == null || lut.ChannelLUTs.Length < 3))
+				return RenderResampled(place, area);
+			DisplayRaster raster = new DisplayRaster(dib, lut, dicomSettings == null ? null : dicomSettings.DisplaySummaryLUT, null, background.Color, channels);
 			int bytesPerPixel = raster.BytesPerPixel;
 			App.Contrast.ChannelBuffer buffer = new App.Contrast.ChannelBuffer(area.Width, area.Height, bytesPerPixel * 8, null, 0, 0);
 			bool bilinear = resampling.Method == ImGearResampleModes.BILINEAR;
@@ -688,6 +692,30 @@ namespace ImageGear.Display
 					for (int k = 0; k < bytesPerPixel; k++)
 						buffer.Content[buffer.Carriage++] = pixel[k];
 				}
+			}
+			return buffer.ToBitmap();
+		}
+
+		/// <summary>
+		/// The device pixels of area, blended by ResampleRenderer from the image area scaled to
+		/// the shown size.
+		/// </summary>
+		private Bitmap RenderResampled(Placement place, ImGearRectangle area)
+		{
+			ImGearDIB dib = page.DIB;
+			ImGearRectangle target = new ImGearRectangle(0, 0, (int)Math.Ceiling(place.Image.Width * place.ZoomX), (int)Math.Ceiling(place.Image.Height * place.ZoomY));
+			ImGearRectangle clip = new ImGearRectangle(area.Left - (int)Math.Floor(place.OriginX), area.Top - (int)Math.Floor(place.OriginY), area.Width, area.Height);
+			ImGearLUT table = lut != null && lut.ChannelLUTs.Length > 0 ? lut[0] : (dicomSettings == null ? null : dicomSettings.DisplaySummaryLUT);
+			ImageResampling.ResampleRenderer renderer = new ImageResampling.ResampleRenderer();
+			renderer.Resample(dib, background.Color, table, null, false, channels, place.Image, target, clip, new ColorConversion.DibCacheFactory.CacheSource());
+			int bytesPerPixel = ImageResampling.ResampleRenderer.GetPixelBitDepth(dib) / 8;
+			App.Contrast.ChannelBuffer buffer = new App.Contrast.ChannelBuffer(area.Width, area.Height, bytesPerPixel * 8, null, 0, 0);
+			byte[] line = new byte[area.Width * bytesPerPixel + 4];
+			for (int row = 0; row < area.Height; row++)
+			{
+				renderer.ResampleRows(new ImGearArrayRef(line), 0, row);
+				buffer.SeekRow(row);
+				Array.Copy(line, 0, buffer.Content, buffer.Carriage, area.Width * bytesPerPixel);
 			}
 			return buffer.ToBitmap();
 		}

@@ -35,10 +35,12 @@ namespace ImageGear.Formats
 
 		/// <summary>
 		/// The first filter, among those that detect, whose signature the stream holds at its
-		/// start; null if none does. The stream is left at its start.
+		/// start; null if none does. The stream is left at its start, with the byte order that the
+		/// detecting filter set; a filter that doesn't detect leaves the order as it found it.
 		/// </summary>
 		internal FormatFilter Detect(ToolkitModules.FileHandle file)
 		{
+			ImageDataDescriptors.ByteOrder order = file.Order;
 			foreach (FormatFilter filter in filters)
 			{
 				if (!filter.DetectionEnabled)
@@ -62,6 +64,7 @@ namespace ImageGear.Formats
 					file.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
 					return filter;
 				}
+				file.Order = order;
 			}
 
 			file.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);

@@ -11,7 +11,8 @@ namespace ImageGear.Vector
 {
 	/// <summary>
 	/// Draws the entities of a drawing held by the vector engine on a raster image: lines,
-	/// polylines and polygons, ellipses, arcs (open, pie or chord), solids and text, with their
+	/// polylines and polygons, ellipses, arcs (open, pie or chord), Bezier and B-spline curves,
+	/// solids and text, with their
 	/// draw and fill colours, thicknesses and dash patterns. Blocks and insertions are followed
 	/// with their transforms; surfaces and other 3D entities are not drawn.
 	/// </summary>
@@ -218,6 +219,19 @@ namespace ImageGear.Vector
 						shape.Fill = false;
 					break;
 
+				case ImGearVectEntities.BEZIER_CURVE:
+					shape = NewShape(drawing, entity);
+					shape.Figures.Add(BezierPoints(entity, m));
+					shape.Fill = false;
+					break;
+
+				case ImGearVectEntities.NURBS_CURVE:
+					NativeVectorMethods.NurbsCurveGetVertexCont(entity, ref container);
+					shape = NewShape(drawing, entity);
+					shape.Figures.Add(SplinePoints(entity, container, m));
+					shape.Fill = false;
+					break;
+
 				case ImGearVectEntities.SOLID:
 					PointF[] corners = new PointF[4];
 					int[] order = { 0, 1, 3, 2 };
@@ -357,6 +371,110 @@ namespace ImageGear.Vector
 			}
 			if (closeType == ImGearVectArcCloseType.SECTOR)
 				points.Add(Apply(m, 0f, 0f));
+			return points.ToArray();
+		}
+
+		/// <summary>
+		/// A Bezier curve of its degree (all its points but one when unset): consecutive segments
+		/// share their end points.
+		/// </summary>
+		private static PointF[] BezierPoints(IntPtr entity, float[] m)
+		{
+			int count = 0, degree = 0;
+			NativeVectorMethods.BezierCurveGetPointCount(entity, ref count);
+			NativeVectorMethods.BezierCurveGetDegree(entity, ref degree);
+			PointF[] control = new PointF[count];
+			for (int i = 0; i < count; i++)
+			{
+				ImGearVectorPoint3D p = new ImGearVectorPoint3D();
+				NativeVectorMethods.BezierCurveGetPoint(entity, i, ref p);
+				control[i] = Apply(m, p.m_x, p.m_y);
+			}
+			if (degree < 1 || degree >= count)
+				degree = Math.Max(1, count - 1);
+			List<PointF> points = new List<PointF>();
+			if (count > 0)
+				points.Add(control[0]);
+			for (int first = 0; first + degree < count; first += degree)
+			{
+				for (int step = 1; step <= 24; step++)
+				{
+					double t = step / 24.0;
+					double[] x = new double[degree + 1], y = new double[degree + 1];
+					for (int i = 0; i <= degree; i++)
+					{
+						x[i] = control[first + i].X;
+						y[i] = control[first + i].Y;
+					}
+					for (int level = degree; level > 0; level--)
+						for (int i = 0; i < level; i++)
+						{
+							x[i] = x[i] + (x[i + 1] - x[i]) * t;
+							y[i] = y[i] + (y[i + 1] - y[i]) * t;
+						}
+					points.Add(new PointF((float)x[0], (float)y[0]));
+				}
+			}
+			return points.ToArray();
+		}
+
+		/// <summary>
+		/// A B-spline through the vertices as control points, of the curve's order (4 when unset,
+		/// at most the number of points), on clamped uniform knots.
+		/// </summary>
+		private static PointF[] SplinePoints(IntPtr entity, IntPtr container, float[] m)
+		{
+			List<PointF> control = new List<PointF>();
+			if (container != IntPtr.Zero)
+			{
+				int count = 0;
+				NativeVectorMethods.VertexContGetCount(container, ref count);
+				for (int i = 0; i < count; i++)
+				{
+					ImGearVectorVertex vertex = new ImGearVectorVertex();
+					NativeVectorMethods.VertexContGetVertexValue(container, i, ref vertex);
+					control.Add(Apply(m, vertex.m_point.m_x, vertex.m_point.m_y));
+				}
+			}
+			int n = control.Count;
+			int order = 0;
+			NativeVectorMethods.NurbsCurveGetOrder(entity, ref order);
+			if (order < 2)
+				order = 4;
+			order = Math.Min(order, n);
+			if (n < 3 || order < 3)
+				return control.ToArray();
+
+			double[] knots = new double[n + order];
+			for (int i = 0; i < knots.Length; i++)
+				knots[i] = i < order ? 0 : (i >= n ? n - order + 1 : i - order + 1);
+			double end = n - order + 1;
+			List<PointF> points = new List<PointF>();
+			int steps = 16 * n;
+			for (int s = 0; s <= steps; s++)
+			{
+				double u = end * s / steps;
+				int span = order - 1;
+				while (span < n - 1 && u >= knots[span + 1])
+					span++;
+				// de Boor's algorithm on the span's control points.
+				double[] x = new double[order], y = new double[order];
+				for (int j = 0; j < order; j++)
+				{
+					x[j] = control[span - order + 1 + j].X;
+					y[j] = control[span - order + 1 + j].Y;
+				}
+				for (int r = 1; r < order; r++)
+					for (int j = order - 1; j >= r; j--)
+					{
+						int i = span - order + 1 + j;
+						double denominator = knots[i + order - r] - knots[i];
+						double a = denominator == 0 ? 0 : (u - knots[i]) / denominator;
+						x[j] = (1 - a) * x[j - 1] + a * x[j];
+						y[j] = (1 - a) * y[j - 1] + a * y[j];
+					}
+				points.Add(new PointF((float)x[order - 1], (float)y[order - 1]));
+			}
 			return points.ToArray();
 		}
 

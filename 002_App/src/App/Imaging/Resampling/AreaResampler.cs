@@ -106,8 +106,8 @@ namespace App.Imaging.Resampling
 			{
 				quality = 100;
 			}
-			columnMap = IndexMapper.BuildMap(destArea.Width, sourceArea.Width);
-			rowMap = IndexMapper.BuildMap(destArea.Height, sourceArea.Height);
+			columnMap = IndexMapper.BuildIndexMap(destArea.Width, sourceArea.Width);
+			rowMap = IndexMapper.BuildIndexMap(destArea.Height, sourceArea.Height);
 			sourceWidth = sourceRect.Width;
 			sourceHeight = sourceRect.Height;
 			destWidth = destRect.Width;

@@ -102,6 +102,27 @@ namespace Imaging.Tests
 			Assert.Equal(Color.FromArgb(0, 0, 255), bitmap.GetPixel(2, 2));
 		}
 
+		[Fact]
+		public void BilinearBlendsWhenEnlargingAndAveragesWhenShrinking()
+		{
+			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(2, 1));
+			display.Resampling.Method = ImGearResampleModes.BILINEAR;
+			// 2 x 1 at zoom 4: the two pixel centres fall on device columns 1.5 and 5.5; the ends
+			// keep the edge values and the middle blends.
+			Bitmap bitmap = DrawOn(display, new View(8, 4));
+			Assert.Equal(Color.FromArgb(0, 0, 0), bitmap.GetPixel(0, 0));
+			Assert.Equal(Color.FromArgb(16, 16, 16), bitmap.GetPixel(7, 3));
+			int middle = bitmap.GetPixel(4, 2).R;
+			Assert.InRange(middle, 6, 10);
+
+			// 4 x 4 into 2 x 2: each device pixel is the mean of a 2 x 2 block.
+			display.Page = GrayPage(4, 4);
+			bitmap = DrawOn(display, new View(2, 2));
+			Assert.Equal(Color.FromArgb(40, 40, 40), bitmap.GetPixel(0, 0));
+			Assert.Equal(Color.FromArgb(72, 72, 72), bitmap.GetPixel(1, 0));
+			Assert.Equal(Color.FromArgb(200, 200, 200), bitmap.GetPixel(1, 1));
+		}
+
 		sealed class ContrastSettings : IImGearContrastSettings
 		{
 			public double Contrast { get; set; }

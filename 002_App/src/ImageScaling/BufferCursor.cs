@@ -134,6 +134,22 @@ namespace ImageScaling
 		}
 
 		/// <summary>
+		/// The unsigned short at index.
+		/// </summary>
+		public ushort Read(int index, ushort type)
+		{
+			return (ushort)Read(index, (short)0);
+		}
+
+		/// <summary>
+		/// The unsigned int at index.
+		/// </summary>
+		public uint Read(int index, uint type)
+		{
+			return (uint)GetInt(index);
+		}
+
+		/// <summary>
 		/// The int at index.
 		/// </summary>
 		public int Read(int index, int type)
@@ -169,6 +185,16 @@ namespace ImageScaling
 				bytes[offset + index] = value;
 			else
 				WriteBytes(index, 1, value);
+		}
+
+		public void Write(int index, ushort value)
+		{
+			ႭႼ(index, (short)value);
+		}
+
+		public void Write(int index, uint value)
+		{
+			SetInt(index, (int)value);
 		}
 
 		/// <summary>

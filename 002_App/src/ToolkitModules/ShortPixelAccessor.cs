@@ -39,7 +39,7 @@ namespace ToolkitModules
         public override uint[] GetPixels()
         {
             // Signed -1 widens to 4294967295, while unsigned 0xFFFF reads as 65535.
-            Pixel[0] = (uint)(m_IsSigned ? m_Data[m_Carriage] : (ushort) m_Data[m_Carriage]);
+            Pixel[0] = (uint)(m_IsSigned ? (int)m_Data[m_Carriage] : (ushort) m_Data[m_Carriage]);
             m_Carriage += m_PixelLength;
             return Pixel;
         }
@@ -49,7 +49,7 @@ namespace ToolkitModules
             // Random access: offset + index * channel count + channel, after which sequential
             // calls continue from there.
             m_Carriage = m_Offset + index * m_PixelLength + Number;
-            Pixel[0] = (uint)(m_IsSigned ? m_Data[m_Carriage] : (ushort) m_Data[m_Carriage]);
+            Pixel[0] = (uint)(m_IsSigned ? (int)m_Data[m_Carriage] : (ushort) m_Data[m_Carriage]);
             m_Carriage += m_PixelLength;
             return Pixel;
         }

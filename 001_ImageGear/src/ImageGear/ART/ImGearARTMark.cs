@@ -17,7 +17,7 @@ namespace ImageGear.ART
 	/// </summary>
 	public abstract partial class ImGearARTMark : ICloneable, INotifyPropertyChanged
 	{
-		readonly ImGearARTMarkType m_type;
+		internal readonly ImGearARTMarkType m_type;
 		internal ImGearRectangle m_bounds;
 		// Null for the kinds defined by their bounds alone.
 		internal ImGearPoint[] m_points;

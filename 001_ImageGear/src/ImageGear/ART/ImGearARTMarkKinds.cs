@@ -47,6 +47,31 @@ namespace ImageGear.ART
 		}
 
 		/// <summary>
+		/// The binary format knows only the filled and hollow kinds: a mark of the plain kind is
+		/// stored as filled when it has a fill (the fill then is the stored colour), else as
+		/// hollow with its border.
+		/// </summary>
+		internal void LegacyBoxType(ArtMarkData markData, ImGearARTMarkType plain, ImGearARTMarkType filled, ImGearARTMarkType hollow)
+		{
+			if (m_type != plain)
+				return;
+			if (m_fillColor != null)
+			{
+				markData.dwType = (int)filled;
+				markData.rgbColor1 = ArtMarkData.FromColor(m_fillColor);
+			}
+			else
+			{
+				markData.dwType = (int)hollow;
+				if (m_border != null)
+				{
+					markData.rgbColor1 = ArtMarkData.FromColor(m_border.Color);
+					markData.uLineSize = m_border.Width;
+				}
+			}
+		}
+
+		/// <summary>
 		/// The text blocks of the binary format, read back as a string.
 		/// </summary>
 		internal static string TextOf(ArtMarkData markData)
@@ -189,6 +214,7 @@ namespace ImageGear.ART
 			base.FillMarkData(markData);
 			if (m_border != null)
 				markData.uLineSize = m_border.Width;
+			LegacyBoxType(markData, ImGearARTMarkType.RECTANGLE, ImGearARTMarkType.FILLED_RECTANGLE, ImGearARTMarkType.HOLLOW_RECTANGLE);
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)
@@ -253,6 +279,12 @@ namespace ImageGear.ART
 			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
 			xml.Opacity = m_opacity;
 			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			LegacyBoxType(markData, ImGearARTMarkType.ELLIPSE, ImGearARTMarkType.FILLED_ELLIPSE, ImGearARTMarkType.HOLLOW_ELLIPSE);
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)
@@ -357,6 +389,9 @@ namespace ImageGear.ART
 			if (FontDisablePPM)
 				markData.lReserved3[9] = 1;
 			markData.SetText(ArtPageWriter.ART_BLOCK_ANTEXT, new BinaryAnnotation(Text ?? String.Empty));
+			// The binary format has no plain text kind; it is stored as typed text.
+			if (Type == ImGearARTMarkType.TEXT)
+				markData.dwType = (int)ImGearARTMarkType.TYPED_TEXT;
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)
@@ -453,6 +488,9 @@ namespace ImageGear.ART
 				markData.SetText(ArtPageWriter.ART_BLOCK_FILNAM, new StringAnnotation(FileName));
 			if (Data != null)
 				markData.SetText(ArtPageWriter.ART_BLOCK_DIB, new BinaryAnnotation() { RawData = Data });
+			// The binary format has no plain image kind: embedded with data, referenced without.
+			if (Type == ImGearARTMarkType.IMAGE)
+				markData.dwType = (int)(Data != null ? ImGearARTMarkType.IMAGE_EMBEDDED : ImGearARTMarkType.IMAGE_REFERENCE);
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)
@@ -694,7 +732,8 @@ namespace ImageGear.ART
 			{
 				m_points = new ImGearPoint[arrow.apPoints.lPoints];
 				Array.Copy(arrow.apPoints.ptPoint, m_points, m_points.Length);
-				EndHead.Type = (int)ImGearARTLineHeadType.OPEN;
+				if (arrow.lArrowEnd != 0)
+					EndHead.Type = (int)ImGearARTLineHeadType.OPEN;
 				EndHead.Angle = arrow.lArrowAngle;
 				EndHead.Length = arrow.lArrowLength;
 				UpdateBounds();
@@ -754,14 +793,13 @@ namespace ImageGear.ART
 		internal override void FillMarkData(ArtMarkData markData)
 		{
 			base.FillMarkData(markData);
-			if (EndHeadType != ImGearARTLineHeadType.NONE)
-			{
-				ArrowAnnotation arrow = new ArrowAnnotation();
-				arrow.lArrowAngle = EndHead.Angle;
-				arrow.lArrowLength = EndHead.Length;
-				Array.Copy(m_points, arrow.apPoints.ptPoint, 2);
-				markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, arrow);
-			}
+			// Lines keep their ends in an arrow block; lArrowEnd tells whether the end has a head.
+			ArrowAnnotation arrow = new ArrowAnnotation();
+			arrow.lArrowEnd = EndHeadType != ImGearARTLineHeadType.NONE ? 1 : 0;
+			arrow.lArrowAngle = EndHead.Angle;
+			arrow.lArrowLength = EndHead.Length;
+			Array.Copy(m_points, arrow.apPoints.ptPoint, 2);
+			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, arrow);
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)
@@ -872,6 +910,12 @@ namespace ImageGear.ART
 			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
 			xml.Opacity = m_opacity;
 			return xml;
+		}
+
+		internal override void FillMarkData(ArtMarkData markData)
+		{
+			base.FillMarkData(markData);
+			LegacyBoxType(markData, ImGearARTMarkType.POLYGON, ImGearARTMarkType.FILLED_POLYGON, ImGearARTMarkType.HOLLOW_POLYGON);
 		}
 
 		internal override void m_Draw(PageCoordinates.MarkPainter painter)

@@ -123,9 +123,9 @@ namespace ImageGear.ART
                     m_resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
-                // All later conversions assume centimeter based resolution, so this runs after the
-                // defaults above and before UpdateAspects.
-                m_resolution.ConvertUnits(ImGearResolutionUnits.CENTIMETERS);
+                // All later conversions assume meter based resolution, as the measurement units
+                // count per meter, so this runs after the defaults above and before UpdateAspects.
+                m_resolution.ConvertUnits(ImGearResolutionUnits.METERS);
                 
                 this.UpdateAspects();
                 this.TriggerPropertyChanged(String.Empty);

@@ -10,6 +10,7 @@ namespace ImageGear.Core
 	{
 		private ImGearROI roi;
 		private ImGearTransparency transparency;
+		private ImGearColorProfile colorProfile;
 
 		/// <summary>
 		/// A page with a new image of the given size, colour space and channel depths: a 1-bit
@@ -37,6 +38,15 @@ namespace ImageGear.Core
 		{
 			get { return transparency; }
 			set { transparency = value; }
+		}
+
+		/// <summary>
+		/// The colour profile the image's colours are given in, or null when it has none.
+		/// </summary>
+		public ImGearColorProfile ColorProfile
+		{
+			get { return colorProfile; }
+			set { colorProfile = value; }
 		}
 
 		/// <summary>

@@ -670,6 +670,9 @@ namespace ImageGear.Display
 			// resample renderer.
 			if (resampling.Method == ImGearResampleModes.BILINEAR && place.Mode == ImGearOrientationModes.TOP_LEFT && place.ZoomX > 1 && place.ZoomY > 1 && (lut == null || lut.ChannelLUTs.Length < 3))
 				return RenderResampled(place, area);
+			// Shrinking with blending averages the covered area.
+			if (resampling.Method == ImGearResampleModes.BILINEAR && place.Mode == ImGearOrientationModes.TOP_LEFT && place.ZoomX < 1 && place.ZoomY < 1 && dib is ColorDib && (lut == null || lut.ChannelLUTs.Length < 3))
+				return RenderAveraged(place, area);
 			DisplayRaster raster = new DisplayRaster(dib, lut, dicomSettings == null ? null : dicomSettings.DisplaySummaryLUT, null, background.Color, channels);
 			int bytesPerPixel = raster.BytesPerPixel;
 			App.Contrast.ChannelBuffer buffer = new App.Contrast.ChannelBuffer(area.Width, area.Height, bytesPerPixel * 8, null, 0, 0);
@@ -716,6 +719,31 @@ namespace ImageGear.Display
 				renderer.ResampleRows(new ImGearArrayRef(line), 0, row);
 				buffer.SeekRow(row);
 				Array.Copy(line, 0, buffer.Content, buffer.Carriage, area.Width * bytesPerPixel);
+			}
+			return buffer.ToBitmap();
+		}
+
+		/// <summary>
+		/// The device pixels of area, each the average of the image pixels it covers, by
+		/// AreaResampler.
+		/// </summary>
+		private Bitmap RenderAveraged(Placement place, ImGearRectangle area)
+		{
+			ImGearDIB dib = page.DIB;
+			ImGearRectangle target = new ImGearRectangle(0, 0, (int)Math.Ceiling(place.Image.Width * place.ZoomX), (int)Math.Ceiling(place.Image.Height * place.ZoomY));
+			ImGearRectangle clip = new ImGearRectangle(area.Left - (int)Math.Floor(place.OriginX), area.Top - (int)Math.Floor(place.OriginY), area.Width, area.Height);
+			ImGearLUT table = lut != null && lut.ChannelLUTs.Length > 0 ? lut[0] : (dicomSettings == null ? null : dicomSettings.DisplaySummaryLUT);
+			App.Imaging.Resampling.AreaResampler resampler = new App.Imaging.Resampling.AreaResampler(dib, place.Image, target, clip, 100, table, null);
+			int bytesPerPixel = resampler.GetReader().m_bIsGray ? 1 : 3;
+			App.Contrast.ChannelBuffer buffer = new App.Contrast.ChannelBuffer(area.Width, area.Height, bytesPerPixel * 8, null, 0, 0);
+			byte[] line = new byte[area.Width * bytesPerPixel];
+			for (int row = 0; row < area.Height; row++)
+			{
+				resampler.ResampleRows(new ImGearArrayRef(line), 0, row);
+				buffer.SeekRow(row);
+				// Bitmap rows hold blue, green, red.
+				for (int i = 0; i < line.Length; i++)
+					buffer.Content[buffer.Carriage + i] = bytesPerPixel == 1 ? line[i] : line[i - i % 3 + 2 - i % 3];
 			}
 			return buffer.ToBitmap();
 		}

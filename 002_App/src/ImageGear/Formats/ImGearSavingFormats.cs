@@ -6,5 +6,20 @@ namespace ImageGear.Formats
 	/// </summary>
 	public enum ImGearSavingFormats
 	{
+		/// <summary>
+		/// BMP, the default a U3D texture is encoded in (format id 1, the first of the output formats
+		/// the DWF codec maps to the engines' numbers).
+		/// </summary>
+		ImGearSavingFormatBMP = 1,
+
+		/// <summary>
+		/// JPEG (format id 20, which the DWF codec hands the engines as 40, their JPEG number).
+		/// </summary>
+		ImGearSavingFormatJPG = 20,
+
+		/// <summary>
+		/// PNG (format id 46, which the DWF codec hands the engines as 21, their PNG number).
+		/// </summary>
+		ImGearSavingFormatPNG = 46
 	}
 }

@@ -305,7 +305,7 @@ namespace Annotations.Marks
         internal override ImGearARTMarkObjectXML ToXmlObject()
         {
             ImGearARTMarkObjectXML imGearArtMarkObjectXml = base.ToXmlObject();
-            imGearArtMarkObjectXml.ItemElementName = ItemChoiceType.Text;
+            imGearArtMarkObjectXml.ItemElementName = ItemChoiceType.TEXT;
             ImGearARTTextXML imGearArtTextXml = new ImGearARTTextXML();
             if (this.hasBorder)
                 imGearArtTextXml.Border = this.ToXmlLine();

@@ -281,7 +281,7 @@ namespace App.DocumentStorage
                 artGroup.Objects = new ImGearARTMarkObjectXML[1];
                 ImGearARTMarkObjectXML markObject = new ImGearARTMarkObjectXML();
                 markObject.CoordinatesType = 1;
-                markObject.ItemElementName = ItemChoiceType.Ellipse;
+                markObject.ItemElementName = ItemChoiceType.ELLIPSE;
                 markObject.ID = 0;
                 markObject.Item = new ImGearARTEllipseXML();
                 artGroup.Objects[0] = markObject;

@@ -266,7 +266,7 @@ namespace App.Layout
             // An empty string is written rather than leaving the field null.
             mark.Mark.UserData = "";
 
-            element.ItemElementName = ItemChoiceType.Line;
+            element.ItemElementName = ItemChoiceType.LINE;
             mark.Opacity = Convert.ToInt32(GetOpacity());
             element.Item = mark;
 

@@ -247,7 +247,7 @@ namespace App.DocumentStorage
         internal override ImGearARTMarkObjectXML ToXmlObject()
         {
             ImGearARTMarkObjectXML markObject = base.ToXmlObject();
-            markObject.ItemElementName = ItemChoiceType.ellipse;
+            markObject.ItemElementName = ItemChoiceType.ELLIPSE;
             ImGearARTEllipseXML ellipse = new ImGearARTEllipseXML();
             // No fill colour is set when filling is off or the colour is null, so the toolkit
             // object keeps its own default fill.
@@ -383,7 +383,7 @@ namespace App.DocumentStorage
         internal override ImGearARTMarkObjectXML ToXmlObject()
         {
             ImGearARTMarkObjectXML markObject = base.ToXmlObject();
-            markObject.ItemElementName = ItemChoiceType.rectangle;
+            markObject.ItemElementName = ItemChoiceType.RECTANGLE;
             ImGearARTRectangleXML rectangle = new ImGearARTRectangleXML();
             if (this.isFilled)
             {

@@ -102,7 +102,7 @@ namespace App.Layout
 		internal override ImGearARTMarkObjectXML ToXmlObject()
 		{	
 			ImGearARTMarkObjectXML markObject = base.ToXmlObject();
-			markObject.ItemElementName = ItemChoiceType.Polygon;
+			markObject.ItemElementName = ItemChoiceType.POLYGON;
 
 			ImGearARTPolygonXML polygon = new ImGearARTPolygonXML();
 			if (hasBorder)

@@ -142,22 +142,22 @@ namespace App.Layout
         {
             ShapeElement shape = null;
             switch (markObject.ItemElementName) {
-                case ImageGear.ART.XML.ItemChoiceType.Polyline:
+                case ImageGear.ART.XML.ItemChoiceType.POLYLINE:
                     shape = new PolylineShape (markObject);
                     break;
-                case ImageGear.ART.XML.ItemChoiceType.TypedText:
+                case ImageGear.ART.XML.ItemChoiceType.TEXT:
                     shape = new TextMarkObject (markObject);
                     break;
-                case ImageGear.ART.XML.ItemChoiceType.Line:
+                case ImageGear.ART.XML.ItemChoiceType.LINE:
                     shape = new ArrowLine (markObject);
                     break;
-                case ImageGear.ART.XML.ItemChoiceType.Rectangle:
+                case ImageGear.ART.XML.ItemChoiceType.RECTANGLE:
                     shape = new RectangleMark (markObject);
                     break;
-                case ImageGear.ART.XML.ItemChoiceType.Polygon:
+                case ImageGear.ART.XML.ItemChoiceType.POLYGON:
                     shape = new PolygonMark (markObject);
                     break;
-                case ImageGear.ART.XML.ItemChoiceType.Ellipse:
+                case ImageGear.ART.XML.ItemChoiceType.ELLIPSE:
                     shape = new EllipseMark (markObject);
                     break;
                 default:
@@ -248,7 +248,7 @@ namespace App.Layout
                 int.TryParse (Id, out markObject.ID);
             }
 
-            markObject.ItemElementName = ImageGear.ART.XML.ItemChoiceType.TypedText1;
+            markObject.ItemElementName = ImageGear.ART.XML.ItemChoiceType.RESERVED;
             return markObject;
         }
 

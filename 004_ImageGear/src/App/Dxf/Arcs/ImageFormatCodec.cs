@@ -135,7 +135,7 @@ namespace App.Dxf.Arcs
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
             if (pageCount < 0)
-                pageCount = base.ႷႳ(reader);
+                pageCount = base.GetTotalPages(reader);
             // Read the whole data once
             Byte[] data = new Byte[reader.Length];
             reader.ReadFully(data, 0, data.Length);

@@ -45,14 +45,14 @@ namespace ImageGear.Formats.U3D
 		private static IImGearFormat Create3DU3DFormat(string libraryPath)
 		{
 			// SetPath precedes Init so the engine is loaded from the chosen folder.
-			U3dEngine.Default.SetPath(libraryPath);
-			U3dEngine.Init();
+			U3dEngine.FormatInfo.SetPath(libraryPath);
+			U3dEngine.U3D_init();
 
 			NativeVectorMethods.VersionInfo.SetPath(libraryPath);
 			NativeVectorMethods.GpbVectSetLicenseInfo(NativeVectorMethods.ConfigText);
 			// The engine gets the same ConfigText as the vector helpers, after they are
 			// configured.
-			U3dEngine.SetLicenseInfo(NativeVectorMethods.ConfigText);
+			U3dEngine.U3D_set_license_info(NativeVectorMethods.ConfigText);
 
 			return new U3dFormat();
 		}

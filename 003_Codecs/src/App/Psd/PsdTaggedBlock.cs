@@ -1,0 +1,75 @@
+using ToolkitModules;
+
+namespace App.Psd
+{
+	/// <summary>
+	/// An additional layer information block: signature, 4-byte key, 4-byte length, then the data,
+	/// padded to a multiple of 4 bytes. Blocks stand after the layer records (global) and at the end
+	/// of each layer record.
+	/// </summary>
+	internal sealed class PsdTaggedBlock
+	{
+		public byte[] Signature;
+		public byte[] Key;
+		/// <summary>Length of the data, without its padding.</summary>
+		public uint dwLen;
+		public byte[] lpData;
+		/// <summary>Where the data starts in the file.</summary>
+		public long m_dataOffest;
+
+		/// <summary>
+		/// Reads signature, key and length, leaving the stream at the start of the data.
+		/// </summary>
+		public void Ⴜ(FileHandle stream, PsdHeader header)
+		{
+			Signature = stream.ReadBytes(4);
+			Key = stream.ReadBytes(4);
+			dwLen = (uint)stream.ReadInt32();
+			m_dataOffest = stream.Position;
+		}
+
+		/// <summary>
+		/// Reads the data into lpData and returns the stream to the start of the data.
+		/// </summary>
+		public void ႳႣ(FileHandle stream)
+		{
+			stream.Position = m_dataOffest;
+			lpData = stream.ReadBytes((int)dwLen);
+			stream.Position = m_dataOffest;
+		}
+
+		/// <summary>
+		/// The block read whole: the stream is left after its padding.
+		/// </summary>
+		public void Read(FileHandle stream, PsdHeader header)
+		{
+			Ⴜ(stream, header);
+			ႳႣ(stream);
+			stream.Position = m_dataOffest + GetSize() - 12;
+		}
+
+		/// <summary>
+		/// The key as text.
+		/// </summary>
+		public string ႤႨ()
+		{
+			return Key == null ? null : ႳႭႷ.ByteEncoding.ႼႭ(Key);
+		}
+
+		/// <summary>
+		/// Bytes of the block without the padding of its data: 12 + dwLen.
+		/// </summary>
+		public long ႤႰ()
+		{
+			return 12L + dwLen;
+		}
+
+		/// <summary>
+		/// Bytes the block takes in the file, padding included: a 5-byte data gives 12 + 8 = 20.
+		/// </summary>
+		public int GetSize()
+		{
+			return 12 + (int)((dwLen + 3u) & ~3u);
+		}
+	}
+}

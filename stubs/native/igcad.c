@@ -48,6 +48,7 @@ IGV_EXPORT int CAD_write_dotnet(void *drawing, void **buffer, int *size, const c
 IGV_EXPORT void CADBUF_copyto(void *buffer, unsigned char *output);
 IGV_EXPORT void CADBUF_destroy(void *buffer);
 
+int i_IG_vect_text_get_textobj(void *text, int index, void **textobj);
 int i_IG_vect_ent_set_fillcolor(void *entity, igv_colorex *color);
 int i_IG_vect_ent_set_filltypeindex(void *entity, int index);
 int i_IG_vect_drwng_get_filltypeindex(void *drawing, int pattern, int material, int *index);
@@ -412,7 +413,7 @@ static void read_entity(reader *r, void *container, groups *gs, int from, int to
 		if ((e = add_entity(r, container, IGV_TEXT, gs, from, to))) {
 			igv_colorex color;
 			color = ((igv_entity *)e)->drawcolor;
-			i_IG_vect_text_create_textobj(e, -1, &t);
+			i_IG_vect_text_get_textobj(e, 0, &t);
 			i_IG_vect_textobj_set_text(t, value_of(gs, from, to, 1, ""));
 			i_IG_vect_textobj_set_fontheight(t, (float)real_of(gs, from, to, 40, 1));
 			i_IG_vect_textobj_set_color(t, color);
@@ -776,8 +777,9 @@ static void write_entity(text_out *o, igv_entity *e, const float *parent, int de
 		return;
 	}
 	case IGV_BEZIER: {
-		/* Pieces of the curve's degree that share their end points, each in its steps. */
-		int n = e->degree > 0 ? e->degree : 3, steps = e->steps > 0 ? e->steps : 10, piece;
+		/* Pieces of the curve's degree (all its points but one when unset) that share their end
+		 * points, each in its steps. */
+		int n = e->degree > 0 && e->degree < e->npoints ? e->degree : e->npoints - 1, steps = e->steps > 0 ? e->steps : 10, piece;
 		if (e->npoints < 2)
 			return;
 		polyline_start(o, e->drawcolor.c, 0);

@@ -210,6 +210,8 @@ static void identity(float *m)
 	m[0] = m[5] = m[10] = m[15] = 1.0f;
 }
 
+int i_IG_vect_text_create_textobj(void *text, int index, void **textobj);
+
 static igv_entity *new_entity(igv_drawing *d, int type, const char *id)
 {
 	igv_entity *e = calloc(1, sizeof *e);
@@ -230,9 +232,7 @@ static igv_entity *new_entity(igv_drawing *d, int type, const char *id)
 	e->linetype = e->filltype = -1;
 	e->children.kind = K_ENTITIES;
 	e->knots.kind = K_FLOATS;
-	e->degree = 3;
 	e->steps = 10;
-	e->order = 4;
 	e->index = d->nentities;
 	d->entities[d->nentities++] = e;
 	if (type == IGV_POLYLINE || type == IGV_POLYLINEEX || type == IGV_NURBS) {
@@ -244,6 +244,10 @@ static igv_entity *new_entity(igv_drawing *d, int type, const char *id)
 		e->regions = malloc(sizeof(igv_entities *));
 		e->regions[0] = new_entities();
 		e->nregions = 1;
+	}
+	if (type == IGV_TEXT) {
+		void *first;
+		i_IG_vect_text_create_textobj(e, -1, &first);
 	}
 	return e;
 }
@@ -759,6 +763,7 @@ int i_IG_vect_vertexcont_set_attrib_ex1(void *container, int index, int data, fl
 
 int i_IG_vect_NURBScurve_get_knotcont(void *curve, void **container) { ENT(curve); *container = &self->knots; return IGV_OK; }
 int i_IG_vect_NURBScurve_set_order(void *curve, int order) { ENT(curve); self->order = order; return IGV_OK; }
+int i_IG_vect_NURBScurve_get_order(void *curve, int *order) { ENT(curve); *order = self->order; return IGV_OK; }
 
 int i_IG_vect_dblcont_add_value(void *container, float value)
 {
@@ -805,6 +810,16 @@ int i_IG_vect_solid_get_point(void *e, int index, igv_point3 *p)
 int i_IG_vect_beziercurve_get_pointcount(void *e, int *count) { ENT(e); *count = self->npoints; return IGV_OK; }
 int i_IG_vect_beziercurve_set_stepcount(void *e, int count) { ENT(e); self->steps = count; return IGV_OK; }
 int i_IG_vect_beziercurve_set_degree(void *e, int degree) { ENT(e); self->degree = degree; return IGV_OK; }
+int i_IG_vect_beziercurve_get_degree(void *e, int *degree) { ENT(e); *degree = self->degree; return IGV_OK; }
+
+int i_IG_vect_beziercurve_get_point(void *e, int index, igv_point3 *p)
+{
+	ENT(e);
+	if (index < 0 || index >= self->npoints)
+		return IGV_BAD_INDEX;
+	*p = self->points[index];
+	return IGV_OK;
+}
 
 int i_IG_vect_beziercurve_add_point(void *e, igv_point3 *p)
 {
@@ -1013,7 +1028,11 @@ int i_IG_vect_data_copy(void *source, void **destination)
 		d->region = s->region;
 		for (j = 0; j < s->ntextobjs; j++) {
 			igv_textobj *t;
-			i_IG_vect_text_create_textobj(d, -1, &handle);
+			/* A text is made with its first text object. */
+			if (j < d->ntextobjs)
+				handle = d->textobjs[j];
+			else
+				i_IG_vect_text_create_textobj(d, -1, &handle);
 			t = handle;
 			free(t->text);
 			*t = *s->textobjs[j];

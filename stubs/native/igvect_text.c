@@ -228,7 +228,7 @@ void *igv_read_text(const char *text, int length)
 	void *handle;
 	igv_drawing *d;
 	igv_entity *e = NULL;
-	int pass, i, n, index, numbered, contours_read = 0, regions_read = 0;
+	int pass, i, n, index, numbered, contours_read = 0, regions_read = 0, textobjs_read = 0;
 	if (length < 8 || strncmp(text, "IGVECT 1", 8) != 0)
 		return NULL;
 	if (i_IG_vect_data_create(&handle) != IGV_OK)
@@ -268,7 +268,7 @@ void *igv_read_text(const char *text, int length)
 				free(face);
 			} else if (strcmp(word, "entity") == 0) {
 				e = entity_at(d, numbered++);
-				contours_read = regions_read = 0;
+				contours_read = regions_read = textobjs_read = 0;
 			} else if (strcmp(word, "view") == 0) {
 				igv_view *v;
 				i_IG_vect_drwng_create_view(d, &handle);
@@ -350,7 +350,12 @@ void *igv_read_text(const char *text, int length)
 				igv_textobj *t;
 				int font;
 				char *value;
-				i_IG_vect_text_create_textobj(e, -1, &handle);
+				/* A text is made with its first text object: the first record fills it. */
+				if (textobjs_read < e->ntextobjs)
+					handle = e->textobjs[textobjs_read];
+				else
+					i_IG_vect_text_create_textobj(e, -1, &handle);
+				textobjs_read++;
 				t = handle;
 				t->fontwidth = (float)number(&c); t->fontheight = (float)number(&c);
 				t->charbase = (float)number(&c); t->charup = (float)number(&c); t->spacing = (float)number(&c);

@@ -45,10 +45,16 @@ namespace FormatPlugins
 		/// </summary>
 		protected ImGearControlParameters m_Parameters;
 
+		/// <summary>
+		/// Parameters the format keeps for itself and does not offer to callers.
+		/// </summary>
+		protected ImGearControlParameters m_InternalParameters;
+
 		protected FormatFilter()
 		{
 			m_DetectionEnabled = true;
 			m_Parameters = new ImGearControlParameters();
+			m_InternalParameters = new ImGearControlParameters();
 		}
 
 		/// <summary>

@@ -83,5 +83,35 @@ namespace ႳႭႨ
 		{
 			getRaster = null;
 		}
+
+		/// <summary>
+		/// What a page is to be written in when its own format is not among those a codec takes:
+		/// ColorConversion.ColorSpaceBuilder.Convert builds the writer from it.
+		/// </summary>
+		public class SaveConversionOptions
+		{
+			/// <summary>
+			/// The formats the codec takes (ႳႭႥ.ColorSpaceEntry), in its order of preference.
+			/// </summary>
+			public System.Collections.ArrayList SupportedPixelFormats;
+
+			/// <summary>
+			/// How the format is picked when the page's own is not supported.
+			/// </summary>
+			public ImageGear.Formats.ImGearRasterConversionModes ConversionMode;
+
+			/// <summary>
+			/// True when the writer is to give rows; false when it only tells whether (and how) the
+			/// page can be written.
+			/// </summary>
+			public bool CompleteConstruction;
+
+			/// <summary>
+			/// True when colours are to be written in the standard space of their model rather than
+			/// with the page's profile. The pages hold no colour profiles, so their samples are
+			/// already in it.
+			/// </summary>
+			public bool StandardizeColorSpace;
+		}
 	}
 }

@@ -106,7 +106,7 @@ namespace Dwf
             //
             // Internal parameters.
             //
-            m_InternalParameters.ႨႷ(new ImGearControlParameter(LineNames.GetString(1539843559), (object)1f));
+            m_InternalParameters.Add(new ImGearControlParameter(LineNames.GetString(1539843559), (object)1f));
         }
 
         //---------------------------------------------------------------------
@@ -417,15 +417,15 @@ namespace Dwf
             pixels = new byte[bufferSize];
 
             ArrayList ArrayList = new ArrayList();
-            ArrayList.Add(new ႳႭႥ.Ⴍ(ImGearColorSpaceIDs.RGBA, 8, 0, null));
+            ArrayList.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 
-            ႳႭႨ.Ⴈ.ႭႭႠ conversionOptions = new ႳႭႨ.Ⴈ.ႭႭႠ();
+            ႳႭႨ.PageWriter.SaveConversionOptions conversionOptions = new ႳႭႨ.PageWriter.SaveConversionOptions();
             conversionOptions.CompleteConstruction = true;
             conversionOptions.ConversionMode = ImGearRasterConversionModes.ImGearRasterConversionModeDefault;
             conversionOptions.SupportedPixelFormats = ArrayList;
             conversionOptions.StandardizeColorSpace = true;
 
-            ႳႭႨ.Ⴈ converter = ႳႭႥ.Ⴗ.ႨႭ(image, conversionOptions);
+            ႳႭႨ.PageWriter converter = ColorConversion.ColorSpaceBuilder.Convert(image, conversionOptions);
 
             //
             // Create the texture

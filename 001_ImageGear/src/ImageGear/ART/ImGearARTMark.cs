@@ -407,6 +407,8 @@ namespace ImageGear.ART
 			mark.TextType = (ImGearARTTextType)xml.TextType;
 			mark.TextColor = ArtPageMapper.ToRgbQuad(xml.TextColor);
 			mark.TextOpacity = xml.TextOpacity;
+			mark.m_textOrientation = xml.Orientation;
+			mark.m_textAlignment = xml.Alignment;
 			if (xml.Font != null)
 			{
 				mark.FontName = xml.Font.Name;

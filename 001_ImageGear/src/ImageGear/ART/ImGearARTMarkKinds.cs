@@ -358,6 +358,9 @@ namespace ImageGear.ART
 		public bool FontDisablePPM { get; set; }
 		public ImGearARTPin Pin { get; set; }
 		public ImGearARTCallout Callout { get; set; }
+		// Orientation and alignment of the text inside its bounds, kept as the XML gives them.
+		internal int m_textOrientation;
+		internal int m_textAlignment;
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.TEXT; }
 
@@ -379,6 +382,8 @@ namespace ImageGear.ART
 				xml.Callout = ArtPageMapper.CreateCalloutWithBorder((int)Callout.Type, Callout.Point.X, Callout.Point.Y, Callout.Border);
 			xml.Opacity = m_opacity;
 			xml.TextOpacity = TextOpacity;
+			xml.Orientation = m_textOrientation;
+			xml.Alignment = m_textAlignment;
 			return xml;
 		}
 

@@ -53,6 +53,14 @@ namespace ImageGear.Core
 		}
 
 		/// <summary>
+		/// The number of alpha channels: 1 with an alpha channel, plain or premultiplied, else 0.
+		/// </summary>
+		public int AlphaChannelCount
+		{
+			get { return ContainsAlpha ? 1 : 0; }
+		}
+
+		/// <summary>
 		/// True when the alpha channel is premultiplied into the colour channels.
 		/// </summary>
 		public bool IsPremultiplied

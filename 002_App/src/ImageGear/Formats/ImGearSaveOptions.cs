@@ -10,6 +10,8 @@ namespace ImageGear.Formats
 		private ImGearSaveThumbnailOptions thumbnail = new ImGearSaveThumbnailOptions();
 		private bool validateLicense = true;
 		private bool applyRestrictions = true;
+		private ImGearRasterConversionModes conversionMode = ImGearRasterConversionModes.RCM_OPTIMAL;
+		private bool embedColorProfile;
 
 		/// <summary>
 		/// The options used when a caller gives none.
@@ -26,6 +28,25 @@ namespace ImageGear.Formats
 		{
 			get { return thumbnail; }
 			set { thumbnail = value; }
+		}
+
+		/// <summary>
+		/// How a page whose format the codec does not take is converted to one it does.
+		/// </summary>
+		public ImGearRasterConversionModes ConversionMode
+		{
+			get { return conversionMode; }
+			set { conversionMode = value; }
+		}
+
+		/// <summary>
+		/// Whether the page's colour profile is saved with it; when false the colours are written
+		/// in the standard space of their model.
+		/// </summary>
+		public bool EmbedColorProfile
+		{
+			get { return embedColorProfile; }
+			set { embedColorProfile = value; }
 		}
 
 		/// <summary>

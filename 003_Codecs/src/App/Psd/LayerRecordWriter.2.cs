@@ -10,6 +10,8 @@ using FormatCapabilities;
 using ႳႭႷ;
 using ႳႳ;
 using ImageDataDescriptors;
+using MetadataSupport;
+using ExtraChannelSupport;
 
 namespace App.Psd
 {
@@ -250,7 +252,7 @@ namespace App.Psd
 			}
 			stream.Seek(resourcesStart + resourcesLength, StreamPosition.BEGIN);
 			layerCount = 0;
-			layerMaskInfoLength = ႤႼ(stream, document.psdFileHdr);
+			layerMaskInfoLength = ReadLength(stream, document.psdFileHdr);
 			document.lBitmapOffset = (int)(stream.Position + layerMaskInfoLength);
 			if ((layerMaskInfoLength & 1) != 0)
 			{
@@ -258,14 +260,14 @@ namespace App.Psd
 			}
 			if (layerMaskInfoLength != 0)
 			{
-				layerInfoLength = ႤႼ(stream, document.psdFileHdr);
+				layerInfoLength = ReadLength(stream, document.psdFileHdr);
 				layerInfoBlock = null;
 				taggedBlocks = null;
 				bool layerInfoPresent = true;
 				if (layerInfoLength == 0)
 				{
 					stream.ReadInt32();
-					remaining = layerMaskInfoLength - ႭႤ(document.psdFileHdr) - 4;
+					remaining = layerMaskInfoLength - PSDGetPacketNumSize(document.psdFileHdr) - 4;
 					taggedBlocks = new ArrayList();
 					while (remaining > 4)
 					{

@@ -74,7 +74,7 @@ namespace App.Psd
 				// Iterates dwAdjustCount entries, which must not exceed the length of lppAdjust.
 				for (int j = 0; j < (long)((ulong)layer.dwAdjustCount); j++)
 				{
-					AdjustmentEntry entry = (AdjustmentEntry)layer.lppAdjust[j];
+					PsdTaggedBlock entry = (PsdTaggedBlock)layer.lppAdjust[j];
 					ImGearMetadataTree entryTree = new ImGearMetadataTree((ImGearMetadataFormats)1128, 1128);
 					adjustTree.Children.Add(entryTree);
 					string key = ႳႭႷ.ByteEncoding.GetString(entry.Key.Length, entry.Key, 0);

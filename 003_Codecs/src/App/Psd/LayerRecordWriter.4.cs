@@ -13,6 +13,7 @@ using ႳႭႷ;
 using ႳႳ;
 using ႳႳႳ;
 using ImageDataDescriptors;
+using MetadataSupport;
 
 namespace App.Psd
 {

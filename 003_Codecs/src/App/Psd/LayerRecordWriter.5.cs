@@ -5,6 +5,8 @@ using ImageGear.Formats;
 using ImageGear.Processing.Layers;
 using ႥႭ;
 using ToolkitModules;
+using FormatCapabilities;
+using MetadataSupport;
 using ႳႭႨ;
 using ႳႭႷ;
 using ႳႳ;
@@ -73,8 +75,8 @@ namespace App.Psd
                                     byte[] sigBytes = ByteEncoding.GetBytes(StringDecoderC.DecodeString(1263514825));
 
                                     // Add the signature and Key .
-                                    io.Write(sigBytes);
-                                    io.Write(KeyArr);
+                                    io.WriteBytes(sigBytes);
+                                    io.WriteBytes(KeyArr);
                                     int size = buffer.Length;
 
                                     // These keys take a size packet from PSDWritePacketNum, whose
@@ -91,20 +93,20 @@ namespace App.Psd
                                         io.WriteInt32(size);
 
                                     // Write the data.
-                                    io.Write(buffer);
+                                    io.WriteBytes(buffer);
 
                                     // Padding - 4  byte alignment of the additional info data
                                     if ((size & 3) != 0)
-                                        io.Write(new byte[4 - (size & 3)]);
+                                        io.WriteBytes(new byte[4 - (size & 3)]);
                                 }
                             }
                         }
 
                         // Write the tailer for the additional info
                         byte[] sig = ByteEncoding.GetBytes(StringTableSecond.GetString(1263514870));
-                        io.Write(sig);
+                        io.WriteBytes(sig);
                         sig = ByteEncoding.GetBytes(StringTableSecond.GetString(1263514869));
-                        io.Write(sig);
+                        io.WriteBytes(sig);
 
                         additionalInfoSizePos = io.Position;
                         totalImageSize = 0;
@@ -192,8 +194,8 @@ namespace App.Psd
                                 }
                             }
 
-                            io.Write(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514821)));
-                            io.Write(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514820)));
+                            io.WriteBytes(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514821)));
+                            io.WriteBytes(ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514820)));
                             io.WriteByte((byte)tmpImgLayer.Opacity);
                             io.WriteByte(0);
                             byte flags = 0;
@@ -224,7 +226,7 @@ namespace App.Psd
                             // The length is written as a single byte, so a name longer than 255
                             // bytes stores a wrapped length.
                             io.WriteByte((byte)Size_LayerName);
-                            io.Write(pcLayerName);
+                            io.WriteBytes(pcLayerName);
                             // One is taken off for the length byte already written. The loop then
                             // writes zero bytes until the name reaches the padded length.
                             Max_Size_LayerName--;
@@ -236,8 +238,8 @@ namespace App.Psd
                             if (tmpImgLayer.Name != null)
                             {
                                 string outName = tmpImgLayer.Name;
-                                io.Write(MetadataWriter.PsdConstants.PSD_RESOUCE_SIGNATURE);
-                                io.Write(ByteEncoding.GetBytes(StringTableSecond.GetString(1263514868)));
+                                io.WriteBytes(MetadataWriter.PsdConstants.PSD_RESOUCE_SIGNATURE);
+                                io.WriteBytes(ByteEncoding.GetBytes(StringTableSecond.GetString(1263514868)));
                                 // The block size is two 2-byte units plus 2 bytes per UTF-16
                                 // character. For example, "Layer" gives 4 + 10 = 14. The character
                                 // count written next holds only the character count.
@@ -254,9 +256,9 @@ namespace App.Psd
                             // field is the first of the three zero Int32 placeholders, so they and
                             // the names all count toward the size.
                             int layerDataSize = (int)(currentPos - layerDataSizePos - 4);
-                            io.Seek(layerDataSizePos);
+                            io.Seek(layerDataSizePos, StreamPosition.BEGIN);
                             io.WriteInt32(layerDataSize);
-                            io.Seek(currentPos);
+                            io.Seek(currentPos, StreamPosition.BEGIN);
                         }
                         else if (tmpLayer != null)
                         {
@@ -278,8 +280,8 @@ namespace App.Psd
                                 PSDWritePacketNum(io, document.psdFileHdr, 2);
                             }
 
-                            io.Write(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514868)));
-                            io.Write(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514827)));
+                            io.WriteBytes(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514868)));
+                            io.WriteBytes(ByteEncoding.GetBytes(StringTableFirst.GetString(1263514827)));
                             io.WriteByte(0);
                             io.WriteByte(0);
                             byte flags = 0;
@@ -303,7 +305,7 @@ namespace App.Psd
                             int Max_Size_LayerName = 1 + System.Math.Max(Size_LayerName, 1);
                             Max_Size_LayerName = ((Max_Size_LayerName + 3) / 4 * 4);
                             io.WriteByte((byte)Size_LayerName);
-                            io.Write(pcLayerName);
+                            io.WriteBytes(pcLayerName);
                             Max_Size_LayerName--;
                             while (Max_Size_LayerName-- > pcLayerName.Length)
                             {
@@ -313,9 +315,9 @@ namespace App.Psd
                             // Remember current position and fill in the layer size
                             currentPos = io.Position;
                             int layerDataSize = (int)(currentPos - layerDataSizePos - 4);
-                            io.Seek(layerDataSizePos);
+                            io.Seek(layerDataSizePos, StreamPosition.BEGIN);
                             io.WriteInt32(layerDataSize);
-                            io.Seek(currentPos);
+                            io.Seek(currentPos, StreamPosition.BEGIN);
                         }
                     }
 
@@ -330,7 +332,7 @@ namespace App.Psd
                                 ImGearImageLayer tmpImgLayer = (ImGearImageLayer)layeredPage.Layers[i];
                                 ImGearDIB tmpDIB = tmpImgLayer.Image.DIB;
 
-                                PageWriter translator = GetTranslator((ImGearRasterPage)tmpImgLayer.Image, loadOptions, compression, saveOptions);
+                                PageWriter translator = BeginSave((ImGearRasterPage)tmpImgLayer.Image, loadOptions, compression, saveOptions);
                                 // Layer channels are always written with DEFLATE_PRED. The
                                 // caller's compression setting is put back after the loop.
                                 options.nSaveCompressed = PsdCompression.DEFLATE_PRED;
@@ -342,17 +344,17 @@ namespace App.Psd
                                 // 4-byte bounds plus the 2-byte channel count, 16 + 2 = 18 bytes
                                 // after the layer start. This relies on the record layout written
                                 // above staying exactly the same.
-                                io.Seek(layerBeginChannelPos[i] + 16 + 2); // 4 + 4 + 4 + 4 + 2
+                                io.Seek(layerBeginChannelPos[i] + 16 + 2, StreamPosition.BEGIN); // 4 + 4 + 4 + 4 + 2
                                 for (int row = 0; row < rowSizes.Length; row++)
                                 {
                                     // Each channel entry is a 2-byte ID followed by a size packet.
                                     // Skip the ID and overwrite the placeholder size written when
                                     // the record was made. One entry is patched per element of
                                     // rowSizes, in channel order.
-                                    io.Seek(io.Position + 2);
+                                    io.Seek(io.Position + 2, StreamPosition.BEGIN);
                                     PSDWritePacketNum(io, document.psdFileHdr, (ulong)rowSizes[row]);
                                 }
-                                io.Seek(currentPos);
+                                io.Seek(currentPos, StreamPosition.BEGIN);
                             }
                             else if (tmpLayer != null)
                             {
@@ -372,12 +374,12 @@ namespace App.Psd
                         // multiple of 4 only when hasAdditionalInfo is set.
                         totalImageSize = io.Position - additionalInfoSizePos - PSDGetPacketNumSize(document.psdFileHdr);
                         if (hasAdditionalInfo && (totalImageSize & 3) != 0)
-                            io.Write(new byte[4 - (totalImageSize & 3)]);
+                            io.WriteBytes(new byte[4 - (totalImageSize & 3)]);
 
                         currentPos = io.Position;
-                        io.Seek(additionalInfoSizePos);
+                        io.Seek(additionalInfoSizePos, StreamPosition.BEGIN);
                         PSDWritePacketNum(io, document.psdFileHdr, (ulong)totalImageSize);
-                        io.Seek(currentPos);
+                        io.Seek(currentPos, StreamPosition.BEGIN);
                         if (!hasAdditionalInfo)
                             io.WriteInt32((int)LayerInfoSizePos);
                     }
@@ -387,12 +389,12 @@ namespace App.Psd
                     // is patched in, but it is not counted in that length.
                     totalImageSize = io.Position - imageDataSizePos - PSDGetPacketNumSize(document.psdFileHdr);
                     if ((totalImageSize & 3) != 0)
-                        io.Write(new byte[4 - (totalImageSize & 3)]);
+                        io.WriteBytes(new byte[4 - (totalImageSize & 3)]);
 
                     currentPos = io.Position;
-                    io.Seek(imageDataSizePos);
+                    io.Seek(imageDataSizePos, StreamPosition.BEGIN);
                     PSDWritePacketNum(io, document.psdFileHdr, (ulong)totalImageSize);
-                    io.Seek(currentPos);
+                    io.Seek(currentPos, StreamPosition.BEGIN);
                 }
             }
         }

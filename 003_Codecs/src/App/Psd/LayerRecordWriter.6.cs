@@ -10,6 +10,8 @@ using ႳႭႨ;
 using ႳႳႳ;
 using ImageGear.Formats;
 using ImageGear.Core;
+using MetadataSupport;
+using ExtraChannelSupport;
 
 #pragma warning disable
 namespace App.Psd
@@ -233,7 +235,7 @@ namespace App.Psd
             int offset = rasterPixels.Offset + index;
             if (page.DIB is ImageScaling.BinaryDib)
             {
-              RasterBuffer.CopyToBytes((int[]) rasterPixels.Content, rowBuffer, 0, length2);
+              ImageTransforms.RasterHelper.UnpackRuns((int[]) rasterPixels.Content, rowBuffer, 0, width);
             }
             else
             {

@@ -11,6 +11,9 @@ using FormatCapabilities;
 using ToolkitModules;
 using ႳႳ;
 using ႳႭႨ;
+using ႳႭႷ;
+using ImageDataDescriptors;
+using MetadataSupport;
 
 namespace App.Psd
 {
@@ -56,7 +59,7 @@ namespace App.Psd
 
 				for ( i = 0; i < RLEData.Length; i++ )
 				{
-                    WriteLength( writer, writePSDOptions.hdr.psdFileHdr, RLEData[ i ] );
+                    WriteRowLength( writer, writePSDOptions.hdr.psdFileHdr, RLEData[ i ] );
 				}
 			}
 
@@ -88,7 +91,7 @@ namespace App.Psd
 
 					if ( page.DIB is ImageScaling.BinaryDib )
 					{
-                        RasterBuffer.Copy( (int[])imagearray.Content, scanline, 0, rowLen );
+                        ImageTransforms.RasterHelper.UnpackRuns( (int[])imagearray.Content, scanline, 0, wPage );
                     }
 					else
 					{
@@ -132,7 +135,7 @@ namespace App.Psd
 					}
 					else
 					{
-						writer.Write( scanline );
+						writer.WriteBytes( scanline );
 					}
 				}
 			}
@@ -145,7 +148,7 @@ namespace App.Psd
 
 				for ( i = 0; i < RLEData.Length; i++ )
 				{
-                    WriteLength( writer, writePSDOptions.hdr.psdFileHdr, RLEData[ i ] );
+                    WriteRowLength( writer, writePSDOptions.hdr.psdFileHdr, RLEData[ i ] );
 				}
 
 				writer.Seek( (long)finalPosition, StreamPosition.BEGIN );
@@ -199,7 +202,7 @@ namespace App.Psd
             if (compression == (ImGearCompressions)0)
 				compression = (ImGearCompressions)1;
 
-            PageWriter imageIO = CreateImageIO( imagePage, saveOptions, compression, psdOptions );
+            PageWriter imageIO = BeginSave( imagePage, saveOptions, compression, psdOptions );
 
             try
             {
@@ -389,21 +392,21 @@ namespace App.Psd
 
 				while ( dataSkip > 0 )
 				{
-					AdjustmentEntry adjustment = new AdjustmentEntry();
+					PsdTaggedBlock adjustment = new PsdTaggedBlock();
 					adjustment.Read( fileStream, document.psdFileHdr );
 
 					string theStr = ByteEncoding.ႼႭ( adjustment.Key );
 					if ( theStr != null && theStr == StringTableFirst.GetString(1263514842) && adjustment.dwLen > 0 &&
 							adjustment.lpData != null && adjustment.lpData.Length >= 4 )
 					{
-						int nameLen = PixelReader.ReadInt32( adjustment.lpData, 0, fileStream.Order );
+						int nameLen = EndianConverter.ToInt32( adjustment.lpData, 0, fileStream.Order );
 						int maxNameLen = ( adjustment.lpData.Length - 4 ) / 2;
 						nameLen = Math.Max( 0, Math.Min( nameLen, maxNameLen ) );
 						char[] name = new char[ nameLen ];
 
 						for ( int k = 0; k < nameLen; k++ )
 						{
-							name[ k ] = (char)PixelReader.ReadUInt16( adjustment.lpData, 4 + k * 2, fileStream.Order );
+							name[ k ] = (char)EndianConverter.ToInt16( adjustment.lpData, 4 + k * 2, fileStream.Order );
 						}
 						adjust.strUName = new string( name );
 					}

@@ -3,11 +3,7 @@ using ImageGear.Core;
 using ImageGear.Processing.Layers;
 using EncodedStrings;
 using App.Compression;
-using App.Core;
-using App.Core.Helpers;
-using App.IO;
-using App.IO.Binary;
-using App.IO.Streams;
+using ႳႭႷ;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
@@ -144,7 +140,7 @@ namespace App.Psd
                         short[] samples = new short[data.lpImageBuff.Length / bytesPerSample];
                         for (int i = 0; i < samples.Length; i++)
                         {
-                            samples[i] = PixelReader.ReadInt16(data.lpImageBuff, i * bytesPerSample, stream.Order);
+                            samples[i] = EndianConverter.ToInt16(data.lpImageBuff, i * bytesPerSample, stream.Order);
                         }
                         for (int i = 1; i < samples.Length; i++)
                         {
@@ -152,7 +148,7 @@ namespace App.Psd
                         }
                         for (int i = 0; i < samples.Length; i++)
                         {
-                            PixelReader.WriteInt16(samples[i], data.lpImageBuff, i * bytesPerSample, stream.Order);
+                            EndianConverter.WriteInt16(samples[i], data.lpImageBuff, i * bytesPerSample, stream.Order);
                         }
                     }
                 }

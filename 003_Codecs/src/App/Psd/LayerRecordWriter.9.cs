@@ -204,7 +204,7 @@ namespace App.Psd {
                         } else {
                             short[] shorts = (short[]) raster.Content;
                             for (int c = 0; c < channelCount; c++) {
-                                short value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
+                                short value = EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 shorts[offset + c] = channelMap[c] != -1 ? value : (short) 0;
                             }
                         }
@@ -214,7 +214,7 @@ namespace App.Psd {
                     } else {
                         short[] shorts = (short[]) raster.Content;
                         for (int x = 0; x < width; x++) {
-                            shorts[raster.Offset + x] = PixelReader.ReadInt16(channels[0].lpImageBuff, x * bytesPerSample, ByteOrder.BIG_ENDIAN);
+                            shorts[raster.Offset + x] = EndianConverter.ToInt16(channels[0].lpImageBuff, x * bytesPerSample, ByteOrder.BIG_ENDIAN);
                         }
                     }
                     break;
@@ -235,7 +235,7 @@ namespace App.Psd {
                             for (int c = 0; c < channelCount; c++) {
                                 short value = 0;
                                 if (channelMap[c] != -1) {
-                                    value = PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
+                                    value = EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 }
                                 shorts[offset + c] = value;
                             }
@@ -260,7 +260,7 @@ namespace App.Psd {
                             short[] shorts = (short[]) raster.Content;
                             for (int c = 0; c < dib.ColorSpace.ColorChannelCount; c++) {
                                 if (channelMap[c] != -1) {
-                                    value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
+                                    value = (ushort) EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 }
                                 shorts[offset + c] = (short) (65535 - value);
                             }
@@ -278,9 +278,9 @@ namespace App.Psd {
                             greenRed = channelMap[1] != -1 ? (float) (channels[channelMap[1]].lpImageBuff[x * bytesPerSample] - 128d) : 0f;
                             blueYellow = channelMap[2] != -1 ? (float) (channels[channelMap[2]].lpImageBuff[x * bytesPerSample] - 128d) : 0f;
                         } else {
-                            ushort lValue = (ushort) PixelReader.ReadInt16(channels[channelMap[0]].lpImageBuff, x * bytesPerSample, stream.Order);
-                            ushort aValue = (ushort) PixelReader.ReadInt16(channels[channelMap[1]].lpImageBuff, x * bytesPerSample, stream.Order);
-                            ushort bValue = (ushort) PixelReader.ReadInt16(channels[channelMap[2]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort lValue = (ushort) EndianConverter.ToInt16(channels[channelMap[0]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort aValue = (ushort) EndianConverter.ToInt16(channels[channelMap[1]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort bValue = (ushort) EndianConverter.ToInt16(channels[channelMap[2]].lpImageBuff, x * bytesPerSample, stream.Order);
                             lightness = channelMap[0] != -1 ? (float) (lValue * 0.0015259) : 0f;
                             greenRed = channelMap[1] != -1 ? (float) (aValue - 32768d) : 0f;
                             blueYellow = channelMap[2] != -1 ? (float) (bValue - 32768d) : 0f;
@@ -291,9 +291,9 @@ namespace App.Psd {
                         float cieZ;
                         if (lightness != 0d) {
                             float fy = (float) ((lightness + 16f) / 116d);
-                            cieY = LabInverse(fy);
-                            cieX = (float) (LabInverse((float) (greenRed * 0.002 + fy)) * 0.9505);
-                            cieZ = (float) (LabInverse((float) (fy - blueYellow * 0.005)) * 1.0889);
+                            cieY = Invf(fy);
+                            cieX = (float) (Invf((float) (greenRed * 0.002 + fy)) * 0.9505);
+                            cieZ = (float) (Invf((float) (fy - blueYellow * 0.005)) * 1.0889);
                         } else {
                             cieX = 0f;
                             cieY = 0f;
@@ -304,9 +304,9 @@ namespace App.Psd {
                         float green = (float) (-1.069 * cieX + 1.9778 * cieY + 0.0352 * cieZ);
                         float blue = (float) (0.0563 * cieX - 0.197 * cieY + 1.0511 * cieZ);
                         if (document.lpbRGBLUT != null) {
-                            red = ApplyLut(red, document.lpbRGBLUT);
-                            green = ApplyLut(green, document.lpbRGBLUT);
-                            blue = ApplyLut(blue, document.lpbRGBLUT);
+                            red = fixed_byte(red, document.lpbRGBLUT);
+                            green = fixed_byte(green, document.lpbRGBLUT);
+                            blue = fixed_byte(blue, document.lpbRGBLUT);
                         } else {
                             red = (float) (red * 255d);
                             green = (float) (green * 255d);
@@ -343,7 +343,7 @@ namespace App.Psd {
 
                 colorSpace = dib.ColorSpace;
                 if (colorSpace.ContainsAlpha && layer == null) {
-                    FillAlpha(raster, width, dib.BitsPerChannel, dib.ChannelCount, colorChannels);
+                    RemoveWhiteMatte(raster, width, dib.BitsPerChannel, dib.ChannelCount, colorChannels);
                 }
                 if (layer != null) {
                     continue;
@@ -366,7 +366,7 @@ namespace App.Psd {
                     } else {
                         short[] shorts = (short[]) raster.Content;
                         for (int c = firstExtra; c < channelCount; c++) {
-                            ushort value = (ushort) PixelReader.ReadInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
+                            ushort value = (ushort) EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                             shorts[offset + c] = channelMap[c] == -1 ? (short) 0 : (short) value;
                         }
                     }

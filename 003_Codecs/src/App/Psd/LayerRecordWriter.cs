@@ -168,7 +168,7 @@ namespace App.Psd
             ImGearMetadataLeaf namesLeaf;
             ImGearMetadataTree displayInfoTree;
             ImGearMetadataLeaf displayInfoLeaf;
-            const ImGearPSDTagIDs resourcesTag = ImGearPSDTagIDs.PhotoshopIPR;
+            const ImGearPSDTagIDs resourcesTag = ImGearPSDTagIDs.IMAGE_RESOURCES;
 
             // Passing -1 asks for the channel info of the composite page rather than of a layer.
             ExtraChannelInfo channelInfo = ResolveExtraChannelInfo(document, -1);
@@ -182,27 +182,27 @@ namespace App.Psd
                 channelInfo.nDibChannels = channelCount + ((mainChannelsOnly) ? 0 : document.nExtraChannels);
 
                 channelDepths = channelInfo.chDepth;
-                size.cX = (int)document.psdFileHdr.dwColumns;
-                size.cY = (int)document.psdFileHdr.dwRows;
+                size.Width = (int)document.psdFileHdr.dwColumns;
+                size.Height = (int)document.psdFileHdr.dwRows;
                 // The composite page takes its size from the header's columns and rows, e.g. 640
                 // columns and 480 rows give a 640 by 480 page.
-                layeredPage = new ImGearLayeredPage(size.cX, size.cY, colorSpace, channelDepths, false);
+                layeredPage = new ImGearLayeredPage(size.Width, size.Height, colorSpace, channelDepths, false);
 
                 layeredPage.DIB.ImageResolution = document.res;
 
                 // The document's metadata tree is attached to the page and then searched again
                 // below for image resources.
-                layeredPage.Metadata.Child = document.GetMetadataTree();
+                layeredPage.Metadata.Child = document.GetMetadata();
                 layeredPage.CompositionDimensions = size;
                 layeredPage.CompositionChanellDepths = channelDepths;
                 layeredPage.CompositionColorSpace = colorSpace;
 
-                resourcesTree = (ImGearMetadataTree)document.GetMetadataTree().Children.LookUp(
+                resourcesTree = (ImGearMetadataTree)document.GetMetadata().Children.LookUp(
                     resourcesTag);
                 if (resourcesTree != null)
                 {
                     profileTree = (ImGearMetadataTree)resourcesTree.Children.LookUp(
-                        ImGearPHOTOSHOPTagIDs.LabelColorProfileData);
+                        ImGearPHOTOSHOPTagIDs.ICC_PROFILE);
                     if (profileTree != null)
                     {
                         profileLeaf = null;

@@ -191,6 +191,10 @@ namespace ImageGear.ART.XML
     public ImGearARTXMLcallout Callout;
     public int Opacity;
     public int TextOpacity;
+    /// <summary>Orientation of the text inside its bounds.</summary>
+    public int Orientation;
+    /// <summary>Horizontal and vertical alignment of the text, OR-ed.</summary>
+    public int Alignment;
   }
 
   [XmlType(Namespace="http://tempuri.org/ARTXMLStorage.xsd")]
@@ -217,12 +221,12 @@ namespace ImageGear.ART.XML
     public ImGearARTXMLpoint[] Points;
     public ImGearARTXMLrgb FillColor;
     public int Opacity;
+    public bool Closed;
   }
 
   [XmlType(Namespace="http://tempuri.org/ARTXMLStorage.xsd")]
   public class ImGearARTPolylineXML : ImGearARTLineXML
   {
-    public bool Closed;
   }
 
   [XmlType(Namespace="http://tempuri.org/ARTXMLStorage.xsd")]

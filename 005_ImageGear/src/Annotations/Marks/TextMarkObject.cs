@@ -374,12 +374,12 @@ namespace Annotations.Marks
             imGearArtTextXml.TextOpacity = Convert.ToInt32(this.textOpacity);
             imGearArtTextXml.TextType = 0;
             imGearArtTextXml.Mark = new ImGearARTMarkXML();
-            imGearArtTextXml.Mark.Visible = this.GetVisible();
+            imGearArtTextXml.Mark.Visible = this.Visible;
             // 605 is the fixed mark type written for text marks. The mark's visibility and opacity
             // come from the base element.
             imGearArtTextXml.Mark.Type = 605;
             imGearArtTextXml.Mark.UserData = string.Empty;
-            imGearArtTextXml.Opacity = Convert.ToInt32(this.GetOpacity());
+            imGearArtTextXml.Opacity = Convert.ToInt32(this.Opacity);
             imGearArtMarkObjectXml.Item = imGearArtTextXml;
             return imGearArtMarkObjectXml;
         }

@@ -356,9 +356,8 @@ namespace App.DocumentStorage
 
         internal static string ToHexColor(byte R, byte G, byte B)
         {
-            // Despite the name, this writes decimal values separated by commas, not hex. For
-            // example, (255, 128, 0) gives "255,128,0".
-            String message = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", R, G, B);
+            // Writes the form ParseHexColor reads back. For example, (255, 128, 0) gives "#ff8000".
+            String message = String.Format(System.Globalization.CultureInfo.InvariantCulture, "#{0:x2}{1:x2}{2:x2}", R, G, B);
             return message;
         }
 

@@ -261,13 +261,13 @@ namespace App.Layout
             }
 
             mark.Mark = new ImGearARTMarkXML();
-            mark.Mark.Visible = IsVisible();
+            mark.Mark.Visible = Visible;
             mark.Mark.Type = 3;
             // An empty string is written rather than leaving the field null.
             mark.Mark.UserData = "";
 
             element.ItemElementName = ItemChoiceType.LINE;
-            mark.Opacity = Convert.ToInt32(GetOpacity());
+            mark.Opacity = Convert.ToInt32(Opacity);
             element.Item = mark;
 
             return element;

@@ -64,6 +64,7 @@ namespace App.DocumentStorage
     using ImageGear.Core;
     using App.Layout;
     using Drawing.Resources;
+    using ComponentFactory;
     
     
     /// <summary>
@@ -269,13 +270,13 @@ namespace App.DocumentStorage
             }
             ellipse.Bounds = this.ToXmlRect();
             ellipse.Mark = new ImGearARTMarkXML();
-            ellipse.Mark.Visible = this.IsVisible();
+            ellipse.Mark.Visible = this.Visible;
             // Toolkit mark type code for an ellipse; the rectangle uses 600.
             ellipse.Mark.Type = 601;
             ellipse.Mark.UserData = string.Empty;
             // Convert.ToInt32 rounds to the nearest integer, with halves going to even, so an
             // opacity of 127.5 becomes 128 and 126.5 becomes 126.
-            ellipse.Opacity = System.Convert.ToInt32(this.GetOpacity());
+            ellipse.Opacity = System.Convert.ToInt32(this.Opacity);
             markObject.Item = ellipse;
             return markObject;
         }
@@ -403,13 +404,13 @@ namespace App.DocumentStorage
             }
             rectangle.Bounds = this.ToXmlRect();
             rectangle.Mark = new ImGearARTMarkXML();
-            rectangle.Mark.Visible = this.IsVisible();
+            rectangle.Mark.Visible = this.Visible;
             // Toolkit mark type code for a rectangle; the ellipse uses 601.
             rectangle.Mark.Type = 600;
             rectangle.Mark.UserData = string.Empty;
             // Convert.ToInt32 rounds to the nearest integer, with halves going to even, so an
             // opacity of 127.5 becomes 128 and 126.5 becomes 126.
-            rectangle.Opacity = System.Convert.ToInt32(this.GetOpacity());
+            rectangle.Opacity = System.Convert.ToInt32(this.Opacity);
             markObject.Item = rectangle;
             return markObject;
         }

@@ -135,11 +135,11 @@ namespace App.Layout
 			}
 
 			polygon.Mark = new ImGearARTMarkXML();
-			polygon.Mark.Visible = IsVisible();
+			polygon.Mark.Visible = Visible;
 			polygon.Mark.Type = 604;
 			polygon.Mark.UserData = string.Empty;
             // Opacity is also rounded, not truncated.
-            polygon.Opacity = Convert.ToInt32(GetOpacity());
+            polygon.Opacity = Convert.ToInt32(Opacity);
 			markObject.Item = polygon;
 			return markObject;
 		}

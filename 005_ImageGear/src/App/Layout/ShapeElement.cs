@@ -454,6 +454,45 @@ namespace App.Layout
         }
 
         /// <summary>
+        /// The reverse of ToXmlLine and ToXmlRect: takes the id, visibility, bounds and opacity of
+        /// a mark record and, when the record has an outline, its colour, style and width.
+        /// </summary>
+        internal void ApplyXml (ImageGear.ART.XML.ImGearARTMarkObjectXML markObject, ImageGear.ART.XML.ImGearARTXMLline line, int opacity)
+        {
+            this.Id = markObject.ID.ToString (System.Globalization.CultureInfo.InvariantCulture);
+            ImageGear.ART.XML.ImGearARTMarkBaseXML item = markObject.Item as ImageGear.ART.XML.ImGearARTMarkBaseXML;
+            if (item != null && item.Mark != null) {
+                this.Visible = item.Mark.Visible;
+            }
+            if (item != null && item.Bounds != null) {
+                this.Bounds = new System.Drawing.RectangleF (item.Bounds.X, item.Bounds.Y, item.Bounds.Width, item.Bounds.Height);
+            }
+            this.Opacity = opacity;
+            if (line != null) {
+                if (line.Color != null) {
+                    this.Color = ArtDocumentCodec.ToHexColor (line.Color.Red, line.Color.Green, line.Color.Blue);
+                }
+                this.Style = (ComponentFactory.FillStyle)line.Style;
+                this.LineWidth = line.Width;
+            }
+        }
+
+        /// <summary>
+        /// The reverse of the point loops in ToXmlObject.
+        /// </summary>
+        internal static System.Drawing.PointF[] FromXmlPoints (ImageGear.ART.XML.ImGearARTXMLpoint[] xmlPoints)
+        {
+            if (xmlPoints == null) {
+                return new System.Drawing.PointF[0];
+            }
+            System.Drawing.PointF[] points = new System.Drawing.PointF[xmlPoints.Length];
+            for (int i = 0; i < xmlPoints.Length; i++) {
+                points [i] = new System.Drawing.PointF (xmlPoints [i].X, xmlPoints [i].Y);
+            }
+            return points;
+        }
+
+        /// <summary>
         /// Hand-written scanner for one JSON-like object. Each key is lower-cased and maps to an
         /// ArrayList of values, so a repeated key keeps every value in arrival order. Quoted
         /// strings go through ReadJsonString, a nested object becomes a nested SortedList, and each

@@ -22,10 +22,10 @@ namespace App.Dxf.Arcs
 					length = (ushort) ReadInt16Value(reader);
 			}
 			byte[] buffer = new byte[256];
-			if (m_stringList != null)
+			if (stringTable != null)
 			{
-				m_stringList = null;
-				m_stringCount = 0;
+				stringTable = null;
+				stringCount = 0;
 			}
 			long start = reader.Position;
 			int count;
@@ -56,8 +56,8 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_colorMode = (ushort) ReadInt16Value(reader);
-			if (m_extendedFormat == true)
+			colorSelectionMode = (ushort) ReadInt16Value(reader);
+			if (InDefaults == true)
 			{
 				ResetColors();
 			}
@@ -70,9 +70,9 @@ namespace App.Dxf.Arcs
 					length = (ushort) ReadInt16Value(reader);
 			}
 			int red, green, blue;
-			red = ReadVariableInt(reader, this.m_colorPrecision);
-			green = ReadVariableInt(reader, this.m_colorPrecision);
-			blue = ReadVariableInt(reader, this.m_colorPrecision);
+			red = ReadVariableInt(reader, this.colorPrecision);
+			green = ReadVariableInt(reader, this.colorPrecision);
+			blue = ReadVariableInt(reader, this.colorPrecision);
 			if (m_useBackgroundFlag == false || m_backgroundVisible == true)
 			{
 				m_nBkGnd.m_r = (byte) red;
@@ -90,29 +90,29 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			if (m_extendedFormat)
+			if (InDefaults)
 			{
-                m_extendedExtent.vdc.extleft = ReadScaledFloat(reader);
-                m_extendedExtent.vdc.exttop = ReadScaledFloat(reader);
-				m_extendedExtent.vdc.extright = ReadScaledFloat(reader);
-				m_extendedExtent.vdc.extbottom = ReadScaledFloat(reader);
+                defaultAttributes.vdc.extleft = ReadScaledFloat(reader);
+                defaultAttributes.vdc.exttop = ReadScaledFloat(reader);
+				defaultAttributes.vdc.extright = ReadScaledFloat(reader);
+				defaultAttributes.vdc.extbottom = ReadScaledFloat(reader);
 				ApplySizeScaling(true);
 				return;
 			}
-			m_extent.vdc.extleft = ReadScaledFloat(reader);
-			m_extent.vdc.exttop = ReadScaledFloat(reader);
-			m_extent.vdc.extright = ReadScaledFloat(reader);
-			m_extent.vdc.extbottom = ReadScaledFloat(reader);
-			if (m_extent.vdc.extleft > m_extent.vdc.extright || m_extent.vdc.exttop > m_extent.vdc.extbottom)
+			currentAttributes.vdc.extleft = ReadScaledFloat(reader);
+			currentAttributes.vdc.exttop = ReadScaledFloat(reader);
+			currentAttributes.vdc.extright = ReadScaledFloat(reader);
+			currentAttributes.vdc.extbottom = ReadScaledFloat(reader);
+			if (currentAttributes.vdc.extleft > currentAttributes.vdc.extright || currentAttributes.vdc.exttop > currentAttributes.vdc.extbottom)
 			{
 				block = IntPtr.Zero;
 				container = IntPtr.Zero;
-				Dwf.NativeVectorMethods.DrwngCreateEntity(m_drawing, ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843567), ref block);
-				if (m_extent.vdc.extleft > m_extent.vdc.extright)
+				Dwf.NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.BLOCK, App.Plotting.LineNames.GetString(1539843567), ref block);
+				if (currentAttributes.vdc.extleft > currentAttributes.vdc.extright)
 				{
 					Dwf.NativeVectorMethods.EntScale(block, -1.0F, 1.0F, 1.0F, 0);
 				}
-				if (m_extent.vdc.exttop > m_extent.vdc.extbottom)
+				if (currentAttributes.vdc.exttop > currentAttributes.vdc.extbottom)
 				{
 					Dwf.NativeVectorMethods.EntScale(block, 1.0F, -1.0F, 1.0F, 0);
 				}
@@ -154,7 +154,7 @@ namespace App.Dxf.Arcs
 			total = 0;
 			while (reader.Position - start < length && count < 16)
 			{
-				value = ReadVariableInt(reader, m_integerPrecision);
+				value = ReadVariableInt(reader, integerPrecision);
 				if (value == 0)
 					value = 1;
 				total += value;
@@ -185,7 +185,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_secondValue = (ushort) ReadInt16Value(reader);
+			edgeWidthMode = (ushort) ReadInt16Value(reader);
 		}
 
         private void ReadThirdValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -194,7 +194,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_thirdValue = (ushort) ReadInt16Value(reader);
+			m_lineWidthMode = (ushort) ReadInt16Value(reader);
 		}
 
         private void ReadIndexedValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -203,7 +203,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_indexedValue = (ushort) ReadInt16Value(reader);
+			markerSizeMode = (ushort) ReadInt16Value(reader);
 		}
 
 		private void ReadLineList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -274,8 +274,8 @@ namespace App.Dxf.Arcs
 			}
             m_styleTable.text[index].fontindex = ReadVariableInt(reader, m_indexPrecision);
             m_styleTable.text[index].precision = ReadInt16Value(reader);
-            m_styleTable.text[index].spacing = ReadFloatValue(reader, m_realPrecision);
-            m_styleTable.text[index].expansion = ReadFloatValue(reader, m_realPrecision);
+            m_styleTable.text[index].spacing = ReadFloatValue(reader, RealPrecision);
+            m_styleTable.text[index].expansion = ReadFloatValue(reader, RealPrecision);
             ReadColor(reader, ref m_styleTable.text[index].color);
 			m_styleTable.textcount = index + 1;
 		}
@@ -340,16 +340,16 @@ namespace App.Dxf.Arcs
 			exponent = (ushort) ReadInt16Value(reader);
 			mantissa = (ushort) ReadInt16Value(reader);
 			if (form == 0 && exponent == 12 && mantissa == 52)
-				m_realPrecision = 1;
+				RealPrecision = 1;
 			else
 				if (form != 0 && exponent == 16 && mantissa == 16)
-					m_realPrecision = 2;
+					RealPrecision = 2;
 				else
 					if (form != 0 && exponent == 32 && mantissa == 32)
-						m_realPrecision = 3;
+						RealPrecision = 3;
 					else
 						if (form == 0 && exponent == 9 && mantissa == 23)
-							m_realPrecision = 0;
+							RealPrecision = 0;
 		}
 
 		private void ReadIndexValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -358,7 +358,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_indexValue = ReadVariableInt(reader, m_integerPrecision);
+			colorIndexPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
 		private void ReadTypeCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -367,7 +367,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			m_indexPrecision = ReadVariableInt(reader, m_integerPrecision);
+			m_indexPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
 		private void ReadAttributeIndex(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -376,7 +376,7 @@ namespace App.Dxf.Arcs
 				if (length >= 31)
 					length = (ushort) ReadInt16Value(reader);
 			}
-			this.m_attributeIndex = ReadVariableInt(reader, m_integerPrecision);
+			this.vdcIntegerPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
 		private void ReadHorizontalMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -418,7 +418,7 @@ namespace App.Dxf.Arcs
 			}
 			flag = (ushort) ReadInt16Value(reader);
 			ReadColor(reader, ref entry);
-			index = FindColorIndex(m_colorMode, ref entry);
+			index = FindColorIndex(colorSelectionMode, ref entry);
 			if (flag == 0)
 			{
 				if (index >= 0)

@@ -81,7 +81,7 @@ namespace App.Dxf.Arcs
 				length = (ushort)ReadInt16Value(reader);
 			}
 			stateFlag = (ushort)ReadInt16Value(reader);
-			if (flaggedPass)
+			if (InDefaults)
 			{
 				ResetColors();
 			}
@@ -89,13 +89,13 @@ namespace App.Dxf.Arcs
 
 		private void ReadFlaggedPass(FileHandle reader, int length, IntPtr parent)
 		{
-			flaggedPass = true;
+			InDefaults = true;
 			if (length >= 31)
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
 			ParseElement(reader, parent, length);
-			flaggedPass = false;
+			InDefaults = false;
 		}
 
 		private bool TryReadEntityRecords(FileHandle reader, int length, IntPtr parent)
@@ -242,7 +242,7 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
 				defaultAttributes.line.width = ReadScaledFloat(reader);
 			}
@@ -258,13 +258,13 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
-				defaultAttributes.line.bundleindex = ReadVariableInt(reader, indexPrecision);
+				defaultAttributes.line.bundleindex = ReadVariableInt(reader, m_indexPrecision);
 			}
 			else
 			{
-				currentAttributes.line.bundleindex = ReadVariableInt(reader, indexPrecision);
+				currentAttributes.line.bundleindex = ReadVariableInt(reader, m_indexPrecision);
 			}
 		}
 
@@ -274,13 +274,13 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
-				defaultAttributes.line.type = ReadVariableInt(reader, indexPrecision);
+				defaultAttributes.line.type = ReadVariableInt(reader, m_indexPrecision);
 			}
 			else
 			{
-				currentAttributes.line.type = ReadVariableInt(reader, indexPrecision);
+				currentAttributes.line.type = ReadVariableInt(reader, m_indexPrecision);
 			}
 		}
 
@@ -290,7 +290,7 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
 				ReadColor(reader, ref defaultAttributes.line.color);
 			}
@@ -342,7 +342,7 @@ namespace App.Dxf.Arcs
 				}
 				pointIndex++;
 			}
-			bool validBundle = currentAttributes.line.bundleindex >= 0 && bundleTable.linecount > currentAttributes.line.bundleindex;
+			bool validBundle = currentAttributes.line.bundleindex >= 0 && m_styleTable.linecount > currentAttributes.line.bundleindex;
 			int lineType;
 			if (aspectSourceFlags[0] == 0)
 			{
@@ -350,7 +350,7 @@ namespace App.Dxf.Arcs
 			}
 			else if (validBundle)
 			{
-				lineType = bundleTable.line[currentAttributes.line.bundleindex].type;
+				lineType = m_styleTable.line[currentAttributes.line.bundleindex].type;
 			}
 			else
 			{
@@ -363,7 +363,7 @@ namespace App.Dxf.Arcs
 			}
 			else if (validBundle)
 			{
-				color = ToVectorColor(ref bundleTable.line[currentAttributes.line.bundleindex].color);
+				color = ToVectorColor(ref m_styleTable.line[currentAttributes.line.bundleindex].color);
 			}
 			else
 			{
@@ -376,7 +376,7 @@ namespace App.Dxf.Arcs
 			}
 			else if (validBundle)
 			{
-				lineWidth = bundleTable.line[currentAttributes.line.bundleindex].width;
+				lineWidth = m_styleTable.line[currentAttributes.line.bundleindex].width;
 			}
 			else
 			{
@@ -387,7 +387,7 @@ namespace App.Dxf.Arcs
 				ApplyEdgeStyle(polyline);
 				return;
 			}
-			ApplyLineStyle(polyline, ComputeLineWidth(lineWidthMode, lineWidth), lineType);
+			ApplyLineStyle(polyline, ScaleLineWidth(m_lineWidthMode, lineWidth), lineType);
 			NativeVectorMethods.EntSetDrawColor(polyline, ref color);
 		}
 
@@ -459,7 +459,7 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
 				defaultAttributes.text.bundleindex = ReadVariableInt(reader, integerPrecision);
 			}
@@ -475,7 +475,7 @@ namespace App.Dxf.Arcs
 			{
 				length = (ushort)ReadInt16Value(reader);
 			}
-			if (flaggedPass)
+			if (InDefaults)
 			{
 				ReadColor(reader, ref defaultAttributes.text.color);
 			}

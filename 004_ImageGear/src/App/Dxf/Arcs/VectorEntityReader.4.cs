@@ -24,11 +24,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.height = ReadScaledFloat(__Reader);
+                currentAttributes.text.height = ReadScaledFloat(__Reader);
             }
             else
             {
-                Defaults.text.height = ReadScaledFloat(__Reader);
+                defaultAttributes.text.height = ReadScaledFloat(__Reader);
             }
         }
 
@@ -41,11 +41,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.font = ReadVariableInt(__Reader, FontIndexPrecision);
+                currentAttributes.text.font = ReadVariableInt(__Reader, m_indexPrecision);
             }
             else
             {
-                Defaults.text.font = ReadVariableInt(__Reader, FontIndexPrecision);
+                defaultAttributes.text.font = ReadVariableInt(__Reader, m_indexPrecision);
             }
         }
 
@@ -58,11 +58,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.spacing = ReadFloatValue(__Reader, RealPrecision);
+                currentAttributes.text.spacing = ReadFloatValue(__Reader, RealPrecision);
             }
             else
             {
-                Defaults.text.spacing = ReadFloatValue(__Reader, RealPrecision);
+                defaultAttributes.text.spacing = ReadFloatValue(__Reader, RealPrecision);
             }
         }
 
@@ -75,11 +75,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.expansion = ReadFloatValue(__Reader, RealPrecision);
+                currentAttributes.text.expansion = ReadFloatValue(__Reader, RealPrecision);
             }
             else
             {
-                Defaults.text.expansion = ReadFloatValue(__Reader, RealPrecision);
+                defaultAttributes.text.expansion = ReadFloatValue(__Reader, RealPrecision);
             }
         }
 
@@ -92,11 +92,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.restricttype = ReadInt16Value(__Reader);
+                currentAttributes.text.restricttype = ReadInt16Value(__Reader);
             }
             else
             {
-                Defaults.text.restricttype = ReadInt16Value(__Reader);
+                defaultAttributes.text.restricttype = ReadInt16Value(__Reader);
             }
         }
 
@@ -113,17 +113,17 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.alignh = (UInt16)ReadInt16Value(__Reader);
-                Current.text.alignv = (UInt16)ReadInt16Value(__Reader);
-                Current.text.alignhcont = ReadFloatValue(__Reader, RealPrecision);
-                Current.text.alignvcont = ReadFloatValue(__Reader, RealPrecision);
+                currentAttributes.text.alignh = (UInt16)ReadInt16Value(__Reader);
+                currentAttributes.text.alignv = (UInt16)ReadInt16Value(__Reader);
+                currentAttributes.text.alignhcont = ReadFloatValue(__Reader, RealPrecision);
+                currentAttributes.text.alignvcont = ReadFloatValue(__Reader, RealPrecision);
             }
             else
             {
-                Defaults.text.alignh = (UInt16)ReadInt16Value(__Reader);
-                Defaults.text.alignv = (UInt16)ReadInt16Value(__Reader);
-                Defaults.text.alignhcont = ReadFloatValue(__Reader, RealPrecision);
-                Defaults.text.alignvcont = ReadFloatValue(__Reader, RealPrecision);
+                defaultAttributes.text.alignh = (UInt16)ReadInt16Value(__Reader);
+                defaultAttributes.text.alignv = (UInt16)ReadInt16Value(__Reader);
+                defaultAttributes.text.alignhcont = ReadFloatValue(__Reader, RealPrecision);
+                defaultAttributes.text.alignvcont = ReadFloatValue(__Reader, RealPrecision);
             }
         }
 
@@ -136,11 +136,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.path = (UInt16)ReadInt16Value(__Reader);
+                currentAttributes.text.path = (UInt16)ReadInt16Value(__Reader);
             }
             else
             {
-                Defaults.text.path = (UInt16)ReadInt16Value(__Reader);
+                defaultAttributes.text.path = (UInt16)ReadInt16Value(__Reader);
             }
         }
 
@@ -157,17 +157,17 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.text.orientXup = ReadScaledFloat(__Reader);
-                Current.text.orientYup = ReadScaledFloat(__Reader);
-                Current.text.orientXbase = ReadScaledFloat(__Reader);
-                Current.text.orientYbase = ReadScaledFloat(__Reader);
+                currentAttributes.text.orientXup = ReadScaledFloat(__Reader);
+                currentAttributes.text.orientYup = ReadScaledFloat(__Reader);
+                currentAttributes.text.orientXbase = ReadScaledFloat(__Reader);
+                currentAttributes.text.orientYbase = ReadScaledFloat(__Reader);
             }
             else
             {
-                Defaults.text.orientXup = ReadScaledFloat(__Reader);
-                Defaults.text.orientYup = ReadScaledFloat(__Reader);
-                Defaults.text.orientXbase = ReadScaledFloat(__Reader);
-                Defaults.text.orientYbase = ReadScaledFloat(__Reader);
+                defaultAttributes.text.orientXup = ReadScaledFloat(__Reader);
+                defaultAttributes.text.orientYup = ReadScaledFloat(__Reader);
+                defaultAttributes.text.orientXbase = ReadScaledFloat(__Reader);
+                defaultAttributes.text.orientYbase = ReadScaledFloat(__Reader);
             }
         }
 
@@ -211,49 +211,49 @@ namespace App.Dxf.Arcs
 
             // A bundle entry is used only if the current bundle index is inside the text bundle
             // table.
-            __HasBundle = BundleTable.textcount > Current.text.bundleindex;
-            __BaseRotation = (float)Math.Atan2((double)Current.text.orientYbase, (double)Current.text.orientXbase);
+            __HasBundle = m_styleTable.textcount > currentAttributes.text.bundleindex;
+            __BaseRotation = (float)Math.Atan2((double)currentAttributes.text.orientYbase, (double)currentAttributes.text.orientXbase);
             // Aspect source flag 6 chooses an individual font (0) or a bundled one. Without a
             // bundle, the bundle index itself becomes the font number, unless it is past
             // FontCount, in which case the default font is used.
-            if (AspectSourceFlags[6] == 0)
+            if (aspectSourceFlags[6] == 0)
             {
                 // Font numbers in the record start at 1, while FontNames is indexed from 0.
-                __CurFont = Current.text.font - 1;
+                __CurFont = currentAttributes.text.font - 1;
             }
             else if (__HasBundle)
             {
-                __CurFont = BundleTable.text[Current.text.bundleindex].fontindex - 1;
+                __CurFont = m_styleTable.text[currentAttributes.text.bundleindex].fontindex - 1;
             }
-            else if (Current.text.bundleindex > FontCount)
+            else if (currentAttributes.text.bundleindex > stringCount)
             {
-                __CurFont = Defaults.text.font - 1;
+                __CurFont = defaultAttributes.text.font - 1;
             }
             else
             {
-                __CurFont = Current.text.bundleindex - 1;
+                __CurFont = currentAttributes.text.bundleindex - 1;
             }
 
-            if (AspectSourceFlags[10] == 0)
+            if (aspectSourceFlags[10] == 0)
             {
-                __RefColor = ToVectorColor(ref Current.text.color);
+                __RefColor = ToVectorColor(ref currentAttributes.text.color);
             }
             else if (__HasBundle)
             {
-                __RefColor = ToVectorColor(ref BundleTable.text[Current.text.bundleindex].color);
+                __RefColor = ToVectorColor(ref m_styleTable.text[currentAttributes.text.bundleindex].color);
             }
             else
             {
-                __RefColor = ToVectorColor(ref Defaults.text.color);
+                __RefColor = ToVectorColor(ref defaultAttributes.text.color);
             }
 
-            if ((AspectSourceFlags[8] != 0) && __HasBundle)
+            if ((aspectSourceFlags[8] != 0) && __HasBundle)
             {
-                __Scale = BundleTable.text[Current.text.bundleindex].expansion;
+                __Scale = m_styleTable.text[currentAttributes.text.bundleindex].expansion;
             }
             else
             {
-                __Scale = Current.text.expansion;
+                __Scale = currentAttributes.text.expansion;
             }
 
             // A zero or near-zero expansion is replaced by 1 so that the font width cannot
@@ -265,7 +265,7 @@ namespace App.Dxf.Arcs
 
             // Text path values 1 to 3 turn the baseline by 180, 90 and -90 degrees. Any other
             // value leaves it unrotated.
-            switch (Current.text.path)
+            switch (currentAttributes.text.path)
             {
                 case 1:
                     {
@@ -303,13 +303,13 @@ namespace App.Dxf.Arcs
             // reuses the alignment and position of the pending entity.
             if ((__Message == 16512) || (__Message == 16544))
             {
-                switch (Current.text.alignh)
+                switch (currentAttributes.text.alignh)
                 {
                     // Horizontal "normal" alignment depends on the text path. Path 0 maps to the
                     // same bit as left (case 1), path 1 to right (case 3), and vertical paths to
                     // centre.
                     case 0:
-                        switch (Current.text.path)
+                        switch (currentAttributes.text.path)
                         {
                             case 0:
                                 __Options |= 0x00001;
@@ -341,16 +341,16 @@ namespace App.Dxf.Arcs
 
                     case 4:
                         __Options |= 0x00080;
-                        __BaseX = Current.text.alignhcont;
+                        __BaseX = currentAttributes.text.alignhcont;
                         break;
                 }
 
-                switch (Current.text.alignv)
+                switch (currentAttributes.text.alignv)
                 {
                     // Vertical "normal" alignment uses the baseline bit (the same as case 4)
                     // except for path 3, which uses the top bit.
                     case 0:
-                        switch (Current.text.path)
+                        switch (currentAttributes.text.path)
                         {
                             case 0:
                             case 1:
@@ -384,7 +384,7 @@ namespace App.Dxf.Arcs
 
                     case 6:
                         __Options |= 0x00100;
-                        __BaseY = Current.text.alignvcont;
+                        __BaseY = currentAttributes.text.alignvcont;
                         break;
                 }
 
@@ -394,7 +394,7 @@ namespace App.Dxf.Arcs
                     __UP = ReadScaledFloat(__Reader);
                     // The restriction type selects one option bit at or above 0x00200, for example
                     // type 1 gives 0x00400.
-                    __Options |= 0x00200 << Current.text.restricttype;
+                    __Options |= 0x00200 << currentAttributes.text.restricttype;
                 }
 
                 // These values are read last in the alignment part and become the entity's start
@@ -405,7 +405,7 @@ namespace App.Dxf.Arcs
 
             __FinalFlag = ReadInt16Value(__Reader);
             byte __TextLength = __Reader.ReadByte();
-            __Reader.ReadBytes(__Buffer, 0, (int)__TextLength);
+            __Reader.Read(__Buffer, 0, (int)__TextLength);
             // The text is stored zero-terminated in a 256-byte buffer, so the longest byte count,
             // 255, still leaves room for the terminator at index 255.
             __Buffer[(int)__TextLength] = 0;
@@ -430,7 +430,7 @@ namespace App.Dxf.Arcs
             {
                 __Cos = (float)Math.Cos((double)__MatrixAngle);
                 __Sin = (float)Math.Sin((double)__MatrixAngle);
-                NativeVectorMethods.DrwngCreateEntity(Drawing, ImGearVectEntities.TEXT, LineNames.GetString(1539843567), ref __Entity);
+                NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.TEXT, LineNames.GetString(1539843567), ref __Entity);
                 NativeVectorMethods.TextGetTextObj(__Entity, 0, ref __TextObj);
                 NativeVectorMethods.TextSetBaseline(__Entity, __MatrixAngle);
                 __Point3D.m_x = __XUp;
@@ -470,7 +470,7 @@ namespace App.Dxf.Arcs
 
                 // Rotation about the z axis is only applied when the baseline direction differs
                 // from zero.
-                if (!IsZeroAngle(__BaseRotation))
+                if (!IsNearZero(__BaseRotation))
                 {
                     NativeVectorMethods.EntRotate(__Entity, __BaseRotation, 0f, 0f, 1f, -1);
                 }
@@ -482,13 +482,13 @@ namespace App.Dxf.Arcs
             __FontHandle = System.IntPtr.Zero;
             // A font number outside FontNames, including 0 after the minus one, falls back to a
             // fixed font name.
-            if ((__CurFont < 0) || (__CurFont >= FontCount))
+            if ((__CurFont < 0) || (__CurFont >= stringCount))
             {
                 __StrTmp = LineNames.GetString(1539843565);
             }
             else
             {
-                __StrTmp = FontNames[__CurFont].ToUpper();
+                __StrTmp = stringTable[__CurFont].ToUpper();
                 // A font name containing the marker string is created with weight 700 (bold). Any
                 // other name uses 400.
                 if (__StrTmp.IndexOf(LineNames.GetString(1539843566)) <= -1)
@@ -501,17 +501,17 @@ namespace App.Dxf.Arcs
                 }
             }
 
-            NativeVectorMethods.DrwngCreateFont(Drawing, __StrTmp, __FontWeight, 0, 0, ref __FontHandle);
+            NativeVectorMethods.DrwngCreateFont(drawing, __StrTmp, __FontWeight, 0, 0, ref __FontHandle);
             NativeVectorMethods.TextObjSetFont(__TextObj, __FontHandle);
             // The character up angle is measured from the up vector and then rotated by the
             // baseline orientation, so it stays in line with the entity rotation.
-            NativeVectorMethods.TextObjSetCharUp(__TextObj, (float)Math.Atan2((double)Current.text.orientXup, (double)Current.text.orientYup) + __BaseRotation);
+            NativeVectorMethods.TextObjSetCharUp(__TextObj, (float)Math.Atan2((double)currentAttributes.text.orientXup, (double)currentAttributes.text.orientYup) + __BaseRotation);
             NativeVectorMethods.TextObjSetColor(__TextObj, __RefColor);
-            NativeVectorMethods.TextObjSetFontHeight(__TextObj, Current.text.height);
+            NativeVectorMethods.TextObjSetFontHeight(__TextObj, currentAttributes.text.height);
             // Font width is height times expansion times a per-font factor. For example, a height
             // of 2, an expansion of 1.5 and a factor of 0.5 give a width of 1.5.
-            NativeVectorMethods.TextObjSetFontWidth(__TextObj, Current.text.height * __Scale * GetFontWidthFactor(__StrTmp, __FontWeight));
-            NativeVectorMethods.TextObjSetCharSpacing(__TextObj, Current.text.spacing);
+            NativeVectorMethods.TextObjSetFontWidth(__TextObj, currentAttributes.text.height * __Scale * GetFontWidthFactor(__StrTmp, __FontWeight));
+            NativeVectorMethods.TextObjSetCharSpacing(__TextObj, currentAttributes.text.spacing);
             NativeVectorMethods.TextObjSetText(__TextObj, __Buffer);
             // Once the final piece is written, the pending target is cleared so that a later
             // append record cannot extend a finished entity.
@@ -545,11 +545,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.edgevisibility = (UInt16)ReadInt16Value(__Reader);
+                currentAttributes.polygon.edgevisibility = (UInt16)ReadInt16Value(__Reader);
             }
             else
             {
-                Defaults.polygon.edgevisibility = (UInt16)ReadInt16Value(__Reader);
+                defaultAttributes.polygon.edgevisibility = (UInt16)ReadInt16Value(__Reader);
             }
         }
 
@@ -562,11 +562,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.edgewidth = ReadScaledFloat(__Reader);
+                currentAttributes.polygon.edgewidth = ReadScaledFloat(__Reader);
             }
             else
             {
-                Defaults.polygon.edgewidth = ReadScaledFloat(__Reader);
+                defaultAttributes.polygon.edgewidth = ReadScaledFloat(__Reader);
             }
         }
 
@@ -579,11 +579,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.edgebundleindex = ReadVariableInt(__Reader, IndexPrecision);
+                currentAttributes.polygon.edgebundleindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
             else
             {
-                Defaults.polygon.edgebundleindex = ReadVariableInt(__Reader, IndexPrecision);
+                defaultAttributes.polygon.edgebundleindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
         }
 
@@ -596,11 +596,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.edgetype = ReadVariableInt(__Reader, IndexPrecision);
+                currentAttributes.polygon.edgetype = ReadVariableInt(__Reader, m_indexPrecision);
             }
             else
             {
-                Defaults.polygon.edgetype = ReadVariableInt(__Reader, IndexPrecision);
+                defaultAttributes.polygon.edgetype = ReadVariableInt(__Reader, m_indexPrecision);
             }
         }
 
@@ -613,11 +613,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                ReadColor(__Reader, ref Current.polygon.edgecolor);
+                ReadColor(__Reader, ref currentAttributes.polygon.edgecolor);
             }
             else
             {
-                ReadColor(__Reader, ref Defaults.polygon.edgecolor);
+                ReadColor(__Reader, ref defaultAttributes.polygon.edgecolor);
             }
         }
 
@@ -630,11 +630,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.fillbundleindex = ReadVariableInt(__Reader, IndexPrecision);
+                currentAttributes.polygon.fillbundleindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
             else
             {
-                Defaults.polygon.fillbundleindex = ReadVariableInt(__Reader, IndexPrecision);
+                defaultAttributes.polygon.fillbundleindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
         }
 
@@ -647,11 +647,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.interiorstyle = (UInt16)ReadInt16Value(__Reader);
+                currentAttributes.polygon.interiorstyle = (UInt16)ReadInt16Value(__Reader);
             }
             else
             {
-                Defaults.polygon.interiorstyle = (UInt16)ReadInt16Value(__Reader);
+                defaultAttributes.polygon.interiorstyle = (UInt16)ReadInt16Value(__Reader);
             }
         }
 
@@ -664,11 +664,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                ReadColor(__Reader, ref Current.polygon.fillcolor);
+                ReadColor(__Reader, ref currentAttributes.polygon.fillcolor);
             }
             else
             {
-                ReadColor(__Reader, ref Defaults.polygon.fillcolor);
+                ReadColor(__Reader, ref defaultAttributes.polygon.fillcolor);
             }
         }
 
@@ -681,11 +681,11 @@ namespace App.Dxf.Arcs
 
             if (!InDefaults)
             {
-                Current.polygon.hatchindex = ReadVariableInt(__Reader, IndexPrecision);
+                currentAttributes.polygon.hatchindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
             else
             {
-                Defaults.polygon.hatchindex = ReadVariableInt(__Reader, IndexPrecision);
+                defaultAttributes.polygon.hatchindex = ReadVariableInt(__Reader, m_indexPrecision);
             }
         }
     }

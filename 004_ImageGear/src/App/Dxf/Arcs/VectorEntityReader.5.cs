@@ -7,11 +7,11 @@ namespace App.Dxf.Arcs {
     internal partial class VectorEntityReader : ElementHandlerBase {
         /// <summary>
         /// Builds one closed contour from a run of point records. Goes into the current figure
-        /// (ads) when one is set, otherwise into the given block. Edge style is always applied, but
+        /// (currentFigure) when one is set, otherwise into the given block. Edge style is always applied, but
         /// fill only for block entities.
         /// </summary>
         private void ParsePolylineRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
-            IntPtr figure = ads;
+            IntPtr figure = currentFigure;
             IntPtr entity = IntPtr.Zero;
             IntPtr entityCont = IntPtr.Zero;
             IntPtr vertexCont = IntPtr.Zero;
@@ -28,7 +28,7 @@ namespace App.Dxf.Arcs {
             ImGearVectorVertex vertex = new ImGearVectorVertex();
             vertex.m_point.m_z = 0;
             vertex.m_flags = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843567), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843567), ref entity);
             // When the figure already holds entities, a new region is opened first and its
             // container re-fetched, so this shape does not share a region with earlier ones. An
             // empty figure takes the entity in its current region.
@@ -58,7 +58,7 @@ namespace App.Dxf.Arcs {
             scale = ႠႰ();
             // acw returns false once the record data runs out. If it fails on the first call, no
             // points are added and only the closing vertex below is written, at (0,0).
-            for (int pointIndex = 0; acw(reader, scale, ref header, ref consumed, ref pointX, ref pointY); ++pointIndex) {
+            for (int pointIndex = 0; TryReadPoint(reader, scale, ref header, ref consumed, ref pointX, ref pointY); ++pointIndex) {
                 vertex.m_point.m_x = pointX;
                 vertex.m_point.m_y = pointY;
                 NativeVectorMethods.VertexContCreateVertexEx1(vertexCont, ref vertexIndex);
@@ -110,11 +110,11 @@ namespace App.Dxf.Arcs {
             int vertexIndex = 0;
             int remaining = 0;
 
-            figure = ads;
+            figure = currentFigure;
             ImGearVectorVertex vertex = new ImGearVectorVertex();
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843552), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.POLYLINEEX, App.Plotting.LineNames.GetString(1539843552), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);
@@ -142,7 +142,7 @@ namespace App.Dxf.Arcs {
             pointX = 0;
             pointY = 0;
             vertexIndex = 0;
-            while (acw(reader, scale, ref header, ref consumed, ref pointX, ref pointY)) {
+            while (TryReadPoint(reader, scale, ref header, ref consumed, ref pointX, ref pointY)) {
                 vertex.m_point.m_x = pointX;
                 vertex.m_point.m_y = pointY;
                 NativeVectorMethods.VertexContCreateVertexEx1(vertexCont, ref vertexIndex);
@@ -201,7 +201,7 @@ namespace App.Dxf.Arcs {
 
         /// <summary>
         /// Reads an open polyline into the block only, with no figure or region handling. Its color
-        /// and line width come from the current line state (ada.line) and are not set by
+        /// and line width come from the current line state (currentAttributes.line) and are not set by
         /// ApplyEdgeStyle.
         /// </summary>
         private void ParseStyledPolylineRecords(ToolkitModules.FileHandle reader, int header, IntPtr block) {
@@ -216,7 +216,7 @@ namespace App.Dxf.Arcs {
 
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843567), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843567), ref entity);
             NativeVectorMethods.BlockGetEntityCont(block, ref entityCont);
             NativeVectorMethods.EntContAddEntity(entityCont, entity);
             if (header >= 31) {
@@ -225,8 +225,8 @@ namespace App.Dxf.Arcs {
 
             // The first variable-length integer is read only to move past it. The second gives the
             // number of points to expect.
-            ReadVariableInt(reader, adk);
-            pointCount = ReadVariableInt(reader, adk);
+            ReadVariableInt(reader, integerPrecision);
+            pointCount = ReadVariableInt(reader, integerPrecision);
             NativeVectorMethods.PolylineGetVertexCont(entity, ref vertexCont);
             while (true) {
                 long start = reader.Position;
@@ -249,8 +249,8 @@ namespace App.Dxf.Arcs {
                 header = (ushort)ReadInt16Value(reader);
             }
 
-            color = ႤႳႨ(ref ada.line.color);
-            NativeVectorMethods.EntSetLineThickness(entity, ႰႥ(ႤႤ, ada.line.width));
+            color = ႤႳႨ(ref currentAttributes.line.color);
+            NativeVectorMethods.EntSetLineThickness(entity, ႰႥ(ႤႤ, currentAttributes.line.width));
             NativeVectorMethods.EntSetDrawColor(entity, ref color);
         }
 
@@ -273,10 +273,10 @@ namespace App.Dxf.Arcs {
             float top;
 
             ImGearVectorVertex vertex = new ImGearVectorVertex();
-            figure = ads;
+            figure = currentFigure;
             vertex.m_flags = 0;
             vertex.m_point.m_z = 0;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843557), ref entity);
+            NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.POLYLINE, App.Plotting.LineNames.GetString(1539843557), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);
@@ -346,8 +346,8 @@ namespace App.Dxf.Arcs {
             ImGearVectorPoint3D center = new ImGearVectorPoint3D();
             float radius;
 
-            figure = ads;
-            NativeVectorMethods.DrwngCreateEntity(acz, ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843559), ref entity);
+            figure = currentFigure;
+            NativeVectorMethods.DrwngCreateEntity(drawing, ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843559), ref entity);
             if (figure != IntPtr.Zero) {
                 NativeVectorMethods.FigureGetEntityCont(figure, ref entityCont);
                 NativeVectorMethods.EntContGetCount(entityCont, ref entityCount);

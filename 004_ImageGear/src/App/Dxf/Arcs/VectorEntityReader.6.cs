@@ -14,7 +14,7 @@ namespace App.Dxf.Arcs {
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
         private void ReadThreePointArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
-            nint hFigure = m_currentFigure;
+            nint hFigure = currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
 
@@ -22,7 +22,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
+                drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
                 ref hArcAbv);
 
             if (hFigure != IntPtr.Zero) {
@@ -160,9 +160,9 @@ namespace App.Dxf.Arcs {
             } else if (hFigure != IntPtr.Zero) {
                 ApplyEdgeStyle(hArcAbv);
             } else {
-                ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, m_currentAttributes.line.width), m_currentAttributes.line.type);
+                ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width), currentAttributes.line.type);
 
-                ImGearVectorColorEx color = ToVectorColor(ref m_currentAttributes.line.color);
+                ImGearVectorColorEx color = ToVectorColor(ref currentAttributes.line.color);
 
                 NativeVectorMethods.EntSetDrawColor(hArcAbv, ref color);
             }
@@ -184,7 +184,7 @@ namespace App.Dxf.Arcs {
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
         private void ReadCenterAngleArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
-            nint hFigure = m_currentFigure;
+            nint hFigure = currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
 
@@ -192,7 +192,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843563),
+                drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843563),
                 ref hArcAbv);
 
             // Same container and region rules as the three-point arc, keyed on this method's
@@ -263,9 +263,9 @@ namespace App.Dxf.Arcs {
             }
 
             ApplyFillStyle(hArcAbv);
-            ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, m_currentAttributes.line.width), m_currentAttributes.line.type);
+            ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width), currentAttributes.line.type);
 
-            ImGearVectorColorEx color = ToVectorColor(ref m_currentAttributes.line.color);
+            ImGearVectorColorEx color = ToVectorColor(ref currentAttributes.line.color);
 
             NativeVectorMethods.EntSetDrawColor(hArcAbv, ref color);
         }
@@ -278,7 +278,7 @@ namespace App.Dxf.Arcs {
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the ellipse outside a figure.</param>
         private void ReadEllipse(ToolkitModules.FileHandle reader, int length, nint parent) {
-            nint hFigure = m_currentFigure;
+            nint hFigure = currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
 
@@ -286,7 +286,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing,
+                drawing,
                 ImGearVectEntities.ELLIPSE, App.Plotting.LineNames.GetString(1539843552),
                 ref hArcAbv);
 
@@ -398,7 +398,7 @@ namespace App.Dxf.Arcs {
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
         private void ReadBulgeArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
-            nint hFigure = m_currentFigure;
+            nint hFigure = currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;
 
@@ -406,7 +406,7 @@ namespace App.Dxf.Arcs {
             int entityCount = 0;
 
             NativeVectorMethods.DrwngCreateEntity(
-                m_drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
+                drawing, ImGearVectEntities.ARC, App.Plotting.LineNames.GetString(1539843567),
                 ref hArcAbv);
 
             if (hFigure != IntPtr.Zero) {
@@ -538,9 +538,9 @@ namespace App.Dxf.Arcs {
             } else if (hFigure != IntPtr.Zero) {
                 ApplyEdgeStyle(hArcAbv);
             } else {
-                ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, m_currentAttributes.line.width), m_currentAttributes.line.type);
+                ApplyLineStyle(hArcAbv, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width), currentAttributes.line.type);
 
-                ImGearVectorColorEx color = ToVectorColor(ref m_currentAttributes.line.color);
+                ImGearVectorColorEx color = ToVectorColor(ref currentAttributes.line.color);
 
                 NativeVectorMethods.EntSetDrawColor(hArcAbv, ref color);
             }
@@ -564,10 +564,10 @@ namespace App.Dxf.Arcs {
 
             // While defaults are being replaced, the value goes into the default attributes and
             // the current attributes stay unchanged.
-            if (m_replacingDefaults)
-                m_defaultAttributes.marker.bundleindex = ReadVariableInt(reader, m_indexPrecision);
+            if (InDefaults)
+                defaultAttributes.marker.bundleindex = ReadVariableInt(reader, m_indexPrecision);
             else
-                m_currentAttributes.marker.bundleindex = ReadVariableInt(reader, m_indexPrecision);
+                currentAttributes.marker.bundleindex = ReadVariableInt(reader, m_indexPrecision);
         }
 
         /// <summary>
@@ -582,10 +582,10 @@ namespace App.Dxf.Arcs {
 
             // The same rule applies here: the value goes into the defaults only while they are
             // being replaced.
-            if (m_replacingDefaults)
-                m_defaultAttributes.marker.type = ReadVariableInt(reader, m_indexPrecision);
+            if (InDefaults)
+                defaultAttributes.marker.type = ReadVariableInt(reader, m_indexPrecision);
             else
-                m_currentAttributes.marker.type = ReadVariableInt(reader, m_indexPrecision);
+                currentAttributes.marker.type = ReadVariableInt(reader, m_indexPrecision);
         }
     }
 }

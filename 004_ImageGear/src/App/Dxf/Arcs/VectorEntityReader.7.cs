@@ -12,7 +12,7 @@ namespace App.Dxf.Arcs
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
 
-			if (readingDefaults) {
+			if (InDefaults) {
 				defaultAttributes.marker.size = ReadScaledFloat(reader);
 				return;
 			}
@@ -27,7 +27,7 @@ namespace App.Dxf.Arcs
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
 
-			if (readingDefaults)
+			if (InDefaults)
 				ReadColor(reader, ref defaultAttributes.marker.color);
 			else ReadColor(reader, ref currentAttributes.marker.color);
 		}
@@ -160,8 +160,8 @@ namespace App.Dxf.Arcs
 				}
 
 				ReadColor(reader, ref colorRef);
-				int transparentIndex = MatchTransparentColor(colorSelectionMode, ref colorRef);
-				ImageGear.Vector.ImGearVectorColor clr = ResolveColor(ref colorRef).m_color;
+				int transparentIndex = FindColorIndex(colorSelectionMode, ref colorRef);
+				ImageGear.Vector.ImGearVectorColor clr = ToVectorColor(ref colorRef).m_color;
 				if (transparentIndex >= 0) {
 					hasTransparency = true;
 					clr.m_a = 0;
@@ -208,10 +208,10 @@ namespace App.Dxf.Arcs
 			if (length >= 31)
 				length = (ushort)ReadInt16Value(reader);
 
-			int vdcType = GetVdcType();
+			int vdcType = GetVdcPrecision();
 			int pointCount = 0;
 			float positionX = 0, positionY = 0;
-			ReadPoint(reader, vdcType, ref length, ref pointCount, ref positionX, ref positionY);
+			TryReadPoint(reader, vdcType, ref length, ref pointCount, ref positionX, ref positionY);
 			Dwf.NativeVectorMethods.EntMove(insert, positionX, positionY, 0, 0);
 
 			ushort cellPath = (ushort)ReadInt16Value(reader);
@@ -240,8 +240,8 @@ namespace App.Dxf.Arcs
 			tileArray.tilesNumLine = ReadVariableInt(reader, integerPrecision);
 			tileArray.cellsNumPth = ReadVariableInt(reader, integerPrecision);
 			tileArray.cellsNumLine = ReadVariableInt(reader, integerPrecision);
-			tileArray.cellSizePth = ReadFloatValue(reader, realPrecision);
-			tileArray.cellSizeLine = ReadFloatValue(reader, realPrecision);
+			tileArray.cellSizePth = ReadFloatValue(reader, RealPrecision);
+			tileArray.cellSizeLine = ReadFloatValue(reader, RealPrecision);
 			tileArray.imageOffsetPth = ReadVariableInt(reader, integerPrecision);
 			tileArray.imageOffsetLine = ReadVariableInt(reader, integerPrecision);
 			tileArray.imageNumPth = ReadVariableInt(reader, integerPrecision);
@@ -291,16 +291,16 @@ namespace App.Dxf.Arcs
 			case 3:
 			case 4: {
 					reader.ReadByte();
-					Rendering.RenderFlags decoder = new Rendering.RenderFlags(false, false);
+					á¥á­.BitPackEncoder decoder = new á¥á­.BitPackEncoder(false, false);
 					page = new ImGearRasterPage(width, height, new ImGearColorSpace((ImGearColorSpaceIDs)3), new int[] { 1 }, true);
 					page.DIB.Palette = new ImGearRGBQuad[2];
 					page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
 					page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;
 					if (compression == 2)
-						decoder.DecodeGroup4(reader, 0, page.DIB, height, 0);
+						decoder.á¥(reader, 0, page.DIB, height, 0);
 					else if (compression == 3)
-						decoder.DecodeGroup3(reader, 0, page.DIB, height, 0, true, true, false);
-					else decoder.DecodeGroup3TwoDimensional(reader, 0, page.DIB, height, 0);
+						decoder.á³(reader, 0, page.DIB, height, 0, true, true, false);
+					else decoder.DecodeModifiedRead(reader, 0, page.DIB, height, 0);
 					break;
 				}
 			case 6:

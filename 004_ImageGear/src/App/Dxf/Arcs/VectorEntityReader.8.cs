@@ -27,12 +27,12 @@ namespace App.Dxf.Arcs
 			if (length % 2 != 0)
 				reader.Seek(1L, StreamPosition.CURRENT);
 
-			int priority = ReadVariableInt(reader, indexFormat);
-			for (int i = 0; i < aliasCount; i++)
+			int priority = ReadVariableInt(reader, m_indexPrecision);
+			for (int i = 0; i < entryCount; i++)
 			{
-				if (new string(BytesToChars(nameBytes)) == aliases[i].alias)
+				if (new string(ToChars(nameBytes)) == entries[i].alias)
 				{
-					aliases[i].priority = priority;
+					entries[i].priority = priority;
 					return;
 				}
 			}
@@ -51,12 +51,12 @@ namespace App.Dxf.Arcs
 				bool found = false;
 				int best = -1;
 				int bestIndex = 0;
-				for (int i = 0; i < aliasCount; i++)
+				for (int i = 0; i < entryCount; i++)
 				{
-					if (aliases[i].priority > best && aliases[i].priority < upperBound)
+					if (entries[i].priority > best && entries[i].priority < upperBound)
 					{
 						bestIndex = i;
-						best = aliases[i].priority;
+						best = entries[i].priority;
 						found = true;
 					}
 				}
@@ -65,7 +65,7 @@ namespace App.Dxf.Arcs
 					break;
 
 				entity = IntPtr.Zero;
-				NativeVectorMethods.DrwngFindEntityIndex(drawing, aliases[bestIndex].name, 0, ref entityIndex);
+				NativeVectorMethods.DrwngFindEntityIndex(drawing, entries[bestIndex].name, 0, ref entityIndex);
 				NativeVectorMethods.DrwngGetEntity(drawing, entityIndex, ref entity);
 				if (entity != IntPtr.Zero)
 					NativeVectorMethods.EntContAddEntity(container, entity);
@@ -99,26 +99,26 @@ namespace App.Dxf.Arcs
 			nameBytes[length] = 0;
 
 			int index = 0;
-			while (index < aliasCount && new string(BytesToChars(nameBytes)) != aliases[index].alias)
+			while (index < entryCount && new string(ToChars(nameBytes)) != entries[index].alias)
 				index++;
 
 			if (length % 2 != 0)
 				reader.Seek(1L, StreamPosition.CURRENT);
 
-			if (index >= aliasCount)
+			if (index >= entryCount)
 				return;
 
-			NativeVectorMethods.DrwngFindEntityIndex(drawing, aliases[index].name, 0, ref entityIndex);
+			NativeVectorMethods.DrwngFindEntityIndex(drawing, entries[index].name, 0, ref entityIndex);
 			NativeVectorMethods.DrwngGetEntity(drawing, entityIndex, ref entity);
 			if (entity == IntPtr.Zero)
 				return;
 
 			ImGearVectorPoint3D p = default(ImGearVectorPoint3D);
 			p.m_z = 0f;
-			float m00 = ReadFloatValue(reader, coordinateFormat);
-			float m01 = ReadFloatValue(reader, coordinateFormat);
-			float m10 = ReadFloatValue(reader, coordinateFormat);
-			float m11 = ReadFloatValue(reader, coordinateFormat);
+			float m00 = ReadFloatValue(reader, RealPrecision);
+			float m01 = ReadFloatValue(reader, RealPrecision);
+			float m10 = ReadFloatValue(reader, RealPrecision);
+			float m11 = ReadFloatValue(reader, RealPrecision);
 
 			float x = ReadScaledFloat(reader);
 			float y = ReadScaledFloat(reader);
@@ -170,13 +170,13 @@ namespace App.Dxf.Arcs
 				header = (ushort)ReadInt16Value(reader);
 
 			int pointIndex = 0;
-			int segmentMode = ReadVariableInt(reader, indexFormat);
-			int pointFormat = GetPointFormat();
-			int byteCount = indexFormat >> 3;
+			int segmentMode = ReadVariableInt(reader, m_indexPrecision);
+			int pointFormat = GetVdcPrecision();
+			int byteCount = m_indexPrecision >> 3;
 			float x = 0f;
 			float y = 0f;
 
-			while (ReadNextPoint(reader, pointFormat, ref header, ref byteCount, ref x, ref y))
+			while (TryReadPoint(reader, pointFormat, ref header, ref byteCount, ref x, ref y))
 			{
 				if (pointIndex == 0)
 				{
@@ -190,8 +190,8 @@ namespace App.Dxf.Arcs
 					}
 					else
 					{
-						SetLineStyle(curve, ConvertLineWidth(lineWidthUnits, symbology.line.width), symbology.line.type);
-						ImGearVectorColorEx color = ToVectorColor(ref symbology.line.color);
+						ApplyLineStyle(curve, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width), currentAttributes.line.type);
+						ImGearVectorColorEx color = ToVectorColor(ref currentAttributes.line.color);
 						NativeVectorMethods.EntSetDrawColor(curve, ref color);
 					}
 				}
@@ -229,8 +229,8 @@ namespace App.Dxf.Arcs
 
 			int read = 0;
 			int vertexIndex = 0;
-			int order = ReadVariableInt(reader, countFormat);
-			int vertexCount = ReadVariableInt(reader, countFormat);
+			int order = ReadVariableInt(reader, integerPrecision);
+			int vertexCount = ReadVariableInt(reader, integerPrecision);
 			NativeVectorMethods.NurbsCurveSetOrder(curve, order);
 			NativeVectorMethods.NurbsCurveGetVertexCont(curve, ref vertices);
 
@@ -262,7 +262,7 @@ namespace App.Dxf.Arcs
 			{
 				while (reader.Position - recordStart < recordLength && read < knotCount)
 				{
-					value = ReadFloatValue(reader, coordinateFormat);
+					value = ReadFloatValue(reader, RealPrecision);
 					NativeVectorMethods.DblContAddValue(knots, value);
 					read++;
 				}
@@ -281,7 +281,7 @@ namespace App.Dxf.Arcs
 				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
-			value = ReadFloatValue(reader, coordinateFormat);
+			value = ReadFloatValue(reader, RealPrecision);
 
 			if (reader.Position - recordStart >= recordLength && (header & 0x8000) != 0)
 			{
@@ -289,7 +289,7 @@ namespace App.Dxf.Arcs
 				recordStart = reader.Position;
 				recordLength = header & 0x7FFF;
 			}
-			value = ReadFloatValue(reader, coordinateFormat);
+			value = ReadFloatValue(reader, RealPrecision);
 
 			if (version == 17184)
 			{
@@ -298,7 +298,7 @@ namespace App.Dxf.Arcs
 				{
 					while (reader.Position - recordStart < recordLength && read < vertexCount)
 					{
-						value = ReadFloatValue(reader, coordinateFormat);
+						value = ReadFloatValue(reader, RealPrecision);
 						NativeVectorMethods.VertexContSetAttribEx1(vertices, read, ImGearVectVertexData.WEIGHT, value);
 						read++;
 					}
@@ -318,8 +318,8 @@ namespace App.Dxf.Arcs
 				return;
 			}
 
-			SetLineStyle(curve, ConvertLineWidth(lineWidthUnits, symbology.line.width), symbology.line.type);
-			ImGearVectorColorEx color = ToVectorColor(ref symbology.line.color);
+			ApplyLineStyle(curve, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width), currentAttributes.line.type);
+			ImGearVectorColorEx color = ToVectorColor(ref currentAttributes.line.color);
 			NativeVectorMethods.EntSetDrawColor(curve, ref color);
 		}
 

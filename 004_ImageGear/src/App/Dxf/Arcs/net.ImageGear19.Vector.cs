@@ -15,12 +15,12 @@ namespace App.Dxf.Arcs {
             {
                 return;
             }
-            hasBundle = bundleTables.edgecount > currentAttributes.polygon.edgebundleindex;
+            hasBundle = m_styleTable.edgecount > currentAttributes.polygon.edgebundleindex;
             if ( aspectSourceFlags[ 15 ] != 0 )
             {
                 if ( hasBundle )
                 {
-                    lineType = bundleTables.edge[currentAttributes.polygon.edgebundleindex].type;
+                    lineType = m_styleTable.edge[currentAttributes.polygon.edgebundleindex].type;
                 }
                 else
                 {
@@ -35,7 +35,7 @@ namespace App.Dxf.Arcs {
             {
                 if ( hasBundle )
                 {
-                    color = ToVectorColor(ref bundleTables.edge[currentAttributes.polygon.edgebundleindex].color);
+                    color = ToVectorColor(ref m_styleTable.edge[currentAttributes.polygon.edgebundleindex].color);
                 }
                 else
                 {
@@ -50,7 +50,7 @@ namespace App.Dxf.Arcs {
             {
                 if ( hasBundle )
                 {
-                    width = bundleTables.edge[currentAttributes.polygon.edgebundleindex].width;
+                    width = m_styleTable.edge[currentAttributes.polygon.edgebundleindex].width;
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace App.Dxf.Arcs {
             {
                 width = currentAttributes.polygon.edgewidth;
             }
-            ApplyLineStyle(entity, ScaleWidth(edgeWidthMode, width), lineType );
+            ApplyLineStyle(entity, ScaleLineWidth(edgeWidthMode, width), lineType );
             Dwf.NativeVectorMethods.EntSetDrawColor(entity, ref color );
         }
         /// <summary>
@@ -75,12 +75,12 @@ namespace App.Dxf.Arcs {
             var color = new ImageGear.Vector.ImGearVectorColorEx();
             int hatchIndex = 0;
             ImageGear.Vector.ImGearVectFillPattern pattern = ImageGear.Vector.ImGearVectFillPattern.SOLID;
-            var hasBundle = bundleTables.fillcount > currentAttributes.polygon.fillbundleindex;
+            var hasBundle = m_styleTable.fillcount > currentAttributes.polygon.fillbundleindex;
             if ( aspectSourceFlags[ 11 ] != 0 )
             {
                 if ( hasBundle )
                 {
-                    interiorStyle = bundleTables.fill[currentAttributes.polygon.fillbundleindex].interiorstyle;
+                    interiorStyle = m_styleTable.fill[currentAttributes.polygon.fillbundleindex].interiorstyle;
                 }
                 else
                 {
@@ -96,7 +96,7 @@ namespace App.Dxf.Arcs {
             {
                 if ( hasBundle )
                 {
-                    hatchIndex = bundleTables.fill[currentAttributes.polygon.fillbundleindex].hatchindex;
+                    hatchIndex = m_styleTable.fill[currentAttributes.polygon.fillbundleindex].hatchindex;
                 }
                 else
                 {
@@ -111,7 +111,7 @@ namespace App.Dxf.Arcs {
             {
                 if ( hasBundle )
                 {
-                    color = ToVectorColor(ref bundleTables.fill[currentAttributes.polygon.fillbundleindex].color);
+                    color = ToVectorColor(ref m_styleTable.fill[currentAttributes.polygon.fillbundleindex].color);
                 }
                 else
                 {
@@ -203,12 +203,12 @@ namespace App.Dxf.Arcs {
                 }
                 stringTable = grown;
             }
-            stringTable [ stringCount++ ] = new string( ElementHandlerBase.DecodeChars( data ) );
+            stringTable [ stringCount++ ] = new string( ElementHandlerBase.ToChars( data ) );
         }
         void ResetColors()
         {
             // Index mode points every default and current colour at index 1. Direct mode copies
-            // defaultColor only when colorModel is 1; otherwise direct colours are left as they
+            // defaultColor only when stateFlag is 1; otherwise direct colours are left as they
             // are.
             if ( colorSelectionMode == 0 )
             {
@@ -218,7 +218,7 @@ namespace App.Dxf.Arcs {
                 currentAttributes.text.color.index = defaultAttributes.text.color.index = 1;
                 currentAttributes.marker.color.index = defaultAttributes.marker.color.index = 1;
             }
-            else if ( colorModel == 1 )
+            else if ( stateFlag == 1 )
             {
                 currentAttributes.line.color.direct = defaultColor.m_color;
                 defaultAttributes.line.color.direct = defaultColor.m_color;
@@ -275,7 +275,7 @@ namespace App.Dxf.Arcs {
             {
                 extentWidth = extentHeight;
             }
-            switch ( lineWidthMode )
+            switch ( m_lineWidthMode )
             {
                 case 0:
                     defaultAttributes.line.width = ( float ) ( extentHeight * 0.001 );
@@ -356,9 +356,9 @@ namespace App.Dxf.Arcs {
                 // and ch0, leaving the top byte zero. The fourth buffer byte is only written when
                 // ReadBits copies four bytes.
                 packed.ch2 = buffer [ 0 ];
-                packed.ch3 = buffer [ 1 ];
+                packed.ch1 = buffer [ 1 ];
                 packed.ch0 = buffer [ 2 ];
-                packed.ch1 = buffer [ 3 ];
+                packed.ch3 = buffer [ 3 ];
                 value = ( int ) ( packed.dw );
                 // Sign-extends 24-bit values with the high bit set. This is one less than two's
                 // complement: 0xFFFFFF gives 0 and 0x800001 gives -8388606. The value 8388608
@@ -425,7 +425,7 @@ namespace App.Dxf.Arcs {
             float result = 0f;
             if ( base.vdcType != 0 )
             {
-                result = ReadFloatValue(reader, realPrecision);
+                result = ReadFloatValue(reader, m_vdcRealPrecision);
             }
             else
             {

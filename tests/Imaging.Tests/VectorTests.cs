@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using App.Plotting;
 using ImageGear.Core;
@@ -102,6 +103,163 @@ namespace Imaging.Tests
 			Assert.Equal(6, raster.DIB.Height);
 			Assert.Equal(ImGearColorSpaceIDs.RGB, raster.DIB.ColorSpace.Value);
 			Assert.Equal(3, raster.DIB.ChannelCount);
+		}
+
+		// V2 CGM: a binary metafile built here, element by element (big-endian words: class << 12 |
+		// id << 5 | parameter length, then the parameters padded to an even length).
+		static void Element(System.Collections.Generic.List<byte> data, int elementClass, int id, params byte[] parameters)
+		{
+			int word = (elementClass << 12) | (id << 5) | parameters.Length;
+			data.Add((byte)(word >> 8));
+			data.Add((byte)word);
+			data.AddRange(parameters);
+			if ((parameters.Length & 1) != 0)
+				data.Add(0);
+		}
+
+		static byte[] Words(params int[] values)
+		{
+			byte[] bytes = new byte[values.Length * 2];
+			for (int i = 0; i < values.Length; i++)
+			{
+				bytes[2 * i] = (byte)(values[i] >> 8);
+				bytes[2 * i + 1] = (byte)values[i];
+			}
+			return bytes;
+		}
+
+		// BEGIN METAFILE, METAFILE VERSION, then per picture: BEGIN PICTURE, COLOUR SELECTION MODE
+		// direct, VDC EXTENT 0,0 to 1000,500, BEGIN PICTURE BODY, LINE COLOUR (0,128,255), a
+		// three-point POLYLINE and END PICTURE; then END METAFILE.
+		static byte[] Metafile(int pictures)
+		{
+			var data = new System.Collections.Generic.List<byte>();
+			Element(data, 0, 1, 1, (byte)'T');
+			Element(data, 1, 1, Words(1));
+			for (int i = 0; i < pictures; i++)
+			{
+				Element(data, 0, 3, 1, (byte)'P');
+				Element(data, 2, 2, Words(1));
+				Element(data, 2, 6, Words(0, 0, 1000, 500));
+				Element(data, 0, 4);
+				Element(data, 5, 4, 0, 128, 255);
+				Element(data, 4, 1, Words(10, 20, 300, 400, 900, 100));
+				Element(data, 0, 5);
+			}
+			Element(data, 0, 2);
+			return data.ToArray();
+		}
+
+		[Fact]
+		public void CgmIsDetectedByItsBeginMetafileElement()
+		{
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			FileHandle file = FileHandle.FromBytes(Metafile(1));
+			Assert.True(format.IsSignatureValid(file));
+			Assert.Equal(0L, file.Position);
+			Assert.False(format.IsSignatureValid(Text("IN;SP1;PU0,0;PD100,100;")));
+			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A })));
+			// BEGIN METAFILE whose name is longer than its parameters.
+			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x00, 0x22, 0x05, 0x41 })));
+		}
+
+		[Fact]
+		public void CgmPicturesAreCounted()
+		{
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(Metafile(1)), format.CreateDefaultOptions()));
+			Assert.Equal(3, format.GetPageCount(FileHandle.FromBytes(Metafile(3)), format.CreateDefaultOptions()));
+
+			// A long-form FONT LIST in two partitions is stepped over; a picture cut off before its
+			// end is not counted.
+			var data = new System.Collections.Generic.List<byte>();
+			Element(data, 0, 1, 1, (byte)'T');
+			data.AddRange(Words((1 << 12) | (13 << 5) | 31, 0x8004, 0x0341, 0x4243, 0x0002, 0x0158));
+			data.AddRange(Metafile(2).Skip(4));
+			byte[] whole = data.ToArray();
+			Assert.Equal(2, format.GetPageCount(FileHandle.FromBytes(whole), null));
+			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(whole.Take(whole.Length - 6).ToArray()), null));
+		}
+
+		[Fact]
+		public void CgmPolylineIsLoadedIntoAVectorPage()
+		{
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			ImGearPage loaded = format.LoadPage(FileHandle.FromBytes(Metafile(2)), 1, ႳႤႠ.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			ImGearVectPage page = Assert.IsType<ImGearVectPage>(loaded);
+			// 512 pixels wide, the height following the 1000 x 500 VDC extent.
+			Assert.Equal(512, page.DIB.Width);
+			Assert.Equal(256, page.DIB.Height);
+
+			System.IntPtr drawing = page.VectorData.Handle;
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero;
+			System.IntPtr entity = System.IntPtr.Zero, vertices = System.IntPtr.Zero;
+			Assert.Equal(0, Dwf.NativeVectorMethods.DrwngGetView(drawing, 0, ref view));
+			ImGearVectorMinMax window = new ImGearVectorMinMax();
+			Dwf.NativeVectorMethods.ViewGetMinMax(view, ref window);
+			Assert.Equal(1000f, window.m_xmax);
+			Assert.Equal(500f, window.m_ymax);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			int count = 0;
+			Dwf.NativeVectorMethods.EntContGetCount(container, ref count);
+			Assert.Equal(1, count);
+			Dwf.NativeVectorMethods.EntContGetEntity(container, 0, ref entity);
+			ImGearVectEntities type = ImGearVectEntities.BLOCK;
+			Dwf.NativeVectorMethods.EntGetType(entity, ref type);
+			Assert.Equal(ImGearVectEntities.POLYLINE, type);
+
+			Dwf.NativeVectorMethods.PolylineGetVertexCont(entity, ref vertices);
+			Dwf.NativeVectorMethods.VertexContGetCount(vertices, ref count);
+			Assert.Equal(3, count);
+			ImGearVectorVertex vertex = new ImGearVectorVertex();
+			Dwf.NativeVectorMethods.VertexContGetVertexValue(vertices, 1, ref vertex);
+			Assert.Equal(300f, vertex.m_point.m_x);
+			Assert.Equal(400f, vertex.m_point.m_y);
+
+			ImGearVectorColorEx color = new ImGearVectorColorEx();
+			Dwf.NativeVectorMethods.EntGetDrawColor(entity, ref color);
+			Assert.Equal(0, color.m_color.m_r);
+			Assert.Equal(128, color.m_color.m_g);
+			Assert.Equal(255, color.m_color.m_b);
+			// The default scaled line width: a thousandth of the extent's smaller side.
+			float thickness = 0f;
+			Dwf.NativeVectorMethods.EntGetLineThickness(entity, ref thickness);
+			Assert.Equal(0.5f, thickness, 3);
+			Dwf.NativeVectorMethods.DataDestroy(drawing);
+		}
+
+		[Fact]
+		public void CgmPictureOutsideTheMetafileIsRefused()
+		{
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			ImGearException error = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(Metafile(1)), 1, ႳႤႠ.PageParameters.READ_METADATA, null));
+			Assert.Equal(ImGearErrorCodes.PAGE_NOT_PRESENT, error.ErrorCode);
+			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
+		}
+
+		// V6 DGN: detection of V7 and V8 headers; loading is refused.
+		[Fact]
+		public void DgnIsDetectedAndLoadingIsRefused()
+		{
+			App.Dxf.Arcs.DgnFormat format = new App.Dxf.Arcs.DgnFormat();
+			byte[] design2D = new byte[1536];
+			design2D[0] = 0x08; design2D[1] = 0x09; design2D[2] = 0xFE; design2D[3] = 0x02;
+			byte[] design3D = (byte[])design2D.Clone();
+			design3D[0] = 0xC8;
+			FileHandle file = FileHandle.FromBytes(design2D);
+			Assert.True(format.IsSignatureValid(file));
+			Assert.Equal(0L, file.Position);
+			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(design3D)));
+			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1, 0, 0 })));
+			// A cell library (type 5 header) and other data are not design files.
+			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x08, 0x05, 0x17, 0x00, 0, 0 })));
+			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(Metafile(1))));
+			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x08, 0x09 })));
+
+			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(design2D), null));
+			ImGearException error = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design2D), 0, ႳႤႠ.PageParameters.READ_METADATA, null));
+			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, error.ErrorCode);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using ImageGear.Core;
 using ImageGear.Formats;

@@ -48,7 +48,6 @@ namespace App.Compression
 			public DataReadCallback pfnDflDataRead;
 			/// <summary>True once the input has no more bytes.</summary>
 			public bool bIsEOD;
-			internal InflateCode windowBits;
 			internal long inputPosition;
 			internal DeflateStream decoder;
 			internal byte[] output;
@@ -78,8 +77,9 @@ namespace App.Compression
 		}
 
 		/// <summary>
-		/// Starts decoding the deflate data at the file's position (after the zlib header).
-		/// Returns 0, or 1 when the state has no read callback.
+		/// Starts decoding the deflate data at the file's position (after the zlib header); any
+		/// window size up to 32K is decoded. Returns 0, or 1 when the state has no read callback or
+		/// a preset dictionary is asked for.
 		/// </summary>
 		public static int Initialize(ref InflateState state, FileHandle source, InflateMode mode, int flags, InflateCode windowBits, int outputSize, int dictionaryLength)
 		{
@@ -89,7 +89,6 @@ namespace App.Compression
 			}
 			state.iob = source;
 			state.nMode = mode;
-			state.windowBits = windowBits;
 			state.inputPosition = source.Position;
 			state.output = new byte[Math.Max(outputSize, 1)];
 			state.outputStart = 0;

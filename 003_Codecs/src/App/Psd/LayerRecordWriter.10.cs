@@ -93,22 +93,14 @@ namespace App.Psd
 
 		/// <summary>
 		/// Stores pixel x of the decoded 8-bit rows into the DIB row at offset, one sample per DIB
-		/// channel in the order of channelMap; a channel the file lacks gives 0, or opaque for the
-		/// alpha slot of a layer that has no transparency channel.
+		/// channel in the order of channelMap; a channel the file lacks gives 0.
 		/// </summary>
 		private static void StorePixel(PsdDocument document, ImGearArrayRef raster, int offset, int x, PsdLayer layer, PsdChannel[] channels, int[] channelMap, int dibChannels, bool hasAlpha, int alphaChannel)
 		{
 			byte[] bytes = (byte[])raster.Content;
 			for (int c = 0; c < dibChannels && c < channelMap.Length; c++)
 			{
-				if (channelMap[c] != -1)
-				{
-					bytes[offset + c] = channels[channelMap[c]].lpImageBuff[x];
-				}
-				else
-				{
-					bytes[offset + c] = (byte)(hasAlpha && alphaChannel == -1 && c == dibChannels - 1 ? 255 : 0);
-				}
+				bytes[offset + c] = channelMap[c] != -1 ? channels[channelMap[c]].lpImageBuff[x] : (byte)0;
 			}
 		}
 
@@ -120,14 +112,7 @@ namespace App.Psd
 			short[] shorts = (short[])raster.Content;
 			for (int c = 0; c < dibChannels && c < channelMap.Length; c++)
 			{
-				if (channelMap[c] != -1)
-				{
-					shorts[offset + c] = EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * 2, order);
-				}
-				else
-				{
-					shorts[offset + c] = (short)(hasAlpha && alphaChannel == -1 && c == dibChannels - 1 ? -1 : 0);
-				}
+				shorts[offset + c] = channelMap[c] != -1 ? EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * 2, order) : (short)0;
 			}
 		}
 	}

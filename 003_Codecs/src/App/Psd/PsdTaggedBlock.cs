@@ -9,7 +9,6 @@ namespace App.Psd
 	/// </summary>
 	internal sealed class PsdTaggedBlock
 	{
-		public byte[] Signature;
 		public byte[] Key;
 		/// <summary>Length of the data, without its padding.</summary>
 		public uint dwLen;
@@ -22,7 +21,8 @@ namespace App.Psd
 		/// </summary>
 		public void Ⴜ(FileHandle stream, PsdHeader header)
 		{
-			Signature = stream.ReadBytes(4);
+			// The signature (8BIM, or 8B64 for some blocks) is not checked.
+			stream.ReadBytes(4);
 			Key = stream.ReadBytes(4);
 			dwLen = (uint)stream.ReadInt32();
 			m_dataOffest = stream.Position;

@@ -230,6 +230,49 @@ namespace Annotations.Marks
         }
 
         /// <summary>
+        /// Reads a stored text record; the settings it does not hold keep the defaults of the
+        /// attribute form. The horizontal alignment is read from the two low bits of the OR-ed
+        /// alignment and the vertical one from the bits above them.
+        /// </summary>
+        internal TextMarkObject(ImGearARTMarkObjectXML markObject)
+            : this(new System.Collections.SortedList())
+        {
+            ImGearARTTextXML imGearArtTextXml = (ImGearARTTextXML)markObject.Item;
+            this.ApplyXml(markObject, imGearArtTextXml.Border, imGearArtTextXml.Opacity);
+            this.hasBorder = imGearArtTextXml.Border != null;
+            this.isFilled = imGearArtTextXml.FillColor != null;
+            if (this.isFilled)
+                this.fillColor = ArtDocumentCodec.ToHexColor(imGearArtTextXml.FillColor.Red, imGearArtTextXml.FillColor.Green, imGearArtTextXml.FillColor.Blue);
+            if (imGearArtTextXml.TextColor != null)
+                this.textColor = ArtDocumentCodec.ToHexColor(imGearArtTextXml.TextColor.Red, imGearArtTextXml.TextColor.Green, imGearArtTextXml.TextColor.Blue);
+            this.text = imGearArtTextXml.Text ?? string.Empty;
+            this.textOpacity = imGearArtTextXml.TextOpacity;
+            this.orientation = (ComponentFactory.TextOrientation)imGearArtTextXml.Orientation;
+            this.horizontalAlignment = (ComponentFactory.HorizontalAlignment)(imGearArtTextXml.Alignment & 3);
+            this.verticalAlignment = (ComponentFactory.VerticalAlignment)(imGearArtTextXml.Alignment & ~3);
+            if (imGearArtTextXml.Font != null)
+            {
+                this.fontName = imGearArtTextXml.Font.Name;
+                this.fontSize = imGearArtTextXml.Font.Size;
+                this.fontStyle = (ComponentFactory.FontStyle)imGearArtTextXml.Font.Style;
+            }
+            if (imGearArtTextXml.Callout != null)
+            {
+                this.callout = new TextMarkObject.Callout();
+                this.callout.SetShape((ComponentFactory.CalloutShape)imGearArtTextXml.Callout.Type);
+                this.callout.SetPosition(new PointF(imGearArtTextXml.Callout.X, imGearArtTextXml.Callout.Y));
+                this.callout.SetShowLine(imGearArtTextXml.Callout.Line != null);
+                if (imGearArtTextXml.Callout.Line != null)
+                {
+                    if (imGearArtTextXml.Callout.Line.Color != null)
+                        this.callout.SetLabel(ArtDocumentCodec.ToHexColor(imGearArtTextXml.Callout.Line.Color.Red, imGearArtTextXml.Callout.Line.Color.Green, imGearArtTextXml.Callout.Line.Color.Blue));
+                    this.callout.SetLineStyle((ComponentFactory.FillStyle)imGearArtTextXml.Callout.Line.Style);
+                    this.callout.SetWidth(imGearArtTextXml.Callout.Line.Width);
+                }
+            }
+        }
+
+        /// <summary>
         /// Appends only values that differ from the defaults, so reading the output back with the
         /// attribute constructor restores the same state. Each format string is expected to end
         /// with a comma, and the trailing one is stripped at the end.

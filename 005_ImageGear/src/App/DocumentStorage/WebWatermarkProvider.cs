@@ -16,13 +16,14 @@ using ImageGear.Evaluation;
 using App.Layout;
 using Annotations.Marks;
 using Drawing.Resources;
+using App.Flags;
 
 namespace App.DocumentStorage
 {
 	/// <summary>
 	/// Draws the evaluation watermark over raster pages, bitmap images, elements and marks.
 	/// </summary>
-	internal sealed class WebWatermarkProvider : WatermarkProviderBase
+	internal sealed class WebWatermarkProvider : ConverterBase
 	{
 		private WatermarkMode mode;
 		private object indexedLock = new object();
@@ -33,7 +34,7 @@ namespace App.DocumentStorage
 			this.mode = WatermarkMode.Watermark;
 		}
 
-		public override bool IsEnabled
+		public override bool IsReady
 		{
 			get
 			{
@@ -46,7 +47,7 @@ namespace App.DocumentStorage
 			ImGearLicense.RegisterLicense(new WebWatermarkProvider());
 		}
 
-		public override void SetGrayscale(bool grayscale)
+		public override void SetEnabled(bool raw)
 		{
 		}
 
@@ -54,7 +55,7 @@ namespace App.DocumentStorage
 		/// Returns the input page unchanged when the mode is off or the page is not raster.
 		/// Otherwise it stamps a clone and leaves the original untouched.
 		/// </summary>
-		public override ImGearPage ApplyWatermark(ImGearPage page)
+		public override ImGearPage ProcessPage(ImGearPage page)
 		{
 			if (this.mode != WatermarkMode.Watermark)
 				return page;
@@ -88,7 +89,7 @@ namespace App.DocumentStorage
 		/// the new source is returned. A UIElement comes back inside a new Canvas. Any other type
 		/// raises PARAMETER_HAS_INVALID_VALUE.
 		/// </summary>
-		public override object ApplyWatermark(object source)
+		public override object ProcessObject(object source)
 		{
 			if (this.mode != WatermarkMode.Watermark)
 				return source;
@@ -116,7 +117,7 @@ namespace App.DocumentStorage
 		/// Only BitmapSource and MarkSource are accepted. A mark is drawn on in place on an STA
 		/// thread and returned as the same object.
 		/// </summary>
-		public override object ApplyWatermark(object source, ImGearRectangle imRectToDisplay, ImGearOrientationModes eTargetOrient)
+		public override object TransformRegion(object source, ImGearRectangle imRectToDisplay, ImGearOrientationModes eTargetOrient)
 		{
 			if (this.mode != WatermarkMode.Watermark)
 				return source;

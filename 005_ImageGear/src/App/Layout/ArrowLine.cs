@@ -170,6 +170,39 @@ namespace App.Layout
             }
         }
 
+        /// <summary>
+        /// Reads a stored line record; a head the record does not hold keeps the defaults of the
+        /// command-list form.
+        /// </summary>
+        internal ArrowLine(ImGearARTMarkObjectXML element) :
+            this(new System.Collections.SortedList())
+        {
+            var mark = (ImGearARTLineXML)element.Item;
+            ApplyXml(element, mark.Line, mark.Opacity);
+
+            m_bIsFilled = mark.FillColor != null;
+            if (m_bIsFilled)
+            {
+                m_sFillColor = ArtDocumentCodec.ToHexColor(mark.FillColor.Red, mark.FillColor.Green, mark.FillColor.Blue);
+            }
+
+            if (mark.StartHead != null)
+            {
+                m_dStartAngle = mark.StartHead.Angle;
+                m_dStartLength = mark.StartHead.Length;
+                m_enumStartHeadType = (ComponentFactory.HeadType)mark.StartHead.Type;
+            }
+
+            if (mark.EndHead != null)
+            {
+                m_dEndAngle = mark.EndHead.Angle;
+                m_dEndLength = mark.EndHead.Length;
+                m_enumEndHeadType = (ComponentFactory.HeadType)mark.EndHead.Type;
+            }
+
+            m_PointList = FromXmlPoints(mark.Points);
+        }
+
         internal override void AppendSvg(ref System.Text.StringBuilder sb)
         {
             base.AppendSvg(ref sb);

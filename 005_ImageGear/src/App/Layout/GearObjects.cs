@@ -220,6 +220,23 @@ namespace App.DocumentStorage
             }
         }
         
+        /// <summary>
+        /// Reads a stored ellipse record; the settings it does not hold keep the defaults of the
+        /// attribute form.
+        /// </summary>
+        internal EllipseMark(ImGearARTMarkObjectXML markObject) : 
+                this(new SortedList())
+        {
+            ImGearARTEllipseXML ellipse = ((ImGearARTEllipseXML)(markObject.Item));
+            this.ApplyXml(markObject, ellipse.Border, ellipse.Opacity);
+            this.hasBorder = (ellipse.Border != null);
+            this.isFilled = (ellipse.FillColor != null);
+            if (this.isFilled)
+            {
+                this.fillColor = ArtDocumentCodec.ToHexColor(ellipse.FillColor.Red, ellipse.FillColor.Green, ellipse.FillColor.Blue);
+            }
+        }
+        
         internal override void AppendSvg(ref StringBuilder sb)
         {
             base.AppendSvg(ref sb);
@@ -351,6 +368,23 @@ namespace App.DocumentStorage
                 {
                     this.isFilled = false;
                 }
+            }
+        }
+        
+        /// <summary>
+        /// Reads a stored rectangle record; the settings it does not hold keep the defaults of the
+        /// attribute form.
+        /// </summary>
+        internal RectangleMark(ImGearARTMarkObjectXML markObject) : 
+                this(new SortedList())
+        {
+            ImGearARTRectangleXML rectangle = ((ImGearARTRectangleXML)(markObject.Item));
+            this.ApplyXml(markObject, rectangle.Border, rectangle.Opacity);
+            this.hasBorder = (rectangle.Border != null);
+            this.isFilled = (rectangle.FillColor != null);
+            if (this.isFilled)
+            {
+                this.fillColor = ArtDocumentCodec.ToHexColor(rectangle.FillColor.Red, rectangle.FillColor.Green, rectangle.FillColor.Blue);
             }
         }
         

@@ -75,6 +75,24 @@ namespace App.Layout
 			}
         }
 
+		/// <summary>
+		/// Reads a stored polygon record; the settings it does not hold keep the defaults of the
+		/// attribute form.
+		/// </summary>
+		internal PolygonMark(ImGearARTMarkObjectXML markObject)
+			: this(new SortedList())
+		{	
+			ImGearARTPolygonXML polygon = (ImGearARTPolygonXML)markObject.Item;
+			ApplyXml(markObject, polygon.Border, polygon.Opacity);
+			hasBorder = polygon.Border != null;
+			isFilled = polygon.FillColor != null;
+			if (isFilled)
+			{	
+				fillColor = ArtDocumentCodec.ToHexColor(polygon.FillColor.Red, polygon.FillColor.Green, polygon.FillColor.Blue);
+			}
+			points = FromXmlPoints(polygon.Points);
+		}
+
 		internal override void AppendSvg(ref StringBuilder builder)
 		{	
 			base.AppendSvg(ref builder);

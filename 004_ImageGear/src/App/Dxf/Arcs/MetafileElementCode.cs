@@ -7,7 +7,8 @@ namespace App.Dxf.Arcs
 	/// </summary>
 	internal enum MetafileElementCode : ushort
 	{
-		// class 0: delimiter elements
+		// class 0: delimiter elements (BEGIN METAFILE is what CgmFormat detects)
+		BEGIN_METAFILE = (0 << 12) | (1 << 5),
 		END_METAFILE = (0 << 12) | (2 << 5),
 		BEGIN_PICTURE = (0 << 12) | (3 << 5),
 		BEGIN_PICTURE_BODY = (0 << 12) | (4 << 5),

@@ -55,7 +55,7 @@ namespace App.Dxf.Arcs {
             NativeVectorMethods.PolylineExGetVertexCont(entity, ref vertexCont);
             // The scale is read once and passed to every point read, so all points of this record
             // share it.
-            scale = ႠႰ();
+            scale = GetVdcPrecision();
             // acw returns false once the record data runs out. If it fails on the first call, no
             // points are added and only the closing vertex below is written, at (0,0).
             for (int pointIndex = 0; TryReadPoint(reader, scale, ref header, ref consumed, ref pointX, ref pointY); ++pointIndex) {
@@ -138,7 +138,7 @@ namespace App.Dxf.Arcs {
 
             NativeVectorMethods.PolylineExGetVertexCont(entity, ref vertexCont);
             consumed = 0;
-            scale = ႠႰ();
+            scale = GetVdcPrecision();
             pointX = 0;
             pointY = 0;
             vertexIndex = 0;
@@ -249,8 +249,8 @@ namespace App.Dxf.Arcs {
                 header = (ushort)ReadInt16Value(reader);
             }
 
-            color = ႤႳႨ(ref currentAttributes.line.color);
-            NativeVectorMethods.EntSetLineThickness(entity, ႰႥ(ႤႤ, currentAttributes.line.width));
+            color = ToVectorColor(ref currentAttributes.line.color);
+            NativeVectorMethods.EntSetLineThickness(entity, ScaleLineWidth(m_lineWidthMode, currentAttributes.line.width));
             NativeVectorMethods.EntSetDrawColor(entity, ref color);
         }
 

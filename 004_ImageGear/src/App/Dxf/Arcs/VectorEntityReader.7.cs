@@ -291,15 +291,15 @@ namespace App.Dxf.Arcs
 			case 3:
 			case 4: {
 					reader.ReadByte();
-					á¥á­.BitPackEncoder decoder = new á¥á­.BitPackEncoder(false, false);
+					ႥႭ.BitPackEncoder decoder = new ႥႭ.BitPackEncoder(false, false);
 					page = new ImGearRasterPage(width, height, new ImGearColorSpace((ImGearColorSpaceIDs)3), new int[] { 1 }, true);
 					page.DIB.Palette = new ImGearRGBQuad[2];
 					page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
 					page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;
 					if (compression == 2)
-						decoder.á¥(reader, 0, page.DIB, height, 0);
+						decoder.Ⴅ(reader, 0, page.DIB, height, 0);
 					else if (compression == 3)
-						decoder.á³(reader, 0, page.DIB, height, 0, true, true, false);
+						decoder.Ⴓ(reader, 0, page.DIB, height, 0, true, true, false);
 					else decoder.DecodeModifiedRead(reader, 0, page.DIB, height, 0);
 					break;
 				}

@@ -147,6 +147,8 @@ namespace App.Dxf.Arcs
 					{
 						CreateViewportAndBlock(reader, length, handle);
 						skipParameters = false;
+						// The viewport's block took the rest of the picture, up to its end element.
+						keepReading = false;
 					}
 					break;
 				case MetafileElementCode.NEW_REGION:

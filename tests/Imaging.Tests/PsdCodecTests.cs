@@ -309,6 +309,18 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void BlockClaimingMoreThanTheFileHoldsIsCut()
+		{
+			Register();
+			// No layer info; a global block claims 1000 bytes where 4 stand in its section: its
+			// data is cut to the file, and the raw 1 x 1 composite after the section is read.
+			byte[] header = Join(Ascii("8BPS"), BE16(1), new byte[6], BE16(3), BE32(1), BE32(1), BE16(8), BE16(3));
+			byte[] block = Join(Ascii("8BIM"), Ascii("abcd"), BE32(1000), new byte[4]);
+			byte[] file = Join(header, BE32(0), BE32(0), BE32(8 + block.Length), BE32(0), BE32(0), block, BE16(0), new byte[] { 9, 8, 7 });
+			Assert.Equal(new byte[] { 9, 8, 7 }, Row(Load(file), 0));
+		}
+
+		[Fact]
 		public void ControlParameterNamesAreHidden()
 		{
 			// The two control parameters are registered under names that decode to the same text,

@@ -191,7 +191,7 @@ namespace App.Psd
                         false
                     );
                     layeredPage.AddDIB(page.DIB);
-                    layeredPage.Metadata.Child = imagePage.Metadata.Child.Clone();
+                    layeredPage.Metadata.Child = imagePage.Metadata.Child != null ? imagePage.Metadata.Child.Clone() : null;
                     layeredPage.Layers.Add(layer);
                     imagePage = layeredPage;
                 }

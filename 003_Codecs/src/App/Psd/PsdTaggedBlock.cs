@@ -29,12 +29,13 @@ namespace App.Psd
 		}
 
 		/// <summary>
-		/// Reads the data into lpData and returns the stream to the start of the data.
+		/// Reads the data into lpData and returns the stream to the start of the data; of data that
+		/// runs past the end of the stream, the bytes up to the end are read.
 		/// </summary>
 		public void ႳႣ(FileHandle stream)
 		{
 			stream.Position = m_dataOffest;
-			lpData = stream.ReadBytes((int)dwLen);
+			lpData = stream.ReadBytes((int)System.Math.Max(0L, System.Math.Min(dwLen, stream.Length - m_dataOffest)));
 			stream.Position = m_dataOffest;
 		}
 

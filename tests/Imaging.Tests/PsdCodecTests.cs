@@ -321,6 +321,18 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void SixteenBitGrayIsRead()
+		{
+			Register();
+			// 2 x 1 gray (mode 1), 16 bits a sample, raw, big-endian.
+			byte[] header = Join(Ascii("8BPS"), BE16(1), new byte[6], BE16(1), BE32(1), BE32(2), BE16(16), BE16(1));
+			byte[] file = Join(header, BE32(0), BE32(0), BE32(0), BE16(0), BE16(0x1234), BE16(0xFFFE));
+			ImGearPage page = Load(file);
+			Assert.Equal(16, page.DIB.BitDepth);
+			Assert.Equal(new short[] { 0x1234, -2 }, (short[])page.DIB.GetRowCopy(0, 0, 2).Data);
+		}
+
+		[Fact]
 		public void ControlParameterNamesAreHidden()
 		{
 			// The two control parameters are registered under names that decode to the same text,

@@ -210,16 +210,16 @@ namespace App.DocumentStorage
         // initialize the XML based on the number of pagess
         internal static void EnsurePageSlots(ref ImGearARTDocumentXML artOutXML, int pageIndex)
         {
-            // A missing document or page array starts with one slot. That slot may stay null if
-            // pageIndex is 0, because the caller writes it.
+            // A missing document or page array starts empty, so the loop below fills every slot
+            // before pageIndex.
             if (artOutXML == null)
             {
                 artOutXML = new ImGearARTDocumentXML();
-                artOutXML.ARTPage = new ImGearARTPageXML[1];
+                artOutXML.ARTPage = new ImGearARTPageXML[0];
             }
             else if (artOutXML.ARTPage == null)
             {
-                artOutXML.ARTPage = new ImGearARTPageXML[1];
+                artOutXML.ARTPage = new ImGearARTPageXML[0];
             }
 
             // Growth is to pageIndex + 1 slots. For example, with 2 existing pages and pageIndex

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Transactions;
+using System.Xml.Serialization;
+using Annotations.Marks;
+using App.DocumentStorage;
+using App.Layout;
+using ImageGear.ART.XML;
+using ImageGear.Core;
+using ImageGear.Web.DataProviders;
+using ImageGear.Web.UI;
+using Xunit;
+
+namespace Imaging.Tests
+{
+	// W3 (annotations per page in files, XML and the viewer's shape objects), W4 (viewer controls
+	// with their scripts and styles), W5 (evaluation watermark).
+	public class WebUiTests : IDisposable
+	{
+		readonly string root = Path.Combine(Path.GetTempPath(), "webuitests-" + Guid.NewGuid().ToString("N"));
+
+		public WebUiTests()
+		{
+			Directory.CreateDirectory(root);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(root, true);
+		}
+
+		FileImageDataProvider Provider()
+		{
+			FileImageDataProvider provider = new FileImageDataProvider();
+			NameValueCollection config = new NameValueCollection();
+			config["rootDirectory"] = root;
+			provider.Initialize("files", config);
+			return provider;
+		}
+
+		static ImGearARTXMLrgb Rgb(byte r, byte g, byte b)
+		{
+			return new ImGearARTXMLrgb { Red = r, Green = g, Blue = b };
+		}
+
+		static ImGearARTXMLline Line(int width, byte r, byte g, byte b)
+		{
+			return new ImGearARTXMLline { Width = width, Style = 0, Color = Rgb(r, g, b) };
+		}
+
+		static ImGearARTXMLrect Rect(int x, int y, int w, int h)
+		{
+			return new ImGearARTXMLrect { X = x, Y = y, Width = w, Height = h };
+		}
+
+		static ImGearARTXMLpoint[] Points(params int[] xy)
+		{
+			ImGearARTXMLpoint[] points = new ImGearARTXMLpoint[xy.Length / 2];
+			for (int i = 0; i < points.Length; i++)
+				points[i] = new ImGearARTXMLpoint { X = xy[2 * i], Y = xy[2 * i + 1] };
+			return points;
+		}
+
+		static ImGearARTMarkObjectXML Mark(int id, ItemChoiceType kind, ImGearARTMarkBaseXML item, int type, bool visible = true)
+		{
+			item.Mark = new ImGearARTMarkXML { Type = type, Visible = visible, UserData = string.Empty };
+			return new ImGearARTMarkObjectXML { ID = id, CoordinatesType = 1, ItemElementName = kind, Item = item };
+		}
+
+		// One mark of each kind the viewer knows, as the annotation XML stores them.
+		static ImGearARTMarkObjectXML[] StoredMarks()
+		{
+			return new ImGearARTMarkObjectXML[]
+			{
+				Mark(0, ItemChoiceType.RECTANGLE, new ImGearARTRectangleXML { Bounds = Rect(10, 20, 30, 40), Border = Line(3, 255, 0, 0), FillColor = Rgb(0, 128, 255), Opacity = 200 }, 600),
+				Mark(1, ItemChoiceType.ELLIPSE, new ImGearARTEllipseXML { Bounds = Rect(5, 6, 7, 8), FillColor = Rgb(1, 2, 3), Opacity = 255 }, 601, false),
+				Mark(2, ItemChoiceType.POLYGON, new ImGearARTPolygonXML { Bounds = Rect(0, 0, 50, 50), Border = Line(2, 0, 255, 0), Points = Points(0, 0, 50, 0, 25, 50), Opacity = 128 }, 604),
+				Mark(3, ItemChoiceType.LINE, new ImGearARTLineXML { Bounds = Rect(1, 1, 99, 99), Line = Line(4, 9, 8, 7), Points = Points(1, 1, 100, 100),
+					StartHead = new ImGearARTXMLhead { Type = 1, Angle = 30, Length = 12 }, EndHead = new ImGearARTXMLhead { Type = 4, Angle = 15, Length = 25 }, Opacity = 255 }, 3),
+				Mark(4, ItemChoiceType.POLYLINE, new ImGearARTPolylineXML { Bounds = Rect(2, 3, 40, 30), Line = Line(1, 0, 0, 0), Points = Points(2, 3, 20, 33, 42, 3), Opacity = 255 }, 502),
+				Mark(5, ItemChoiceType.TEXT, new ImGearARTTextXML { Bounds = Rect(60, 70, 80, 20), Border = Line(1, 0, 0, 255), TextColor = Rgb(10, 20, 30), Text = "Note",
+					Font = new ImGearARTXMLfont { Name = "Serif", Size = 14, Style = 1 }, Callout = new ImGearARTXMLcallout { Type = 1, X = 3, Y = 4, Line = Line(2, 40, 50, 60) },
+					Opacity = 255, TextOpacity = 100, Orientation = 0, Alignment = 0 }, 605),
+			};
+		}
+
+		static ImGearARTDocumentXML Document(int pageIndex, List<ShapeElement> marks)
+		{
+			// The body of ArtDocumentCodec.SavePage behind its licence check.
+			ImGearARTDocumentXML document = null;
+			ArtDocumentCodec.EnsurePageSlots(ref document, pageIndex);
+			document.ARTPage[pageIndex] = ArtDocumentCodec.CreatePage(marks);
+			return document;
+		}
+
+		static List<ShapeElement> Shapes(ImGearARTMarkObjectXML[] marks)
+		{
+			List<ShapeElement> shapes = new List<ShapeElement>();
+			foreach (ImGearARTMarkObjectXML mark in marks)
+				shapes.Add(ShapeElement.FromMarkObject(mark));
+			return shapes;
+		}
+
+		static string Xml(object value)
+		{
+			StringWriter text = new StringWriter();
+			new XmlSerializer(value.GetType()).Serialize(text, value);
+			return text.ToString();
+		}
+
+		static MemoryStream Serialized(ImGearARTDocumentXML document)
+		{
+			MemoryStream stream = new MemoryStream();
+			new XmlSerializer(typeof(ImGearARTDocumentXML)).Serialize(stream, document);
+			stream.Position = 0;
+			return stream;
+		}
+
+		[Fact]
+		public void StoredMarksBecomeViewerShapesAndComeBackTheSame()
+		{
+			ImGearARTMarkObjectXML[] stored = StoredMarks();
+			// Read as the viewer's shapes through the document's XML, as ArtConnection.Read does.
+			ImGearARTDocumentXML document = new ImGearARTDocumentXML { ARTPage = new[] { new ImGearARTPageXML { ZOrder = "0 1 2 3 4 5", ARTGroup = new[] { new ImGearARTGroupXML { Objects = stored } } } } };
+			ImGearARTDocumentXML read = (ImGearARTDocumentXML)ArtDocumentCodec.ReadDocument(Serialized(document));
+			List<ShapeElement> shapes = Shapes(read.ARTPage[0].ARTGroup[0].Objects);
+
+			Assert.IsType<RectangleMark>(shapes[0]);
+			Assert.IsType<EllipseMark>(shapes[1]);
+			Assert.IsType<PolygonMark>(shapes[2]);
+			Assert.IsType<ArrowLine>(shapes[3]);
+			Assert.IsType<PolylineShape>(shapes[4]);
+			Assert.IsType<TextMarkObject>(shapes[5]);
+			Assert.Equal("#ff0000", shapes[0].Color);
+			Assert.Equal(3, shapes[0].LineWidth);
+			Assert.Equal(200, shapes[0].Opacity);
+			Assert.Equal(new System.Drawing.RectangleF(10, 20, 30, 40), shapes[0].Bounds);
+			Assert.False(shapes[1].Visible);
+
+			// Back to XML: every record is the one that was read, the ids aside (CreatePage numbers
+			// the marks by their place).
+			for (int i = 0; i < stored.Length; i++)
+			{
+				ImGearARTMarkObjectXML again = shapes[i].ToXmlObject();
+				Assert.Equal(stored[i].ItemElementName, again.ItemElementName);
+				Assert.Equal(Xml(stored[i].Item), Xml(again.Item));
+			}
+
+			// The viewer's text of each shape is written behind the opening brace, as
+			// ExportPagesText does; its keys and formats are hidden strings, so what it holds and
+			// reading it back (ShapeElement.ParseElements) are not followed here.
+			foreach (ShapeElement shape in shapes)
+			{
+				StringBuilder text = new StringBuilder("{");
+				shape.AppendSvg(ref text);
+			}
+		}
+
+		[Fact]
+		public void ColoursAreWrittenInTheFormTheyAreReadIn()
+		{
+			Assert.Equal("#ff8000", ArtDocumentCodec.ToHexColor(255, 128, 0));
+			Assert.Equal(new byte[] { 255, 128, 0 }, ArtDocumentCodec.ParseHexColor(ArtDocumentCodec.ToHexColor(255, 128, 0)));
+		}
+
+		[Fact]
+		public void PageMarksInAFileAreKeptOnCommitAndDroppedOnRollback()
+		{
+			string artFile = Path.Combine(root, "doc.png.art");
+			using (ArtDataConnection connection = Provider().OpenArtData())
+			using (ArtDocumentDataConnection document = connection.OpenDocument("doc.png"))
+			{
+				// Page 2 gets the six marks; pages 0 and 1 are filled with blank pages.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					Stream stream = document.Read();
+					Assert.Null(ArtDocumentCodec.ReadDocument(stream));
+					document.Write(Serialized(Document(2, Shapes(StoredMarks()))));
+					scope.Complete();
+				}
+				Assert.True(File.Exists(artFile));
+
+				// A second write that is not completed leaves the file as it was.
+				using (new TransactionScope())
+				{
+					ImGearARTDocumentXML current = (ImGearARTDocumentXML)ArtDocumentCodec.ReadDocument(document.Read());
+					current.ARTPage[2] = ArtDocumentCodec.CreatePage(null);
+					document.Write(Serialized(current));
+					Assert.Single(((ImGearARTDocumentXML)ArtDocumentCodec.ReadDocument(document.Read())).ARTPage[2].ARTGroup[0].Objects);
+				}
+
+				ImGearARTDocumentXML kept = (ImGearARTDocumentXML)ArtDocumentCodec.ReadDocument(new MemoryStream(File.ReadAllBytes(artFile)));
+				Assert.Equal(3, kept.ARTPage.Length);
+				Assert.Equal(ItemChoiceType.ELLIPSE, kept.ARTPage[0].ARTGroup[0].Objects[0].ItemElementName);
+				ImGearARTMarkObjectXML[] marks = kept.ARTPage[2].ARTGroup[0].Objects;
+				Assert.Equal(6, marks.Length);
+				List<ShapeElement> shapes = Shapes(marks);
+				Assert.IsType<TextMarkObject>(shapes[5]);
+				Assert.Equal("5", shapes[5].Id);
+				Assert.Equal(Xml(StoredMarks()[3].Item), Xml(shapes[3].ToXmlObject().Item));
+			}
+		}
+
+		[Fact]
+		public void UnlicensedArtConnectionWriteLeavesTheStoredMarks()
+		{
+			string artFile = Path.Combine(root, "doc.png.art");
+			using (ArtDataConnection connection = Provider().OpenArtData())
+			using (ArtDocumentDataConnection document = connection.OpenDocument("doc.png"))
+				document.Write(Serialized(Document(0, Shapes(StoredMarks()))));
+			byte[] before = File.ReadAllBytes(artFile);
+
+			// The connection's constructor reads the configured provider; the test hands it the
+			// file provider's connection instead.
+			ArtConnection art = (ArtConnection)FormatterServices.GetUninitializedObject(typeof(ArtConnection));
+			typeof(ArtConnection).GetField("_connection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(art, Provider().OpenArtData());
+			using (art)
+			{
+				art.Write("doc.png", 0, "{}");
+				// Without a licence no page is replaced and the marks read back are the default text.
+				Assert.Equal(Xml(ArtDocumentCodec.ReadDocument(new MemoryStream(before))), Xml(ArtDocumentCodec.ReadDocument(new MemoryStream(File.ReadAllBytes(artFile)))));
+				Assert.Equal(ArtDocumentCodec.ExportPagesText(null, 0), art.Read("doc.png", 0));
+			}
+		}
+	}
+}

@@ -17,19 +17,6 @@ namespace Imaging.Tests
 	// A1-A9: annotation marks on a page.
 	public class AnnotationTests
 	{
-		sealed class View : IImGearScrollableView
-		{
-			public ImGearRectangle Client;
-			public ImGearScrollInfo Bars;
-			public View(int width, int height) { Client = new ImGearRectangle(0, 0, width, height); }
-			public void GetScrollParams(ImGearScrollBarType scrollBarType, ref ImGearScrollInfo scrollInfo) { scrollInfo = Bars; }
-			public void SetScrollParams(ImGearScrollBarType scrollBarType, ImGearScrollInfo scrollInfo, bool redraw) { Bars = scrollInfo; }
-			public bool IsScrollBarVisible(ImGearScrollBarType scrollBarType) { return false; }
-			public void ShowScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
-			public void EnableScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
-			public ImGearSize GetScrollBarDimensions(ImGearScrollBarType scrollBarType) { return new ImGearSize(); }
-			public ImGearRectangle ClientRectangle { get { return Client; } }
-		}
 
 		static ImGearRasterPage GrayPage(int width, int height, byte value)
 		{
@@ -299,7 +286,7 @@ namespace Imaging.Tests
 		{
 			// A 4 by 4 page fitted into an 8 by 8 view: each image pixel is 2 device pixels.
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4, 0));
-			View view = new View(8, 8);
+			View view = new View(8, 8, false);
 			ImGearARTPage page = new ImGearARTPage();
 			ImGearPoint[] points = { new ImGearPoint(1, 2) };
 			page.ConvertCoordinates(view, (IImGearPageDisplay)display, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
@@ -353,7 +340,7 @@ namespace Imaging.Tests
 			{
 				graphics.Clear(Color.White);
 				page.MarkSetCoordType(lineId, ImGearARTCoordinatesType.DEVICE_COORD);
-				page.DrawMarks(new View(32, 32), display, new IGGraphics(graphics, null), 0, 0, false, null, 0);
+				page.DrawMarks(new View(32, 32, false), display, new IGGraphics(graphics, null), 0, 0, false, null, 0);
 				Assert.Equal(Color.FromArgb(255, 0, 0), bitmap.GetPixel(25, 25));
 				Assert.Equal(Color.FromArgb(255, 255, 255), bitmap.GetPixel(15, 15));
 				// The device-coordinate line is drawn where it says.
@@ -388,7 +375,7 @@ namespace Imaging.Tests
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(64, 64, 0));
 			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
-			View view = new View(64, 64);
+			View view = new View(64, 64, false);
 			using (Bitmap bitmap = new Bitmap(64, 64))
 			using (Graphics graphics = Graphics.FromImage(bitmap))
 			{

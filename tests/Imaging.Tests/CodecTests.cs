@@ -8,6 +8,8 @@ using ImageGear.Formats;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F2 Sun Raster and F3 PNM: files built here are found through the registered filters,
@@ -15,49 +17,9 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class CodecTests
 	{
-		static readonly object registering = new object();
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.IMG_FORMAT_RAS) == null)
-					ImGearFileFormats.Filters.Add(new SunRasterFormat());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.IG_FORMAT_PNM) == null)
-					ImGearFileFormats.Filters.Add(new PnmFormat());
-			}
-		}
-
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
-		}
-
-		static byte[] Ascii(string text)
-		{
-			return Encoding.ASCII.GetBytes(text);
-		}
-
-		static ImGearPage Load(byte[] file)
-		{
-			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
-		}
-
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
-		}
-
-		static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
-		{
-			MemoryStream saved = new MemoryStream();
-			FileHandle handle = FileHandle.Wrap(saved);
-			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, ImGearSavingModes.OVERWRITE, null, null);
-			handle.Flush();
-			return saved.ToArray();
+			Files.Register(new SunRasterFormat(), new PnmFormat());
 		}
 
 		// The 32-byte Sun Raster header: eight big-endian 32-bit words.

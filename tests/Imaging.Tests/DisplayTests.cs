@@ -10,20 +10,6 @@ namespace Imaging.Tests
 	// C15: display a page.
 	public class DisplayTests
 	{
-		// A view whose client area is a fixed rectangle; it keeps the scroll bars it is given.
-		sealed class View : IImGearScrollableView
-		{
-			public ImGearRectangle Client;
-			public ImGearScrollInfo Bars;
-			public View(int width, int height) { Client = new ImGearRectangle(0, 0, width, height); }
-			public void GetScrollParams(ImGearScrollBarType scrollBarType, ref ImGearScrollInfo scrollInfo) { scrollInfo = Bars; }
-			public void SetScrollParams(ImGearScrollBarType scrollBarType, ImGearScrollInfo scrollInfo, bool redraw) { Bars = scrollInfo; }
-			public bool IsScrollBarVisible(ImGearScrollBarType scrollBarType) { return true; }
-			public void ShowScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
-			public void EnableScrollBar(ImGearScrollBarType scrollBarType, bool state) { }
-			public ImGearSize GetScrollBarDimensions(ImGearScrollBarType scrollBarType) { return new ImGearSize(); }
-			public ImGearRectangle ClientRectangle { get { return Client; } }
-		}
 
 		// A gray page whose pixel (x, y) is 16 * x + 64 * y.
 		static ImGearRasterPage GrayPage(int width, int height)
@@ -51,7 +37,7 @@ namespace Imaging.Tests
 		public void FittedGrayPageDrawsEachPixelAsABlockAndALutMapsRgbColours()
 		{
 			IImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4));
-			Bitmap bitmap = DrawOn(display, new View(8, 8));
+			Bitmap bitmap = DrawOn(display, new View(8, 8, true));
 			for (int y = 0; y < 8; y++)
 				for (int x = 0; x < 8; x++)
 				{
@@ -72,7 +58,7 @@ namespace Imaging.Tests
 			}
 			display.LUT = lut;
 			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
-			bitmap = DrawOn(display, new View(4, 4));
+			bitmap = DrawOn(display, new View(4, 4, true));
 			Assert.Equal(Color.FromArgb(245, 10, 30), bitmap.GetPixel(0, 0));
 			Assert.Equal(Color.FromArgb(55, 50, 50), bitmap.GetPixel(1, 0));
 			// Outside the image the surface is left as it was.
@@ -96,7 +82,7 @@ namespace Imaging.Tests
 			display.Background.Color.Red = 0;
 			display.Background.Color.Green = 0;
 			display.Background.Color.Blue = 255;
-			Bitmap bitmap = DrawOn(display, new View(3, 3));
+			Bitmap bitmap = DrawOn(display, new View(3, 3, true));
 			// Inverted: pixel (1, 1) = 80 shows as 175.
 			Assert.Equal(Color.FromArgb(175, 175, 175), bitmap.GetPixel(1, 1));
 			Assert.Equal(Color.FromArgb(0, 0, 255), bitmap.GetPixel(2, 2));
@@ -109,7 +95,7 @@ namespace Imaging.Tests
 			display.Resampling.Method = ImGearResampleModes.BILINEAR;
 			// 2 x 1 at zoom 4: the two pixel centres fall on device columns 1.5 and 5.5; the ends
 			// keep the edge values and the middle blends.
-			Bitmap bitmap = DrawOn(display, new View(8, 4));
+			Bitmap bitmap = DrawOn(display, new View(8, 4, true));
 			Assert.Equal(Color.FromArgb(0, 0, 0), bitmap.GetPixel(0, 0));
 			Assert.Equal(Color.FromArgb(16, 16, 16), bitmap.GetPixel(7, 3));
 			int middle = bitmap.GetPixel(4, 2).R;
@@ -117,7 +103,7 @@ namespace Imaging.Tests
 
 			// 4 x 4 into 2 x 2: each device pixel is the mean of a 2 x 2 block.
 			display.Page = GrayPage(4, 4);
-			bitmap = DrawOn(display, new View(2, 2));
+			bitmap = DrawOn(display, new View(2, 2, true));
 			Assert.Equal(Color.FromArgb(40, 40, 40), bitmap.GetPixel(0, 0));
 			Assert.Equal(Color.FromArgb(72, 72, 72), bitmap.GetPixel(1, 0));
 			Assert.Equal(Color.FromArgb(200, 200, 200), bitmap.GetPixel(1, 1));
@@ -134,7 +120,7 @@ namespace Imaging.Tests
 		public void ImageAndDevicePointsConvertBothWays()
 		{
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4));
-			View view = new View(8, 8);
+			View view = new View(8, 8, true);
 			ImGearPoint[] points = { new ImGearPoint(1, 2), new ImGearPoint(3, 3) };
 			display.ConvertCoordinates(view, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
 			Assert.Equal(new ImGearPoint(2, 4), points[0]);
@@ -168,7 +154,7 @@ namespace Imaging.Tests
 		public void FitModesZoomAlignmentAndScrollFollowTheLayout()
 		{
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 2));
-			View view = new View(16, 16);
+			View view = new View(16, 16, true);
 			ImGearZoomInfo zoom = display.GetZoomInfo(view);
 			// Fit to the device keeps the aspect ratio: the width decides.
 			Assert.Equal(4.0, zoom.Horizontal.Value);

@@ -7,6 +7,8 @@ using ImageGear.Formats;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F8 WPG, F11 CUT, F13 Scitex CT, F15 CALS, F16 IOCA, F17 IOCA in MO:DCA, F20 ITMG, F23 PTOCA:
@@ -16,60 +18,18 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class IocaAfpCodecTests
 	{
-		static readonly object registering = new object();
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.IOCA) == null)
-					ImGearFileFormats.Filters.Add(new IocaFormat());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.TITAN) == null)
-					ImGearFileFormats.Filters.Add(new RasterFormatCodec());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.IG_FORMAT_AURORA_PAINT) == null)
-					ImGearFileFormats.Filters.Add(new WpgImageFormat());
-			}
-		}
-
-		static ImGearPage Load(byte[] file)
-		{
-			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
+			Files.Register(new IocaFormat(), new RasterFormatCodec(), new WpgImageFormat());
 		}
 
 		// Reads a page through the codec itself, past detection.
-		static ImGearPage Read(RasterCodec codec, byte[] file, int pageIndex = 0, ႳႳ.LoadOptions options = null, ImageDataDescriptors.ByteOrder? order = null)
-		{
-			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
-			if (order.HasValue)
-				handle.Order = order.Value;
-			return codec.CreatePage(handle, codec.CreateReader(handle, pageIndex, true, options ?? codec.CreateDefaultOptions()), ႳႤႠ.PageParameters.READ_METADATA);
-		}
 
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
-		}
-
-		static void Save(RasterCodec codec, ImGearPage page, MemoryStream saved, ImGearCompressions compression, ImGearSavingModes mode)
+		static void SaveInto(RasterCodec codec, ImGearPage page, MemoryStream saved, ImGearCompressions compression, ImGearSavingModes mode)
 		{
 			FileHandle handle = FileHandle.Wrap(saved);
 			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, mode, null, codec.CreateDefaultOptions());
 			handle.Flush();
-		}
-
-		static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
-		{
-			MemoryStream saved = new MemoryStream();
-			Save(codec, page, saved, compression, ImGearSavingModes.OVERWRITE);
-			return saved.ToArray();
-		}
-
-		static void AssertSameRows(ImGearPage expected, ImGearPage actual)
-		{
-			Assert.Equal(expected.DIB.Width, actual.DIB.Width);
-			Assert.Equal(expected.DIB.Height, actual.DIB.Height);
-			for (int y = 0; y < expected.DIB.Height; y++)
-				Assert.Equal(Row(expected, y), Row(actual, y));
 		}
 
 		static ImGearRasterPage Page(int width, int height, ImGearColorSpaceIDs space, int[] depths, byte[][] rows)
@@ -97,13 +57,6 @@ namespace Imaging.Tests
 			page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
 			page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;
 			return page;
-		}
-
-		static byte[] Cut(byte[] file, int length)
-		{
-			byte[] cut = new byte[length];
-			System.Array.Copy(file, cut, length);
-			return cut;
 		}
 
 		// ---- F16 IOCA ----
@@ -143,9 +96,9 @@ namespace Imaging.Tests
 			ImGearRasterPage first = Bitonal();
 			ImGearRasterPage second = Page(9, 2, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { new byte[] { 0, 0, 1, 1, 0, 0, 1, 1, 0 }, new byte[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 } });
 			MemoryStream saved = new MemoryStream();
-			Save(codec, first, saved, ImGearCompressions.CCITT_G4, ImGearSavingModes.OVERWRITE);
+			SaveInto(codec, first, saved, ImGearCompressions.CCITT_G4, ImGearSavingModes.OVERWRITE);
 			saved.Position = 0;
-			Save(codec, second, saved, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND);
+			SaveInto(codec, second, saved, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND);
 			byte[] file = saved.ToArray();
 
 			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
@@ -197,14 +150,6 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, Assert.Throws<ImGearException>(() => Read(codec, lzw)).ErrorCode);
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, Assert.Throws<ImGearException>(() => Save(codec, Bitonal(), ImGearCompressions.CCITT_G3)).ErrorCode);
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 0x6E, 0x6E, 0x0A, 0x01 }))));
-		}
-
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
 		}
 
 		// ---- F15 CALS ----

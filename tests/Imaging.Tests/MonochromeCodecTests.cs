@@ -7,6 +7,8 @@ using ImageGear.Formats;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F4 XWD, F5 WBMP, F7 Interpress, F14 XPM, F18 BTR and F19 the DC DC format: files built here
@@ -15,73 +17,12 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class MonochromeCodecTests
 	{
-		static readonly object registering = new object();
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.XWD) == null)
-					ImGearFileFormats.Filters.Add(new XwdCodec());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.PCT) == null)
-					ImGearFileFormats.Filters.Add(new MonochromeFormat());
-				if (ImGearFileFormats.Filters.Get((ImGearFormats)44) == null)
-					ImGearFileFormats.Filters.Add(new FormatHandler25());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.BTR) == null)
-					ImGearFileFormats.Filters.Add(new PagedRasterFormat());
-				if (ImGearFileFormats.Filters.Get((ImGearFormats)33) == null)
-					ImGearFileFormats.Filters.Add(new Codecs.Monochrome.RasterFormatHandler());
-			}
-		}
-
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
-		}
-
-		static ImGearPage Load(byte[] file)
-		{
-			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
+			Files.Register(new XwdCodec(), new MonochromeFormat(), new FormatHandler25(), new PagedRasterFormat(), new Codecs.Monochrome.RasterFormatHandler());
 		}
 
 		// Reads a page through the codec itself, past detection.
-		static ImGearPage Read(RasterCodec codec, byte[] file)
-		{
-			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
-			return codec.CreatePage(handle, codec.CreateReader(handle, 0, true, codec.CreateDefaultOptions()), ႳႤႠ.PageParameters.READ_METADATA);
-		}
-
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
-		}
-
-		static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
-		{
-			MemoryStream saved = new MemoryStream();
-			FileHandle handle = FileHandle.Wrap(saved);
-			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, ImGearSavingModes.OVERWRITE, null, codec.CreateDefaultOptions());
-			handle.Flush();
-			return saved.ToArray();
-		}
-
-		static void AssertSameRows(ImGearPage expected, ImGearPage actual)
-		{
-			Assert.Equal(expected.DIB.Width, actual.DIB.Width);
-			Assert.Equal(expected.DIB.Height, actual.DIB.Height);
-			for (int y = 0; y < expected.DIB.Height; y++)
-				Assert.Equal(Row(expected, y), Row(actual, y));
-		}
-
-		static byte[] Cut(byte[] file, int length)
-		{
-			byte[] cut = new byte[length];
-			System.Array.Copy(file, cut, length);
-			return cut;
-		}
 
 		static ImGearRasterPage IndexedPage(int width, int height, int depth, byte[][] rows)
 		{

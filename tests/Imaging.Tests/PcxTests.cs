@@ -6,6 +6,8 @@ using RasterFormats;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F22: DCX pages read and written through the PCX codec; the format list is shared, so the
@@ -13,17 +15,9 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class PcxTests
 	{
-		static readonly object registering = new object();
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.DCX) == null)
-					ImGearFileFormats.Filters.Add(new MultiPageRasterFormat());
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.PCX) == null)
-					ImGearFileFormats.Filters.Add(new FormatHandler03());
-			}
+			Files.Register(new MultiPageRasterFormat(), new FormatHandler03());
 		}
 
 		// A 128-byte PCX header, version 5, run-length coded.
@@ -35,14 +29,6 @@ namespace Imaging.Tests
 			h[12] = 72; h[14] = 72;
 			h[65] = (byte)planes; h[66] = (byte)bytesPerLine; h[68] = 1;
 			return h;
-		}
-
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
 		}
 
 		// 3 x 2, 8-bit indexed: rows 5 5 5 and 1 2 200 (200 needs a run of one), then the palette.
@@ -79,11 +65,6 @@ namespace Imaging.Tests
 			parts[0] = table;
 			pages.CopyTo(parts, 1);
 			return Join(parts);
-		}
-
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
 		}
 
 		static void AssertFirstPage(ImGearPage page)

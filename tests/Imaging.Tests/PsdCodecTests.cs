@@ -6,6 +6,8 @@ using ImageGear.Processing.Layers;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F21: PSD files with layers, built here, found through the registered filter and loaded with
@@ -14,28 +16,13 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class PsdCodecTests
 	{
-		static readonly object registering = new object();
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.PSD) == null)
-					ImGearFileFormats.Filters.Add(new LayerRecordWriter());
-			}
-		}
-
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
+			Files.Register(new LayerRecordWriter());
 		}
 
 		static byte[] BE16(int v) { return new byte[] { (byte)(v >> 8), (byte)v }; }
 		static byte[] BE32(int v) { return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
-		static byte[] Ascii(string s) { return System.Text.Encoding.ASCII.GetBytes(s); }
 
 		// A zlib stream: header, deflate data, Adler-32.
 		static byte[] Zlib(byte[] data)
@@ -131,11 +118,6 @@ namespace Imaging.Tests
 			FormatPlugins.FormatFilter filter = ImGearFileFormats.Filters.Detect(handle);
 			Assert.IsType<LayerRecordWriter>(filter);
 			return filter.LoadPage(handle, 0, ႳႤႠ.PageParameters.READ_METADATA, new PsdSaveContext());
-		}
-
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
 		}
 
 		static ImGearRasterPage RgbPage()

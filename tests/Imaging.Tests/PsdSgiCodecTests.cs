@@ -7,6 +7,8 @@ using RasterFormats;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// F6 MSP, F9 SGI RGB, F10 the 1-bit SGI-tagged format, F12 GEM IMG and F21 PSD: files built
@@ -32,32 +34,9 @@ namespace Imaging.Tests
 			}
 		}
 
-		static byte[] Join(params byte[][] parts)
-		{
-			MemoryStream ms = new MemoryStream();
-			foreach (byte[] p in parts)
-				ms.Write(p, 0, p.Length);
-			return ms.ToArray();
-		}
 
-		static ImGearPage Load(byte[] file)
-		{
-			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
-		}
 
-		static byte[] Row(ImGearPage page, int y)
-		{
-			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
-		}
 
-		static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
-		{
-			MemoryStream saved = new MemoryStream();
-			FileHandle handle = FileHandle.Wrap(saved);
-			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, ImGearSavingModes.OVERWRITE, null, codec.CreateDefaultOptions());
-			handle.Flush();
-			return saved.ToArray();
-		}
 
 		static byte[] BigEndian16(params int[] values)
 		{

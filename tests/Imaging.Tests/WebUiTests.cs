@@ -226,5 +226,152 @@ namespace Imaging.Tests
 				Assert.Equal(ArtDocumentCodec.ExportPagesText(null, 0), art.Read("doc.png", 0));
 			}
 		}
+		// The site's own folder (web/) and the controls' resources, found from the test's build
+		// folder upwards.
+		static string RepositoryPath(params string[] parts)
+		{
+			string folder = Path.GetDirectoryName(new Uri(typeof(WebUiTests).Assembly.CodeBase).LocalPath);
+			while (!File.Exists(Path.Combine(folder, "web", "Viewer.aspx")))
+				folder = Path.GetDirectoryName(folder);
+			return Path.Combine(folder, Path.Combine(parts));
+		}
+
+		[Fact]
+		public void ViewerPageRendersTheControlsWithTheirScriptsAndStyles()
+		{
+			// The site of web/ (its web.config and Viewer.aspx) with Imaging.dll in bin/, run by
+			// Mono's System.Web in its own application domain, as web/run does with WebHost.
+			string site = Path.Combine(root, "site");
+			Directory.CreateDirectory(Path.Combine(site, "bin"));
+			Directory.CreateDirectory(Path.Combine(site, "App_Data", "images"));
+			string build = Path.GetDirectoryName(new Uri(typeof(WebUiTests).Assembly.CodeBase).LocalPath);
+			foreach (string dll in new[] { "Imaging.dll", "Imaging.Tests.dll" })
+				File.Copy(Path.Combine(build, dll), Path.Combine(site, "bin", dll));
+			foreach (string file in new[] { "web.config", "Viewer.aspx" })
+				File.Copy(RepositoryPath("web", file), Path.Combine(site, file));
+			WebHost host = (WebHost)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", site);
+			string[] headers = { "User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:100.0) Gecko/20100101 Firefox/100.0" };
+
+			WebHost.Reply reply = host.Process("GET", "/Viewer.aspx", string.Empty, headers, new byte[0]);
+			string html = Encoding.UTF8.GetString(reply.Body);
+			Assert.True(200 == reply.Status, html);
+			foreach (string id in new[] { "PageView1", "ThumbnailView1", "ImageView1" })
+				Assert.Contains("<div id=\"" + id + "\"", html);
+
+			// Every script and style the page links is fetched; the library's own are among them.
+			StringBuilder served = new StringBuilder();
+			foreach (System.Text.RegularExpressions.Match link in System.Text.RegularExpressions.Regex.Matches(html, "(?:src|href)=\"(/(?:Script|Web)Resource\\.axd)\\?([^\"]+)\""))
+			{
+				WebHost.Reply resource = host.Process("GET", link.Groups[1].Value, System.Web.HttpUtility.HtmlDecode(link.Groups[2].Value), headers, new byte[0]);
+				Assert.Equal(200, resource.Status);
+				served.Append(Encoding.UTF8.GetString(resource.Body));
+			}
+			Assert.Contains("rel=\"stylesheet\"", html);
+			string resources = RepositoryPath("005_ImageGear", "src", "ImageGear", "Web", "UI", "Resources");
+			foreach (string file in new[] { "PageView.js", "ArtDesigner.js", "ArtViewer.js", "ThumbnailView.js", "ScriptResource.js", "PageView.css", "ThumbnailView.css" })
+			{
+				string first = File.ReadAllLines(Path.Combine(resources, file))[0].Trim();
+				Assert.True(served.ToString().Contains(first), file + " was not served");
+			}
+		}
+
+		// A page that is not raster, as the watermark provider sees a vector page.
+		sealed class NonRasterPage : ImGearPage
+		{
+		}
+
+		static ImGearPixel Pixel(int r, int g, int b)
+		{
+			ImGearPixel pixel = new ImGearPixel(3, 8);
+			pixel[0] = r;
+			pixel[1] = g;
+			pixel[2] = b;
+			return pixel;
+		}
+
+		// A 3 x 2 rendered watermark: a transparent key pixel, a bright pixel and dark pixels.
+		static ImGearRasterPage Watermark(params int[] rgb)
+		{
+			ImGearRasterPage mark = new ImGearRasterPage(3, 2, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
+			byte[] samples = new byte[rgb.Length];
+			for (int i = 0; i < rgb.Length; i++)
+				samples[i] = (byte)rgb[i];
+			mark.DIB.UpdateAreaFrom(0, 0, 2, 1, new ImGearPixelArray(6, 3, 8, samples));
+			return mark;
+		}
+
+		static int[] Row(ImGearRasterPage page, int y)
+		{
+			ImGearPixelArray row = page.DIB.GetRowCopy(0, y, page.DIB.Width);
+			int[] values = new int[row.Data.Length];
+			for (int i = 0; i < values.Length; i++)
+				values[i] = Convert.ToInt32(row.Data.GetValue(i));
+			return values;
+		}
+
+		[Fact]
+		public void WatermarkProviderRegisteredWithTheLicenceTakesTheSavedPages()
+		{
+			// Registered through ImGearLicense.RegisterLicense, the provider is asked for every page
+			// saved without a licence. Its raster path renders the WPF watermark on an STA thread,
+			// which Mono can't run (no PresentationCore); a page that is not raster comes back as it is.
+			WebWatermarkProvider.Register();
+			Assert.True(new WebWatermarkProvider().IsReady);
+			ImGearPage page = new NonRasterPage();
+			Assert.Same(page, ImGearLicense.ApplySaveRestrictions(page));
+			Assert.Same(page, new WebWatermarkProvider().ProcessPage(page));
+		}
+
+		[Fact]
+		public void MaskedWatermarkTakesTheBrightestAndDarkestColoursOfAnIndexedPage()
+		{
+			IndexedWatermarkKeys(out ImGearPixel key, out ImGearPixel bright);
+			ImGearRasterPage page = new ImGearRasterPage(4, 3, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 8 }, true);
+			ImGearRGBQuad[] palette = new ImGearRGBQuad[256];
+			for (int i = 0; i < palette.Length; i++)
+				palette[i] = new ImGearRGBQuad(128, 128, 128);
+			palette[5] = new ImGearRGBQuad(255, 255, 250);
+			palette[9] = new ImGearRGBQuad(0, 0, 10);
+			page.DIB.Palette = palette;
+			page.DIB.UpdateAreaFrom(0, 0, 3, 2, new ImGearPixelArray(12, 1, 8, new byte[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 }));
+
+			// Row 0: key, bright, dark; row 1: dark, dark, bright. Placed at (2, 1), its last
+			// column falls outside the page.
+			ImGearRasterPage mark = Watermark(0, 0, 255, 254, 254, 254, 10, 10, 10, 10, 10, 10, 20, 30, 40, 254, 254, 254);
+			RasterOps.CopyMaskedRaster(page, mark, key, bright, new ImGearPoint(2, 1));
+
+			Assert.Equal(new[] { 1, 1, 1, 1 }, Row(page, 0));
+			Assert.Equal(new[] { 1, 1, 1, 5 }, Row(page, 1));
+			Assert.Equal(new[] { 1, 1, 9, 9 }, Row(page, 2));
+		}
+
+		[Fact]
+		public void MaskedWatermarkPaintsAnRgbPageWhiteAndBlack()
+		{
+			IndexedWatermarkKeys(out ImGearPixel key, out ImGearPixel bright);
+			ImGearRasterPage page = new ImGearRasterPage(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
+			page.DIB.UpdateRowFrom(0, 0, new ImGearPixelArray(2, 3, 8, new byte[] { 50, 60, 70, 50, 60, 70 }));
+			ImGearRasterPage mark = Watermark(254, 254, 254, 3, 3, 3, 0, 0, 255, 0, 0, 255, 0, 0, 255, 0, 0, 255);
+			RasterOps.CopyMaskedRaster(page, mark, key, bright, new ImGearPoint(0, 0));
+			Assert.Equal(new[] { 255, 255, 255, 0, 0, 0 }, Row(page, 0));
+		}
+
+		[Fact]
+		public void TrueColourWatermarkIsConvertedToTheColourSpaceOfThePage()
+		{
+			ImGearPixel black = Pixel(0, 0, 0);
+			ImGearRasterPage page = new ImGearRasterPage(3, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			page.DIB.UpdateRowFrom(0, 0, new ImGearPixelArray(3, 1, 8, new byte[] { 7, 7, 7 }));
+			ImGearRasterPage mark = Watermark(0, 0, 0, 255, 255, 255, 90, 90, 90, 0, 0, 0, 0, 0, 0, 0, 0, 0);
+			RasterOps.CopyRaster(page, mark, black, new ImGearPoint(0, 0));
+			Assert.Equal(new[] { 7, 255, 90 }, Row(page, 0));
+		}
+
+		// The keys the indexed watermark control holds: transparent blue, bright 254 gray.
+		static void IndexedWatermarkKeys(out ImGearPixel key, out ImGearPixel bright)
+		{
+			key = Pixel(0, 0, 255);
+			bright = Pixel(254, 254, 254);
+		}
 	}
 }

@@ -631,7 +631,7 @@ namespace ImageGear.Web.UI
         [EditorBrowsable(EditorBrowsableState.Never)]
         protected override void OnPreRender(EventArgs e)
         {
-            if (HttpContext.Current == null)
+            if (HttpContext.Current != null)
             {
                 HtmlLink fileCss = new HtmlLink();
                 fileCss.ID = @"linkCss";

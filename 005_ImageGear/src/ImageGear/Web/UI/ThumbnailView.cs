@@ -523,7 +523,7 @@ namespace ImageGear.Web.UI
         [EditorBrowsable(EditorBrowsableState.Never)]
         protected override void OnPreRender(System.EventArgs e)
         {
-            if (HttpContext.Current == null)
+            if (HttpContext.Current != null)
             {
                 HtmlLink css = new HtmlLink();
                 css.ID = "thumbnailview_css";

@@ -23,7 +23,7 @@ namespace ImageGear.Web.UI
 	/// can be used dependent on the size of the ImageView Width and Height properties.
 	/// </summary>
     /// <seealso cref="ImageGear.Web.UI.PageView">PageView class</seealso>
-    [Designer("ImageGear.Web.UI.ViewerDesigner,ImageGear19.Web")]
+    [Designer("ImageGear.Web.UI.ViewerDesigner,Imaging")]
     [EditorBrowsable(EditorBrowsableState.Never)]
     [Obsolete("This control is deprecated. Try and use PageView instead.")]
     [ToolboxItem(false)]

@@ -26,7 +26,7 @@ namespace ImageGear.Web.UI
     /// </summary>
     [
     ToolboxData("<{0}:PageView runat=server ></{0}:PageView>"),
-    Designer("ImageGear.Web.UI.ViewerDesigner,ImageGear19.Web"),
+    Designer("ImageGear.Web.UI.ViewerDesigner,Imaging"),
     ToolboxBitmap(typeof(PageView), "PageView.ico")
     ]
     public class PageView : ScriptControl, INamingContainer, IPostBackDataHandler

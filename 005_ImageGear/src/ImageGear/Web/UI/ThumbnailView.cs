@@ -36,7 +36,7 @@ namespace ImageGear.Web.UI
     /// </para>
     /// </example>
     [System.Drawing.ToolboxBitmap(typeof(ThumbnailView), "ThumbnailView.ico")]
-    [System.ComponentModel.Designer("ImageGear.Web.UI.ViewerDesigner,ImageGear19.Web")]
+    [System.ComponentModel.Designer("ImageGear.Web.UI.ViewerDesigner,Imaging")]
     [System.Web.UI.ToolboxData("<{0}:ThumbnailView runat=server Width=\"140px\" Height=\"110px\" ></{0}:ThumbnailView>")]
     public class ThumbnailView : ScriptControl,
         INamingContainer,

@@ -85,7 +85,7 @@ namespace ImageGear.Web.UI
         {
             // The registration check compares against a freshly built instance of this action. Any
             // change to these arguments changes what counts as "already registered".
-            return new System.Web.Configuration.HttpHandlerAction("ImageGear.Web.HttpHandler.RasterImage, ImageGear19.Web", "*", "VS_INTEGRATED_MODE");
+            return new System.Web.Configuration.HttpHandlerAction("ImageGear19.axd", "ImageGear.Web.ImageHandler, Imaging", "*");
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

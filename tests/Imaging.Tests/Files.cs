@@ -6,6 +6,10 @@ using ImageGear.Formats;
 using ToolkitModules;
 using Xunit;
 
+// Tests run one at a time: the format registry and the licence state are shared, and Mono's
+// System.Drawing (libgdiplus) is not safe to use from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Imaging.Tests
 {
 	// Shared by the codec tests: files are built in code, read through the registry or a codec,

@@ -188,3 +188,45 @@ namespace Imaging.Tests
 		}
 	}
 }
+
+namespace Imaging.Tests
+{
+	// C2-C12: every public start of the engines checks the licence first.
+	public class ProcessingLicenceTests
+	{
+		static object Argument(System.Type type)
+		{
+			if (type == typeof(ImGearRasterPage) || type == typeof(ImGearPage))
+				return new ImGearRasterPage(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			if (type == typeof(int[,]))
+				return new int[3, 3];
+			if (type == typeof(int[]))
+				return new int[] { 8 };
+			if (type == typeof(string))
+				return "pw";
+			if (type == typeof(ImGearColorSpace))
+				return new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
+			if (type.IsByRef)
+				return null;
+			return type.IsValueType ? System.Activator.CreateInstance(type) : null;
+		}
+
+		[Fact]
+		public void EveryPublicStartRefusesWithoutALicence()
+		{
+			int count = 0;
+			foreach (System.Type start in new[] { typeof(ImGearProcessing), typeof(ImGearRasterProcessing) })
+				foreach (System.Reflection.MethodInfo method in start.GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+				{
+					if (method.IsSpecialName)
+						continue;
+					object[] arguments = System.Array.ConvertAll(method.GetParameters(), p => Argument(p.ParameterType));
+					System.Reflection.TargetInvocationException e = Assert.Throws<System.Reflection.TargetInvocationException>(() => method.Invoke(null, arguments));
+					ImGearException refused = Assert.IsType<ImGearException>(e.InnerException);
+					Assert.Equal(ImGearErrorCodes.NOT_LICENSED, refused.ErrorCode);
+					count++;
+				}
+			Assert.True(count > 30);
+		}
+	}
+}

@@ -116,7 +116,7 @@ namespace Imaging.Tests
 			Assert.Equal(100, page.DIB.Height);
 			IntPtr drawing = page.VectorData.Handle;
 			Assert.Equal(4, ModelSpaceCount(drawing));
-			Assert.True(DarkPixels(page.Rasterize()) > 100);
+			Assert.InRange(DarkPixels(page.Rasterize()), 100, 200 * 100 / 2);
 
 			// Saving stops at the licence check; just behind it the engine writes the DXF.
 			ImGearException e = Assert.Throws<ImGearException>(() =>

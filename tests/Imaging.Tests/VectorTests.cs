@@ -84,6 +84,27 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void HpglLineIsLoadedIntoAVectorPageAndRasterized()
+		{
+			PlotterOptions options = new PlotterOptions();
+			options.m_Width = 64;
+			ImGearVectPage page = (ImGearVectPage)new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 0, ႳႤႠ.PageParameters.READ_METADATA, options);
+			Assert.Equal(64, page.DIB.Width);
+			ImGearRasterPage raster = page.Rasterize();
+			// Background colour 0 gives a black page, on which pen 1 draws white: one light line.
+			int light = 0;
+			for (int y = 0; y < raster.DIB.Height; y++)
+			{
+				byte[] row = (byte[])raster.DIB.GetRowCopy(0, y, raster.DIB.Width).Data;
+				for (int i = 0; i < row.Length; i++)
+					if (row[i] >= 128)
+						light++;
+			}
+			Assert.InRange(light, raster.DIB.Width, raster.DIB.Width * 3 * 3);
+			Assert.Throws<ImGearException>(() => new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 3, ႳႤႠ.PageParameters.READ_METADATA, options));
+		}
+
+		[Fact]
 		public void VectorPageOperations()
 		{
 			ImGearVectPage page = new ImGearVectPage(8, 6, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 });

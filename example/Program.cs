@@ -37,6 +37,11 @@ namespace Example
 				Console.Error.WriteLine(e.Message);
 				return 1;
 			}
+			catch (ArgumentException e)
+			{
+				Console.Error.WriteLine(e.Message);
+				return 2;
+			}
 		}
 
 		private static void Apply(ImGearRasterPage page, string operation)

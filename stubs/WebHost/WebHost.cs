@@ -121,11 +121,7 @@ public sealed class WebHost : MarshalByRefObject
 
         public override string GetKnownRequestHeader(int index)
         {
-            string name = GetKnownRequestHeaderName(index);
-            for (int i = 0; i + 1 < m_headers.Length; i += 2)
-                if (String.Equals(m_headers[i], name, StringComparison.OrdinalIgnoreCase))
-                    return m_headers[i + 1];
-            return null;
+            return GetUnknownRequestHeader(GetKnownRequestHeaderName(index));
         }
 
         public override string GetUnknownRequestHeader(string name)

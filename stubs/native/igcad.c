@@ -49,9 +49,6 @@ IGV_EXPORT void CADBUF_copyto(void *buffer, unsigned char *output);
 IGV_EXPORT void CADBUF_destroy(void *buffer);
 
 int i_IG_vect_text_get_textobj(void *text, int index, void **textobj);
-int i_IG_vect_ent_set_fillcolor(void *entity, igv_colorex *color);
-int i_IG_vect_ent_set_filltypeindex(void *entity, int index);
-int i_IG_vect_drwng_get_filltypeindex(void *drawing, int pattern, int material, int *index);
 int i_IG_vect_drwng_find_entityindex(void *drawing, const char *id, int start, int *index);
 int i_IG_vect_drwng_get_entity(void *drawing, int index, void **entity);
 int i_IG_vect_insertion_set_blockref(void *insertion, void *block);
@@ -66,17 +63,16 @@ int i_IG_vect_easyline_set_startpoint(void *e, igv_point3 *p);
 int i_IG_vect_easyline_set_endpoint(void *e, igv_point3 *p);
 
 static igv_errors errors;
-static char *license_info;
 
 void CAD_init(void)
 {
 	errors.count = 0;
 }
 
+/* The stand-in takes the licence text and checks nothing with it. */
 int CAD_set_license_info(const char *info)
 {
-	free(license_info);
-	license_info = strdup(info ? info : "");
+	(void)info;
 	return 0;
 }
 

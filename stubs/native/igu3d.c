@@ -5,7 +5,7 @@
  * the drawing (copied with it); the scene is not rendered, so the page is as high as it is wide.
  * Writing hands that scene back as it was read; a drawing that holds no U3D scene is refused
  * (the error list says so), since no scene is built from 2D entities. Textures stay inside the
- * scene, so the texture callbacks are kept but not called.
+ * scene, so the texture callbacks are accepted but not called.
  * Entry points and their arguments follow the managed call sites in Dwf.U3dFormat. */
 #include "igvect.h"
 #include <stdint.h>
@@ -32,7 +32,6 @@ typedef unsigned int (*parsetex_proc)(void *pixels);
 typedef unsigned int (*encodetex_proc)(unsigned int width, unsigned int height, unsigned int format, void *output);
 
 IGV_EXPORT void U3D_init(void);
-IGV_EXPORT void U3D_deinit(void);
 IGV_EXPORT void U3D_register_setbufsize_proc(setbufsize_proc callback);
 IGV_EXPORT void U3D_register_addtexdata_proc(addtexdata_proc callback);
 IGV_EXPORT void U3D_register_parsetex_proc(parsetex_proc callback);
@@ -47,25 +46,19 @@ IGV_EXPORT int U3D_get_error_count(void);
 IGV_EXPORT int U3D_get_error(int index, int *code, unsigned char *message, int size);
 
 static igv_errors errors;
-static char *license_info;
-static setbufsize_proc setbufsize;
-static addtexdata_proc addtexdata;
-static parsetex_proc parsetex;
-static encodetex_proc encodetex;
 
 void U3D_init(void) { errors.count = 0; }
-void U3D_deinit(void) { setbufsize = NULL; addtexdata = NULL; parsetex = NULL; encodetex = NULL; }
-void U3D_register_setbufsize_proc(setbufsize_proc callback) { setbufsize = callback; }
-void U3D_register_addtexdata_proc(addtexdata_proc callback) { addtexdata = callback; }
-void U3D_register_parsetex_proc(parsetex_proc callback) { parsetex = callback; }
-void U3D_register_encodetex_proc(encodetex_proc callback) { encodetex = callback; }
+void U3D_register_setbufsize_proc(setbufsize_proc callback) { (void)callback; }
+void U3D_register_addtexdata_proc(addtexdata_proc callback) { (void)callback; }
+void U3D_register_parsetex_proc(parsetex_proc callback) { (void)callback; }
+void U3D_register_encodetex_proc(encodetex_proc callback) { (void)callback; }
 int U3D_get_error_count(void) { return errors.count; }
 int U3D_get_error(int index, int *code, unsigned char *message, int size) { return igv_error_get(&errors, index, code, message, size); }
 
+/* The stand-in takes the licence text and checks nothing with it. */
 int U3D_set_license_info(const char *info)
 {
-	free(license_info);
-	license_info = strdup(info ? info : "");
+	(void)info;
 	return 0;
 }
 

@@ -14,8 +14,6 @@
 #include <stdlib.h>
 #include <string.h>
 
-static char *license_info;
-
 #define AS(type, kindval, handle) \
 	type *self = (type *)(handle); \
 	if (!self || self->kind != (kindval)) return IGV_BAD_HANDLE;
@@ -396,10 +394,10 @@ int i_IG_vect_drwng_create_font(void *drawing, const char *typeface, int weight,
 	return IGV_OK;
 }
 
+/* The stand-in takes the licence text and checks nothing with it. */
 int GPb_vect_set_license_info(const char *info)
 {
-	free(license_info);
-	license_info = dup_text(info ? info : "");
+	(void)info;
 	return IGV_OK;
 }
 

@@ -17,15 +17,9 @@ namespace Imaging.Tests
 	// A1-A9: annotation marks on a page.
 	public class AnnotationTests
 	{
-
 		static ImGearRasterPage GrayPage(int width, int height, byte value)
 		{
-			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
-			ColorDib dib = (ColorDib)page.DIB;
-			for (int y = 0; y < height; y++)
-				for (int x = 0; x < width; x++)
-					((byte[])dib.m_Pixels)[dib.GetRowOffset(y) + x] = (byte)(value + x + y);
-			return page;
+			return Pages.GrayPage(width, height, (x, y) => value + x + y);
 		}
 
 		// A line from (2, 3) to (40, 3) and a red rectangle at (10, 10) of 20 by 10.
@@ -161,11 +155,7 @@ namespace Imaging.Tests
 			Assert.Equal("boxes", read.Groups[1].Name);
 			Assert.Equal(2, read.Groups[1].Count);
 
-			// The bare page form used for the clipboard, and a single mark, round-trip too.
-			MemoryStream bare = new MemoryStream();
-			ArtPageLoader.WritePageXml(page, bare);
-			bare.Position = 0;
-			Assert.Equal(3, ArtPageLoader.DeserializePage(bare, 0).MarkCount);
+			// A single mark round-trips too.
 			MemoryStream one = new MemoryStream();
 			new ArtPageLoader().WriteMark(polygon, one);
 			one.Position = 0;

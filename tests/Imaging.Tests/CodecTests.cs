@@ -25,16 +25,7 @@ namespace Imaging.Tests
 		// The 32-byte Sun Raster header: eight big-endian 32-bit words.
 		static byte[] SunHeader(int width, int height, int depth, int type, int mapType, int mapLength)
 		{
-			int[] words = { 0x59a66a95, width, height, depth, 0, type, mapType, mapLength };
-			byte[] h = new byte[32];
-			for (int i = 0; i < 8; i++)
-			{
-				h[i * 4] = (byte)(words[i] >> 24);
-				h[i * 4 + 1] = (byte)(words[i] >> 16);
-				h[i * 4 + 2] = (byte)(words[i] >> 8);
-				h[i * 4 + 3] = (byte)words[i];
-			}
-			return h;
+			return BigEndian32(0x59a66a95, width, height, depth, 0, type, mapType, mapLength);
 		}
 
 		// 3 x 2, 8-bit with a three-colour map (reds, then greens, then blues); each row is padded
@@ -142,9 +133,7 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.CANT_DETECT_FORMAT, e.ErrorCode);
 
 			byte[] whole = SunEightBit();
-			byte[] cut = new byte[whole.Length - 3];
-			System.Array.Copy(whole, cut, cut.Length);
-			Assert.Throws<EndOfStreamException>(() => Load(cut));
+			Assert.Throws<EndOfStreamException>(() => Load(Cut(whole, whole.Length - 3)));
 
 			byte[] depth = SunHeader(3, 2, 7, SunRasterFormat.RAS_STANDARD, SunRasterFormat.RAS_CM_NONE, 0);
 			e = Assert.Throws<ImGearException>(() => Load(depth));

@@ -10,16 +10,10 @@ namespace Imaging.Tests
 	// C15: display a page.
 	public class DisplayTests
 	{
-
 		// A gray page whose pixel (x, y) is 16 * x + 64 * y.
 		static ImGearRasterPage GrayPage(int width, int height)
 		{
-			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
-			ColorDib dib = (ColorDib)page.DIB;
-			for (int y = 0; y < height; y++)
-				for (int x = 0; x < width; x++)
-					((byte[])dib.m_Pixels)[dib.GetRowOffset(y) + x] = (byte)(16 * x + 64 * y);
-			return page;
+			return Pages.GrayPage(width, height, (x, y) => 16 * x + 64 * y);
 		}
 
 		static Bitmap DrawOn(IImGearPageDisplay display, View view)

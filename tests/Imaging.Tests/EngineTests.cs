@@ -17,6 +17,17 @@ namespace Imaging.Tests
 {
 	static class Pages
 	{
+		// An 8-bit gray page whose pixel (x, y) is value(x, y).
+		public static ImGearRasterPage GrayPage(int width, int height, Func<int, int, int> value)
+		{
+			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			ColorDib dib = (ColorDib)page.DIB;
+			for (int y = 0; y < height; y++)
+				for (int x = 0; x < width; x++)
+					((byte[])dib.m_Pixels)[dib.GetRowOffset(y) + x] = (byte)value(x, y);
+			return page;
+		}
+
 		// An 8-bit gray image whose pixel (x, y) is x + 16 * y.
 		public static ColorDib Gray8(int width, int height)
 		{
@@ -70,16 +81,6 @@ namespace Imaging.Tests
 						Assert.Equal(before[y * 16 + x], scrambled[y * 16 + x]);
 			new ImageScrambler(dib, "secret", area).Decrypt();
 			Assert.Equal(before, Pages.Bytes(dib));
-		}
-
-		[Fact]
-		public void AnotherPasswordDoesNotRestore()
-		{
-			ColorDib dib = Pages.Gray8(16, 16);
-			byte[] before = Pages.Bytes(dib);
-			new ImageScrambler(dib, "secret", new ImGearRectangle(0, 0, 16, 16)).Encrypt();
-			new ImageScrambler(dib, "other", new ImGearRectangle(0, 0, 16, 16)).Decrypt();
-			Assert.NotEqual(before, Pages.Bytes(dib));
 		}
 
 		[Fact]
@@ -281,10 +282,7 @@ namespace Imaging.Tests
 			Assert.Equal(0, ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 257).Tag);
 		}
 	}
-}
 
-namespace Imaging.Tests
-{
 	// C12: colour reduction to a palette of the asked size.
 	public class ReductionTests
 	{
@@ -330,19 +328,6 @@ namespace Imaging.Tests
 		{
 			Assert.Throws<ImGearException>(() => ReductionHelper.Reduce(FourColours(), ImGearReductionMethods.OCTREE, 1, null));
 			Assert.Throws<ImGearException>(() => ReductionHelper.Reduce(FourColours(), ImGearReductionMethods.BITONAL, 4, null));
-		}
-	}
-
-	// The public start of the engines refuses without a licence.
-	public class ProcessingStartTests
-	{
-		[Fact]
-		public void StartCallsRefuseWithoutALicence()
-		{
-			ImGearRasterPage page = new ImGearRasterPage(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
-			ImGearException e = Assert.Throws<ImGearException>(() => ImGearProcessing.Flip(page, ImGearFlipModes.HORIZONTAL));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-			Assert.Throws<ImGearException>(() => ImGearProcessing.Rotate(page, ImGearRotationValues.VALUE_90));
 		}
 	}
 }

@@ -37,9 +37,38 @@ namespace Imaging.Tests
 			return ms.ToArray();
 		}
 
+		public static byte[] BigEndian16(params int[] values)
+		{
+			byte[] b = new byte[values.Length * 2];
+			for (int i = 0; i < values.Length; i++)
+			{
+				b[i * 2] = (byte)(values[i] >> 8);
+				b[i * 2 + 1] = (byte)values[i];
+			}
+			return b;
+		}
+
+		public static byte[] BigEndian32(params int[] values)
+		{
+			byte[] b = new byte[values.Length * 4];
+			for (int i = 0; i < values.Length; i++)
+			{
+				b[i * 4] = (byte)(values[i] >> 24);
+				b[i * 4 + 1] = (byte)(values[i] >> 16);
+				b[i * 4 + 2] = (byte)(values[i] >> 8);
+				b[i * 4 + 3] = (byte)values[i];
+			}
+			return b;
+		}
+
 		public static byte[] Ascii(string text)
 		{
 			return Encoding.ASCII.GetBytes(text);
+		}
+
+		public static FileHandle Text(string text)
+		{
+			return FileHandle.FromBytes(Ascii(text));
 		}
 
 		public static byte[] Cut(byte[] file, int length)
@@ -49,9 +78,9 @@ namespace Imaging.Tests
 			return cut;
 		}
 
-		public static ImGearPage Load(byte[] file)
+		public static ImGearPage Load(byte[] file, int pageIndex = 0)
 		{
-			return ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
+			return ImGearFileFormats.LoadPage(new MemoryStream(file), pageIndex);
 		}
 
 		public static ImGearPage Read(RasterCodec codec, byte[] file, int pageIndex = 0, ႳႳ.LoadOptions options = null, ImageDataDescriptors.ByteOrder? order = null)
@@ -62,16 +91,29 @@ namespace Imaging.Tests
 			return codec.CreatePage(handle, codec.CreateReader(handle, pageIndex, true, options ?? codec.CreateDefaultOptions()), ႳႤႠ.PageParameters.READ_METADATA);
 		}
 
+		public static ImGearRasterPage Page(int width, int height, ImGearColorSpaceIDs space, int[] depths, byte[][] rows)
+		{
+			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(space), depths, true);
+			int depth = 0;
+			foreach (int d in depths)
+				depth += d;
+			for (int y = 0; y < height; y++)
+				page.DIB.UpdateRowFrom(0, y, new ImGearPixelArray(width, 1, depth, rows[y]));
+			return page;
+		}
+
 		public static byte[] Row(ImGearPage page, int y)
 		{
 			return (byte[])page.DIB.GetRowCopy(0, y, page.DIB.Width).Data;
 		}
 
-		public static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression)
+		// Writes the page into saved (a new stream if none is given) and answers all the stream holds.
+		public static byte[] Save(RasterCodec codec, ImGearPage page, ImGearCompressions compression,
+			ImGearSavingModes mode = ImGearSavingModes.OVERWRITE, MemoryStream saved = null)
 		{
-			MemoryStream saved = new MemoryStream();
+			saved = saved ?? new MemoryStream();
 			FileHandle handle = FileHandle.Wrap(saved);
-			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, ImGearSavingModes.OVERWRITE, null, codec.CreateDefaultOptions());
+			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, mode, null, codec.CreateDefaultOptions());
 			handle.Flush();
 			return saved.ToArray();
 		}

@@ -187,10 +187,7 @@ namespace Imaging.Tests
 			Assert.Throws<ImGearException>(() => ImGearProcessing.Verifier.CanApplyResize(page, 2, 2, new ImGearAverageInterpolationOptions()));
 		}
 	}
-}
 
-namespace Imaging.Tests
-{
 	// C2-C12: every public start of the engines checks the licence first.
 	public class ProcessingLicenceTests
 	{

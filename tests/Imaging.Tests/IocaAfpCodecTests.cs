@@ -23,26 +23,6 @@ namespace Imaging.Tests
 			Files.Register(new IocaFormat(), new RasterFormatCodec(), new WpgImageFormat());
 		}
 
-		// Reads a page through the codec itself, past detection.
-
-		static void SaveInto(RasterCodec codec, ImGearPage page, MemoryStream saved, ImGearCompressions compression, ImGearSavingModes mode)
-		{
-			FileHandle handle = FileHandle.Wrap(saved);
-			codec.WritePage((ImGearRasterPage)page, handle, 0, compression, mode, null, codec.CreateDefaultOptions());
-			handle.Flush();
-		}
-
-		static ImGearRasterPage Page(int width, int height, ImGearColorSpaceIDs space, int[] depths, byte[][] rows)
-		{
-			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(space), depths, true);
-			int depth = 0;
-			foreach (int d in depths)
-				depth += d;
-			for (int y = 0; y < height; y++)
-				page.DIB.UpdateRowFrom(0, y, new ImGearPixelArray(width, 1, depth, rows[y]));
-			return page;
-		}
-
 		// 20 x 3, 1-bit: stripes and a solid row (1 is white).
 		static ImGearRasterPage Bitonal()
 		{
@@ -96,10 +76,9 @@ namespace Imaging.Tests
 			ImGearRasterPage first = Bitonal();
 			ImGearRasterPage second = Page(9, 2, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { new byte[] { 0, 0, 1, 1, 0, 0, 1, 1, 0 }, new byte[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 } });
 			MemoryStream saved = new MemoryStream();
-			SaveInto(codec, first, saved, ImGearCompressions.CCITT_G4, ImGearSavingModes.OVERWRITE);
+			Save(codec, first, ImGearCompressions.CCITT_G4, ImGearSavingModes.OVERWRITE, saved);
 			saved.Position = 0;
-			SaveInto(codec, second, saved, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND);
-			byte[] file = saved.ToArray();
+			byte[] file = Save(codec, second, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND, saved);
 
 			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
 			Assert.Equal(2, codec.GetPageCount(FileHandle.Wrap(new MemoryStream(file)), null));
@@ -279,8 +258,7 @@ namespace Imaging.Tests
 
 		static byte[] Field(uint type, params byte[] data)
 		{
-			int length = data.Length + 8;
-			return Join(new byte[] { (byte)(length >> 8), (byte)length, (byte)(type >> 24), (byte)(type >> 16), (byte)(type >> 8), (byte)type, 0, 0 }, data);
+			return Join(BigEndian16(data.Length + 8), BigEndian32((int)type), new byte[2], data);
 		}
 
 		[Fact]

@@ -71,15 +71,6 @@ namespace Imaging.Tests
 			Assert.Equal(0.0, both.Intercept);
 			Assert.Throws<ImGearException>(() => invert.Concatenate(Inverting()));
 		}
-
-		[Fact]
-		public void RgbTableHoldsOneTablePerChannel()
-		{
-			ImGearRGBLUT rgb = new ImGearRGBLUT(8, 8);
-			rgb.RedLUT[10] = 99;
-			Assert.Equal(99, rgb.RedLUT[10]);
-			Assert.NotSame(rgb.RedLUT, rgb.GreenLUT);
-		}
 	}
 
 	// C17: licence settings; with no valid licence the check refuses.

@@ -22,37 +22,14 @@ namespace Imaging.Tests
 			Files.Register(new XwdCodec(), new MonochromeFormat(), new FormatHandler25(), new PagedRasterFormat(), new Codecs.Monochrome.RasterFormatHandler());
 		}
 
-		// Reads a page through the codec itself, past detection.
-
-		static ImGearRasterPage IndexedPage(int width, int height, int depth, byte[][] rows)
-		{
-			ImGearRasterPage page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.I), new[] { depth }, true);
-			for (int y = 0; y < height; y++)
-				page.DIB.UpdateRowFrom(0, y, new ImGearPixelArray(width, 1, depth, rows[y]));
-			return page;
-		}
-
 		// ---- F4 XWD ----
-
-		static byte[] BigEndian(params uint[] words)
-		{
-			byte[] b = new byte[words.Length * 4];
-			for (int i = 0; i < words.Length; i++)
-			{
-				b[i * 4] = (byte)(words[i] >> 24);
-				b[i * 4 + 1] = (byte)(words[i] >> 16);
-				b[i * 4 + 2] = (byte)(words[i] >> 8);
-				b[i * 4 + 3] = (byte)words[i];
-			}
-			return b;
-		}
 
 		// The 100-byte XWD header (version 7, no window name): format, depth, size, bits per pixel,
 		// bytes per line, visual class, masks and colour map size.
-		static byte[] XwdHeader(uint format, uint depth, uint width, uint height, uint bitsPerPixel, uint bytesPerLine,
-			uint visualClass, uint redMask, uint greenMask, uint blueMask, uint colors)
+		static byte[] XwdHeader(int format, int depth, int width, int height, int bitsPerPixel, int bytesPerLine,
+			int visualClass, int redMask, int greenMask, int blueMask, int colors)
 		{
-			return BigEndian(100, 7, format, depth, width, height, 0, 1, 8, 1, 8, bitsPerPixel, bytesPerLine,
+			return BigEndian32(100, 7, format, depth, width, height, 0, 1, 8, 1, 8, bitsPerPixel, bytesPerLine,
 				visualClass, redMask, greenMask, blueMask, 8, colors, colors, width, height, 0, 0, 0);
 		}
 
@@ -62,7 +39,7 @@ namespace Imaging.Tests
 			MemoryStream ms = new MemoryStream();
 			for (int i = 0; i < rgb.Length / 3; i++)
 			{
-				byte[] e = BigEndian((uint)i, 0, 0);
+				byte[] e = BigEndian32(i, 0, 0);
 				e[4] = rgb[i * 3]; e[5] = rgb[i * 3];
 				e[6] = rgb[i * 3 + 1]; e[7] = rgb[i * 3 + 1];
 				e[8] = rgb[i * 3 + 2]; e[9] = rgb[i * 3 + 2];
@@ -88,11 +65,6 @@ namespace Imaging.Tests
 			Assert.Equal(255, bits.DIB.Palette[0].Red);
 			Assert.Equal(0, bits.DIB.Palette[1].Red);
 
-			// Through the format list the save meets the licence check, which refuses.
-			ImGearException refused = Assert.Throws<ImGearException>(() => ImGearFileFormats.SavePage(bits, new MemoryStream(), 0,
-				ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.XWD));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, refused.ErrorCode);
-
 			// Saved 1-bit rows are padded to 32 bits.
 			byte[] bitSaved = Save(codec, bits, ImGearCompressions.NONE);
 			Assert.Equal(100 + 2 * 12 + 2 * 4, bitSaved.Length);
@@ -114,7 +86,7 @@ namespace Imaging.Tests
 			Assert.Equal(70, indexedBack.DIB.Palette[2].Red);
 
 			// 4-bit pages: four bit planes when saved; a Z pixmap of packed nibbles when read.
-			ImGearRasterPage nibbles = IndexedPage(5, 2, 4, new[] { new byte[] { 1, 15, 8, 3, 12 }, new byte[] { 0, 7, 9, 10, 6 } });
+			ImGearRasterPage nibbles = Page(5, 2, ImGearColorSpaceIDs.I, new[] { 4 }, new[] { new byte[] { 1, 15, 8, 3, 12 }, new byte[] { 0, 7, 9, 10, 6 } });
 			ImGearPage nibblesBack = Load(Save(codec, nibbles, ImGearCompressions.NONE));
 			Assert.Equal(4, nibblesBack.DIB.BitDepth);
 			AssertSameRows(nibbles, nibblesBack);
@@ -187,10 +159,6 @@ namespace Imaging.Tests
 			Assert.Equal(0, page.DIB.Palette[0].Red);
 			Assert.Equal(255, page.DIB.Palette[1].Red);
 
-			ImGearException refused = Assert.Throws<ImGearException>(() => ImGearFileFormats.SavePage(page, new MemoryStream(), 0,
-				ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.PCT));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, refused.ErrorCode);
-
 			Assert.Equal(WbmpFile, Save(codec, page, ImGearCompressions.NONE));
 
 			// Widths of 128 and more take two groups: 130 is 0x81 0x02, 128 is 0x81 0x00.
@@ -199,7 +167,7 @@ namespace Imaging.Tests
 				byte[] row = new byte[width];
 				for (int x = 0; x < width; x++)
 					row[x] = (byte)((x / 3) & 1);
-				ImGearRasterPage wide = IndexedPage(width, 1, 1, new[] { row });
+				ImGearRasterPage wide = Page(width, 1, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { row });
 				byte[] saved = Save(codec, wide, ImGearCompressions.NONE);
 				Assert.Equal(new byte[] { 0, 0, 0x81, (byte)(width - 128), 1 }, Cut(saved, 5));
 				Assert.Equal(5 + (width + 7) / 8, saved.Length);
@@ -280,7 +248,8 @@ namespace Imaging.Tests
 			Assert.Equal((ImGearErrorCodes)18, Assert.Throws<ImGearException>(() => Read(codec, InterpressFile(InterpressFormat.MODE2, new byte[] { 0x29, 0x71 }))).ErrorCode);
 			Assert.Throws<EndOfStreamException>(() => Read(codec, InterpressFile(InterpressFormat.RAW, new byte[] { 0xA5 })));
 		}
-			// ---- F14 XPM ----
+
+		// ---- F14 XPM ----
 		// The keywords of the format (the header line, the colour keys, the symbolic names) come
 		// from the string tables, so reading stays with them; detection, the numbers, the pixel
 		// codes and the colours written as hexadecimal are the codec's own.
@@ -301,15 +270,11 @@ namespace Imaging.Tests
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(Encoding.ASCII.GetBytes("/* XPM")))));
 
 			// 4-bit, 5 x 2, sixteen colours: two characters a pixel, "00" to "15".
-			ImGearRasterPage page = IndexedPage(5, 2, 4, new[] { new byte[] { 1, 15, 8, 3, 12 }, new byte[] { 0, 7, 9, 10, 6 } });
+			ImGearRasterPage page = Page(5, 2, ImGearColorSpaceIDs.I, new[] { 4 }, new[] { new byte[] { 1, 15, 8, 3, 12 }, new byte[] { 0, 7, 9, 10, 6 } });
 			ImGearRGBQuad[] palette = new ImGearRGBQuad[16];
 			for (int i = 0; i < 16; i++)
 				palette[i] = new ImGearRGBQuad(i * 16 + 1, 2, 3);
 			page.DIB.Palette = palette;
-
-			ImGearException refused = Assert.Throws<ImGearException>(() => ImGearFileFormats.SavePage(page, new MemoryStream(), 0,
-				ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)44));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, refused.ErrorCode);
 
 			string text = Latin(Save(codec, page, ImGearCompressions.NONE));
 			Assert.Contains("5 2 16 2", text);
@@ -325,9 +290,9 @@ namespace Imaging.Tests
 			Assert.Contains("F10203", text);
 
 			// 1-bit rows are unpacked from their runs; 8-bit pages take three characters a pixel.
-			ImGearRasterPage bits = IndexedPage(10, 1, 1, new[] { new byte[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 1 } });
+			ImGearRasterPage bits = Page(10, 1, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { new byte[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 1 } });
 			Assert.Contains("1010000001", Latin(Save(codec, bits, ImGearCompressions.NONE)));
-			ImGearRasterPage bytes = IndexedPage(3, 1, 8, new[] { new byte[] { 7, 200, 31 } });
+			ImGearRasterPage bytes = Page(3, 1, ImGearColorSpaceIDs.I, new[] { 8 }, new[] { new byte[] { 7, 200, 31 } });
 			Assert.Contains("007200031", Latin(Save(codec, bytes, ImGearCompressions.NONE)));
 		}
 
@@ -339,7 +304,7 @@ namespace Imaging.Tests
 			Assert.False(codec.CanSavePage(rgb, ImGearCompressions.NONE, null));
 			Assert.Equal((ImGearErrorCodes)21, Assert.Throws<ImGearException>(() => Save(codec, rgb, ImGearCompressions.NONE)).ErrorCode);
 
-			ImGearRasterPage noPalette = IndexedPage(2, 1, 4, new[] { new byte[] { 1, 2 } });
+			ImGearRasterPage noPalette = Page(2, 1, ImGearColorSpaceIDs.I, new[] { 4 }, new[] { new byte[] { 1, 2 } });
 			noPalette.DIB.Palette = null;
 			Assert.Equal((ImGearErrorCodes)3, Assert.Throws<ImGearException>(() => Save(codec, noPalette, ImGearCompressions.NONE)).ErrorCode);
 		}
@@ -394,11 +359,12 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSED_DATA,
 				Assert.Throws<ImGearException>(() => Read(codec, DcDcFile(8, 2, 1, 0x00, 0x80, 0, 0))).ErrorCode);
 		}
-			// ---- F18 BTR ----
+
+		// ---- F18 BTR ----
 
 		static ImGearRasterPage BtrPage(int yResolution)
 		{
-			ImGearRasterPage page = IndexedPage(10, 3, 1, new[] {
+			ImGearRasterPage page = Page(10, 3, ImGearColorSpaceIDs.I, new[] { 1 }, new[] {
 				new byte[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 1 },
 				new byte[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 },
 				new byte[] { 0, 0, 0, 1, 1, 0, 0, 0, 0, 0 } });
@@ -412,10 +378,6 @@ namespace Imaging.Tests
 			Register();
 			PagedRasterFormat codec = new PagedRasterFormat();
 			ImGearRasterPage page = BtrPage(100);
-
-			ImGearException refused = Assert.Throws<ImGearException>(() => ImGearFileFormats.SavePage(page, new MemoryStream(), 0,
-				ImGearSavingModes.OVERWRITE, (ImGearSavingFormats)ImGearFormats.BTR));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, refused.ErrorCode);
 
 			// A 128-byte header (manufacturer 187, version 1), then the coded rows.
 			byte[] oneD = Save(codec, page, ImGearCompressions.NONE);

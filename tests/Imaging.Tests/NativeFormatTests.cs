@@ -11,6 +11,8 @@ using ImageGear.Vector;
 using ToolkitModules;
 using Xunit;
 
+using static Imaging.Tests.Files;
+
 namespace Imaging.Tests
 {
 	// V3 DWG/DXF, V4 DWF and V5 U3D through the codecs and the native engines' stand-ins in
@@ -32,16 +34,6 @@ namespace Imaging.Tests
 			"  0\nENDSEC\n  0\nEOF\n";
 
 		const ႳႤႠ.PageParameters Scope = ႳႤႠ.PageParameters.READ_METADATA;
-
-		static FileHandle Bytes(byte[] data)
-		{
-			return FileHandle.FromBytes(data);
-		}
-
-		static FileHandle Text(string text)
-		{
-			return FileHandle.FromBytes(Encoding.ASCII.GetBytes(text));
-		}
 
 		static ViewerSettings CadOptions()
 		{
@@ -84,12 +76,14 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void CadFormatsAreMadeOnlyWithALicence()
+		public void FormatsAreMadeOnlyWithALicence()
 		{
-			ImGearException e = Assert.Throws<ImGearException>(() => ImageGear.Formats.CAD.ImGearCAD.CreateDXFFormat());
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-			e = Assert.Throws<ImGearException>(() => ImageGear.Formats.CAD.ImGearCAD.CreateDWGFormat());
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
+			foreach (Action create in new Action[] { () => ImageGear.Formats.CAD.ImGearCAD.CreateDXFFormat(), () => ImageGear.Formats.CAD.ImGearCAD.CreateDWGFormat(),
+				() => ImageGear.Formats.DWF.ImGearDWF.CreateDWFFormat(), () => ImageGear.Formats.U3D.ImGearU3D.CreateU3DFormat() })
+			{
+				ImGearException e = Assert.Throws<ImGearException>(create);
+				Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
+			}
 		}
 
 		[Fact]
@@ -97,11 +91,11 @@ namespace Imaging.Tests
 		{
 			DxfFormat dxf = new DxfFormat();
 			DwgFormat dwg = new DwgFormat();
-			byte[] dwgFile = Encoding.ASCII.GetBytes("AC1015\0\0\0\0\0\0binary drawing data");
+			byte[] dwgFile = Ascii("AC1015\0\0\0\0\0\0binary drawing data");
 			Assert.True(dxf.IsSignatureValid(Text(Dxf)));
 			Assert.False(dwg.IsSignatureValid(Text(Dxf)));
-			Assert.True(dwg.IsSignatureValid(Bytes(dwgFile)));
-			Assert.False(dxf.IsSignatureValid(Bytes(dwgFile)));
+			Assert.True(dwg.IsSignatureValid(FileHandle.FromBytes(dwgFile)));
+			Assert.False(dxf.IsSignatureValid(FileHandle.FromBytes(dwgFile)));
 			Assert.False(dxf.IsSignatureValid(Text("Hello, world.\nThis is plain text.\n")));
 		}
 
@@ -120,7 +114,7 @@ namespace Imaging.Tests
 
 			// Saving stops at the licence check; just behind it the engine writes the DXF.
 			ImGearException e = Assert.Throws<ImGearException>(() =>
-				format.SavePage(page, Bytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, CadOptions()));
+				format.SavePage(page, FileHandle.FromBytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, CadOptions()));
 			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
 			IntPtr buffer = IntPtr.Zero;
 			int size = 0;
@@ -133,7 +127,7 @@ namespace Imaging.Tests
 			Assert.Contains("CIRCLE", text);
 			Assert.Contains("HELLO", text);
 
-			ImGearVectPage again = (ImGearVectPage)format.LoadPage(Bytes(written), 0, Scope, CadOptions());
+			ImGearVectPage again = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(written), 0, Scope, CadOptions());
 			Assert.Equal(4, ModelSpaceCount(again.VectorData.Handle));
 			Assert.Equal(100, again.DIB.Height);
 		}
@@ -142,8 +136,8 @@ namespace Imaging.Tests
 		public void DwgIsNotReadNorWrittenByTheStandIn()
 		{
 			DwgFormat format = new DwgFormat();
-			byte[] dwgFile = Encoding.ASCII.GetBytes("AC1015\0\0\0\0\0\0binary drawing data");
-			ImGearException e = Assert.Throws<ImGearException>(() => format.LoadPage(Bytes(dwgFile), 0, Scope, CadOptions()));
+			byte[] dwgFile = Ascii("AC1015\0\0\0\0\0\0binary drawing data");
+			ImGearException e = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(dwgFile), 0, Scope, CadOptions()));
 			Assert.Equal(ImGearErrorCodes.INTERNAL_FAILURE, e.ErrorCode);
 			e = Assert.Throws<ImGearException>(() => new DxfFormat().LoadPage(Text("0\nNOTHING\n"), 0, Scope, CadOptions()));
 			Assert.Equal(ImGearErrorCodes.INTERNAL_FAILURE, e.ErrorCode);
@@ -181,7 +175,7 @@ namespace Imaging.Tests
 			BinaryWriter c = new BinaryWriter(central);
 			for (int i = 0; i < entries.Length; i += 2)
 			{
-				byte[] name = Encoding.ASCII.GetBytes((string)entries[i]);
+				byte[] name = Ascii((string)entries[i]);
 				byte[] data = (byte[])entries[i + 1];
 				uint offset = (uint)zip.Position;
 				w.Write(0x04034b50u); w.Write((short)10); w.Write((short)0); w.Write((short)0); w.Write(0);
@@ -197,7 +191,7 @@ namespace Imaging.Tests
 			w.Write(0x06054b50u); w.Write((short)0); w.Write((short)0);
 			w.Write((short)(entries.Length / 2)); w.Write((short)(entries.Length / 2));
 			w.Write((int)central.Length); w.Write(at); w.Write((short)0);
-			byte[] signature = Encoding.ASCII.GetBytes("(DWF V06.00)");
+			byte[] signature = Ascii("(DWF V06.00)");
 			byte[] result = new byte[signature.Length + zip.Length];
 			signature.CopyTo(result, 0);
 			zip.ToArray().CopyTo(result, signature.Length);
@@ -206,12 +200,7 @@ namespace Imaging.Tests
 
 		static byte[] Pnm()
 		{
-			byte[] header = Encoding.ASCII.GetBytes("P6\n2 2\n255\n");
-			byte[] result = new byte[header.Length + 12];
-			header.CopyTo(result, 0);
-			for (int i = 0; i < 12; i++)
-				result[header.Length + i] = (byte)(i * 20);
-			return result;
+			return Join(Ascii("P6\n2 2\n255\n"), new byte[] { 0, 20, 40, 60, 80, 100, 120, 140, 160, 180, 200, 220 });
 		}
 
 		// The vector stand-in's text form: a model space holding one line from (0,0) to (10,5).
@@ -227,43 +216,27 @@ namespace Imaging.Tests
 			return metrics;
 		}
 
-		static void RegisterPnm()
-		{
-			lock (typeof(ImGearFileFormats))
-			{
-				if (ImGearFileFormats.Filters.Get(ImGearFormats.IG_FORMAT_PNM) == null)
-					ImGearFileFormats.Filters.Add(new PnmFormat());
-			}
-		}
-
-		[Fact]
-		public void DwfIsMadeOnlyWithALicence()
-		{
-			ImGearException e = Assert.Throws<ImGearException>(() => ImageGear.Formats.DWF.ImGearDWF.CreateDWFFormat());
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-		}
-
 		[Fact]
 		public void DwfPagesAreCountedAndLoaded()
 		{
-			RegisterPnm();
+			Files.Register(new PnmFormat());
 			ImageFormatCodec codec = new ImageFormatCodec();
-			byte[] file = Package("manifest.xml", Encoding.ASCII.GetBytes("<Manifest/>"),
-				"page1.pnm", Pnm(), "page2.igv", Encoding.ASCII.GetBytes(VectorPage));
-			Assert.True(codec.IsSignatureValid(Bytes(file)));
+			byte[] file = Package("manifest.xml", Ascii("<Manifest/>"),
+				"page1.pnm", Pnm(), "page2.igv", Ascii(VectorPage));
+			Assert.True(codec.IsSignatureValid(FileHandle.FromBytes(file)));
 			Assert.False(codec.IsSignatureValid(Text("(DWF X06.00) not a package")));
-			Assert.Equal(2, codec.GetPageCount(Bytes(file), DwfOptions()));
+			Assert.Equal(2, codec.GetPageCount(FileHandle.FromBytes(file), DwfOptions()));
 
-			ImGearRasterPage raster = Assert.IsType<ImGearRasterPage>(codec.LoadPage(Bytes(file), 0, Scope, DwfOptions()));
+			ImGearRasterPage raster = Assert.IsType<ImGearRasterPage>(codec.LoadPage(FileHandle.FromBytes(file), 0, Scope, DwfOptions()));
 			Assert.Equal(2, raster.DIB.Width);
 			Assert.Equal(2, raster.DIB.Height);
 
-			ImGearVectPage vector = Assert.IsType<ImGearVectPage>(codec.LoadPage(Bytes(file), 1, Scope, DwfOptions()));
+			ImGearVectPage vector = Assert.IsType<ImGearVectPage>(codec.LoadPage(FileHandle.FromBytes(file), 1, Scope, DwfOptions()));
 			Assert.Equal(100, vector.DIB.Width);
 			Assert.Equal(50, vector.DIB.Height);
 			Assert.Equal(1, ModelSpaceCount(vector.VectorData.Handle));
 
-			ImGearDocument document = codec.LoadDocument(Bytes(file), 0, -1, Scope, DwfOptions());
+			ImGearDocument document = codec.LoadDocument(FileHandle.FromBytes(file), 0, -1, Scope, DwfOptions());
 			Assert.Equal(2, document.Pages.Count);
 		}
 
@@ -275,20 +248,20 @@ namespace Imaging.Tests
 			ImGearException e = Assert.Throws<ImGearException>(() =>
 				codec.GetPageCount(Text("(DWF V06.00) and nothing else"), DwfOptions()));
 			Assert.Equal((ImGearErrorCodes)35, e.ErrorCode);
-			byte[] file = Package("page1.igv", Encoding.ASCII.GetBytes(VectorPage), "page2.w2d", new byte[] { 1, 2, 3 });
-			Assert.Equal(2, codec.GetPageCount(Bytes(file), DwfOptions()));
-			Assert.Throws<ImGearException>(() => codec.LoadPage(Bytes(file), 1, Scope, DwfOptions()));
-			Assert.Throws<ImGearException>(() => codec.LoadPage(Bytes(file), 5, Scope, DwfOptions()));
+			byte[] file = Package("page1.igv", Ascii(VectorPage), "page2.w2d", new byte[] { 1, 2, 3 });
+			Assert.Equal(2, codec.GetPageCount(FileHandle.FromBytes(file), DwfOptions()));
+			Assert.Throws<ImGearException>(() => codec.LoadPage(FileHandle.FromBytes(file), 1, Scope, DwfOptions()));
+			Assert.Throws<ImGearException>(() => codec.LoadPage(FileHandle.FromBytes(file), 5, Scope, DwfOptions()));
 		}
 
 		[Fact]
 		public void DwfVectorPageIsWrittenBehindTheLicenceCheck()
 		{
 			ImageFormatCodec codec = new ImageFormatCodec();
-			byte[] file = Package("page1.igv", Encoding.ASCII.GetBytes(VectorPage));
-			ImGearVectPage page = (ImGearVectPage)codec.LoadPage(Bytes(file), 0, Scope, DwfOptions());
+			byte[] file = Package("page1.igv", Ascii(VectorPage));
+			ImGearVectPage page = (ImGearVectPage)codec.LoadPage(FileHandle.FromBytes(file), 0, Scope, DwfOptions());
 			ImGearException e = Assert.Throws<ImGearException>(() =>
-				codec.SavePage(page, Bytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, DwfOptions()));
+				codec.SavePage(page, FileHandle.FromBytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, DwfOptions()));
 			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
 
 			// What SavePage does behind the check.
@@ -306,9 +279,9 @@ namespace Imaging.Tests
 			NativeMethods.DestroyWriter(writer);
 			Assert.Equal(0, NativeMethods.GetErrorCount());
 
-			Assert.True(codec.IsSignatureValid(Bytes(written)));
-			Assert.Equal(1, codec.GetPageCount(Bytes(written), DwfOptions()));
-			ImGearVectPage again = (ImGearVectPage)codec.LoadPage(Bytes(written), 0, Scope, DwfOptions());
+			Assert.True(codec.IsSignatureValid(FileHandle.FromBytes(written)));
+			Assert.Equal(1, codec.GetPageCount(FileHandle.FromBytes(written), DwfOptions()));
+			ImGearVectPage again = (ImGearVectPage)codec.LoadPage(FileHandle.FromBytes(written), 0, Scope, DwfOptions());
 			Assert.Equal(1, ModelSpaceCount(again.VectorData.Handle));
 			Assert.Equal(50, again.DIB.Height);
 		}
@@ -323,8 +296,8 @@ namespace Imaging.Tests
 		{
 			MemoryStream meta = new MemoryStream();
 			BinaryWriter m = new BinaryWriter(meta);
-			byte[] key = Encoding.ASCII.GetBytes("Comment");
-			byte[] value = Encoding.ASCII.GetBytes(new string('x', 240));
+			byte[] key = Ascii("Comment");
+			byte[] value = Ascii(new string('x', 240));
 			m.Write(1); m.Write(0); m.Write((short)key.Length); m.Write(key); m.Write((short)value.Length); m.Write(value);
 			while (meta.Length % 4 != 0)
 				m.Write((byte)0);
@@ -338,26 +311,19 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void U3dIsMadeOnlyWithALicence()
-		{
-			ImGearException e = Assert.Throws<ImGearException>(() => ImageGear.Formats.U3D.ImGearU3D.CreateU3DFormat());
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-		}
-
-		[Fact]
 		public void U3dSceneIsDetectedLoadedAndWrittenBack()
 		{
 			U3dFormat format = new U3dFormat();
-			Assert.True(format.IsSignatureValid(Bytes(U3d())));
+			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(U3d())));
 			Assert.False(format.IsSignatureValid(Text(Dxf)));
-			Assert.Equal(1, format.GetPageCount(Bytes(U3d()), format.CreateDefaultOptions()));
+			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(U3d()), format.CreateDefaultOptions()));
 
-			ImGearVectPage page = Assert.IsType<ImGearVectPage>(format.LoadPage(Bytes(U3d()), 0, Scope, format.CreateDefaultOptions()));
+			ImGearVectPage page = Assert.IsType<ImGearVectPage>(format.LoadPage(FileHandle.FromBytes(U3d()), 0, Scope, format.CreateDefaultOptions()));
 			Assert.Equal(page.DIB.Width, page.DIB.Height);
 
 			// Saving stops at the licence check; behind it the engine hands the scene back.
 			ImGearException e = Assert.Throws<ImGearException>(() =>
-				format.SavePage(page, Bytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, format.CreateDefaultOptions()));
+				format.SavePage(page, FileHandle.FromBytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, format.CreateDefaultOptions()));
 			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
 			IntPtr buffer = IntPtr.Zero;
 			int size = 0;
@@ -394,8 +360,7 @@ namespace Imaging.Tests
 			U3dFormat format = new U3dFormat();
 			byte[] cut = U3d();
 			Array.Resize(ref cut, cut.Length - 8);
-			Assert.True(format.IsSignatureValid(Bytes(U3d())));
-			ImGearException e = Assert.Throws<ImGearException>(() => format.LoadPage(Bytes(cut), 0, Scope, format.CreateDefaultOptions()));
+			ImGearException e = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(cut), 0, Scope, format.CreateDefaultOptions()));
 			Assert.Equal(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, e.ErrorCode);
 
 			// A drawing that holds no scene is not written.

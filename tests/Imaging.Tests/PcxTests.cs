@@ -87,22 +87,14 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void DcxGivesBothPcxPages()
+		public void DcxGivesBothPcxPagesAndSavedPageByPageReadsBack()
 		{
 			Register();
 			byte[] file = Dcx(EightBitPage(), RgbPage());
-			Assert.Equal(2, new MultiPageRasterFormat().GetPageCount(FileHandle.Wrap(new MemoryStream(file)), null));
-			AssertFirstPage(ImGearFileFormats.LoadPage(new MemoryStream(file), 0));
-			AssertSecondPage(ImGearFileFormats.LoadPage(new MemoryStream(file), 1));
-		}
-
-		[Fact]
-		public void DcxSavedPageByPageReadsBack()
-		{
-			Register();
-			byte[] file = Dcx(EightBitPage(), RgbPage());
-			ImGearRasterPage first = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(file), 0);
-			ImGearRasterPage second = (ImGearRasterPage)ImGearFileFormats.LoadPage(new MemoryStream(file), 1);
+			ImGearRasterPage first = (ImGearRasterPage)Load(file);
+			ImGearRasterPage second = (ImGearRasterPage)Load(file, 1);
+			AssertFirstPage(first);
+			AssertSecondPage(second);
 
 			// Saved from just behind the save licence check.
 			MemoryStream saved = new MemoryStream();
@@ -114,8 +106,8 @@ namespace Imaging.Tests
 
 			byte[] written = saved.ToArray();
 			Assert.Equal(2, dcx.GetPageCount(FileHandle.Wrap(new MemoryStream(written)), null));
-			AssertFirstPage(ImGearFileFormats.LoadPage(new MemoryStream(written), 0));
-			AssertSecondPage(ImGearFileFormats.LoadPage(new MemoryStream(written), 1));
+			AssertFirstPage(Load(written));
+			AssertSecondPage(Load(written, 1));
 		}
 
 		[Fact]
@@ -130,12 +122,7 @@ namespace Imaging.Tests
 					pixels[x] = (byte)((x * 7) % (1 << depth));
 				page.DIB.UpdateRowFrom(0, 1, new ImGearPixelArray(11, 1, depth, pixels));
 
-				MemoryStream saved = new MemoryStream();
-				FileHandle handle = FileHandle.Wrap(saved);
-				new FormatHandler03().WritePage(page, handle, 0, ImGearCompressions.AUTO, ImGearSavingModes.OVERWRITE, null, null);
-				handle.Flush();
-
-				ImGearPage read = ImGearFileFormats.LoadPage(new MemoryStream(saved.ToArray()), 0);
+				ImGearPage read = Load(Save(new FormatHandler03(), page, ImGearCompressions.AUTO));
 				Assert.Equal(depth, read.DIB.BitDepth);
 				Assert.Equal(pixels, Row(read, 1));
 				Assert.Equal(Row(page, 0), Row(read, 0));
@@ -149,7 +136,7 @@ namespace Imaging.Tests
 			Register();
 			// The second run repeats 5 bytes into a 4-byte row.
 			byte[] page = Join(Header(3, 2, 8, 1, 4), new byte[] { 0xC4, 1, 0xC5, 2, 0, 0 });
-			ImGearException e = Assert.Throws<ImGearException>(() => ImGearFileFormats.LoadPage(new MemoryStream(Dcx(page)), 0));
+			ImGearException e = Assert.Throws<ImGearException>(() => Load(Dcx(page)));
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSED_DATA, e.ErrorCode);
 		}
 
@@ -160,7 +147,7 @@ namespace Imaging.Tests
 			byte[] file = Dcx(RgbPage());
 			System.BitConverter.GetBytes(0x11111111).CopyTo(file, 0);
 			Assert.False(new MultiPageRasterFormat().IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
-			ImGearException e = Assert.Throws<ImGearException>(() => ImGearFileFormats.LoadPage(new MemoryStream(file), 0));
+			ImGearException e = Assert.Throws<ImGearException>(() => Load(file));
 			Assert.Equal(ImGearErrorCodes.CANT_DETECT_FORMAT, e.ErrorCode);
 		}
 	}

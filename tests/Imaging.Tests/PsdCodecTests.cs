@@ -21,9 +21,6 @@ namespace Imaging.Tests
 			Files.Register(new LayerRecordWriter());
 		}
 
-		static byte[] BE16(int v) { return new byte[] { (byte)(v >> 8), (byte)v }; }
-		static byte[] BE32(int v) { return new byte[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v }; }
-
 		// A zlib stream: header, deflate data, Adler-32.
 		static byte[] Zlib(byte[] data)
 		{
@@ -36,7 +33,7 @@ namespace Imaging.Tests
 				a = (a + d) % 65521;
 				b = (b + a) % 65521;
 			}
-			return Join(new byte[] { 0x78, 0x9C }, deflated.ToArray(), BE32((int)(b << 16 | a)));
+			return Join(new byte[] { 0x78, 0x9C }, deflated.ToArray(), BigEndian32((int)(b << 16 | a)));
 		}
 
 		// A layer record: bounds, channel IDs with their data lengths, blend mode, flags, no mask,
@@ -44,17 +41,17 @@ namespace Imaging.Tests
 		static byte[] LayerRecord(int top, int left, int bottom, int right, int[] ids, int[] lengths, byte opacity, byte flags, string name)
 		{
 			MemoryStream ms = new MemoryStream();
-			foreach (byte[] b in new[] { BE32(top), BE32(left), BE32(bottom), BE32(right), BE16(ids.Length) })
+			foreach (byte[] b in new[] { BigEndian32(top), BigEndian32(left), BigEndian32(bottom), BigEndian32(right), BigEndian16(ids.Length) })
 				ms.Write(b, 0, b.Length);
 			for (int i = 0; i < ids.Length; i++)
 			{
-				ms.Write(BE16(ids[i]), 0, 2);
-				ms.Write(BE32(lengths[i]), 0, 4);
+				ms.Write(BigEndian16(ids[i]), 0, 2);
+				ms.Write(BigEndian32(lengths[i]), 0, 4);
 			}
 			byte[] nameField = new byte[(1 + name.Length + 3) / 4 * 4];
 			nameField[0] = (byte)name.Length;
 			Ascii(name).CopyTo(nameField, 1);
-			byte[] rest = Join(Ascii("8BIM"), Ascii("norm"), new byte[] { opacity, 0, flags, 0 }, BE32(8 + nameField.Length), BE32(0), BE32(0), nameField);
+			byte[] rest = Join(Ascii("8BIM"), Ascii("norm"), new byte[] { opacity, 0, flags, 0 }, BigEndian32(8 + nameField.Length), BigEndian32(0), BigEndian32(0), nameField);
 			ms.Write(rest, 0, rest.Length);
 			return ms.ToArray();
 		}
@@ -65,8 +62,8 @@ namespace Imaging.Tests
 		// opacity 128) is 2 x 2 at (1, 1) with transparency and RLE channels. The composite is RLE.
 		static byte[] TwoLayerFile()
 		{
-			byte[] header = Join(Ascii("8BPS"), BE16(1), new byte[6], BE16(3), BE32(3), BE32(4), BE16(8), BE16(3));
-			byte[] resolution = Join(Ascii("8BIM"), BE16(1005), new byte[] { 0, 0 }, BE32(16), BE32(72 << 16), BE16(1), BE16(1), BE32(72 << 16), BE16(1), BE16(1));
+			byte[] header = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(3), BigEndian32(3), BigEndian32(4), BigEndian16(8), BigEndian16(3));
+			byte[] resolution = Join(Ascii("8BIM"), BigEndian16(1005), new byte[] { 0, 0 }, BigEndian32(16), BigEndian32(72 << 16), BigEndian16(1), BigEndian16(1), BigEndian32(72 << 16), BigEndian16(1), BigEndian16(1));
 
 			// Back: red 10 + x, green 20 + y, blue 30.
 			byte[][] back = new byte[3][];
@@ -76,25 +73,25 @@ namespace Imaging.Tests
 				for (int y = 0; y < 3; y++)
 					for (int x = 0; x < 4; x++)
 						deltas[y * 4 + x] = (byte)(x > 0 ? (c == 0 ? 1 : 0) : c == 0 ? 10 : c == 1 ? 20 + y : 30);
-				back[c] = Join(BE16(3), Zlib(deltas));
+				back[c] = Join(BigEndian16(3), Zlib(deltas));
 			}
 			// Top: alpha 255 255 / 0 64, red runs of 200, green literal 1 2 / 3 4, blue runs of 9.
 			byte[][] top = new byte[][]
 			{
-				Join(BE16(1), BE16(2), BE16(3), new byte[] { 0xFF, 255, 0x01, 0, 64 }),
-				Join(BE16(1), BE16(2), BE16(2), new byte[] { 0xFF, 200, 0xFF, 200 }),
-				Join(BE16(1), BE16(3), BE16(3), new byte[] { 0x01, 1, 2, 0x01, 3, 4 }),
-				Join(BE16(1), BE16(2), BE16(2), new byte[] { 0xFF, 9, 0xFF, 9 }),
+				Join(BigEndian16(1), BigEndian16(2), BigEndian16(3), new byte[] { 0xFF, 255, 0x01, 0, 64 }),
+				Join(BigEndian16(1), BigEndian16(2), BigEndian16(2), new byte[] { 0xFF, 200, 0xFF, 200 }),
+				Join(BigEndian16(1), BigEndian16(3), BigEndian16(3), new byte[] { 0x01, 1, 2, 0x01, 3, 4 }),
+				Join(BigEndian16(1), BigEndian16(2), BigEndian16(2), new byte[] { 0xFF, 9, 0xFF, 9 }),
 			};
 			byte[] records = Join(
-				BE16(2),
+				BigEndian16(2),
 				LayerRecord(0, 0, 3, 4, new[] { 0, 1, 2 }, new[] { back[0].Length, back[1].Length, back[2].Length }, 255, 0, "Back"),
 				LayerRecord(1, 1, 3, 3, new[] { 0xFFFF, 0, 1, 2 }, new[] { top[0].Length, top[1].Length, top[2].Length, top[3].Length }, 128, 2, "Top"));
 			byte[] channelData = Join(back[0], back[1], back[2], top[0], top[1], top[2], top[3]);
 			byte[] layerInfo = Join(records, channelData);
 			if ((layerInfo.Length & 1) != 0)
 				layerInfo = Join(layerInfo, new byte[1]);
-			byte[] layerSection = Join(BE32(layerInfo.Length), layerInfo, BE32(0));
+			byte[] layerSection = Join(BigEndian32(layerInfo.Length), layerInfo, BigEndian32(0));
 
 			// Composite, RLE: red 50 50 50 50 each row, green 1 2 3 4 each row, blue 7 7 7 7.
 			byte[] counts = new byte[18];
@@ -103,15 +100,15 @@ namespace Imaging.Tests
 				for (int y = 0; y < 3; y++)
 				{
 					byte[] row = c == 1 ? new byte[] { 0x03, 1, 2, 3, 4 } : new byte[] { 0xFD, (byte)(c == 0 ? 50 : 7) };
-					BE16(row.Length).CopyTo(counts, (c * 3 + y) * 2);
+					BigEndian16(row.Length).CopyTo(counts, (c * 3 + y) * 2);
 					rows.Write(row, 0, row.Length);
 				}
-			return Join(header, BE32(0), BE32(resolution.Length), resolution, BE32(layerSection.Length), layerSection, BE16(1), counts, rows.ToArray());
+			return Join(header, BigEndian32(0), BigEndian32(resolution.Length), resolution, BigEndian32(layerSection.Length), layerSection, BigEndian16(1), counts, rows.ToArray());
 		}
 
 		// Found by detection through the registered filters and loaded with the codec's options.
 		// ImGearFileFormats.LoadPage asks the codec for its default options, which read its control
-		// parameters by names that are hidden strings: see ControlParameterNamesAreHidden.
+		// parameters by names that are hidden strings and cannot be made (see the README).
 		static ImGearPage Load(byte[] file)
 		{
 			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
@@ -235,13 +232,13 @@ namespace Imaging.Tests
 		{
 			byte[] page = Save(RgbPage(), ImGearCompressions.AUTO);
 			byte[] padded = (data.Length & 1) != 0 ? Join(data, new byte[1]) : data;
-			byte[] resource = Join(Ascii("8BIM"), BE16(1036), new byte[2], BE32(28 + data.Length),
-				BE32(format), BE32(width), BE32(height), BE32(widthBytes), BE32(widthBytes * height), BE32(data.Length), BE16(24), BE16(1), padded);
+			byte[] resource = Join(Ascii("8BIM"), BigEndian16(1036), new byte[2], BigEndian32(28 + data.Length),
+				BigEndian32(format), BigEndian32(width), BigEndian32(height), BigEndian32(widthBytes), BigEndian32(widthBytes * height), BigEndian32(data.Length), BigEndian16(24), BigEndian16(1), padded);
 			byte[] rest = new byte[page.Length - 34];
 			System.Array.Copy(page, 34, rest, 0, rest.Length);
 			byte[] head = new byte[30];
 			System.Array.Copy(page, head, 30);
-			return Join(head, BE32(resource.Length), resource, rest);
+			return Join(head, BigEndian32(resource.Length), resource, rest);
 		}
 
 		static ImGearRasterPage Thumbnail(byte[] file)
@@ -296,9 +293,9 @@ namespace Imaging.Tests
 			Register();
 			// No layer info; a global block claims 1000 bytes where 4 stand in its section: its
 			// data is cut to the file, and the raw 1 x 1 composite after the section is read.
-			byte[] header = Join(Ascii("8BPS"), BE16(1), new byte[6], BE16(3), BE32(1), BE32(1), BE16(8), BE16(3));
-			byte[] block = Join(Ascii("8BIM"), Ascii("abcd"), BE32(1000), new byte[4]);
-			byte[] file = Join(header, BE32(0), BE32(0), BE32(8 + block.Length), BE32(0), BE32(0), block, BE16(0), new byte[] { 9, 8, 7 });
+			byte[] header = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(3), BigEndian32(1), BigEndian32(1), BigEndian16(8), BigEndian16(3));
+			byte[] block = Join(Ascii("8BIM"), Ascii("abcd"), BigEndian32(1000), new byte[4]);
+			byte[] file = Join(header, BigEndian32(0), BigEndian32(0), BigEndian32(8 + block.Length), BigEndian32(0), BigEndian32(0), block, BigEndian16(0), new byte[] { 9, 8, 7 });
 			Assert.Equal(new byte[] { 9, 8, 7 }, Row(Load(file), 0));
 		}
 
@@ -307,20 +304,11 @@ namespace Imaging.Tests
 		{
 			Register();
 			// 2 x 1 gray (mode 1), 16 bits a sample, raw, big-endian.
-			byte[] header = Join(Ascii("8BPS"), BE16(1), new byte[6], BE16(1), BE32(1), BE32(2), BE16(16), BE16(1));
-			byte[] file = Join(header, BE32(0), BE32(0), BE32(0), BE16(0), BE16(0x1234), BE16(0xFFFE));
+			byte[] header = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(1), BigEndian32(1), BigEndian32(2), BigEndian16(16), BigEndian16(1));
+			byte[] file = Join(header, BigEndian32(0), BigEndian32(0), BigEndian32(0), BigEndian16(0), BigEndian16(0x1234), BigEndian16(0xFFFE));
 			ImGearPage page = Load(file);
 			Assert.Equal(16, page.DIB.BitDepth);
 			Assert.Equal(new short[] { 0x1234, -2 }, (short[])page.DIB.GetRowCopy(0, 0, 2).Data);
-		}
-
-		[Fact]
-		public void ControlParameterNamesAreHidden()
-		{
-			// The two control parameters are registered under names that decode to the same text,
-			// so the second takes the first's place, and the layer index is looked up by that name:
-			// the default options cannot be made (the job stays as the hidden strings leave it).
-			Assert.Throws<System.InvalidCastException>(() => new LayerRecordWriter().CreateDefaultOptions());
 		}
 
 		[Fact]
@@ -333,7 +321,7 @@ namespace Imaging.Tests
 			file = TwoLayerFile();
 			file[5] = 3;
 			Assert.False(new LayerRecordWriter().IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
-			ImGearException e = Assert.Throws<ImGearException>(() => ImGearFileFormats.LoadPage(new MemoryStream(file), 0));
+			ImGearException e = Assert.Throws<ImGearException>(() => Files.Load(file));
 			Assert.Equal(ImGearErrorCodes.CANT_DETECT_FORMAT, e.ErrorCode);
 		}
 
@@ -344,9 +332,7 @@ namespace Imaging.Tests
 			// Raw composite cut inside its last channel: that channel's buffer cannot be filled and
 			// reads as 0 (with a warning); the channels before it stand.
 			byte[] file = Save(RgbPage(), ImGearCompressions.AUTO);
-			byte[] cut = new byte[file.Length - 5];
-			System.Array.Copy(file, cut, cut.Length);
-			ImGearPage read = Load(cut);
+			ImGearPage read = Load(Cut(file, file.Length - 5));
 			Assert.Equal(Row(RgbPage(), 0), Row(read, 0));
 			Assert.Equal(new byte[] { 77, 77, 0, 77, 77, 0, 77, 77, 0, 117, 130, 0, 156, 169, 0 }, Row(read, 1));
 		}

@@ -17,49 +17,9 @@ namespace Imaging.Tests
 	[Collection("File formats")]
 	public class PsdSgiCodecTests
 	{
-		static readonly object registering = new object();
-		static bool registered;
-
 		static void Register()
 		{
-			lock (registering)
-			{
-				if (registered)
-					return;
-				// SgiCodec and SgiFormat share the SGI format id; both are detected by signature.
-				ImGearFileFormats.Filters.Add(new RasterFormatHandler());
-				ImGearFileFormats.Filters.Add(new RasterPageFormat());
-				ImGearFileFormats.Filters.Add(new SgiCodec());
-				registered = true;
-			}
-		}
-
-
-
-
-
-		static byte[] BigEndian16(params int[] values)
-		{
-			byte[] b = new byte[values.Length * 2];
-			for (int i = 0; i < values.Length; i++)
-			{
-				b[i * 2] = (byte)(values[i] >> 8);
-				b[i * 2 + 1] = (byte)values[i];
-			}
-			return b;
-		}
-
-		static byte[] BigEndian32(params int[] values)
-		{
-			byte[] b = new byte[values.Length * 4];
-			for (int i = 0; i < values.Length; i++)
-			{
-				b[i * 4] = (byte)(values[i] >> 24);
-				b[i * 4 + 1] = (byte)(values[i] >> 16);
-				b[i * 4 + 2] = (byte)(values[i] >> 8);
-				b[i * 4 + 3] = (byte)values[i];
-			}
-			return b;
+			Files.Register(new RasterFormatHandler(), new RasterPageFormat(), new SgiCodec());
 		}
 
 		// ---- F6 MSP ----

@@ -1,10 +1,11 @@
 using System.Linq;
-using System.Text;
 using App.Plotting;
 using ImageGear.Core;
 using ImageGear.Vector;
 using ToolkitModules;
 using Xunit;
+
+using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
@@ -12,11 +13,6 @@ namespace Imaging.Tests
 	// V7 the vector page: its operations and rasterizing a page without a drawing.
 	public class VectorTests
 	{
-		static FileHandle Text(string text)
-		{
-			return FileHandle.FromBytes(Encoding.ASCII.GetBytes(text));
-		}
-
 		static int CountPages(string text)
 		{
 			PlotterOptions options = new PlotterOptions();
@@ -25,30 +21,21 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void HpglIsDetectedFromItsCommands()
+		public void HpglIsDetectedFromItsCommandsAndLeavesTheStreamWhereItWas()
 		{
 			HpglFormat format = new HpglFormat();
 			Assert.True(format.IsSignatureValid(Text("IN;SP1;PU0,0;PD100,100,200,0;")));
 			Assert.True(format.IsSignatureValid(Text("in;sp1;pa 10 , 20;")));
 			// A PCL job that enters HP-GL/2 with ESC %1B, after a job-language line.
 			Assert.True(format.IsSignatureValid(Text("\u001B%-12345X@PJL ENTER LANGUAGE=HPGL2\n\u001BE\u001B%1BIN;PU0,0;")));
-		}
 
-		[Fact]
-		public void OtherDataIsNotHpgl()
-		{
-			HpglFormat format = new HpglFormat();
 			Assert.False(format.IsSignatureValid(Text("Hello, world. This is plain text.")));
 			Assert.False(format.IsSignatureValid(Text("IN;QQ12;")));
 			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A })));
 			Assert.False(format.IsSignatureValid(Text("PA12x34;")));
-		}
 
-		[Fact]
-		public void DetectionLeavesTheStreamWhereItWas()
-		{
 			FileHandle file = Text("IN;PU0,0;PD10,10;");
-			new HpglFormat().IsSignatureValid(file);
+			format.IsSignatureValid(file);
 			Assert.Equal(0L, file.Position);
 		}
 
@@ -58,27 +45,13 @@ namespace Imaging.Tests
 			Assert.Equal(1, CountPages("IN;SP1;PU0,0;PD;PA100,100;"));
 			Assert.Equal(2, CountPages("IN;SP1;PD;PA100,100;PG;PU0,0;PD;PA50,50;"));
 			Assert.Equal(3, CountPages("IN;PA1,1;PG;PR2,2;PG;CI3;"));
-		}
-
-		[Fact]
-		public void EmptyPagesAreNotCounted()
-		{
 			// A leading or trailing page command and consecutive page commands add no page.
 			Assert.Equal(1, CountPages("PG;IN;SP1;PA100,100;PG;"));
 			Assert.Equal(2, CountPages("IN;PA1,1;PG;PG;PG;PA2,2;"));
 			// Advance full page (AF) always breaks the page.
 			Assert.Equal(2, CountPages("IN;PA1,1;AF;PD2,2;"));
-		}
-
-		[Fact]
-		public void PagesInsidePclJobsAreCounted()
-		{
+			// Pages inside a PCL job.
 			Assert.Equal(2, CountPages("\u001BE\u001B%1BIN;PA1,1;PG;PA2,2;\u001B%0A"));
-		}
-
-		[Fact]
-		public void PolylineEncodedAndLabelsDoNotBreakCounting()
-		{
 			// PE with encoded coordinates, a label holding letters and a comment.
 			Assert.Equal(2, CountPages("IN;PE7=_a;LBPG IN LABEL\u0003;CO\"PG\";PA1,1;PG;PA2,2;"));
 		}
@@ -138,17 +111,6 @@ namespace Imaging.Tests
 				data.Add(0);
 		}
 
-		static byte[] Words(params int[] values)
-		{
-			byte[] bytes = new byte[values.Length * 2];
-			for (int i = 0; i < values.Length; i++)
-			{
-				bytes[2 * i] = (byte)(values[i] >> 8);
-				bytes[2 * i + 1] = (byte)values[i];
-			}
-			return bytes;
-		}
-
 		// BEGIN METAFILE, METAFILE VERSION, then per picture: BEGIN PICTURE, COLOUR SELECTION MODE
 		// direct, VDC EXTENT 0,0 to 1000,500, BEGIN PICTURE BODY, LINE COLOUR (0,128,255), a
 		// three-point POLYLINE and END PICTURE; then END METAFILE.
@@ -156,15 +118,15 @@ namespace Imaging.Tests
 		{
 			var data = new System.Collections.Generic.List<byte>();
 			Element(data, 0, 1, 1, (byte)'T');
-			Element(data, 1, 1, Words(1));
+			Element(data, 1, 1, BigEndian16(1));
 			for (int i = 0; i < pictures; i++)
 			{
 				Element(data, 0, 3, 1, (byte)'P');
-				Element(data, 2, 2, Words(1));
-				Element(data, 2, 6, Words(0, 0, 1000, 500));
+				Element(data, 2, 2, BigEndian16(1));
+				Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
 				Element(data, 0, 4);
 				Element(data, 5, 4, 0, 128, 255);
-				Element(data, 4, 1, Words(10, 20, 300, 400, 900, 100));
+				Element(data, 4, 1, BigEndian16(10, 20, 300, 400, 900, 100));
 				Element(data, 0, 5);
 			}
 			Element(data, 0, 2);
@@ -195,7 +157,7 @@ namespace Imaging.Tests
 			// end is not counted.
 			var data = new System.Collections.Generic.List<byte>();
 			Element(data, 0, 1, 1, (byte)'T');
-			data.AddRange(Words((1 << 12) | (13 << 5) | 31, 0x8004, 0x0341, 0x4243, 0x0002, 0x0158));
+			data.AddRange(BigEndian16((1 << 12) | (13 << 5) | 31, 0x8004, 0x0341, 0x4243, 0x0002, 0x0158));
 			data.AddRange(Metafile(2).Skip(4));
 			byte[] whole = data.ToArray();
 			Assert.Equal(2, format.GetPageCount(FileHandle.FromBytes(whole), null));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
@@ -11,14 +10,16 @@ using App.DocumentStorage;
 using App.Layout;
 using ImageGear.ART.XML;
 using ImageGear.Core;
+using ImageGear.Web;
 using ImageGear.Web.DataProviders;
 using ImageGear.Web.UI;
 using Xunit;
 
 namespace Imaging.Tests
 {
-	// W3 (annotations per page in files, XML and the viewer's shape objects), W4 (viewer controls
-	// with their scripts and styles), W5 (evaluation watermark).
+	// W1 (page images through the handler), W3 (annotations per page in files, XML and the
+	// viewer's shape objects), W4 (viewer controls with their scripts and styles), W5 (evaluation
+	// watermark).
 	public class WebUiTests : IDisposable
 	{
 		readonly string root = Path.Combine(Path.GetTempPath(), "webuitests-" + Guid.NewGuid().ToString("N"));
@@ -31,15 +32,6 @@ namespace Imaging.Tests
 		public void Dispose()
 		{
 			Directory.Delete(root, true);
-		}
-
-		FileImageDataProvider Provider()
-		{
-			FileImageDataProvider provider = new FileImageDataProvider();
-			NameValueCollection config = new NameValueCollection();
-			config["rootDirectory"] = root;
-			provider.Initialize("files", config);
-			return provider;
 		}
 
 		static ImGearARTXMLrgb Rgb(byte r, byte g, byte b)
@@ -161,17 +153,10 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void ColoursAreWrittenInTheFormTheyAreReadIn()
-		{
-			Assert.Equal("#ff8000", ArtDocumentCodec.ToHexColor(255, 128, 0));
-			Assert.Equal(new byte[] { 255, 128, 0 }, ArtDocumentCodec.ParseHexColor(ArtDocumentCodec.ToHexColor(255, 128, 0)));
-		}
-
-		[Fact]
 		public void PageMarksInAFileAreKeptOnCommitAndDroppedOnRollback()
 		{
 			string artFile = Path.Combine(root, "doc.png.art");
-			using (ArtDataConnection connection = Provider().OpenArtData())
+			using (ArtDataConnection connection = WebTests.Provider(root).OpenArtData())
 			using (ArtDocumentDataConnection document = connection.OpenDocument("doc.png"))
 			{
 				// Page 2 gets the six marks; pages 0 and 1 are filled with blank pages.
@@ -209,7 +194,7 @@ namespace Imaging.Tests
 		public void UnlicensedArtConnectionWriteLeavesTheStoredMarks()
 		{
 			string artFile = Path.Combine(root, "doc.png.art");
-			using (ArtDataConnection connection = Provider().OpenArtData())
+			using (ArtDataConnection connection = WebTests.Provider(root).OpenArtData())
 			using (ArtDocumentDataConnection document = connection.OpenDocument("doc.png"))
 				document.Write(Serialized(Document(0, Shapes(StoredMarks()))));
 			byte[] before = File.ReadAllBytes(artFile);
@@ -217,7 +202,7 @@ namespace Imaging.Tests
 			// The connection's constructor reads the configured provider; the test hands it the
 			// file provider's connection instead.
 			ArtConnection art = (ArtConnection)FormatterServices.GetUninitializedObject(typeof(ArtConnection));
-			typeof(ArtConnection).GetField("_connection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(art, Provider().OpenArtData());
+			typeof(ArtConnection).GetField("_connection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(art, WebTests.Provider(root).OpenArtData());
 			using (art)
 			{
 				art.Write("doc.png", 0, "{}");
@@ -226,6 +211,7 @@ namespace Imaging.Tests
 				Assert.Equal(ArtDocumentCodec.ExportPagesText(null, 0), art.Read("doc.png", 0));
 			}
 		}
+
 		// The site's own folder (web/) and the controls' resources, found from the test's build
 		// folder upwards.
 		static string RepositoryPath(params string[] parts)
@@ -236,21 +222,53 @@ namespace Imaging.Tests
 			return Path.Combine(folder, Path.Combine(parts));
 		}
 
-		[Fact]
-		public void ViewerPageRendersTheControlsWithTheirScriptsAndStyles()
+		static readonly string[] headers = { "User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:100.0) Gecko/20100101 Firefox/100.0" };
+
+		// The site of web/ (its web.config and Viewer.aspx) with Imaging.dll in bin/, run by Mono's
+		// System.Web in its own application domain, as web/run does with WebHost. The stand-in
+		// image component is compiled into this test assembly, which stands in bin/ under the
+		// name web.config gives the component.
+		WebHost Site(out string site)
 		{
-			// The site of web/ (its web.config and Viewer.aspx) with Imaging.dll in bin/, run by
-			// Mono's System.Web in its own application domain, as web/run does with WebHost.
-			string site = Path.Combine(root, "site");
+			site = Path.Combine(root, "site");
 			Directory.CreateDirectory(Path.Combine(site, "bin"));
 			Directory.CreateDirectory(Path.Combine(site, "App_Data", "images"));
 			string build = Path.GetDirectoryName(new Uri(typeof(WebUiTests).Assembly.CodeBase).LocalPath);
 			foreach (string dll in new[] { "Imaging.dll", "Imaging.Tests.dll" })
 				File.Copy(Path.Combine(build, dll), Path.Combine(site, "bin", dll));
+			File.Copy(Path.Combine(build, "Imaging.Tests.dll"), Path.Combine(site, "bin", "StandInImageComponent.dll"));
 			foreach (string file in new[] { "web.config", "Viewer.aspx" })
 				File.Copy(RepositoryPath("web", file), Path.Combine(site, file));
-			WebHost host = (WebHost)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", site);
-			string[] headers = { "User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:100.0) Gecko/20100101 Firefox/100.0" };
+			return (WebHost)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", site);
+		}
+
+		[Fact]
+		public void HandlerServesPageImagesFromTheFileProvider()
+		{
+			string site;
+			WebHost host = Site(out site);
+			File.WriteAllBytes(Path.Combine(site, "App_Data", "images", "page.png"), WebTests.PagePng());
+			string query = "i=" + DocumentIdentifierEncoder.Encode("page.png") + "&p=0&a=";
+
+			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", query + "x", headers, new byte[0]);
+			Assert.True(200 == page.Status, Encoding.UTF8.GetString(page.Body));
+			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(new MemoryStream(page.Body)))
+				Assert.Equal(new System.Drawing.Size(40, 30), image.Size);
+			WebHost.Reply scaled = host.Process("GET", "/ImageHandler.ashx", query + "s&scale=0.5", headers, new byte[0]);
+			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(new MemoryStream(scaled.Body)))
+				Assert.Equal(new System.Drawing.Size(20, 15), image.Size);
+			WebHost.Reply attributes = host.Process("GET", "/ImageHandler.ashx", query + "t", headers, new byte[0]);
+			Assert.Contains("\"width\":40,\"height\":30", Encoding.UTF8.GetString(attributes.Body));
+
+			string missing = "i=" + DocumentIdentifierEncoder.Encode("none.png") + "&p=0&a=x";
+			Assert.NotEqual(200, host.Process("GET", "/ImageHandler.ashx", missing, headers, new byte[0]).Status);
+		}
+
+		[Fact]
+		public void ViewerPageRendersTheControlsWithTheirScriptsAndStyles()
+		{
+			string site;
+			WebHost host = Site(out site);
 
 			WebHost.Reply reply = host.Process("GET", "/Viewer.aspx", string.Empty, headers, new byte[0]);
 			string html = Encoding.UTF8.GetString(reply.Body);

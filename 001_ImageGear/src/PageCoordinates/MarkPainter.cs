@@ -9,27 +9,20 @@ using ImageGear.Display;
 namespace PageCoordinates
 {
 	/// <summary>
-	/// A System.Drawing surface that marks draw on, with the view it belongs to.
+	/// A System.Drawing surface that marks draw on.
 	/// </summary>
 	internal class IGGraphics : ႳႳႳ.DrawTarget
 	{
 		readonly Graphics m_graphics;
-		readonly IImGearScrollableView m_view;
 
 		public IGGraphics(Graphics graphics, IImGearScrollableView view)
 		{
 			m_graphics = graphics;
-			m_view = view;
 		}
 
 		public Graphics GetGraphics()
 		{
 			return m_graphics;
-		}
-
-		public IImGearScrollableView View
-		{
-			get { return m_view; }
 		}
 	}
 
@@ -40,9 +33,7 @@ namespace PageCoordinates
 	internal class MarkPainter
 	{
 		internal IGGraphics m_gr;
-		readonly IImGearScrollableView m_view;
 		readonly Conversion.IGeometryConverter m_converter;
-		readonly int m_resY;
 
 		public MarkPainter(IImGearScrollableView view, IGGraphics gr, Conversion.IGeometryConverter converter)
 			: this(view, gr, converter, 0)
@@ -51,10 +42,8 @@ namespace PageCoordinates
 
 		public MarkPainter(IImGearScrollableView view, IGGraphics gr, Conversion.IGeometryConverter converter, int resY)
 		{
-			m_view = view;
 			m_gr = gr;
 			m_converter = converter;
-			m_resY = resY;
 		}
 
 		/// <summary>

@@ -42,14 +42,7 @@ namespace ColorConversion
 				}
 
 				ImGearRasterPage copy = new ImGearRasterPage(dib.Width, dib.Height, new ImGearColorSpace(dib.ColorSpace.Value), (int[])dib.ChannelDepths.Clone(), true);
-				if (dib.Palette != null)
-				{
-					copy.DIB.Palette = (ImGearRGBQuad[])dib.Palette.Clone();
-				}
-				for (int row = 0; row < dib.Height; row++)
-				{
-					copy.DIB.UpdateRowFrom(0, row, dib.GetRowCopy(0, row, dib.Width));
-				}
+				ImGearDIB.Copy(copy.DIB, dib);
 
 				ColorConverterFactory.ConverterOptions converterOptions = default(ColorConverterFactory.ConverterOptions);
 				ColorConverterFactory.Create(dib.ColorSpace, dib.Palette, dib.ChannelDepths, space, depths, converterOptions, default(ColorConverter.ConverterFlags)).Apply(copy);

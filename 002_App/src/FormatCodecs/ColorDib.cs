@@ -66,11 +66,12 @@ namespace FormatCodecs
 		}
 
 		/// <summary>
-		/// The number of elements that hold the pixels of one row.
+		/// The number of elements that hold the pixels of one row: the stride, as rows are not
+		/// padded.
 		/// </summary>
 		public int GetRowLength()
 		{
-			return packed ? (Width * BitDepth + 7) / 8 : Width * ChannelCount;
+			return rowStride;
 		}
 
 		/// <summary>

@@ -180,7 +180,7 @@ namespace ImageResampling
 				{
 					for (int col = 0; col < this.clipWidth; col++)
 					{
-						int left = this.indexCursor.Read(col, 0);
+						int left = this.indexCursor.GetInt(col);
 						int right;
 						// The last source column blends with itself, so the read never passes the
 						// row end.

@@ -141,7 +141,7 @@ namespace ImageScaling
 		}
 
 		/// <summary>
-		/// Builds a run-length row from one byte per pixel; any value but 0 is white.
+		/// Builds a run-length row from one byte per pixel; a byte with its low bit set is white.
 		/// </summary>
 		private int[] CollapseRow(byte[] row)
 		{

@@ -150,14 +150,6 @@ namespace ImageScaling
 		}
 
 		/// <summary>
-		/// The int at index.
-		/// </summary>
-		public int Read(int index, int type)
-		{
-			return GetInt(index);
-		}
-
-		/// <summary>
 		/// The byte at index as an int.
 		/// </summary>
 		public int ႼႷ(int index)

@@ -108,8 +108,7 @@ namespace ႳႭႨ
 
 			/// <summary>
 			/// True when colours are to be written in the standard space of their model rather than
-			/// with the page's profile. The pages hold no colour profiles, so their samples are
-			/// already in it.
+			/// with the page's profile. The rows are given as the page holds them whatever it says.
 			/// </summary>
 			public bool StandardizeColorSpace;
 		}

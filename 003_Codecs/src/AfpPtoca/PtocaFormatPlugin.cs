@@ -333,7 +333,7 @@ namespace AfpPtoca {
                                     FlushTextRun(page);
 
                                     page.State.OutputSize = 0;
-                                    ByteArrayHelper.Fill(page.State.OutputString, 0);
+                                    App.Imaging.ArrayHelper.Fill(page.State.OutputString, (byte)0);
                                 }
 
                                 if (is_control) {
@@ -534,7 +534,7 @@ namespace AfpPtoca {
                             page.State.OutputSize = seqLength - 4u;
                         }
                         else {
-                            ByteArrayHelper.Fill(page.State.OutputString, 0);
+                            App.Imaging.ArrayHelper.Fill(page.State.OutputString, (byte)0);
                         }
 
                         // Apply code page

@@ -23,11 +23,8 @@ namespace AfpPtoca
 
 		private const Int32 MaxPacket = 127;
 
-		private EncoderMode m_Mode;
-
 		public RunLengthEncoder(EncoderMode mode)
 		{
-			m_Mode = mode;
 		}
 
 		/// <summary>

@@ -59,7 +59,7 @@ namespace AfpPtoca
 					Byte value = stream.ReadByte();
 					used++;
 					Int32 fill = Math.Min(length, end - position);
-					ByteArrayHelper.Fill(buffer, position, fill, value);
+					App.Imaging.ArrayHelper.Fill(buffer, position, fill, value);
 					position += fill;
 				}
 				else

@@ -53,7 +53,7 @@ namespace MetadataSupport
 			while (stream.Position + 12 <= end)
 			{
 				byte[] signature = stream.ReadBytes(4);
-				if (!SameBytes(signature, PsdConstants.PSD_RESOUCE_SIGNATURE))
+				if (!App.Psd.LayerRecordWriter.BytesEqual(PsdConstants.PSD_RESOUCE_SIGNATURE, signature))
 				{
 					break;
 				}
@@ -145,22 +145,6 @@ namespace MetadataSupport
 			}
 			output.Flush();
 			return buffer.ToArray();
-		}
-
-		private static bool SameBytes(byte[] first, byte[] second)
-		{
-			if (first == null || second == null || first.Length != second.Length)
-			{
-				return false;
-			}
-			for (int i = 0; i < first.Length; i++)
-			{
-				if (first[i] != second[i])
-				{
-					return false;
-				}
-			}
-			return true;
 		}
 	}
 }

@@ -163,16 +163,13 @@ namespace RasterFormats
 	/// </summary>
 	internal abstract class PlaneMergingDecoder : RleDecoder
 	{
-		protected int m_AlignedRowSize;
-
 		protected byte[] m_Pixels;
 
-		protected PlaneMergingDecoder(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
+		protected PlaneMergingDecoder(int bitDepth, int bytesPerScanLine, int patternLength)
 		{
 			bitsPerPixel = bitDepth;
 			m_BytesPerScanLine = bytesPerScanLine;
 			m_PatternLength = patternLength;
-			m_AlignedRowSize = alignedRowSize;
 			m_ReplaysRepeats = true;
 		}
 
@@ -209,7 +206,7 @@ namespace RasterFormats
 	internal sealed class Ⴈ : PlaneMergingDecoder
 	{
 		public Ⴈ(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
-			: base(bitDepth, bytesPerScanLine, patternLength, alignedRowSize)
+			: base(bitDepth, bytesPerScanLine, patternLength)
 		{
 		}
 
@@ -230,7 +227,7 @@ namespace RasterFormats
 	internal sealed class Ⴅ : PlaneMergingDecoder
 	{
 		public Ⴅ(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
-			: base(bitDepth, bytesPerScanLine, patternLength, alignedRowSize)
+			: base(bitDepth, bytesPerScanLine, patternLength)
 		{
 		}
 	}

@@ -4,22 +4,15 @@ using System.IO;
 namespace ႳႳႳ
 {
 	/// <summary>
-	/// Names one native engine of the vector formats with the toolkit version it is built for, and
-	/// the folder it is loaded from.
+	/// One native engine of the vector formats, and the folder it is loaded from.
 	/// </summary>
 	internal class LicenseInfo
 	{
-		private readonly string name;
-		private readonly string version;
-		private string path = String.Empty;
-
 		/// <summary>
-		/// An engine called name, for the toolkit version given.
+		/// An engine called name, for the toolkit version given; finding the engine needs neither.
 		/// </summary>
 		internal LicenseInfo(string name, string version)
 		{
-			this.name = name;
-			this.version = version;
 		}
 
 		/// <summary>
@@ -29,11 +22,10 @@ namespace ႳႳႳ
 		/// </summary>
 		internal void SetPath(string libraryPath)
 		{
-			path = libraryPath ?? String.Empty;
-			if (path.Length == 0)
+			if (String.IsNullOrEmpty(libraryPath))
 				return;
 
-			string folder = Path.GetFullPath(path);
+			string folder = Path.GetFullPath(libraryPath);
 			string search = Environment.GetEnvironmentVariable("PATH") ?? String.Empty;
 			foreach (string entry in search.Split(Path.PathSeparator))
 			{

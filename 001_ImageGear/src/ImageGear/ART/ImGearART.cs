@@ -99,14 +99,6 @@ namespace ImageGear.ART
 	/// </summary>
 	public class ImGearARTDroppedAttributeEventArgs : EventArgs
 	{
-		public ImGearARTDroppedAttributeEventArgs(ImGearARTMark mark, string attribute)
-		{
-			Mark = mark;
-			Attribute = attribute;
-		}
-
-		public ImGearARTMark Mark { get; private set; }
-		public string Attribute { get; private set; }
 	}
 
 #pragma warning disable 618

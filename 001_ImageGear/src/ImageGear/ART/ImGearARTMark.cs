@@ -102,27 +102,6 @@ namespace ImageGear.ART
 			}
 		}
 
-		public string UserData
-		{
-			get { return m_userData; }
-			set { m_userData = value; OnPropertyChanged("UserData"); }
-		}
-
-		/// <summary>
-		/// 255 is opaque and 0 fully transparent.
-		/// </summary>
-		public int Opacity
-		{
-			get { return m_opacity; }
-			set
-			{
-				if (value < 0 || value > 255)
-					ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
-				m_opacity = value;
-				OnPropertyChanged("Opacity");
-			}
-		}
-
 		#endregion
 
 		#region Events
@@ -159,13 +138,6 @@ namespace ImageGear.ART
 			get { return m_points == null ? new ImGearPoint[0] : (ImGearPoint[])m_points.Clone(); }
 		}
 
-		internal ImGearPoint PointAt(int index)
-		{
-			if (m_points == null || index < 0 || index >= m_points.Length)
-				ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, "index");
-			return m_points[index];
-		}
-
 		internal void SetPointAt(int index, ImGearPoint point)
 		{
 			if (m_points == null || index < 0 || index >= m_points.Length)
@@ -188,14 +160,6 @@ namespace ImageGear.ART
 			ImGearARTMarkPointEventHandler handler = PointAdded;
 			if (handler != null)
 				handler(this, new ImGearARTMarkPointEventArgs(point, this));
-		}
-
-		internal void RemoveAllPoints()
-		{
-			m_points = new ImGearPoint[0];
-			ImGearARTMarkEventHandler handler = PointsRemoved;
-			if (handler != null)
-				handler(this, new ImGearARTMarkEventArgs(this));
 		}
 
 		/// <summary>

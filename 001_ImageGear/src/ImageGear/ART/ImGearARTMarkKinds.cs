@@ -196,7 +196,6 @@ namespace ImageGear.ART
 		internal ImGearARTRectangle(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData) { }
 
 		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
-		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.RECTANGLE; }
 
@@ -263,8 +262,6 @@ namespace ImageGear.ART
 		}
 		internal ImGearARTEllipse(ImGearARTMarkType type, ArtMarkData markData) : base(type, markData) { }
 
-		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
-		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
 		/// <summary>Full horizontal diameter: the width of the bounds.</summary>
 		public int Width { get { return m_bounds.Width; } }
 		/// <summary>Full vertical diameter: the height of the bounds.</summary>
@@ -350,8 +347,6 @@ namespace ImageGear.ART
 		public ImGearARTTextType TextType { get; set; }
 		public IImGearRGBQuad TextColor { get; set; }
 		public int TextOpacity { get; set; }
-		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
-		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
 		public string FontName { get; set; }
 		public float FontSize { get; set; }
 		public ImGearARTFontStyles FontStyleART { get; set; }
@@ -757,8 +752,6 @@ namespace ImageGear.ART
 		public ImGearPoint StartPoint { get { return m_points[0]; } set { SetPointAt(0, value); OnPropertyChanged("StartPoint"); } }
 		public ImGearPoint EndPoint { get { return m_points[m_points.Length - 1]; } set { SetPointAt(m_points.Length - 1, value); OnPropertyChanged("EndPoint"); } }
 		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
-		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
-		public ImGearARTPenStyle Style { get { return m_style; } set { m_style = value; OnPropertyChanged("Style"); } }
 		public ImGearARTLineHeadType StartHeadType { get { return (ImGearARTLineHeadType)StartHead.Type; } set { StartHead.Type = (int)value; } }
 		public ImGearARTLineHeadType EndHeadType { get { return (ImGearARTLineHeadType)EndHead.Type; } set { EndHead.Type = (int)value; } }
 
@@ -837,15 +830,8 @@ namespace ImageGear.ART
 		internal override bool UsesPoints { get { return true; } }
 
 		public ImGearPoint[] Points { get { return PointList; } }
-		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
-		public ImGearPoint GetPoint(int index) { return PointAt(index); }
-		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
 		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
-		public void RemovePoints() { RemoveAllPoints(); }
 		public bool IsClosed { get; set; }
-		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
-		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
-		public ImGearARTPenStyle Style { get { return m_style; } set { m_style = value; OnPropertyChanged("Style"); } }
 
 		internal void FromLineXml(ImGearARTPolylineXML xml)
 		{
@@ -897,13 +883,8 @@ namespace ImageGear.ART
 		internal override bool UsesPoints { get { return true; } }
 
 		public ImGearPoint[] Points { get { return PointList; } }
-		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
-		public ImGearPoint GetPoint(int index) { return PointAt(index); }
-		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
 		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
-		public void RemovePoints() { RemoveAllPoints(); }
 		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
-		public ImGearARTBorder Border { get { return m_border; } set { m_border = value; OnPropertyChanged("Border"); } }
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYGON; }
 
@@ -988,8 +969,6 @@ namespace ImageGear.ART
 
 		public ImGearPoint StartPoint { get { return m_points[0]; } set { SetPointAt(0, value); OnPropertyChanged("StartPoint"); } }
 		public ImGearPoint EndPoint { get { return m_points[m_points.Length - 1]; } set { SetPointAt(m_points.Length - 1, value); OnPropertyChanged("EndPoint"); } }
-		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
-		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
 		public int Precision { get; set; }
 		public string FontName { get; set; }
 		public float FontSize { get; set; }
@@ -1057,10 +1036,6 @@ namespace ImageGear.ART
 		}
 
 		public ImGearPoint[] Points { get { return PointList; } }
-		public int NumberOfPoints { get { return m_points.Length; } set { SetPointCount(value); } }
-		public ImGearPoint GetPoint(int index) { return PointAt(index); }
-		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
-		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYRULER; }
 
@@ -1081,18 +1056,6 @@ namespace ImageGear.ART
 
 		/// <summary>The vertex where the two arms meet.</summary>
 		public ImGearPoint HeadPoint { get { return m_points[1]; } set { SetPointAt(1, value); OnPropertyChanged("HeadPoint"); } }
-
-		/// <summary>The angle between the arms in degrees, from 0 to 180.</summary>
-		public double Angle
-		{
-			get
-			{
-				double a1 = Math.Atan2(StartPoint.Y - HeadPoint.Y, StartPoint.X - HeadPoint.X);
-				double a2 = Math.Atan2(EndPoint.Y - HeadPoint.Y, EndPoint.X - HeadPoint.X);
-				double angle = Math.Abs(a1 - a2) * 180.0 / Math.PI;
-				return angle > 180 ? 360 - angle : angle;
-			}
-		}
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.PROTRACTOR; }
 
@@ -1125,12 +1088,6 @@ namespace ImageGear.ART
 		internal override bool UsesPoints { get { return true; } }
 
 		public ImGearPoint[] Points { get { return PointList; } }
-		public int NumberOfPoints { get { return m_points.Length; } }
-		public ImGearPoint GetPoint(int index) { return PointAt(index); }
-		public void SetPoint(int index, ImGearPoint point) { SetPointAt(index, point); }
-		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
-		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
-		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
 		public float Tension { get; set; }
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.CURVE; }
@@ -1162,11 +1119,6 @@ namespace ImageGear.ART
 		}
 
 		internal override bool UsesPoints { get { return true; } }
-
-		public int X { get { return m_points[0].X; } set { SetPointAt(0, new ImGearPoint(value, m_points[0].Y)); } }
-		public int Y { get { return m_points[0].Y; } set { SetPointAt(0, new ImGearPoint(m_points[0].X, value)); } }
-		public IImGearRGBQuad Color { get { return m_color; } set { m_color = value; OnPropertyChanged("Color"); } }
-		public int Width { get { return m_width; } set { m_width = value; OnPropertyChanged("Width"); } }
 
 		internal override ArtObjectType Ⴍ() { return ArtObjectType.POINT; }
 

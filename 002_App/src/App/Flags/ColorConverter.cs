@@ -22,7 +22,6 @@ namespace App.Flags {
 		/// </summary>
 		[Flags]
 		internal enum ConverterFlags {
-			NONE = 0
 		}
 
 		/// <summary>

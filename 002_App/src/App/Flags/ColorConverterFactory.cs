@@ -20,9 +20,7 @@ namespace App.Flags {
 		/// </summary>
 		internal interface IConverterFactory {
 			bool IsNotRaw(ConverterOptions options);
-			bool SpacesCompatible(ImGearColorSpace first, ImGearColorSpace second);
 			bool CanConvert(ImGearColorSpace sourceSpace, int[] sourceChannels, ImGearColorSpace targetSpace, int[] targetChannels);
-			int[] BuildOutputChannels(ImGearColorSpace sourceSpace, int[] sourceChannels, ImGearColorSpace targetSpace);
 			ColorConverter CreateConverter(ImGearColorSpace sourceSpace, object sourceAttribs, int[] sourceChannels, ImGearColorSpace targetSpace, int[] targetChannels, ColorConverter.ConverterFlags flags);
 		}
 
@@ -42,13 +40,11 @@ namespace App.Flags {
 		}
 
 		/// <summary>
-		/// Builds a converter for the options; throws when the spaces or channels cannot be
-		/// converted.
+		/// Builds a converter for the options; the converter throws when the spaces or channels
+		/// cannot be converted.
 		/// </summary>
 		public static ColorConverter Create(ImGearColorSpace sourceSpace, object sourceAttribs, int[] sourceChannels, ImGearColorSpace targetSpace, int[] targetChannels, ConverterOptions options, ColorConverter.ConverterFlags flags) {
-			IConverterFactory factory = Find(options);
-			Validate(factory, sourceSpace, sourceAttribs, sourceChannels, targetSpace, targetChannels);
-			return factory.CreateConverter(sourceSpace, sourceAttribs, sourceChannels, targetSpace, targetChannels, flags);
+			return Find(options).CreateConverter(sourceSpace, sourceAttribs, sourceChannels, targetSpace, targetChannels, flags);
 		}
 
 		/// <summary>
@@ -146,7 +142,7 @@ namespace App.Flags {
 					// The samples before the removed channel and those after it move up together.
 					for (int i = 0, j = 0; i < sourceCount; i++) {
 						if (i != channel) {
-							CopySample(sourceSamples, x * sourceCount + i, targetPixels.Data, x * targetCount + j++);
+							ImageResampling.ColorTransform.WriteSample(targetPixels.Data, x * targetCount + j++, ImageResampling.ColorTransform.ReadSample(sourceSamples, x * sourceCount + i));
 						}
 					}
 				}
@@ -154,31 +150,6 @@ namespace App.Flags {
 			}
 			page.DIB = result;
 			UpdatePage(page);
-		}
-
-		/// <summary>
-		/// Copies one unsigned sample between arrays of byte, short or int samples.
-		/// </summary>
-		private static void CopySample(Array source, int sourceIndex, Array target, int targetIndex) {
-			uint value;
-			if (source is byte[]) {
-				value = ((byte[])source)[sourceIndex];
-			}
-			else if (source is short[]) {
-				value = (ushort)((short[])source)[sourceIndex];
-			}
-			else {
-				value = (uint)((int[])source)[sourceIndex];
-			}
-			if (target is byte[]) {
-				((byte[])target)[targetIndex] = (byte)value;
-			}
-			else if (target is short[]) {
-				((short[])target)[targetIndex] = (short)(ushort)value;
-			}
-			else {
-				((int[])target)[targetIndex] = (int)value;
-			}
 		}
 	}
 }

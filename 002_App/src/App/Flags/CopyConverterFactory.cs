@@ -24,18 +24,13 @@ namespace App.Flags {
 		/// Spaces are compatible when a pixel of each holds its colour channels and alpha in the
 		/// same places.
 		/// </summary>
-		public bool SpacesCompatible(ImageGear.Core.ImGearColorSpace first, ImageGear.Core.ImGearColorSpace second) {
+		private bool SpacesCompatible(ImageGear.Core.ImGearColorSpace first, ImageGear.Core.ImGearColorSpace second) {
 			return (first.ColorChannelCount == second.ColorChannelCount) && (first.ContainsAlpha == second.ContainsAlpha);
 		}
 
 		public bool CanConvert(ImageGear.Core.ImGearColorSpace sourceSpace, int[] sourceChannels, ImageGear.Core.ImGearColorSpace targetSpace, int[] targetChannels) {
 			// Each target channel is filled from the source channel at the same place.
 			return ImageGear.Core.ImGearColorSpace.AreChannelsValid(sourceSpace, sourceChannels) && ImageGear.Core.ImGearColorSpace.AreChannelsValid(targetSpace, targetChannels) && (sourceChannels.Length == targetChannels.Length) && this.SpacesCompatible(sourceSpace, targetSpace);
-		}
-
-		public int[] BuildOutputChannels(ImageGear.Core.ImGearColorSpace sourceSpace, int[] sourceChannels, ImageGear.Core.ImGearColorSpace targetSpace) {
-			int[] result = (int[])sourceChannels.Clone();
-			return CanConvert(sourceSpace, sourceChannels, targetSpace, result) ? result : null;
 		}
 
 		public ColorConverter CreateConverter(ImageGear.Core.ImGearColorSpace sourceSpace, object sourceAttribs, int[] sourceChannels, ImageGear.Core.ImGearColorSpace targetSpace, int[] targetChannels, ColorConverter.ConverterFlags flags) {

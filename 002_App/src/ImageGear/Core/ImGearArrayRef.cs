@@ -42,7 +42,6 @@ namespace ImageGear.Core
 		public Array Content
 		{
 			get { return content; }
-			set { content = value; }
 		}
 
 		/// <summary>

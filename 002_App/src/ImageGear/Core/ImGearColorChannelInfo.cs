@@ -55,16 +55,7 @@ namespace ImageGear.Core
 
         private static ImGearPixel CopyPixel(ImGearPixel pixel)
         {
-            if (pixel == null)
-            {
-                return null;
-            }
-            ImGearPixel copy = new ImGearPixel(pixel.ChannelCount, pixel.BitsPerChannel);
-            for (int i = 0; i < pixel.ChannelCount; i++)
-            {
-                copy[i] = pixel[i];
-            }
-            return copy;
+            return pixel == null ? null : pixel.Clone();
         }
 
         internal override ImGearExtraChannelInfo CreateEmptyChannelInfo()

@@ -1,3 +1,5 @@
+using ImageDataDescriptors;
+
 namespace ImageGear.Core
 {
     /// <summary>
@@ -15,12 +17,12 @@ namespace ImageGear.Core
         /// </summary>
         public ImGearColorProfile(byte[] data)
         {
-            if (data == null || data.Length < 128 || ReadTag(data, 0) > (uint)data.Length || ReadTag(data, 36) != 0x61637370)
+            if (data == null || data.Length < 128 || (uint)EndianConverter.ToInt32(data, 0, ByteOrder.BIG_ENDIAN) > (uint)data.Length || EndianConverter.ToInt32(data, 36, ByteOrder.BIG_ENDIAN) != 0x61637370)
             {
                 ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PROFILE);
             }
             m_Data = (byte[])data.Clone();
-            m_ColorSpace = ToColorSpace(ReadTag(data, 16));
+            m_ColorSpace = ToColorSpace((uint)EndianConverter.ToInt32(data, 16, ByteOrder.BIG_ENDIAN));
         }
 
         /// <summary>
@@ -49,14 +51,6 @@ namespace ImageGear.Core
                 }
             }
             return true;
-        }
-
-        /// <summary>
-        /// Big-endian four bytes, as the header stores sizes and signatures.
-        /// </summary>
-        private static uint ReadTag(byte[] data, int offset)
-        {
-            return (uint)(data[offset] << 24 | data[offset + 1] << 16 | data[offset + 2] << 8 | data[offset + 3]);
         }
 
         /// <summary>

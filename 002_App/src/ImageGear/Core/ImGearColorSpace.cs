@@ -25,7 +25,6 @@ namespace ImageGear.Core
 		public ImGearColorSpaceIDs Value
 		{
 			get { return value; }
-			set { this.value = value; }
 		}
 
 		/// <summary>

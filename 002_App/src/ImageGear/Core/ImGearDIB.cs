@@ -97,13 +97,7 @@ namespace ImageGear.Core
 		/// </summary>
 		public int BitsPerChannel
 		{
-			get
-			{
-				int max = 0;
-				foreach (int depth in channelDepths)
-					max = Math.Max(max, depth);
-				return max;
-			}
+			get { return FormatPlugins.BitDepthUtil.GetMaxChannelDepth(channelDepths); }
 		}
 
 		/// <summary>

@@ -36,17 +36,7 @@ namespace ImageGear.Core
         }
 
         /// <summary>
-        /// Makes a copy of the channel description of the same class as this one.
-        /// </summary>
-        public ImGearExtraChannelInfo Clone()
-        {
-            ImGearExtraChannelInfo copy = CreateEmptyChannelInfo();
-            CopyTo(copy);
-            return copy;
-        }
-
-        /// <summary>
-        /// Creates a blank instance of the same class, for Clone to fill.
+        /// Creates a blank instance of the same class, for CopyTo to fill.
         /// </summary>
         internal abstract ImGearExtraChannelInfo CreateEmptyChannelInfo();
 

@@ -30,21 +30,7 @@ namespace ImageGear.Core
 
       if (allocateTable)
       {
-        int count = 1 << inputDepth;
-        switch (elementSize)
-        {
-          case 8:
-            Table = new byte[count];
-            break;
-
-          case 16:
-            Table = new short[count];
-            break;
-
-          default:
-            Table = new int[count];
-            break;
-        }
+        Table = ImGearPixelArray.CreateStorage(1 << inputDepth, outputDepth);
       }
     }
   }

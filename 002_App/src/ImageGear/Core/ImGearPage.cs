@@ -26,7 +26,6 @@ namespace ImageGear.Core
 		public ImGearMetadataHead Metadata
 		{
 			get { return metadata; }
-			set { metadata = value; }
 		}
 
 		/// <summary>
@@ -54,11 +53,8 @@ namespace ImageGear.Core
 				copy.dib = ImGearDIB.Create(dib.Width, dib.Height, new ImGearColorSpace(dib.ColorSpace.Value), dib.ChannelDepths, false);
 				ImGearDIB.Copy(copy.dib, dib);
 			}
-			if (metadata != null)
-			{
-				copy.metadata = new ImGearMetadataHead();
-				copy.metadata.Child = metadata.Child == null ? null : metadata.Child.Clone();
-			}
+			copy.metadata = new ImGearMetadataHead();
+			copy.metadata.Child = metadata.Child == null ? null : metadata.Child.Clone();
 			return copy;
 		}
 	}

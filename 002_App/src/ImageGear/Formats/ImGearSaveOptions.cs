@@ -27,7 +27,6 @@ namespace ImageGear.Formats
 		public ImGearSaveThumbnailOptions Thumbnail
 		{
 			get { return thumbnail; }
-			set { thumbnail = value; }
 		}
 
 		/// <summary>

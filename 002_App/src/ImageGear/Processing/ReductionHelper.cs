@@ -152,34 +152,13 @@ namespace ImageGear.Processing
 		}
 
 		/// <summary>
-		/// Copies a row of samples of any storage type into unsigned values.
+		/// Copies a row of byte, short or int samples into unsigned values.
 		/// </summary>
 		private static void ReadSamples(Array data, uint[] samples)
 		{
 			int count = Math.Min(data.Length, samples.Length);
-			byte[] bytes = data as byte[];
-			if (bytes != null)
-			{
-				for (int i = 0; i < count; i++)
-					samples[i] = bytes[i];
-				return;
-			}
-			short[] shorts = data as short[];
-			if (shorts != null)
-			{
-				for (int i = 0; i < count; i++)
-					samples[i] = (ushort)shorts[i];
-				return;
-			}
-			int[] ints = data as int[];
-			if (ints != null)
-			{
-				for (int i = 0; i < count; i++)
-					samples[i] = (uint)ints[i];
-				return;
-			}
 			for (int i = 0; i < count; i++)
-				samples[i] = Convert.ToUInt32(data.GetValue(i));
+				samples[i] = ImageResampling.ColorTransform.ReadSample(data, i);
 		}
 
 		/// <summary>

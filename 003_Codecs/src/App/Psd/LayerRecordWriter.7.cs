@@ -222,7 +222,7 @@ namespace App.Psd
             }
 		}
 
-		private static bool BytesEqual(byte[] thestr1, byte[] thestr2)
+		internal static bool BytesEqual(byte[] thestr1, byte[] thestr2)
 		{
 			if (thestr1 == null)
 				return false;

@@ -55,7 +55,7 @@ namespace App.Psd
                 }
                 else
                 {
-                    ByteArrayHelper.Fill(data.lpBuffer, inBuffer, toRead, 0);
+                    App.Imaging.ArrayHelper.Fill(data.lpBuffer, inBuffer, toRead, (byte)0);
                     ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
                 }
 

@@ -30,19 +30,11 @@ namespace App.Psd
         }
 
         /// <summary>
-        /// The buffer, for reading at its position (after ႤႨ).
+        /// The shared stream, for reading at this buffer's position (after ႤႨ).
         /// </summary>
-        public ScanlineBuffer ႤႣ()
+        public FileHandle ႤႣ()
         {
-            return this;
-        }
-
-        /// <summary>
-        /// Reads the next count bytes from the stream.
-        /// </summary>
-        public byte[] ႰႠ(int count)
-        {
-            return m_Stream.ReadBytes(count);
+            return m_Stream;
         }
 
         /// <summary>

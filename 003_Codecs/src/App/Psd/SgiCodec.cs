@@ -818,7 +818,7 @@ namespace App.Psd
                     for (channel = 0; channel < header.z_size; channel++)
                     {
                         buffers[channel].ႤႨ();
-                        planes[channel] = buffers[channel].ႤႣ().ႰႠ(width);
+                        planes[channel] = buffers[channel].ႤႣ().ReadBytes(width);
                         buffers[channel].ႤႥ();
                     }
                 }

@@ -317,13 +317,13 @@ namespace Codecs.Ioca
 			{
 				if(_save_info.count > count)
 				{
-					ByteArrayHelper.Fill(buffer, position, count, _save_info.val);
+					App.Imaging.ArrayHelper.Fill(buffer, position, count, _save_info.val);
 					remaining = 0;
 					_save_info.count -= count;
 				}
 				else
 				{
-					ByteArrayHelper.Fill(buffer, position, _save_info.count, _save_info.val);
+					App.Imaging.ArrayHelper.Fill(buffer, position, _save_info.count, _save_info.val);
 					remaining -= _save_info.count;
 					_save_info.rle_info = 0;
 					position += _save_info.count;
@@ -362,7 +362,7 @@ namespace Codecs.Ioca
 				if(remaining >= runLength)
 				{
 					remaining -= runLength;
-					ByteArrayHelper.Fill(buffer, position, runLength, value);
+					App.Imaging.ArrayHelper.Fill(buffer, position, runLength, value);
 					position += runLength;
 				}
 				else
@@ -372,7 +372,7 @@ namespace Codecs.Ioca
 					_save_info.rle_info = 128;
 					_save_info.count = runLength - remaining;
 					_save_info.val = value;
-					ByteArrayHelper.Fill(buffer, position, remaining, value);
+					App.Imaging.ArrayHelper.Fill(buffer, position, remaining, value);
 					position += remaining;
 					remaining = 0;
 				}

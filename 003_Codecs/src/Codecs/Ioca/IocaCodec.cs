@@ -522,7 +522,7 @@ namespace Codecs.Ioca
 			stream.WriteUInt32(3551111168u);
 			stream.WriteUInt16(0);
 			byte[] documentName = new byte[8];
-			ByteArrayHelper.Fill(documentName, byte.MaxValue);
+			App.Imaging.ArrayHelper.Fill(documentName, byte.MaxValue);
 			stream.WriteBytes(documentName);
 		}
 

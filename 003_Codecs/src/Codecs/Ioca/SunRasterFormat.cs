@@ -151,13 +151,13 @@ namespace Codecs.Ioca
                     case 24:
                         pRasInfo.decoder = new RowDecoder(_24bit_decoder);
                         samples = new int[3];
-                        ByteArrayHelper.Fill(samples, 8);
+                        App.Imaging.ArrayHelper.Fill(samples, 8);
                         color_space = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                         break;
                     case 32:    // Note: never has an alpha channel.
                         pRasInfo.decoder = new RowDecoder(_32bit_decoder);
                         samples = new int[3];
-                        ByteArrayHelper.Fill(samples, 8);
+                        App.Imaging.ArrayHelper.Fill(samples, 8);
                         color_space = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                         break;
                     default:    

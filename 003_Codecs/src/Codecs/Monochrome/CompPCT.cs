@@ -49,14 +49,14 @@ namespace Codecs.Monochrome
 				{
 					if (this.state.count < length)
 					{
-						ByteArrayHelper.Fill(dest, destIndex, this.state.count, this.state.val);
+						App.Imaging.ArrayHelper.Fill(dest, destIndex, this.state.count, this.state.val);
 						destIndex += this.state.count;
 						produced = this.state.count;
 						this.state.count = 0;
 					}
 					else
 					{
-						ByteArrayHelper.Fill(dest, destIndex, length, this.state.val);
+						App.Imaging.ArrayHelper.Fill(dest, destIndex, length, this.state.val);
 						produced = length;
 						this.state.count -= length;
 					}
@@ -110,7 +110,7 @@ namespace Codecs.Monochrome
 						this.state.count = produced + runLength - length;
 						runLength = length - produced;
 					}
-					ByteArrayHelper.Fill(dest, destIndex, runLength, value);
+					App.Imaging.ArrayHelper.Fill(dest, destIndex, runLength, value);
 					destIndex += runLength;
 					produced += runLength;
 				}

@@ -730,7 +730,7 @@ namespace Codecs.Monochrome
             bool result = false;
             int headerLength = 7;
             byte[] header = new byte[headerLength];
-            ByteArrayHelper.Fill(header, 0);
+            App.Imaging.ArrayHelper.Fill(header, (byte)0);
             if (stream.Length <= headerLength)
             {
                 return result;
@@ -868,7 +868,7 @@ namespace Codecs.Monochrome
             }
             byte[] code = new byte[codeLength];
             byte[] previousCode = new byte[codeLength];
-            ByteArrayHelper.Fill(previousCode, 0);
+            App.Imaging.ArrayHelper.Fill(previousCode, (byte)0);
             XpmColorEntry entry = default(XpmColorEntry);
             entry.index = 0;
             entry.color = default(ImGearRGBQuad);
@@ -911,7 +911,7 @@ namespace Codecs.Monochrome
                 }
                 int bit = 0;
                 int byteIndex = 0;
-                ByteArrayHelper.Fill(rowBuffer, 0);
+                App.Imaging.ArrayHelper.Fill(rowBuffer, (byte)0);
                 for (int x = 0; x < page.DIB.Width; x++)
                 {
                     for (int i = 0; i < codeLength; i++)

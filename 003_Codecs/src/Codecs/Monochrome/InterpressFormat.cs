@@ -482,7 +482,7 @@ namespace Codecs.Monochrome
 						// rather than writing past the buffer.
 						if (zero_count < 0 || zero_count + 4 > row_bits - position)
 							ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(0x4B4FB4ED));
-						ByteArrayHelper.Fill(current_row, position, zero_count, (byte)0);
+						App.Imaging.ArrayHelper.Fill(current_row, position, zero_count, (byte)0);
 						position += zero_count;
 						for (int bit = 3; bit >= 0; bit--)
 							current_row[position++] = (byte)((pattern >> bit) & 1);
@@ -490,7 +490,7 @@ namespace Codecs.Monochrome
 
 					// Bits after the last code of the row are cleared so data from the previous
 					// row does not remain.
-					ByteArrayHelper.Fill(current_row, position, row_bits - position, (byte)0);
+					App.Imaging.ArrayHelper.Fill(current_row, position, row_bits - position, (byte)0);
 				}
 
 				// undo the XOR prediction
@@ -515,7 +515,7 @@ namespace Codecs.Monochrome
 				Array.Copy(current_row, 0, previous_row, 0, row_bits);
 
 				// pack the bits of the row
-				ByteArrayHelper.Fill(packed_row, (byte)0);
+				App.Imaging.ArrayHelper.Fill(packed_row, (byte)0);
 				// Only as many bits as fit in the padded row are packed; any surplus row_bits are
 				// dropped.
 				int packed_bits = Math.Min(row_bits, row_bytes * 8);

@@ -32,7 +32,7 @@ namespace Codecs.Monochrome
 						num2 = stream.ReadByte() & 255;
 						val = 255;
 					}
-					ByteArrayHelper.Fill(buffer, num + offset, RunSpace(buffer, num + offset, num2), val);
+					App.Imaging.ArrayHelper.Fill(buffer, num + offset, RunSpace(buffer, num + offset, num2), val);
 					num += num2;
 				}
 				else

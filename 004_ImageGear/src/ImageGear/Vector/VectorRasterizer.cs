@@ -34,7 +34,6 @@ namespace ImageGear.Vector
 		{
 			internal List<PointF[]> Figures = new List<PointF[]>();
 			internal bool Closed;
-			internal bool Stroke = true;
 			internal bool Fill;
 			internal Color DrawColor = Color.Black;
 			internal Color FillColor = Color.Black;
@@ -101,7 +100,10 @@ namespace ImageGear.Vector
 			return new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
 		}
 
-		private static float[] Multiply(float[] a, float[] b)
+		/// <summary>
+		/// a x b for row-major 4 x 4 matrices with row vectors (a applied first).
+		/// </summary>
+		internal static float[] Multiply(float[] a, float[] b)
 		{
 			float[] r = new float[16];
 			for (int i = 0; i < 4; i++)
@@ -568,16 +570,13 @@ namespace ImageGear.Vector
 					using (Brush brush = new SolidBrush(shape.FillColor))
 						graphics.FillPath(brush, path);
 				}
-				if (shape.Stroke)
+				float width = Math.Max(1f, shape.Thickness * scale);
+				using (Pen pen = new Pen(shape.DrawColor, width))
 				{
-					float width = Math.Max(1f, shape.Thickness * scale);
-					using (Pen pen = new Pen(shape.DrawColor, width))
-					{
-						float[] dashes = Dashes(shape.LinePattern, shape.LinePatternLength * scale / width);
-						if (dashes != null)
-							pen.DashPattern = dashes;
-						graphics.DrawPath(pen, path);
-					}
+					float[] dashes = Dashes(shape.LinePattern, shape.LinePatternLength * scale / width);
+					if (dashes != null)
+						pen.DashPattern = dashes;
+					graphics.DrawPath(pen, path);
 				}
 			}
 		}

@@ -58,7 +58,7 @@ namespace App.Imaging.Accumulation
                         }
                         long value = Math.Abs((long)gx) + Math.Abs((long)gy);
                         int index = ((y - region.Top) * region.Width + (x - region.Left)) * channels + channel;
-                        Store(output, index, (int)Math.Min(value, max));
+                        ImageResampling.ColorTransform.WriteSample(output, index, (uint)Math.Min(value, max));
                     }
                 }
             }
@@ -69,26 +69,7 @@ namespace App.Imaging.Accumulation
         {
             x = Math.Min(Math.Max(x, 0), dib.Width - 1);
             y = Math.Min(Math.Max(y, 0), dib.Height - 1);
-            int index = (y * dib.Width + x) * dib.ChannelCount + channel;
-            byte[] bytes = data as byte[];
-            if (bytes != null)
-                return bytes[index];
-            short[] shorts = data as short[];
-            if (shorts != null)
-                return (ushort)shorts[index];
-            return ((int[])data)[index];
-        }
-
-        private static void Store(Array data, int index, int value)
-        {
-            byte[] bytes = data as byte[];
-            short[] shorts = data as short[];
-            if (bytes != null)
-                bytes[index] = (byte)value;
-            else if (shorts != null)
-                shorts[index] = (short)value;
-            else
-                ((int[])data)[index] = value;
+            return (int)ImageResampling.ColorTransform.ReadSample(data, (y * dib.Width + x) * dib.ChannelCount + channel);
         }
     }
 }

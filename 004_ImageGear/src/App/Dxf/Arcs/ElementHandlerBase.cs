@@ -516,16 +516,7 @@ namespace App.Dxf.Arcs
 		/// </summary>
 		protected static void ConcatenateMatrix(float[] a, float[] b, float[] result)
 		{
-			float[] product = new float[16];
-			for (int row = 0; row < 4; row++)
-				for (int column = 0; column < 4; column++)
-				{
-					float sum = 0f;
-					for (int k = 0; k < 4; k++)
-						sum += a[row * 4 + k] * b[k * 4 + column];
-					product[row * 4 + column] = sum;
-				}
-			Array.Copy(product, result, 16);
+			Array.Copy(VectorRasterizer.Multiply(a, b), result, 16);
 		}
 
 		/// <summary>

@@ -20,8 +20,8 @@ ImageGear.Web.UI.ThumbnailView.prototype = {
         if (!state.documentIdentifier) return;
         var image = document.createElement("img");
         image.alt = "thumbnail";
-        image.src = this._values.imageHandlerUrl + "?i=" + encodeURIComponent(state.documentIdentifier) +
-            "&p=" + (state.pageNumber || 0) + "&a=h&width=" + (element.clientWidth || 96) + "&height=" + (element.clientHeight || 96);
+        image.src = ImageGear.Web.UI.ScriptResource.pageUrl(this._values.imageHandlerUrl, state.documentIdentifier,
+            state.pageNumber || 0, element.clientWidth || 96, element.clientHeight || 96);
         var self = this;
         $addHandler(element, "click", function () {
             self._values.selected = true;

@@ -77,6 +77,38 @@ namespace Imaging.Tests
 			Assert.Throws<ImGearException>(() => new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 3, ႳႤႠ.PageParameters.READ_METADATA, options));
 		}
 
+		// True when a pixel within one of (x, y) is light.
+		static bool Lit(ImGearPage page, int x, int y)
+		{
+			for (int row = y - 1; row <= y + 1; row++)
+			{
+				byte[] samples = Row(page, row);
+				for (int i = (x - 1) * 3; i < (x + 2) * 3; i++)
+					if (samples[i] >= 100)
+						return true;
+			}
+			return false;
+		}
+
+		[Fact]
+		public void HpglPageCommandAfterPenDownLinesStartsTheNextPage()
+		{
+			// A rising line on the first page, a falling one on the second.
+			const string file = "IN;SP1;PU0,0;PD4000,4000;PG;PU0,4000;PD4000,0;";
+			Assert.Equal(2, CountPages(file));
+			PlotterOptions options = new PlotterOptions();
+			options.m_Width = 64;
+			ImGearRasterPage first = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 0, ႳႤႠ.PageParameters.READ_METADATA, options)).Rasterize();
+			ImGearRasterPage second = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 1, ႳႤႠ.PageParameters.READ_METADATA, options)).Rasterize();
+			// The drawing takes the page's lower left; at its left edge the first line is at the
+			// bottom, the second at the top.
+			int bottom = first.DIB.Height - 3, top = first.DIB.Height - 30;
+			Assert.True(Lit(first, 3, bottom));
+			Assert.False(Lit(first, 3, top));
+			Assert.True(Lit(second, 3, top));
+			Assert.False(Lit(second, 3, bottom));
+		}
+
 		[Fact]
 		public void VectorPageOperations()
 		{
@@ -221,28 +253,148 @@ namespace Imaging.Tests
 			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
 		}
 
-		// V6 DGN: detection of V7 and V8 headers; loading is refused.
+		// V6 DGN: a design file built here. 32-bit values are middle-endian (high word first, each
+		// word little-endian); doubles are VAX D-float.
+		static byte[] Middle32(params int[] values)
+		{
+			byte[] b = new byte[values.Length * 4];
+			for (int i = 0; i < values.Length; i++)
+			{
+				b[i * 4] = (byte)(values[i] >> 16);
+				b[i * 4 + 1] = (byte)(values[i] >> 24);
+				b[i * 4 + 2] = (byte)values[i];
+				b[i * 4 + 3] = (byte)(values[i] >> 8);
+			}
+			return b;
+		}
+
+		static byte[] VaxD(params double[] values)
+		{
+			var data = new System.Collections.Generic.List<byte>();
+			foreach (double value in values)
+			{
+				long bits = System.BitConverter.DoubleToInt64Bits(value);
+				// IEEE's exponent (bias 1023, 1.f) as VAX's (bias 128, 0.1f), fraction 55 bits.
+				ulong vax = value == 0 ? 0UL : (ulong)(bits & long.MinValue) | (ulong)(((bits >> 52) & 0x7FF) - 1023 + 129) << 55 | (ulong)(bits & 0xFFFFFFFFFFFFFL) << 3;
+				for (int shift = 48; shift >= 0; shift -= 16)
+				{
+					data.Add((byte)(vax >> shift));
+					data.Add((byte)(vax >> (shift + 8)));
+				}
+			}
+			return data.ToArray();
+		}
+
+		// An element: level and type, words to follow, the range block (offset by 2^31; z left 0),
+		// graphic group, attribute index, properties, symbology with the colour index, then data.
+		static byte[] DgnElement(int level, int type, int colour, int xlow, int ylow, int xhigh, int yhigh, params byte[][] data)
+		{
+			byte[] body = Join(data);
+			byte[] e = new byte[36 + body.Length + (body.Length & 1)];
+			e[0] = (byte)level;
+			e[1] = (byte)type;
+			e[2] = (byte)((e.Length - 4) / 2);
+			e[3] = (byte)((e.Length - 4) / 2 >> 8);
+			Middle32(xlow ^ int.MinValue, ylow ^ int.MinValue, int.MinValue, xhigh ^ int.MinValue, yhigh ^ int.MinValue, int.MinValue).CopyTo(e, 4);
+			e[35] = (byte)colour;
+			body.CopyTo(e, 36);
+			return e;
+		}
+
+		// The design file header (TCB): 2D, 10 sub-units a master unit, 100 UORs a sub-unit; the
+		// given elements; the end-of-design word.
+		static byte[] Design(params byte[][] elements)
+		{
+			byte[] tcb = new byte[1536];
+			tcb[0] = 0x08; tcb[1] = 0x09; tcb[2] = 0xFE; tcb[3] = 0x02;
+			Middle32(10, 100).CopyTo(tcb, 1112);
+			return Join(tcb, Join(elements), new byte[] { 0xFF, 0xFF });
+		}
+
 		[Fact]
-		public void DgnIsDetectedAndLoadingIsRefused()
+		public void DgnLineShapeAndArcAreLoadedIntoAVectorPageAndRasterized()
+		{
+			byte[] file = Design(
+				DgnElement(1, 3, 0, 1000, 1000, 9000, 2000, Middle32(1000, 2000, 9000, 1000)),
+				DgnElement(2, 6, 0, 2000, 3000, 4000, 5000, new byte[] { 5, 0 }, Middle32(2000, 3000, 4000, 3000, 4000, 5000, 2000, 5000, 2000, 3000)),
+				// A quarter turn from 0 degrees, radius 2000 about (6000, 6000).
+				DgnElement(3, 16, 0, 6000, 6000, 8000, 8000, Middle32(0, 90 * 360000), VaxD(2000, 2000), Middle32(0), VaxD(6000, 6000)));
+			App.Dxf.Arcs.DgnFormat format = new App.Dxf.Arcs.DgnFormat();
+			ImGearVectPage page = Assert.IsType<ImGearVectPage>(format.LoadPage(FileHandle.FromBytes(file), 0, ႳႤႠ.PageParameters.READ_METADATA, null));
+			// The elements' range, 8 x 7 master units, on a 512-pixel page: 64 pixels a unit, from
+			// (1, 8) at the top left.
+			Assert.Equal(512, page.DIB.Width);
+			Assert.Equal(448, page.DIB.Height);
+			ImGearRasterPage raster = page.Rasterize();
+			// White on black: the line's middle, the shape's left side but not its inside, the arc at
+			// 45 degrees but not at 225.
+			Assert.True(Lit(raster, 256, 416));
+			Assert.True(Lit(raster, 64, 256));
+			Assert.False(Lit(raster, 128, 256));
+			Assert.True(Lit(raster, 410, 37));
+			Assert.False(Lit(raster, 229, 218));
+		}
+
+		[Fact]
+		public void DgnColourIndexGoesThroughTheColourTableAndTheLevelIsTheEntityId()
+		{
+			// Colour table (type 5, level 1): the background first, then indexes 0 to 254.
+			byte[] table = new byte[770];
+			table[4] = 64;
+			table[2 + 3 + 3 * 7] = 255;
+			byte[] file = Design(
+				DgnElement(1, 5, 0, 0, 0, 0, 0, table),
+				DgnElement(12, 3, 7, 1000, 1000, 9000, 2000, Middle32(1000, 2000, 9000, 1000)));
+			ImGearVectPage page = (ImGearVectPage)new App.Dxf.Arcs.DgnFormat().LoadPage(FileHandle.FromBytes(file), 0, ႳႤႠ.PageParameters.READ_METADATA, null);
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
+			ImGearVectorColor background = new ImGearVectorColor();
+			Dwf.NativeVectorMethods.ViewGetBkColor(view, ref background);
+			Assert.Equal(64, background.m_b);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			Dwf.NativeVectorMethods.EntContGetEntity(container, 0, ref entity);
+			ImGearVectorColorEx colour = new ImGearVectorColorEx();
+			Dwf.NativeVectorMethods.EntGetDrawColor(entity, ref colour);
+			Assert.Equal(255, colour.m_color.m_r);
+			Assert.Equal(0, colour.m_color.m_b);
+			int index = -1;
+			Dwf.NativeVectorMethods.DrwngFindEntityIndex(page.VectorData.Handle, "12", 0, ref index);
+			System.IntPtr found = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetEntity(page.VectorData.Handle, index, ref found);
+			Assert.Equal(entity, found);
+			// Master units: 1000 UORs a master unit.
+			ImGearVectorPoint3D start = new ImGearVectorPoint3D();
+			Dwf.NativeVectorMethods.EasyLineGetStartPoint(entity, ref start);
+			Assert.Equal(1f, start.m_x);
+			Assert.Equal(2f, start.m_y);
+			Dwf.NativeVectorMethods.DataDestroy(page.VectorData.Handle);
+		}
+
+		// 3D and V8 design files are detected but not read.
+		[Fact]
+		public void DgnIsDetectedAndOnlyTwoDimensionalV7FilesAreLoaded()
 		{
 			App.Dxf.Arcs.DgnFormat format = new App.Dxf.Arcs.DgnFormat();
-			byte[] design2D = new byte[1536];
-			design2D[0] = 0x08; design2D[1] = 0x09; design2D[2] = 0xFE; design2D[3] = 0x02;
+			byte[] design2D = Design();
 			byte[] design3D = (byte[])design2D.Clone();
 			design3D[0] = 0xC8;
+			byte[] design8 = { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1, 0, 0 };
 			FileHandle file = FileHandle.FromBytes(design2D);
 			Assert.True(format.IsSignatureValid(file));
 			Assert.Equal(0L, file.Position);
 			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(design3D)));
-			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 0xA1, 0xB1, 0x1A, 0xE1, 0, 0 })));
+			Assert.True(format.IsSignatureValid(FileHandle.FromBytes(design8)));
 			// A cell library (type 5 header) and other data are not design files.
 			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x08, 0x05, 0x17, 0x00, 0, 0 })));
 			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(Metafile(1))));
 			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x08, 0x09 })));
 
 			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(design2D), null));
-			ImGearException error = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design2D), 0, ႳႤႠ.PageParameters.READ_METADATA, null));
-			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, error.ErrorCode);
+			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design3D), 0, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design8), 0, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.PAGE_NOT_PRESENT, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design2D), 1, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
 		}
 	}
 }

@@ -267,6 +267,7 @@ namespace App.Plotting
 
 						case 41:
 							ParseVectorCommand(gcObjIn);
+							pageBreak = false;
 							break;
 
 						case 42:

@@ -87,7 +87,16 @@ namespace App.Dxf.Arcs
 			int total = CountPictures(stream);
 			if (pageNumber < 0 || pageNumber >= total)
 				ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, null, pageNumber, total);
+			return LoadDrawing(drawing => new VectorEntityReader(drawing).ReadPicture(stream, pageNumber), options);
+		}
 
+		/// <summary>
+		/// A vector page holding a new drawing that read fills: read returns the extent to show
+		/// (left, top, right, bottom, each pair in either order). The page is the options' width (512
+		/// when they give none), its height following the extent's proportions.
+		/// </summary>
+		internal static ImGearPage LoadDrawing(Func<IntPtr, ImGearVectorMinMax> read, ႳႳ.LoadOptions options)
+		{
 			IntPtr drawing = IntPtr.Zero;
 			NativeVectorMethods.DataCreate(ref drawing);
 			if (drawing == IntPtr.Zero)
@@ -96,7 +105,7 @@ namespace App.Dxf.Arcs
 			ImGearVectorMinMax extent;
 			try
 			{
-				extent = new VectorEntityReader(drawing).ReadPicture(stream, pageNumber);
+				extent = read(drawing);
 			}
 			catch (Exception)
 			{
@@ -105,7 +114,6 @@ namespace App.Dxf.Arcs
 				throw;
 			}
 
-			// The page shows the VDC extent, its height following the extent's proportions.
 			PageMetrics metrics = options as PageMetrics;
 			int width = metrics != null && metrics.m_Width > 0 ? metrics.m_Width : DefaultWidth;
 			float xRange = Math.Abs(extent.m_xmax - extent.m_xmin);

@@ -136,7 +136,7 @@ namespace App.Dxf.Arcs
             // Corrrect Count of Pages to be filled if negative
             if (pageCount < 0)
                 pageCount = base.GetTotalPages(reader);
-            // Read the whole data once, from the start: counting the pages has read to the end
+            // Read the whole data once
             reader.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
             Byte[] data = new Byte[reader.Length];
             reader.ReadFully(data, 0, data.Length);

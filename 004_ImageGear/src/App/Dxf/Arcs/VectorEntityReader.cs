@@ -147,7 +147,6 @@ namespace App.Dxf.Arcs
 					{
 						CreateViewportAndBlock(reader, length, handle);
 						skipParameters = false;
-						// The viewport's block took the rest of the picture, up to its end element.
 						keepReading = false;
 					}
 					break;

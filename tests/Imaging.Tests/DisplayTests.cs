@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using FormatCodecs;
+using ImageGear.ART;
 using ImageGear.Core;
 using ImageGear.Display;
 using Xunit;
@@ -101,6 +102,37 @@ namespace Imaging.Tests
 			Assert.Equal(Color.FromArgb(40, 40, 40), bitmap.GetPixel(0, 0));
 			Assert.Equal(Color.FromArgb(72, 72, 72), bitmap.GetPixel(1, 0));
 			Assert.Equal(Color.FromArgb(200, 200, 200), bitmap.GetPixel(1, 1));
+		}
+
+		[Fact]
+		public void AnExtraColourChannelIsLaidOverTheRgbColour()
+		{
+			ImGearRasterPage page = new ImGearRasterPage(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGBEx), new int[] { 8, 8, 8, 8 }, true);
+			ImGearPixel red = new ImGearPixel(3, 8);
+			red[0] = 255;
+			page.DIB.ExtraChannelInfo = new ImGearExtraChannelInfo[] { new ImGearColorChannelInfo(new ImGearColorSpace(ImGearColorSpaceIDs.RGB), red) };
+			// The extra sample 0 shows the channel colour in full, 255 leaves the pixel's own.
+			byte[] pixels = (byte[])((ColorDib)page.DIB).m_Pixels;
+			byte[] samples = { 10, 20, 30, 0, 10, 20, 30, 255 };
+			Array.Copy(samples, pixels, samples.Length);
+			IImGearPageDisplay display = new ImGearPageDisplay(page);
+			display.Layout.FitMode = ImGearFitModes.ACTUAL_SIZE;
+			Bitmap bitmap = DrawOn(display, new View(2, 1, true));
+			Assert.Equal(Color.FromArgb(255, 0, 0), bitmap.GetPixel(0, 0));
+			Assert.Equal(Color.FromArgb(10, 20, 30), bitmap.GetPixel(1, 0));
+		}
+
+		[Fact]
+		public void TheMarksOfTheAnnotationPageAreDrawnOverTheImage()
+		{
+			IImGearPageDisplay display = new ImGearPageDisplay(Pages.GrayPage(16, 16, (x, y) => 0));
+			ImGearARTPage marks = new ImGearARTPage();
+			marks.AddMark(new ImGearARTRectangle(new ImGearRectangle(10, 10, 20, 10), new ImGearRGBQuad(255, 0, 0)), ImGearARTCoordinatesType.IMAGE_COORD);
+			display.ARTPage = marks;
+			// The 16 by 16 page is shown at twice its size.
+			Bitmap bitmap = DrawOn(display, new View(32, 32, true));
+			Assert.Equal(Color.FromArgb(255, 0, 0), bitmap.GetPixel(25, 25));
+			Assert.Equal(Color.FromArgb(0, 0, 0), bitmap.GetPixel(5, 5));
 		}
 
 		sealed class ContrastSettings : IImGearContrastSettings

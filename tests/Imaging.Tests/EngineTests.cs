@@ -144,6 +144,17 @@ namespace Imaging.Tests
 			for (int x = 0; x < 6; x++)
 				Assert.Equal(x >= 4 ? BinaryDib.BlackColor : BinaryDib.WhiteColor, e.GetPixelColor(x, 0));
 		}
+
+		[Fact]
+		public void TheRegionOfInterestStaysOverItsPixelsAfterACrop()
+		{
+			ImGearRasterPage page = Pages.GrayPage(6, 6, (x, y) => x + 16 * y);
+			page.ROI = new ImGearROIRectangle(3, 2, 2, 2);
+			// What ImGearProcessing.Crop does behind the licence check.
+			page.DIB = ImageResampler.ExtractSubImage(page.DIB, 1, 1, 4, 4);
+			ImageTransforms.PageRoiTransforms.OffsetRoi(page, 4, 4, -1, -1);
+			Assert.Equal(35, Pages.Px((ColorDib)page.DIB, page.ROI.Left, page.ROI.Top));
+		}
 	}
 
 	// C4: resize, crop, resize canvas.
@@ -250,6 +261,16 @@ namespace Imaging.Tests
 			Assert.Equal(1, Pages.Px(target, 0, 0));
 			Assert.Equal(3, Pages.Px(target, 2, 0));
 		}
+
+		[Fact]
+		public void OneColumnAndOneRowSourcesAreMerged()
+		{
+			ColorDib target = new ColorDib(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 8 }, true);
+			ImageMerger.MergeImages(target, Pages.Gray8(1, 4), 3, 0, ImGearMergeModes.OVER, 0, 0, new ImGearRectangle(0, 0, 1, 4));
+			ImageMerger.MergeImages(target, Pages.Gray8(4, 1), 0, 0, ImGearMergeModes.OVER, 0, 0, new ImGearRectangle(0, 0, 4, 1));
+			Assert.Equal(48, Pages.Px(target, 3, 3));
+			Assert.Equal(2, Pages.Px(target, 2, 0));
+		}
 	}
 
 	// C13: white balance and the RAW colour matrix.
@@ -273,10 +294,10 @@ namespace Imaging.Tests
 	public class MetadataDictionaryTests
 	{
 		[Fact]
-		public void ALaterRecordReplacesTheEarlierOne()
+		public void TheFirstRecordIsKeptAndALaterOneReplacesIt()
 		{
-			ImGearMetadataDictionary.Reset();
 			ImGearMetadataDictionary.AddRecord(ImGearMetadataFormats.TIF, new ImGearCommonMetadataDictRecord(256, "W"));
+			Assert.Equal("W", ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 256).Name);
 			ImGearMetadataDictionary.AddRecord(ImGearMetadataFormats.TIF, new ImGearCommonMetadataDictRecord(256, "X"));
 			Assert.Equal("X", ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 256).Name);
 			Assert.Equal(0, ImGearMetadataDictionary.LookUp(ImGearMetadataFormats.TIF, 257).Tag);

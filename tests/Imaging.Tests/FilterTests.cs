@@ -170,6 +170,21 @@ namespace Imaging.Tests
 			Assert.Equal(BinaryDib.WhiteColor, result.GetPixelColor(2, 2));
 			Assert.Equal(BinaryDib.BlackColor, result.GetPixelColor(8, 8));
 		}
+
+		[Fact]
+		public void GeometricDespeckleFlattensSmallSpecksInsideTheRectangleAndKeepsAnEdge()
+		{
+			// 200 on the left, 100 on the right; dark specks of two pixels in rows 1 and 6.
+			ColorDib d = (ColorDib)Pages.GrayPage(8, 8, (x, y) => (y == 1 || y == 6) && (x == 1 || x == 2) ? 50 : x < 4 ? 200 : 100).DIB;
+			ConvolutionFilter.ApplyEdgeDetectionBase(d, 1, 0, 1, new ImGearRectangle(0, 0, 8, 4));
+			Assert.Equal(50, Pages.Px(d, 1, 1));
+			ConvolutionFilter.ApplyEdgeDetectionBase(d, 2, 0, 1, new ImGearRectangle(0, 0, 8, 4));
+			Assert.Equal(200, Pages.Px(d, 1, 1));
+			Assert.Equal(200, Pages.Px(d, 2, 1));
+			Assert.Equal(50, Pages.Px(d, 2, 6));
+			for (int x = 0; x < 8; x++)
+				Assert.Equal(x < 4 ? 200 : 100, Pages.Px(d, x, 2));
+		}
 	}
 
 	// C16: processing checks. Each check passes the licence check first, so without a licence

@@ -176,6 +176,23 @@ namespace ImageDataDescriptors
 		{
 		}
 
+		/// <summary>
+		/// Composes the extra channels of the byte pixel at sourceOffset over the blue, green, red
+		/// colour at destOffset, which stands in for the pixel's own colour.
+		/// </summary>
+		public void Blend(byte[] source, int sourceOffset, byte[] dest, int destOffset)
+		{
+			byte[] pixel = new byte[sourcePixelSize_];
+			byte[] rgb = new byte[] { dest[destOffset + 2], dest[destOffset + 1], dest[destOffset] };
+			Array.Copy(source, sourceOffset, pixel, 0, pixel.Length);
+			fromComposition.Convert(new ImGearArrayRef(rgb), rgb.Length, new ImGearArrayRef(pixel), pixel.Length, 1);
+			ConvertToDestination(new ImGearArrayRef(pixel), 1);
+			toComposition.Convert(composition_, sourcePixelSize_, new ImGearArrayRef(rgb), rgb.Length, 1);
+			dest[destOffset] = rgb[2];
+			dest[destOffset + 1] = rgb[1];
+			dest[destOffset + 2] = rgb[0];
+		}
+
 		private ChannelInfo CreateChannelInfo(ImGearExtraChannelInfo info)
 		{
 			// Mask channels and any other kind get the default inactive info, so Compose skips

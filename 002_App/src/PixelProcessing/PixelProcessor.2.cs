@@ -1,6 +1,6 @@
 using ImageGear.Core;
 using FormatCodecs;
-using ႳႭႭ;
+using ImageDataDescriptors;
 
 namespace PixelProcessing
 {
@@ -10,7 +10,7 @@ namespace PixelProcessing
         /// Reads the layout of the DIB: a row is m_RasterLength elements apart and a pixel
         /// m_PixelLegth elements wide. The LUT is kept as given; a multichannel LUT becomes the
         /// per-channel contrast table, its first three LUTs taken as red, green and blue. The
-        /// extra channels of a space that has them are blended by a PixelBlender.
+        /// extra channels of a space that has them are blended by an ExtraChannelCompositor.
         /// </summary>
         protected PixelProcessor(ColorDib dib, ImGearLUT lut, ImGearMultichannelLUT multiLut, ImGearDisplayChannels channels, ColorConversion.DibCacheFactory.CacheSource cache)
         {
@@ -32,7 +32,7 @@ namespace PixelProcessing
             m_ExtraChannelsInfo = dib.ExtraChannelInfo;
             if (m_ContainsExtra && m_ExtraChannelsInfo != null)
             {
-                m_Blender = new PixelBlender(dib.ColorSpace, m_ExtraChannelsInfo, dib.ColorSpace.GetExtraChannelCount(dib.ChannelDepths));
+                m_Blender = new ExtraChannelCompositor(new App.Flags.ColorConverter.ImageSource { ValueStore = ImageTransforms.RasterHelper.ValueStoreKind.BYTE, ColorDepth = 8 }, dib.ColorSpace, m_ExtraChannelsInfo, dib.ChannelCount);
             }
         }
     }

@@ -1,6 +1,6 @@
 using ImageGear.Core;
 using FormatCodecs;
-using ႳႭႭ;
+using ImageDataDescriptors;
 
 namespace PixelProcessing
 {
@@ -13,7 +13,7 @@ namespace PixelProcessing
         protected ImGearRGBLUT m_ContrastLUT;
         protected bool m_ContainsExtra;
         protected ImGearExtraChannelInfo [] m_ExtraChannelsInfo;
-        protected PixelBlender m_Blender;
+        protected ExtraChannelCompositor m_Blender;
 
 
         public abstract void ProcessPixels(byte[] dest, int destOffset, int row, int column);

@@ -17,9 +17,9 @@ namespace ImageGear.Core
         internal static MetadataFormatTable[] formatTables;
         internal static MetadataFormatTable fallbackTable;
         /// <summary>
-        /// Stays null until Reset is called, and AddRecord ignores every call until then.
+        /// The records added through AddRecord, one bucket per format; Reset empties it.
         /// </summary>
-        internal static ArrayList recordBuckets;
+        internal static ArrayList recordBuckets = new ArrayList();
 
         /// <summary>
         /// Every member is static, so no instance is ever created.
@@ -108,7 +108,6 @@ namespace ImageGear.Core
         /// </param>
         public static void AddRecord(ImGearMetadataFormats format, IImGearMetadataDictRecord record)
         {
-            // While recordBuckets is null, the record is dropped without any error.
             if (recordBuckets != null)
             {
                 for (int i = 0; i < recordBuckets.Count; ++i)

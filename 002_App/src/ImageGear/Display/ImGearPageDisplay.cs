@@ -619,7 +619,7 @@ namespace ImageGear.Display
 		/// Draws the page in the device area of the view on graphics: the background where its
 		/// mode asks for it, then the visible part of the image, inside Layout.ClipRect when that
 		/// is set. Each device pixel shows the image pixel under its centre (Resampling NONE) or
-		/// the blend of the four nearest (BILINEAR), through the LUT.
+		/// the blend of the four nearest (BILINEAR), through the LUT, and the marks of ARTPage over it.
 		/// </summary>
 		public void Draw(Graphics graphics, IImGearScrollableView pageView)
 		{
@@ -658,6 +658,8 @@ namespace ImageGear.Display
 				graphics.InterpolationMode = interpolation;
 				graphics.PixelOffsetMode = pixelOffset;
 			}
+			if (artPage != null)
+				artPage.DrawMarks(pageView, this, new PageCoordinates.IGGraphics(graphics, pageView), 0, 0, false, null, 0);
 		}
 
 		/// <summary>

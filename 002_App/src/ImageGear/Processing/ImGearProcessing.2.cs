@@ -2,6 +2,7 @@ using System;
 using BinaryFilters;
 using ImageGear.Core;
 using ImageScaling;
+using ImageTransforms;
 
 namespace ImageGear.Processing
 {
@@ -21,6 +22,7 @@ namespace ImageGear.Processing
 			if (!verifier.CanApplyResize(page, width, height, options))
 				Refuse();
 
+			PageRoiTransforms.ScaleRoi(page, width, height);
 			page.DIB = ResizeImage(page.DIB, width, height, options);
 		}
 
@@ -48,6 +50,7 @@ namespace ImageGear.Processing
 				page.DIB = Resampler.ExtractRegion((BinaryDib)page.DIB, width, height, offsetX, offsetY, fill);
 			else
 				page.DIB = ImageResampler.CopyRegion(page.DIB, width, height, offsetX, offsetY, fill);
+			PageRoiTransforms.OffsetRoi(page, width, height, offsetX, offsetY);
 		}
 
 		/// <summary>

@@ -8,6 +8,7 @@ using FormatCodecs;
 using ImageDataDescriptors;
 using ImageGear.Core;
 using ImageScaling;
+using ImageTransforms;
 using StringDecoding;
 using ToolkitModules;
 
@@ -55,6 +56,7 @@ namespace ImageGear.Processing
 				MaskOperations.ApplyFlip((BinaryDib)page.DIB, flipMode);
 			else
 				Flipper.FlipEx((ColorDib)page.DIB, flipMode);
+			PageRoiTransforms.FlipRoi(page, flipMode);
 		}
 
 		/// <summary>
@@ -79,6 +81,7 @@ namespace ImageGear.Processing
 				page.DIB = DibBuilder.ConvertDib((BinaryDib)dib, left, top, width, height);
 			else
 				page.DIB = ImageResampler.ExtractSubImage(dib, left, top, width, height);
+			PageRoiTransforms.OffsetRoi(page, width, height, -left, -top);
 		}
 
 		/// <summary>

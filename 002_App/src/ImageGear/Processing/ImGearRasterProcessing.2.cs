@@ -43,7 +43,7 @@ namespace ImageGear.Processing
           ArgumentGuard.Invert((BinaryDib)dib);
         return;
       }
-      page.DIB = ContrastProcessor.ApplyInvertedContrast(dib, mode, 0, GetColorChannelCount(dib) - 1, GetRegion(page), true);
+      page.DIB = ContrastProcessor.ApplyInvertedContrast(dib, mode, 0, GetColorChannelCount(dib) - 1, GetBounds(page), true);
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ContrastProcessor.ApplyLinearContrast(dib, mode, gain, bias, 0, GetColorChannelCount(dib) - 1, GetRegion(page), true);
+      page.DIB = ContrastProcessor.ApplyLinearContrast(dib, mode, gain, bias, 0, GetColorChannelCount(dib) - 1, GetBounds(page), true);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ContrastProcessor.ApplyGammaContrast(dib, mode, gamma, 0, GetColorChannelCount(dib) - 1, GetRegion(page), true);
+      page.DIB = ContrastProcessor.ApplyGammaContrast(dib, mode, gamma, 0, GetColorChannelCount(dib) - 1, GetBounds(page), true);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ContrastProcessor.ApplyRangeContrast(dib, mode, 0, GetColorChannelCount(dib) - 1, GetRegion(page), true);
+      page.DIB = ContrastProcessor.ApplyRangeContrast(dib, mode, 0, GetColorChannelCount(dib) - 1, GetBounds(page), true);
     }
 
     /// <summary>
@@ -141,7 +141,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ContrastProcessor.ApplyHistogramEqualization(dib, mode, 0, GetColorChannelCount(dib) - 1, GetRegion(page));
+      page.DIB = ContrastProcessor.ApplyHistogramEqualization(dib, mode, 0, GetColorChannelCount(dib) - 1, GetBounds(page));
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ContrastProcessor.ApplyPixelProcessor(dib, new LookupProcessor(lookupTable, GetColorChannelCount(dib)), GetRegion(page));
+      page.DIB = ContrastProcessor.ApplyPixelProcessor(dib, new LookupProcessor(lookupTable, GetColorChannelCount(dib)), GetBounds(page));
     }
 
     /// <summary>

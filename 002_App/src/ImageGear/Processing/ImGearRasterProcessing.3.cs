@@ -21,7 +21,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.Convolve(dib, kernel, normalizer, resultType, addSource, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.Convolve(dib, kernel, normalizer, resultType, addSource, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplySmoothing(dib, level, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplySmoothing(dib, level, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyNeighborhoodFilter(dib, width, height, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyNeighborhoodFilter(dib, width, height, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyEdgeEnhance(dib, sigma, percent, threshold, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyEdgeEnhance(dib, sigma, percent, threshold, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyLocalStatistics(dib, size, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyLocalStatistics(dib, size, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -102,7 +102,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyRawSmoothing(dib, sigma, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyRawSmoothing(dib, sigma, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ namespace ImageGear.Processing
       if (kernel == null || !verifier.CanApplyErode(page))
         Refuse();
 
-      page.DIB = ConvolutionFilter.ConvolveByteSamples(page.DIB, kernel, GetRegion(page));
+      page.DIB = ConvolutionFilter.ConvolveByteSamples(page.DIB, kernel, GetBounds(page));
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ namespace ImageGear.Processing
       if (kernel == null || !verifier.CanApplyDilate(page))
         Refuse();
 
-      page.DIB = ConvolutionFilter.ConvolveBinarySamples(page.DIB, kernel, GetRegion(page));
+      page.DIB = ConvolutionFilter.ConvolveBinarySamples(page.DIB, kernel, GetBounds(page));
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ namespace ImageGear.Processing
       if (kernel == null || !verifier.CanApplyOpen(page))
         Refuse();
 
-      IImGearRectangle region = GetRegion(page);
+      IImGearRectangle region = GetBounds(page);
       page.DIB = ConvolutionFilter.ConvolveByteSamples(page.DIB, kernel, region);
       page.DIB = ConvolutionFilter.ConvolveBinarySamples(page.DIB, kernel, region);
     }
@@ -166,7 +166,7 @@ namespace ImageGear.Processing
       if (kernel == null || !verifier.CanApplyClose(page))
         Refuse();
 
-      IImGearRectangle region = GetRegion(page);
+      IImGearRectangle region = GetBounds(page);
       page.DIB = ConvolutionFilter.ConvolveBinarySamples(page.DIB, kernel, region);
       page.DIB = ConvolutionFilter.ConvolveByteSamples(page.DIB, kernel, region);
     }
@@ -183,7 +183,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyEdgeDetectionBase(dib, size, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyEdgeDetectionBase(dib, size, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -198,7 +198,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyEdgeDetection(dib, method, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyEdgeDetection(dib, method, 0, GetColorChannelCount(dib), GetBounds(page));
     }
 
     /// <summary>
@@ -214,7 +214,7 @@ namespace ImageGear.Processing
         Refuse();
 
       ImGearDIB dib = page.DIB;
-      page.DIB = ConvolutionFilter.ApplyEdgeMap(dib, method, 0, GetColorChannelCount(dib), GetRegion(page));
+      page.DIB = ConvolutionFilter.ApplyEdgeMap(dib, method, 0, GetColorChannelCount(dib), GetBounds(page));
     }
   }
 }

@@ -1,7 +1,5 @@
 using System;
-using App.Imaging;
 using App.Imaging.Accumulation;
-using BinaryFilters;
 using DisplayRendering;
 using FormatCodecs;
 using ImageGear.Core;
@@ -105,7 +103,7 @@ namespace ImageGear.Processing
       if (!verifier.CanApplyEnhanceLocal(page))
         Refuse();
 
-      page.DIB = SauvolaBinarizer.ApplySauvolaThreshold(page.DIB, windowWidth, windowHeight, k, range, GetBounds(page));
+      page.DIB = ConvolutionFilter.ApplyBlur(page.DIB, windowWidth, windowHeight, k, range, 0, GetColorChannelCount(page.DIB), GetBounds(page));
     }
 
     /// <summary>
@@ -121,7 +119,7 @@ namespace ImageGear.Processing
       if (!verifier.CanApplyAddTilt(page))
         Refuse();
 
-      page.DIB = ShadingCorrection.ApplyWeightedFilter(page.DIB, columnWeight, rowWeight, GetBounds(page));
+      page.DIB = ConvolutionFilter.ApplyAdjustment(page.DIB, columnWeight, rowWeight, 0, GetColorChannelCount(page.DIB), GetBounds(page));
     }
 
     /// <summary>
@@ -138,7 +136,7 @@ namespace ImageGear.Processing
       if (!verifier.CanApplyFindTilt(page))
         Refuse();
 
-      ShadingCorrection.FitPlaneCoefficients(page.DIB, out slopeX, out slopeY, out offset, GetBounds(page));
+      ConvolutionFilter.FitPlane(page.DIB, out slopeX, out slopeY, out offset, 0, GetColorChannelCount(page.DIB), GetBounds(page));
     }
 
     /// <summary>
@@ -152,7 +150,7 @@ namespace ImageGear.Processing
       if (!verifier.CanApplyRemoveTilt(page))
         Refuse();
 
-      page.DIB = ShadingCorrection.RemoveFittedPlane(page.DIB, removeOffset, GetBounds(page));
+      page.DIB = ConvolutionFilter.ApplyThresholdByFlag(page.DIB, removeOffset, 0, GetColorChannelCount(page.DIB), GetBounds(page));
     }
 
     /// <summary>
@@ -161,17 +159,6 @@ namespace ImageGear.Processing
     private static ImGearRectangle GetBounds(ImGearRasterPage page)
     {
       return (page.ROI == null) ? page.DIB.GetBounds() : page.ROI.BoundRectangle;
-    }
-
-    /// <summary>
-    /// The region an operation is limited to: the bounds of the region of interest of a page, or
-    /// null for the whole image.
-    /// </summary>
-    private static IImGearRectangle GetRegion(ImGearRasterPage page)
-    {
-      if (page.ROI == null)
-        return null;
-      return page.ROI.BoundRectangle;
     }
 
     /// <summary>

@@ -42,9 +42,9 @@ namespace App.Imaging.Accumulation {
             // width or height.
             if (merger == null)
                 return target;
-            if (merger.m_rectleft >= merger.m_rectright)
+            if (merger.m_rectleft > merger.m_rectright)
                 return target;
-            if (merger.m_recttop >= merger.m_rectbottom)
+            if (merger.m_recttop > merger.m_rectbottom)
                 return target;
 
             int x, y, dstIndex, srcIndex;

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using AfpPtoca;
 using App.Imaging.Resampling;
 using Codecs.Ioca;
@@ -241,6 +242,26 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[] { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1 }, Row(page, 0));
 			Assert.Equal(Row(page, 1), Row(page, 2));
 			Assert.Equal(new byte[] { 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0 }, Row(page, 1));
+		}
+
+		[Fact]
+		public void WpgKeepsAShortColourMap()
+		{
+			Register();
+			// An 8-bit bitmap after a colour map record (type 14) of 16 entries: start 0, count 16.
+			byte[] map = new byte[4 + 48];
+			map[2] = 16;
+			for (int i = 0; i < 48; i++)
+				map[4 + i] = (byte)(i * 5);
+			byte[] bitmap = Wpg(3, 1, 8, new byte[] { 0x03, 15, 0, 4 });
+			byte[] file = Join(Cut(bitmap, 16), new byte[] { 14, (byte)map.Length }, map, bitmap.Skip(16).ToArray());
+			ImGearPage page = Load(file);
+			Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
+			Assert.Equal(new byte[] { 15, 0, 4 }, Row(page, 0));
+			Assert.Equal(256, page.DIB.Palette.Length);
+			Assert.Equal(225, page.DIB.Palette[15].Red);
+			Assert.Equal(235, page.DIB.Palette[15].Blue);
+			Assert.Equal(0, page.DIB.Palette[16].Red);
 		}
 
 		[Fact]

@@ -207,7 +207,7 @@ namespace Codecs.Ioca
 					this.SetPalette(new ImGearRGBQuad[LineBuffer.ႥႳ((int)this.depth)]);
 					int i = 0;
 					int num5 = 4;
-					while (i < this.GetPalette().Length && array.Length > num5 - 1)
+					while (i < this.GetPalette().Length && array.Length > num5 + 2)
 					{
 						this.GetPalette()[i].Red = array[num5++];
 						this.GetPalette()[i].Green = array[num5++];
@@ -316,7 +316,7 @@ namespace Codecs.Ioca
 			WpgHeader bInfo = (WpgHeader)((object)codecPage);
 			int[] array = new int[1];
 			array[0] = (int)bInfo.depth;
-			imGearRasterPage = new ImGearRasterPage((int)bInfo.width, (int)bInfo.height, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), array, false);
+			imGearRasterPage = new ImGearRasterPage((int)bInfo.width, (int)bInfo.height, new ImGearColorSpace(ImGearColorSpaceIDs.I), array, false);
 			ImGearResolution imGearResolution = default(ImGearResolution);
 			imGearResolution.Units = ImGearResolutionUnits.CENTIMETERS;
 			imGearResolution.XNumerator = (int)bInfo.hres;

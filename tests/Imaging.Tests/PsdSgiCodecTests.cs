@@ -220,6 +220,35 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void PgmSavedAsSgiAndCalsIsConvertedAndReadsBack()
+		{
+			// The example's path: the page loaded by detection, saved by the format id of the
+			// output's extension (here just behind the save licence check).
+			Files.Register(new PnmFormat(), new SgiCodec(), new AfpPtoca.CalFormat());
+			ImGearPage page = Load(Join(Ascii("P5\n8 2\n255\n"), new byte[] { 0, 255, 255, 0, 0, 0, 255, 255, 255, 255, 0, 0, 0, 0, 255, 255 }));
+			Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
+
+			RasterCodec sgi = (RasterCodec)ImGearFileFormats.Filters.Get(ImGearFormats.SGI);
+			ImGearPage gray = Read(sgi, Save(sgi, page, ImGearCompressions.AUTO));
+			Assert.Equal(ImGearColorSpaceIDs.Gy, gray.DIB.ColorSpace.Value);
+			AssertSameRows(page, gray);
+
+			RasterCodec cals = (RasterCodec)ImGearFileFormats.Filters.Get(ImGearFormats.CAL);
+			byte[] file = Save(cals, page, ImGearCompressions.AUTO);
+			// The record names are hidden strings: the pixels are read past the 2048-byte records.
+			AfpPtoca.CalFormat.ReadContext context = new AfpPtoca.CalFormat.ReadContext();
+			context.Header.Width = 8;
+			context.Header.Height = 2;
+			context.Header.Orient = ImGearOrientationModes.TOP_LEFT;
+			ImGearRasterPage bitonal = cals.ReadPage(context);
+			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
+			handle.Seek(2048, FormatCapabilities.StreamPosition.BEGIN);
+			cals.FillPage(bitonal, handle, context);
+			Assert.Equal(new byte[] { 0, 1, 1, 0, 0, 0, 1, 1 }, Row(bitonal, 0));
+			Assert.Equal(new byte[] { 1, 1, 0, 0, 0, 0, 1, 1 }, Row(bitonal, 1));
+		}
+
+		[Fact]
 		public void SgiBadMagicAndColourMap()
 		{
 			Register();

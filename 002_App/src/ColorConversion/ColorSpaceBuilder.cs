@@ -20,7 +20,7 @@ namespace ColorConversion
 		/// </summary>
 		public static PageWriter Convert(ImGearPage page, PageWriter.SaveConversionOptions options)
 		{
-			PageWriter direct = ႳႭႥ.ColorSpaceBuilder.Build(page, options.SupportedPixelFormats, null, options.CompleteConstruction);
+			PageWriter direct = ႳႭႥ.ColorSpaceBuilder.Build(page, options.SupportedPixelFormats, null, false);
 			if (direct != null || page.DIB == null)
 			{
 				return direct;

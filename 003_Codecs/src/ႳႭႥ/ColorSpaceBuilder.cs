@@ -13,11 +13,12 @@ namespace ႳႭႥ
 	{
 		/// <summary>
 		/// A writer for the page in the first of the supported entries (ColorSpaceEntry) that
-		/// matches its colour space, channel depths and extra channels; null if none does, which
-		/// tells the codec it cannot save the page. The rows are the page's own. forSaving is false
-		/// when the caller only asks whether the page can be saved.
+		/// matches its colour space, channel depths and extra channels, with the page's own rows.
+		/// When none does and convert is true, the rows of a copy converted through
+		/// ColorConversion.ColorSpaceBuilder.Convert in the options' conversion mode. Null tells the
+		/// codec it cannot save the page.
 		/// </summary>
-		public static PageWriter Build(ImGearPage page, ArrayList supported, ImGearSaveOptions options, bool forSaving)
+		public static PageWriter Build(ImGearPage page, ArrayList supported, ImGearSaveOptions options, bool convert)
 		{
 			ImGearDIB dib = page.DIB;
 			if (dib == null)
@@ -58,7 +59,15 @@ namespace ႳႭႥ
 				return new PageWriter(dib.ColorSpace, (int[])dib.ChannelDepths.Clone(), palette, GetPageRaster, true);
 			}
 
-			return null;
+			if (!convert)
+			{
+				return null;
+			}
+
+			PageWriter.SaveConversionOptions conversion = new PageWriter.SaveConversionOptions();
+			conversion.SupportedPixelFormats = supported;
+			conversion.ConversionMode = options != null ? options.ConversionMode : ImGearRasterConversionModes.RCM_OPTIMAL;
+			return ColorConversion.ColorSpaceBuilder.Convert(page, conversion);
 		}
 
 		/// <summary>

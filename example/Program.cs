@@ -63,7 +63,8 @@ namespace Example
 			{
 				case ".ras": return ImGearFormats.IMG_FORMAT_RAS;
 				case ".pnm": case ".pbm": case ".pgm": case ".ppm": return ImGearFormats.IG_FORMAT_PNM;
-				case ".pcx": return ImGearFormats.PCX;
+				case ".pcx": return ImGearFormats.PC_PAINTBRUSH;
+				case ".cut": return ImGearFormats.PCX;
 				case ".dcx": return ImGearFormats.DCX;
 				case ".xwd": return ImGearFormats.XWD;
 				case ".sgi": case ".rgb": return ImGearFormats.SGI;

@@ -17,11 +17,11 @@ namespace Imaging.Tests
 		{
 			ImGearException e = Assert.Throws<ImGearException>(() => ImGearAdvancedFormats.Initialize());
 			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-			Assert.Null(ImGearFileFormats.GetAllFilters().Get(ImGearFormats.PCX));
+			Assert.Null(ImGearFileFormats.GetAllFilters().Get(ImGearFormats.PC_PAINTBRUSH));
 
 			ImGearFileFilters filters = new ImGearFileFilters();
 			typeof(ImGearAdvancedFormats).GetMethod("AddFormats", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { filters });
-			Assert.IsType<App.Psd.FormatHandler03>(filters.Get(ImGearFormats.PCX));
+			Assert.IsType<App.Psd.FormatHandler03>(filters.Get(ImGearFormats.PC_PAINTBRUSH));
 			Assert.IsType<Codecs.Ioca.SunRasterFormat>(filters.Get(ImGearFormats.IMG_FORMAT_RAS));
 			Assert.IsType<App.Psd.PnmFormat>(filters.Get(ImGearFormats.IG_FORMAT_PNM));
 

@@ -26,6 +26,7 @@ namespace ImageGear.Formats
 		ImGearFormatU3D					= 67,
 		TGA								= 68,
 		VECT							= 69,
-		XWD								= 70
+		XWD								= 70,
+		PC_PAINTBRUSH					= 71
 	}
 }

@@ -123,7 +123,7 @@ namespace App.Psd
 
         public FormatHandler03()
         {
-            m_ID = ImGearFormats.PCX;
+            m_ID = ImGearFormats.PC_PAINTBRUSH;
             m_Name = "PCX";
             m_FullName = "PC Paintbrush";
             m_DefaultExtension = "PCX";
@@ -166,7 +166,7 @@ namespace App.Psd
             if (header.Width <= 0 || header.Height <= 0 || header.Encoding > 1
                 || header.BytesPerLine < (header.Width * header.BitsPerPixel + 7) / 8)
             {
-                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, null, (int)ImGearFormats.PCX, header.Width);
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, null, (int)ImGearFormats.PC_PAINTBRUSH, header.Width);
             }
 
             switch (header.PixelDepth)
@@ -184,7 +184,7 @@ namespace App.Psd
                 case 4:
                     if (header.BitsPerPixel == 2)
                     {
-                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PCX, header.PixelDepth);
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PC_PAINTBRUSH, header.PixelDepth);
                     }
                     header.SetPalette(header.GetHeaderPalette(16));
                     break;
@@ -192,11 +192,11 @@ namespace App.Psd
                 case 24:
                     if (header.BitsPerPixel != 8)
                     {
-                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PCX, header.PixelDepth);
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PC_PAINTBRUSH, header.PixelDepth);
                     }
                     break;
                 default:
-                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PCX, header.PixelDepth);
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_BITCOUNT_FOR_FORMAT, null, (int)ImGearFormats.PC_PAINTBRUSH, header.PixelDepth);
                     break;
             }
 
@@ -307,7 +307,7 @@ namespace App.Psd
 
                 if (position + count > line.Length)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSED_DATA, null, (int)ImGearFormats.PCX, position + count);
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSED_DATA, null, (int)ImGearFormats.PC_PAINTBRUSH, position + count);
                 }
 
                 for (int i = 0; i < count; i++)
@@ -378,7 +378,7 @@ namespace App.Psd
             {
                 if (writer == null)
                 {
-                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, null, (int)ImGearFormats.PCX, (int)compression);
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, null, (int)ImGearFormats.PC_PAINTBRUSH, (int)compression);
                 }
 
                 ImGearDIB dib = page.DIB;

@@ -110,7 +110,7 @@ namespace Imaging.Tests
 			Assert.Equal(pixels.Replace('0', 'x').Replace('1', '0').Replace('x', '1'), negative);
 			// Byte-aligned rows without EOL search ("CCITT RLE"), and uncompressed bits (1 black).
 			byte[] rle = Encode(dib, s => new RunLengthEncoder(s, false, false, 40, ScanlineMode.EndOfLine, false, true));
-			Assert.Equal(pixels, Pixels(Decode(rle, 40, 6, (d, s, b) => d.EncodeRLE(s, 0, b, 6, 0))));
+			Assert.Equal(pixels, Pixels(Decode(rle, 40, 6, (d, s, b) => d.DecodeCcittRle(s, 0, b, 6, 0))));
 			byte[] raw = { 0xE0, 0, 0, 0, 0x0F };
 			Assert.Equal("0001111111111111111111111111111111110000/", Pixels(Decode(raw, 40, 1, (d, s, b) => d.DecodeUncompressed(s, 0, b, 1, 0))));
 		}

@@ -57,6 +57,29 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void IocaSavedUncompressedReadsBack()
+		{
+			Register();
+			ImGearRasterPage page = Bitonal();
+			byte[] file = Save(new IocaFormat(), page, ImGearCompressions.NONE);
+			// The 23-byte header names coding 3 (none); rows of 3 bytes, black bits set, follow.
+			Assert.Equal(3, file[18]);
+			Assert.Equal(new byte[] { 0xFE, 0x92, 0, 9, 0xCC, 0xCC, 0xC0 }, file.Skip(23).Take(7).ToArray());
+			AssertSameRows(page, Load(file));
+
+			// 100 rows of 100 bytes: the data runs on past the first 8153-byte segment.
+			byte[][] rows = new byte[100][];
+			for (int y = 0; y < 100; y++)
+			{
+				rows[y] = new byte[800];
+				for (int x = 0; x < 800; x++)
+					rows[y][x] = (byte)((x * 7 + y) % 5 == 0 ? 0 : 1);
+			}
+			ImGearRasterPage large = Page(800, 100, ImGearColorSpaceIDs.I, new[] { 1 }, rows);
+			AssertSameRows(large, Load(Save(new IocaFormat(), large, ImGearCompressions.NONE)));
+		}
+
+		[Fact]
 		public void IocaRefusesOtherSignaturesAndCodings()
 		{
 			IocaFormat codec = new IocaFormat();

@@ -86,6 +86,15 @@ namespace ႥႭ
 		}
 
 		/// <summary>
+		/// Decodes height rows of Group 3 data as Ⴓ does (the IOCA "modified Huffman" coding).
+		/// </summary>
+		public void DecodeModifiedHuffman(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset,
+			bool byteAlignedRows, bool twoDimensional, bool ignoreErrors)
+		{
+			Ⴓ(stream, firstRow, dib, height, bitOffset, byteAlignedRows, twoDimensional, ignoreErrors);
+		}
+
+		/// <summary>
 		/// Decodes height rows of T.4 two-dimensional (MR) data: each row follows an EOL and a
 		/// tag bit.
 		/// </summary>
@@ -98,9 +107,33 @@ namespace ႥႭ
 		/// Decodes height rows of "CCITT RLE" data: one-dimensional rows without EOL codes, each
 		/// starting on a byte boundary.
 		/// </summary>
-		public void EncodeRLE(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
+		public void DecodeCcittRle(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
 			Ⴓ(stream, firstRow, dib, height, bitOffset, true, false, false);
+		}
+
+		/// <summary>
+		/// Decodes height rows of T.6 (Group 4) data as Ⴅ does.
+		/// </summary>
+		public void DecodeG4(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
+		{
+			Ⴅ(stream, firstRow, dib, height, bitOffset);
+		}
+
+		/// <summary>
+		/// Decodes height rows of MMR data (IOCA's IBM MMR coding) as Ⴅ does.
+		/// </summary>
+		public void DecodeMmr(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
+		{
+			Ⴅ(stream, firstRow, dib, height, bitOffset);
+		}
+
+		/// <summary>
+		/// Decodes height rows of IBM MMR data (MO:DCA's IOCA images) as Ⴅ does.
+		/// </summary>
+		public void DecodeIbmMmr(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
+		{
+			Ⴅ(stream, firstRow, dib, height, bitOffset);
 		}
 
 		/// <summary>

@@ -140,7 +140,7 @@ namespace App.Psd
       BitPackEncoder enc = new BitPackEncoder( false, false );
       // Decodes Height rows into the page DIB. The page is one channel of one bit, as built in
       // ReadPage.
-      enc.EncodeRLE( reader, 0, ( ( ImGearPage )lPage ).DIB, wrtData.Header.Height, 0 );
+      enc.DecodeCcittRle( reader, 0, ( ( ImGearPage )lPage ).DIB, wrtData.Header.Height, 0 );
     }
 
     public override CodecPage CreateReader(FileHandle reader, int readCurFile,

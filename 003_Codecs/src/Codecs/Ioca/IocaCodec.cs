@@ -102,7 +102,7 @@ namespace Codecs.Ioca
 				// The first block is limited to the bytes left in the first MO:DCA segment, and
 				// later blocks may be up to 65535 bytes.
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.Ⴅ(blockStream, 0, page.DIB, state.Header.Height, 0);
+				decoder.DecodeIbmMmr(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
 			case 128:
@@ -110,7 +110,7 @@ namespace Codecs.Ioca
 				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.Ⴓ(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
+				decoder.DecodeModifiedHuffman(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
 				break;
 			}
 			case 129:

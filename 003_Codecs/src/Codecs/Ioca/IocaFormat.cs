@@ -49,7 +49,7 @@ namespace Codecs.Ioca
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8188);
-				decoder.Ⴅ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
+				decoder.DecodeMmr(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x03:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
@@ -85,7 +85,7 @@ namespace Codecs.Ioca
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 65535);
-				decoder.Ⴅ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
+				decoder.DecodeG4(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0);
 				break;
 			case 0x83:
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(1263514856));
@@ -302,7 +302,27 @@ namespace Codecs.Ioca
 					break;
 				}
 				case ImGearCompressions.NONE:
+				{
+					LiteralStream segment = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
+					byte[] bits = new byte[(page.DIB.Width + 7) / 8];
+					for (int row = 0; row < page.DIB.Height; row++)
+					{
+						ImGearArrayRef raster = writer.GetRaster(page.DIB, row, writer);
+						int[] pixels = (int[])raster.Content;
+						if (pixels == null)
+						{
+							pixels = ImageTransforms.RasterHelper.CreateBlankRaster(page.DIB.Width);
+						}
+						// Packed with white set; the data has black set and the bits past the width clear.
+						ImageTransforms.RasterHelper.UnpackRuns(pixels, bits, 0, page.DIB.Width);
+						for (int i = 0; i < bits.Length; i++)
+						{
+							segment.WriteByte((byte)(~bits[i] & (0xFF00 >> System.Math.Min(8, page.DIB.Width - i * 8))));
+						}
+					}
+					segment.FlushBlock(true);
 					break;
+				}
 				case ImGearCompressions.PACKED_BITS:
 					break;
 				}
@@ -351,6 +371,9 @@ namespace Codecs.Ioca
 				break;
 			case ImGearCompressions.IBM_MMR:
 				compressionId = 1;
+				break;
+			case ImGearCompressions.NONE:
+				compressionId = 3;
 				break;
 			default:
 				compressionId = 0;

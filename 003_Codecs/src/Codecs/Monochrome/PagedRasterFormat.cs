@@ -86,8 +86,6 @@ namespace Codecs.Monochrome
 			// Field order and widths must match WriteFileHeader exactly, since neither side stores
 			// offsets: byte, word, byte, word, word, byte, word, byte, byte, 16 bytes, 16 bytes,
 			// word, 81 bytes.
-			// Words are little-endian (the version's low byte is the second byte that
-			// IsSignatureValid checks), whatever order an earlier reader left on the stream.
 			stream.Order = ImageDataDescriptors.ByteOrder.LITTLE_ENDIAN;
 			record.Header.Manufacturer = stream.ReadByte();
 			record.Header.Version = (ushort)stream.ReadInt16();

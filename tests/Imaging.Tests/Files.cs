@@ -29,6 +29,14 @@ namespace Imaging.Tests
 			}
 		}
 
+		// A new filter list holding what the library registers (AddFormats, behind Initialize's licence check).
+		public static ImGearFileFilters AllFormats()
+		{
+			ImGearFileFilters filters = new ImGearFileFilters();
+			typeof(ImGearAdvancedFormats).GetMethod("AddFormats", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { filters });
+			return filters;
+		}
+
 		public static byte[] Join(params byte[][] parts)
 		{
 			MemoryStream ms = new MemoryStream();

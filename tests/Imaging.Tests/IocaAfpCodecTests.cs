@@ -199,9 +199,7 @@ namespace Imaging.Tests
 		public void CutSavedByItsIdReadsBack()
 		{
 			// The registration the library makes, PCX's codec first: CUT's id still names CUT.
-			ImGearFileFilters filters = new ImGearFileFilters();
-			typeof(ImGearAdvancedFormats).GetMethod("AddFormats", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { filters });
-			RasterCodec codec = (RasterCodec)filters.Get(ImGearFormats.PCX);
+			RasterCodec codec = (RasterCodec)AllFormats().Get(ImGearFormats.PCX);
 			Assert.IsType<ScanlineFormat>(codec);
 			ImGearRasterPage page = Page(5, 2, ImGearColorSpaceIDs.I, new[] { 8 }, new[] { new byte[] { 3, 3, 3, 0, 9 }, new byte[] { 1, 2, 1, 2, 1 } });
 			AssertSameRows(page, Read(new ScanlineFormat(), Save(codec, page, ImGearCompressions.AUTO)));

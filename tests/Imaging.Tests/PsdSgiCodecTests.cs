@@ -222,18 +222,20 @@ namespace Imaging.Tests
 		[Fact]
 		public void PgmSavedAsSgiAndCalsIsConvertedAndReadsBack()
 		{
-			// The example's path: the page loaded by detection, saved by the format id of the
-			// output's extension (here just behind the save licence check).
-			Files.Register(new PnmFormat(), new SgiCodec(), new AfpPtoca.CalFormat());
-			ImGearPage page = Load(Join(Ascii("P5\n8 2\n255\n"), new byte[] { 0, 255, 255, 0, 0, 0, 255, 255, 255, 255, 0, 0, 0, 0, 255, 255 }));
+			// The example's path: the formats the library registers, the page loaded by detection,
+			// saved by the format id of the output's extension (here just behind the save licence check).
+			ImGearFileFilters filters = AllFormats();
+			FileHandle pgm = FileHandle.Wrap(new MemoryStream(Join(Ascii("P5\n8 2\n255\n"), new byte[] { 0, 255, 255, 0, 0, 0, 255, 255, 255, 255, 0, 0, 0, 0, 255, 255 })));
+			FormatPlugins.FormatFilter pnm = filters.Detect(pgm);
+			ImGearPage page = pnm.LoadPage(pgm, 0, ႳႤႠ.PageParameters.READ_METADATA, pnm.CreateDefaultOptions());
 			Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
 
-			RasterCodec sgi = (RasterCodec)ImGearFileFormats.Filters.Get(ImGearFormats.SGI);
+			RasterCodec sgi = (RasterCodec)filters.Get(ImGearFormats.SGI);
 			ImGearPage gray = Read(sgi, Save(sgi, page, ImGearCompressions.AUTO));
 			Assert.Equal(ImGearColorSpaceIDs.Gy, gray.DIB.ColorSpace.Value);
 			AssertSameRows(page, gray);
 
-			RasterCodec cals = (RasterCodec)ImGearFileFormats.Filters.Get(ImGearFormats.CAL);
+			RasterCodec cals = (RasterCodec)filters.Get(ImGearFormats.CAL);
 			byte[] file = Save(cals, page, ImGearCompressions.AUTO);
 			// The record names are hidden strings: the pixels are read past the 2048-byte records.
 			AfpPtoca.CalFormat.ReadContext context = new AfpPtoca.CalFormat.ReadContext();

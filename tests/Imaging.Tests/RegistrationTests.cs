@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ToolkitModules;
@@ -19,8 +18,7 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
 			Assert.Null(ImGearFileFormats.GetAllFilters().Get(ImGearFormats.PC_PAINTBRUSH));
 
-			ImGearFileFilters filters = new ImGearFileFilters();
-			typeof(ImGearAdvancedFormats).GetMethod("AddFormats", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { filters });
+			ImGearFileFilters filters = Files.AllFormats();
 			Assert.IsType<App.Psd.FormatHandler03>(filters.Get(ImGearFormats.PC_PAINTBRUSH));
 			Assert.IsType<Codecs.Ioca.SunRasterFormat>(filters.Get(ImGearFormats.IMG_FORMAT_RAS));
 			Assert.IsType<App.Psd.PnmFormat>(filters.Get(ImGearFormats.IG_FORMAT_PNM));

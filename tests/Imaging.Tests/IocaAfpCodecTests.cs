@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using AfpPtoca;
 using App.Imaging.Resampling;
 using Codecs.Ioca;
@@ -53,6 +54,29 @@ namespace Imaging.Tests
 				ImGearPage back = Load(file);
 				AssertSameRows(page, back);
 			}
+		}
+
+		[Fact]
+		public void IocaSavedUncompressedReadsBack()
+		{
+			Register();
+			ImGearRasterPage page = Bitonal();
+			byte[] file = Save(new IocaFormat(), page, ImGearCompressions.NONE);
+			// The 23-byte header names coding 3 (none); rows of 3 bytes, black bits set, follow.
+			Assert.Equal(3, file[18]);
+			Assert.Equal(new byte[] { 0xFE, 0x92, 0, 9, 0xCC, 0xCC, 0xC0 }, file.Skip(23).Take(7).ToArray());
+			AssertSameRows(page, Load(file));
+
+			// 100 rows of 100 bytes: the data runs on past the first 8153-byte segment.
+			byte[][] rows = new byte[100][];
+			for (int y = 0; y < 100; y++)
+			{
+				rows[y] = new byte[800];
+				for (int x = 0; x < 800; x++)
+					rows[y][x] = (byte)((x * 7 + y) % 5 == 0 ? 0 : 1);
+			}
+			ImGearRasterPage large = Page(800, 100, ImGearColorSpaceIDs.I, new[] { 1 }, rows);
+			AssertSameRows(large, Load(Save(new IocaFormat(), large, ImGearCompressions.NONE)));
 		}
 
 		[Fact]
@@ -172,6 +196,16 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void CutSavedByItsIdReadsBack()
+		{
+			// The registration the library makes, PCX's codec first: CUT's id still names CUT.
+			RasterCodec codec = (RasterCodec)AllFormats().Get(ImGearFormats.PCX);
+			Assert.IsType<ScanlineFormat>(codec);
+			ImGearRasterPage page = Page(5, 2, ImGearColorSpaceIDs.I, new[] { 8 }, new[] { new byte[] { 3, 3, 3, 0, 9 }, new byte[] { 1, 2, 1, 2, 1 } });
+			AssertSameRows(page, Read(new ScanlineFormat(), Save(codec, page, ImGearCompressions.AUTO)));
+		}
+
+		[Fact]
 		public void CutRowsEndAtTheirMarkOrLength()
 		{
 			ScanlineFormat codec = new ScanlineFormat();
@@ -241,6 +275,26 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[] { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 1, 1, 1, 1 }, Row(page, 0));
 			Assert.Equal(Row(page, 1), Row(page, 2));
 			Assert.Equal(new byte[] { 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0, 1, 0 }, Row(page, 1));
+		}
+
+		[Fact]
+		public void WpgKeepsAShortColourMap()
+		{
+			Register();
+			// An 8-bit bitmap after a colour map record (type 14) of 16 entries: start 0, count 16.
+			byte[] map = new byte[4 + 48];
+			map[2] = 16;
+			for (int i = 0; i < 48; i++)
+				map[4 + i] = (byte)(i * 5);
+			byte[] bitmap = Wpg(3, 1, 8, new byte[] { 0x03, 15, 0, 4 });
+			byte[] file = Join(Cut(bitmap, 16), new byte[] { 14, (byte)map.Length }, map, bitmap.Skip(16).ToArray());
+			ImGearPage page = Load(file);
+			Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
+			Assert.Equal(new byte[] { 15, 0, 4 }, Row(page, 0));
+			Assert.Equal(256, page.DIB.Palette.Length);
+			Assert.Equal(225, page.DIB.Palette[15].Red);
+			Assert.Equal(235, page.DIB.Palette[15].Blue);
+			Assert.Equal(0, page.DIB.Palette[16].Red);
 		}
 
 		[Fact]

@@ -289,6 +289,25 @@ namespace Imaging.Tests
 				points[0] = new ImGearPoint(3, 1);
 				page.ConvertCoordinates(view, display, graphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
 				Assert.Equal(new ImGearPoint(6, 2), points[0]);
+
+				// Marks mirrored left to right: image (1, 2) is device (6, 4) for both overloads,
+				// drawing (A7) and hit testing (A8).
+				page.Orientation = new ImGearOrientation(ImGearOrientationModes.TOP_RIGHT);
+				ImGearARTFilledRectangle dot = new ImGearARTFilledRectangle();
+				dot.Bounds = new ImGearRectangle(1, 2, 1, 1);
+				int id = page.AddMark(dot, ImGearARTCoordinatesType.IMAGE_COORD);
+				points[0] = new ImGearPoint(1, 2);
+				ImGearPoint[] mirrored = { points[0] };
+				page.ConvertCoordinates(view, (IImGearPageDisplay)display, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+				page.ConvertCoordinates(view, display, graphics, ImGearCoordConvModes.IMAGE_TO_DEVICE, mirrored);
+				Assert.Equal(new ImGearPoint(6, 4), points[0]);
+				Assert.Equal(new ImGearPoint(6, 4), mirrored[0]);
+				graphics.Clear(Color.White);
+				page.DrawMarks(view, display, new IGGraphics(graphics, view), 0, 0, false, null, 0);
+				Assert.Equal(Color.FromArgb(0, 0, 0), bitmap.GetPixel(6, 4));
+				Assert.Equal(Color.FromArgb(255, 255, 255), bitmap.GetPixel(2, 4));
+				Assert.Equal(id, page.HitTest(new ImGearPoint(6, 4), view, display, graphics, 0, 0));
+				Assert.Equal(-1, page.HitTest(new ImGearPoint(0, 4), view, display, graphics, 0, 0));
 			}
 
 			ViewLayout layout = new ViewLayout();

@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace PageCoordinates
 {
 	/// <summary>
@@ -5,5 +7,17 @@ namespace PageCoordinates
 	/// </summary>
 	internal class Ⴀ
 	{
+		internal readonly Graphics m_graphics;
+
+		/// <summary>
+		/// True while drawing for a printer; selection handles are then left out.
+		/// </summary>
+		internal readonly bool m_printing;
+
+		public Ⴀ(Graphics graphics, bool printing)
+		{
+			m_graphics = graphics;
+			m_printing = printing;
+		}
 	}
 }

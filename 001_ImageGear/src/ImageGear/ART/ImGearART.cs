@@ -70,11 +70,6 @@ namespace ImageGear.ART
 		/// Draws the mark on the graphics; the bounds are given in device coordinates.
 		/// </summary>
 		public abstract void Draw(ImGearARTCustomMark mark, Rectangle deviceBounds, Graphics graphics, bool selected);
-
-		internal void Draw(ImGearARTCustomMark mark, PageCoordinates.MarkPainter painter, Graphics graphics, bool selected)
-		{
-			Draw(mark, painter.ToDevice(mark.Bounds), graphics, selected);
-		}
 	}
 
 	/// <summary>

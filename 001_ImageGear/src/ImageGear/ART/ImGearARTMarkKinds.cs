@@ -79,43 +79,6 @@ namespace ImageGear.ART
 			BinaryAnnotation text = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANTEXT) as BinaryAnnotation;
 			return text == null ? null : text.Text;
 		}
-
-		/// <summary>
-		/// Draws the mark with the painter; each kind draws its own shape.
-		/// </summary>
-		internal abstract void m_Draw(PageCoordinates.MarkPainter painter);
-
-		/// <summary>
-		/// Draws the selection handles at the corners of the bounds.
-		/// </summary>
-		internal virtual void m_Selection(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawSelection(m_bounds);
-		}
-
-		/// <summary>
-		/// Where the point (in the mark's coordinates) lies against the mark. The tolerance is
-		/// the distance from an outline still counted as on it.
-		/// </summary>
-		internal virtual ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
-		{
-			if (m_points != null && m_points.Length > 0)
-			{
-				for (int i = 1; i < m_points.Length; i++)
-					if (PageCoordinates.MarkPainter.DistanceToSegment(point, m_points[i - 1], m_points[i]) <= tolerance + m_width / 2.0)
-						return ImGearARTMarkHitTest.ONMARK;
-				if (m_points.Length == 1 && new ImGearDoublePoint(point, new ImGearDoublePoint(m_points[0].X, m_points[0].Y)).GetLength() <= tolerance + m_width)
-					return ImGearARTMarkHitTest.ONMARK;
-				return ImGearARTMarkHitTest.OUTSIDE;
-			}
-			bool inside = point.X >= m_bounds.Left - tolerance && point.X <= m_bounds.Right + tolerance
-				&& point.Y >= m_bounds.Top - tolerance && point.Y <= m_bounds.Bottom + tolerance;
-			if (!inside)
-				return ImGearARTMarkHitTest.OUTSIDE;
-			bool inner = point.X > m_bounds.Left + tolerance && point.X < m_bounds.Right - tolerance
-				&& point.Y > m_bounds.Top + tolerance && point.Y < m_bounds.Bottom - tolerance;
-			return inner ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
-		}
 	}
 
 	/// <summary>
@@ -215,14 +178,6 @@ namespace ImageGear.ART
 				markData.uLineSize = m_border.Width;
 			LegacyBoxType(markData, ImGearARTMarkType.RECTANGLE, ImGearARTMarkType.FILLED_RECTANGLE, ImGearARTMarkType.HOLLOW_RECTANGLE);
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (m_fillColor != null)
-				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
-			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
-				painter.DrawRectangle(m_bounds, m_border.Color, m_border.Width, m_opacity);
-		}
 	}
 
 	public class ImGearARTFilledRectangle : ImGearARTRectangle
@@ -282,27 +237,6 @@ namespace ImageGear.ART
 		{
 			base.FillMarkData(markData);
 			LegacyBoxType(markData, ImGearARTMarkType.ELLIPSE, ImGearARTMarkType.FILLED_ELLIPSE, ImGearARTMarkType.HOLLOW_ELLIPSE);
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (m_fillColor != null)
-				painter.FillEllipse(m_bounds, m_fillColor, m_opacity);
-			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
-				painter.DrawEllipse(m_bounds, m_border.Color, m_border.Width, m_opacity);
-		}
-
-		internal override ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
-		{
-			double rx = m_bounds.Width / 2.0, ry = m_bounds.Height / 2.0;
-			double cx = m_bounds.Left + rx - 0.5, cy = m_bounds.Top + ry - 0.5;
-			double outer = Math.Pow((point.X - cx) / (rx + tolerance), 2) + Math.Pow((point.Y - cy) / (ry + tolerance), 2);
-			if (outer > 1)
-				return ImGearARTMarkHitTest.OUTSIDE;
-			if (rx <= tolerance || ry <= tolerance)
-				return ImGearARTMarkHitTest.INBOUNDARY;
-			double inner = Math.Pow((point.X - cx) / (rx - tolerance), 2) + Math.Pow((point.Y - cy) / (ry - tolerance), 2);
-			return inner < 1 ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
 		}
 	}
 
@@ -393,16 +327,6 @@ namespace ImageGear.ART
 			if (Type == ImGearARTMarkType.TEXT)
 				markData.dwType = (int)ImGearARTMarkType.TYPED_TEXT;
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (m_fillColor != null)
-				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
-			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
-				painter.DrawRectangle(m_bounds, m_border.Color, m_border.Width, m_opacity);
-			if (!String.IsNullOrEmpty(Text) && TextType == ImGearARTTextType.DIRECT_TEXT)
-				painter.DrawText(m_bounds, Text, FontName, FontSize, FontStyleART, TextColor, TextOpacity);
-		}
 	}
 
 	public class ImGearARTTypedText : ImGearARTText
@@ -492,14 +416,6 @@ namespace ImageGear.ART
 			if (Type == ImGearARTMarkType.IMAGE)
 				markData.dwType = (int)(Data != null ? ImGearARTMarkType.IMAGE_EMBEDDED : ImGearARTMarkType.IMAGE_REFERENCE);
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (Data != null)
-				painter.DrawImage(m_bounds, Data);
-			else
-				painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
-		}
 	}
 
 	public class ImGearARTImageEmb : ImGearARTImage
@@ -526,13 +442,6 @@ namespace ImageGear.ART
 			ImGearARTHotSpotXML xml = ToBoxXml(ArtPageMapper.NewHotSpotXml());
 			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
 			return xml;
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			// A hot spot is an active area; only its fill, when one is set, is drawn.
-			if (m_fillColor != null)
-				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
 		}
 	}
 
@@ -582,11 +491,6 @@ namespace ImageGear.ART
 			Array.Copy(password, header.szPassword, Math.Min(password.Length, EncryptionHeader.SizePassword));
 			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, header);
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
-		}
 	}
 
 	public class ImGearARTAudio : ImGearARTMark
@@ -609,11 +513,6 @@ namespace ImageGear.ART
 			xml.FileName = FileName;
 			return xml;
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawRectangle(m_bounds, m_color, 1, m_opacity);
-		}
 	}
 
 	public class ImGearARTButton : ImGearARTMark
@@ -633,15 +532,6 @@ namespace ImageGear.ART
 			xml.TextColor = ArtPageMapper.ToRgbXml(TextColor);
 			xml.Text = Text;
 			return xml;
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (m_fillColor != null)
-				painter.FillRectangle(m_bounds, m_fillColor, m_opacity);
-			painter.DrawRectangle(m_bounds, new ImGearRGBQuad(0, 0, 0), 1, m_opacity);
-			if (!String.IsNullOrEmpty(Text))
-				painter.DrawText(m_bounds, Text, "Arial", 10, ImGearARTFontStyles.Regular, TextColor, m_opacity);
 		}
 	}
 
@@ -667,11 +557,6 @@ namespace ImageGear.ART
 			if (RTF != null)
 				markData.SetText(ArtPageWriter.ART_BLOCK_ANTEXT, new BinaryAnnotation(RTF));
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawRectangle(m_bounds, m_color, 1, m_opacity);
-		}
 	}
 
 	/// <summary>
@@ -690,13 +575,6 @@ namespace ImageGear.ART
 			ImGearARTCustomMarkXML xml = ToBoxXml(ArtPageMapper.NewCustomMarkXml());
 			xml.UserType = UserType;
 			return xml;
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			ImGearARTCustomDrawingController controller = ImGearARTCustomDrawingController.GetCustomController(UserType);
-			if (controller != null)
-				controller.Draw(this, painter, painter.m_gr.GetGraphics(), false);
 		}
 	}
 
@@ -799,15 +677,6 @@ namespace ImageGear.ART
 			Array.Copy(m_points, arrow.apPoints.ptPoint, 2);
 			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, arrow);
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawLines(m_points, m_color, m_width, m_style, m_opacity, false);
-			if (EndHeadType != ImGearARTLineHeadType.NONE)
-				painter.DrawHead(m_points[0], m_points[1], EndHead.Angle, EndHead.Length, m_color, m_width, m_opacity);
-			if (StartHeadType != ImGearARTLineHeadType.NONE)
-				painter.DrawHead(m_points[1], m_points[0], StartHead.Angle, StartHead.Length, m_color, m_width, m_opacity);
-		}
 	}
 
 	public class ImGearARTArrow : ImGearARTLine
@@ -853,11 +722,6 @@ namespace ImageGear.ART
 			xml.Closed = IsClosed;
 			return xml;
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawLines(m_points, m_color, m_width, m_style, m_opacity, IsClosed);
-		}
 	}
 
 	public class ImGearARTFreeLine : ImGearARTPolyline
@@ -902,28 +766,6 @@ namespace ImageGear.ART
 		{
 			base.FillMarkData(markData);
 			LegacyBoxType(markData, ImGearARTMarkType.POLYGON, ImGearARTMarkType.FILLED_POLYGON, ImGearARTMarkType.HOLLOW_POLYGON);
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			if (m_fillColor != null)
-				painter.FillPolygon(m_points, m_fillColor, m_opacity);
-			if (m_border != null && m_border.Width > 0 && m_border.Color != null)
-				painter.DrawLines(m_points, m_border.Color, m_border.Width, m_border.Style, m_opacity, true);
-		}
-
-		internal override ImGearARTMarkHitTest m_HitTest(ImGearDoublePoint point, double tolerance)
-		{
-			for (int i = 0; i < m_points.Length; i++)
-				if (PageCoordinates.MarkPainter.DistanceToSegment(point, m_points[i], m_points[(i + 1) % m_points.Length]) <= tolerance)
-					return ImGearARTMarkHitTest.INBOUNDARY;
-			// Even-odd rule: a ray to the right crosses the outline an odd number of times from inside.
-			bool inside = false;
-			for (int i = 0, j = m_points.Length - 1; i < m_points.Length; j = i++)
-				if ((m_points[i].Y > point.Y) != (m_points[j].Y > point.Y)
-					&& point.X < (m_points[j].X - m_points[i].X) * (point.Y - m_points[i].Y) / (double)(m_points[j].Y - m_points[i].Y) + m_points[i].X)
-					inside = !inside;
-			return inside ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.OUTSIDE;
 		}
 	}
 
@@ -1019,11 +861,6 @@ namespace ImageGear.ART
 				markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, line);
 			}
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawLines(m_points, m_color, m_width, ImGearARTPenStyle.SOLID, m_opacity, false);
-		}
 	}
 
 	public class ImGearARTPolyRuler : ImGearARTRuler
@@ -1101,11 +938,6 @@ namespace ImageGear.ART
 			xml.Opacity = m_opacity;
 			return xml;
 		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			painter.DrawCurve(m_points, Tension, m_color, m_width, m_opacity);
-		}
 	}
 
 	public class ImGearARTPoint : ImGearARTMark
@@ -1131,12 +963,6 @@ namespace ImageGear.ART
 			xml.Width = m_width;
 			xml.Opacity = m_opacity;
 			return xml;
-		}
-
-		internal override void m_Draw(PageCoordinates.MarkPainter painter)
-		{
-			int size = Math.Max(1, m_width);
-			painter.FillEllipse(new ImGearRectangle(m_points[0].X - size / 2, m_points[0].Y - size / 2, size, size), m_color, m_opacity);
 		}
 	}
 

@@ -224,7 +224,7 @@ namespace ImageGear.ART
             ImGearPoint diff2 = new ImGearPoint(
                 points[points.Length - 1], points[0]);
             // Closing edge from the last point back to the first. An empty array reaches this line
-            // and fails on indexing when isClosed is true.
+            // and fails on indexing when close is true.
             perimeter += diff2.GetLength();
             return perimeter;
         }

@@ -123,8 +123,8 @@ namespace ImageGear.ART
                     m_resolution.Units = ImGearResolutionUnits.INCHES;
                 }
 
-                // All later conversions assume meter based resolution, as the measurement units
-                // count per meter, so this runs after the defaults above and before UpdateAspects.
+                // All later conversions assume meter based resolution, so this runs after the
+                // defaults above and before UpdateAspects.
                 m_resolution.ConvertUnits(ImGearResolutionUnits.METERS);
                 
                 this.UpdateAspects();

@@ -10,18 +10,15 @@ namespace ImageGear.ART
 	public partial class ImGearARTPage
 	{
 		/// <summary>
-		/// Device pixels around an outline that still count as on it.
-		/// </summary>
-		const int HitTolerance = 3;
-
-		/// <summary>
 		/// The id of the frontmost visible mark under the device point, or -1 when there is
-		/// none. Image-coordinate marks are tested through the page display and offsets.
+		/// none. Image-coordinate marks are tested through the page display and offsets when
+		/// the display has a page; other marks are in device coordinates.
 		/// </summary>
 		internal int HitTest(ImGearPoint devicePoint, IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, IGGraphics gr, int offsetLeft, int offsetTop)
 		{
-			IGeometryConverter imageConverter = new CoordinateConverter(pageView, pageDisplay, this, gr == null ? null : gr.GetGraphics(), offsetLeft, offsetTop);
-			IGeometryConverter deviceConverter = new GraphicsCoordinateConverter(pageView, pageDisplay, gr == null ? null : gr.GetGraphics());
+			System.Drawing.Graphics graphics = gr == null ? null : gr.GetGraphics();
+			k pageIterator = pageDisplay != null && pageDisplay.Page != null ? new ViewPageTransform(pageView, pageDisplay, this, graphics, offsetLeft, offsetTop, 1.0) : null;
+			Ⴀ context = new Ⴀ(graphics, false);
 			object[] entries = new object[markEntries.Count];
 			int count = 0;
 			foreach (MarkEntry entry in markEntries)
@@ -31,12 +28,12 @@ namespace ImageGear.ART
 				MarkEntry entry = (MarkEntry)entries[i];
 				if (!entry.m_mark.Visible)
 					continue;
-				IGeometryConverter converter = entry.m_Type == ImGearARTCoordinatesType.IMAGE_COORD ? imageConverter : deviceConverter;
-				ImGearDoublePoint[] point = { new ImGearDoublePoint(devicePoint.X + 0.5, devicePoint.Y + 0.5) };
-				converter.ConvertArrayFromPoints(point);
-				point[0] = new ImGearDoublePoint(point[0].X - 0.5, point[0].Y - 0.5);
-				double tolerance = Math.Max(1, converter.ToImageUnits(HitTolerance));
-				if (entry.m_mark.m_HitTest(point[0], tolerance) != ImGearARTMarkHitTest.OUTSIDE)
+				k converter = entry.m_Type == ImGearARTCoordinatesType.IMAGE_COORD ? pageIterator : null;
+				IImGearPoint point = devicePoint;
+				// The transform adds the offsets towards the device only, so they are taken off here.
+				if (converter != null)
+					point = converter.ToImagePoint(new ImGearPoint(devicePoint.X - offsetLeft, devicePoint.Y - offsetTop));
+				if (transformCache.HitTest(entry.m_mark, new ImGearDoublePoint(point.X, point.Y), context, converter, false) != ImGearARTMarkHitTest.OUTSIDE)
 					return entry.m_nID;
 			}
 			return -1;

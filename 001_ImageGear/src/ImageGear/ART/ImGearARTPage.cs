@@ -63,6 +63,7 @@ namespace ImageGear.ART
 		public ImGearARTPage()
 		{
 			ResetState();
+			transformCache = new MarkPainter();
 		}
 
 		/// <summary>
@@ -414,9 +415,12 @@ namespace ImageGear.ART
 			// Without a target bitmap nothing is drawn or removed.
 			if (control != null)
 			{
-				IGeometryConverter pageIterator = new CoordinateConverter(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop);
+				// Without a display the marks' image coordinates are the bitmap's.
+				k pageIterator = imGearPageDisplay == null ? null : new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
 
-				MarkPainter stkGroups = new MarkPainter(imGearScrollableView, gr, pageIterator);
+				Ⴀ stkGroups = new Ⴀ(gr.GetGraphics(), false);
+
+				transformCache.BeginRender(stkGroups);
 
 				foreach (int nGroupIndex in rgTreeViewMarkIDs)
 				{
@@ -439,27 +443,15 @@ namespace ImageGear.ART
 						if (markInfo.m_Type != ImGearARTCoordinatesType.IMAGE_COORD || image == null)
 							continue;
 
-						if (markInfo.m_mark.Type == ImGearARTMarkType.CUSTOM)
-						{
-							string userType = ((ImGearARTCustomMark)markInfo.m_mark).UserType;
-
-							ImGearARTCustomDrawingController customController = null;
-                            
-							customController = ImGearARTCustomDrawingController.GetCustomController(userType);
-
-							if (customController != null)
-								customController.Draw((ImGearARTCustomMark)(markInfo.m_mark), stkGroups, stkGroups.m_gr.GetGraphics(), false);
-						}
-						else
-						{
-							markInfo.m_mark.m_Draw(stkGroups);
-						}
+						transformCache.DrawMark(markInfo.m_mark, stkGroups, pageIterator, 1.0, false);
 
 						// rgMarks has MarkCount slots, which is enough for every entry when each
 						// group is listed once.
 						rgMarks[nMarksTotal++] = markInfo.m_mark;
 					}
 				}
+
+				transformCache.EndRender(stkGroups);
 
 				// Removal waits until the drawing loop has finished, so group.ar is never
 				// shortened while it is being indexed. Every recorded mark is removed, including
@@ -477,15 +469,13 @@ namespace ImageGear.ART
 			{
 				IGGraphics gr = graphics as IGGraphics;
 
-				IGeometryConverter pageIterator = new CoordinateConverter(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop);
+				k pageIterator = new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
 
-				IGeometryConverter groupIterator = new GraphicsCoordinateConverter(imGearScrollableView, imGearPageDisplay, gr.GetGraphics());
+				// resY is not read: fonts are sized in points, which the graphics turns into its
+				// own device resolution.
+				Ⴀ stkGroups = new Ⴀ(gr.GetGraphics(), printing);
 
-				MarkPainter stkOverlay = new MarkPainter(imGearScrollableView, gr, pageIterator, resY);
-				stkOverlay.DoPrint = printing;
-
-				MarkPainter stkGroups = new MarkPainter(imGearScrollableView, gr, groupIterator, resY);
-				stkGroups.DoPrint = printing;
+				transformCache.BeginRender(stkGroups);
 
 				// Marks are drawn in markEntries order, not group order, so later entries paint
 				// over earlier ones. This is the list the z-order methods rearrange.
@@ -494,32 +484,20 @@ namespace ImageGear.ART
 					if (!markInfo.m_mark.Visible)
 						continue;
 
-					MarkPainter stk = stkGroups;
+					k stk = null;
 
 					// Image-coordinate marks use the page converter with the display offsets, but
-					// only when the display has a page. All other marks use the graphics
-					// converter.
+					// only when the display has a page. All other marks are drawn in device
+					// coordinates.
 					if (markInfo.m_Type == ImGearARTCoordinatesType.IMAGE_COORD && imGearPageDisplay.Page != null)
-						stk = stkOverlay;
+						stk = pageIterator;
 
-					if (markInfo.m_mark.Type == ImGearARTMarkType.CUSTOM)
-					{
-						string userType = ((ImGearARTCustomMark) markInfo.m_mark).UserType;
-
-						ImGearARTCustomDrawingController customController = ImGearARTCustomDrawingController.GetCustomController(userType);
-						if (customController != null)
-							customController.Draw((ImGearARTCustomMark)(markInfo.m_mark), stk, stk.m_gr.GetGraphics(), markInfo.m_bSelected);
-					}
-					else
-					{
-						markInfo.m_mark.m_Draw(stk);
-
-						// Selection handles are drawn after the mark so they sit on top of it.
-						// Custom controllers receive the selected flag and draw their own handles.
-						if (markInfo.m_bSelected)
-							markInfo.m_mark.m_Selection(stk);
-					}
+					// Selection handles are drawn after the mark so they sit on top of it.
+					// Custom controllers receive the selected flag and draw their own handles.
+					transformCache.DrawMark(markInfo.m_mark, stkGroups, stk, 1.0, markInfo.m_bSelected);
 				}
+
+				transformCache.EndRender(stkGroups);
 			}
 		}
 
@@ -639,17 +617,17 @@ namespace ImageGear.ART
 		public void ConvertCoordinates(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, Graphics graphics,
 			ImGearCoordConvModes mode, Array points)
 		{
-			CoordinateConverter page_levels = new CoordinateConverter(pageView, pageDisplay, this, graphics, 0, 0);
+			k page_levels = new ViewPageTransform(pageView, pageDisplay, this, graphics, 0, 0, 1.0);
 
 			switch (mode)
 			{
 				// Any other mode leaves the points unchanged.
 				case ImGearCoordConvModes.DEVICE_TO_IMAGE: 
-					page_levels.ConvertArrayFromPoints(points);
+					page_levels.ToImagePoints(points);
 					break;
 
 				case ImGearCoordConvModes.IMAGE_TO_DEVICE: 
-					page_levels.ConvertArrayToPoints(points);
+					page_levels.ToDisplayPoints(points);
 					break;
 			}
 		}

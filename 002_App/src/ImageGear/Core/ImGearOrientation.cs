@@ -88,9 +88,10 @@ namespace ImageGear.Core
 		}
 
 		/// <summary>
-		/// The orientation of an image placed by first and then shown through second.
+		/// Sets first to the orientation of an image placed by first and then shown through
+		/// second, and returns it.
 		/// </summary>
-		public static ImGearOrientation Combine(IImGearOrientation first, IImGearOrientation second)
+		public static ImGearOrientation Combine(ImGearOrientation first, IImGearOrientation second)
 		{
 			int[] a = GetAxes(first.Value);
 			int[] b = GetAxes(second.Value);
@@ -101,7 +102,8 @@ namespace ImageGear.Core
 				a[0] * b[0] + a[1] * b[2], a[0] * b[1] + a[1] * b[3],
 				a[2] * b[0] + a[3] * b[2], a[2] * b[1] + a[3] * b[3]
 			};
-			return new ImGearOrientation(FromAxes(axes));
+			first.Value = FromAxes(axes);
+			return first;
 		}
 
 		private static int[] GetAxes(ImGearOrientationModes mode)

@@ -64,7 +64,7 @@ namespace Imaging.Tests
 		}
 
 		// One mark of each kind the viewer knows, as the annotation XML stores them.
-		static ImGearARTMarkObjectXML[] StoredMarks()
+		internal static ImGearARTMarkObjectXML[] StoredMarks()
 		{
 			return new ImGearARTMarkObjectXML[]
 			{
@@ -89,7 +89,7 @@ namespace Imaging.Tests
 			return document;
 		}
 
-		static List<ShapeElement> Shapes(ImGearARTMarkObjectXML[] marks)
+		internal static List<ShapeElement> Shapes(ImGearARTMarkObjectXML[] marks)
 		{
 			List<ShapeElement> shapes = new List<ShapeElement>();
 			foreach (ImGearARTMarkObjectXML mark in marks)
@@ -97,14 +97,14 @@ namespace Imaging.Tests
 			return shapes;
 		}
 
-		static string Xml(object value)
+		internal static string Xml(object value)
 		{
 			StringWriter text = new StringWriter();
 			new XmlSerializer(value.GetType()).Serialize(text, value);
 			return text.ToString();
 		}
 
-		static MemoryStream Serialized(ImGearARTDocumentXML document)
+		internal static MemoryStream Serialized(ImGearARTDocumentXML document)
 		{
 			MemoryStream stream = new MemoryStream();
 			new XmlSerializer(typeof(ImGearARTDocumentXML)).Serialize(stream, document);
@@ -214,7 +214,7 @@ namespace Imaging.Tests
 
 		// The site's own folder (web/) and the controls' resources, found from the test's build
 		// folder upwards.
-		static string RepositoryPath(params string[] parts)
+		internal static string RepositoryPath(params string[] parts)
 		{
 			string folder = Path.GetDirectoryName(new Uri(typeof(WebUiTests).Assembly.CodeBase).LocalPath);
 			while (!File.Exists(Path.Combine(folder, "web", "Viewer.aspx")))

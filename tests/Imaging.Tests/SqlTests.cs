@@ -80,6 +80,8 @@ namespace Imaging.Tests
 				{
 					ImGearARTDocumentXML read = (ImGearARTDocumentXML)ArtDocumentCodec.ReadDocument(connection.OpenDocument("doc.png").Read());
 					Stream unknown = connection.OpenDocument("none.png").Read();
+					// The connection still takes commands after reading a document it has no row for.
+					connection.OpenDocument("new.png").Write(WebUiTests.Serialized(document));
 					return new[] { WebUiTests.Xml(document.ARTPage[0]), WebUiTests.Xml(read.ARTPage[0]), read.ARTPage[1].ARTGroup[0].Objects.Length.ToString(),
 						unknown.Length + " " + (ArtDocumentCodec.ReadDocument(unknown) == null) };
 				}

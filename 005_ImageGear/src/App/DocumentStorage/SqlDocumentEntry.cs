@@ -110,12 +110,14 @@ namespace App.DocumentStorage
 						ms.Write(new Byte[] { }, 0, 0);
 						ms.Flush();
 						ms.Seek((long)0, SeekOrigin.Begin);
+						dr.Close();
 
 						return ms;
 					}
 					ms.Write(new Byte[] { }, 0, 0);
 					ms.Flush();
 					ms.Seek((long)0, SeekOrigin.Begin);
+					dr.Close();
 
 					return ms;
 				}

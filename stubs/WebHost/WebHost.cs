@@ -21,6 +21,7 @@ public sealed class WebHost : MarshalByRefObject
         string root = Path.GetFullPath(args.Length > 2 ? args[2] : ".");
 
         WebHost app = (WebHost)ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", root);
+        app.Port = port;
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://" + address + ":" + port + "/");
         listener.Start();
@@ -77,10 +78,13 @@ public sealed class WebHost : MarshalByRefObject
         return null;
     }
 
+    /// <summary>The port the site is reached on, which the URLs the site builds carry.</summary>
+    public int Port { get; set; } = 80;
+
     /// <summary>Runs one request through ASP.NET in the site's domain.</summary>
     public Reply Process(string verb, string path, string query, string[] headers, byte[] body)
     {
-        Request request = new Request(verb, path, query, headers, body);
+        Request request = new Request(verb, path, query, headers, body, Port);
         HttpRuntime.ProcessRequest(request);
         request.Done.WaitOne();
         return request.Reply;
@@ -100,24 +104,27 @@ public sealed class WebHost : MarshalByRefObject
         private readonly string m_path;
         private readonly string[] m_headers;
         private readonly byte[] m_body;
+        private readonly int m_port;
         private readonly MemoryStream m_output = new MemoryStream();
         private readonly List<string> m_replyHeaders = new List<string>();
         internal readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
         internal readonly Reply Reply = new Reply();
 
-        internal Request(string verb, string path, string query, string[] headers, byte[] body)
+        internal Request(string verb, string path, string query, string[] headers, byte[] body, int port)
             : base(path.TrimStart('/'), query, new StringWriter())
         {
             m_verb = verb;
             m_path = path;
             m_headers = headers;
             m_body = body;
+            m_port = port;
         }
 
         public override string GetHttpVerbName() { return m_verb; }
         public override string GetUriPath() { return m_path; }
         public override string GetLocalAddress() { return "127.0.0.1"; }
         public override string GetRemoteAddress() { return "127.0.0.1"; }
+        public override int GetLocalPort() { return m_port; }
 
         public override string GetKnownRequestHeader(int index)
         {

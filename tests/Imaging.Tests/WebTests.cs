@@ -80,13 +80,47 @@ namespace Imaging.Tests
 			File.WriteAllBytes(Path.Combine(root, "page.png"), PagePng());
 			File.WriteAllText(Path.Combine(Path.GetTempPath(), "outside-" + Path.GetFileName(root) + ".txt"), "x");
 			FileImageDataProvider provider = Provider(root);
-			Assert.Equal("FileImageDataProvider", provider.Name);
+			Assert.Equal("files", provider.Name);
 			using (Stream stream = provider.GetImage("page.png"))
 				Assert.Equal(PagePng().Length, stream.Length);
 			Assert.Null(provider.GetImage("missing.png"));
 			Assert.Null(provider.GetImage("../outside-" + Path.GetFileName(root) + ".txt"));
 			Assert.Null(provider.GetImage(""));
 			File.Delete(Path.Combine(Path.GetTempPath(), "outside-" + Path.GetFileName(root) + ".txt"));
+		}
+
+		// Reads the configured default provider in a domain of its own, which has the configuration
+		// file the test writes.
+		public sealed class DefaultProvider : MarshalByRefObject
+		{
+			public string Found()
+			{
+				ImageDataProvider provider = (ImageDataProvider)ImageDataProviderManager.Provider;
+				return provider.Name + " " + provider.GetType().Name;
+			}
+		}
+
+		[Fact]
+		public void DefaultSqlProviderIsFoundByItsConfiguredName()
+		{
+			// The section leaves out its default, so the default name SqlImageProvider is looked up.
+			string config = Path.Combine(root, "site.config");
+			File.WriteAllText(config, "<configuration><configSections><sectionGroup name=\"imageGear\"><section name=\"dataConfig\" type=\""
+				+ typeof(ImageDataProviderConfiguration).AssemblyQualifiedName + "\" /></sectionGroup></configSections><imageGear><dataConfig><providers>"
+				+ "<add name=\"SqlImageProvider\" type=\"" + typeof(SqlImageDataProvider).AssemblyQualifiedName + "\" connectionStringName=\"images\""
+				+ " commandText=\"SELECT image FROM images WHERE id = @id\" parameterName=\"@id\" outputColumnName=\"image\""
+				+ " pathColumn=\"path\" valueColumn=\"art\" tableName=\"art\" labelColumn=\"label\" /></providers></dataConfig></imageGear></configuration>");
+			AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
+			AppDomain domain = AppDomain.CreateDomain("providers", null, setup);
+			try
+			{
+				DefaultProvider probe = (DefaultProvider)domain.CreateInstanceAndUnwrap(typeof(DefaultProvider).Assembly.FullName, typeof(DefaultProvider).FullName);
+				Assert.Equal("SqlImageProvider SqlImageDataProvider", probe.Found());
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Transactions;
 using System.Xml.Serialization;
 using Annotations.Marks;
@@ -225,14 +226,15 @@ namespace Imaging.Tests
 		static readonly string[] headers = { "User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:100.0) Gecko/20100101 Firefox/100.0" };
 
 		// The site of web/ (its web.config and Viewer.aspx) with Imaging.dll in bin/, run by Mono's
-		// System.Web in its own application domain, as web/run does with WebHost. The stand-in
-		// image component is compiled into this test assembly, which stands in bin/ under the
-		// name web.config gives the component.
-		WebHost Site(out string site)
+		// System.Web in its own application domain, as web/run does with WebHost; it holds the
+		// page Viewer.aspx shows, sample.png. The stand-in image component is compiled into this
+		// test assembly, which stands in bin/ under the name web.config gives the component.
+		WebHost Site()
 		{
-			site = Path.Combine(root, "site");
+			string site = Path.Combine(root, "site");
 			Directory.CreateDirectory(Path.Combine(site, "bin"));
 			Directory.CreateDirectory(Path.Combine(site, "App_Data", "images"));
+			File.WriteAllBytes(Path.Combine(site, "App_Data", "images", "sample.png"), WebTests.PagePng());
 			string build = Path.GetDirectoryName(new Uri(typeof(WebUiTests).Assembly.CodeBase).LocalPath);
 			foreach (string dll in new[] { "Imaging.dll", "Imaging.Tests.dll" })
 				File.Copy(Path.Combine(build, dll), Path.Combine(site, "bin", dll));
@@ -245,10 +247,8 @@ namespace Imaging.Tests
 		[Fact]
 		public void HandlerServesPageImagesFromTheFileProvider()
 		{
-			string site;
-			WebHost host = Site(out site);
-			File.WriteAllBytes(Path.Combine(site, "App_Data", "images", "page.png"), WebTests.PagePng());
-			string query = "i=" + DocumentIdentifierEncoder.Encode("page.png") + "&p=0&a=";
+			WebHost host = Site();
+			string query = "i=" + DocumentIdentifierEncoder.Encode("sample.png") + "&p=0&a=";
 
 			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", query + "x", headers, new byte[0]);
 			Assert.True(200 == page.Status, Encoding.UTF8.GetString(page.Body));
@@ -265,10 +265,37 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void ViewerPageRendersTheControlsWithTheirScriptsAndStyles()
+		public void PageRequestAfterAFailedOneStillGetsItsImage()
 		{
-			string site;
-			WebHost host = Site(out site);
+			// The failed request has the pool replace its worker on the worker's own thread, where
+			// no request is current; the new worker still finds the component in bin/.
+			WebHost host = Site();
+			string query = "i=" + DocumentIdentifierEncoder.Encode("sample.png") + "&a=x&p=";
+			host.Process("GET", "/ImageHandler.ashx", query + "5", headers, new byte[0]);
+			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", query + "0", headers, new byte[0]);
+			Assert.True(200 == page.Status && page.Body.Length > 0, Encoding.UTF8.GetString(page.Body));
+			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(new MemoryStream(page.Body)))
+				Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
+		}
+
+		// Checks with node that the script parses, as a browser would take it.
+		void AssertParses(string script, string name)
+		{
+			string file = Path.Combine(root, "check.js");
+			File.WriteAllText(file, script);
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("node", "--check \"" + file + "\"") { UseShellExecute = false, RedirectStandardError = true };
+			using (System.Diagnostics.Process node = System.Diagnostics.Process.Start(start))
+			{
+				string error = node.StandardError.ReadToEnd();
+				node.WaitForExit();
+				Assert.True(node.ExitCode == 0, name + ": " + error);
+			}
+		}
+
+		[Fact]
+		public void ViewerPageServesScriptsThatParseAndThumbnailsThatLoad()
+		{
+			WebHost host = Site();
 
 			WebHost.Reply reply = host.Process("GET", "/Viewer.aspx", string.Empty, headers, new byte[0]);
 			string html = Encoding.UTF8.GetString(reply.Body);
@@ -277,12 +304,15 @@ namespace Imaging.Tests
 				Assert.Contains("<div id=\"" + id + "\"", html);
 
 			// Every script and style the page links is fetched; the library's own are among them.
+			// Every script parses.
 			StringBuilder served = new StringBuilder();
-			foreach (System.Text.RegularExpressions.Match link in System.Text.RegularExpressions.Regex.Matches(html, "(?:src|href)=\"(/(?:Script|Web)Resource\\.axd)\\?([^\"]+)\""))
+			foreach (Match link in Regex.Matches(html, "(src|href)=\"(/(?:Script|Web)Resource\\.axd)\\?([^\"]+)\""))
 			{
-				WebHost.Reply resource = host.Process("GET", link.Groups[1].Value, System.Web.HttpUtility.HtmlDecode(link.Groups[2].Value), headers, new byte[0]);
+				WebHost.Reply resource = host.Process("GET", link.Groups[2].Value, System.Web.HttpUtility.HtmlDecode(link.Groups[3].Value), headers, new byte[0]);
 				Assert.Equal(200, resource.Status);
 				served.Append(Encoding.UTF8.GetString(resource.Body));
+				if (link.Groups[1].Value == "src")
+					AssertParses(Encoding.UTF8.GetString(resource.Body), link.Value);
 			}
 			Assert.Contains("rel=\"stylesheet\"", html);
 			string resources = RepositoryPath("005_ImageGear", "src", "ImageGear", "Web", "UI", "Resources");
@@ -291,6 +321,23 @@ namespace Imaging.Tests
 				string first = File.ReadAllLines(Path.Combine(resources, file))[0].Trim();
 				Assert.True(served.ToString().Contains(first), file + " was not served");
 			}
+
+			// The page's own script blocks parse, once the viewer state script that PageView builds
+			// from hidden strings (from its key, a GUID, to the next statement) is left out.
+			foreach (Match block in Regex.Matches(html, "<script type=\"text/javascript\">(.*?)</script>", RegexOptions.Singleline))
+				AssertParses(Regex.Replace(block.Groups[1].Value, "[0-9a-f]{8}(-[0-9a-f]{4}){3}-[0-9a-f]{12}.*?(?=Sys\\.Application|var ViewerControl_|//\\]\\]>)", string.Empty, RegexOptions.Singleline), block.Value);
+			// The types they make are in the scripts served.
+			foreach (Match made in Regex.Matches(html, "(?:new |\\$create\\()([A-Za-z]+\\.[A-Za-z.]+)"))
+				Assert.Contains(made.Groups[1].Value + " = function", served.ToString());
+
+			// The thumbnail's image URL, as ThumbnailView.js builds it from the handler URL and the
+			// state its start-up script hands over, returns a JPEG.
+			Uri handler = new Uri(Regex.Match(html, "\"imageHandlerUrl\":\"([^\"]+)\"").Groups[1].Value);
+			Match state = Regex.Match(html, "JSObject\\('ThumbnailView1', 'extra=([^&]*)&page=([0-9]+)");
+			WebHost.Reply thumbnail = host.Process("GET", handler.AbsolutePath, "i=" + state.Groups[1].Value + "&p=" + state.Groups[2].Value + "&a=h&width=96&height=96", headers, new byte[0]);
+			Assert.True(200 == thumbnail.Status, handler + " " + Encoding.UTF8.GetString(thumbnail.Body));
+			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(new MemoryStream(thumbnail.Body)))
+				Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
 		}
 
 		// A page that is not raster, as the watermark provider sees a vector page.

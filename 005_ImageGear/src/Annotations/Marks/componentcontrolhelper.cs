@@ -355,7 +355,7 @@ namespace Annotations.Marks
                             if (!string.IsNullOrEmpty(appSetting))
                             {
                                 if (appSetting[0] == '~') // If there's a virtual path, then it's going to be a web site or app
-                                    m_assemblyPath = HttpContext.Current.Request.MapPath(appSetting);
+                                    m_assemblyPath = System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, appSetting.TrimStart('~', '/'));
                                 else
                                     m_assemblyPath = appSetting; // We're hoping it's an absolute path
                                 ComponentControlType = global::ImageGear.Web.ComponentControl.ImagXpress;
@@ -366,7 +366,7 @@ namespace Annotations.Marks
                                 if (!string.IsNullOrEmpty(appSetting))
                                 {
                                     if (appSetting[0] == '~') // If there's a virtual path, then it's going to be a web site or app
-                                        m_assemblyPath = HttpContext.Current.Request.MapPath(appSetting);
+                                        m_assemblyPath = System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, appSetting.TrimStart('~', '/'));
                                     else
                                         m_assemblyPath = appSetting; // We're hoping it's an absolute path
                                     ComponentControlType = global::ImageGear.Web.ComponentControl.DrarivanImage;
@@ -391,7 +391,7 @@ namespace Annotations.Marks
                             // If the key is empty or missing, the path is assigned as is (null or
                             // empty), and loading then fails inside the try block.
                             if (!string.IsNullOrEmpty(appSetting) && appSetting[0] == '~') // If there's a virtual path, then it's going to be a web site or app
-                                m_assemblyPath = HttpContext.Current.Request.MapPath(appSetting);
+                                m_assemblyPath = System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, appSetting.TrimStart('~', '/'));
                             else
                                 m_assemblyPath = appSetting; // We're hoping it's an absolute path
                         }
@@ -407,7 +407,7 @@ namespace Annotations.Marks
                         {
                             string appSetting = System.Configuration.ConfigurationManager.AppSettings["DrarivanImagePathReference"];
                             if (!string.IsNullOrEmpty(appSetting) && appSetting[0] == '~') // If there's a virtual path, then it's going to be a web site or app
-                                m_assemblyPath = HttpContext.Current.Request.MapPath(appSetting);
+                                m_assemblyPath = System.IO.Path.Combine(HttpRuntime.AppDomainAppPath, appSetting.TrimStart('~', '/'));
                             else
                                 m_assemblyPath = appSetting; // We're hoping it's an absolute path
                         }

@@ -70,12 +70,13 @@ namespace ImageGear.Web.DataProviders
 		/// <summary>
 		/// Initializes the private properties by read in them values from a config collection.
 		/// </summary>
-		/// <param name="name">Not used. Name of the provider to initialize.</param>
+		/// <param name="name">Name of the provider to initialize.</param>
 		/// <param name="config">NameValueCollection that will provide settings for the provider.</param>
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override void Initialize(string name, NameValueCollection config)
 		{
 			base.Initialize(name, config);
+			this.m_name = name;
 
 			////////////////////////// RootDir
 			string tempApplicationArtDRootDirectory = config[Resources.GetRequired(Resources.Keys.FileImageDataProviderParamArtDRootDirectory)];

@@ -164,6 +164,7 @@ namespace ImageGear.Web.DataProviders
         public override void Initialize(string name, NameValueCollection config)
         {
             base.Initialize(name, config);
+            this.name = name;
 
             // configure the connection string
             this.connStrKey = config[ResourceStrings.ConfigurationAttribute_Connection];

@@ -571,31 +571,31 @@ namespace ImageGear.Web.UI
             {
                 descriptor.AddProperty("artEnableMode", false);
             }
-            if (this.OnPropertyChanged != null)
+            if (!string.IsNullOrEmpty(this.OnPropertyChanged))
             {
                 descriptor.AddEvent("onPropertyChanged", this.OnPropertyChanged);
             }
-            if (this.OnPageOpening != null)
+            if (!string.IsNullOrEmpty(this.OnPageOpening))
             {
                 descriptor.AddEvent("onPageOpening", this.OnPageOpening);
             }
-            if (this.OnPageOpened != null)
+            if (!string.IsNullOrEmpty(this.OnPageOpened))
             {
                 descriptor.AddEvent("onPageOpened", this.OnPageOpened);
             }
-            if (this.OnPageClosed != null)
+            if (!string.IsNullOrEmpty(this.OnPageClosed))
             {
                 descriptor.AddEvent("onPageClosed", this.OnPageClosed);
             }
-            if (this.OnMouseDown != null)
+            if (!string.IsNullOrEmpty(this.OnMouseDown))
             {
                 descriptor.AddEvent("onMouseDown", this.OnMouseDown);
             }
-            if (this.OnMouseUp != null)
+            if (!string.IsNullOrEmpty(this.OnMouseUp))
             {
                 descriptor.AddEvent("onMouseUp", this.OnMouseUp);
             }
-            if(this.OnMouseMove != null)
+            if(!string.IsNullOrEmpty(this.OnMouseMove))
             {
                 descriptor.AddEvent("onMouseMove", this.OnMouseMove);
             }

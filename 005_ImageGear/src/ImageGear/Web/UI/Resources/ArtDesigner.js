@@ -11,9 +11,8 @@ Ext.ImageGear.Web.UI.ArtDesigner = {
         return layer;
     },
     store: function (pageView, marks) {
-        var key = pageView.get_clientViewerStateKey();
-        var field = key ? document.getElementById(key) : null;
-        var state = pageView.get_viewerState() || {};
+        var field = document.getElementsByName(pageView.get_viewerState())[0];
+        var state = pageView.readViewerState();
         state.marks = marks;
         if (field) field.value = Sys.Serialization.JavaScriptSerializer.serialize(state);
     }

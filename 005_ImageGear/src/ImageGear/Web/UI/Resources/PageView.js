@@ -8,7 +8,7 @@ Ext.ImageGear.Web.UI.PageView = function (element) {
 };
 
 Ext.ImageGear.Web.UI.PageView.properties = ["artEnableMode", "clientDebug", "clientDebugErrorLevel",
-    "clientViewerStateKey", "imageHandler", "imageHandlerUrl", "magnifierHeight", "magnifierMagnification",
+    "imageHandler", "imageHandlerUrl", "magnifierHeight", "magnifierMagnification",
     "magnifierWidth", "mouseTool", "presentationQuality", "scrollBars", "viewerState"];
 Ext.ImageGear.Web.UI.PageView.events = ["contextMenu", "markAdded", "markChanged", "markCreating", "markRemoved",
     "markReordered", "markSelectionChanged", "marksLoaded", "mouseDown", "mouseMove", "mouseUp", "pageClosed",
@@ -19,9 +19,15 @@ Ext.ImageGear.Web.UI.PageView.prototype = {
         Ext.ImageGear.Web.UI.PageView.callBaseMethod(this, "initialize");
         this.openPage();
     },
+    // The server names the hidden field that keeps the viewer state as JSON (securedUrlClient,
+    // pageNumber, ...), which post-backs carry back to it.
+    readViewerState: function () {
+        var field = document.getElementsByName(this._values.viewerState)[0];
+        return field && field.value ? Sys.Serialization.JavaScriptSerializer.deserialize(field.value) : {};
+    },
     // The state carries the encoded document identifier and the page number.
     openPage: function () {
-        var state = this._values.viewerState || {};
+        var state = this.readViewerState();
         var id = state.securedUrlClient || state.documentIdentifier;
         if (!id) return;
         var handler = this._values.imageHandlerUrl || this._values.imageHandler || "ImageHandler.ashx";

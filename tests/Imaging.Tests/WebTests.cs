@@ -3,9 +3,11 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using App.Layout;
 using ComponentFactory;
+using ImageGear.Core;
 using ImageGear.Web;
 using ImageGear.Web.DataProviders;
 using Xunit;
@@ -89,14 +91,36 @@ namespace Imaging.Tests
 			File.Delete(Path.Combine(Path.GetTempPath(), "outside-" + Path.GetFileName(root) + ".txt"));
 		}
 
-		// Reads the configured default provider in a domain of its own, which has the configuration
-		// file the test writes.
-		public sealed class DefaultProvider : MarshalByRefObject
+		// Asks in a domain of its own, so what the web part's statics hold comes from the question
+		// alone; the domain reads the configuration file given.
+		public sealed class OwnDomain : MarshalByRefObject
 		{
-			public string Found()
+			public string DefaultProvider()
 			{
 				ImageDataProvider provider = (ImageDataProvider)ImageDataProviderManager.Provider;
 				return provider.Name + " " + provider.GetType().Name;
+			}
+
+			// The converter that pages saved without a licence are handed to.
+			public string SaveRestriction()
+			{
+				LicenseInitializer.EnsureInitialized();
+				object converter = typeof(ImGearLicense).GetField("licenseCheck", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				return converter == null ? null : converter.GetType().Name;
+			}
+
+			internal static string Ask(string config, Func<OwnDomain, string> question)
+			{
+				AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
+				AppDomain domain = AppDomain.CreateDomain("own", null, setup);
+				try
+				{
+					return question((OwnDomain)domain.CreateInstanceAndUnwrap(typeof(OwnDomain).Assembly.FullName, typeof(OwnDomain).FullName));
+				}
+				finally
+				{
+					AppDomain.Unload(domain);
+				}
 			}
 		}
 
@@ -110,17 +134,7 @@ namespace Imaging.Tests
 				+ "<add name=\"SqlImageProvider\" type=\"" + typeof(SqlImageDataProvider).AssemblyQualifiedName + "\" connectionStringName=\"images\""
 				+ " commandText=\"SELECT image FROM images WHERE id = @id\" parameterName=\"@id\" outputColumnName=\"image\""
 				+ " pathColumn=\"path\" valueColumn=\"art\" tableName=\"art\" labelColumn=\"label\" /></providers></dataConfig></imageGear></configuration>");
-			AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
-			AppDomain domain = AppDomain.CreateDomain("providers", null, setup);
-			try
-			{
-				DefaultProvider probe = (DefaultProvider)domain.CreateInstanceAndUnwrap(typeof(DefaultProvider).Assembly.FullName, typeof(DefaultProvider).FullName);
-				Assert.Equal("SqlImageProvider SqlImageDataProvider", probe.Found());
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-			}
+			Assert.Equal("SqlImageProvider SqlImageDataProvider", OwnDomain.Ask(config, domain => domain.DefaultProvider()));
 		}
 
 		[Fact]
@@ -134,6 +148,12 @@ namespace Imaging.Tests
 		{
 			Assert.False(LicenseInitializer.EnsureInitialized());
 			Assert.False(LicenseInitializer.VerifyLicense());
+		}
+
+		[Fact]
+		public void LicenceStartRegistersTheWatermarkForSavedPages()
+		{
+			Assert.Equal("WebWatermarkProvider", OwnDomain.Ask(null, domain => domain.SaveRestriction()));
 		}
 	}
 }

@@ -35,6 +35,8 @@ namespace App.Layout
 				oemLicenseKey = ConfigurationManager.AppSettings[StringDecoder.DecodeString(454670951)];
 
 				PlatformSetup.Initialize();
+				// Pages saved without a licence go through the evaluation watermark.
+				WebWatermarkProvider.Register();
 
 				// IntPtr.Size is 8 in a 64-bit process and 4 in a 32-bit one, so this picks the
 				// log message and default solution name by process bitness.

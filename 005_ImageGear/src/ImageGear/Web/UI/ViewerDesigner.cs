@@ -165,7 +165,7 @@ namespace ImageGear.Web.UI
                     if (config != null)
                     {
                         //Get the httpHandlers to see if our handler exists, if not add it
-                        HttpHandlersSection httpHandler = (HttpHandlersSection)config.GetSection("httpHandlers");
+                        HttpHandlersSection httpHandler = (HttpHandlersSection)config.GetSection("system.web/httpHandlers");
                         if (httpHandler == null)
                         {
                             httpHandler = new HttpHandlersSection();
@@ -212,7 +212,7 @@ namespace ImageGear.Web.UI
                 if (config != null)
                 {
                     //Get our handler object from the handler section and see if it exists
-                    HttpHandlersSection httpHandler = (HttpHandlersSection)config.GetSection("httpHandlers");
+                    HttpHandlersSection httpHandler = (HttpHandlersSection)config.GetSection("system.web/httpHandlers");
                     if (httpHandler != null)
                     {
                         // IndexOf uses the collection's equality on a newly built action, so the

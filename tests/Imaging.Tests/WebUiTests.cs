@@ -229,9 +229,9 @@ namespace Imaging.Tests
 		// System.Web in its own application domain, as web/run does with WebHost; it holds the
 		// page Viewer.aspx shows, sample.png. The stand-in image component is compiled into this
 		// test assembly, which stands in bin/ under the name web.config gives the component.
-		WebHost Site()
+		WebHost Site(out string site)
 		{
-			string site = Path.Combine(root, "site");
+			site = Path.Combine(root, "site");
 			Directory.CreateDirectory(Path.Combine(site, "bin"));
 			Directory.CreateDirectory(Path.Combine(site, "App_Data", "images"));
 			File.WriteAllBytes(Path.Combine(site, "App_Data", "images", "sample.png"), WebTests.PagePng());
@@ -247,8 +247,10 @@ namespace Imaging.Tests
 		[Fact]
 		public void HandlerServesPageImagesFromTheFileProvider()
 		{
-			WebHost host = Site();
-			string query = "i=" + DocumentIdentifierEncoder.Encode("sample.png") + "&p=0&a=";
+			string site;
+			WebHost host = Site(out site);
+			File.WriteAllBytes(Path.Combine(site, "App_Data", "images", "page.png"), WebTests.PagePng());
+			string query = "i=" + DocumentIdentifierEncoder.Encode("page.png") + "&p=0&a=";
 
 			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", query + "x", headers, new byte[0]);
 			Assert.True(200 == page.Status, Encoding.UTF8.GetString(page.Body));
@@ -269,7 +271,7 @@ namespace Imaging.Tests
 		{
 			// The failed request has the pool replace its worker on the worker's own thread, where
 			// no request is current; the new worker still finds the component in bin/.
-			WebHost host = Site();
+			WebHost host = Site(out _);
 			string query = "i=" + DocumentIdentifierEncoder.Encode("sample.png") + "&a=x&p=";
 			host.Process("GET", "/ImageHandler.ashx", query + "5", headers, new byte[0]);
 			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", query + "0", headers, new byte[0]);
@@ -295,7 +297,7 @@ namespace Imaging.Tests
 		[Fact]
 		public void ViewerPageServesScriptsThatParseAndThumbnailsThatLoad()
 		{
-			WebHost host = Site();
+			WebHost host = Site(out _);
 
 			WebHost.Reply reply = host.Process("GET", "/Viewer.aspx", string.Empty, headers, new byte[0]);
 			string html = Encoding.UTF8.GetString(reply.Body);

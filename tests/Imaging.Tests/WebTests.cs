@@ -3,9 +3,11 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using App.Layout;
 using ComponentFactory;
+using ImageGear.Core;
 using ImageGear.Web;
 using ImageGear.Web.DataProviders;
 using Xunit;
@@ -80,13 +82,59 @@ namespace Imaging.Tests
 			File.WriteAllBytes(Path.Combine(root, "page.png"), PagePng());
 			File.WriteAllText(Path.Combine(Path.GetTempPath(), "outside-" + Path.GetFileName(root) + ".txt"), "x");
 			FileImageDataProvider provider = Provider(root);
-			Assert.Equal("FileImageDataProvider", provider.Name);
+			Assert.Equal("files", provider.Name);
 			using (Stream stream = provider.GetImage("page.png"))
 				Assert.Equal(PagePng().Length, stream.Length);
 			Assert.Null(provider.GetImage("missing.png"));
 			Assert.Null(provider.GetImage("../outside-" + Path.GetFileName(root) + ".txt"));
 			Assert.Null(provider.GetImage(""));
 			File.Delete(Path.Combine(Path.GetTempPath(), "outside-" + Path.GetFileName(root) + ".txt"));
+		}
+
+		// Asks in a domain of its own, so what the web part's statics hold comes from the question
+		// alone; the domain reads the configuration file given.
+		public sealed class OwnDomain : MarshalByRefObject
+		{
+			public string DefaultProvider()
+			{
+				ImageDataProvider provider = (ImageDataProvider)ImageDataProviderManager.Provider;
+				return provider.Name + " " + provider.GetType().Name;
+			}
+
+			// The converter that pages saved without a licence are handed to.
+			public string SaveRestriction()
+			{
+				LicenseInitializer.EnsureInitialized();
+				object converter = typeof(ImGearLicense).GetField("licenseCheck", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				return converter == null ? null : converter.GetType().Name;
+			}
+
+			internal static string Ask(string config, Func<OwnDomain, string> question)
+			{
+				AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
+				AppDomain domain = AppDomain.CreateDomain("own", null, setup);
+				try
+				{
+					return question((OwnDomain)domain.CreateInstanceAndUnwrap(typeof(OwnDomain).Assembly.FullName, typeof(OwnDomain).FullName));
+				}
+				finally
+				{
+					AppDomain.Unload(domain);
+				}
+			}
+		}
+
+		[Fact]
+		public void DefaultSqlProviderIsFoundByItsConfiguredName()
+		{
+			// The section leaves out its default, so the default name SqlImageProvider is looked up.
+			string config = Path.Combine(root, "site.config");
+			File.WriteAllText(config, "<configuration><configSections><sectionGroup name=\"imageGear\"><section name=\"dataConfig\" type=\""
+				+ typeof(ImageDataProviderConfiguration).AssemblyQualifiedName + "\" /></sectionGroup></configSections><imageGear><dataConfig><providers>"
+				+ "<add name=\"SqlImageProvider\" type=\"" + typeof(SqlImageDataProvider).AssemblyQualifiedName + "\" connectionStringName=\"images\""
+				+ " commandText=\"SELECT image FROM images WHERE id = @id\" parameterName=\"@id\" outputColumnName=\"image\""
+				+ " pathColumn=\"path\" valueColumn=\"art\" tableName=\"art\" labelColumn=\"label\" /></providers></dataConfig></imageGear></configuration>");
+			Assert.Equal("SqlImageProvider SqlImageDataProvider", OwnDomain.Ask(config, domain => domain.DefaultProvider()));
 		}
 
 		[Fact]
@@ -100,6 +148,12 @@ namespace Imaging.Tests
 		{
 			Assert.False(LicenseInitializer.EnsureInitialized());
 			Assert.False(LicenseInitializer.VerifyLicense());
+		}
+
+		[Fact]
+		public void LicenceStartRegistersTheWatermarkForSavedPages()
+		{
+			Assert.Equal("WebWatermarkProvider", OwnDomain.Ask(null, domain => domain.SaveRestriction()));
 		}
 	}
 }

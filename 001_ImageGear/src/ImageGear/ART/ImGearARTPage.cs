@@ -790,8 +790,11 @@ namespace ImageGear.ART
 		{
 			foreach (ImGearARTGroup group in Groups)
 				foreach (MarkEntry markInfo in group.ar)
-					if (markInfo.m_mark == mark)
+					if (markInfo.m_mark == mark && markInfo.m_bSelected != state)
+					{
 						markInfo.m_bSelected = state;
+						OnMarkSelectionChanged(new ImGearARTMarkEventArgs(markInfo.m_mark));
+					}
 		}
 
 		/// <summary>
@@ -1257,7 +1260,7 @@ namespace ImageGear.ART
 				// the caller's object out of the page.
 				if (m_bounds != value)
 				{
-					m_bounds = new IGRectangle(value);
+					m_bounds = value == null ? null : new IGRectangle(value);
 
 					base.OnPropertyChanged( TextResolver.DecodeString(305715169) );
 				}

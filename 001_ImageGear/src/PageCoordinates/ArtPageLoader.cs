@@ -284,6 +284,7 @@ namespace PageCoordinates
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                 }
                 else
@@ -294,6 +295,7 @@ namespace PageCoordinates
                     System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(ImageGear.ART.XML.ImGearARTDocumentXML));
                     ImageGear.ART.XML.ImGearARTDocumentXML documentXml = ArtPageMapper.ToDocumentXml(page);
                     xmlSerializer.Serialize(stream, documentXml);
+                    stream.SetLength(stream.Position);
                 }
             }
         }

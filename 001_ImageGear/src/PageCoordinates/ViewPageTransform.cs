@@ -382,8 +382,8 @@ namespace PageCoordinates
                         y = height - y;
                         break;
                     case ImGearOrientationModes.LEFT_TOP:
-                        newX = height - y;
-                        newY = width - x;
+                        newX = y;
+                        newY = x;
                         x = newX;
                         y = newY;
                         break;
@@ -394,8 +394,8 @@ namespace PageCoordinates
                         y = newY;
                         break;
                     case ImGearOrientationModes.RIGHT_BOTTOM:
-                        newX = y;
-                        newY = x;
+                        newX = height - y;
+                        newY = width - x;
                         x = newX;
                         y = newY;
                         break;
@@ -420,7 +420,7 @@ namespace PageCoordinates
                 // points.
                 ImGearOrientation ImGearOrientationReturn = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
                 if (artPage != null)
-                    ImGearOrientation.Combine(ImGearOrientationReturn, artPage.Orientation);
+                    ImGearOrientationReturn = ImGearOrientation.Combine(ImGearOrientationReturn, artPage.Orientation);
                 return ImGearOrientationReturn.Value;
             }
         }
@@ -433,7 +433,7 @@ namespace PageCoordinates
                 // This composes the two the same way the conversions stack.
                 ImGearOrientation ImGearOrientationReturn = new ImGearOrientation(ImGearOrientationModes.TOP_LEFT);
                 if (artPage != null)
-                    ImGearOrientation.Combine(ImGearOrientationReturn, artPage.Orientation);
+                    ImGearOrientationReturn = ImGearOrientation.Combine(ImGearOrientationReturn, artPage.Orientation);
                 if (pageDisplay != null)
                     ImGearOrientationReturn = ImGearOrientation.Combine(ImGearOrientationReturn, pageDisplay.Orientation);
                 return ImGearOrientationReturn.Value;

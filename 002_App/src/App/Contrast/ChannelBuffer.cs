@@ -195,7 +195,7 @@ namespace App.Contrast
         /// <param name="width"></param>
         /// <param name="height"></param>
         /// <param name="bitDepth"></param>
-        /// <param name="ColorPalette">can be null; a 256-entry grayscale palette is used then</param>
+        /// <param name="ColorPalette">can be null; a grayscale palette with one entry per pixel value is used then</param>
 		/// <param name="buffer">if equels to null, new system memory buffer will be aalocated</param>
 		public ChannelBuffer(int width, int height, int bitDepth, ImGearRGBQuad[] ColorPalette, 
 			byte[] buffer, int X_PixelsPerMeter, int Y_PixelsPerMeter)
@@ -255,7 +255,7 @@ namespace App.Contrast
 			{
 				if (ColorPalette == null)
 				{
-					ColorPalette = new ImGearRGBQuad[256];
+					ColorPalette = new ImGearRGBQuad[palLength];
 					for (int i = 0; i < ColorPalette.Length; i++)
 						ColorPalette[i].Red = ColorPalette[i].Green = ColorPalette[i].Blue = (byte)i;
 				}

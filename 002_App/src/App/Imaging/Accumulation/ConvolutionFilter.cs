@@ -514,9 +514,9 @@ namespace App.Imaging.Accumulation
             KernelRowProcessor processor = new KernelRowProcessor(colorDib, kern, startChannel, channelCount, rect);
             RowAccumulatorBase accumulator = null;
 
-            // Only 8-bit CMYK is handled. Non-CMYK images pick by depth without checking sign, so
-            // 16-bit samples are read as stored signed shorts. Other depths leave accumulator
-            // null, and AllocTempRows then throws.
+            // Only 8-bit CMYK is handled. Non-CMYK images pick by depth, and the 16-bit accessor
+            // reads samples as signed or unsigned by the image's sign. Other depths leave
+            // accumulator null, and AllocTempRows then throws.
             if (colorDib.ColorSpace.Value == ImGearColorSpaceIDs.CMYK)
             {
                 if (colorDib.BitsPerChannel == 8)
@@ -968,7 +968,7 @@ namespace App.Imaging.Accumulation
 
             public override void WriteOutputRow(int opRow)
             {
-                m_outputOffset = opRow * m_Opt.m_rasterlength;
+                m_outputOffset = opRow * m_Opt.m_rasterlength + m_Opt.m_rectleft * m_Opt.m_actchannelcount;
                 int offset = m_outputOffset;
                 int step = m_Opt.m_actchannelcount;
                 int xLimit = m_Opt.m_rectleft + m_Opt.m_rectwidth;
@@ -1116,7 +1116,8 @@ namespace App.Imaging.Accumulation
             {
                 m_outputOffset = opRow * m_Opt.m_rasterlength;
                 // runs goes to m_runsDib starting at rectleft of the output row.
-                ImGearPixelArray ary = new ImGearPixelArray(m_Opt.m_srcwidth, m_Opt.m_actchannelcount, 1, (Array)runs);
+                ImGearPixelArray ary = new ImGearPixelArray(m_Opt.m_rectwidth, m_Opt.m_actchannelcount, 1);
+                Array.Copy(runs, m_Opt.m_rectleft, ary.Data, 0, m_Opt.m_rectwidth);
                 m_Opt.m_runsDib.UpdateRowFrom(m_Opt.m_rectleft, opRow, ary);
             }
 
@@ -1210,7 +1211,7 @@ namespace App.Imaging.Accumulation
 
             public override void WriteOutputRow(int opRow)
             {
-                m_outputOffset = opRow * m_Opt.m_rasterlength;
+                m_outputOffset = opRow * m_Opt.m_rasterlength + m_Opt.m_rectleft * m_Opt.m_actchannelcount;
                 int offset = m_outputOffset;
                 int step = m_Opt.m_actchannelcount;
                 int xLimit = m_Opt.m_rectleft + m_Opt.m_rectwidth;
@@ -1417,7 +1418,8 @@ namespace App.Imaging.Accumulation
             public override void WriteOutputRow(int opRow)
             {
                 m_outputOffset = opRow * m_Opt.m_rasterlength;
-                ImGearPixelArray ary = new ImGearPixelArray(m_Opt.m_srcwidth, m_Opt.m_actchannelcount, 1, (Array)runs);
+                ImGearPixelArray ary = new ImGearPixelArray(m_Opt.m_rectwidth, m_Opt.m_actchannelcount, 1);
+                Array.Copy(runs, m_Opt.m_rectleft, ary.Data, 0, m_Opt.m_rectwidth);
                 m_Opt.m_runsDib.UpdateRowFrom(m_Opt.m_rectleft, opRow, ary);
             }
 
@@ -1468,7 +1470,8 @@ namespace App.Imaging.Accumulation
         } // end SignedByteAccumulator
 
         /// <summary>
-        /// 16-bit access for the median filter. Samples are read as signed shorts.
+        /// 16-bit access for the median filter. Samples are read as signed shorts in signed
+        /// images and as unsigned values otherwise.
         /// </summary>
         internal class ShortRowAccumulator : RowAccumulatorBase
         {
@@ -1492,7 +1495,7 @@ namespace App.Imaging.Accumulation
 
             public override int GetValue(int row, int offset)
             {
-                return rows[row][offset];
+                return m_Opt.m_bSigned ? rows[row][offset] : (ushort)rows[row][offset];
             }
 
             public override void SetValue(int offset, int value)
@@ -1521,14 +1524,15 @@ namespace App.Imaging.Accumulation
                 }
             }
 
+            // Unsigned samples have their top bit flipped, so they sort by unsigned value.
             public override int GetValue(int row, int offset)
             {
-                return rows[row][offset];
+                return m_Opt.m_bSigned ? rows[row][offset] : rows[row][offset] ^ int.MinValue;
             }
 
             public override void SetValue(int offset, int value)
             {
-                pixels[offset] = value;
+                pixels[offset] = m_Opt.m_bSigned ? value : value ^ int.MinValue;
             }
         } // end IntRowAccumulator
 

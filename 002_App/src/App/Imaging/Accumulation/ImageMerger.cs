@@ -287,9 +287,8 @@ namespace App.Imaging.Accumulation {
                 for (int c = m_startchannel; c <= m_endchannel; c++) {
                     switch (m_mode) {
                         case ImGearMergeModes.MULT:
-                            value = targetPixels[dstIndex+c] * sourcePixels[srcIndex+c];
-                            targetPixels[dstIndex+c] = value <= m_Int32max[c] ? value
-                                                    : m_Int32max[c];
+                            value = (int)System.Math.Min((long)targetPixels[dstIndex+c] * sourcePixels[srcIndex+c], m_Int64max[c]);
+                            targetPixels[dstIndex+c] = value;
                             break;
                         case ImGearMergeModes.OR:
                             value = targetPixels[dstIndex+c] | sourcePixels[srcIndex+c];

@@ -13,6 +13,7 @@ namespace App.Imaging.Buffers
         private ImGearArrayRef m_target = new ImGearArrayRef();
         byte[] m_buffer;
         int m_pixelSize;
+        int m_count;
         ColumnCodec m_codec;
 
         //===================================
@@ -54,6 +55,7 @@ namespace App.Imaging.Buffers
                 m_buffer = new byte[m_pixelSize * count];
             }
             m_target = arrayRef;
+            m_count = count;
         }
 
         //===================================
@@ -62,13 +64,13 @@ namespace App.Imaging.Buffers
         {
             if (m_codec != null)
             {
-                // Pixel count is derived from the buffer length. Example: 300 / 3 = 100 pixels.
-                m_codec.Encode(m_buffer, 0, (byte[])m_target.Content, m_target.Offset, m_buffer.Length / m_pixelSize);
+                // Pixel count is the count given to the last Attach. Example: 100 pixels.
+                m_codec.Encode(m_buffer, 0, (byte[])m_target.Content, m_target.Offset, m_count);
             }
             else
             {
                 // Without a codec the bytes are copied as is.
-                Array.Copy(m_buffer, 0, m_target.Content, m_target.Offset, m_buffer.Length);
+                Array.Copy(m_buffer, 0, m_target.Content, m_target.Offset, m_pixelSize * m_count);
             }
         }
         //===================================
@@ -77,11 +79,11 @@ namespace App.Imaging.Buffers
         {
             if (m_codec != null)
             {
-                m_codec.Decode(m_buffer, 0, (byte[])m_target.Content, m_target.Offset, m_buffer.Length / m_pixelSize);
+                m_codec.Decode(m_buffer, 0, (byte[])m_target.Content, m_target.Offset, m_count);
             }
             else
             {
-                Array.Copy((byte[])m_target.Content, m_target.Offset, m_buffer, 0, m_buffer.Length);
+                Array.Copy((byte[])m_target.Content, m_target.Offset, m_buffer, 0, m_pixelSize * m_count);
             }
         }
     }

@@ -494,7 +494,7 @@ namespace App.Imaging
                                     {
                                         // Unsigned samples go through uint, so the top bit is not
                                         // read as a sign.
-                                        dst32[dstIndex++] = (int)((uint)p00[idx00++] * d00 + (uint)p01[idx01++] * d01 + (uint)p10[idx10++] * d10 + (uint)p11[idx11++] * d11);
+                                        dst32[dstIndex++] = (int)(uint)((uint)p00[idx00++] * d00 + (uint)p01[idx01++] * d01 + (uint)p10[idx10++] * d10 + (uint)p11[idx11++] * d11);
                                     }
                                 }
                             }
@@ -725,7 +725,7 @@ namespace App.Imaging
                                         top = v00 - (v01 - v00) * pb + (v01 - v00) * pa;
                                         bottom = v10 - (v11 - v10) * pb + (v11 - v10) * pa;
                                     }
-                                    dst32[dstIndex++] = (int)(top - (bottom - top) * qb + (bottom - top) * qa);
+                                    dst32[dstIndex++] = bSigned ? (int)(top - (bottom - top) * qb + (bottom - top) * qa) : (int)(uint)(top - (bottom - top) * qb + (bottom - top) * qa);
                                     idx00++;
                                     idx01++;
                                     idx10++;

@@ -271,8 +271,8 @@ namespace App.Imaging.Resampling
 
 		/// <summary>
 		/// Returns the per-channel bit depths that match GetColorSpace: one 8-bit channel for
-		/// bilevel, gray kept at its own depth when deeper than 8 bits, and otherwise three 8-bit
-		/// channels.
+		/// bilevel and gray-palette indexed images, gray kept at its own depth when deeper than
+		/// 8 bits, and otherwise three 8-bit channels.
 		/// </summary>
 		public static int[] GetChannelBits(ImGearDIB dib)
 		{
@@ -290,6 +290,10 @@ namespace App.Imaging.Resampling
 				case ImGearColorSpaceIDs.Gy:
 					count = (dib.ColorSpace.ContainsAlpha ? 3 : 1);
 					bits = ((dib.ChannelDepths[0] <= 8) ? 8 : dib.ChannelDepths[0]);
+					break;
+				case ImGearColorSpaceIDs.I:
+					bits = 8;
+					count = ((dib.ChannelDepths[0] <= 8 && (dib.Palette == null || PaletteUtil.IsGrayscale(dib.Palette) || PaletteUtil.IsBitonal(dib.Palette))) ? 1 : 3);
 					break;
 				default:
 					bits = 8;

@@ -74,12 +74,12 @@ namespace App.Contrast {
 				if (pSrcDIB.Signed) {
 					// The signed range for depth 8 is (255)/2 = 127 down to -128. The unsigned
 					// range for depth 8 is 0..255.
-					m_Int32max[channel] = ((1 << pSrcDIB.ChannelDepths[channel]) - 1) / 2;
+					m_Int32max[channel] = (int)(((1L << pSrcDIB.ChannelDepths[channel]) - 1L) / 2L);
 					m_Int32min[channel] = -m_Int32max[channel] - 1;
 					m_Int64max[channel] = ((1L << pSrcDIB.ChannelDepths[channel]) - 1L) / 2L;
 					m_Int64min[channel] = -m_Int64max[channel] - 1L;
 				} else {
-					m_Int32max[channel] = (1 << pSrcDIB.ChannelDepths[channel]) - 1;
+					m_Int32max[channel] = (int)Math.Min((1L << pSrcDIB.ChannelDepths[channel]) - 1L, int.MaxValue);
 					m_Int32min[channel] = 0;
 					m_Int64max[channel] = (1L << pSrcDIB.ChannelDepths[channel]) - 1L;
 					m_Int64min[channel] = 0L;

@@ -35,8 +35,9 @@ namespace App.Imaging
 				ImGearException.ThrowError(ImGearErrorCodes.INVALID_IMAGE_DIMENSIONS);
 			}
 			int bitsPerChannel = dib.BitsPerChannel;
-			// For 8 bits this is 255, and for 16 bits it is 65535.
-			int maxValue = (1 << bitsPerChannel) - 1;
+			// For unsigned 8 bits this is 255, and for 16 bits it is 65535. Signed depths use the
+			// largest positive value of the type.
+			long maxValue = dib.Signed ? (1L << (bitsPerChannel - 1)) - 1 : (1L << bitsPerChannel) - 1;
 			// The lower bound is 0 even when dib.Signed is true, so results that come out negative
 			// are clamped to 0 rather than kept.
 			int minValue = 0;
@@ -187,7 +188,7 @@ namespace App.Imaging
 							{
 								value = minValue;
 							}
-							((int[])(object)pixels.Data)[index] = (int)value;
+							((int[])(object)pixels.Data)[index] = (int)(uint)value;
 							index++;
 						}
 					}
@@ -214,7 +215,7 @@ namespace App.Imaging
 			ImGearRectangle area = ImageRegions.ClipToImage(dib, rectangle);
 			int bitsPerChannel = dib.BitsPerChannel;
 			int index = 0;
-			int maxValue = (1 << bitsPerChannel) - 1;
+			long maxValue = dib.Signed ? (1L << (bitsPerChannel - 1)) - 1 : (1L << bitsPerChannel) - 1;
 			int minValue = 0;
 			int width = area.Width;
 			int height = area.Height;

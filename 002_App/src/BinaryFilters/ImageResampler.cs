@@ -191,16 +191,18 @@ namespace BinaryFilters
             int srcWidth = src.Width;
             int srcHeight = src.Height;
 
-            // Only the origin's lower bound and the size's upper bound are clamped. x + width is
-            // not checked against the source width here.
+            // The origin's lower bound is clamped, and the size is clamped so the region stays
+            // inside the source. An empty region returns the source as above.
             if (x < 0)
                 x = 0;
             if (y < 0)
                 y = 0;
-            if (width > srcWidth)
-                width = srcWidth;
-            if (height > srcHeight)
-                height = srcHeight;
+            if (width > srcWidth - x)
+                width = srcWidth - x;
+            if (height > srcHeight - y)
+                height = srcHeight - y;
+            if ((width <= 0) || (height <= 0))
+                return src;
 
             ColorDib dst = new ColorDib(width, height, src.ColorSpace, src.ChannelDepths, true);
             ImGearDIB.CopyProperties(dst, src);
@@ -519,13 +521,14 @@ namespace BinaryFilters
             double yStep = yRatio / (int)yRatio;
             double sum = 0.0;
 
-            // The first tap sits at -(ratio + step), and the kernel width is ratio + step, so the
-            // outermost taps fall at the kernel's edge.
-            double dy = -yRatio - yStep;
+            // The first tap sits at -radius * step, which is -(ratio + step) for the full radius,
+            // and the kernel width is ratio + step, so the full-radius outermost taps fall at the
+            // kernel's edge.
+            double dy = -yRadius * yStep;
             for (int ty = 0; ty < yTaps; ty++, dy += yStep)
             {
                 double yFactor = kernel(dy, yRatio + yStep, sharpness);
-                double dx = -xRatio - xStep;
+                double dx = -xRadius * xStep;
                 for (int tx = 0; tx < xTaps; tx++, dx += xStep)
                 {
                     double xFactor = kernel(dx, xRatio + xStep, sharpness);
@@ -1135,9 +1138,9 @@ namespace BinaryFilters
                                 for (int c = 0; c < channels; c++)
                                 {
                                     if (isSigned)
-                                        dstPixels[dstIndex++] = (srcPixels[aboveLeft + c] + srcPixels[above + c] + srcPixels[left + c] + srcPixels[current + c]) / 4;
+                                        dstPixels[dstIndex++] = (int)(((long)srcPixels[aboveLeft + c] + srcPixels[above + c] + srcPixels[left + c] + srcPixels[current + c]) / 4L);
                                     else
-                                        dstPixels[dstIndex++] = (int)((uint)(srcPixels[aboveLeft + c] + srcPixels[above + c] + srcPixels[left + c] + srcPixels[current + c]) / 4u);
+                                        dstPixels[dstIndex++] = (int)(uint)(((long)(uint)srcPixels[aboveLeft + c] + (uint)srcPixels[above + c] + (uint)srcPixels[left + c] + (uint)srcPixels[current + c]) / 4L);
                                 }
                                 aboveLeft = above;
                                 left = current;

@@ -88,9 +88,9 @@ namespace BinaryFilters
                 }
                 float localMean = windowSum / (windowWidth * windowHeight);
                 // Variance as mean of squares minus squared mean; rounding can make it slightly
-                // negative, giving a NaN deviation.
+                // negative, so it is floored at zero before the square root.
                 float variance = windowSquares / (windowWidth * windowHeight) - localMean * localMean;
-                float deviation = (float)Math.Sqrt(variance);
+                float deviation = (float)Math.Sqrt(Math.Max(variance, 0f));
                 float factor;
                 // Below range the deviation is replaced by range, bounding the gain in flat areas.
                 // With k 0.5, global mean 128 and range 64, any deviation under 64 gives factor 1.
@@ -100,7 +100,7 @@ namespace BinaryFilters
                 }
                 else
                 {
-                    factor = (float)k * globalMean / deviation;
+                    factor = deviation > 0f ? (float)k * globalMean / deviation : 1f;
                 }
                 // New value = factor * (pixel - local mean) + local mean, stretching the centre
                 // pixel around its window mean.
@@ -127,14 +127,14 @@ namespace BinaryFilters
                     }
                     localMean = windowSum / (windowWidth * windowHeight);
                     variance = windowSquares / (windowWidth * windowHeight) - localMean * localMean;
-                    deviation = (float)Math.Sqrt(variance);
+                    deviation = (float)Math.Sqrt(Math.Max(variance, 0f));
                     if (deviation < range)
                     {
                         factor = (float)(k * globalMean / range);
                     }
                     else
                     {
-                        factor = (float)k * globalMean / deviation;
+                        factor = deviation > 0f ? (float)k * globalMean / deviation : 1f;
                     }
                     pixel = factor * (data[stride * (row + halfHeight) + halfWidth + sourceColumn++] - localMean) + localMean;
                     result[stride * (row + halfHeight) + halfWidth + targetColumn++] = pixel;

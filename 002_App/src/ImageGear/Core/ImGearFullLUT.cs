@@ -317,9 +317,9 @@ namespace ImageGear.Core
         ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
       }
 
-      // The result keeps this LUT's depths and signedness, while its entries are the other LUT's
-      // outputs.
-      ImGearFullLUT result = new ImGearFullLUT(InputDepth, InputIsSigned, OutputDepth, OutputIsSigned);
+      // The result keeps this LUT's input depth and signedness, and takes the other LUT's output
+      // depth and signedness, since its entries are the other LUT's outputs.
+      ImGearFullLUT result = new ImGearFullLUT(InputDepth, InputIsSigned, lookupTable.OutputDepth, lookupTable.OutputIsSigned);
 
       // Makes one pass per table slot: an 8-bit input gives 1 << 8 = 256 iterations. InputDepth
       // must stay below 31 for this shift to yield a positive count.
@@ -412,7 +412,7 @@ namespace ImageGear.Core
       {
         // Unsigned entries are read through ushort, so 16-bit values above 32767 compare as large:
         // a stored -1 counts as 65535.
-        int value = isSigned ? this[index] : (ushort)this[index];
+        int value = (isSigned || elementSize != 16) ? this[index] : (ushort)this[index];
         if (value > maxValue)
         {
           maxValue = value;

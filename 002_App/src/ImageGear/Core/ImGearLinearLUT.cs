@@ -234,9 +234,10 @@ namespace ImageGear.Core
         ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE);
       }
 
-      // The result keeps this LUT's depths, signedness and output bounds.
-      result = (ImGearLinearLUT)Clone();
+      // The result takes this LUT's input depth and signedness, and lookupTable's output depth,
+      // signedness and bounds.
       ImGearLinearLUT slut = (ImGearLinearLUT)lookupTable;
+      result = new ImGearLinearLUT(inputDepth, inputIsSigned, slut.OutputDepth, slut.OutputIsSigned);
 
       // Applying y = s1*x + i1 and then s2*y + i2 gives slope s1*s2 and intercept i1*s2 + i2. Two
       // complement LUTs (slope -1, intercept 255) thus combine to slope 1, intercept 0. The first
@@ -306,17 +307,17 @@ namespace ImageGear.Core
       }
 
       low = startIndex;
-      // The scan covers startIndex up to but not including endIndex, so high starts at the last
+      // The scan covers startIndex through endIndex, so high starts at the last
       // scanned index.
-      high = endIndex - 1;
+      high = endIndex;
       lowest = Int64.MaxValue;
-      // Unsigned scans start highest at 0, so an all-zero output leaves high at endIndex - 1.
+      // Unsigned scans start highest at 0, so an all-zero output leaves high at endIndex.
       highest = isSigned ? Int64.MinValue : 0;
       // Compares the outputs at the first and last scanned index to see whether the line falls. A
       // falling line stops at the output minimum, a rising or flat one at the output maximum.
       reverse = (this[low] > this[high]);
 
-      for (long index = startIndex; index < endIndex; ++index)
+      for (long index = startIndex; index <= endIndex; ++index)
       {
         long value = this[index];
         if (value > highest)

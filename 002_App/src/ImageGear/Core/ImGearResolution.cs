@@ -317,10 +317,24 @@ namespace ImageGear.Core
 					{
 						case ImGearResolutionUnits.NO_ABS:
 						case ImGearResolutionUnits.INCHES:
-							_numeratorX *= 100;
-							_denominatorX *= 254;
-							_numeratorY *= 100;
-							_denominatorY *= 254;
+							if (_numeratorX > 200000)
+							{
+								_numeratorX = (int)((_numeratorX / 2.54) + .5);
+							}
+							else
+							{
+								_numeratorX *= 100;
+								_denominatorX *= 254;
+							}
+							if (_numeratorY > 200000)
+							{
+								_numeratorY = (int)((_numeratorY / 2.54) + .5);
+							}
+							else
+							{
+								_numeratorY *= 100;
+								_denominatorY *= 254;
+							}
 							break;
 						case ImGearResolutionUnits.METERS:
 							_denominatorX *= 100;
@@ -381,10 +395,26 @@ namespace ImageGear.Core
 					{
 						case ImGearResolutionUnits.NO_ABS:
 						case ImGearResolutionUnits.INCHES:
-							_numeratorX *= 1000;
-							_denominatorX *= 254;
-							_numeratorY *= 1000;
-							_denominatorY *= 254;
+							if (_numeratorX > 200000)
+							{
+								_numeratorX = (int)((3.937 * (_numeratorX / (double)_denominatorX)) + .5);
+								_denominatorX = 1;
+							}
+							else
+							{
+								_numeratorX *= 1000;
+								_denominatorX *= 254;
+							}
+							if (_numeratorY > 200000)
+							{
+								_numeratorY = (int)((3.937 * (_numeratorY / (double)_denominatorY)) + .5);
+								_denominatorY = 1;
+							}
+							else
+							{
+								_numeratorY *= 1000;
+								_denominatorY *= 254;
+							}
 							break;
 						case ImGearResolutionUnits.METERS:
 							_denominatorX *= 10;

@@ -326,6 +326,9 @@ namespace ImageGear.Core {
             if (region2 is ImGearROIMask)
                 mask2 = (ImageScaling.BinaryDib)((ImGearROIMask)region2).Mask;
 
+            if (mask1 == null && mask2 == null)
+                return new ImGearROIRectangle(resultBoundRect.Left, resultBoundRect.Top, resultBoundRect.Width, resultBoundRect.Height);
+
             if (mask1 == null)
             {
                 for (int j = 0; j < resultBoundRect.Height; j++)

@@ -90,14 +90,14 @@ namespace ImageGear.Processing
           if (page.DIB.ChannelDepths[0] == 8)
             if (page.DIB.ChannelDepths[1] == 8)
               if (page.DIB.ChannelDepths[2] == 8)
-                result = false;
+                result = true;
           break;
         case ImGearColorSpaceIDs.Gy:
           result = false;
           break;
         case ImGearColorSpaceIDs.I:
           if (allowIndexedImages)
-            result = false;
+            result = true;
           break;
         default:
           break;

@@ -123,7 +123,7 @@ namespace ImageGear.Processing
 				new IsothermEntry(250.0, 0.22511, 0.33439, -1.45120),
 				new IsothermEntry(275.0, 0.23247, 0.33904, -1.72980),
 				new IsothermEntry(300.0, 0.24010, 0.34308, -2.06370),
-				new IsothermEntry(325.0, 0.24702, 0.34655, -2.46810),
+				new IsothermEntry(325.0, 0.24792, 0.34655, -2.46810),
 				new IsothermEntry(350.0, 0.25591, 0.34951, -2.96410),
 				new IsothermEntry(375.0, 0.26400, 0.35200, -3.58140),
 				new IsothermEntry(400.0, 0.27218, 0.35407, -4.36330),

@@ -82,6 +82,8 @@ namespace ImageScaling
                 }
 
                 int[] sourceRaster = source.Rasters[row - offsetY];
+                if ((RasterHelper.IsBlank(sourceRaster)))
+                    sourceRaster = RasterHelper.CreateBlankRaster(sourceWidth);
                 // Reserves slot 0 for the length, which is written once the row is built.
                 count++;
                 int index = 1;

@@ -7,6 +7,7 @@ namespace PixelBuffers {
 	internal sealed class ByteBuffer : App.Imaging.Buffers.RowCodec {
 		private byte[] line;											// Byte array line
 		private int width;												// Byte line width
+		private int count;												// Attached row count
 		private App.Flags.ColumnCodec codec;							// Color depth translator
 		private ImageGear.Core.ImGearArrayRef target = default(ImageGear.Core.ImGearArrayRef);		// Target line
 
@@ -47,6 +48,7 @@ namespace PixelBuffers {
 			}
 
 			this.target = target;
+			this.count = count;
 		}
 
 		/// <summary>
@@ -59,12 +61,12 @@ namespace PixelBuffers {
 			int index = 0;
 
 			if (this.codec != null) {
-				// The codec gets the row count as line.Length / width.
-				this.codec.Encode(this.line, index, content, offset, this.line.Length / this.width);
+				// The codec gets the attached row count.
+				this.codec.Encode(this.line, index, content, offset, this.count);
 				return;
 			}
 
-			int remaining = this.line.Length;
+			int remaining = this.width * this.count;
 			while (remaining-- != 0) {
 				// Without a codec, each byte is widened to an int one to one.
 				content[offset++] = this.line[index++];
@@ -78,10 +80,10 @@ namespace PixelBuffers {
 			int[] content = (int[])(object)this.target.Content;
 			int offset = this.target.Offset;
 			int index = 0;
-			int remaining = this.line.Length;
+			int remaining = this.width * this.count;
 
 			if (this.codec != null) {
-				this.codec.Decode(this.line, index, content, offset, this.line.Length / this.width);
+				this.codec.Decode(this.line, index, content, offset, this.count);
 				return;
 			}
 

@@ -28,9 +28,9 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// The work buffer is reused while it is large enough and only ever grows. It needs
+				// The work buffer is reused while its size matches and is reallocated otherwise. It needs
 				// m_length values per element of count, e.g. 3 × 100 = 300 shorts.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new short[m_length*count];
 				// Encode and Decode read and write this target from its Offset onward.
 				m_target = arrayRef;
@@ -169,8 +169,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count bytes.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count bytes, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new byte[m_length*count];
 				m_target = arrayRef;
 			}
@@ -255,8 +255,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count shorts.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count shorts, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new short[m_length*count];
 				m_target = arrayRef;
 			}
@@ -334,8 +334,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			public override void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count shorts.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count shorts, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new short[m_length*count];
 				m_target = arrayRef;
 			}
@@ -419,8 +419,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count ints.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count ints, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new int[m_length*count];
 				m_target = arrayRef;
 			}
@@ -494,8 +494,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count ints.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count ints, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new int[m_length*count];
 				m_target = arrayRef;
 			}
@@ -581,8 +581,8 @@ namespace PixelBuffers
 			///////////////////////////////////////////////////////////////////////////
 			override public void Attach( ImGearArrayRef arrayRef, int count )        
 			{
-				// Reused while large enough. It only grows, to m_length × count ints.
-				if( m_buffer == null || m_length*count > m_buffer.Length )
+				// Reused while it holds exactly m_length × count ints, reallocated otherwise.
+				if( m_buffer == null || m_length*count != m_buffer.Length )
 					m_buffer = new int[m_length*count];
 				m_target = arrayRef;
 			}

@@ -10,10 +10,13 @@ namespace PixelProcessing
     class Int16RgbaExpander : ExpanderBase
     {
         short[] samples;
+        int sampleMask;
 
         public Int16RgbaExpander(ColorDib dib, ImGearLUT lut, ImGearMultichannelLUT multiLut, IImGearRGBQuad background, ImGearDisplayChannels channels) : base(dib, lut, multiLut, background, channels)
         {
             this.samples = (short[])dib.m_Pixels;
+            // Unsigned samples index the LUT from 0 to 65535; signed ones keep their sign.
+            this.sampleMask = dib.Signed ? -1 : 0xFFFF;
         }
 
 
@@ -25,12 +28,12 @@ namespace PixelProcessing
             // alpha and extras too.
             if (m_LUT != null)
             {
-                m_RGBA[0] = m_RGBA[1] = m_RGBA[2] = (byte)m_LUT[this.samples[index]];
-                m_RGBA[3] = (byte)m_LUT[this.samples[index + 1]];
+                m_RGBA[0] = m_RGBA[1] = m_RGBA[2] = (byte)m_LUT[this.samples[index] & this.sampleMask];
+                m_RGBA[3] = (byte)m_LUT[this.samples[index + 1] & this.sampleMask];
 
                 for (int k = 0; k < m_ExtrasCount; k++)
                 {
-                    m_RGBA[4 + k] = (byte) m_LUT[ this.samples[index + 2 + k] ];
+                    m_RGBA[4 + k] = (byte) m_LUT[ this.samples[index + 2 + k] & this.sampleMask ];
                 }
 
                 return;

@@ -16,6 +16,11 @@ namespace App.Compositing.Writers
         private short[] m_SourcePixels;
 
         /// <summary>
+        /// Unsigned samples index the LUT from 0 to 65535; signed ones keep their sign.
+        /// </summary>
+        private int m_SampleMask;
+
+        /// <summary>
         /// Initialize the attribute maker from the passed parameters.
         /// </summary>
         /// <param name="sourceRaster">Raster to take pixels from</param>
@@ -29,6 +34,7 @@ namespace App.Compositing.Writers
         {
             // The raster must hold a short array. Other storage throws InvalidCastException.
             this.m_SourcePixels = (short[])sourceRaster.m_Pixels;
+            this.m_SampleMask = sourceRaster.Signed ? -1 : 0xFFFF;
         }
 
         /// <summary>
@@ -48,9 +54,9 @@ namespace App.Compositing.Writers
                 }
                 else
                 {
-                    // The LUT is indexed with the signed short as stored, unlike the scaled path
-                    // above.
-                    m_Pixel[i] = (byte)m_LUT[this.m_SourcePixels[column++]];
+                    // The LUT is indexed with the sample as unsigned, or as signed for a signed
+                    // raster.
+                    m_Pixel[i] = (byte)m_LUT[this.m_SourcePixels[column++] & m_SampleMask];
                 }
             }
         }

@@ -87,11 +87,11 @@ namespace PixelProcessing
             {
                 header = (sbyte)stream.ReadByte();
 
-                // Raw packet: header + 1 pixels are copied straight from the stream. For example,
-                // header 2 with pixelSize 3 reads 9 bytes.
+                // Raw packet: header + 1 pixels are copied straight from the stream, or for SGI the low
+                // seven header bits. For example, header 2 with pixelSize 3 reads 9 bytes.
                 if ((header & 0x80) == rawPacketFlag)
                 {
-                    length = header + 1;
+                    length = (this.format == ImGearFormats.SGI) ? (header & 0x7F) : header + 1;
                     length *= this.pixelSize;
 
                     if (position + length > count)
@@ -110,6 +110,11 @@ namespace PixelProcessing
                         // TGA repeat count is the low seven bits plus one: 0x80 gives 1, and 0xFF
                         // gives 128.
                         length = 256 + ((header ^ 128) + 1);
+                    }
+                    else if (this.format == ImGearFormats.SGI)
+                    {
+                        // SGI repeat count is the header itself, 1 to 127.
+                        length = header;
                     }
                     else
                     {

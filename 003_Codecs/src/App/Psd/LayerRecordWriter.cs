@@ -115,7 +115,7 @@ namespace App.Psd
             conversion.ConversionMode = saveOptions != null ? saveOptions.ConversionMode : ImGearRasterConversionModes.RCM_OPTIMAL;
             conversion.SupportedPixelFormats = formats;
             // when not embeding the profile we want to convert to SRGB
-            conversion.StandardizeColorSpace = !saveOptions.EmbedColorProfile;
+            conversion.StandardizeColorSpace = saveOptions == null || !saveOptions.EmbedColorProfile;
             // The builder converts the page to one of the listed formats when its own format is
             // not among them.
             return ColorConversion.ColorSpaceBuilder.Convert(page, conversion);

@@ -509,7 +509,7 @@ namespace App.Psd
             // write maxcolor (255 or 65535), not required for "P1", "P4" formats
             if (data.Header.nType != '1' && data.Header.nType != '4')
             {
-                if (page.DIB.BitsPerChannel == 8)
+                if (writer.ChannelDepths[0] == 8)
                 {
                     db = ByteEncoding.ႼႳ(255);
                 }

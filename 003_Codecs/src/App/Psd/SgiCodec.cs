@@ -151,7 +151,7 @@ namespace App.Psd
             {
                 case 1:
                     {
-                        colorSpace = new ImGearColorSpace(ColorSpaceGrayAlpha);
+                        colorSpace = new ImGearColorSpace(ColorSpaceGray);
                         header.y_size = 1;
                         header.z_size = 1;
                         break;

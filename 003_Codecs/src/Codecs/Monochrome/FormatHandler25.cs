@@ -1284,6 +1284,10 @@ namespace Codecs.Monochrome
                 {
                     case XpmFormatType.XPM_TYPE0:
                         ReadDefineHeader(stream);
+                        if (nColors > 0)
+                        {
+                            ReadColors(stream);
+                        }
                         break;
                     case XpmFormatType.XPM_TYPE1:
                         Extensions = false;

@@ -366,13 +366,13 @@ namespace Codecs.Monochrome
 			record.Header.Width = (ushort)page.DIB.Width;
 			record.Header.Height = (ushort)page.DIB.Height;
 			ImageGear.Formats.ImGearCompressions selected = compression;
-			// A compression not listed leaves Storageformat at 0, which GetCompression reports as
-			// G3 on reload.
+			// A compression not listed is stored as G3, matching the 1D data SavePage writes.
 			switch (selected)
 			{
 				// Uncompressed saving is stored and encoded as 1D fax, since WritePage sends every
 				// compression other than CCITT_G32D to EncodeG3.
 				case ImageGear.Formats.ImGearCompressions.NONE:
+				default:
                     record.Header.Storageformat = PagedRasterFormat.BTR_COMP_G3;
 					break;
                 case ImageGear.Formats.ImGearCompressions.CCITT_G3:

@@ -227,7 +227,7 @@ namespace App.Dxf.Arcs
             m_styleTable.line[index].type = ReadVariableInt(reader, m_indexPrecision);
             m_styleTable.line[index].width = ReadScaledFloat(reader);
             ReadColor(reader, ref m_styleTable.line[index].color);
-			m_styleTable.linecount = index + 1; 
+			m_styleTable.linecount = Math.Max(m_styleTable.linecount, index + 1); 
 		}
 
 		private void ReadMarkerList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -251,7 +251,7 @@ namespace App.Dxf.Arcs
             m_styleTable.marker[index].type = ReadVariableInt(reader, m_indexPrecision);
             m_styleTable.marker[index].size = ReadScaledFloat(reader);
             ReadColor(reader, ref m_styleTable.marker[index].color);
-			m_styleTable.markercount = index + 1;
+			m_styleTable.markercount = Math.Max(m_styleTable.markercount, index + 1);
 		}
 
 		private void ReadTextList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -277,7 +277,7 @@ namespace App.Dxf.Arcs
             m_styleTable.text[index].spacing = ReadFloatValue(reader, RealPrecision);
             m_styleTable.text[index].expansion = ReadFloatValue(reader, RealPrecision);
             ReadColor(reader, ref m_styleTable.text[index].color);
-			m_styleTable.textcount = index + 1;
+			m_styleTable.textcount = Math.Max(m_styleTable.textcount, index + 1);
 		}
 
 		private void ReadFillList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -302,7 +302,7 @@ namespace App.Dxf.Arcs
             ReadColor(reader, ref m_styleTable.fill[index].color);
             m_styleTable.fill[index].hatchindex = ReadVariableInt(reader, m_indexPrecision);
             m_styleTable.fill[index].patternindex = ReadVariableInt(reader, m_indexPrecision);
-			m_styleTable.fillcount = index + 1;
+			m_styleTable.fillcount = Math.Max(m_styleTable.fillcount, index + 1);
 		}
 
 		private void ReadColor(ToolkitModules.FileHandle reader, int length, IntPtr userData)
@@ -326,7 +326,7 @@ namespace App.Dxf.Arcs
             m_styleTable.edge[index].type = ReadVariableInt(reader, m_indexPrecision);
             m_styleTable.edge[index].width = ReadScaledFloat(reader);
             ReadColor(reader, ref m_styleTable.edge[index].color);
-			m_styleTable.edgecount = index + 1;
+			m_styleTable.edgecount = Math.Max(m_styleTable.edgecount, index + 1);
 		}
 
 		private void ReadStyleCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)

@@ -229,9 +229,10 @@ namespace App.Dxf.Arcs
 			while (reader.Position - start < length)
 			{
 				ushort type = (ushort)ReadInt16Value(reader);
+				ushort value = (ushort)ReadInt16Value(reader);
 				if (type < 18)
 				{
-					aspectSourceFlags[(int)type] = (ushort)ReadInt16Value(reader);
+					aspectSourceFlags[(int)type] = value;
 				}
 			}
 		}

@@ -259,6 +259,11 @@ namespace App.Dxf.Arcs {
             // unused.
             if (hFigure != IntPtr.Zero) {
                 ApplyEdgeStyle(hArcAbv);
+
+                if (elementId == 16896) {
+                    NativeVectorMethods.FigureGetRegionCount(hFigure, ref regionCount);
+                    NativeVectorMethods.FigureSetRegion(hFigure, regionCount);
+                }
                 return;
             }
 

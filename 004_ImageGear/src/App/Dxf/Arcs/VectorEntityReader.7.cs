@@ -138,7 +138,7 @@ namespace App.Dxf.Arcs
 				if (runHeaderSize == 0)
 					runUnit = 1;
 				else {
-					if (consumed >= partLength - runHeaderSize) {
+					if (consumed > partLength - runHeaderSize) {
 						reader.Seek(dataPosition + partLength, FormatCapabilities.StreamPosition.BEGIN);
 						if ((length & 0x8000) == 0)
 							break;
@@ -148,6 +148,7 @@ namespace App.Dxf.Arcs
 						partLength = length & 0x7FFF;
 					}
 					runUnit = (ushort)ReadInt16Value(reader);
+					consumed = (int)(reader.Position - dataPosition);
 				}
 
 				if (consumed > partLength - bytesPerColor) {

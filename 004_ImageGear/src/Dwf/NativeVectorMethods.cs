@@ -325,7 +325,7 @@ namespace Dwf
         [DllImport(LibraryName, EntryPoint = "i_IG_vect_ent_get_attrib")]
         public static extern int EntGetAttrib(nint entity, ImGearVectAttrib attrib, ref nint value);
         [DllImport(LibraryName, EntryPoint = "i_IG_vect_ent_create_attrib")]
-        public static extern int EntCreateAttrib(nint entity, ImGearVectAttrib attrib, object value);
+        public static extern int EntCreateAttrib(nint entity, ImGearVectAttrib attrib, ref nint value);
         [DllImport(LibraryName, EntryPoint = "i_IG_vect_ent_remove_attrib")]
         public static extern int EntRemoveAttrib(nint entity, ImGearVectAttrib attrib);
         [DllImport(LibraryName, EntryPoint = "i_IG_vect_ent_set_cliprgn")]

@@ -251,7 +251,8 @@ namespace Annotations.Marks
             }
 
             // Runs once, after the loop has ended, whatever the cause of the stop.
-            m_imageHandling.Shutdown();
+            if (m_imageHandling != null)
+                m_imageHandling.Shutdown();
 
             // Skipped when the in-loop shutdown path has already reported -2, so each stop is
             // announced with -2 only once.

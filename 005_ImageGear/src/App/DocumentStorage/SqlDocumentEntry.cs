@@ -88,6 +88,8 @@ namespace App.DocumentStorage
 
 					//Run the command and read the results into a stream.
 					SqlDataReader dr = _cmd.ExecuteReader();
+					try
+					{
 
 					string handle = string.Empty;
 					ms = new MemoryStream();
@@ -104,22 +106,24 @@ namespace App.DocumentStorage
 							Byte[] byBytes = System.Text.Encoding.UTF8.GetBytes(handle);
 							ms.Write(byBytes, 0, byBytes.Length);
 							ms.Seek((long)0, SeekOrigin.Begin);
-							dr.Close();
 							return ms;
 						}
 						ms.Write(new Byte[] { }, 0, 0);
 						ms.Flush();
 						ms.Seek((long)0, SeekOrigin.Begin);
-						dr.Close();
 
 						return ms;
 					}
 					ms.Write(new Byte[] { }, 0, 0);
 					ms.Flush();
 					ms.Seek((long)0, SeekOrigin.Begin);
-					dr.Close();
 
 					return ms;
+					}
+					finally
+					{
+						dr.Close();
+					}
 				}
 				catch (Exception ex)
 				{

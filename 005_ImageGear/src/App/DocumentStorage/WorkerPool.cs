@@ -326,7 +326,8 @@ namespace App.DocumentStorage
         {
 
             // The lock is held while waiting on availableEvent, so other callers queue on the
-            // lock. OnWorkerReturned takes no lock, so it can still decrement and signal.
+            // lock. OnWorkerReturned takes it only to start a replacement worker, so it can still
+            // decrement and signal.
             lock (syncRoot)
             {
                 ComponentWorker worker = null;
@@ -409,10 +410,10 @@ namespace App.DocumentStorage
                 threadCount++;
                 // activeCount counts handed-out workers that have not yet returned.
                 // OnWorkerReturned lowers it.
-                activeCount++;
+                Interlocked.Increment(ref activeCount);
                 threads = new List<Thread>(capacity);
                 workers = new List<ComponentWorker>(capacity);
-                workerEvents = new AutoResetEvent[capacity];
+                workerEvents = new AutoResetEvent[Math.Max(capacity, 1)];
                 AutoResetEvent firstEvent = new AutoResetEvent(false);
                 workerEvents[0] = firstEvent;
 
@@ -458,7 +459,7 @@ namespace App.DocumentStorage
             {
                 // the slot already has a worker
 
-                activeCount++;
+                Interlocked.Increment(ref activeCount);
                 // The increment is made before the lookup, so the null path below must undo it.
                 ComponentWorker existing = workers[slot.WorkerIndex];
 
@@ -466,7 +467,7 @@ namespace App.DocumentStorage
                 {
                     // This undoes the increment above so activeCount still matches the outstanding
                     // workers.
-                    activeCount--;
+                    Interlocked.Decrement(ref activeCount);
 
                     if (logger != null && logger.IsEnabled(SourceLevels.Information))
                     {
@@ -502,9 +503,10 @@ namespace App.DocumentStorage
                 return existing;
             }
 
-            // A new worker takes the index threadCount. Because workerEvents has length capacity,
-            // threadCount must stay below capacity.
+            // A new worker takes the index threadCount. workerEvents grows when threadCount
+            // reaches its length.
             AutoResetEvent workerEvent = new AutoResetEvent(false);
+            if (threadCount >= workerEvents.Length) Array.Resize(ref workerEvents, threadCount + 1);
             workerEvents[threadCount] = workerEvent;
 
             ComponentWorker worker = new ComponentWorker(workerEvent, control, slot.SlotIndex, threadCount, initialized);
@@ -519,7 +521,7 @@ namespace App.DocumentStorage
             slot.ThreadId = threads[threadCount++].ManagedThreadId;
             worker.ThreadIdentity = slot.ThreadId;
 
-            activeCount++;
+            Interlocked.Increment(ref activeCount);
 
             if (logger != null && logger.IsEnabled(SourceLevels.Information))
             {
@@ -594,7 +596,11 @@ namespace App.DocumentStorage
                     // During shutdown no replacement is started, so the thread lists being cleared
                     // are not refilled.
                     if (!shuttingDown)
-                        StartWorkerThread(args.GetTop(), args.GetComponent(), args.GetLeft());
+                        lock (syncRoot)
+                        {
+                            if (!shuttingDown)
+                                StartWorkerThread(args.GetTop(), args.GetComponent(), args.GetLeft());
+                        }
                 }
 
                 if (logger.IsEnabled(SourceLevels.Information))

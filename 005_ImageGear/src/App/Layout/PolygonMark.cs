@@ -23,6 +23,7 @@ namespace App.Layout
 			isFilled = true;
 			fillColor = StringDecryptor.Decrypt(454671050);
 			hasBorder = true;
+			points = new PointF[0];
 		}
 
 		internal PolygonMark(SortedList attributes)

@@ -566,10 +566,10 @@ namespace App.Layout
             }
 
             // Text can end while an unquoted value is still open, as in a trailing "x":5 with no
-            // closing brace. That last value is still stored, but here its key keeps its original
-            // case.
+            // closing brace. That last value is still stored, with its key lower-cased like the
+            // others.
             if (inValue == true) {
-                ShapeElement.AddValue (attributes, key, value);
+                ShapeElement.AddValue (attributes, key.ToLower (System.Globalization.CultureInfo.InvariantCulture), value);
             }
             return attributes;
         }
@@ -768,7 +768,8 @@ namespace App.Layout
                     } else if (ch == '{') {
                         current.Append (ReadBlock (text, ref index, false));
                     } else if (ch == '[') {
-                        List<string> nested = ParseArray (text, ref position, false);
+                        List<string> nested = ParseArray (text, ref index, false);
+                        index--;
                         if (nested.Count > 0) {
                             items.Concat (nested);
                         }

@@ -143,9 +143,9 @@ internal sealed class TempFileStream
 	void OpenFile(bool forWriting)
 	{	
         string directory = this.directory;
-        // The directory must hold at least two characters, or indexing throws.
-        char first = directory[0];
-        char second = directory[1];
+        // Characters missing from a short directory are read as '\0'.
+        char first = directory.Length > 0 ? directory[0] : '\0';
+        char second = directory.Length > 1 ? directory[1] : '\0';
 
         string path;
 
@@ -211,6 +211,11 @@ internal sealed class TempFileStream
 			now = DateTime.Now;
 			elapsed = now - start;
         }
+
+		if (fileStream == null && elapsed.Seconds >= 10)
+		{
+			throw new IOException("The file could not be opened: " + path);
+		}
 
 	}
 

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Web;
 using System.Web.Caching;
+using System.Web.Hosting;
 using Annotations.Marks;
 using App.Layout;
 using ImageGear.Web.DataProviders.Statics;
@@ -88,9 +89,9 @@ namespace ImageGear.Web.DataProviders
 				traceTypeID = 2;
 				reasorDescription = string.Format(CultureInfo.InvariantCulture, Resources.GetRequired(Resources.Keys.FileImageDataProviderParamArtDRootDirectoryInvalidTrace));
 				trace.TraceError(traceTypeID, reasorDescription);
-				// When no root is configured, the value falls back to a resource string rather
+				// When no root is configured, the value falls back to the default root rather
 				// than throwing.
-				this.m_rootDirectory = Resources.GetRequired(Resources.Keys.FileImageDataProviderDescription);
+				this.m_rootDirectory = HostingEnvironment.MapPath(this.m_rootDirectory) ?? this.m_rootDirectory;
 			}
 			else if (tempApplicationArtDRootDirectory.StartsWith(Resources.GetRequired(Resources.Keys.FileImageDataProviderTokenTilda), StringComparison.Ordinal))
 			{

@@ -983,7 +983,7 @@ namespace ImageGear.Web.UI
                                 XmlNode rootNode = xmlDoc.SelectSingleNode("configuration/appSettings");
                                 if (rootNode == null)
                                 {
-                                    rootNode = xmlDoc.SelectSingleNode("configuration/system.web/compilation");
+                                    rootNode = xmlDoc.SelectSingleNode("configuration");
                                     XmlNode newRootNode = xmlDoc.CreateNode(XmlNodeType.Element, "appSettings", null);
                                     rootNode.AppendChild(newRootNode);
                                     rootNode = xmlDoc.SelectSingleNode("configuration/appSettings");
@@ -1104,7 +1104,7 @@ namespace ImageGear.Web.UI
                                 XmlNode appSettingsNode = xmlDoc.SelectSingleNode("configuration/appSettings");
                                 if (appSettingsNode == null)
                                 {
-                                    appSettingsNode = xmlDoc.SelectSingleNode("configuration/system.web/compilation");
+                                    appSettingsNode = xmlDoc.SelectSingleNode("configuration");
                                     XmlNode newAppSettingsNode = xmlDoc.CreateNode(XmlNodeType.Element, "appSettings", null);
                                     appSettingsNode.AppendChild(newAppSettingsNode);
                                     appSettingsNode = xmlDoc.SelectSingleNode("configuration/appSettings");

@@ -185,6 +185,14 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void ExtractingPastTheEdgeKeepsThePartInside()
+		{
+			ColorDib s = (ColorDib)ImageResampler.ExtractSubImage(Pages.Gray8(4, 4), 2, 2, 4, 4);
+			Assert.Equal(2, s.Width);
+			Assert.Equal(51, Pages.Px(s, 1, 1));
+		}
+
+		[Fact]
 		public void BlendingMethodsRefuseAColourPalette()
 		{
 			ColorDib d = new ColorDib(2, 2, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 8 }, true);
@@ -207,6 +215,14 @@ namespace Imaging.Tests
 			ColorDib d = Pages.Gray8(8, 8);
 			SauvolaBinarizer.ApplySauvolaThreshold(d, 3, 3, 0.5, 128, null);
 			Assert.Equal(8, d.Width);
+		}
+
+		[Fact]
+		public void ZeroRangeLeavesAFlatImageAlone()
+		{
+			ColorDib d = (ColorDib)Pages.GrayPage(8, 8, (x, y) => 100).DIB;
+			SauvolaBinarizer.ApplySauvolaThreshold(d, 3, 3, 0.5, 0, null);
+			Assert.Equal(100, Pages.Px(d, 3, 3));
 		}
 	}
 
@@ -231,6 +247,19 @@ namespace Imaging.Tests
 			for (int x = 0; x < 9; x++)
 				Assert.Equal(100, Pages.Px(d, x, 4));
 		}
+
+		[Fact]
+		public void Unsigned32BitTiltIsAddedAndRemoved()
+		{
+			ColorDib d = new ColorDib(9, 9, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 32 }, true);
+			int[] p = (int[])d.m_Pixels;
+			for (int i = 0; i < p.Length; i++)
+				p[i] = 100;
+			ShadingCorrection.ApplyWeightedFilter(d, 3, 0, null);
+			Assert.Equal(112, p[d.GetRowOffset(4) + 8]);
+			ShadingCorrection.RemoveFittedPlane(d, false, null);
+			Assert.Equal(100, p[d.GetRowOffset(4) + 8]);
+		}
 	}
 
 	// C8: merge two pages.
@@ -251,6 +280,18 @@ namespace Imaging.Tests
 				b[i] = 200;
 			ImageMerger.MergeImages(big, big, 0, 0, ImGearMergeModes.ADD, 0, 0, new ImGearRectangle(0, 0, 4, 4));
 			Assert.Equal(255, Pages.Px(big, 2, 2));
+		}
+
+		[Fact]
+		public void MultiplyingUnsigned32BitSamplesSaturates()
+		{
+			ColorDib target = new ColorDib(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 32 }, true);
+			ColorDib source = new ColorDib(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 32 }, true);
+			int[] t = (int[])target.m_Pixels, s = (int[])source.m_Pixels;
+			t[0] = 3; s[0] = 4; t[1] = 70000; s[1] = 70000;
+			ImageMerger.MergeImages(target, source, 0, 0, ImGearMergeModes.MULT, 0, 0, new ImGearRectangle(0, 0, 2, 1));
+			Assert.Equal(12, t[0]);
+			Assert.Equal(uint.MaxValue, (uint)t[1]);
 		}
 
 		[Fact]

@@ -119,6 +119,30 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void ErosionAndDilationWriteInsideTheRectangle()
+		{
+			ColorDib e = Pages.Gray8(6, 4);
+			ConvolutionFilter.ConvolveByteSamples(e, new int[,] { { 1 } }, new ImGearRectangle(2, 1, 3, 2));
+			ColorDib d = Pages.Gray8(6, 4);
+			ConvolutionFilter.ConvolveBinarySamples(d, new int[,] { { 1 } }, new ImGearRectangle(2, 1, 3, 2));
+			Assert.Equal(18 - 1, Pages.Px(e, 2, 1));
+			Assert.Equal(18 + 1, Pages.Px(d, 2, 1));
+			Assert.Equal(16, Pages.Px(e, 0, 1));
+			Assert.Equal(16, Pages.Px(d, 0, 1));
+		}
+
+		[Fact]
+		public void MedianOfUnsigned16BitSamplesKeepsTheirOrder()
+		{
+			ColorDib d = new ColorDib(3, 3, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 16 }, true);
+			short[] p = (short[])d.m_Pixels;
+			for (int i = 0; i < p.Length; i++)
+				p[i] = (short)new[] { 100, 30000, 40000 }[i % 3];
+			ConvolutionFilter.ApplyNeighborhoodFilter(d, 3, 3, 0, 1, d.GetBounds());
+			Assert.Equal(30000, (ushort)p[d.GetRowOffset(1) + 1]);
+		}
+
+		[Fact]
 		public void EdgeDetectionRefusesColour()
 		{
 			ColorDib rgb = new ColorDib(4, 4, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 }, true);
@@ -160,6 +184,16 @@ namespace Imaging.Tests
 			// Averaging can't shrink and the gray modes can't grow a page.
 			Assert.Throws<ImGearException>(() => Resampler.Interpolate(page, 8, 4, new ImGearAverageInterpolationOptions()));
 			Assert.Throws<ImGearException>(() => Resampler.Interpolate(page, 32, 16, new ImGearGrayScaleInterpolationOptions()));
+		}
+
+		[Fact]
+		public void ErodingInsideARectangleLeavesTheRestOfThePageAlone()
+		{
+			BinaryDib page = Pages.Binary(8, 4, 3, 1, 6, 1);
+			ConvolutionFilter.ConvolveByteSamples(page, new int[,] { { 1, 1, 1 } }, new ImGearRectangle(2, 0, 3, 4));
+			Assert.Equal(BinaryDib.BlackColor, page.GetPixelColor(2, 1));
+			Assert.Equal(BinaryDib.WhiteColor, page.GetPixelColor(0, 1));
+			Assert.Equal(BinaryDib.BlackColor, page.GetPixelColor(6, 1));
 		}
 
 		[Fact]

@@ -160,6 +160,13 @@ namespace Imaging.Tests
 			new ArtPageLoader().WriteMark(polygon, one);
 			one.Position = 0;
 			Assert.Equal(polygon.Points, ((ImGearARTPolygon)new ArtPageLoader().ReadMark(one)).Points);
+
+			// Saved over a longer file that is not XML (a binary page), nothing of it trails the document.
+			MemoryStream old = new MemoryStream();
+			new ArtPageWriter().SavePages(page, old, 0, ImGearSavingModes.OVERWRITE, false);
+			old.Position = 0;
+			new ArtPageLoader().SavePage(new ImGearARTPage(), old, ImGearSavingModes.APPEND, 0);
+			Assert.Equal(old.Position, old.Length);
 		}
 
 		[Fact]
@@ -308,6 +315,14 @@ namespace Imaging.Tests
 				Assert.Equal(Color.FromArgb(255, 255, 255), bitmap.GetPixel(2, 4));
 				Assert.Equal(id, page.HitTest(new ImGearPoint(6, 4), view, display, graphics, 0, 0));
 				Assert.Equal(-1, page.HitTest(new ImGearPoint(0, 4), view, display, graphics, 0, 0));
+
+				// Marks transposed: image (1, 2) is device (4, 2) and converts back.
+				page.Orientation = new ImGearOrientation(ImGearOrientationModes.LEFT_TOP);
+				points[0] = new ImGearPoint(1, 2);
+				page.ConvertCoordinates(view, (IImGearPageDisplay)display, ImGearCoordConvModes.IMAGE_TO_DEVICE, points);
+				Assert.Equal(new ImGearPoint(4, 2), points[0]);
+				page.ConvertCoordinates(view, (IImGearPageDisplay)display, ImGearCoordConvModes.DEVICE_TO_IMAGE, points);
+				Assert.Equal(new ImGearPoint(1, 2), points[0]);
 			}
 
 			ViewLayout layout = new ViewLayout();

@@ -24,6 +24,15 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void AspectRatioConvertsToDotsPerCentimetre()
+		{
+			ImGearResolution res = new ImGearResolution(1, 1, 1, 1, ImGearResolutionUnits.NO_ABS);
+			res.ConvertUnits(ImGearResolutionUnits.CENTIMETERS);
+			Assert.Equal(72 / 2.54, (double)res.XNumerator / res.XDenominator, 2);
+			Assert.Equal(72 / 2.54, (double)res.YNumerator / res.YDenominator, 2);
+		}
+
+		[Fact]
 		public void ZeroDenominatorIsReadAsOne()
 		{
 			ImGearResolution res = new ImGearResolution(5, 0, 5, 0, ImGearResolutionUnits.INCHES);

@@ -105,6 +105,29 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void SixteenBitGrayWithAlphaIndexesTheLutBySampleValue()
+		{
+			ColorDib dib = new ColorDib(1, 1, new ImGearColorSpace(ImGearColorSpaceIDs.GyA), new int[] { 16, 16 }, true);
+			short[] samples = (short[])dib.m_Pixels;
+			samples[0] = unchecked((short)40000);
+			samples[1] = -1;
+			ImGearLinearLUT lut = new ImGearLinearLUT(16, false, 8, false);
+			lut.Slope = 255.0 / 65535;
+			byte[] bgr = new byte[3];
+			PixelProcessing.PixelProcessor.Create(dib, null, lut, null, null, null, null).ProcessPixels(bgr, 0, 0, 0);
+			Assert.Equal(156, bgr[0]);
+			// A signed image keeps the sign of its samples: -100 sits just below the middle.
+			dib.Signed = true;
+			samples[0] = -100;
+			samples[1] = short.MaxValue;
+			lut = new ImGearLinearLUT(16, true, 8, false);
+			lut.Slope = 255.0 / 65535;
+			lut.Intercept = 127.5;
+			PixelProcessing.PixelProcessor.Create(dib, null, lut, null, null, null, null).ProcessPixels(bgr, 0, 0, 0);
+			Assert.Equal(127, bgr[0]);
+		}
+
+		[Fact]
 		public void AnExtraColourChannelIsLaidOverTheRgbColour()
 		{
 			ImGearRasterPage page = new ImGearRasterPage(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGBEx), new int[] { 8, 8, 8, 8 }, true);

@@ -155,6 +155,16 @@ namespace Imaging.Tests
 			ImageTransforms.PageRoiTransforms.OffsetRoi(page, 4, 4, -1, -1);
 			Assert.Equal(35, Pages.Px((ColorDib)page.DIB, page.ROI.Left, page.ROI.Top));
 		}
+
+		[Fact]
+		public void TheWholeImageIntersectedWithARectangleIsThatRectangle()
+		{
+			ImGearRectangle image = new ImGearRectangle(0, 0, 10, 10);
+			ImGearROI both = ImGearROI.Intersect(null, image, new ImGearROIRectangle(2, 3, 4, 5), image, 0, 0);
+			Assert.IsType<ImGearROIRectangle>(both);
+			Assert.Equal(2, both.BoundRectangle.Left);
+			Assert.Equal(5, both.BoundRectangle.Height);
+		}
 	}
 
 	// C4: resize, crop, resize canvas.
@@ -190,6 +200,18 @@ namespace Imaging.Tests
 			ColorDib s = (ColorDib)ImageResampler.ExtractSubImage(Pages.Gray8(4, 4), 2, 2, 4, 4);
 			Assert.Equal(2, s.Width);
 			Assert.Equal(51, Pages.Px(s, 1, 1));
+		}
+
+		[Fact]
+		public void CanvasOfA1BitImageKeepsItsUnstoredWhiteRows()
+		{
+			BinaryDib dib = Pages.Binary(4, 2, 0, 0);
+			// A null row is a blank, all-white row.
+			dib.Rasters[1] = null;
+			BinaryDib c = (BinaryDib)Resampler.ExtractRegion(dib, 6, 2, 1, 0, null);
+			Assert.Equal(BinaryDib.BlackColor, c.GetPixelColor(1, 0));
+			for (int x = 0; x < 6; x++)
+				Assert.Equal(BinaryDib.WhiteColor, c.GetPixelColor(x, 1));
 		}
 
 		[Fact]

@@ -50,6 +50,17 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void ConcatenatingAWiderTableTakesItsOutputDepth()
+		{
+			ImGearFullLUT wide = new ImGearFullLUT(8, false, 16, false);
+			for (int i = 0; i < 256; i++)
+				wide[i] = 4 * i;
+			ImGearLUT both = Inverting().Concatenate(wide);
+			Assert.Equal(16, both.OutputDepth);
+			Assert.Equal(1020, both[0]);
+		}
+
+		[Fact]
 		public void LinearTableRoundsAndClampsToTheOutputRange()
 		{
 			ImGearLinearLUT lut = new ImGearLinearLUT(8, false, 8, false);
@@ -69,6 +80,10 @@ namespace Imaging.Tests
 			ImGearLinearLUT both = (ImGearLinearLUT)invert.Concatenate(invert);
 			Assert.Equal(1.0, both.Slope);
 			Assert.Equal(0.0, both.Intercept);
+			// The result clamps to the second table's output range.
+			ImGearLinearLUT widen = new ImGearLinearLUT(8, false, 16, false);
+			widen.Slope = 257;
+			Assert.Equal(65535, invert.Concatenate(widen)[0]);
 			Assert.Throws<ImGearException>(() => invert.Concatenate(Inverting()));
 		}
 	}

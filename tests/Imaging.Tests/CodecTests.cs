@@ -171,6 +171,8 @@ namespace Imaging.Tests
 			byte[] p6 = Save(codec, rgb, ImGearCompressions.NONE);
 			Assert.Equal(Join(Ascii("P6\n2 1\n255\n"), new byte[] { 1, 2, 3, 4, 5, 6 }), p6);
 			Assert.Equal(Row(rgb, 0), Row(Load(p6), 0));
+			// RGB of fewer than 8 bits a channel is written with 8-bit samples, so its maximum is 255.
+			Assert.Equal(Join(Ascii("P6\n2 1\n255\n"), new byte[6]), Save(codec, new ImGearRasterPage(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 4, 4, 4 }, true), ImGearCompressions.NONE));
 
 			// P6 with 16-bit samples, big-endian, unsigned.
 			ImGearPage deep = Load(Join(Ascii("P6\n1 1\n65535\n"), new byte[] { 0xFF, 0xFF, 0x80, 0x00, 0x00, 0x01 }));

@@ -389,6 +389,8 @@ namespace Imaging.Tests
 			Assert.Equal(200, back.DIB.ImageResolution.XNumerator);
 			Assert.Equal(100, back.DIB.ImageResolution.YNumerator);
 			Assert.Equal(ImGearCompressions.CCITT_G3, back.Metadata.Common.Compression);
+			// Any other compression is written as 1D data and stored as G3.
+			AssertSameRows(page, Load(Save(codec, page, ImGearCompressions.AUTO)));
 
 			byte[] twoD = Save(codec, BtrPage(200), ImGearCompressions.CCITT_G32D);
 			Assert.Equal(PagedRasterFormat.BTR_COMP_G3_2D, twoD[11]);

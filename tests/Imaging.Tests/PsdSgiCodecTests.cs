@@ -208,6 +208,8 @@ namespace Imaging.Tests
 			ImGearPage gray = Load(file);
 			Assert.Equal(ImGearColorSpaceIDs.Gy, gray.DIB.ColorSpace.Value);
 			Assert.Equal(new byte[] { 9, 9, 9, 7, 8 }, Row(gray, 0));
+			// a one-dimensional image is one gray row
+			Assert.Equal(ImGearColorSpaceIDs.Gy, Load(Join(SgiHeader(0, 1, 3, 1, 1), new byte[] { 4, 5, 6 })).DIB.ColorSpace.Value);
 
 			// a long row: the writer splits runs and literals at 127
 			ImGearRasterPage wide = new ImGearRasterPage(300, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new[] { 8 }, true);

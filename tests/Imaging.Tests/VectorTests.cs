@@ -244,6 +244,64 @@ namespace Imaging.Tests
 			Dwf.NativeVectorMethods.DataDestroy(drawing);
 		}
 
+		// The line colour of a POLYLINE drawn with LINE COLOUR (0,128,255) after the given picture
+		// descriptor and attribute elements.
+		static ImGearVectorColor CgmLineColour(int version, System.Action<System.Collections.Generic.List<byte>> descriptors, System.Action<System.Collections.Generic.List<byte>> attributes)
+		{
+			var data = new System.Collections.Generic.List<byte>();
+			Element(data, 0, 1, 1, (byte)'T');
+			Element(data, 1, 1, BigEndian16(version));
+			Element(data, 0, 3, 1, (byte)'P');
+			Element(data, 2, 2, BigEndian16(1));
+			Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
+			descriptors(data);
+			Element(data, 0, 4);
+			attributes(data);
+			Element(data, 5, 4, 0, 128, 255);
+			Element(data, 4, 1, BigEndian16(10, 20, 300, 400, 900, 100));
+			Element(data, 0, 5);
+			Element(data, 0, 2);
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			ImGearVectPage page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, ႳႤႠ.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			Dwf.NativeVectorMethods.EntContGetEntity(container, 0, ref entity);
+			ImGearVectorColorEx color = new ImGearVectorColorEx();
+			Dwf.NativeVectorMethods.EntGetDrawColor(entity, ref color);
+			Dwf.NativeVectorMethods.DataDestroy(page.VectorData.Handle);
+			return color.m_color;
+		}
+
+		[Fact]
+		public void CgmLineBundlesDefinedOutOfOrderAreKept()
+		{
+			// LINE REPRESENTATION 3 (colour 1,2,3), then 1; LINE BUNDLE INDEX 3 with the line colour bundled.
+			ImGearVectorColor color = CgmLineColour(1, d =>
+			{
+				Element(d, 2, 11, BigEndian16(3, 1, 5).Concat(new byte[] { 1, 2, 3 }).ToArray());
+				Element(d, 2, 11, BigEndian16(1, 1, 5).Concat(new byte[] { 9, 9, 9 }).ToArray());
+			}, d =>
+			{
+				Element(d, 5, 1, BigEndian16(3));
+				Element(d, 5, 35, BigEndian16(2, 1));
+			});
+			Assert.Equal(new[] { 1, 2, 3 }, new int[] { color.m_r, color.m_g, color.m_b });
+		}
+
+		[Fact]
+		public void CgmGroupedAspectSourceFlagTakesItsValue()
+		{
+			// Version 3: ASPECT SOURCE FLAGS "all line" individual, then the line colour bundled.
+			ImGearVectorColor color = CgmLineColour(3, d => Element(d, 2, 11, BigEndian16(1, 1, 5).Concat(new byte[] { 1, 2, 3 }).ToArray()), d =>
+			{
+				Element(d, 5, 1, BigEndian16(1));
+				Element(d, 5, 35, BigEndian16(510, 0, 2, 1));
+			});
+			Assert.Equal(new[] { 1, 2, 3 }, new int[] { color.m_r, color.m_g, color.m_b });
+		}
+
 		[Fact]
 		public void CgmPictureOutsideTheMetafileIsRefused()
 		{

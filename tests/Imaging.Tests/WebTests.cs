@@ -109,6 +109,15 @@ namespace Imaging.Tests
 				return converter == null ? null : converter.GetType().Name;
 			}
 
+			// Whether the worker pool hands out a worker for an image request.
+			public string AcquiresAWorker()
+			{
+				App.DocumentStorage.WorkerPool.GetInstance();
+				bool acquired = App.DocumentStorage.WorkerPool.AcquireWorker(ComponentControl.DrarivanImage, 0) != null;
+				App.DocumentStorage.WorkerPool.ShutdownWorkers();
+				return acquired.ToString();
+			}
+
 			internal static string Ask(string config, Func<OwnDomain, string> question)
 			{
 				AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
@@ -135,6 +144,16 @@ namespace Imaging.Tests
 				+ " commandText=\"SELECT image FROM images WHERE id = @id\" parameterName=\"@id\" outputColumnName=\"image\""
 				+ " pathColumn=\"path\" valueColumn=\"art\" tableName=\"art\" labelColumn=\"label\" /></providers></dataConfig></imageGear></configuration>");
 			Assert.Equal("SqlImageProvider SqlImageDataProvider", OwnDomain.Ask(config, domain => domain.DefaultProvider()));
+		}
+
+		[Fact]
+		public void WorkerPoolWithoutProductSettingsStillHandsOutAWorker()
+		{
+			// Neither product setting is given, so the pool counts no room for its workers.
+			string config = Path.Combine(root, "pool.config");
+			File.WriteAllText(config, "<configuration><appSettings><add key=\"DrarivanImagePathReference\" value=\""
+				+ new Uri(typeof(WebTests).Assembly.CodeBase).LocalPath + "\" /></appSettings></configuration>");
+			Assert.Equal("True", OwnDomain.Ask(config, domain => domain.AcquiresAWorker()));
 		}
 
 		[Fact]

@@ -280,6 +280,30 @@ namespace Imaging.Tests
 				Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
 		}
 
+		[Fact]
+		public void WorkerWithoutAnImageComponentStopsQuietly()
+		{
+			// The PDF component has no image handler here; stopping its worker must not throw on the
+			// worker's thread, where nothing would catch it.
+			ComponentWorker worker = new ComponentWorker(new System.Threading.AutoResetEvent(false), ComponentControl.PdfXpress, 0, 0, false);
+			worker.StopRequested = true;
+			worker.RunWorkerLoop();
+		}
+
+		[Fact]
+		public void FileProviderWithoutARootReadsFromTheSite()
+		{
+			// The provider is given no rootDirectory, so it reads from its default root, the site.
+			string site;
+			Site(out site);
+			string config = Path.Combine(site, "web.config");
+			File.WriteAllText(config, File.ReadAllText(config).Replace("rootDirectory=\"~/App_Data/images\" ", string.Empty));
+			File.WriteAllBytes(Path.Combine(site, "root.png"), WebTests.PagePng());
+			WebHost host = (WebHost)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebHost), "/", site);
+			WebHost.Reply page = host.Process("GET", "/ImageHandler.ashx", "i=" + DocumentIdentifierEncoder.Encode("root.png") + "&p=0&a=x", headers, new byte[0]);
+			Assert.True(200 == page.Status, Encoding.UTF8.GetString(page.Body));
+		}
+
 		// Checks with node that the script parses, as a browser would take it.
 		void AssertParses(string script, string name)
 		{

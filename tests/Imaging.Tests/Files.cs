@@ -96,7 +96,7 @@ namespace Imaging.Tests
 			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
 			if (order.HasValue)
 				handle.Order = order.Value;
-			return codec.CreatePage(handle, codec.CreateReader(handle, pageIndex, true, options ?? codec.CreateDefaultOptions()), ႳႤႠ.PageParameters.READ_METADATA);
+			return codec.CreatePage(handle, codec.CreateReader(handle, pageIndex, true, options ?? codec.CreateDefaultOptions()), PageLoading.PageParameters.READ_METADATA);
 		}
 
 		public static ImGearRasterPage Page(int width, int height, ImGearColorSpaceIDs space, int[] depths, byte[][] rows)

@@ -33,7 +33,7 @@ namespace Imaging.Tests
 			"  0\nLINE\n  8\nOFF\n 10\n0.0\n 20\n10.0\n 11\n20.0\n 21\n0.0\n" +
 			"  0\nENDSEC\n  0\nEOF\n";
 
-		const ႳႤႠ.PageParameters Scope = ႳႤႠ.PageParameters.READ_METADATA;
+		const PageLoading.PageParameters Scope = PageLoading.PageParameters.READ_METADATA;
 
 		static ViewerSettings CadOptions()
 		{

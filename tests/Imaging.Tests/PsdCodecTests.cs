@@ -114,7 +114,7 @@ namespace Imaging.Tests
 			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
 			FormatPlugins.FormatFilter filter = ImGearFileFormats.Filters.Detect(handle);
 			Assert.IsType<LayerRecordWriter>(filter);
-			return filter.LoadPage(handle, 0, ႳႤႠ.PageParameters.READ_METADATA, new PsdSaveContext());
+			return filter.LoadPage(handle, 0, PageLoading.PageParameters.READ_METADATA, new PsdSaveContext());
 		}
 
 		static ImGearRasterPage RgbPage()
@@ -192,13 +192,13 @@ namespace Imaging.Tests
 			Register();
 			PsdSaveContext options = new PsdSaveContext();
 			options.ReadLayerIndex = 1;
-			ImGearPage page = new LayerRecordWriter().LoadPage(FileHandle.Wrap(new MemoryStream(TwoLayerFile())), 0, ႳႤႠ.PageParameters.READ_METADATA, options);
+			ImGearPage page = new LayerRecordWriter().LoadPage(FileHandle.Wrap(new MemoryStream(TwoLayerFile())), 0, PageLoading.PageParameters.READ_METADATA, options);
 			Assert.Equal(2, page.DIB.Width);
 			Assert.Equal(2, page.DIB.Height);
 			Assert.Equal(new byte[] { 200, 3, 9, 0, 200, 4, 9, 64 }, Row(page, 1));
 
 			options.ReadLayerIndex = 2;
-			ImGearException e = Assert.Throws<ImGearException>(() => new LayerRecordWriter().LoadPage(FileHandle.Wrap(new MemoryStream(TwoLayerFile())), 0, ႳႤႠ.PageParameters.READ_METADATA, options));
+			ImGearException e = Assert.Throws<ImGearException>(() => new LayerRecordWriter().LoadPage(FileHandle.Wrap(new MemoryStream(TwoLayerFile())), 0, PageLoading.PageParameters.READ_METADATA, options));
 			Assert.Equal((ImGearErrorCodes)16, e.ErrorCode);
 		}
 

@@ -229,7 +229,7 @@ namespace Imaging.Tests
 			ImGearFileFilters filters = AllFormats();
 			FileHandle pgm = FileHandle.Wrap(new MemoryStream(Join(Ascii("P5\n8 2\n255\n"), new byte[] { 0, 255, 255, 0, 0, 0, 255, 255, 255, 255, 0, 0, 0, 0, 255, 255 })));
 			FormatPlugins.FormatFilter pnm = filters.Detect(pgm);
-			ImGearPage page = pnm.LoadPage(pgm, 0, ႳႤႠ.PageParameters.READ_METADATA, pnm.CreateDefaultOptions());
+			ImGearPage page = pnm.LoadPage(pgm, 0, PageLoading.PageParameters.READ_METADATA, pnm.CreateDefaultOptions());
 			Assert.Equal(ImGearColorSpaceIDs.I, page.DIB.ColorSpace.Value);
 
 			RasterCodec sgi = (RasterCodec)filters.Get(ImGearFormats.SGI);

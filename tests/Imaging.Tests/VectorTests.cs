@@ -61,7 +61,7 @@ namespace Imaging.Tests
 		{
 			PlotterOptions options = new PlotterOptions();
 			options.m_Width = 64;
-			ImGearVectPage page = (ImGearVectPage)new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 0, ႳႤႠ.PageParameters.READ_METADATA, options);
+			ImGearVectPage page = (ImGearVectPage)new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 0, PageLoading.PageParameters.READ_METADATA, options);
 			Assert.Equal(64, page.DIB.Width);
 			ImGearRasterPage raster = page.Rasterize();
 			// Background colour 0 gives a black page, on which pen 1 draws white: one light line.
@@ -74,7 +74,7 @@ namespace Imaging.Tests
 						light++;
 			}
 			Assert.InRange(light, raster.DIB.Width, raster.DIB.Width * 3 * 3);
-			Assert.Throws<ImGearException>(() => new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 3, ႳႤႠ.PageParameters.READ_METADATA, options));
+			Assert.Throws<ImGearException>(() => new HpglFormat().LoadPage(Text("IN;SP1;PU0,0;PD4000,4000;"), 3, PageLoading.PageParameters.READ_METADATA, options));
 		}
 
 		// True when a pixel within one of (x, y) is light.
@@ -98,8 +98,8 @@ namespace Imaging.Tests
 			Assert.Equal(2, CountPages(file));
 			PlotterOptions options = new PlotterOptions();
 			options.m_Width = 64;
-			ImGearRasterPage first = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 0, ႳႤႠ.PageParameters.READ_METADATA, options)).Rasterize();
-			ImGearRasterPage second = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 1, ႳႤႠ.PageParameters.READ_METADATA, options)).Rasterize();
+			ImGearRasterPage first = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 0, PageLoading.PageParameters.READ_METADATA, options)).Rasterize();
+			ImGearRasterPage second = ((ImGearVectPage)new HpglFormat().LoadPage(Text(file), 1, PageLoading.PageParameters.READ_METADATA, options)).Rasterize();
 			// The drawing takes the page's lower left; at its left edge the first line is at the
 			// bottom, the second at the top.
 			int bottom = first.DIB.Height - 3, top = first.DIB.Height - 30;
@@ -200,7 +200,7 @@ namespace Imaging.Tests
 		public void CgmPolylineIsLoadedIntoAVectorPage()
 		{
 			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
-			ImGearPage loaded = format.LoadPage(FileHandle.FromBytes(Metafile(2)), 1, ႳႤႠ.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			ImGearPage loaded = format.LoadPage(FileHandle.FromBytes(Metafile(2)), 1, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
 			ImGearVectPage page = Assert.IsType<ImGearVectPage>(loaded);
 			// 512 pixels wide, the height following the 1000 x 500 VDC extent.
 			Assert.Equal(512, page.DIB.Width);
@@ -262,7 +262,7 @@ namespace Imaging.Tests
 			Element(data, 0, 5);
 			Element(data, 0, 2);
 			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
-			ImGearVectPage page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, ႳႤႠ.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			ImGearVectPage page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
 			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
 			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
 			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
@@ -306,7 +306,7 @@ namespace Imaging.Tests
 		public void CgmPictureOutsideTheMetafileIsRefused()
 		{
 			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
-			ImGearException error = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(Metafile(1)), 1, ႳႤႠ.PageParameters.READ_METADATA, null));
+			ImGearException error = Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(Metafile(1)), 1, PageLoading.PageParameters.READ_METADATA, null));
 			Assert.Equal(ImGearErrorCodes.PAGE_NOT_PRESENT, error.ErrorCode);
 			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
 		}
@@ -378,7 +378,7 @@ namespace Imaging.Tests
 				// A quarter turn from 0 degrees, radius 2000 about (6000, 6000).
 				DgnElement(3, 16, 0, 6000, 6000, 8000, 8000, Middle32(0, 90 * 360000), VaxD(2000, 2000), Middle32(0), VaxD(6000, 6000)));
 			App.Dxf.Arcs.DgnFormat format = new App.Dxf.Arcs.DgnFormat();
-			ImGearVectPage page = Assert.IsType<ImGearVectPage>(format.LoadPage(FileHandle.FromBytes(file), 0, ႳႤႠ.PageParameters.READ_METADATA, null));
+			ImGearVectPage page = Assert.IsType<ImGearVectPage>(format.LoadPage(FileHandle.FromBytes(file), 0, PageLoading.PageParameters.READ_METADATA, null));
 			// The elements' range, 8 x 7 master units, on a 512-pixel page: 64 pixels a unit, from
 			// (1, 8) at the top left.
 			Assert.Equal(512, page.DIB.Width);
@@ -403,7 +403,7 @@ namespace Imaging.Tests
 			byte[] file = Design(
 				DgnElement(1, 5, 0, 0, 0, 0, 0, table),
 				DgnElement(12, 3, 7, 1000, 1000, 9000, 2000, Middle32(1000, 2000, 9000, 1000)));
-			ImGearVectPage page = (ImGearVectPage)new App.Dxf.Arcs.DgnFormat().LoadPage(FileHandle.FromBytes(file), 0, ႳႤႠ.PageParameters.READ_METADATA, null);
+			ImGearVectPage page = (ImGearVectPage)new App.Dxf.Arcs.DgnFormat().LoadPage(FileHandle.FromBytes(file), 0, PageLoading.PageParameters.READ_METADATA, null);
 			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
 			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
 			ImGearVectorColor background = new ImGearVectorColor();
@@ -449,9 +449,9 @@ namespace Imaging.Tests
 			Assert.False(format.IsSignatureValid(FileHandle.FromBytes(new byte[] { 0x08, 0x09 })));
 
 			Assert.Equal(1, format.GetPageCount(FileHandle.FromBytes(design2D), null));
-			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design3D), 0, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
-			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design8), 0, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
-			Assert.Equal(ImGearErrorCodes.PAGE_NOT_PRESENT, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design2D), 1, ႳႤႠ.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design3D), 0, PageLoading.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.NOT_IMPLEMENTED_YET, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design8), 0, PageLoading.PageParameters.READ_METADATA, null)).ErrorCode);
+			Assert.Equal(ImGearErrorCodes.PAGE_NOT_PRESENT, Assert.Throws<ImGearException>(() => format.LoadPage(FileHandle.FromBytes(design2D), 1, PageLoading.PageParameters.READ_METADATA, null)).ErrorCode);
 			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
 		}
 	}

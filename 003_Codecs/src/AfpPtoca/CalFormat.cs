@@ -9,7 +9,7 @@ using ႳႳ;
 using ႳႭႨ;
 using ႳႭႥ;
 using ႳႭႷ;
-using ႳႤႠ;
+using PageLoading;
 using ႥႠ;
 using ႥႭ;
 using ImageDataDescriptors;

@@ -9,7 +9,7 @@ namespace AfpPtoca {
     using EncodedStrings;
     using RasterFormats;
     using ToolkitModules;
-    using ႳႤႠ;
+    using PageLoading;
     using FormatCapabilities;
     using ႳႳ;
     using ႳႳႠ;

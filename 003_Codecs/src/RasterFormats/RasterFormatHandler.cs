@@ -3,7 +3,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using EncodedStrings;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 using FormatCapabilities;
 using ႳႭႥ;
 using ႳႭႨ;

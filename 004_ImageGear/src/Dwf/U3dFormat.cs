@@ -170,7 +170,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadRasterPage.
         //-----------------------------------------------------------------------
-		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
             //
             // This format doesn't support that kind of a page, so return null.
@@ -181,7 +181,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadPage.
         //-----------------------------------------------------------------------
-		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
 			try
 			{
@@ -226,7 +226,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadDocument.
         //-----------------------------------------------------------------------
-		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
 		{
 			ImGearDocument document = new ImGearDocument();
 			document.Pages.Add(this.LoadPage(reader, 0, parameters, context));
@@ -291,7 +291,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // ReadPage.
         //-----------------------------------------------------------------------
-        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             ImGearVectPage page = null;
             int result = -1;

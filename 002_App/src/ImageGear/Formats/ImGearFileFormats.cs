@@ -45,7 +45,7 @@ namespace ImageGear.Formats
 				ImGearException.ThrowError(ImGearErrorCodes.CANT_DETECT_FORMAT);
 			}
 
-			return filter.LoadPage(file, pageNumber, ႳႤႠ.PageParameters.READ_METADATA, filter.CreateDefaultOptions());
+			return filter.LoadPage(file, pageNumber, PageLoading.PageParameters.READ_METADATA, filter.CreateDefaultOptions());
 		}
 
 		/// <summary>

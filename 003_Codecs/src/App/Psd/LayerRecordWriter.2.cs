@@ -5,7 +5,7 @@ using ImageGear.Formats;
 using ႥႤ;
 using ႥႭ;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 using FormatCapabilities;
 using ႳႭႷ;
 using ႳႳ;

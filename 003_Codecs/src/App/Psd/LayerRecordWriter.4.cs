@@ -6,7 +6,7 @@ using ImageGear.Processing;
 using ႥႠ;
 using ႥႭ;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 using FormatCapabilities;
 using ႳႭႨ;
 using ႳႭႷ;

@@ -7,7 +7,7 @@ namespace App.Psd
     using ႳႳ;
     using ToolkitModules;
     using FormatCapabilities;
-    using ႳႤႠ;
+    using PageLoading;
     using System;
     using System.Collections;
     using ImageDataDescriptors;

@@ -1,7 +1,7 @@
 using ImageGear.Core;
 using ImageGear.Formats;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 using FormatCapabilities;
 using ႳႭႨ;
 using ႳႭႷ;

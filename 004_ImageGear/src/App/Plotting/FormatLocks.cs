@@ -4,7 +4,7 @@ using System;
 using System.IO;
 using System.Threading;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 
 namespace App.Plotting
 {

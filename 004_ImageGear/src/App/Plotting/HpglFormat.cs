@@ -6,7 +6,7 @@ using App.Strings;
 using Codecs;
 using Dwf;
 using ToolkitModules;
-using ႳႤႠ;
+using PageLoading;
 
 namespace App.Plotting
 {

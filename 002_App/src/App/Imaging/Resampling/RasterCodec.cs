@@ -116,14 +116,14 @@ namespace App.Imaging.Resampling
         }
 
 
-        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context)
+        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context)
         {
-            ႳႳ.CodecPage decoded = OpenReader(file, pageIndex, scope.HasFlag(ႳႤႠ.PageParameters.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
+            ႳႳ.CodecPage decoded = OpenReader(file, pageIndex, scope.HasFlag(PageLoading.PageParameters.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
 
             return CreatePage(file, decoded, scope);
         }
 
-        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             if (loadOptions != null && !loadOptions.ValueEquals(new ImageGear.Formats.ImGearLoadOptions()))
             {
@@ -131,7 +131,7 @@ namespace App.Imaging.Resampling
             }
 
             ႳႳ.CodecPage decoded;
-            decoded = OpenReader(file, pageIndex, scope.HasFlag(ႳႤႠ.PageParameters.READ_METADATA), context, detectData, loadOptions);
+            decoded = OpenReader(file, pageIndex, scope.HasFlag(PageLoading.PageParameters.READ_METADATA), context, detectData, loadOptions);
 
             ImageGear.Core.ImGearPage result;
             result = null;
@@ -168,7 +168,7 @@ namespace App.Imaging.Resampling
         /// The page that the header describes, with the palette read with the header (for an
         /// indexed page), its pixels read from the file and the compression it was stored with.
         /// </summary>
-        public ImageGear.Core.ImGearRasterPage CreatePage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ႳႤႠ.PageParameters scope)
+        public ImageGear.Core.ImGearRasterPage CreatePage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, PageLoading.PageParameters scope)
         {
             ImageGear.Core.ImGearRasterPage page = ReadPage(decoded);
             if (decoded.GetPalette() != null && (page.DIB.ColorSpace.Value & ImageGear.Core.ImGearColorSpaceIDs.ColorMask) == ImageGear.Core.ImGearColorSpaceIDs.I)
@@ -183,7 +183,7 @@ namespace App.Imaging.Resampling
         /// <summary>
         /// The page of a header that holds several frames, read whole.
         /// </summary>
-        public ImageGear.Core.ImGearRasterPage CreateDictionaryPage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ႳႤႠ.PageParameters scope, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public ImageGear.Core.ImGearRasterPage CreateDictionaryPage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, PageLoading.PageParameters scope, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             return CreatePage(file, decoded, scope);
         }
@@ -245,7 +245,7 @@ namespace App.Imaging.Resampling
             WritePage(((ImageGear.Core.ImGearRasterPage)target), file, pageIndex, compression, savingMode, options, context);
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context)
+        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();
@@ -265,7 +265,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, ႳႤႠ.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData)
+        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();

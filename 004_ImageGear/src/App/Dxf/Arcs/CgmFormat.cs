@@ -81,7 +81,7 @@ namespace App.Dxf.Arcs
 			return CountPictures(stream);
 		}
 
-		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
 		{
 			// Only complete pictures are read, so the reader always meets the picture's end.
 			int total = CountPictures(stream);
@@ -124,7 +124,7 @@ namespace App.Dxf.Arcs
 			return page;
 		}
 
-		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
 		{
 			ImGearDocument document = new ImGearDocument();
 			int start, count;

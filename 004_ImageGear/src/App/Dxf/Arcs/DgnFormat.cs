@@ -86,14 +86,14 @@ namespace App.Dxf.Arcs
 			return 1;
 		}
 
-		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
 		{
 			if (pageNumber != 0)
 				ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, null, pageNumber, 1);
 			return CgmFormat.LoadDrawing(drawing => ReadDesign(stream, drawing), options);
 		}
 
-		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
 		{
 			ImGearDocument document = new ImGearDocument();
 			int start, count;

@@ -69,7 +69,7 @@ namespace App.Dxf.Arcs
                 return CanReadInternal(reader);
             }
         }
-        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -80,12 +80,12 @@ namespace App.Dxf.Arcs
         /// <summary>
         /// Raster-only loading always yields null; pages come only from LoadPage or LoadDocument.
         /// </summary>
-        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             return null;
         }
 
-        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -130,7 +130,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context)
+        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
         {
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
@@ -152,7 +152,7 @@ namespace App.Dxf.Arcs
             }
             return buffer;
         }
-        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, ႳႤႠ.PageParameters parameters, ႳႳ.LoadOptions context, Byte[] data)
+        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context, Byte[] data)
         {
             ImGearPage buffer = null;
             IntPtr readerHandle = IntPtr.Zero;

@@ -1,6 +1,6 @@
 using System;
 
-namespace ႳႤႠ
+namespace PageLoading
 {
 	/// <summary>
 	/// What a filter reads with a page besides its pixels.

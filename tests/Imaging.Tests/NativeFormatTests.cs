@@ -342,11 +342,11 @@ namespace Imaging.Tests
 			ImGearArrayRef row = page.DIB.GetRaster(0);
 			byte[] rgb = { 10, 20, 30, 40, 50, 60 };
 			Array.Copy(rgb, 0, (byte[])row.Content, row.Offset, rgb.Length);
-			ႳႭႨ.PageWriter.SaveConversionOptions options = new ႳႭႨ.PageWriter.SaveConversionOptions();
+			PageWriting.PageWriter.SaveConversionOptions options = new PageWriting.PageWriter.SaveConversionOptions();
 			options.SupportedPixelFormats = new System.Collections.ArrayList();
 			options.SupportedPixelFormats.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 			options.CompleteConstruction = true;
-			ႳႭႨ.PageWriter writer = ColorConversion.ColorSpaceBuilder.Convert(page, options);
+			PageWriting.PageWriter writer = ColorConversion.ColorSpaceBuilder.Convert(page, options);
 			Assert.Equal(ImGearColorSpaceIDs.RGBA, writer.ColorSpace.Value);
 			ImGearArrayRef converted = writer.GetRaster(page.DIB, 0, writer);
 			byte[] samples = (byte[])converted.Content;

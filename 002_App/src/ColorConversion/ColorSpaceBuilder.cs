@@ -3,7 +3,7 @@ using App.Flags;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ႳႭႥ;
-using ႳႭႨ;
+using PageWriting;
 
 namespace ColorConversion
 {

@@ -6,7 +6,7 @@ using EncodedStrings;
 using RasterFormats;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 using ႳႭႷ;
 using PageLoading;

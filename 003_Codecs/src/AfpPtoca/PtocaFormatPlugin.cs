@@ -14,7 +14,7 @@ namespace AfpPtoca {
     using ႳႳ;
     using ႳႳႠ;
     using ႳႭႥ;
-    using ႳႭႨ;
+    using PageWriting;
     using ႳႭႷ;
     using ChunkType = Codecs.Ioca.IocaCodec.ChunkType;
     using System.Drawing.Imaging;

@@ -5,7 +5,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 
 namespace RasterFormats
 {

@@ -6,7 +6,7 @@ using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
 using ႳႭႥ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႳ;
 using ImageDataDescriptors;
 

@@ -4,7 +4,7 @@ using ImageGear.Formats;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 
 namespace RasterFormats
 {

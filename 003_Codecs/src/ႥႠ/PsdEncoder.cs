@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ToolkitModules;
-using ႳႭႨ;
+using PageWriting;
 
 namespace ႥႠ
 {

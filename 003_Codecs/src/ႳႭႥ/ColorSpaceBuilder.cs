@@ -2,7 +2,7 @@ using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageTransforms;
-using ႳႭႨ;
+using PageWriting;
 
 namespace ႳႭႥ
 {

@@ -419,13 +419,13 @@ namespace Dwf
             ArrayList ArrayList = new ArrayList();
             ArrayList.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 
-            ႳႭႨ.PageWriter.SaveConversionOptions conversionOptions = new ႳႭႨ.PageWriter.SaveConversionOptions();
+            PageWriting.PageWriter.SaveConversionOptions conversionOptions = new PageWriting.PageWriter.SaveConversionOptions();
             conversionOptions.CompleteConstruction = true;
             conversionOptions.ConversionMode = ImGearRasterConversionModes.ImGearRasterConversionModeDefault;
             conversionOptions.SupportedPixelFormats = ArrayList;
             conversionOptions.StandardizeColorSpace = true;
 
-            ႳႭႨ.PageWriter converter = ColorConversion.ColorSpaceBuilder.Convert(image, conversionOptions);
+            PageWriting.PageWriter converter = ColorConversion.ColorSpaceBuilder.Convert(image, conversionOptions);
 
             //
             // Create the texture

@@ -15,10 +15,10 @@ namespace App.Psd
 	{
 		private readonly ImGearDIB dib;
 		private readonly PsdHeader header;
-		private readonly ႳႭႨ.PageWriter writer;
+		private readonly PageWriting.PageWriter writer;
 		private readonly bool usePredictor;
 
-		public ChannelWriter(ImGearDIB dib, PsdHeader header, ႳႭႨ.PageWriter writer, bool usePredictor)
+		public ChannelWriter(ImGearDIB dib, PsdHeader header, PageWriting.PageWriter writer, bool usePredictor)
 		{
 			this.dib = dib;
 			this.header = header;

@@ -7,7 +7,7 @@ namespace App.Psd
     using ImageDataDescriptors;
     using ToolkitModules;
     using ႳႳ;
-    using ႳႭႨ;
+    using PageWriting;
     using ႳႭႥ;
 
     /// <summary>

@@ -8,7 +8,7 @@ using ႥႭ;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႷ;
 using ႳႳ;
 using ႳႳႳ;

@@ -7,7 +7,7 @@ using ႥႭ;
 using ToolkitModules;
 using FormatCapabilities;
 using MetadataSupport;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႷ;
 using ႳႳ;
 

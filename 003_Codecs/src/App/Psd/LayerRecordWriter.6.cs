@@ -6,7 +6,7 @@ using ႥႭ;
 using ToolkitModules;
 using FormatCapabilities;
 using ႳႭႤ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႳႳ;
 using ImageGear.Formats;
 using ImageGear.Core;

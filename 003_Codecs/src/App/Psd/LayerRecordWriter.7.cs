@@ -10,7 +10,7 @@ using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႷ;
 using ImageDataDescriptors;
 using MetadataSupport;

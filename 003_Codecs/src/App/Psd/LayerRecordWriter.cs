@@ -38,14 +38,14 @@ namespace App.Psd
         /// <param name="saveOptions">Save options.</param>
         /// <param name="completeConstruction">Set to false for getting sidecar segment.</param>
         /// <returns>Page writer, or null if the compression is not supported.</returns>
-        public override ႳႭႨ.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
+        public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
         {
             PsdSaveContext context;
             ArrayList formats;
             ImGearColorSpace colorSpace;
             ImGearColorSpace alphaColorSpace;
             bool addGray;
-            ႳႭႨ.PageWriter.SaveConversionOptions conversion = new ႳႭႨ.PageWriter.SaveConversionOptions();
+            PageWriting.PageWriter.SaveConversionOptions conversion = new PageWriting.PageWriter.SaveConversionOptions();
             // get format specific save options
             context = (PsdSaveContext)options;
 

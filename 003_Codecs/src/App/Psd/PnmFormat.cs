@@ -10,7 +10,7 @@ namespace App.Psd
     using ImageDataDescriptors;
     using ToolkitModules;
     using ႳႳ;
-    using ႳႭႨ;
+    using PageWriting;
     using ႳႭႥ;
     using ႳႭႷ;
 

@@ -3,7 +3,7 @@ namespace App.Psd
     using ImageGear.Core;
     using ImageGear.Formats;
     using ႳႭႥ;
-    using ႳႭႨ;
+    using PageWriting;
     using ႳႳ;
     using ToolkitModules;
     using FormatCapabilities;

@@ -7,7 +7,7 @@ using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 using ႳႭႷ;
 using ႥႭ;

@@ -18,7 +18,7 @@ using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 using ႥႠ;
 using ႥႭ;

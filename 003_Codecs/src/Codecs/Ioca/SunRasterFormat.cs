@@ -7,7 +7,7 @@ using ImageGear.Formats;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 
 namespace Codecs.Ioca

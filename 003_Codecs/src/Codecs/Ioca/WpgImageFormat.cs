@@ -8,7 +8,7 @@ using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 
 namespace Codecs.Ioca
 {

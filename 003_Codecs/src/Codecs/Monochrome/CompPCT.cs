@@ -7,7 +7,7 @@ using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 
 namespace Codecs.Monochrome

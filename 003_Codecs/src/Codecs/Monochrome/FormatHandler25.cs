@@ -6,7 +6,7 @@ using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
 using ႳႳ;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႥ;
 using ႳႭႷ;
 

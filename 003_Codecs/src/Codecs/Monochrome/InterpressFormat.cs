@@ -3,7 +3,7 @@ using ImageGear.Formats;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
-using ႳႭႨ;
+using PageWriting;
 using ႳႭႷ;
 using ႳႳ;
 using System;

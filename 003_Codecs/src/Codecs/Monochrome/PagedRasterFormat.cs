@@ -169,12 +169,12 @@ namespace Codecs.Monochrome
 		/// <param name="compression">The compression to use when saving.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
 		/// <param name="flag">The flag passed on to the page buffer builder.</param>
-		public override ႳႭႨ.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
+		public override PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
 		{
             System.Collections.ArrayList colorSpaces = new System.Collections.ArrayList();
             // Pages are converted to linear monochrome at one bit per pixel before saving.
             colorSpaces.Add(new ႳႭႥ.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
-            ႳႭႨ.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
+            PageWriting.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
 
@@ -258,7 +258,7 @@ namespace Codecs.Monochrome
 		{
 			PagedRasterFormat.ReadState fh = (PagedRasterFormat.ReadState)options;
 
-			using (ႳႭႨ.PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
+			using (PageWriting.PageWriter writer = base.BeginSave(page, options, compression, saveOptions))
 			{
 				if (writer == null)
 					ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringDecoderB.DecodeString(1263514860), (int)ImageGear.Formats.ImGearFormats.BTR, (int)compression);
@@ -290,7 +290,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream on which to write the encoded data.</param>
 		/// <param name="page">The raster page from which to take the data.</param>
 		/// <param name="writer">The page buffer supplying the rasters.</param>
-		private void EncodeG3(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
+		private void EncodeG3(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, PageWriting.PageWriter writer)
 		{
 			ႥႠ.RunLengthEncoder encoder = new ႥႠ.RunLengthEncoder(stream, false, false, page.DIB.Width, ႳႳႠ.ScanlineMode.EndOfLine, false, false);
 			// The encoder is started before the first row and finished after the last, with the
@@ -315,7 +315,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream on which to write the encoded data.</param>
 		/// <param name="page">The raster page from which to take the data.</param>
 		/// <param name="writer">The page buffer supplying the rasters.</param>
-		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, ႳႭႨ.PageWriter writer)
+		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, PageWriting.PageWriter writer)
 		{
 			ႥႠ.Ⴈ encoder = new ႥႠ.Ⴈ(stream, ႳႳႠ.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
 			encoder.BeginEncoding();
@@ -338,7 +338,7 @@ namespace Codecs.Monochrome
 		/// <param name="state">The structure to hold parameters specified by the caller of the WritePage function.</param>
 		/// <param name="writer">The page buffer.</param>
 		/// <param name="compression">The compression to use when saving.</param>
-        private void WriteFileHeader(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, PagedRasterFormat.ReadState state, ႳႭႨ.PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
+        private void WriteFileHeader(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, PagedRasterFormat.ReadState state, PageWriting.PageWriter writer, ImageGear.Formats.ImGearCompressions compression)
 		{
             PagedRasterFormat.PageRecord record = new PagedRasterFormat.PageRecord();
 

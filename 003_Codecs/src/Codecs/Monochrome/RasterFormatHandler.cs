@@ -90,7 +90,7 @@ namespace Codecs.Monochrome
 			return record;
 		}
 
-		public override ႳႭႨ.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 			arrayList.Add(new ႳႭႥ.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));

@@ -8,7 +8,7 @@ namespace Codecs.Monochrome {
     using ImageDataDescriptors;
     using ToolkitModules;
     using ႳႳ;
-    using ႳႭႨ;
+    using PageWriting;
     using ႳႭႥ;
 
 

@@ -12,7 +12,7 @@ namespace App.Imaging.Resampling
         public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded);
         public abstract ImageGear.Core.ImGearRasterPage ReadPage(ႳႳ.CodecPage decoded);
         public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context);
-        public abstract ႳႭႨ.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
+        public abstract PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
 
         #endregion
 
@@ -188,7 +188,7 @@ namespace App.Imaging.Resampling
             return CreatePage(file, decoded, scope);
         }
 
-        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context, ႳႭႨ.PageWriter encoder)
+        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context, PageWriting.PageWriter encoder)
         {
         }
 
@@ -313,7 +313,7 @@ namespace App.Imaging.Resampling
             {
                 ႳႳ.LoadOptions context;
                 context = CreateDefaultOptions();
-                using (ႳႭႨ.PageWriter encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
+                using (PageWriting.PageWriter encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
                 {
                     result = (encoder != null);
                 }
@@ -322,7 +322,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public ႳႭႨ.PageWriter BeginSave(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
+        public PageWriting.PageWriter BeginSave(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
         {
             return CreateWriter(page, context, compression, options != null ? options : ImageGear.Formats.ImGearSaveOptions.Default, true);
         }

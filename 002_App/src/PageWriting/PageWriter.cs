@@ -1,7 +1,7 @@
 using System;
 using ImageGear.Core;
 
-namespace ႳႭႨ
+namespace PageWriting
 {
 	/// <summary>
 	/// How a page is handed to a codec's writer: the colour space, channel depths and palette the

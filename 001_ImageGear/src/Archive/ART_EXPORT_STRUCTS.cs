@@ -181,7 +181,7 @@ namespace Archive
 				if (RawData[ii] == 0)
 					break;
 
-            HexString = ႳႭႷ.ByteEncoding.GetString(ii, RawData, 0);
+            HexString = TextBytes.ByteEncoding.GetString(ii, RawData, 0);
 			if (HexString.Length > 0)
 				res.Value = System.Convert.ToInt32(HexString, 10);
 			else
@@ -200,7 +200,7 @@ namespace Archive
             string Out;
 
             Out = Value.ToString();
-            return ႳႭႷ.ByteEncoding.GetBytes(Out + "\0" );
+            return TextBytes.ByteEncoding.GetBytes(Out + "\0" );
 		}
 	}
 
@@ -227,7 +227,7 @@ namespace Archive
 				if (Name[ii] == 0)
 					break;
 
-            res.Value = ႳႭႷ.ByteEncoding.GetString(ii, Name, 0);
+            res.Value = TextBytes.ByteEncoding.GetString(ii, Name, 0);
 
 			return res;
 		}
@@ -243,7 +243,7 @@ namespace Archive
             string Out;
 
             Out = Value;
-            return ႳႭႷ.ByteEncoding.GetBytes(Out + "\0");
+            return TextBytes.ByteEncoding.GetBytes(Out + "\0");
 		}
 	}
 
@@ -299,7 +299,7 @@ namespace Archive
 		public BinaryAnnotation(){}
 		public BinaryAnnotation(string text)
 		{			
-			RawData = ႳႭႷ.ByteEncoding.GetBytes(text);
+			RawData = TextBytes.ByteEncoding.GetBytes(text);
 		}
 
 		public static BinaryAnnotation Read(ToolkitModules.FileHandle reader, uint size)
@@ -322,14 +322,14 @@ namespace Archive
 					for(ii=0; ii<RawData.Length; ii++ )
 						if (RawData[ii] == 0)
 							break;                    
-					res = ႳႭႷ.ByteEncoding.GetString(ii, RawData, 0);	
+					res = TextBytes.ByteEncoding.GetString(ii, RawData, 0);	
 				}
                 return res;
 			}
 			set
 			{
 				if (value != null)
-					RawData = ႳႭႷ.ByteEncoding.GetBytes(value);
+					RawData = TextBytes.ByteEncoding.GetBytes(value);
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Archive
 
         public void WriteEntry(FileHandle writer)
         {
-            byte[] nameBytes = ႳႭႷ.ByteEncoding.GetBytes(Name);
+            byte[] nameBytes = TextBytes.ByteEncoding.GetBytes(Name);
             byte[] dataBytes = mData.ToBytes();
             int length = 0;
             if (dataBytes != null)

@@ -74,7 +74,7 @@ namespace PageCoordinates
                     buffer = Utilities.TextResolver.DecodeString(305715146) + buffer + Utilities.TextResolver.DecodeString(305715145);
                     // A null byte array leaves page null, so the caller gets null rather than an
                     // exception.
-                    byte[] bufferAsBytes = ႳႭႷ.ByteEncoding.GetBytes(buffer);
+                    byte[] bufferAsBytes = TextBytes.ByteEncoding.GetBytes(buffer);
                     if (bufferAsBytes != null)
                     {
                         MemoryStream bufferStream = new MemoryStream(bufferAsBytes, false);
@@ -272,7 +272,7 @@ namespace PageCoordinates
                             current++;
                             newPageContents = newPageContents + textLine + Utilities.TextResolver.DecodeString(305715145);
                         }
-                        byte[] pageOutputAsBytes = ႳႭႷ.ByteEncoding.GetBytes(newPageContents);
+                        byte[] pageOutputAsBytes = TextBytes.ByteEncoding.GetBytes(newPageContents);
                         if (pageOutputAsBytes != null)
                         {
                             // Rewrites from the original offset. SetLength below trims leftover

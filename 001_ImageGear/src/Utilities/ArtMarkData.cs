@@ -181,7 +181,7 @@ namespace Headers
 			font.lfPitchAndFamily = flags[7];
 			byte[] face = reader.ReadBytes(LogFont.FaceSize);
 			int length = Array.IndexOf(face, (byte)0);
-			font.lfFaceName = ႳႭႷ.ByteEncoding.GetString(length < 0 ? face.Length : length, face, 0);
+			font.lfFaceName = TextBytes.ByteEncoding.GetString(length < 0 ? face.Length : length, face, 0);
 			data.bReserved3 = reader.ReadInt32();
 			data.dwTime = reader.ReadInt32();
 			data.bVisible = reader.ReadInt32();
@@ -213,7 +213,7 @@ namespace Headers
 			writer.WriteBytes(new byte[] { lfFont.lfItalic, lfFont.lfUnderline, lfFont.lfStrikeOut, lfFont.lfCharSet,
 				lfFont.lfOutPrecision, lfFont.lfClipPrecision, lfFont.lfQuality, lfFont.lfPitchAndFamily });
 			byte[] face = new byte[LogFont.FaceSize];
-			byte[] name = ႳႭႷ.ByteEncoding.GetBytes(lfFont.lfFaceName ?? String.Empty);
+			byte[] name = TextBytes.ByteEncoding.GetBytes(lfFont.lfFaceName ?? String.Empty);
 			Array.Copy(name, face, Math.Min(name.Length, LogFont.FaceSize - 1));
 			writer.WriteBytes(face);
 			writer.WriteInt32(bReserved3);

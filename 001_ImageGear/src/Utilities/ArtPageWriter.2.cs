@@ -42,7 +42,7 @@ namespace Utilities
 
                     case ArtDataType.ART_DT_NAMED_BLOCK:
                     case ArtDataType.ART_DT_DEFAULT_NAMED_BLOCK:
-                        string name = ႳႭႷ.ByteEncoding.GetString(ART_BLOCK_NAME_SIZE, reader.ReadBytes(ART_BLOCK_NAME_SIZE), 0);
+                        string name = TextBytes.ByteEncoding.GetString(ART_BLOCK_NAME_SIZE, reader.ReadBytes(ART_BLOCK_NAME_SIZE), 0);
                         int length = reader.ReadInt32();
                         if (length < 0 || reader.Position + length > next)
                             break;

@@ -8,7 +8,7 @@ using ToolkitModules;
 using ႳႳ;
 using PageWriting;
 using ႳႭႥ;
-using ႳႭႷ;
+using TextBytes;
 using PageLoading;
 using ႥႠ;
 using ႥႭ;

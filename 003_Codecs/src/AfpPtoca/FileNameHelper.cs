@@ -40,7 +40,7 @@ namespace AfpPtoca
 		public static void ႤႤ(FileHandle stream, int value)
 		{
 			string text = (value < 0 ? "-" : "+") + Math.Abs((long)value).ToString(CultureInfo.InvariantCulture).PadLeft(IntegerLength - 1, '0');
-			stream.WriteBytes(ႳႭႷ.ByteEncoding.GetBytes(text));
+			stream.WriteBytes(TextBytes.ByteEncoding.GetBytes(text));
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace AfpPtoca
 			}
 			string text = (value < 0.0 ? "-" : "+") + "." + digits.ToString(CultureInfo.InvariantCulture).PadLeft(MantissaDigits, '0')
 				+ "e" + (exponent < 0 ? "-" : "+") + Math.Abs(exponent).ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
-			stream.WriteBytes(ႳႭႷ.ByteEncoding.GetBytes(text));
+			stream.WriteBytes(TextBytes.ByteEncoding.GetBytes(text));
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace AfpPtoca
 
 		private static string ReadText(FileHandle stream, int length)
 		{
-			return ႳႭႷ.ByteEncoding.GetString(length, stream.ReadBytes(length), 0).Trim(' ', '\0');
+			return TextBytes.ByteEncoding.GetString(length, stream.ReadBytes(length), 0).Trim(' ', '\0');
 		}
 	}
 }

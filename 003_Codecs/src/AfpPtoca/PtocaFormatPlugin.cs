@@ -15,7 +15,7 @@ namespace AfpPtoca {
     using ႳႳႠ;
     using ႳႭႥ;
     using PageWriting;
-    using ႳႭႷ;
+    using TextBytes;
     using ChunkType = Codecs.Ioca.IocaCodec.ChunkType;
     using System.Drawing.Imaging;
     using System.Drawing;

@@ -56,7 +56,7 @@ namespace AfpPtoca
 			stream.Order = ByteOrder.BIG_ENDIAN;
 
 			byte[] hdr = stream.ReadBytes(0x50);
-			String s = ႳႭႷ.ByteEncoding.ႼႭ(hdr);
+			String s = TextBytes.ByteEncoding.ႼႭ(hdr);
 			s = s.ToLower();
 
 			if (s.IndexOf(EncodedStrings.StringTableFirst.GetString(0x4B4FB4AF)) < 0)
@@ -96,11 +96,11 @@ namespace AfpPtoca
 				string path = ((FileStream)stream.BaseStream).Name;
 				int slashpos = path.LastIndexOf(EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4DB));
 				if (slashpos >= 0)
-					hdr.sFilename = ႳႭႷ.ByteEncoding.GetBytes(path.Remove(0, slashpos + 1));
+					hdr.sFilename = TextBytes.ByteEncoding.GetBytes(path.Remove(0, slashpos + 1));
 			}
 
 			if (hdr.sFilename == null)
-				hdr.sFilename = ႳႭႷ.ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(0x4B4FB4DF));
+				hdr.sFilename = TextBytes.ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(0x4B4FB4DF));
 
 			hdr.nType = FileNameHelper.ScitexType.SCITEXTYPE_CT;
 			hdr.nBlockSize = 0;

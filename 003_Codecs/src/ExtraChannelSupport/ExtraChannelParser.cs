@@ -110,7 +110,7 @@ namespace ExtraChannelSupport
 					{
 						length = data.Length - offset;
 					}
-					names.Add(ႳႭႷ.ByteEncoding.GetString(length, data, offset));
+					names.Add(TextBytes.ByteEncoding.GetString(length, data, offset));
 					offset += length;
 				}
 				return (string[])names.ToArray(typeof(string));
@@ -138,7 +138,7 @@ namespace ExtraChannelSupport
 				MemoryStream data = new MemoryStream();
 				foreach (string name in names)
 				{
-					byte[] bytes = ႳႭႷ.ByteEncoding.GetBytes(name ?? string.Empty);
+					byte[] bytes = TextBytes.ByteEncoding.GetBytes(name ?? string.Empty);
 					int length = bytes.Length > 255 ? 255 : bytes.Length;
 					data.WriteByte((byte)length);
 					data.Write(bytes, 0, length);

@@ -75,7 +75,7 @@ namespace MetadataSupport
 				{
 					stream.ReadByte();
 				}
-				ImGearMetadataTree resource = new ImGearMetadataTree(ImGearMetadataFormats.PHOTOSHOP, id, ႳႭႷ.ByteEncoding.GetString(name.Length, name, 0));
+				ImGearMetadataTree resource = new ImGearMetadataTree(ImGearMetadataFormats.PHOTOSHOP, id, TextBytes.ByteEncoding.GetString(name.Length, name, 0));
 				resource.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, LengthLeafTag, size, ImGearNativeDataTypes.INT32, false));
 				resource.Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PHOTOSHOP, DataLeafTag, data, ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT, false));
 				tree.Children.Add(resource);

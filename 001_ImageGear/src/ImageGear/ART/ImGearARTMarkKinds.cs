@@ -459,7 +459,7 @@ namespace ImageGear.ART
 		internal ImGearARTEncryption(ArtMarkData markData) : base(ImGearARTMarkType.ENCRYPTION, markData)
 		{
 			EncryptionHeader header = markData.GetBlock(ArtPageWriter.ART_BLOCK_ANODAT) as EncryptionHeader;
-			Password = header == null ? String.Empty : ႳႭႷ.ByteEncoding.GetString(Array.IndexOf(header.szPassword, (byte)0) < 0 ? header.szPassword.Length : Array.IndexOf(header.szPassword, (byte)0), header.szPassword, 0);
+			Password = header == null ? String.Empty : TextBytes.ByteEncoding.GetString(Array.IndexOf(header.szPassword, (byte)0) < 0 ? header.szPassword.Length : Array.IndexOf(header.szPassword, (byte)0), header.szPassword, 0);
 		}
 
 		public string Password { get; set; }
@@ -487,7 +487,7 @@ namespace ImageGear.ART
 		{
 			base.FillMarkData(markData);
 			EncryptionHeader header = new EncryptionHeader();
-			byte[] password = ႳႭႷ.ByteEncoding.GetBytes(Password ?? String.Empty);
+			byte[] password = TextBytes.ByteEncoding.GetBytes(Password ?? String.Empty);
 			Array.Copy(password, header.szPassword, Math.Min(password.Length, EncryptionHeader.SizePassword));
 			markData.SetText(ArtPageWriter.ART_BLOCK_ANODAT, header);
 		}

@@ -7,7 +7,7 @@ using ႥႭ;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
-using ႳႭႷ;
+using TextBytes;
 using ႳႳ;
 using ImageDataDescriptors;
 using MetadataSupport;

@@ -34,16 +34,16 @@ namespace App.Psd
 				}
 				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 2, channelIds, (ImGearNativeDataTypes)4, false));
 			}
-			string text = ႳႭႷ.ByteEncoding.ႼႭ(layer.BlendSign);
+			string text = TextBytes.ByteEncoding.ႼႭ(layer.BlendSign);
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 3, text, (ImGearNativeDataTypes)8, false));
-			text = ႳႭႷ.ByteEncoding.ႼႭ(layer.BlendKey);
+			text = TextBytes.ByteEncoding.ႼႭ(layer.BlendKey);
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 4, text, (ImGearNativeDataTypes)8, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 5, layer.bOpacity, (ImGearNativeDataTypes)2, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 6, layer.bClipping, (ImGearNativeDataTypes)2, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 7, layer.bFlags, (ImGearNativeDataTypes)2, false));
 			if (layer.lpName != null)
 			{
-				text = ႳႭႷ.ByteEncoding.ႼႭ(layer.lpName);
+				text = TextBytes.ByteEncoding.ႼႭ(layer.lpName);
 				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 10, text, (ImGearNativeDataTypes)8, false));
 			}
 			// Mask data is written only when the mask record has a nonzero size; the two extra
@@ -77,7 +77,7 @@ namespace App.Psd
 					PsdTaggedBlock entry = (PsdTaggedBlock)layer.lppAdjust[j];
 					ImGearMetadataTree entryTree = new ImGearMetadataTree((ImGearMetadataFormats)1128, 1128);
 					adjustTree.Children.Add(entryTree);
-					string key = ႳႭႷ.ByteEncoding.GetString(entry.Key.Length, entry.Key, 0);
+					string key = TextBytes.ByteEncoding.GetString(entry.Key.Length, entry.Key, 0);
 					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 0, key, (ImGearNativeDataTypes)6, false));
 					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 1, entry.lpData, (ImGearNativeDataTypes)2, false));
 				}

@@ -9,7 +9,7 @@ using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
 using PageWriting;
-using ႳႭႷ;
+using TextBytes;
 using ႳႳ;
 using ႳႳႳ;
 using ImageDataDescriptors;

@@ -8,7 +8,7 @@ using ToolkitModules;
 using FormatCapabilities;
 using MetadataSupport;
 using PageWriting;
-using ႳႭႷ;
+using TextBytes;
 using ႳႳ;
 
 namespace App.Psd

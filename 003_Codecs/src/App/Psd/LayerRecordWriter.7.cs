@@ -11,7 +11,7 @@ using FormatCapabilities;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႷ;
+using TextBytes;
 using ImageDataDescriptors;
 using MetadataSupport;
 

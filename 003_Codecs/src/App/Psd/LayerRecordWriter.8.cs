@@ -3,7 +3,7 @@ using ImageGear.Core;
 using ImageGear.Processing.Layers;
 using EncodedStrings;
 using App.Compression;
-using ႳႭႷ;
+using TextBytes;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;

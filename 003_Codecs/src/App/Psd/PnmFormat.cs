@@ -12,7 +12,7 @@ namespace App.Psd
     using ႳႳ;
     using PageWriting;
     using ႳႭႥ;
-    using ႳႭႷ;
+    using TextBytes;
 
     /// <summary>
     /// Reads and writes images in the PBM, PGM and PPM file formats.

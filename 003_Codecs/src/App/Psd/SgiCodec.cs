@@ -356,11 +356,11 @@ namespace App.Psd
                 separatorIndex = fileName.LastIndexOf(EncodedStrings.StringDecoderC.DecodeString(1263514828));
                 if (separatorIndex >= 0)
                 {
-                    header.image_name = ႳႭႷ.ByteEncoding.GetBytes(fileName.Remove(0, separatorIndex + 1));
+                    header.image_name = TextBytes.ByteEncoding.GetBytes(fileName.Remove(0, separatorIndex + 1));
                 }
                 else
                 {
-                    header.image_name = ႳႭႷ.ByteEncoding.GetBytes(fileName);
+                    header.image_name = TextBytes.ByteEncoding.GetBytes(fileName);
                 }
             }
             stream.WriteInt16((short)header.magic);

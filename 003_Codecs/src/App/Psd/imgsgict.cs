@@ -9,7 +9,7 @@ using ToolkitModules;
 using ႳႳ;
 using PageWriting;
 using ႳႭႥ;
-using ႳႭႷ;
+using TextBytes;
 using ႥႭ;
 
 namespace App.Psd

@@ -4,7 +4,7 @@ using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
 using PageWriting;
-using ႳႭႷ;
+using TextBytes;
 using ႳႳ;
 using System;
 using System.Collections;

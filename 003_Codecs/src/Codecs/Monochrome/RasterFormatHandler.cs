@@ -79,7 +79,7 @@ namespace Codecs.Monochrome
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, (ImGearNativeDataTypes)4, false));
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, (ImGearNativeDataTypes)4, false));
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, ႳႭႷ.ByteEncoding.GetString(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, TextBytes.ByteEncoding.GetString(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, (ImGearNativeDataTypes)4, false));
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, (ImGearNativeDataTypes)4, false));
 				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, (ImGearNativeDataTypes)4, false));

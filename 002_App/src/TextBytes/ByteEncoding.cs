@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace ႳႭႷ
+namespace TextBytes
 {
 	/// <summary>
 	/// Turns text into the bytes a file stores and back: one byte a character (the character codes

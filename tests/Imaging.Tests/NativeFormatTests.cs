@@ -344,7 +344,7 @@ namespace Imaging.Tests
 			Array.Copy(rgb, 0, (byte[])row.Content, row.Offset, rgb.Length);
 			PageWriting.PageWriter.SaveConversionOptions options = new PageWriting.PageWriter.SaveConversionOptions();
 			options.SupportedPixelFormats = new System.Collections.ArrayList();
-			options.SupportedPixelFormats.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
+			options.SupportedPixelFormats.Add(new CodecColorSpaces.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 			options.CompleteConstruction = true;
 			PageWriting.PageWriter writer = ColorConversion.ColorSpaceBuilder.Convert(page, options);
 			Assert.Equal(ImGearColorSpaceIDs.RGBA, writer.ColorSpace.Value);

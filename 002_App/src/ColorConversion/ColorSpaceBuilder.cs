@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using App.Flags;
 using ImageGear.Core;
 using ImageGear.Formats;
-using ႳႭႥ;
+using CodecColorSpaces;
 using PageWriting;
 
 namespace ColorConversion
@@ -20,7 +20,7 @@ namespace ColorConversion
 		/// </summary>
 		public static PageWriter Convert(ImGearPage page, PageWriter.SaveConversionOptions options)
 		{
-			PageWriter direct = ႳႭႥ.ColorSpaceBuilder.Build(page, options.SupportedPixelFormats, null, false);
+			PageWriter direct = CodecColorSpaces.ColorSpaceBuilder.Build(page, options.SupportedPixelFormats, null, false);
 			if (direct != null || page.DIB == null)
 			{
 				return direct;

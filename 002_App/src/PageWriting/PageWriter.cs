@@ -91,7 +91,7 @@ namespace PageWriting
 		public class SaveConversionOptions
 		{
 			/// <summary>
-			/// The formats the codec takes (ႳႭႥ.ColorSpaceEntry), in its order of preference.
+			/// The formats the codec takes (CodecColorSpaces.ColorSpaceEntry), in its order of preference.
 			/// </summary>
 			public System.Collections.ArrayList SupportedPixelFormats;
 

@@ -7,7 +7,7 @@ using RasterFormats;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 using TextBytes;
 using PageLoading;
 using ႥႠ;

@@ -13,7 +13,7 @@ namespace AfpPtoca {
     using FormatCapabilities;
     using ႳႳ;
     using ႳႳႠ;
-    using ႳႭႥ;
+    using CodecColorSpaces;
     using PageWriting;
     using TextBytes;
     using ChunkType = Codecs.Ioca.IocaCodec.ChunkType;
@@ -363,7 +363,7 @@ namespace AfpPtoca {
             } catch (EndOfStreamException) {
             }
 
-            ImGearRasterPage rendered = ႳႭႥ.ImageConverter.ႠႥ(bitmap);
+            ImGearRasterPage rendered = CodecColorSpaces.ImageConverter.ႠႥ(bitmap);
             FormatCodecs.ColorDib dst = (FormatCodecs.ColorDib)rasterPage.DIB;
 
             for (int y = 0; y < rendered.DIB.Height; y++) {

@@ -7,7 +7,7 @@ using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 
 namespace AfpPtoca
 {

@@ -5,7 +5,7 @@ using EncodedStrings;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
-using ႳႭႥ;
+using CodecColorSpaces;
 using PageWriting;
 using ႳႳ;
 using ImageDataDescriptors;

@@ -44,8 +44,8 @@ namespace ႥႠ
 		public static PageWriter ႷႭ(ImGearPage page, PsdChannelMode mode, bool forSaving, ImGearSaveOptions options)
 		{
 			ArrayList supported = new ArrayList();
-			supported.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
-			return ႳႭႥ.ColorSpaceBuilder.Build(page, supported, options, forSaving);
+			supported.Add(new CodecColorSpaces.ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
+			return CodecColorSpaces.ColorSpaceBuilder.Build(page, supported, options, forSaving);
 		}
 
 		/// <summary>

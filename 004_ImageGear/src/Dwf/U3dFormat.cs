@@ -417,7 +417,7 @@ namespace Dwf
             pixels = new byte[bufferSize];
 
             ArrayList ArrayList = new ArrayList();
-            ArrayList.Add(new ႳႭႥ.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
+            ArrayList.Add(new CodecColorSpaces.ColorSpaceEntry(ImGearColorSpaceIDs.RGBA, 8, 0, null));
 
             PageWriting.PageWriter.SaveConversionOptions conversionOptions = new PageWriting.PageWriter.SaveConversionOptions();
             conversionOptions.CompleteConstruction = true;

@@ -8,7 +8,7 @@ namespace App.Psd
     using ToolkitModules;
     using ႳႳ;
     using PageWriting;
-    using ႳႭႥ;
+    using CodecColorSpaces;
 
     /// <summary>
     /// Reads and writes PCX images: a 128-byte little-endian header, then each scan line run-length

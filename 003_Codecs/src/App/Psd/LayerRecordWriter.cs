@@ -8,7 +8,7 @@ namespace App.Psd
 
     using System;
     using System.Collections;
-    using ႳႭႥ;
+    using CodecColorSpaces;
 
     internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
     {

@@ -11,7 +11,7 @@ namespace App.Psd
     using ToolkitModules;
     using ႳႳ;
     using PageWriting;
-    using ႳႭႥ;
+    using CodecColorSpaces;
     using TextBytes;
 
     /// <summary>

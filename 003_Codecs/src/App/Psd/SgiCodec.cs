@@ -2,7 +2,7 @@ namespace App.Psd
 {
     using ImageGear.Core;
     using ImageGear.Formats;
-    using ႳႭႥ;
+    using CodecColorSpaces;
     using PageWriting;
     using ႳႳ;
     using ToolkitModules;

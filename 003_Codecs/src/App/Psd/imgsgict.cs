@@ -8,7 +8,7 @@ using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 using TextBytes;
 using ႥႭ;
 

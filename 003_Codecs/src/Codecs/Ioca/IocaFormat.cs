@@ -6,7 +6,7 @@ using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 using ႥႠ;
 using ႥႭ;
 using ႳႳႠ;

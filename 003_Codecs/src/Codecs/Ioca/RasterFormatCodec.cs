@@ -19,7 +19,7 @@ using ImageDataDescriptors;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 using ႥႠ;
 using ႥႭ;
 namespace Codecs.Ioca

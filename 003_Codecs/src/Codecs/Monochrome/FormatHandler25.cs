@@ -7,7 +7,7 @@ using FormatCapabilities;
 using ToolkitModules;
 using ႳႳ;
 using PageWriting;
-using ႳႭႥ;
+using CodecColorSpaces;
 using TextBytes;
 
 namespace Codecs.Monochrome

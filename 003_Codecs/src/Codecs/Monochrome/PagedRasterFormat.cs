@@ -173,8 +173,8 @@ namespace Codecs.Monochrome
 		{
             System.Collections.ArrayList colorSpaces = new System.Collections.ArrayList();
             // Pages are converted to linear monochrome at one bit per pixel before saving.
-            colorSpaces.Add(new ႳႭႥ.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
-            PageWriting.PageWriter writer = ႳႭႥ.ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
+            colorSpaces.Add(new CodecColorSpaces.ColorSpaceEntry(ImageGear.Core.ImGearColorSpaceIDs.I, 1, 0, null));
+            PageWriting.PageWriter writer = CodecColorSpaces.ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
 

@@ -93,8 +93,8 @@ namespace Codecs.Monochrome
 		public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-			arrayList.Add(new ႳႭႥ.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
-			return ႳႭႥ.ColorSpaceBuilder.Build(page, arrayList, saveOptions, flag);
+			arrayList.Add(new CodecColorSpaces.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
+			return CodecColorSpaces.ColorSpaceBuilder.Build(page, arrayList, saveOptions, flag);
 		}
 
 		public override bool IsSignatureValid(ToolkitModules.FileHandle stream)

@@ -9,7 +9,7 @@ namespace Codecs.Monochrome {
     using ToolkitModules;
     using ႳႳ;
     using PageWriting;
-    using ႳႭႥ;
+    using CodecColorSpaces;
 
 
     internal sealed class XwdCodec : App.Imaging.Resampling.RasterCodec {

@@ -1,6 +1,6 @@
 using ImageGear.Core;
 
-namespace ႳႭႥ
+namespace CodecColorSpaces
 {
 	/// <summary>
 	/// One colour space and channel depth that a codec can write.

@@ -3,7 +3,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using ImageGear.Core;
 
-namespace ႳႭႥ
+namespace CodecColorSpaces
 {
 	/// <summary>
 	/// Turns a System.Drawing bitmap into a raster page.

@@ -4,7 +4,7 @@ using ImageGear.Formats;
 using ImageTransforms;
 using PageWriting;
 
-namespace ႳႭႥ
+namespace CodecColorSpaces
 {
 	/// <summary>
 	/// Picks, from the colour spaces a codec can write, the one a page is written in.

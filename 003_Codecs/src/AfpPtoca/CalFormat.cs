@@ -10,7 +10,7 @@ using PageWriting;
 using CodecColorSpaces;
 using TextBytes;
 using PageLoading;
-using ႥႠ;
+using ImageEncoders;
 using ႥႭ;
 using ImageDataDescriptors;
 

@@ -262,11 +262,11 @@ namespace App.Psd
 		/// Builds encoder channel settings from format filter 46's current quality, decimation and
 		/// predictor; EXIF is never saved here.
 		/// </summary>
-		private static ႥႠ.PsdEncoder.PsdChannelMode CreateSaveOptions(ႥႠ.PsdEncoder.PsdChannelKind kind)
+		private static ImageEncoders.PsdEncoder.PsdChannelMode CreateSaveOptions(ImageEncoders.PsdEncoder.PsdChannelKind kind)
 		{
 			ႥႤ.FormatFilter filter = (ႥႤ.FormatFilter)ImGearFileFormats.Filters.Get((ImGearFormats)46);
 			ႥႤ.FormatFilter.FilterSettings settings = (ႥႤ.FormatFilter.FilterSettings)((ႳႳ.ISettingsSource)filter).ႤႤ();
-			return new ႥႠ.PsdEncoder.PsdChannelMode
+			return new ImageEncoders.PsdEncoder.PsdChannelMode
 			{
 				SaveType = (int)kind,
 				SaveQuality = settings.Quality,

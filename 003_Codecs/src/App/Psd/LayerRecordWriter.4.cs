@@ -3,7 +3,7 @@ using EncodedStrings;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Processing;
-using ႥႠ;
+using ImageEncoders;
 using ႥႭ;
 using ToolkitModules;
 using PageLoading;

@@ -7,7 +7,7 @@ using ToolkitModules;
 using ႳႳ;
 using PageWriting;
 using CodecColorSpaces;
-using ႥႠ;
+using ImageEncoders;
 using ႥႭ;
 using ႳႳႠ;
 namespace Codecs.Ioca

@@ -20,7 +20,7 @@ using ToolkitModules;
 using ႳႳ;
 using PageWriting;
 using CodecColorSpaces;
-using ႥႠ;
+using ImageEncoders;
 using ႥႭ;
 namespace Codecs.Ioca
 { 

@@ -1,7 +1,7 @@
 using ToolkitModules;
 using ႥႭ;
 
-namespace ႥႠ
+namespace ImageEncoders
 {
 	/// <summary>
 	/// The CCITT Group 4 encoder (ITU-T T.6, MMR): every row coded against the row above, the

@@ -1,7 +1,7 @@
 using ToolkitModules;
 using ႳႳႠ;
 
-namespace ႥႠ
+namespace ImageEncoders
 {
 	/// <summary>
 	/// The CCITT Group 3 two-dimensional encoder (T.4 modified READ): with

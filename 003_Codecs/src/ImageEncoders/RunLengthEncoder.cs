@@ -2,7 +2,7 @@ using ToolkitModules;
 using ႥႭ;
 using ႳႳႠ;
 
-namespace ႥႠ
+namespace ImageEncoders
 {
 	/// <summary>
 	/// The CCITT Group 3 encoder (ITU-T T.4): an EOL code before each row, the rows coded

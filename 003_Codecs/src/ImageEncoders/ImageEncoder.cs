@@ -3,7 +3,7 @@ using ImageScaling;
 using ToolkitModules;
 using ႥႭ;
 
-namespace ႥႠ
+namespace ImageEncoders
 {
 	/// <summary>
 	/// The base of the CCITT fax encoders. They take the run-length rows of a 1-bit image (see

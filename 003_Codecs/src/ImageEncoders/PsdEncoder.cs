@@ -8,7 +8,7 @@ using ImageGear.Formats;
 using ToolkitModules;
 using PageWriting;
 
-namespace ႥႠ
+namespace ImageEncoders
 {
 	/// <summary>
 	/// Writes 8-bit RGB pages as JPEG data, for the thumbnails that other formats embed; the

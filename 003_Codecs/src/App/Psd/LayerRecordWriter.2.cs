@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
-using ႥႤ;
+using JpegFilter;
 using ႥႭ;
 using ToolkitModules;
 using PageLoading;

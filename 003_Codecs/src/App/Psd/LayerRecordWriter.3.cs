@@ -264,8 +264,8 @@ namespace App.Psd
 		/// </summary>
 		private static ImageEncoders.PsdEncoder.PsdChannelMode CreateSaveOptions(ImageEncoders.PsdEncoder.PsdChannelKind kind)
 		{
-			ႥႤ.FormatFilter filter = (ႥႤ.FormatFilter)ImGearFileFormats.Filters.Get((ImGearFormats)46);
-			ႥႤ.FormatFilter.FilterSettings settings = (ႥႤ.FormatFilter.FilterSettings)((ႳႳ.ISettingsSource)filter).ႤႤ();
+			JpegFilter.FormatFilter filter = (JpegFilter.FormatFilter)ImGearFileFormats.Filters.Get((ImGearFormats)46);
+			JpegFilter.FormatFilter.FilterSettings settings = (JpegFilter.FormatFilter.FilterSettings)((ႳႳ.ISettingsSource)filter).ႤႤ();
 			return new ImageEncoders.PsdEncoder.PsdChannelMode
 			{
 				SaveType = (int)kind,

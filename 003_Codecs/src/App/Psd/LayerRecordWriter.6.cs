@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EncodedStrings;
-using ႥႤ;
+using JpegFilter;
 using ႥႭ;
 using ToolkitModules;
 using FormatCapabilities;

@@ -1,4 +1,4 @@
-namespace ႥႤ
+namespace JpegFilter
 {
 	/// <summary>
 	/// The JPEG format filter (format 46) as the codecs that embed JPEG data see it: a filter with

@@ -7,7 +7,7 @@ using ImageTransforms;
 using ToolkitModules;
 using Xunit;
 using ImageEncoders;
-using ႥႭ;
+using Ccitt;
 using ႳႳႠ;
 
 namespace Imaging.Tests

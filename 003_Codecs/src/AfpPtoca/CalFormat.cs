@@ -11,7 +11,7 @@ using CodecColorSpaces;
 using TextBytes;
 using PageLoading;
 using ImageEncoders;
-using ႥႭ;
+using Ccitt;
 using ImageDataDescriptors;
 
 namespace AfpPtoca

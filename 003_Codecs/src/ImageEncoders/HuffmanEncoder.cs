@@ -1,5 +1,5 @@
 using ToolkitModules;
-using ႥႭ;
+using Ccitt;
 
 namespace ImageEncoders
 {

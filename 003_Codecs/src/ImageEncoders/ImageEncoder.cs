@@ -1,7 +1,7 @@
 using System;
 using ImageScaling;
 using ToolkitModules;
-using ႥႭ;
+using Ccitt;
 
 namespace ImageEncoders
 {

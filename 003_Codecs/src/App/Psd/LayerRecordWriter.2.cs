@@ -3,7 +3,7 @@ using System.Collections;
 using ImageGear.Core;
 using ImageGear.Formats;
 using JpegFilter;
-using ႥႭ;
+using Ccitt;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;

@@ -4,7 +4,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Processing;
 using ImageEncoders;
-using ႥႭ;
+using Ccitt;
 using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;

@@ -3,7 +3,7 @@ using EncodedStrings;
 using ImageGear.Core;
 using ImageGear.Formats;
 using ImageGear.Processing.Layers;
-using ႥႭ;
+using Ccitt;
 using ToolkitModules;
 using FormatCapabilities;
 using MetadataSupport;

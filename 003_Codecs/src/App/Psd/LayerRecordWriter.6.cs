@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using EncodedStrings;
 using JpegFilter;
-using ႥႭ;
+using Ccitt;
 using ToolkitModules;
 using FormatCapabilities;
 using ႳႭႤ;

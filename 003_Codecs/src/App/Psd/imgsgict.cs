@@ -10,7 +10,7 @@ using ႳႳ;
 using PageWriting;
 using CodecColorSpaces;
 using TextBytes;
-using ႥႭ;
+using Ccitt;
 
 namespace App.Psd
 {

@@ -8,7 +8,7 @@ using ႳႳ;
 using PageWriting;
 using CodecColorSpaces;
 using ImageEncoders;
-using ႥႭ;
+using Ccitt;
 using ႳႳႠ;
 namespace Codecs.Ioca
 {

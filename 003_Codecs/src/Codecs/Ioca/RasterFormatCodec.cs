@@ -21,7 +21,7 @@ using ႳႳ;
 using PageWriting;
 using CodecColorSpaces;
 using ImageEncoders;
-using ႥႭ;
+using Ccitt;
 namespace Codecs.Ioca
 { 
 internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec

@@ -54,7 +54,7 @@ namespace Codecs.Monochrome
         {
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
             ImageGear.Core.ImGearDIB dib = page.DIB;
-            ႥႭ.BitPackEncoder encoder = new ႥႭ.BitPackEncoder(false, false);
+            Ccitt.BitPackEncoder encoder = new Ccitt.BitPackEncoder(false, false);
 
             // Storage format 1 takes the 1D decode path and 2 the 2D path; any other value
             // transfers no raster data and leaves the page as allocated.

@@ -18,7 +18,7 @@ namespace Codecs.Monochrome
 			ImGearDIB dib = page.DIB;
 			// The encoder's first flag is true only for Format 0 or 2, so Format 1 and any other
 			// value get the other setting.
-			ႥႭ.BitPackEncoder encoder = new ႥႭ.BitPackEncoder(obj.Header.Format == 0 || obj.Header.Format == 2, false);
+			Ccitt.BitPackEncoder encoder = new Ccitt.BitPackEncoder(obj.Header.Format == 0 || obj.Header.Format == 2, false);
 			// Format 2 takes the Ⴓ path; every other value, including unknown ones, falls through
 			// to Ⴅ.
 			switch (obj.Header.Format)

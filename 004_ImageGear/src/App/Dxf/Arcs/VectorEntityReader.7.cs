@@ -292,7 +292,7 @@ namespace App.Dxf.Arcs
 			case 3:
 			case 4: {
 					reader.ReadByte();
-					ႥႭ.BitPackEncoder decoder = new ႥႭ.BitPackEncoder(false, false);
+					Ccitt.BitPackEncoder decoder = new Ccitt.BitPackEncoder(false, false);
 					page = new ImGearRasterPage(width, height, new ImGearColorSpace((ImGearColorSpaceIDs)3), new int[] { 1 }, true);
 					page.DIB.Palette = new ImGearRGBQuad[2];
 					page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;

@@ -5,7 +5,7 @@ using ImageScaling;
 using ImageTransforms;
 using ToolkitModules;
 
-namespace ႥႭ
+namespace Ccitt
 {
 	/// <summary>
 	/// Expands the bit-packed rows of 1-bit images (CCITT Group 3 one- and two-dimensional,

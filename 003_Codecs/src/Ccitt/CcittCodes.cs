@@ -1,4 +1,4 @@
-namespace ႥႭ
+namespace Ccitt
 {
 	/// <summary>
 	/// The code tables of ITU-T T.4 and T.6 shared by the fax encoders and the decoder: the run

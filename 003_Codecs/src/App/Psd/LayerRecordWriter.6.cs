@@ -5,7 +5,7 @@ using JpegFilter;
 using Ccitt;
 using ToolkitModules;
 using FormatCapabilities;
-using ႳႭႤ;
+using XmpMetadata;
 using PageWriting;
 using ႳႳႳ;
 using ImageGear.Formats;

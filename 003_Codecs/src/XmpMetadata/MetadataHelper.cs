@@ -1,7 +1,7 @@
 using ImageGear.Core;
 using ImageGear.Formats;
 
-namespace ႳႭႤ
+namespace XmpMetadata
 {
 	/// <summary>
 	/// Finds the XMP packet a page carries in its metadata and hands it on to a writer. The packet

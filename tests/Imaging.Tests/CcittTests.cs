@@ -8,7 +8,7 @@ using ToolkitModules;
 using Xunit;
 using ImageEncoders;
 using Ccitt;
-using ႳႳႠ;
+using CodecState;
 
 namespace Imaging.Tests
 {

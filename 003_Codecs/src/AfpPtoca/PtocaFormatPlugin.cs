@@ -12,7 +12,7 @@ namespace AfpPtoca {
     using PageLoading;
     using FormatCapabilities;
     using ႳႳ;
-    using ႳႳႠ;
+    using CodecState;
     using CodecColorSpaces;
     using PageWriting;
     using TextBytes;

@@ -1,6 +1,6 @@
 using ToolkitModules;
 using Ccitt;
-using ႳႳႠ;
+using CodecState;
 
 namespace ImageEncoders
 {

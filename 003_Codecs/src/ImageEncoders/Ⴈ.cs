@@ -1,5 +1,5 @@
 using ToolkitModules;
-using ႳႳႠ;
+using CodecState;
 
 namespace ImageEncoders
 {

@@ -9,7 +9,7 @@ using PageWriting;
 using CodecColorSpaces;
 using ImageEncoders;
 using Ccitt;
-using ႳႳႠ;
+using CodecState;
 
 namespace Codecs.Ioca
 {

@@ -292,7 +292,7 @@ namespace Codecs.Monochrome
 		/// <param name="writer">The page buffer supplying the rasters.</param>
 		private void EncodeG3(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, PageWriting.PageWriter writer)
 		{
-			ImageEncoders.RunLengthEncoder encoder = new ImageEncoders.RunLengthEncoder(stream, false, false, page.DIB.Width, ႳႳႠ.ScanlineMode.EndOfLine, false, false);
+			ImageEncoders.RunLengthEncoder encoder = new ImageEncoders.RunLengthEncoder(stream, false, false, page.DIB.Width, CodecState.ScanlineMode.EndOfLine, false, false);
 			// The encoder is started before the first row and finished after the last, with the
 			// final row flagged so it can close the data.
 			encoder.BeginEncoding();
@@ -317,7 +317,7 @@ namespace Codecs.Monochrome
 		/// <param name="writer">The page buffer supplying the rasters.</param>
 		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, PageWriting.PageWriter writer)
 		{
-			ImageEncoders.Ⴈ encoder = new ImageEncoders.Ⴈ(stream, ႳႳႠ.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
+			ImageEncoders.Ⴈ encoder = new ImageEncoders.Ⴈ(stream, CodecState.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
 			encoder.BeginEncoding();
 
 			for (int row = 0; row < page.DIB.Height; row++)

@@ -1,4 +1,4 @@
-namespace ႳႳႠ
+namespace CodecState
 {
 	/// <summary>
 	/// How a Group 3 fax encoder marks its rows.

@@ -1,7 +1,7 @@
 using System;
 using ImageGear.Core;
 
-namespace ႳႳႠ
+namespace CodecState
 {
 	/// <summary>
 	/// A coded font of a PTOCA page, as its map coded font field names it: the character set,

@@ -91,7 +91,7 @@ namespace Imaging.Tests
 			return ImGearFileFormats.LoadPage(new MemoryStream(file), pageIndex);
 		}
 
-		public static ImGearPage Read(RasterCodec codec, byte[] file, int pageIndex = 0, ႳႳ.LoadOptions options = null, ImageDataDescriptors.ByteOrder? order = null)
+		public static ImGearPage Read(RasterCodec codec, byte[] file, int pageIndex = 0, CodecModel.LoadOptions options = null, ImageDataDescriptors.ByteOrder? order = null)
 		{
 			FileHandle handle = FileHandle.Wrap(new MemoryStream(file));
 			if (order.HasValue)

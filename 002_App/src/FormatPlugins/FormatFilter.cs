@@ -83,20 +83,20 @@ namespace FormatPlugins
 		/// <summary>
 		/// The number of pages in the stream.
 		/// </summary>
-		public abstract int GetPageCount(ToolkitModules.FileHandle file, ႳႳ.LoadOptions context);
+		public abstract int GetPageCount(ToolkitModules.FileHandle file, CodecModel.LoadOptions context);
 
 		/// <summary>
 		/// The format's options for one load or save, made from its parameters (null if it has none).
 		/// </summary>
-		public abstract ႳႳ.LoadOptions CreateDefaultOptions();
+		public abstract CodecModel.LoadOptions CreateDefaultOptions();
 
-		public abstract ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context);
+		public abstract ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, CodecModel.LoadOptions context);
 
-		public abstract ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context);
+		public abstract ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, CodecModel.LoadOptions context);
 
-		public abstract void SavePage(ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context);
+		public abstract void SavePage(ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context);
 
-		public abstract void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context);
+		public abstract void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context);
 
 		/// <summary>
 		/// True if the page can be written in this format with the compression.
@@ -106,7 +106,7 @@ namespace FormatPlugins
 		/// <summary>
 		/// Loads a page that must be raster.
 		/// </summary>
-		public virtual ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context)
+		public virtual ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, CodecModel.LoadOptions context)
 		{
 			ImGearRasterPage page = LoadPage(file, pageIndex, scope, context) as ImGearRasterPage;
 			if (page == null)
@@ -119,7 +119,7 @@ namespace FormatPlugins
 		/// <summary>
 		/// Loads a page with the result of an earlier detection and the caller's load options.
 		/// </summary>
-		public virtual ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, IGDetectData detectData, ImGearLoadOptions loadOptions)
+		public virtual ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, CodecModel.LoadOptions context, IGDetectData detectData, ImGearLoadOptions loadOptions)
 		{
 			return LoadPage(file, pageIndex, scope, context);
 		}
@@ -127,7 +127,7 @@ namespace FormatPlugins
 		/// <summary>
 		/// Loads a document with the result of an earlier detection.
 		/// </summary>
-		public virtual ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, IGDetectData detectData)
+		public virtual ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, CodecModel.LoadOptions context, IGDetectData detectData)
 		{
 			return LoadDocument(file, firstPage, pageCount, scope, context);
 		}
@@ -148,7 +148,7 @@ namespace FormatPlugins
 		/// The pages to load: from firstPage, pageCount of them or, when pageCount is negative, all
 		/// the rest. A first page outside the stream is refused.
 		/// </summary>
-		protected void ResolvePageRange(ToolkitModules.FileHandle file, ImGearDocument document, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, int firstPage, int pageCount, out int start, out int count)
+		protected void ResolvePageRange(ToolkitModules.FileHandle file, ImGearDocument document, PageLoading.PageParameters scope, CodecModel.LoadOptions context, int firstPage, int pageCount, out int start, out int count)
 		{
 			file.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
 			int total = GetPageCount(file, context);

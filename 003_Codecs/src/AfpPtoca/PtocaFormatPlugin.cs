@@ -11,7 +11,7 @@ namespace AfpPtoca {
     using ToolkitModules;
     using PageLoading;
     using FormatCapabilities;
-    using ႳႳ;
+    using CodecModel;
     using CodecState;
     using CodecColorSpaces;
     using PageWriting;

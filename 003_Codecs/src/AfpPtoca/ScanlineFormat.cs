@@ -5,7 +5,7 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using CodecColorSpaces;
 

@@ -5,7 +5,7 @@ namespace JpegFilter
 	/// the settings JPEG data is written with. No JPEG codec is in this tree, so ImGearFileFormats
 	/// holds a format-46 filter only when one derived from this class is registered.
 	/// </summary>
-	internal abstract class FormatFilter : FormatPlugins.FormatFilter, ႳႳ.ISettingsSource
+	internal abstract class FormatFilter : FormatPlugins.FormatFilter, CodecModel.ISettingsSource
 	{
 		private readonly FilterSettings settings = new FilterSettings();
 
@@ -25,7 +25,7 @@ namespace JpegFilter
 		/// <summary>
 		/// The settings of the filter (a FilterSettings), which the derived filter fills.
 		/// </summary>
-		object ႳႳ.ISettingsSource.ႤႤ()
+		object CodecModel.ISettingsSource.ႤႤ()
 		{
 			return settings;
 		}

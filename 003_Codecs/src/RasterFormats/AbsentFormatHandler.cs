@@ -4,7 +4,7 @@
 using ImageGear.Core;
 using ImageGear.Formats;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 
 namespace RasterFormats

@@ -6,7 +6,7 @@ using App.Psd;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 
 namespace RasterFormats {

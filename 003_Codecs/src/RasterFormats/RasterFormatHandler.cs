@@ -7,7 +7,7 @@ using PageLoading;
 using FormatCapabilities;
 using CodecColorSpaces;
 using PageWriting;
-using ႳႳ;
+using CodecModel;
 using ImageDataDescriptors;
 
 namespace RasterFormats

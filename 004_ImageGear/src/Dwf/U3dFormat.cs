@@ -112,7 +112,7 @@ namespace Dwf
         //---------------------------------------------------------------------
         // CreateDefaultOptions.
         //---------------------------------------------------------------------
-		public override ႳႳ.LoadOptions CreateDefaultOptions()
+		public override CodecModel.LoadOptions CreateDefaultOptions()
 		{
 			RenderSettings settings = new RenderSettings();
             settings.m_BkColor = (int)m_Parameters.GetByName(LineNames.GetString(1539843557)).Value;
@@ -159,7 +159,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // GetPageCount.
         //-----------------------------------------------------------------------
-		public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
+		public override int GetPageCount(ToolkitModules.FileHandle reader, CodecModel.LoadOptions context)
 		{
             // 
             // Returns the number of pages in the file
@@ -170,7 +170,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadRasterPage.
         //-----------------------------------------------------------------------
-		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
 		{
             //
             // This format doesn't support that kind of a page, so return null.
@@ -181,7 +181,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadPage.
         //-----------------------------------------------------------------------
-		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
 		{
 			try
 			{
@@ -204,7 +204,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SavePage.
         //-----------------------------------------------------------------------
-		public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+		public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
 		{
 			try
 			{
@@ -226,7 +226,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // LoadDocument.
         //-----------------------------------------------------------------------
-		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+		public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
 		{
 			ImGearDocument document = new ImGearDocument();
 			document.Pages.Add(this.LoadPage(reader, 0, parameters, context));
@@ -236,7 +236,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // SaveDocument.
         //-----------------------------------------------------------------------
-		public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+		public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
 		{
             if (document.Pages.Count <= pageIndex)
                 return;
@@ -258,7 +258,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // WritePage.
         //-----------------------------------------------------------------------
-		private void WritePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+		private void WritePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
 		{
             //
             // Check license validity
@@ -291,7 +291,7 @@ namespace Dwf
         //-----------------------------------------------------------------------
         // ReadPage.
         //-----------------------------------------------------------------------
-        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+        private ImGearPage ReadPage(ToolkitModules.FileHandle reader, int pageNumber, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
         {
             ImGearVectPage page = null;
             int result = -1;
@@ -493,7 +493,7 @@ namespace Dwf
 		//-----------------------------------------------------------------------
 		// Page description structure.
 		//-----------------------------------------------------------------------
-		private class RenderSettings : ႳႳ.LoadOptions
+		private class RenderSettings : CodecModel.LoadOptions
 		{
 			public int m_Width;
 			public int m_BkColor;

@@ -6,7 +6,7 @@ namespace App.Psd
     using FormatCapabilities;
     using ImageDataDescriptors;
     using ToolkitModules;
-    using ႳႳ;
+    using CodecModel;
     using PageWriting;
     using CodecColorSpaces;
 

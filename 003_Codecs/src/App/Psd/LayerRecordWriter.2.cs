@@ -8,7 +8,7 @@ using ToolkitModules;
 using PageLoading;
 using FormatCapabilities;
 using TextBytes;
-using ႳႳ;
+using CodecModel;
 using ImageDataDescriptors;
 using MetadataSupport;
 using ExtraChannelSupport;

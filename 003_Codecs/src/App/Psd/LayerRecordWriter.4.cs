@@ -10,7 +10,7 @@ using PageLoading;
 using FormatCapabilities;
 using PageWriting;
 using TextBytes;
-using ႳႳ;
+using CodecModel;
 using ႳႳႳ;
 using ImageDataDescriptors;
 using MetadataSupport;

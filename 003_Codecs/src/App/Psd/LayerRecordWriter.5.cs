@@ -9,7 +9,7 @@ using FormatCapabilities;
 using MetadataSupport;
 using PageWriting;
 using TextBytes;
-using ႳႳ;
+using CodecModel;
 
 namespace App.Psd
 {

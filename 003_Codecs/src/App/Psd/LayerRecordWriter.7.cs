@@ -9,7 +9,7 @@ using ImageGear.Processing.Layers;
 using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using TextBytes;
 using ImageDataDescriptors;

@@ -38,7 +38,7 @@ namespace App.Psd
         /// <param name="saveOptions">Save options.</param>
         /// <param name="completeConstruction">Set to false for getting sidecar segment.</param>
         /// <returns>Page writer, or null if the compression is not supported.</returns>
-        public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
+        public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, CodecModel.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool completeConstruction)
         {
             PsdSaveContext context;
             ArrayList formats;
@@ -151,7 +151,7 @@ namespace App.Psd
         /// </summary>
         /// <param name="page">Stream manipulator.</param>
         /// <returns>Image page or segment.</returns>
-        public override ImGearRasterPage ReadPage(ႳႳ.CodecPage page)
+        public override ImGearRasterPage ReadPage(CodecModel.CodecPage page)
         {
             PsdDocument document = (PsdDocument)page;
             int[] channelDepths = null;
@@ -318,7 +318,7 @@ namespace App.Psd
         /// <param name="stream">Stream manipulator.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Number of pages.</returns>
-        public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
+        public override int GetPageCount(ToolkitModules.FileHandle stream, CodecModel.LoadOptions options)
         {
             // This reader always reports one page, the composite.
             return 1;
@@ -332,7 +332,7 @@ namespace App.Psd
         /// <param name="autoCreate">Thumbnail request flag.</param>
         /// <param name="options">Image format parameters.</param>
         /// <returns>Thumbnail, or null if the file has none.</returns>
-        public override FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle stream, int index, bool autoCreate, ႳႳ.LoadOptions options)
+        public override FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle stream, int index, bool autoCreate, CodecModel.LoadOptions options)
         {
             PsdDocument document;
             PsdSaveContext context;
@@ -386,7 +386,7 @@ namespace App.Psd
         /// This method allocates space for a format-specific settings.
         /// </summary>
         /// <returns>Default settings.</returns>
-        public override ႳႳ.LoadOptions CreateDefaultOptions()
+        public override CodecModel.LoadOptions CreateDefaultOptions()
         {
             PsdSaveContext options = new PsdSaveContext();
             // Default layer index and first-extra-channel-as-alpha flag are taken from the control

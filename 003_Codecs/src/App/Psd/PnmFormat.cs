@@ -9,7 +9,7 @@ namespace App.Psd
     using FormatCapabilities;
     using ImageDataDescriptors;
     using ToolkitModules;
-    using ႳႳ;
+    using CodecModel;
     using PageWriting;
     using CodecColorSpaces;
     using TextBytes;

@@ -6,7 +6,7 @@ namespace App.Psd
 	/// What the reader takes from a PSD file before its pixels: header, thumbnail, resolution,
 	/// layer records and where the image data starts.
 	/// </summary>
-	internal sealed class PsdDocument : ႳႳ.CodecPage
+	internal sealed class PsdDocument : CodecModel.CodecPage
 	{
 		public PsdHeader psdFileHdr = new PsdHeader();
 		public PsdThumbnailInfo psdThumbnail = new PsdThumbnailInfo();

@@ -3,7 +3,7 @@ namespace App.Psd
 	/// <summary>
 	/// The options of one load or save of a PSD file.
 	/// </summary>
-	internal sealed class PsdSaveContext : ႳႳ.LoadOptions
+	internal sealed class PsdSaveContext : CodecModel.LoadOptions
 	{
 		/// <summary>The layer to read instead of the composite image; -1 for the composite.</summary>
 		public int ReadLayerIndex = -1;

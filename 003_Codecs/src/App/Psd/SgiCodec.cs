@@ -4,7 +4,7 @@ namespace App.Psd
     using ImageGear.Formats;
     using CodecColorSpaces;
     using PageWriting;
-    using ႳႳ;
+    using CodecModel;
     using ToolkitModules;
     using FormatCapabilities;
     using PageLoading;

@@ -6,7 +6,7 @@ using EncodedStrings;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using CodecColorSpaces;
 using TextBytes;

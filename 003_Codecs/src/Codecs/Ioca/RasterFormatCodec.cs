@@ -17,7 +17,7 @@ using System.IO;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using CodecColorSpaces;
 using ImageEncoders;

@@ -6,7 +6,7 @@ using ImageGear.Core;
 using ImageGear.Formats;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using CodecColorSpaces;
 

@@ -7,7 +7,7 @@ using ImageGear.Formats;
 using FormatCapabilities;
 using ImageDataDescriptors;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 
 namespace Codecs.Ioca

@@ -5,7 +5,7 @@ using ImageGear.Formats;
 using EncodedStrings;
 using FormatCapabilities;
 using ToolkitModules;
-using ႳႳ;
+using CodecModel;
 using PageWriting;
 using CodecColorSpaces;
 using TextBytes;

@@ -5,7 +5,7 @@ using PageLoading;
 using FormatCapabilities;
 using PageWriting;
 using TextBytes;
-using ႳႳ;
+using CodecModel;
 using System;
 using System.Collections;
 using ImageDataDescriptors;

@@ -38,7 +38,7 @@ namespace Codecs.Monochrome
 		/// <param name="stream">The stream from which to read the file.</param>
 		/// <param name="options">The structure to hold parameters specified by the caller.</param>
 		/// <returns>The number of pages.</returns>
-		public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(ToolkitModules.FileHandle stream, CodecModel.LoadOptions options)
 		{
 			// The format holds exactly one page per file.
 			return 1;
@@ -50,7 +50,7 @@ namespace Codecs.Monochrome
         /// <param name="page">The raster page interface reference.</param>
         /// <param name="stream">The stream holding the image data.</param>
         /// <param name="pageData">The page record holding the header.</param>
-        public override void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage pageData)
+        public override void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, CodecModel.CodecPage pageData)
         {
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
             ImageGear.Core.ImGearDIB dib = page.DIB;
@@ -79,7 +79,7 @@ namespace Codecs.Monochrome
 		/// <param name="readMetadata">True if the header fields are to be stored as metadata.</param>
 		/// <param name="options">The structure to hold miscellaneous parameters specified by the caller.</param>
 		/// <returns>The page record holding the header.</returns>
-		public override ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override CodecModel.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, CodecModel.LoadOptions options)
 		{
 			PagedRasterFormat.PageRecord record = new PagedRasterFormat.PageRecord();
 
@@ -169,7 +169,7 @@ namespace Codecs.Monochrome
 		/// <param name="compression">The compression to use when saving.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
 		/// <param name="flag">The flag passed on to the page buffer builder.</param>
-		public override PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
+		public override PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, CodecModel.LoadOptions options, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions saveOptions, bool flag)
 		{
             System.Collections.ArrayList colorSpaces = new System.Collections.ArrayList();
             // Pages are converted to linear monochrome at one bit per pixel before saving.
@@ -214,7 +214,7 @@ namespace Codecs.Monochrome
 		/// Allocate a Decode Params object for this format.
 		/// </summary>
 		/// <returns>The allocated parameters object.</returns>
-		public override ႳႳ.LoadOptions CreateDefaultOptions()
+		public override CodecModel.LoadOptions CreateDefaultOptions()
 		{
 			PagedRasterFormat.ReadState state = new PagedRasterFormat.ReadState();
 			return state;
@@ -225,7 +225,7 @@ namespace Codecs.Monochrome
 		/// </summary>
 		/// <param name="pageData">The structure containing miscellaneous parameters specified by the caller of the function.</param>
 		/// <returns>The raster page object.</returns>
-		public override ImageGear.Core.ImGearRasterPage ReadPage(ႳႳ.CodecPage pageData)
+		public override ImageGear.Core.ImGearRasterPage ReadPage(CodecModel.CodecPage pageData)
 		{
             PagedRasterFormat.PageRecord record = (PagedRasterFormat.PageRecord)pageData;
 
@@ -254,7 +254,7 @@ namespace Codecs.Monochrome
 		/// <param name="savingMode">The saving mode.</param>
 		/// <param name="saveOptions">The options to use when saving.</param>
         /// <param name="options">The structure to hold parameters specified by the caller of the function.</param>
-        public override void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        public override void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle stream, int length, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 			PagedRasterFormat.ReadState fh = (PagedRasterFormat.ReadState)options;
 
@@ -432,13 +432,13 @@ namespace Codecs.Monochrome
         /// <summary>
         /// Parameters used while reading and saving a file.
         /// </summary>
-        public class ReadState : ႳႳ.LoadOptions
+        public class ReadState : CodecModel.LoadOptions
         {
         }
         /// <summary>
         /// Holds the header of a page.
         /// </summary>
-        public class PageRecord : ႳႳ.CodecPage
+        public class PageRecord : CodecModel.CodecPage
         {
             /// <summary>
             /// The file header of the page.

@@ -6,13 +6,13 @@ namespace Codecs.Monochrome
 {
 	internal sealed class RasterFormatHandler : App.Imaging.Resampling.RasterCodec
 	{
-		public override int GetPageCount(ToolkitModules.FileHandle stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(ToolkitModules.FileHandle stream, CodecModel.LoadOptions options)
 		{
 			// The format holds a single page, so the stream is not inspected.
 			return 1;
 		}
 
-		public override void FillPage(ImGearRasterPage page, ToolkitModules.FileHandle stream, ႳႳ.CodecPage codecPage)
+		public override void FillPage(ImGearRasterPage page, ToolkitModules.FileHandle stream, CodecModel.CodecPage codecPage)
 		{
 			RasterFormatHandler.PageRecord obj = (RasterFormatHandler.PageRecord)codecPage;
 			ImGearDIB dib = page.DIB;
@@ -32,7 +32,7 @@ namespace Codecs.Monochrome
 			}
 		}
 
-		public override ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, ႳႳ.LoadOptions options)
+		public override CodecModel.CodecPage CreateReader(ToolkitModules.FileHandle stream, int pageIndex, bool readMetadata, CodecModel.LoadOptions options)
 		{
 			// Rewinds to the start of the stream so the header is read from byte 0, even after the
 			// two signature bytes were consumed by IsSignatureValid.
@@ -90,7 +90,7 @@ namespace Codecs.Monochrome
 			return record;
 		}
 
-		public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, ႳႳ.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
+		public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, CodecModel.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
 			arrayList.Add(new CodecColorSpaces.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
@@ -115,12 +115,12 @@ namespace Codecs.Monochrome
 			return array[1] == 220;
 		}
 
-		public override ႳႳ.LoadOptions CreateDefaultOptions()
+		public override CodecModel.LoadOptions CreateDefaultOptions()
 		{
 			return new RasterFormatHandler.ReaderState();
 		}
 
-		public override ImGearRasterPage ReadPage(ႳႳ.CodecPage codecPage)
+		public override ImGearRasterPage ReadPage(CodecModel.CodecPage codecPage)
 		{
 			RasterFormatHandler.PageRecord record = (RasterFormatHandler.PageRecord)codecPage;
 			// Height and Width are signed shorts in the header, so a negative stored value is
@@ -139,7 +139,7 @@ namespace Codecs.Monochrome
 		/// <summary>
 		/// Intentionally empty: nothing is written when the page is closed.
 		/// </summary>
-		public override void WritePage(ImGearRasterPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void WritePage(ImGearRasterPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 		}
 
@@ -156,11 +156,11 @@ namespace Codecs.Monochrome
 			m_DefaultExtension = EncodedStrings.StringTableFirst.GetString(1263514863);
 		}
 
-		public class ReaderState : ႳႳ.LoadOptions
+		public class ReaderState : CodecModel.LoadOptions
 		{
 		}
 
-		public class PageRecord : ႳႳ.CodecPage
+		public class PageRecord : CodecModel.CodecPage
 		{
 			public RasterFormatHandler.FileHeader Header;
 

@@ -7,7 +7,7 @@ namespace Codecs.Monochrome {
     using FormatCapabilities;
     using ImageDataDescriptors;
     using ToolkitModules;
-    using ႳႳ;
+    using CodecModel;
     using PageWriting;
     using CodecColorSpaces;
 

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace App.Plotting
 {
-	internal class ViewerSettings: ႳႳ.LoadOptions
+	internal class ViewerSettings: CodecModel.LoadOptions
 	{
 		public int m_Width;
 		public bool m_ShowHidden = false;

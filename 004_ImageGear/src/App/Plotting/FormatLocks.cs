@@ -39,7 +39,7 @@ namespace App.Plotting
             parameters6.Add(parameter6);
         }
 
-        public override ႳႳ.LoadOptions CreateDefaultOptions()
+        public override CodecModel.LoadOptions CreateDefaultOptions()
         {
             ViewerSettings settings = new ViewerSettings();
             settings.m_Width = (int)this.m_Parameters.GetByName(LineNames.GetString(1539843555)).Value;
@@ -51,12 +51,12 @@ namespace App.Plotting
             return settings;
         }
 
-        public override int GetPageCount(FileHandle reader, ႳႳ.LoadOptions options)
+        public override int GetPageCount(FileHandle reader, CodecModel.LoadOptions options)
         {
             return 1;
         }
 
-        public override ImageGear.Core.ImGearPage LoadPage(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
+        public override ImageGear.Core.ImGearPage LoadPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecModel.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -72,13 +72,13 @@ namespace App.Plotting
             return result;
         }
 
-        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
+        public override ImageGear.Core.ImGearRasterPage LoadRasterPage(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecModel.LoadOptions options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
             return null;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, ႳႳ.LoadOptions options)
+        public override ImageGear.Core.ImGearDocument LoadDocument(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecModel.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -99,7 +99,7 @@ namespace App.Plotting
             return true;
         }
 
-        public override void SavePage(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        public override void SavePage(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
         {
             object lockObj;
             Monitor.Enter(lockObj = FormatLocks.m_LockObject);
@@ -113,12 +113,12 @@ namespace App.Plotting
             }
         }
 
-        public override void SaveDocument(ImageGear.Core.ImGearDocument document, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET);
         }
 
-        private ImageGear.Core.ImGearPage LoadPageCore(FileHandle reader, int pageIndex, PageParameters pageParameters, ႳႳ.LoadOptions options)
+        private ImageGear.Core.ImGearPage LoadPageCore(FileHandle reader, int pageIndex, PageParameters pageParameters, CodecModel.LoadOptions options)
         {
             ImageGear.Vector.ImGearVectPage imageGearPage = null;
             int status = -1;
@@ -184,7 +184,7 @@ namespace App.Plotting
             return imageGearPage;
         }
 
-        private ImageGear.Core.ImGearDocument LoadDocumentCore(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, ႳႳ.LoadOptions options)
+        private ImageGear.Core.ImGearDocument LoadDocumentCore(FileHandle reader, int pageIndex, int pageCount, PageParameters pageParameters, CodecModel.LoadOptions options)
         {
             ImageGear.Core.ImGearDocument imGearDocument = new ImageGear.Core.ImGearDocument();
             if (pageCount < 0)
@@ -208,7 +208,7 @@ namespace App.Plotting
             return 0;
         }
 
-        private void SavePageCore(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+        private void SavePageCore(ImageGear.Core.ImGearPage page, FileHandle writer, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
         {
             ImageGear.Core.ImGearLicense.ValidateSaveLicense(true);
             if (page is ImageGear.Vector.ImGearVectPage)

@@ -52,7 +52,7 @@ namespace App.Plotting
     /// Create Filter Options object.
     /// </summary>
     /// <returns>Created object.</returns>
-    public override ႳႳ.LoadOptions CreateDefaultOptions()
+    public override CodecModel.LoadOptions CreateDefaultOptions()
     {
       PlotterOptions options = new PlotterOptions();
       // The values are cast to int, so these parameters must hold integers. The names must match
@@ -66,7 +66,7 @@ namespace App.Plotting
     /// Counts the pages in the specified stream.
     /// </summary>
     /// <returns>Number of pages.</returns>
-    public override int GetPageCount(FileHandle stream, ႳႳ.LoadOptions options)
+    public override int GetPageCount(FileHandle stream, CodecModel.LoadOptions options)
     {
       return LoadPageCount(stream, options);
     }
@@ -87,7 +87,7 @@ namespace App.Plotting
     /// <param name="loadOptions">Options to load.</param>
     /// <param name="options">Options to loading.</param>
     /// <returns>ImGearPage.</returns>
-    public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageParameters loadOptions, ႳႳ.LoadOptions options)
+    public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageParameters loadOptions, CodecModel.LoadOptions options)
     {
       return LoadVectPage(stream, pageNumber, loadOptions, options);
     }
@@ -95,7 +95,7 @@ namespace App.Plotting
     /// <summary>
     /// Loading as a raster page is not supported.
     /// </summary>
-    public override ImGearRasterPage LoadRasterPage(FileHandle stream, int pageNumber, PageParameters loadOptions, ႳႳ.LoadOptions options)
+    public override ImGearRasterPage LoadRasterPage(FileHandle stream, int pageNumber, PageParameters loadOptions, CodecModel.LoadOptions options)
     {
       ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
       return null;
@@ -110,7 +110,7 @@ namespace App.Plotting
     /// <param name="loadOptions">Options to load.</param>
     /// <param name="options">The filter options.</param>
     /// <returns>The loaded file as a document.</returns>
-    public override ImGearDocument LoadDocument(FileHandle stream, int pageBegin, int pageEnd, PageParameters loadOptions, ႳႳ.LoadOptions options)
+    public override ImGearDocument LoadDocument(FileHandle stream, int pageBegin, int pageEnd, PageParameters loadOptions, CodecModel.LoadOptions options)
     {
       return LoadVectDocument(stream, pageBegin, pageEnd, loadOptions, options);
     }
@@ -123,7 +123,7 @@ namespace App.Plotting
     /// <summary>
     /// Saving a page is not supported.
     /// </summary>
-    public override void SavePage(ImGearPage image, FileHandle stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, ႳႳ.LoadOptions fOptions)
+    public override void SavePage(ImGearPage image, FileHandle stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, CodecModel.LoadOptions fOptions)
     {
       ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
     }
@@ -131,7 +131,7 @@ namespace App.Plotting
     /// <summary>
     /// Saving a document is not supported.
     /// </summary>
-    public override void SaveDocument(ImGearDocument doc, FileHandle stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, ႳႳ.LoadOptions fOptions)
+    public override void SaveDocument(ImGearDocument doc, FileHandle stream, int pageNumber, ImGearCompressions pCompression, ImGearSavingModes pageMode, ImGearSaveOptions sOptions, CodecModel.LoadOptions fOptions)
     {
       ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
     }
@@ -144,7 +144,7 @@ namespace App.Plotting
     /// first page that throws, so any load error ends the document quietly with the pages loaded so
     /// far. Null pages are skipped.
     /// </summary>
-    private ImGearDocument LoadVectDocument(FileHandle stream, int pageBegin, int pageEnd, PageParameters loadOptions, ႳႳ.LoadOptions options)
+    private ImGearDocument LoadVectDocument(FileHandle stream, int pageBegin, int pageEnd, PageParameters loadOptions, CodecModel.LoadOptions options)
     {
       ImGearDocument vDoc = new ImGearDocument();
       if (pageEnd < 0)
@@ -172,7 +172,7 @@ namespace App.Plotting
     /// CreateDefaultOptions, or the cast fails. On success the page holds imgData, and it is not released
     /// here.
     /// </summary>
-    private ImGearPage LoadVectPage(FileHandle stream, int pageNumber, PageParameters loadOptions, ႳႳ.LoadOptions options)
+    private ImGearPage LoadVectPage(FileHandle stream, int pageNumber, PageParameters loadOptions, CodecModel.LoadOptions options)
     {
       int i;
       ImGearVectPage vPage = null;
@@ -222,7 +222,7 @@ namespace App.Plotting
     /// IntPtr.Zero means no drawing data is built. Page 65535 is the same upper limit
     /// LoadVectDocument uses. The count is the last page index plus one.
     /// </summary>
-    private int LoadPageCount(FileHandle stream, ႳႳ.LoadOptions options)
+    private int LoadPageCount(FileHandle stream, CodecModel.LoadOptions options)
     {
       PlotterOptions opt = (PlotterOptions)options;
       GearPlotter pf = new GearPlotter(System.IntPtr.Zero, opt.m_Width);

@@ -8,11 +8,11 @@ namespace App.Imaging.Resampling
     {
         #region Abstract Methods
 
-        public abstract ႳႳ.CodecPage CreateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context);
-        public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded);
-        public abstract ImageGear.Core.ImGearRasterPage ReadPage(ႳႳ.CodecPage decoded);
-        public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context);
-        public abstract PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
+        public abstract CodecModel.CodecPage CreateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, CodecModel.LoadOptions context);
+        public abstract void FillPage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, CodecModel.CodecPage decoded);
+        public abstract ImageGear.Core.ImGearRasterPage ReadPage(CodecModel.CodecPage decoded);
+        public abstract void WritePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, CodecModel.LoadOptions context);
+        public abstract PageWriting.PageWriter CreateWriter(ImageGear.Core.ImGearRasterPage page, CodecModel.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options, bool forSaving);
 
         #endregion
 
@@ -22,12 +22,12 @@ namespace App.Imaging.Resampling
 
         #region virtual methods
 
-        public virtual ႳႳ.CodecPage OpenReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public virtual CodecModel.CodecPage OpenReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, CodecModel.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             return CreateReader(file, pageIndex, readMetadata, context);
         }
 
-        public virtual void ApplyCompression(ImageGear.Core.ImGearRasterPage page, ႳႳ.CodecPage decoded)
+        public virtual void ApplyCompression(ImageGear.Core.ImGearRasterPage page, CodecModel.CodecPage decoded)
         {
             if (page.Metadata != null)
             {
@@ -35,25 +35,25 @@ namespace App.Imaging.Resampling
             }
         }
 
-        public virtual void SaveRegion(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, ImageGear.Core.IImGearPoint origin)
+        public virtual void SaveRegion(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, CodecModel.CodecPage decoded, ImageGear.Core.IImGearPoint origin)
         {
             ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.NOT_IMPLEMENTED_YET, StringDecoding.StringDecoder5.GetString(492986932));
         }
 
-        public virtual bool SupportsMultiplePages(ႳႳ.CodecPage decoded)
+        public virtual bool SupportsMultiplePages(CodecModel.CodecPage decoded)
         {
             return false;
         }
-        public virtual ImageGear.Core.ImGearSize GetFrameSize(ႳႳ.CodecPage decoded)
+        public virtual ImageGear.Core.ImGearSize GetFrameSize(CodecModel.CodecPage decoded)
         {
             return new ImageGear.Core.ImGearSize() { Width = 0, Height = 0 };
         }
-        public virtual ImageGear.Core.ImGearSize GetPageSize(ႳႳ.CodecPage decoded)
+        public virtual ImageGear.Core.ImGearSize GetPageSize(CodecModel.CodecPage decoded)
         {
             return new ImageGear.Core.ImGearSize() { Width = 0, Height = 0 };
         }
 
-        public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, ႳႳ.LoadOptions context)
+        public virtual FormatPlugins.PartialImage CreateAlternateReader(ToolkitModules.FileHandle file, int pageIndex, bool readMetadata, CodecModel.LoadOptions context)
         {
             return null;
         }
@@ -68,7 +68,7 @@ namespace App.Imaging.Resampling
         {
             return false;
         }
-        public virtual FormatPlugins.ProgressiveDecoder CreateDecoder(ToolkitModules.FileHandle file, bool readMetadata, ႳႳ.LoadOptions context)
+        public virtual FormatPlugins.ProgressiveDecoder CreateDecoder(ToolkitModules.FileHandle file, bool readMetadata, CodecModel.LoadOptions context)
         {
             return null;
         }
@@ -80,7 +80,7 @@ namespace App.Imaging.Resampling
 
         #region Helper functions
 
-        public ImageGear.Core.ImGearSize ComputeRegionTiles(ႳႳ.CodecPage decoded, ImageGear.Core.ImGearRectangle region)
+        public ImageGear.Core.ImGearSize ComputeRegionTiles(CodecModel.CodecPage decoded, ImageGear.Core.ImGearRectangle region)
         {
             ImageGear.Core.ImGearSize size;
             int rows, columns;
@@ -116,21 +116,21 @@ namespace App.Imaging.Resampling
         }
 
 
-        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context)
+        public override ImageGear.Core.ImGearPage LoadPage(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, CodecModel.LoadOptions context)
         {
-            ႳႳ.CodecPage decoded = OpenReader(file, pageIndex, scope.HasFlag(PageLoading.PageParameters.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
+            CodecModel.CodecPage decoded = OpenReader(file, pageIndex, scope.HasFlag(PageLoading.PageParameters.READ_METADATA), context, new ImageGear.Formats.IGDetectData(), new ImageGear.Formats.ImGearLoadOptions());
 
             return CreatePage(file, decoded, scope);
         }
 
-        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public override ImageGear.Core.ImGearPage LoadPageWithOptions(ToolkitModules.FileHandle file, int pageIndex, PageLoading.PageParameters scope, CodecModel.LoadOptions context, ImageGear.Formats.IGDetectData detectData, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             if (loadOptions != null && !loadOptions.ValueEquals(new ImageGear.Formats.ImGearLoadOptions()))
             {
                 detectData = new ImageGear.Formats.IGDetectData();
             }
 
-            ႳႳ.CodecPage decoded;
+            CodecModel.CodecPage decoded;
             decoded = OpenReader(file, pageIndex, scope.HasFlag(PageLoading.PageParameters.READ_METADATA), context, detectData, loadOptions);
 
             ImageGear.Core.ImGearPage result;
@@ -160,7 +160,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public virtual void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, ႳႳ.CodecPage decoded)
+        public virtual void OnPageLoaded(ImageGear.Core.ImGearRasterPage page, CodecModel.CodecPage decoded)
         {
         }
 
@@ -168,7 +168,7 @@ namespace App.Imaging.Resampling
         /// The page that the header describes, with the palette read with the header (for an
         /// indexed page), its pixels read from the file and the compression it was stored with.
         /// </summary>
-        public ImageGear.Core.ImGearRasterPage CreatePage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, PageLoading.PageParameters scope)
+        public ImageGear.Core.ImGearRasterPage CreatePage(ToolkitModules.FileHandle file, CodecModel.CodecPage decoded, PageLoading.PageParameters scope)
         {
             ImageGear.Core.ImGearRasterPage page = ReadPage(decoded);
             if (decoded.GetPalette() != null && (page.DIB.ColorSpace.Value & ImageGear.Core.ImGearColorSpaceIDs.ColorMask) == ImageGear.Core.ImGearColorSpaceIDs.I)
@@ -183,12 +183,12 @@ namespace App.Imaging.Resampling
         /// <summary>
         /// The page of a header that holds several frames, read whole.
         /// </summary>
-        public ImageGear.Core.ImGearRasterPage CreateDictionaryPage(ToolkitModules.FileHandle file, ႳႳ.CodecPage decoded, PageLoading.PageParameters scope, ImageGear.Formats.ImGearLoadOptions loadOptions)
+        public ImageGear.Core.ImGearRasterPage CreateDictionaryPage(ToolkitModules.FileHandle file, CodecModel.CodecPage decoded, PageLoading.PageParameters scope, ImageGear.Formats.ImGearLoadOptions loadOptions)
         {
             return CreatePage(file, decoded, scope);
         }
 
-        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context, PageWriting.PageWriter encoder)
+        public virtual void EncodePage(ImageGear.Core.ImGearRasterPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, CodecModel.LoadOptions context, PageWriting.PageWriter encoder)
         {
         }
 
@@ -216,7 +216,7 @@ namespace App.Imaging.Resampling
         }
         #endregion
 
-        public override void SavePage(ImageGear.Core.ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context)
+        public override void SavePage(ImageGear.Core.ImGearPage page, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, CodecModel.LoadOptions context)
         {
             ImageGear.Core.ImGearPage rasterPage;
             rasterPage = ToRasterPage(page);
@@ -245,7 +245,7 @@ namespace App.Imaging.Resampling
             WritePage(((ImageGear.Core.ImGearRasterPage)target), file, pageIndex, compression, savingMode, options, context);
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context)
+        public override ImageGear.Core.ImGearDocument LoadDocument(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, CodecModel.LoadOptions context)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();
@@ -265,7 +265,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, ႳႳ.LoadOptions context, ImageGear.Formats.IGDetectData detectData)
+        public override ImageGear.Core.ImGearDocument LoadDocumentDetected(ToolkitModules.FileHandle file, int firstPage, int pageCount, PageLoading.PageParameters scope, CodecModel.LoadOptions context, ImageGear.Formats.IGDetectData detectData)
         {
             ImageGear.Core.ImGearDocument result;
             result = new ImageGear.Core.ImGearDocument();
@@ -285,7 +285,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public override void SaveDocument(ImageGear.Core.ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, ႳႳ.LoadOptions context)
+        public override void SaveDocument(ImageGear.Core.ImGearDocument document, ToolkitModules.FileHandle file, int pageIndex, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSavingModes savingMode, ImageGear.Formats.ImGearSaveOptions options, CodecModel.LoadOptions context)
         {
             int index;
             index = 0;
@@ -311,7 +311,7 @@ namespace App.Imaging.Resampling
 
             if (page is ImageGear.Core.ImGearRasterPage)
             {
-                ႳႳ.LoadOptions context;
+                CodecModel.LoadOptions context;
                 context = CreateDefaultOptions();
                 using (PageWriting.PageWriter encoder = CreateWriter((ImageGear.Core.ImGearRasterPage)page, context, compression, options, false))
                 {
@@ -322,7 +322,7 @@ namespace App.Imaging.Resampling
             return result;
         }
 
-        public PageWriting.PageWriter BeginSave(ImageGear.Core.ImGearRasterPage page, ႳႳ.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
+        public PageWriting.PageWriter BeginSave(ImageGear.Core.ImGearRasterPage page, CodecModel.LoadOptions context, ImageGear.Formats.ImGearCompressions compression, ImageGear.Formats.ImGearSaveOptions options)
         {
             return CreateWriter(page, context, compression, options != null ? options : ImageGear.Formats.ImGearSaveOptions.Default, true);
         }

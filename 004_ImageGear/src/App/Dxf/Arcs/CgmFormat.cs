@@ -35,7 +35,7 @@ namespace App.Dxf.Arcs
 			m_Parameters.Add(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843552), DefaultWidth));
 		}
 
-		public override ႳႳ.LoadOptions CreateDefaultOptions()
+		public override CodecModel.LoadOptions CreateDefaultOptions()
 		{
 			PageMetrics options = new PageMetrics();
 			options.m_Width = (int)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843552)).Value;
@@ -76,12 +76,12 @@ namespace App.Dxf.Arcs
 		/// The number of complete pictures (BEGIN PICTURE to END PICTURE) before END METAFILE or the
 		/// end of the stream.
 		/// </summary>
-		public override int GetPageCount(FileHandle stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(FileHandle stream, CodecModel.LoadOptions options)
 		{
 			return CountPictures(stream);
 		}
 
-		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, CodecModel.LoadOptions options)
 		{
 			// Only complete pictures are read, so the reader always meets the picture's end.
 			int total = CountPictures(stream);
@@ -95,7 +95,7 @@ namespace App.Dxf.Arcs
 		/// (left, top, right, bottom, each pair in either order). The page is the options' width (512
 		/// when they give none), its height following the extent's proportions.
 		/// </summary>
-		internal static ImGearPage LoadDrawing(Func<IntPtr, ImGearVectorMinMax> read, ႳႳ.LoadOptions options)
+		internal static ImGearPage LoadDrawing(Func<IntPtr, ImGearVectorMinMax> read, CodecModel.LoadOptions options)
 		{
 			IntPtr drawing = IntPtr.Zero;
 			NativeVectorMethods.DataCreate(ref drawing);
@@ -124,7 +124,7 @@ namespace App.Dxf.Arcs
 			return page;
 		}
 
-		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, CodecModel.LoadOptions options)
 		{
 			ImGearDocument document = new ImGearDocument();
 			int start, count;
@@ -142,7 +142,7 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// Saving is not supported.
 		/// </summary>
-		public override void SavePage(ImGearPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void SavePage(ImGearPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
 		}
@@ -150,7 +150,7 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// Saving is not supported.
 		/// </summary>
-		public override void SaveDocument(ImGearDocument document, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void SaveDocument(ImGearDocument document, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
 		}

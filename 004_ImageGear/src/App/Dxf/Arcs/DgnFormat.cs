@@ -38,7 +38,7 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// The filter has no options.
 		/// </summary>
-		public override ႳႳ.LoadOptions CreateDefaultOptions()
+		public override CodecModel.LoadOptions CreateDefaultOptions()
 		{
 			return null;
 		}
@@ -81,19 +81,19 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// A design file is one page.
 		/// </summary>
-		public override int GetPageCount(FileHandle stream, ႳႳ.LoadOptions options)
+		public override int GetPageCount(FileHandle stream, CodecModel.LoadOptions options)
 		{
 			return 1;
 		}
 
-		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearPage LoadPage(FileHandle stream, int pageNumber, PageLoading.PageParameters parameters, CodecModel.LoadOptions options)
 		{
 			if (pageNumber != 0)
 				ImGearException.ThrowError(ImGearErrorCodes.PAGE_NOT_PRESENT, null, pageNumber, 1);
 			return CgmFormat.LoadDrawing(drawing => ReadDesign(stream, drawing), options);
 		}
 
-		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions options)
+		public override ImGearDocument LoadDocument(FileHandle stream, int firstPage, int pageCount, PageLoading.PageParameters parameters, CodecModel.LoadOptions options)
 		{
 			ImGearDocument document = new ImGearDocument();
 			int start, count;
@@ -112,7 +112,7 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// Saving is not supported.
 		/// </summary>
-		public override void SavePage(ImGearPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void SavePage(ImGearPage page, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
 		}
@@ -120,7 +120,7 @@ namespace App.Dxf.Arcs
 		/// <summary>
 		/// Saving is not supported.
 		/// </summary>
-		public override void SaveDocument(ImGearDocument document, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, ႳႳ.LoadOptions options)
+		public override void SaveDocument(ImGearDocument document, FileHandle stream, int pageNumber, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions saveOptions, CodecModel.LoadOptions options)
 		{
 			ImGearException.ThrowError(ImGearErrorCodes.NOT_IMPLEMENTED_YET);
 		}

@@ -43,7 +43,7 @@ namespace App.Dxf.Arcs
             m_Parameters.Add(new ImGearControlParameter(App.Plotting.LineNames.GetString(1539843557), 14));
         }
 
-        public override ႳႳ.LoadOptions CreateDefaultOptions()
+        public override CodecModel.LoadOptions CreateDefaultOptions()
         {
             // The options are rebuilt from the current parameter values each time, so changes to
             // the parameters apply to the next load or save.
@@ -52,7 +52,7 @@ namespace App.Dxf.Arcs
             buffer.m_ImageFormat = (ImGearFormats)m_Parameters.GetByName(App.Plotting.LineNames.GetString(1539843553)).Value;
             return buffer;
         }
-        public override int GetPageCount(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
+        public override int GetPageCount(ToolkitModules.FileHandle reader, CodecModel.LoadOptions context)
         {
             // Every entry point that touches the native library goes through this one static lock,
             // so calls are serialised across all codec instances, not just per object.
@@ -69,7 +69,7 @@ namespace App.Dxf.Arcs
                 return CanReadInternal(reader);
             }
         }
-        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearPage LoadPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -80,12 +80,12 @@ namespace App.Dxf.Arcs
         /// <summary>
         /// Raster-only loading always yields null; pages come only from LoadPage or LoadDocument.
         /// </summary>
-        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearRasterPage LoadRasterPage(ToolkitModules.FileHandle reader, int pageIndex, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
         {
             return null;
         }
 
-        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+        public override ImGearDocument LoadDocument(ToolkitModules.FileHandle reader, int firstPage, int pageCount, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -98,7 +98,7 @@ namespace App.Dxf.Arcs
             // runs.
             return true;
         }
-        public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+        public override void SavePage(ImGearPage page, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
         {
             lock (m_LockObject)
             {
@@ -106,7 +106,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+        public override void SaveDocument(ImGearDocument document, ToolkitModules.FileHandle stream, int pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
         {
             // Saving a whole document always fails with an invalid-parameter error; pages must be
             // saved one at a time through SavePage.
@@ -130,7 +130,7 @@ namespace App.Dxf.Arcs
             }
         }
 
-        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context)
+        private ImGearDocument LoadDocumentInternal(ToolkitModules.FileHandle reader, Int32 firstPage, Int32 pageCount, PageLoading.PageParameters parameters, CodecModel.LoadOptions context)
         {
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
@@ -152,7 +152,7 @@ namespace App.Dxf.Arcs
             }
             return buffer;
         }
-        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, PageLoading.PageParameters parameters, ႳႳ.LoadOptions context, Byte[] data)
+        private ImGearPage LoadPageInternal(ToolkitModules.FileHandle reader, Int32 pageIndex, PageLoading.PageParameters parameters, CodecModel.LoadOptions context, Byte[] data)
         {
             ImGearPage buffer = null;
             IntPtr readerHandle = IntPtr.Zero;
@@ -228,7 +228,7 @@ namespace App.Dxf.Arcs
             return buffer;
         }
 
-        private void SavePageInternal(ImGearPage page, ToolkitModules.FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, ႳႳ.LoadOptions context)
+        private void SavePageInternal(ImGearPage page, ToolkitModules.FileHandle stream, Int32 pageIndex, ImGearCompressions compression, ImGearSavingModes savingMode, ImGearSaveOptions options, CodecModel.LoadOptions context)
         {
             ImGearLicense.ValidateSaveLicense(true);
             IntPtr vectorData = IntPtr.Zero;
@@ -367,7 +367,7 @@ namespace App.Dxf.Arcs
                 return false;
             }
         }
-        private Int32 GetPageCountInternal(ToolkitModules.FileHandle reader, ႳႳ.LoadOptions context)
+        private Int32 GetPageCountInternal(ToolkitModules.FileHandle reader, CodecModel.LoadOptions context)
         {
             Int32 retValue = 0;
             IntPtr readerHandle = IntPtr.Zero;

@@ -1,5 +1,5 @@
 using ImageGear.Formats; // for ImGearFormats
-using ႳႳ; // for LoadOptions
+using CodecModel; // for LoadOptions
 
 namespace App.Dxf.Arcs {
   /// <summary>

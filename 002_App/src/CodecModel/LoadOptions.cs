@@ -1,4 +1,4 @@
-namespace ႳႳ
+namespace CodecModel
 {
 	/// <summary>
 	/// The options of one load or save through a format filter: each format derives its own from

@@ -1,4 +1,4 @@
-namespace ႳႳ
+namespace CodecModel
 {
 	/// <summary>
 	/// A format filter that keeps settings for the codecs that embed its data.

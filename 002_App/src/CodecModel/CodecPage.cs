@@ -1,7 +1,7 @@
 using ImageGear.Core;
 using ImageGear.Formats;
 
-namespace ႳႳ
+namespace CodecModel
 {
 	/// <summary>
 	/// What a codec reads from a page's header before its pixels: the codec keeps its own fields in

@@ -18,7 +18,7 @@ namespace ImageGear.ART
 		{
 			System.Drawing.Graphics graphics = gr == null ? null : gr.GetGraphics();
 			k pageIterator = pageDisplay != null && pageDisplay.Page != null ? new ViewPageTransform(pageView, pageDisplay, this, graphics, offsetLeft, offsetTop, 1.0) : null;
-			Ⴀ context = new Ⴀ(graphics, false);
+			DrawContext context = new DrawContext(graphics, false);
 			object[] entries = new object[markEntries.Count];
 			int count = 0;
 			foreach (MarkEntry entry in markEntries)

@@ -418,7 +418,7 @@ namespace ImageGear.ART
 				// Without a display the marks' image coordinates are the bitmap's.
 				k pageIterator = imGearPageDisplay == null ? null : new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
 
-				Ⴀ stkGroups = new Ⴀ(gr.GetGraphics(), false);
+				DrawContext stkGroups = new DrawContext(gr.GetGraphics(), false);
 
 				transformCache.BeginRender(stkGroups);
 
@@ -473,7 +473,7 @@ namespace ImageGear.ART
 
 				// resY is not read: fonts are sized in points, which the graphics turns into its
 				// own device resolution.
-				Ⴀ stkGroups = new Ⴀ(gr.GetGraphics(), printing);
+				DrawContext stkGroups = new DrawContext(gr.GetGraphics(), printing);
 
 				transformCache.BeginRender(stkGroups);
 

@@ -5,7 +5,7 @@ namespace PageCoordinates
 	/// <summary>
 	/// What a mark renderer draws on and tests against.
 	/// </summary>
-	internal class Ⴀ
+	internal class DrawContext
 	{
 		internal readonly Graphics m_graphics;
 
@@ -14,7 +14,7 @@ namespace PageCoordinates
 		/// </summary>
 		internal readonly bool m_printing;
 
-		public Ⴀ(Graphics graphics, bool printing)
+		public DrawContext(Graphics graphics, bool printing)
 		{
 			m_graphics = graphics;
 			m_printing = printing;

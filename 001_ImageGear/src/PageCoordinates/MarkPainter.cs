@@ -44,13 +44,13 @@ namespace PageCoordinates
 			return Color.FromArgb(Math.Max(0, Math.Min(255, opacity)), color.Red, color.Green, color.Blue);
 		}
 
-		static Rectangle ToDevice(k converter, ImGearRectangle rect)
+		static Rectangle ToDevice(CoordinateConverter converter, ImGearRectangle rect)
 		{
 			IImGearRectangle r = converter == null ? rect : converter.ToDisplayRectangle(rect);
 			return new Rectangle(r.Left, r.Top, r.Width, r.Height);
 		}
 
-		static Point[] ToDevice(k converter, ImGearPoint[] points)
+		static Point[] ToDevice(CoordinateConverter converter, ImGearPoint[] points)
 		{
 			Point[] result = new Point[points.Length];
 			for (int i = 0; i < points.Length; i++)
@@ -61,12 +61,12 @@ namespace PageCoordinates
 			return result;
 		}
 
-		static int ToDevice(k converter, int length)
+		static int ToDevice(CoordinateConverter converter, int length)
 		{
 			return converter == null ? length : (int)Math.Round(converter.ToDisplayLength(length));
 		}
 
-		static Pen CreatePen(k converter, IImGearRGBQuad color, int width, ImGearARTPenStyle style, int opacity)
+		static Pen CreatePen(CoordinateConverter converter, IImGearRGBQuad color, int width, ImGearARTPenStyle style, int opacity)
 		{
 			Pen pen = new Pen(ToColor(color, opacity), Math.Max(1, ToDevice(converter, width)));
 			switch (style)
@@ -81,26 +81,26 @@ namespace PageCoordinates
 			return pen;
 		}
 
-		static void FillRectangle(DrawContext context, k converter, ImGearRectangle rect, IImGearRGBQuad color, int opacity)
+		static void FillRectangle(DrawContext context, CoordinateConverter converter, ImGearRectangle rect, IImGearRGBQuad color, int opacity)
 		{
 			using (Brush brush = new SolidBrush(ToColor(color, opacity)))
 				context.m_graphics.FillRectangle(brush, ToDevice(converter, rect));
 		}
 
-		static void DrawRectangle(DrawContext context, k converter, ImGearRectangle rect, IImGearRGBQuad color, int width, int opacity)
+		static void DrawRectangle(DrawContext context, CoordinateConverter converter, ImGearRectangle rect, IImGearRGBQuad color, int width, int opacity)
 		{
 			Rectangle r = ToDevice(converter, rect);
 			using (Pen pen = CreatePen(converter, color, width, ImGearARTPenStyle.SOLID, opacity))
 				context.m_graphics.DrawRectangle(pen, r.X, r.Y, r.Width - 1, r.Height - 1);
 		}
 
-		static void FillEllipse(DrawContext context, k converter, ImGearRectangle rect, IImGearRGBQuad color, int opacity)
+		static void FillEllipse(DrawContext context, CoordinateConverter converter, ImGearRectangle rect, IImGearRGBQuad color, int opacity)
 		{
 			using (Brush brush = new SolidBrush(ToColor(color, opacity)))
 				context.m_graphics.FillEllipse(brush, ToDevice(converter, rect));
 		}
 
-		static void DrawLines(DrawContext context, k converter, ImGearPoint[] points, IImGearRGBQuad color, int width, ImGearARTPenStyle style, int opacity, bool closed)
+		static void DrawLines(DrawContext context, CoordinateConverter converter, ImGearPoint[] points, IImGearRGBQuad color, int width, ImGearARTPenStyle style, int opacity, bool closed)
 		{
 			if (points.Length < 2)
 				return;
@@ -116,7 +116,7 @@ namespace PageCoordinates
 		/// <summary>
 		/// Draws an open arrow head at the tip, its arms at the angle to the shaft.
 		/// </summary>
-		static void DrawHead(DrawContext context, k converter, ImGearPoint tail, ImGearPoint tip, int angle, int length, IImGearRGBQuad color, int width, int opacity)
+		static void DrawHead(DrawContext context, CoordinateConverter converter, ImGearPoint tail, ImGearPoint tip, int angle, int length, IImGearRGBQuad color, int width, int opacity)
 		{
 			Point[] ends = ToDevice(converter, new ImGearPoint[] { tail, tip });
 			double shaft = Math.Atan2(ends[0].Y - ends[1].Y, ends[0].X - ends[1].X);
@@ -130,7 +130,7 @@ namespace PageCoordinates
 		/// The font is sized in points, which the surface's graphics turns into its own device
 		/// pixels; with DisablePPM it keeps its size whatever the zoom.
 		/// </summary>
-		static void DrawText(DrawContext context, k converter, ImGearRectangle rect, string text, string fontName, float fontSize, ImGearARTFontStyles styles, IImGearRGBQuad color, int opacity)
+		static void DrawText(DrawContext context, CoordinateConverter converter, ImGearRectangle rect, string text, string fontName, float fontSize, ImGearARTFontStyles styles, IImGearRGBQuad color, int opacity)
 		{
 			float scale = converter == null ? 1f : (float)(converter.ToDisplayLength(1000) / 1000.0);
 			using (Font font = new Font(fontName ?? "Arial", Math.Max(1f, ImGearART.DisablePPM ? fontSize : fontSize * scale), (FontStyle)styles, GraphicsUnit.Point))
@@ -141,7 +141,7 @@ namespace PageCoordinates
 		/// <summary>
 		/// Small squares at the corners and edge middles of the bounds.
 		/// </summary>
-		static void DrawSelection(DrawContext context, k converter, ImGearRectangle rect)
+		static void DrawSelection(DrawContext context, CoordinateConverter converter, ImGearRectangle rect)
 		{
 			if (context.m_printing)
 				return;
@@ -184,7 +184,7 @@ namespace PageCoordinates
 		/// Draws the mark by its kind and, when flag is set, its selection handles. The factor
 		/// is the scale the converter was made with; lengths are taken from the converter.
 		/// </summary>
-		public void DrawMark(ImGearARTMark mark, DrawContext context, k converter, double factor, bool flag)
+		public void DrawMark(ImGearARTMark mark, DrawContext context, CoordinateConverter converter, double factor, bool flag)
 		{
 			IImGearPageDisplay pageDisplay = null;
 			switch (mark)
@@ -231,7 +231,7 @@ namespace PageCoordinates
 				DrawSelection(context, converter, mark.m_bounds);
 		}
 
-		public void Draw(ImGearARTRectangle mark, DrawContext context, k converter)
+		public void Draw(ImGearARTRectangle mark, DrawContext context, CoordinateConverter converter)
 		{
 			if (mark.m_fillColor != null)
 				FillRectangle(context, converter, mark.m_bounds, mark.m_fillColor, mark.m_opacity);
@@ -239,7 +239,7 @@ namespace PageCoordinates
 				DrawRectangle(context, converter, mark.m_bounds, mark.m_border.Color, mark.m_border.Width, mark.m_opacity);
 		}
 
-		public void Draw(ImGearARTText mark, DrawContext context, k converter)
+		public void Draw(ImGearARTText mark, DrawContext context, CoordinateConverter converter)
 		{
 			if (mark.m_fillColor != null)
 				FillRectangle(context, converter, mark.m_bounds, mark.m_fillColor, mark.m_opacity);
@@ -252,7 +252,7 @@ namespace PageCoordinates
 		/// <summary>
 		/// The image is drawn from the mark's own data; pageDisplay is not used.
 		/// </summary>
-		public void Draw(ImGearARTImage mark, DrawContext context, k converter, ref IImGearPageDisplay pageDisplay)
+		public void Draw(ImGearARTImage mark, DrawContext context, CoordinateConverter converter, ref IImGearPageDisplay pageDisplay)
 		{
 			if (mark.Data == null)
 			{
@@ -264,7 +264,7 @@ namespace PageCoordinates
 				context.m_graphics.DrawImage(image, ToDevice(converter, mark.m_bounds));
 		}
 
-		public void Draw(ImGearARTPolygon mark, DrawContext context, k converter)
+		public void Draw(ImGearARTPolygon mark, DrawContext context, CoordinateConverter converter)
 		{
 			if (mark.m_fillColor != null && mark.m_points.Length >= 3)
 				using (Brush brush = new SolidBrush(ToColor(mark.m_fillColor, mark.m_opacity)))
@@ -273,12 +273,12 @@ namespace PageCoordinates
 				DrawLines(context, converter, mark.m_points, mark.m_border.Color, mark.m_border.Width, mark.m_border.Style, mark.m_opacity, true);
 		}
 
-		public void Draw(ImGearARTPolyline mark, DrawContext context, k converter)
+		public void Draw(ImGearARTPolyline mark, DrawContext context, CoordinateConverter converter)
 		{
 			DrawLines(context, converter, mark.m_points, mark.m_color, mark.m_width, mark.m_style, mark.m_opacity, mark.IsClosed);
 		}
 
-		public void Draw(ImGearARTLine mark, DrawContext context, k converter)
+		public void Draw(ImGearARTLine mark, DrawContext context, CoordinateConverter converter)
 		{
 			DrawLines(context, converter, mark.m_points, mark.m_color, mark.m_width, mark.m_style, mark.m_opacity, false);
 			if (mark.EndHeadType != ImGearARTLineHeadType.NONE)
@@ -287,7 +287,7 @@ namespace PageCoordinates
 				DrawHead(context, converter, mark.m_points[1], mark.m_points[0], mark.StartHead.Angle, mark.StartHead.Length, mark.m_color, mark.m_width, mark.m_opacity);
 		}
 
-		public void Draw(ImGearARTEllipse mark, DrawContext context, k converter)
+		public void Draw(ImGearARTEllipse mark, DrawContext context, CoordinateConverter converter)
 		{
 			if (mark.m_fillColor != null)
 				FillEllipse(context, converter, mark.m_bounds, mark.m_fillColor, mark.m_opacity);
@@ -299,28 +299,28 @@ namespace PageCoordinates
 			}
 		}
 
-		public void Draw(ImGearARTRuler mark, DrawContext context, k converter)
+		public void Draw(ImGearARTRuler mark, DrawContext context, CoordinateConverter converter)
 		{
 			DrawLines(context, converter, mark.m_points, mark.m_color, mark.m_width, ImGearARTPenStyle.SOLID, mark.m_opacity, false);
 		}
 
-		public void Draw(ImGearARTPolyRuler mark, DrawContext context, k converter)
+		public void Draw(ImGearARTPolyRuler mark, DrawContext context, CoordinateConverter converter)
 		{
 			Draw((ImGearARTRuler)mark, context, converter);
 		}
 
-		public void Draw(ImGearARTProtractor mark, DrawContext context, k converter)
+		public void Draw(ImGearARTProtractor mark, DrawContext context, CoordinateConverter converter)
 		{
 			Draw((ImGearARTRuler)mark, context, converter);
 		}
 
-		public void Draw(ImGearARTPoint mark, DrawContext context, k converter)
+		public void Draw(ImGearARTPoint mark, DrawContext context, CoordinateConverter converter)
 		{
 			int size = Math.Max(1, mark.m_width);
 			FillEllipse(context, converter, new ImGearRectangle(mark.m_points[0].X - size / 2, mark.m_points[0].Y - size / 2, size, size), mark.m_color, mark.m_opacity);
 		}
 
-		public void Draw(ImGearARTCurve mark, DrawContext context, k converter)
+		public void Draw(ImGearARTCurve mark, DrawContext context, CoordinateConverter converter)
 		{
 			if (mark.m_points.Length < 2)
 				return;
@@ -328,7 +328,7 @@ namespace PageCoordinates
 				context.m_graphics.DrawCurve(pen, ToDevice(converter, mark.m_points), mark.Tension);
 		}
 
-		public void Draw(ImGearARTCustomMark mark, DrawContext context, k converter)
+		public void Draw(ImGearARTCustomMark mark, DrawContext context, CoordinateConverter converter)
 		{
 			DrawMark(mark, context, converter, 1.0, false);
 		}
@@ -338,7 +338,7 @@ namespace PageCoordinates
 		/// mark of points, else its bounds. The converter gives the tolerance in mark units;
 		/// flag is not read.
 		/// </summary>
-		public ImGearARTMarkHitTest HitTest(ImGearARTMark mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTMark mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			switch (mark)
 			{
@@ -366,12 +366,12 @@ namespace PageCoordinates
 			return inner ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
 		}
 
-		static double Tolerance(k converter)
+		static double Tolerance(CoordinateConverter converter)
 		{
 			return Math.Max(1, converter == null ? HitTolerance : Math.Round(converter.ToImageLength(HitTolerance)));
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTEllipse mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTEllipse mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			double tolerance = Tolerance(converter);
 			double rx = mark.m_bounds.Width / 2.0, ry = mark.m_bounds.Height / 2.0;
@@ -385,7 +385,7 @@ namespace PageCoordinates
 			return inner < 1 ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.INBOUNDARY;
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTPolygon mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTPolygon mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			double tolerance = Tolerance(converter);
 			ImGearPoint[] points = mark.m_points;
@@ -401,52 +401,52 @@ namespace PageCoordinates
 			return inside ? ImGearARTMarkHitTest.ONMARK : ImGearARTMarkHitTest.OUTSIDE;
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTLine mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTLine mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTText mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTText mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTPolyline mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTRectangle mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTRuler mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTPolyRuler mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTPolyRuler mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTProtractor mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTProtractor mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTPoint mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTCurve mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTCurve mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}
 
-		public ImGearARTMarkHitTest HitTest(ImGearARTCustomMark mark, ImGearDoublePoint point, DrawContext context, k converter, bool flag)
+		public ImGearARTMarkHitTest HitTest(ImGearARTCustomMark mark, ImGearDoublePoint point, DrawContext context, CoordinateConverter converter, bool flag)
 		{
 			return HitTest((ImGearARTMark)mark, point, context, converter, flag);
 		}

@@ -6,7 +6,7 @@ using ImageGear.Display;
 
 namespace PageCoordinates
 {
-    internal class ViewPageTransform : Conversion.k
+    internal class ViewPageTransform : Conversion.CoordinateConverter
     {
         private IImGearScrollableView scrollableView;
         private ImGearPageDisplay pageDisplay;

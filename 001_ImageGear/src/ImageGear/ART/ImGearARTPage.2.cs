@@ -17,7 +17,7 @@ namespace ImageGear.ART
 		internal int HitTest(ImGearPoint devicePoint, IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, IGGraphics gr, int offsetLeft, int offsetTop)
 		{
 			System.Drawing.Graphics graphics = gr == null ? null : gr.GetGraphics();
-			k pageIterator = pageDisplay != null && pageDisplay.Page != null ? new ViewPageTransform(pageView, pageDisplay, this, graphics, offsetLeft, offsetTop, 1.0) : null;
+			CoordinateConverter pageIterator = pageDisplay != null && pageDisplay.Page != null ? new ViewPageTransform(pageView, pageDisplay, this, graphics, offsetLeft, offsetTop, 1.0) : null;
 			DrawContext context = new DrawContext(graphics, false);
 			object[] entries = new object[markEntries.Count];
 			int count = 0;
@@ -28,7 +28,7 @@ namespace ImageGear.ART
 				MarkEntry entry = (MarkEntry)entries[i];
 				if (!entry.m_mark.Visible)
 					continue;
-				k converter = entry.m_Type == ImGearARTCoordinatesType.IMAGE_COORD ? pageIterator : null;
+				CoordinateConverter converter = entry.m_Type == ImGearARTCoordinatesType.IMAGE_COORD ? pageIterator : null;
 				IImGearPoint point = devicePoint;
 				// The transform adds the offsets towards the device only, so they are taken off here.
 				if (converter != null)

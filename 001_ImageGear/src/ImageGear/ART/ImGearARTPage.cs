@@ -416,7 +416,7 @@ namespace ImageGear.ART
 			if (control != null)
 			{
 				// Without a display the marks' image coordinates are the bitmap's.
-				k pageIterator = imGearPageDisplay == null ? null : new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
+				CoordinateConverter pageIterator = imGearPageDisplay == null ? null : new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
 
 				DrawContext stkGroups = new DrawContext(gr.GetGraphics(), false);
 
@@ -469,7 +469,7 @@ namespace ImageGear.ART
 			{
 				IGGraphics gr = graphics as IGGraphics;
 
-				k pageIterator = new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
+				CoordinateConverter pageIterator = new ViewPageTransform(imGearScrollableView, imGearPageDisplay, this, gr.GetGraphics(), offsetLeft, offsetTop, 1.0);
 
 				// resY is not read: fonts are sized in points, which the graphics turns into its
 				// own device resolution.
@@ -484,7 +484,7 @@ namespace ImageGear.ART
 					if (!markInfo.m_mark.Visible)
 						continue;
 
-					k stk = null;
+					CoordinateConverter stk = null;
 
 					// Image-coordinate marks use the page converter with the display offsets, but
 					// only when the display has a page. All other marks are drawn in device
@@ -617,7 +617,7 @@ namespace ImageGear.ART
 		public void ConvertCoordinates(IImGearScrollableView pageView, ImGearPageDisplay pageDisplay, Graphics graphics,
 			ImGearCoordConvModes mode, Array points)
 		{
-			k page_levels = new ViewPageTransform(pageView, pageDisplay, this, graphics, 0, 0, 1.0);
+			CoordinateConverter page_levels = new ViewPageTransform(pageView, pageDisplay, this, graphics, 0, 0, 1.0);
 
 			switch (mode)
 			{
@@ -647,7 +647,7 @@ namespace ImageGear.ART
 			else
 				return;
 
-            k pageIterator = new ViewPageTransform(pageView, tmp, this, null, 0, 0, 1.0);
+            CoordinateConverter pageIterator = new ViewPageTransform(pageView, tmp, this, null, 0, 0, 1.0);
 
 			switch (mode)
 			{

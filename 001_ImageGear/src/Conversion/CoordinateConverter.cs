@@ -7,7 +7,7 @@ namespace Conversion
 	/// <summary>
 	/// Converts points, rectangles and lengths between the image and the display of a page.
 	/// </summary>
-	internal abstract class k
+	internal abstract class CoordinateConverter
 	{
 		/// <summary>Resolution of a display when nothing better is known.</summary>
 		protected const double StandardDisplayDpi = 96.0;

@@ -225,7 +225,7 @@ namespace ImageGear.Processing
 			// general one, which receives the same size and options.
 			if (page.DIB is ImageScaling.BinaryDib)
 			{
-				return (ImageScaling.Ⴗ.ႤႣ(
+				return (ImageScaling.BinaryResizeCheck.CanResize(
 					((ImageScaling.BinaryDib)(page.DIB)), width, height, options));
 			}
 			else

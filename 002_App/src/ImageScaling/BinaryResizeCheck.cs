@@ -8,9 +8,9 @@ namespace ImageScaling
     /// Tells beforehand whether <see cref="Resampler.Interpolate"/> can scale a 1-bit image to a
     /// size with given options, by the same rules under which it refuses.
     /// </summary>
-    internal sealed class Ⴗ
+    internal sealed class BinaryResizeCheck
     {
-        private Ⴗ()
+        private BinaryResizeCheck()
         {
         }
 
@@ -20,7 +20,7 @@ namespace ImageScaling
         /// preserve modes only shrink or keep it, none and nearest neighbour take any size.
         /// Bicubic and unknown methods give false.
         /// </summary>
-        public static bool ႤႣ(BinaryDib source, int width, int height, ImGearInterpolationOptions options)
+        public static bool CanResize(BinaryDib source, int width, int height, ImGearInterpolationOptions options)
         {
             if (source == null || width < 1 || height < 1)
                 return false;

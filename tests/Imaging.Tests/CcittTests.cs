@@ -97,7 +97,7 @@ namespace Imaging.Tests
 			string pixels = Pixels(dib);
 			byte[] g3 = Encode(dib, s => new RunLengthEncoder(s, false, false, 40, ScanlineMode.EndOfLine, false, false));
 			Assert.Equal(pixels, Pixels(Decode(g3, 40, 6, (d, s, b) => d.Ⴓ(s, 0, b, 6, 0, false, false, false))));
-			byte[] mr = Encode(dib, s => new ImageEncoders.Ⴈ(s, ScanlineMode.Ⴈ, false, false, 40, 2));
+			byte[] mr = Encode(dib, s => new ImageEncoders.TwoDimensionalEncoder(s, ScanlineMode.TwoDimensional, false, false, 40, 2));
 			Assert.Equal(pixels, Pixels(Decode(mr, 40, 6, (d, s, b) => d.DecodeModifiedRead(s, 0, b, 6, 0))));
 			byte[] g4 = Encode(dib, s => new HuffmanEncoder(s, false, false, 40));
 			Assert.Equal(pixels, Pixels(Decode(g4, 40, 6, (d, s, b) => d.Ⴅ(s, 0, b, 6, 0))));

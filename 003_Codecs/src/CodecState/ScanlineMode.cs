@@ -14,6 +14,6 @@ namespace CodecState
 		/// Each row follows an EOL code and a tag bit: 1 for a row coded one-dimensionally, 0
 		/// for one coded against the row above (T.4 two-dimensional coding).
 		/// </summary>
-		Ⴈ
+		TwoDimensional
 	}
 }

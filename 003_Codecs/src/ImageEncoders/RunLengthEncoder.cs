@@ -16,7 +16,7 @@ namespace ImageEncoders
 
 		/// <summary>
 		/// Rows coded one-dimensionally in every K-th row from the first, against the row above
-		/// in the others; only rows marked with tag bits (<see cref="ScanlineMode.Ⴈ"/>) can be
+		/// in the others; only rows marked with tag bits (<see cref="ScanlineMode.TwoDimensional"/>) can be
 		/// coded against the row above.
 		/// </summary>
 		protected int m_K = 1;
@@ -36,7 +36,7 @@ namespace ImageEncoders
 
 		protected override void EncodeChanges(int[] changes, int width)
 		{
-			bool oneDimensional = m_Mode != ScanlineMode.Ⴈ || m_Row % m_K == 0;
+			bool oneDimensional = m_Mode != ScanlineMode.TwoDimensional || m_Row % m_K == 0;
 			WriteEol(oneDimensional);
 			if (oneDimensional)
 				WriteOneDimensional(changes, width);
@@ -60,7 +60,7 @@ namespace ImageEncoders
 			if (m_ByteAlignedEol)
 				AlignToByte(CcittCodes.EolLength);
 			WriteBits(CcittCodes.EolCode, CcittCodes.EolLength);
-			if (m_Mode == ScanlineMode.Ⴈ)
+			if (m_Mode == ScanlineMode.TwoDimensional)
 				WriteBits(oneDimensional ? 1 : 0, 1);
 		}
 	}

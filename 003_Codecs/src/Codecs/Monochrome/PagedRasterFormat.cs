@@ -317,7 +317,7 @@ namespace Codecs.Monochrome
 		/// <param name="writer">The page buffer supplying the rasters.</param>
 		private void EncodeG3TwoDimensional(ToolkitModules.FileHandle stream, ImageGear.Core.ImGearRasterPage page, PageWriting.PageWriter writer)
 		{
-			ImageEncoders.Ⴈ encoder = new ImageEncoders.Ⴈ(stream, CodecState.ScanlineMode.Ⴈ, false, false, page.DIB.Width, -1);
+			ImageEncoders.TwoDimensionalEncoder encoder = new ImageEncoders.TwoDimensionalEncoder(stream, CodecState.ScanlineMode.TwoDimensional, false, false, page.DIB.Width, -1);
 			encoder.BeginEncoding();
 
 			for (int row = 0; row < page.DIB.Height; row++)

@@ -271,7 +271,7 @@ namespace RasterFormats
 		{
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 4);
-			Ⴈ decoder = new Ⴈ(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
+			FourPlaneDecoder decoder = new FourPlaneDecoder(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
 			FormatCodecs.ColorDib DIB = (FormatCodecs.ColorDib)((ImGearPage)page).DIB;
 			byte[] array = new byte[((ImGearPage)page).DIB.Width];
 			for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++)
@@ -288,7 +288,7 @@ namespace RasterFormats
 		{
 			int ScanLineWidth = header.ScanLineWidth;
 			int num = GetAlignedRowSize(((ImGearPage)page).DIB.Width, 8);
-			Ⴅ decoder = new Ⴅ(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
+			EightPlaneDecoder decoder = new EightPlaneDecoder(((ImGearPage)page).DIB.BitDepth, ScanLineWidth + 7 >> 3, header.PatternLength, num);
 			FormatCodecs.ColorDib DIB = (FormatCodecs.ColorDib)((ImGearPage)page).DIB;
 			byte[] array = new byte[((ImGearPage)page).DIB.Width];
 			for (int i = 0; i < ((ImGearPage)page).DIB.Height; i++)

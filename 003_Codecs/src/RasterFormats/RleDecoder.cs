@@ -203,9 +203,9 @@ namespace RasterFormats
 	/// Decoder of the four-plane GEM images (sixteen colours): the row is written packed, two
 	/// pixels a byte, the first in the high nibble.
 	/// </summary>
-	internal sealed class Ⴈ : PlaneMergingDecoder
+	internal sealed class FourPlaneDecoder : PlaneMergingDecoder
 	{
-		public Ⴈ(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
+		public FourPlaneDecoder(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
 			: base(bitDepth, bytesPerScanLine, patternLength)
 		{
 		}
@@ -224,9 +224,9 @@ namespace RasterFormats
 	/// <summary>
 	/// Decoder of the eight-plane GEM images (256 grey levels).
 	/// </summary>
-	internal sealed class Ⴅ : PlaneMergingDecoder
+	internal sealed class EightPlaneDecoder : PlaneMergingDecoder
 	{
-		public Ⴅ(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
+		public EightPlaneDecoder(int bitDepth, int bytesPerScanLine, int patternLength, int alignedRowSize)
 			: base(bitDepth, bytesPerScanLine, patternLength)
 		{
 		}

@@ -31,7 +31,7 @@ namespace MetadataSupport
 		/// The ResolutionInfo resource (1005): resolutions as 16.16 fixed-point numbers, units 1
 		/// (pixels per inch) or 2 (pixels per centimetre).
 		/// </summary>
-		internal struct ႰႨႼ
+		internal struct ResolutionInfo
 		{
 			public uint hRes;
 			public ushort hResUnit;

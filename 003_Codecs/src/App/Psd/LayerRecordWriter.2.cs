@@ -39,7 +39,7 @@ namespace App.Psd
 			PsdDocument document = new PsdDocument();
 			int startPosition;
 			uint colorModeDataLength;
-			MetadataWriter.ႰႨႼ resolutionInfo;
+			MetadataWriter.ResolutionInfo resolutionInfo;
 			bool resolutionFound = false;
 			int colorChannelCount = 0;
 			document.SetPalette((ImGearRGBQuad[])null);

@@ -60,7 +60,7 @@ namespace Conversion
 		/// anything else), back to front. Entries whose ids are not listed follow in their
 		/// present order.
 		/// </summary>
-		public void ႤႣ(string zOrder)
+		public void ApplyZOrder(string zOrder)
 		{
 			ArrayList ordered = new ArrayList();
 			int number = 0;
@@ -106,7 +106,7 @@ namespace Conversion
 		/// <summary>
 		/// The load events of the reader.
 		/// </summary>
-		public ImGearARTLoadEvents Ⴅ;
+		public ImGearARTLoadEvents LoadEvents;
 	}
 
 	/// <summary>

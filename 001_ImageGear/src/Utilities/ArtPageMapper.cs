@@ -97,7 +97,7 @@ namespace Utilities
 			{
 				// Stacking order is applied only after every group and mark has been added, so it
 				// is set over the complete set of entries.
-				page.markEntries.ႤႣ(pageXml.ZOrder);
+				page.markEntries.ApplyZOrder(pageXml.ZOrder);
 			}
 			// The orientation value is cast straight to the mode enum without a range check.
 			page.Orientation = new ImGearOrientation((ImGearOrientationModes)pageXml.Orientation);
@@ -181,61 +181,61 @@ namespace Utilities
 			switch (markXml.ItemElementName)
 			{
 				case ItemChoiceType.POINT:
-					mark = ImGearARTMark.ႳႤ((ImGearARTPointXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTPointXML)markXml.Item);
 					break;
 				case ItemChoiceType.POLYLINE:
-					mark = ImGearARTMark.Ⴜ((ImGearARTPolylineXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTPolylineXML)markXml.Item);
 					break;
 				case ItemChoiceType.TEXT:
-					mark = ImGearARTMark.ႤႤ((ImGearARTTextXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTTextXML)markXml.Item);
 					break;
 				case ItemChoiceType.LINE:
-					mark = ImGearARTMark.Ⴃ((ImGearARTLineXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTLineXML)markXml.Item);
 					break;
 				case ItemChoiceType.PROTRACTOR:
-					mark = ImGearARTMark.ႳႠ((ImGearARTProtractorXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTProtractorXML)markXml.Item);
 					break;
 				case ItemChoiceType.RECTANGLE:
-					mark = ImGearARTMark.Ⴈ((ImGearARTRectangleXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTRectangleXML)markXml.Item);
 					break;
 				case ItemChoiceType.AUDIO:
-					mark = ImGearARTMark.ႤႷ((ImGearARTAudioXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTAudioXML)markXml.Item);
 					break;
 				case ItemChoiceType.RULER:
-					mark = ImGearARTMark.ႤႣ((ImGearARTRulerXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTRulerXML)markXml.Item);
 					break;
 				case ItemChoiceType.CURVE:
-					mark = ImGearARTMark.ႳႳ((ImGearARTCurveXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTCurveXML)markXml.Item);
 					break;
 				case ItemChoiceType.IMAGE:
-					mark = ImGearARTMark.ႤႭ((ImGearARTImageXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTImageXML)markXml.Item);
 					break;
 				case ItemChoiceType.POLYRULER:
-					mark = ImGearARTMark.ႤႼ((ImGearARTPolyRulerXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTPolyRulerXML)markXml.Item);
 					break;
 				case ItemChoiceType.CUSTOM:
-					mark = ImGearARTMark.ႳႭ((ImGearARTCustomMarkXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTCustomMarkXML)markXml.Item);
 					break;
 				case ItemChoiceType.HOTSPOT:
-					mark = ImGearARTMark.ႤႥ((ImGearARTHotSpotXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTHotSpotXML)markXml.Item);
 					break;
 				case ItemChoiceType.ENCRYPTION:
-					mark = ImGearARTMark.ႤႨ((ImGearARTEncryptionXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTEncryptionXML)markXml.Item);
 					break;
 				// RESERVED has no mark, so it falls through to the null return below.
 				case ItemChoiceType.RESERVED:
 					break;
 				case ItemChoiceType.BUTTON:
-					mark = ImGearARTMark.ႤႰ((ImGearARTButtonXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTButtonXML)markXml.Item);
 					break;
 				case ItemChoiceType.RICH_TEXT:
-					mark = ImGearARTMark.ႤႳ((ImGearARTRichTextXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTRichTextXML)markXml.Item);
 					break;
 				case ItemChoiceType.POLYGON:
-					mark = ImGearARTMark.ႤႠ((ImGearARTPolygonXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTPolygonXML)markXml.Item);
 					break;
 				case ItemChoiceType.ELLIPSE:
-					mark = ImGearARTMark.Ⴅ((ImGearARTEllipseXML)markXml.Item);
+					mark = ImGearARTMark.FromXml((ImGearARTEllipseXML)markXml.Item);
 					break;
 			}
 			if (mark == null)
@@ -245,8 +245,8 @@ namespace Utilities
 			// The load events travel with the mark through its context before the entry is
 			// created.
 			MarkContext context = new MarkContext();
-			context.Ⴅ = LoadEvents;
-			mark.Ⴀ(context);
+			context.LoadEvents = LoadEvents;
+			mark.SetContext(context);
 			// The coordinates type and the ID are taken from the XML as they are, with no check on
 			// their range.
 			return new MarkEntry(mark, (ImGearARTCoordinatesType)markXml.CoordinatesType, markXml.ID);
@@ -522,8 +522,8 @@ namespace Utilities
 		{
 			ImageGear.ART.XML.ImGearARTMarkObjectXML markXml = new ImGearARTMarkObjectXML();
 			markXml.CoordinatesType = (byte)entry.m_Type;
-			entry.m_mark.Ⴀ();
-			markXml.Item = entry.m_mark.Ⴄ();
+			entry.m_mark.UpdateBeforeWrite();
+			markXml.Item = entry.m_mark.ToXml();
 			markXml.ID = entry.m_nID;
 			markXml.ItemElementName = ToItemChoiceType(entry.m_mark);
 			return markXml;
@@ -535,8 +535,8 @@ namespace Utilities
 			// This uses a fixed coordinates type of 1 and an ID of -1 for every mark, whatever its
 			// context.
 			markXml.CoordinatesType = 1;
-			mark.Ⴀ();
-			markXml.Item = mark.Ⴄ();
+			mark.UpdateBeforeWrite();
+			markXml.Item = mark.ToXml();
 			markXml.ID = -1;
 			markXml.ItemElementName = ToItemChoiceType(mark);
 			return markXml;
@@ -767,7 +767,7 @@ namespace Utilities
 		public static ItemChoiceType ToItemChoiceType(ImGearARTMark mark)
 		{
 			ItemChoiceType choice = ItemChoiceType.RESERVED;
-			ArtObjectType objectType = mark.Ⴍ();
+			ArtObjectType objectType = mark.GetObjectType();
 			switch (objectType)
 			{
 				case ArtObjectType.LINE:

@@ -229,7 +229,7 @@ namespace ImageGear.ART
 		/// Brings derived state (the bounds of point marks) up to date before the mark is
 		/// written.
 		/// </summary>
-		internal void Ⴀ()
+		internal void UpdateBeforeWrite()
 		{
 			UpdateBounds();
 		}
@@ -237,7 +237,7 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Keeps the context of the reader that built this mark.
 		/// </summary>
-		internal void Ⴀ(MarkContext context)
+		internal void SetContext(MarkContext context)
 		{
 			m_context = context;
 		}
@@ -245,12 +245,12 @@ namespace ImageGear.ART
 		/// <summary>
 		/// Builds the XML object for this mark.
 		/// </summary>
-		internal abstract object Ⴄ();
+		internal abstract object ToXml();
 
 		/// <summary>
 		/// The XML kind that stores this mark.
 		/// </summary>
-		internal abstract ArtObjectType Ⴍ();
+		internal abstract ArtObjectType GetObjectType();
 
 		/// <summary>
 		/// Fills the common XML record.
@@ -330,7 +330,7 @@ namespace ImageGear.ART
 
 		#region Factories from XML
 
-		internal static ImGearARTMark ႳႤ(ImGearARTPointXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTPointXML xml)
 		{
 			ImGearARTPoint mark = new ImGearARTPoint();
 			mark.FromXml(xml.Mark, null);
@@ -343,7 +343,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark Ⴜ(ImGearARTPolylineXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTPolylineXML xml)
 		{
 			ImGearARTPolyline mark = TypeOf(xml.Mark, ImGearARTMarkType.POLYLINE) == ImGearARTMarkType.FREEHAND_LINE
 				? new ImGearARTFreeLine() : new ImGearARTPolyline();
@@ -352,7 +352,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႤ(ImGearARTTextXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTTextXML xml)
 		{
 			ImGearARTText mark;
 			switch (TypeOf(xml.Mark, ImGearARTMarkType.TEXT))
@@ -385,7 +385,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark Ⴃ(ImGearARTLineXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTLineXML xml)
 		{
 			ImGearARTLine mark = TypeOf(xml.Mark, ImGearARTMarkType.LINE) == ImGearARTMarkType.ARROW
 				? new ImGearARTArrow() : new ImGearARTLine();
@@ -393,14 +393,14 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႳႠ(ImGearARTProtractorXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTProtractorXML xml)
 		{
 			ImGearARTProtractor mark = new ImGearARTProtractor();
 			mark.FromRulerXml(xml);
 			return mark;
 		}
 
-		internal static ImGearARTMark Ⴈ(ImGearARTRectangleXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTRectangleXML xml)
 		{
 			ImGearARTRectangle mark;
 			switch (TypeOf(xml.Mark, ImGearARTMarkType.RECTANGLE))
@@ -416,7 +416,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႷ(ImGearARTAudioXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTAudioXML xml)
 		{
 			ImGearARTAudio mark = new ImGearARTAudio();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -424,14 +424,14 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႣ(ImGearARTRulerXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTRulerXML xml)
 		{
 			ImGearARTRuler mark = new ImGearARTRuler();
 			mark.FromRulerXml(xml);
 			return mark;
 		}
 
-		internal static ImGearARTMark ႳႳ(ImGearARTCurveXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTCurveXML xml)
 		{
 			ImGearARTCurve mark = new ImGearARTCurve();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -443,7 +443,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႭ(ImGearARTImageXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTImageXML xml)
 		{
 			ImGearARTImage mark;
 			switch (TypeOf(xml.Mark, ImGearARTMarkType.IMAGE))
@@ -458,21 +458,21 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႼ(ImGearARTPolyRulerXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTPolyRulerXML xml)
 		{
 			ImGearARTPolyRuler mark = new ImGearARTPolyRuler();
 			mark.FromRulerXml(xml);
 			return mark;
 		}
 
-		internal static ImGearARTMark ႳႭ(ImGearARTCustomMarkXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTCustomMarkXML xml)
 		{
 			ImGearARTCustomMark mark = new ImGearARTCustomMark(xml.UserType);
 			mark.FromXml(xml.Mark, xml.Bounds);
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႥ(ImGearARTHotSpotXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTHotSpotXML xml)
 		{
 			ImGearARTHotSpot mark = new ImGearARTHotSpot();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -480,7 +480,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႨ(ImGearARTEncryptionXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTEncryptionXML xml)
 		{
 			ImGearARTEncryption mark = new ImGearARTEncryption();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -489,7 +489,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႰ(ImGearARTButtonXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTButtonXML xml)
 		{
 			ImGearARTButton mark = new ImGearARTButton();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -499,7 +499,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႳ(ImGearARTRichTextXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTRichTextXML xml)
 		{
 			ImGearARTRichText mark = new ImGearARTRichText();
 			mark.FromXml(xml.Mark, xml.Bounds);
@@ -507,7 +507,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark ႤႠ(ImGearARTPolygonXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTPolygonXML xml)
 		{
 			ImGearARTPolygon mark;
 			switch (TypeOf(xml.Mark, ImGearARTMarkType.POLYGON))
@@ -523,7 +523,7 @@ namespace ImageGear.ART
 			return mark;
 		}
 
-		internal static ImGearARTMark Ⴅ(ImGearARTEllipseXML xml)
+		internal static ImGearARTMark FromXml(ImGearARTEllipseXML xml)
 		{
 			ImGearARTEllipse mark;
 			switch (TypeOf(xml.Mark, ImGearARTMarkType.ELLIPSE))

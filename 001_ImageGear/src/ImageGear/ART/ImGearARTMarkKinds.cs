@@ -160,9 +160,9 @@ namespace ImageGear.ART
 
 		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.RECTANGLE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.RECTANGLE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTRectangleXML xml = ToBoxXml(ArtPageMapper.NewRectangleMarkXml());
 			xml.Border = ArtPageMapper.ToLineXml(m_border);
@@ -222,9 +222,9 @@ namespace ImageGear.ART
 		/// <summary>Full vertical diameter: the height of the bounds.</summary>
 		public int Height { get { return m_bounds.Height; } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.ELLIPSE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.ELLIPSE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTEllipseXML xml = ToBoxXml(ArtPageMapper.NewEllipseXml());
 			xml.Border = ArtPageMapper.ToLineXml(m_border);
@@ -291,9 +291,9 @@ namespace ImageGear.ART
 		internal int m_textOrientation;
 		internal int m_textAlignment;
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.TEXT; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.TEXT; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTTextXML xml = ToBoxXml(ArtPageMapper.NewTextXml());
 			xml.Border = ArtPageMapper.ToLineXml(m_border);
@@ -395,9 +395,9 @@ namespace ImageGear.ART
 			return m_fillColor.Red | (m_fillColor.Green << 8) | (m_fillColor.Blue << 16);
 		}
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.IMAGE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.IMAGE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTImageXML xml = ToBoxXml(ArtPageMapper.NewImageXml());
 			xml.FileName = FileName;
@@ -435,9 +435,9 @@ namespace ImageGear.ART
 		public ImGearARTHotSpot() : base(ImGearARTMarkType.HOTSPOT) { }
 		internal ImGearARTHotSpot(ArtMarkData markData) : base(ImGearARTMarkType.HOTSPOT, markData) { }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.HOTSPOT; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.HOTSPOT; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTHotSpotXML xml = ToBoxXml(ArtPageMapper.NewHotSpotXml());
 			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
@@ -474,9 +474,9 @@ namespace ImageGear.ART
 			scrambler.Encrypt();
 		}
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.ENCRYPTION; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.ENCRYPTION; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTEncryptionXML xml = ToBoxXml(ArtPageMapper.NewEncryptionMarkXml());
 			xml.Data.Password = Password;
@@ -505,9 +505,9 @@ namespace ImageGear.ART
 
 		public string FileName { get; set; }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.AUDIO; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.AUDIO; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTAudioXML xml = ToBoxXml(ArtPageMapper.NewAudioXml());
 			xml.FileName = FileName;
@@ -523,9 +523,9 @@ namespace ImageGear.ART
 		public string Text { get; set; }
 		public IImGearRGBQuad TextColor { get; set; }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.BUTTON; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.BUTTON; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTButtonXML xml = ToBoxXml(ArtPageMapper.NewButtonXml());
 			xml.FillColor = ArtPageMapper.ToRgbXml(m_fillColor);
@@ -542,9 +542,9 @@ namespace ImageGear.ART
 
 		public string RTF { get; set; }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.RICH_TEXT; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.RICH_TEXT; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTRichTextXML xml = ToBoxXml(ArtPageMapper.NewRichTextXml());
 			xml.RTF = RTF;
@@ -568,9 +568,9 @@ namespace ImageGear.ART
 
 		public string UserType { get; private set; }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.CUSTOM; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.CUSTOM; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTCustomMarkXML xml = ToBoxXml(ArtPageMapper.NewCustomMarkXml());
 			xml.UserType = UserType;
@@ -659,9 +659,9 @@ namespace ImageGear.ART
 			return xml;
 		}
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.LINE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.LINE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			return ToLineMarkXml(ArtPageMapper.NewLineMarkXml());
 		}
@@ -711,9 +711,9 @@ namespace ImageGear.ART
 			UpdateBounds();
 		}
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYLINE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.POLYLINE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTPolylineXML xml = ToBoxXml(ArtPageMapper.NewPolylineXml(m_points.Length));
 			xml.Line = ToLineXmlOfPen();
@@ -750,9 +750,9 @@ namespace ImageGear.ART
 		public void AddPoint(ImGearPoint point) { AddPointAt(point); }
 		public IImGearRGBQuad FillColor { get { return m_fillColor; } set { m_fillColor = value; OnPropertyChanged("FillColor"); } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYGON; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.POLYGON; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTPolygonXML xml = ToBoxXml(ArtPageMapper.NewPolygonXml(m_points.Length));
 			xml.Border = ArtPageMapper.ToLineXml(m_border);
@@ -842,9 +842,9 @@ namespace ImageGear.ART
 			return xml;
 		}
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.RULER; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.RULER; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			return ToRulerXml(ArtPageMapper.NewRulerXml());
 		}
@@ -874,9 +874,9 @@ namespace ImageGear.ART
 
 		public ImGearPoint[] Points { get { return PointList; } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.POLYRULER; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.POLYRULER; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			return ToRulerXml(ArtPageMapper.CreatePolyRulerXml(m_points.Length));
 		}
@@ -894,9 +894,9 @@ namespace ImageGear.ART
 		/// <summary>The vertex where the two arms meet.</summary>
 		public ImGearPoint HeadPoint { get { return m_points[1]; } set { SetPointAt(1, value); OnPropertyChanged("HeadPoint"); } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.PROTRACTOR; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.PROTRACTOR; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			return ToRulerXml(ArtPageMapper.NewProtractorXml());
 		}
@@ -927,9 +927,9 @@ namespace ImageGear.ART
 		public ImGearPoint[] Points { get { return PointList; } }
 		public float Tension { get; set; }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.CURVE; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.CURVE; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTCurveXML xml = ToBoxXml(ArtPageMapper.CreateCurveXml(m_points.Length));
 			xml.Line = ToLineXmlOfPen();
@@ -952,9 +952,9 @@ namespace ImageGear.ART
 
 		internal override bool UsesPoints { get { return true; } }
 
-		internal override ArtObjectType Ⴍ() { return ArtObjectType.POINT; }
+		internal override ArtObjectType GetObjectType() { return ArtObjectType.POINT; }
 
-		internal override object Ⴄ()
+		internal override object ToXml()
 		{
 			ImGearARTPointXML xml = ArtPageMapper.NewPointMarkXml();
 			xml.Mark = ToMarkXml();

@@ -344,7 +344,7 @@ namespace Ccitt
 		{
 			if (m_PaddedBits > 0)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, String.Empty);
+				ImGearWarning.Report(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, String.Empty);
 				return true;
 			}
 			return false;

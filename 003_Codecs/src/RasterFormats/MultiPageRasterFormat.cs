@@ -93,7 +93,7 @@ namespace RasterFormats {
 			}
 			// i contains the current page count
 		} catch (EndOfStreamException e) {
-			ImGearWarning.ႳႳ(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, null);
+			ImGearWarning.Report(ImGearErrorCodes.DATA_STREAM_INCOMPLETE, null);
 		}
 	}
 

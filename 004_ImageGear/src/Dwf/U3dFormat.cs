@@ -142,7 +142,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_DETECT_FORMAT, exception.Message);
+				ImGearWarning.Report(ImGearErrorCodes.CANT_DETECT_FORMAT, exception.Message);
 				return false;
 			}
 		}
@@ -196,7 +196,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
+				ImGearWarning.Report(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
 				return null;
 			}
 		}
@@ -219,7 +219,7 @@ namespace Dwf
 			}
 			catch (Exception exception)
 			{
-				ImGearWarning.ႳႳ(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
+				ImGearWarning.Report(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, exception.Message);
 			}
 		}
 

@@ -145,7 +145,7 @@ namespace ImageGear.ART
             // Only unmatched types warn; the method still returns null rather than throwing.
             if (nErrorCode != ImGearErrorCodes.SUCCESS)
             {
-                ImGearWarning.ႳႳ(nErrorCode, Utilities.TextResolver.DecodeString(305715145) + mark.Type.ToString());
+                ImGearWarning.Report(nErrorCode, Utilities.TextResolver.DecodeString(305715145) + mark.Type.ToString());
 
             }
 

@@ -36,7 +36,7 @@ namespace ImageGear.Core
 		/// <summary>
 		/// Reports a warning with the code and message through the trace listeners, and goes on.
 		/// </summary>
-		internal static void ႳႳ(ImGearErrorCodes errorCode, string message)
+		internal static void Report(ImGearErrorCodes errorCode, string message)
 		{
 			ImGearWarning warning = new ImGearWarning(errorCode, message);
 			Trace.TraceWarning("{0}: {1}", warning.ErrorCode, warning.Message);

@@ -239,7 +239,7 @@ namespace App.Psd
 						}
 						catch (Exception ex)
 						{
-							ImGearWarning.ႳႳ(ColorProfileWarningCode, ex.Message);
+							ImGearWarning.Report(ColorProfileWarningCode, ex.Message);
 						}
 					}
 					break;

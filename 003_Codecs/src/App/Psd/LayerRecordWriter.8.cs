@@ -56,7 +56,7 @@ namespace App.Psd
                 else
                 {
                     App.Imaging.ArrayHelper.Fill(data.lpBuffer, inBuffer, toRead, (byte)0);
-                    ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
+                    ImGearWarning.Report(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514832));
                 }
 
                 data.lFilePos += toRead;

@@ -222,7 +222,7 @@ namespace App.Psd
                             }
                             catch (Exception ex)
                             {
-                                ImGearWarning.ႳႳ(
+                                ImGearWarning.Report(
                                     ImGearErrorCodes.CANT_READ_PROFILE,
                                     ex.Message);
                             }

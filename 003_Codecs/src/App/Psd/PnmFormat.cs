@@ -783,7 +783,7 @@ namespace App.Psd
             }
             catch (EndOfStreamException)
             {
-                ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514828));
+                ImGearWarning.Report(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514828));
             }
             finally
             {
@@ -865,7 +865,7 @@ namespace App.Psd
             }
             catch (EndOfStreamException)
             {
-                ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514844));
+                ImGearWarning.Report(ImGearErrorCodes.CANT_READ_PIXELS, StringTableFirst.GetString(1263514844));
             }
             finally
             {

@@ -304,7 +304,7 @@ namespace Codecs.Monochrome
 				}
 				catch (EndOfStreamException)
 				{
-					ImGearWarning.ႳႳ(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableThird.GetString(1263514826));
+					ImGearWarning.Report(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableThird.GetString(1263514826));
 				}
 			}
 			finally

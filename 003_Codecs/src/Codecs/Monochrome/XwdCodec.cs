@@ -702,7 +702,7 @@ namespace Codecs.Monochrome {
                     dib.Rasters[row] = ImageTransforms.RasterHelper.CopyRaster(raster);
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
+                ImGearWarning.Report(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
                 stream.Seek(0L, StreamPosition.BEGIN);
             }
@@ -755,7 +755,7 @@ namespace Codecs.Monochrome {
                     } // FOR each pixel pair...
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
+                ImGearWarning.Report(WarningUnexpectedEnd, EncodedStrings.StringTableFirst.GetString(1263514823));
             } finally {
                 stream.Seek(0L, StreamPosition.BEGIN);
             }
@@ -827,7 +827,7 @@ namespace Codecs.Monochrome {
                     } // FOR each pixel...
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringDecoderC.DecodeString(1263514869));
+                ImGearWarning.Report(WarningUnexpectedEnd, EncodedStrings.StringDecoderC.DecodeString(1263514869));
             } finally {
                 stream.Seek(0L, StreamPosition.BEGIN);
             }
@@ -875,7 +875,7 @@ namespace Codecs.Monochrome {
                     }
                 } // FOR each row...
             } catch (EndOfStreamException) {
-                ImGearWarning.ႳႳ(WarningUnexpectedEnd, EncodedStrings.StringDecoderB.DecodeString(1263514868));
+                ImGearWarning.Report(WarningUnexpectedEnd, EncodedStrings.StringDecoderB.DecodeString(1263514868));
             } finally {
                 stream.Seek(0L, StreamPosition.BEGIN);
             }

@@ -113,10 +113,10 @@ namespace Imaging.Tests
 		public void VectorPageOperations()
 		{
 			ImGearVectPage page = new ImGearVectPage(8, 6, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new int[] { 8, 8, 8 });
-			Assert.True(page.ႣႼ(App.Imaging2.ImageOperations.Rasterize | App.Imaging2.ImageOperations.Rotate));
-			Assert.True(page.ႣႼ(App.Imaging2.ImageOperations.Crop | App.Imaging2.ImageOperations.Flip | App.Imaging2.ImageOperations.Resize));
-			Assert.False(page.ႣႼ(App.Imaging2.ImageOperations.ResizeCanvas));
-			Assert.False(page.ႣႼ(App.Imaging2.ImageOperations.All));
+			Assert.True(page.SupportsOperations(App.Imaging2.ImageOperations.Rasterize | App.Imaging2.ImageOperations.Rotate));
+			Assert.True(page.SupportsOperations(App.Imaging2.ImageOperations.Crop | App.Imaging2.ImageOperations.Flip | App.Imaging2.ImageOperations.Resize));
+			Assert.False(page.SupportsOperations(App.Imaging2.ImageOperations.ResizeCanvas));
+			Assert.False(page.SupportsOperations(App.Imaging2.ImageOperations.All));
 		}
 
 		[Fact]

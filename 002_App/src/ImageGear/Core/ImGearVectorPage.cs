@@ -18,6 +18,6 @@ namespace ImageGear.Core
 		/// <summary>
 		/// True when the page supports every operation in the given set.
 		/// </summary>
-		internal abstract bool ႣႼ(App.Imaging2.ImageOperations operations);
+		internal abstract bool SupportsOperations(App.Imaging2.ImageOperations operations);
 	}
 }

@@ -61,7 +61,7 @@ namespace ImageGear.Processing
 			// whether they support the operation.
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Flip));
+				return (vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Flip));
 			}
 			return true;
 		}
@@ -86,7 +86,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Crop));
+				return (vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Crop));
 			}
 			return true;
 		}
@@ -114,7 +114,7 @@ namespace ImageGear.Processing
 			{
 				// The rotation mode does not change the result; only page support and vector
 				// capability decide it.
-				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rotate));
+				return (vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Rotate));
 			}
 			return true;
 		}
@@ -140,7 +140,7 @@ namespace ImageGear.Processing
 			ImGearVectorPage vectorPage = 
 				page as ImGearVectorPage;
 			// A vector page must support rotation before the interpolation is looked at at all.
-			if (vectorPage != null && !vectorPage.ႣႼ(
+			if (vectorPage != null && !vectorPage.SupportsOperations(
 					App.Imaging2.ImageOperations.Rotate))
 				return false;
 
@@ -186,7 +186,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rotate));
+				return (vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Rotate));
 			}
 			return true;
 		}
@@ -216,7 +216,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			// A vector page must support resizing, and then its image still has to pass the same
 			// size checks as a raster page.
-			if (vectorPage != null && !vectorPage.ႣႼ(App.Imaging2.ImageOperations.Resize))
+			if (vectorPage != null && !vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Resize))
 			{
 				return false;
 			}
@@ -278,7 +278,7 @@ namespace ImageGear.Processing
 				page as ImGearVectorPage;
 			if (vectorPage != null)
 			{
-				return (vectorPage.ႣႼ(App.Imaging2.ImageOperations.Rasterize));
+				return (vectorPage.SupportsOperations(App.Imaging2.ImageOperations.Rasterize));
 			}
 			// A raster page that cannot be resized cannot get a thumbnail either, since it has no
 			// rasterize fallback.

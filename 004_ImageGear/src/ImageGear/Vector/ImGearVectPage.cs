@@ -56,7 +56,7 @@ namespace ImageGear.Vector
 		/// <summary>
 		/// True when the engine takes every operation of the set on a drawing.
 		/// </summary>
-		internal override bool ႣႼ(App.Imaging2.ImageOperations operations)
+		internal override bool SupportsOperations(App.Imaging2.ImageOperations operations)
 		{
 			return (operations & ~SupportedOperations) == 0;
 		}

@@ -96,17 +96,17 @@ namespace Imaging.Tests
 			BinaryDib dib = Sample();
 			string pixels = Pixels(dib);
 			byte[] g3 = Encode(dib, s => new RunLengthEncoder(s, false, false, 40, ScanlineMode.EndOfLine, false, false));
-			Assert.Equal(pixels, Pixels(Decode(g3, 40, 6, (d, s, b) => d.Ⴓ(s, 0, b, 6, 0, false, false, false))));
+			Assert.Equal(pixels, Pixels(Decode(g3, 40, 6, (d, s, b) => d.DecodeGroup3(s, 0, b, 6, 0, false, false, false))));
 			byte[] mr = Encode(dib, s => new ImageEncoders.TwoDimensionalEncoder(s, ScanlineMode.TwoDimensional, false, false, 40, 2));
 			Assert.Equal(pixels, Pixels(Decode(mr, 40, 6, (d, s, b) => d.DecodeModifiedRead(s, 0, b, 6, 0))));
 			byte[] g4 = Encode(dib, s => new HuffmanEncoder(s, false, false, 40));
-			Assert.Equal(pixels, Pixels(Decode(g4, 40, 6, (d, s, b) => d.Ⴅ(s, 0, b, 6, 0))));
+			Assert.Equal(pixels, Pixels(Decode(g4, 40, 6, (d, s, b) => d.DecodeGroup4(s, 0, b, 6, 0))));
 			Assert.True(g4.Length < mr.Length && mr.Length < g3.Length);
 			// Bytes filled from the low bit and colours swapped on both sides give the same rows;
 			// colours swapped on one side only give the negative.
 			byte[] swapped = Encode(dib, s => new HuffmanEncoder(s, true, true, 40));
-			Assert.Equal(pixels, Pixels(Decode(swapped, 40, 6, (d, s, b) => d.Ⴅ(s, 0, b, 6, 0), true, true)));
-			string negative = Pixels(Decode(swapped, 40, 6, (d, s, b) => d.Ⴅ(s, 0, b, 6, 0), true, false));
+			Assert.Equal(pixels, Pixels(Decode(swapped, 40, 6, (d, s, b) => d.DecodeGroup4(s, 0, b, 6, 0), true, true)));
+			string negative = Pixels(Decode(swapped, 40, 6, (d, s, b) => d.DecodeGroup4(s, 0, b, 6, 0), true, false));
 			Assert.Equal(pixels.Replace('0', 'x').Replace('1', '0').Replace('x', '1'), negative);
 			// Byte-aligned rows without EOL search ("CCITT RLE"), and uncompressed bits (1 black).
 			byte[] rle = Encode(dib, s => new RunLengthEncoder(s, false, false, 40, ScanlineMode.EndOfLine, false, true));
@@ -132,7 +132,7 @@ namespace Imaging.Tests
 		{
 			// 0000001 (an extension code) is no mode code of this coder.
 			byte[] bad = { 0x02, 0x00, 0xFF, 0xFF };
-			ImGearException e = Assert.Throws<ImGearException>(() => Decode(bad, 16, 2, (d, s, b) => d.Ⴅ(s, 0, b, 2, 0)));
+			ImGearException e = Assert.Throws<ImGearException>(() => Decode(bad, 16, 2, (d, s, b) => d.DecodeGroup4(s, 0, b, 2, 0)));
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSED_DATA, e.ErrorCode);
 			// Group 3: EOL, white 16; EOL, a white run of 18 in a row of 16; EOL, white 16. With
 			// errors ignored, the bad row repeats the one above and the next EOL resynchronises.
@@ -141,13 +141,13 @@ namespace Imaging.Tests
 			for (int i = 0; i < bits.Length; i++)
 				if (bits[i] == '1')
 					g3[i >> 3] |= (byte)(0x80 >> (i & 7));
-			Assert.Throws<ImGearException>(() => Decode(g3, 16, 3, (d, s, b) => d.Ⴓ(s, 0, b, 3, 0, false, false, false)));
+			Assert.Throws<ImGearException>(() => Decode(g3, 16, 3, (d, s, b) => d.DecodeGroup3(s, 0, b, 3, 0, false, false, false)));
 			Assert.Equal("1111111111111111/1111111111111111/1111111111111111/",
-				Pixels(Decode(g3, 16, 3, (d, s, b) => d.Ⴓ(s, 0, b, 3, 0, false, false, true))));
+				Pixels(Decode(g3, 16, 3, (d, s, b) => d.DecodeGroup3(s, 0, b, 3, 0, false, false, true))));
 			// Group 4 data cut inside its second row (the first takes 27 bits): the rows left stay
 			// as they were made.
 			byte[] g4 = Encode(Sample(), s => new HuffmanEncoder(s, false, false, 40));
-			BinaryDib cut = Decode(new byte[] { g4[0], g4[1], g4[2], g4[3] }, 40, 6, (d, s, b) => d.Ⴅ(s, 0, b, 6, 0));
+			BinaryDib cut = Decode(new byte[] { g4[0], g4[1], g4[2], g4[3] }, 40, 6, (d, s, b) => d.DecodeGroup4(s, 0, b, 6, 0));
 			Assert.Equal(Pixels(Sample()).Substring(0, 41), Pixels(cut).Substring(0, 41));
 			Assert.EndsWith("/" + new string('1', 40) + "/", Pixels(cut));
 		}

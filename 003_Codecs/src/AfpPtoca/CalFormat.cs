@@ -91,7 +91,7 @@ namespace AfpPtoca
 			System.Diagnostics.Debug.Assert(null != imagePage.DIB);
 
 			BitPackEncoder dec = new BitPackEncoder(false, false);
-			dec.Ⴅ(s, 0, imagePage.DIB, actioncode.Header.Height, 0);
+			dec.DecodeGroup4(s, 0, imagePage.DIB, actioncode.Header.Height, 0);
 			// Save orientation information
 			imagePage.Orientation = new ImGearOrientation(actioncode.Header.Orient);
 		}

@@ -44,7 +44,7 @@ namespace Ccitt
 		/// with a bad code and goes on at the next EOL, where otherwise the bad code throws.
 		/// Decoding stops at RTC (two or more EOLs in a row).
 		/// </summary>
-		public void Ⴓ(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset,
+		public void DecodeGroup3(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset,
 			bool byteAlignedRows, bool twoDimensional, bool ignoreErrors)
 		{
 			int width = Begin(stream, dib, bitOffset);
@@ -86,12 +86,12 @@ namespace Ccitt
 		}
 
 		/// <summary>
-		/// Decodes height rows of Group 3 data as Ⴓ does (the IOCA "modified Huffman" coding).
+		/// Decodes height rows of Group 3 data as DecodeGroup3 does (the IOCA "modified Huffman" coding).
 		/// </summary>
 		public void DecodeModifiedHuffman(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset,
 			bool byteAlignedRows, bool twoDimensional, bool ignoreErrors)
 		{
-			Ⴓ(stream, firstRow, dib, height, bitOffset, byteAlignedRows, twoDimensional, ignoreErrors);
+			DecodeGroup3(stream, firstRow, dib, height, bitOffset, byteAlignedRows, twoDimensional, ignoreErrors);
 		}
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace Ccitt
 		/// </summary>
 		public void DecodeModifiedRead(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
-			Ⴓ(stream, firstRow, dib, height, bitOffset, false, true, false);
+			DecodeGroup3(stream, firstRow, dib, height, bitOffset, false, true, false);
 		}
 
 		/// <summary>
@@ -109,31 +109,31 @@ namespace Ccitt
 		/// </summary>
 		public void DecodeCcittRle(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
-			Ⴓ(stream, firstRow, dib, height, bitOffset, true, false, false);
+			DecodeGroup3(stream, firstRow, dib, height, bitOffset, true, false, false);
 		}
 
 		/// <summary>
-		/// Decodes height rows of T.6 (Group 4) data as Ⴅ does.
+		/// Decodes height rows of T.6 (Group 4) data as DecodeGroup4 does.
 		/// </summary>
 		public void DecodeG4(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
-			Ⴅ(stream, firstRow, dib, height, bitOffset);
+			DecodeGroup4(stream, firstRow, dib, height, bitOffset);
 		}
 
 		/// <summary>
-		/// Decodes height rows of MMR data (IOCA's IBM MMR coding) as Ⴅ does.
+		/// Decodes height rows of MMR data (IOCA's IBM MMR coding) as DecodeGroup4 does.
 		/// </summary>
 		public void DecodeMmr(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
-			Ⴅ(stream, firstRow, dib, height, bitOffset);
+			DecodeGroup4(stream, firstRow, dib, height, bitOffset);
 		}
 
 		/// <summary>
-		/// Decodes height rows of IBM MMR data (MO:DCA's IOCA images) as Ⴅ does.
+		/// Decodes height rows of IBM MMR data (MO:DCA's IOCA images) as DecodeGroup4 does.
 		/// </summary>
 		public void DecodeIbmMmr(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
-			Ⴅ(stream, firstRow, dib, height, bitOffset);
+			DecodeGroup4(stream, firstRow, dib, height, bitOffset);
 		}
 
 		/// <summary>
@@ -141,7 +141,7 @@ namespace Ccitt
 		/// skipping bitOffset bits; the first row is coded against a white row. Decoding stops
 		/// early at EOFB.
 		/// </summary>
-		public void Ⴅ(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
+		public void DecodeGroup4(FileHandle stream, int firstRow, ImGearDIB dib, int height, int bitOffset)
 		{
 			int width = Begin(stream, dib, bitOffset);
 			int[] reference = WhiteRow(width);

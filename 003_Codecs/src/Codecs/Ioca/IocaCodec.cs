@@ -130,7 +130,7 @@ namespace Codecs.Ioca
 				BitPackEncoder decoder = new BitPackEncoder(reverseBits, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
-				decoder.Ⴅ(blockStream, 0, page.DIB, state.Header.Height, 0);
+				decoder.DecodeGroup4(blockStream, 0, page.DIB, state.Header.Height, 0);
 				break;
 			}
 			case 131:

@@ -73,7 +73,7 @@ namespace Codecs.Ioca
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				data = new LiteralStream(stream.BaseStream, stream.Order, false, 8153);
-				decoder.Ⴓ(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0, false, false, false);
+				decoder.DecodeGroup3(data, 0, ((ImGearPage)page).DIB, (int)iocaPage.Header.Height, 0, false, false, false);
 				break;
 			case 0x81:
 				decoder = new BitPackEncoder(iocaPage.Header.BitOrder == 1, false);

@@ -136,7 +136,7 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
                   bool reverseBits = ri.Header.FillOrder != 1;
                   bool invert = ri.Header.PMI == 0;
                   BitPackEncoder decoder = new BitPackEncoder(reverseBits, invert);
-                  decoder.Ⴅ(stream, 0, page.DIB, (int)ri.Header.RealHeight, 0);
+                  decoder.DecodeGroup4(stream, 0, page.DIB, (int)ri.Header.RealHeight, 0);
                 }
                 break;
             case 2:

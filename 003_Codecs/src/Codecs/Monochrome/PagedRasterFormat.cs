@@ -60,7 +60,7 @@ namespace Codecs.Monochrome
             // transfers no raster data and leaves the page as allocated.
             if (1 == record.Header.Storageformat)
             {
-                encoder.Ⴓ(stream, 0, page.DIB, record.Header.Height, 0, false, false, false);
+                encoder.DecodeGroup3(stream, 0, page.DIB, record.Header.Height, 0, false, false, false);
             }
             else
             {

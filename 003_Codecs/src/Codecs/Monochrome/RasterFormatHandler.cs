@@ -19,15 +19,15 @@ namespace Codecs.Monochrome
 			// The encoder's first flag is true only for Format 0 or 2, so Format 1 and any other
 			// value get the other setting.
 			Ccitt.BitPackEncoder encoder = new Ccitt.BitPackEncoder(obj.Header.Format == 0 || obj.Header.Format == 2, false);
-			// Format 2 takes the Ⴓ path; every other value, including unknown ones, falls through
-			// to Ⴅ.
+			// Format 2 takes the DecodeGroup3 path; every other value, including unknown ones, falls through
+			// to DecodeGroup4.
 			switch (obj.Header.Format)
 			{
 			case 2:
-				encoder.Ⴓ(stream, 0, dib, (int)obj.Header.Height, 0, false, false, false);
+				encoder.DecodeGroup3(stream, 0, dib, (int)obj.Header.Height, 0, false, false, false);
 				break;
 			default:
-				encoder.Ⴅ(stream, 0, dib, (int)obj.Header.Height, 0);
+				encoder.DecodeGroup4(stream, 0, dib, (int)obj.Header.Height, 0);
 				break;
 			}
 		}
@@ -168,7 +168,7 @@ namespace Codecs.Monochrome
 			public override ImGearCompressions GetCompression()
 			{
 				// Format 2 reports compression 4 and every other value reports 3, the same split
-				// FillPage uses to pick Ⴓ over Ⴅ.
+				// FillPage uses to pick DecodeGroup3 over DecodeGroup4.
 				if (Header.Format != 2)
 				{
 					return (ImGearCompressions)3;

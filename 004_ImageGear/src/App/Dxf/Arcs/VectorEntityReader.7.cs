@@ -298,9 +298,9 @@ namespace App.Dxf.Arcs
 					page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
 					page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;
 					if (compression == 2)
-						decoder.Ⴅ(reader, 0, page.DIB, height, 0);
+						decoder.DecodeGroup4(reader, 0, page.DIB, height, 0);
 					else if (compression == 3)
-						decoder.Ⴓ(reader, 0, page.DIB, height, 0, true, true, false);
+						decoder.DecodeGroup3(reader, 0, page.DIB, height, 0, true, true, false);
 					else decoder.DecodeModifiedRead(reader, 0, page.DIB, height, 0);
 					break;
 				}

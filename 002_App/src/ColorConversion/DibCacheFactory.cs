@@ -22,8 +22,8 @@ namespace ColorConversion
         }
 
         /// <summary>
-        /// Reads converted rows of one DIB for the display: Ⴗ attaches the DIB, ႳႣ picks the
-        /// source rectangle (a row) and the output rectangle it is scaled to, DibCacheFactory.Ⴃ
+        /// Reads converted rows of one DIB for the display: Attach attaches the DIB, SetRectangles picks the
+        /// source rectangle (a row) and the output rectangle it is scaled to, DibCacheFactory.ConvertRows
         /// converts it. The pixel processor is made on the first conversion and kept.
         /// </summary>
         internal class DibCacheReader
@@ -36,7 +36,7 @@ namespace ColorConversion
             /// <summary>
             /// The converters shared with the other readers of the image.
             /// </summary>
-            public CacheSource Ⴀ;
+            public CacheSource Source;
 
             public ImageGear.Core.ImGearDIB DIB
             {
@@ -57,17 +57,17 @@ namespace ColorConversion
             /// Attaches the DIB and picks the first rectangles. Rows are taken nearest-neighbour,
             /// which is what the display asks for.
             /// </summary>
-            public void Ⴗ(ImageGear.Core.ImGearDIB dib, ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output, ImageGear.Processing.ImGearInterpolationOptions options, ImageResampling.InterpolationMode mode, int startChannel, int channelCount)
+            public void Attach(ImageGear.Core.ImGearDIB dib, ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output, ImageGear.Processing.ImGearInterpolationOptions options, ImageResampling.InterpolationMode mode, int startChannel, int channelCount)
             {
                 this.dib = dib;
                 Processor = null;
-                ႳႣ(source, line, output);
+                SetRectangles(source, line, output);
             }
 
             /// <summary>
             /// Picks the source rectangle and the output rectangle (inside the line) it fills.
             /// </summary>
-            public void ႳႣ(ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output)
+            public void SetRectangles(ImageGear.Core.ImGearRectangle source, ImageGear.Core.ImGearRectangle line, ImageGear.Core.ImGearRectangle output)
             {
                 sourceRect = source;
                 outputRect = output;
@@ -85,7 +85,7 @@ namespace ColorConversion
         /// <summary>
         /// A new reader.
         /// </summary>
-        internal static DibCacheReader ႣႨ()
+        internal static DibCacheReader CreateReader()
         {
             return new DibCacheConfig();
         }
@@ -95,12 +95,12 @@ namespace ColorConversion
         /// size, through the LUT, the multichannel LUT and the colour profile; alpha is blended
         /// over background.
         /// </summary>
-        internal static App.Contrast.ChannelBuffer Ⴃ(DibCacheReader reader, ImageGear.Core.ImGearLUT lut, ImageGear.Core.ImGearMultichannelLUT multiLut, ImageGear.Core.IImGearRGBQuad background, ImageGear.Core.ImGearDisplayChannels channels, ImageGear.Core.ImGearColorProfile profile)
+        internal static App.Contrast.ChannelBuffer ConvertRows(DibCacheReader reader, ImageGear.Core.ImGearLUT lut, ImageGear.Core.ImGearMultichannelLUT multiLut, ImageGear.Core.IImGearRGBQuad background, ImageGear.Core.ImGearDisplayChannels channels, ImageGear.Core.ImGearColorProfile profile)
         {
             ImageGear.Core.ImGearRectangle source = reader.SourceRect;
             ImageGear.Core.ImGearRectangle output = reader.OutputRect;
             if (reader.Processor == null)
-                reader.Processor = PixelProcessing.PixelProcessor.Create((FormatCodecs.ColorDib)reader.DIB, profile, lut, multiLut, background, channels, reader.Ⴀ);
+                reader.Processor = PixelProcessing.PixelProcessor.Create((FormatCodecs.ColorDib)reader.DIB, profile, lut, multiLut, background, channels, reader.Source);
             App.Contrast.ChannelBuffer result = new App.Contrast.ChannelBuffer(output.Width, output.Height, 24, null, 0, 0);
             int[] columns = FormatCapabilities.IndexMapper.BuildIndexMap(output.Width, source.Width);
             int[] rows = FormatCapabilities.IndexMapper.BuildIndexMap(output.Height, source.Height);

@@ -100,17 +100,17 @@ namespace ImageResampling
 			this.firstPixel = new int[this.bytesPerPixel];
 			this.pixelValues = new int[this.clipWidth * this.bytesPerPixel];
 			this.fractionArray = new short[this.clipWidth];
-			this.fractionCursor = BufferCursor.ႠႥ(this.fractionArray);
+			this.fractionCursor = BufferCursor.FromArray(this.fractionArray);
 			this.indexArray = new int[this.clipWidth];
-			this.indexCursor = BufferCursor.ႠႥ(this.indexArray);
+			this.indexCursor = BufferCursor.FromArray(this.indexArray);
 			this.positionArray = new double[this.clipWidth];
-			this.positionCursor = BufferCursor.ႠႥ(this.positionArray);
+			this.positionCursor = BufferCursor.FromArray(this.positionArray);
 			// Two bytes of slack beyond one full source line.
 			this.lineBuffer = new byte[this.lineLength + 2];
 			// The cursor starts one past the end of the row buffer. Each source row is written one
 			// stride lower (see the decrement below), so the first row filled ends up in the last
 			// slot and rows are stored bottom-up.
-			this.output = BufferCursor.ႷႰ(this.rowBuffer, (this.sourceRowCount + this.topPadding + this.bottomPadding) * this.rowStride);
+			this.output = BufferCursor.FromBytes(this.rowBuffer, (this.sourceRowCount + this.topPadding + this.bottomPadding) * this.rowStride);
 			if (this.scaleX < 1.0)
 			{
 				for (int col = 0; col < this.clipWidth; col++)
@@ -129,11 +129,11 @@ namespace ImageResampling
 					// depths use 8-bit fractions.
 					if (this.bitDepth > 16U || this.bitDepth < 9U)
 					{
-						this.fractionCursor.ႭႼ(col, (short)(this.fraction * 256.0));
+						this.fractionCursor.SetShort(col, (short)(this.fraction * 256.0));
 					}
 					else
 					{
-						this.fractionCursor.ႭႼ(col, (short)(this.fraction * 65536.0));
+						this.fractionCursor.SetShort(col, (short)(this.fraction * 65536.0));
 					}
 					this.indexCursor.SetInt(col, index);
 				}
@@ -146,9 +146,9 @@ namespace ImageResampling
 					// coordinates. For a scaleX of 2, column 0 ends at 2.0.
 					this.position = (double)(col + this.clipRect.Left + 1) * this.scaleX;
 					int index = (int)this.position;
-					this.positionCursor.ႷႳ(col, this.position);
+					this.positionCursor.SetDouble(col, this.position);
 					this.indexCursor.SetInt(col, index);
-					this.fractionCursor.ႭႼ(col, (byte)((this.position - (double)index) * 256.0));
+					this.fractionCursor.SetShort(col, (byte)((this.position - (double)index) * 256.0));
 				}
 			}
 			for (int row = 0; row < this.sourceRowCount + this.topPadding + this.bottomPadding; row++)
@@ -156,7 +156,7 @@ namespace ImageResampling
 				// Converts the buffer row, counted from the top of the span plus padding, into the
 				// absolute source row to read.
 				this.FillRowBuffer(this.sourceDib, lut, row + (this.sourceRect.Top + this.sourceRect.Height) - (this.firstSourceRow + this.sourceRowCount + this.bottomPadding), this.lineBuffer, this.lineLength, this.bitDepth, this.sourceRect, swapRedBlue, channels, source);
-				this.rowRefs[0] = BufferCursor.ႷႰ(this.lineBuffer, this.sourceRect.Left * this.bytesPerPixel);
+				this.rowRefs[0] = BufferCursor.FromBytes(this.lineBuffer, this.sourceRect.Left * this.bytesPerPixel);
 				// Move back before writing so that this row's slot lies inside the buffer. Writing
 				// first and then moving would overrun the end.
 				this.output.Offset -= this.rowStride;
@@ -220,7 +220,7 @@ namespace ImageResampling
 							int b = ((BufferCursor)this.rowRefs[0]).Read(right, (short)0);
 							// Samples are read as shorts, so the column index counts samples
 							// rather than bytes.
-							this.output.ႭႼ(col, (short)(a + (this.weight * (b - a) >> 16)));
+							this.output.SetShort(col, (short)(a + (this.weight * (b - a) >> 16)));
 							break;
 						}
 						}
@@ -229,7 +229,7 @@ namespace ImageResampling
 			}
 			this.position = 0.0;
 			// After the loop, this points at the last stored row.
-			this.rowRefs[0] = BufferCursor.ႷႰ(this.rowBuffer, (this.sourceRowCount - 1 + this.topPadding + this.bottomPadding) * this.rowStride);
+			this.rowRefs[0] = BufferCursor.FromBytes(this.rowBuffer, (this.sourceRowCount - 1 + this.topPadding + this.bottomPadding) * this.rowStride);
 			if (this.scaleY > 1.0)
 			{
 				for (int j = 0; j < this.targetRowBytes; j++)
@@ -489,10 +489,10 @@ namespace ImageResampling
 			int destRow = row;
 			if (this.scaleY == 1.0)
 			{
-				this.rowRefs[0] = BufferCursor.ႷႰ(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride);
+				this.rowRefs[0] = BufferCursor.FromBytes(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride);
 				// At unit vertical scale, the stored row is copied directly. The bottom padding
 				// row is skipped in the index.
-				Array.Copy(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride, this.output.Ⴀ, this.output.Offset, this.rowStride);
+				Array.Copy(this.rowBuffer, (this.destRowCount - destRow - 1 + this.bottomPadding) * this.rowStride, this.output.Data, this.output.Offset, this.rowStride);
 				return;
 			}
 			if (!(this.scaleY < 1.0))
@@ -516,17 +516,17 @@ namespace ImageResampling
 			}
 			// Rows are stored in reverse order, so source row r within the span sits at slot
 			// height - first - r - 1, shifted by the top padding row.
-			this.rowRefs[0] = BufferCursor.ႷႰ(this.rowBuffer, (this.sourceRect.Height - this.firstSourceRow - sourceRow - 1 + this.topPadding) * this.rowStride);
+			this.rowRefs[0] = BufferCursor.FromBytes(this.rowBuffer, (this.sourceRect.Height - this.firstSourceRow - sourceRow - 1 + this.topPadding) * this.rowStride);
 			// The second blend row is the slot one stride lower. At the last source row, when no
 			// padding row exists below it, the row is blended with itself, so reads stay inside
 			// the buffer.
 			if (sourceRow != this.sourceRect.Height - 1 || this.topPadding != 0)
 			{
-				this.rowRefs[1] = BufferCursor.ႷႷ((BufferCursor)this.rowRefs[0], -this.rowStride);
+				this.rowRefs[1] = BufferCursor.MovedBy((BufferCursor)this.rowRefs[0], -this.rowStride);
 			}
 			else
 			{
-				this.rowRefs[1] = BufferCursor.ႠႣ((BufferCursor)this.rowRefs[0]);
+				this.rowRefs[1] = BufferCursor.Copy((BufferCursor)this.rowRefs[0]);
 			}
 			switch (this.bitDepth)
 			{
@@ -550,7 +550,7 @@ namespace ImageResampling
 				{
 					int a = ((BufferCursor)this.rowRefs[0]).Read(i, (short)0);
 					int b = ((BufferCursor)this.rowRefs[1]).Read(i, (short)0);
-					this.output.ႭႼ(i, (short)(a + (this.weight * (b - a) >> 16)));
+					this.output.SetShort(i, (short)(a + (this.weight * (b - a) >> 16)));
 				}
 				return;
 			case 24U:
@@ -620,19 +620,19 @@ namespace ImageResampling
 				if (this.m_pCache == null)
 				{
 					ImGearInterpolationOptions options = ImGearInterpolationOptions.GetDefault(ImGearInterpolations.NONE);
-					this.m_pCache = DibCacheFactory.ႣႨ();
-					this.m_pCache.Ⴀ = source;
+					this.m_pCache = DibCacheFactory.CreateReader();
+					this.m_pCache.Source = source;
 					((DibCacheFactory.DibCacheConfig)this.m_pCache)._CacheDIBReader = true;
-					this.m_pCache.Ⴗ(dib, sourceRow, lineRect, outputRect, options, InterpolationMode.NONE, 0, 0);
+					this.m_pCache.Attach(dib, sourceRow, lineRect, outputRect, options, InterpolationMode.NONE, 0, 0);
 				}
-				this.m_pCache.ႳႣ(sourceRow, lineRect, outputRect);
-				ChannelBuffer data = DibCacheFactory.Ⴃ(this.m_pCache, lut, null, this.quad, channels, this.colorProfile);
+				this.m_pCache.SetRectangles(sourceRow, lineRect, outputRect);
+				ChannelBuffer data = DibCacheFactory.ConvertRows(this.m_pCache, lut, null, this.quad, channels, this.colorProfile);
 				// Multi-channel output into an 8-bit line keeps only the first channel of each
 				// triple.
 				if (data.ChannelsQty > 1 && depth <= 8U)
 				{
 					byte[] expanded = new byte[buffer.Length * 3];
-					data.ႤႠ(expanded, 0);
+					data.CopyRowsTo(expanded, 0);
 					for (int k = 0; k < buffer.Length; k++)
 					{
 						buffer[k] = expanded[k * 3];
@@ -640,7 +640,7 @@ namespace ImageResampling
 				}
 				else
 				{
-					data.ႤႠ(buffer, 0);
+					data.CopyRowsTo(buffer, 0);
 				}
 				// Red and blue are swapped only for 24-bit lines.
 				if (depth != 24U || !swapRedBlue)
@@ -664,7 +664,7 @@ namespace ImageResampling
 				int channelCount = dib.ChannelCount;
 				for (int x = 0; x < dib.Width; x++)
 				{
-					int index = raster.ႼႷ(x * channelCount);
+					int index = raster.GetByte(x * channelCount);
 					buffer[3 * x + 2] = palette[index].Blue;
 					buffer[3 * x + 1] = palette[index].Green;
 					buffer[3 * x] = palette[index].Red;
@@ -674,7 +674,7 @@ namespace ImageResampling
 			if (!(dib is BinaryDib))
 			{
 				// Copies length bytes from the raster's current offset without conversion.
-				Array.Copy(raster.Ⴀ, raster.Offset, buffer, 0, length);
+				Array.Copy(raster.Data, raster.Offset, buffer, 0, length);
 				return;
 			}
 			BinaryDib binaryDib = (BinaryDib)dib;

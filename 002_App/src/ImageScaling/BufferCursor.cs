@@ -25,7 +25,7 @@ namespace ImageScaling
 		/// <summary>
 		/// The array pointed into.
 		/// </summary>
-		public Array Ⴀ
+		public Array Data
 		{
 			get { return data; }
 		}
@@ -58,7 +58,7 @@ namespace ImageScaling
 		/// <summary>
 		/// A cursor at the start of an array.
 		/// </summary>
-		public static BufferCursor ႠႥ(Array values)
+		public static BufferCursor FromArray(Array values)
 		{
 			return new BufferCursor(values, 0);
 		}
@@ -66,7 +66,7 @@ namespace ImageScaling
 		/// <summary>
 		/// A cursor at byte offset of a byte array.
 		/// </summary>
-		public static BufferCursor ႷႰ(byte[] bytes, int offset)
+		public static BufferCursor FromBytes(byte[] bytes, int offset)
 		{
 			return new BufferCursor(bytes, offset);
 		}
@@ -74,7 +74,7 @@ namespace ImageScaling
 		/// <summary>
 		/// A second cursor at the same position.
 		/// </summary>
-		public static BufferCursor ႠႣ(BufferCursor cursor)
+		public static BufferCursor Copy(BufferCursor cursor)
 		{
 			return new BufferCursor(cursor.data, cursor.offset);
 		}
@@ -82,7 +82,7 @@ namespace ImageScaling
 		/// <summary>
 		/// A cursor moved by delta elements from another.
 		/// </summary>
-		public static BufferCursor ႷႷ(BufferCursor cursor, int delta)
+		public static BufferCursor MovedBy(BufferCursor cursor, int delta)
 		{
 			return new BufferCursor(cursor.data, cursor.offset + delta);
 		}
@@ -152,7 +152,7 @@ namespace ImageScaling
 		/// <summary>
 		/// The byte at index as an int.
 		/// </summary>
-		public int ႼႷ(int index)
+		public int GetByte(int index)
 		{
 			return Read(index, (byte)0);
 		}
@@ -181,7 +181,7 @@ namespace ImageScaling
 
 		public void Write(int index, ushort value)
 		{
-			ႭႼ(index, (short)value);
+			SetShort(index, (short)value);
 		}
 
 		public void Write(int index, uint value)
@@ -192,7 +192,7 @@ namespace ImageScaling
 		/// <summary>
 		/// Writes a short at index.
 		/// </summary>
-		public void ႭႼ(int index, short value)
+		public void SetShort(int index, short value)
 		{
 			short[] shorts = data as short[];
 			if (shorts != null)
@@ -213,7 +213,7 @@ namespace ImageScaling
 		/// <summary>
 		/// Writes a double at index.
 		/// </summary>
-		public void ႷႳ(int index, double value)
+		public void SetDouble(int index, double value)
 		{
 			double[] doubles = data as double[];
 			if (doubles != null)

@@ -73,7 +73,7 @@ namespace App.Contrast
 		/// Copies the pixel rows, top row first, to buffer from offset on, as far as the buffer
 		/// holds them.
 		/// </summary>
-		public void ႤႠ(byte[] buffer, int offset)
+		public void CopyRowsTo(byte[] buffer, int offset)
 		{
 			int rowCount = m_RasterLength == 0 ? 0 : m_DibBitsSize / m_RasterLength;
 			for (int row = 0; row < rowCount && offset < buffer.Length; row++)

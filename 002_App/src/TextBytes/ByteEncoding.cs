@@ -38,7 +38,7 @@ namespace TextBytes
 		/// <summary>
 		/// The decimal digits of a number, one byte a digit, with a minus sign if it is negative.
 		/// </summary>
-		public static byte[] ႼႳ(int value)
+		public static byte[] GetDecimalBytes(int value)
 		{
 			return GetBytes(value.ToString(CultureInfo.InvariantCulture));
 		}
@@ -59,7 +59,7 @@ namespace TextBytes
 		/// <summary>
 		/// The text of all the bytes, one character a byte.
 		/// </summary>
-		public static string ႼႭ(byte[] data)
+		public static string GetString(byte[] data)
 		{
 			return GetString(data.Length, data, 0);
 		}

@@ -56,7 +56,7 @@ namespace AfpPtoca
 			stream.Order = ByteOrder.BIG_ENDIAN;
 
 			byte[] hdr = stream.ReadBytes(0x50);
-			String s = TextBytes.ByteEncoding.ႼႭ(hdr);
+			String s = TextBytes.ByteEncoding.GetString(hdr);
 			s = s.ToLower();
 
 			if (s.IndexOf(EncodedStrings.StringTableFirst.GetString(0x4B4FB4AF)) < 0)

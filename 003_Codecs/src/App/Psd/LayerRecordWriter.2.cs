@@ -516,7 +516,7 @@ namespace App.Psd
 				{
 					if (block != null)
 					{
-						key = ByteEncoding.ႼႭ(block.Key);
+						key = ByteEncoding.GetString(block.Key);
 						if (key != EncodedStrings.StringDecoderB.DecodeString(1263514824))
 						{
 							blockTree = new ImGearMetadataTree(AdditionalInfoMetadataFormat, 1128);

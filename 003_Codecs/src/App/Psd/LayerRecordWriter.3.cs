@@ -34,16 +34,16 @@ namespace App.Psd
 				}
 				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 2, channelIds, (ImGearNativeDataTypes)4, false));
 			}
-			string text = TextBytes.ByteEncoding.ႼႭ(layer.BlendSign);
+			string text = TextBytes.ByteEncoding.GetString(layer.BlendSign);
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 3, text, (ImGearNativeDataTypes)8, false));
-			text = TextBytes.ByteEncoding.ႼႭ(layer.BlendKey);
+			text = TextBytes.ByteEncoding.GetString(layer.BlendKey);
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 4, text, (ImGearNativeDataTypes)8, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 5, layer.bOpacity, (ImGearNativeDataTypes)2, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 6, layer.bClipping, (ImGearNativeDataTypes)2, false));
 			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 7, layer.bFlags, (ImGearNativeDataTypes)2, false));
 			if (layer.lpName != null)
 			{
-				text = TextBytes.ByteEncoding.ႼႭ(layer.lpName);
+				text = TextBytes.ByteEncoding.GetString(layer.lpName);
 				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 10, text, (ImGearNativeDataTypes)8, false));
 			}
 			// Mask data is written only when the mask record has a nonzero size; the two extra

@@ -395,7 +395,7 @@ namespace App.Psd
 					PsdTaggedBlock adjustment = new PsdTaggedBlock();
 					adjustment.Read( fileStream, document.psdFileHdr );
 
-					string theStr = ByteEncoding.ႼႭ( adjustment.Key );
+					string theStr = ByteEncoding.GetString( adjustment.Key );
 					if ( theStr != null && theStr == StringTableFirst.GetString(1263514842) && adjustment.dwLen > 0 &&
 							adjustment.lpData != null && adjustment.lpData.Length >= 4 )
 					{

@@ -360,7 +360,7 @@ namespace App.Psd
                 }
                 else if (layer.lpName != null)
                 {
-                    newLayer.Name = ByteEncoding.ႼႭ(layer.lpName);
+                    newLayer.Name = ByteEncoding.GetString(layer.lpName);
                 }
 
                 newLayer.Visible = (layer.bFlags & 2) == 0;

@@ -492,11 +492,11 @@ namespace App.Psd
             }
 
             // write header
-            byte[] db = ByteEncoding.ႼႳ(data.Header.nWidth);
+            byte[] db = ByteEncoding.GetDecimalBytes(data.Header.nWidth);
             stream.WriteBytes(db);
             stream.WriteByte(32);
 
-            db = ByteEncoding.ႼႳ(data.Header.nHeight);
+            db = ByteEncoding.GetDecimalBytes(data.Header.nHeight);
             stream.WriteBytes(db);
 
             if (data.Header.nType == '1' || data.Header.nType == '2' || data.Header.nType == '3')
@@ -511,11 +511,11 @@ namespace App.Psd
             {
                 if (writer.ChannelDepths[0] == 8)
                 {
-                    db = ByteEncoding.ႼႳ(255);
+                    db = ByteEncoding.GetDecimalBytes(255);
                 }
                 else
                 {
-                    db = ByteEncoding.ႼႳ(65535);
+                    db = ByteEncoding.GetDecimalBytes(65535);
                 }
 
                 stream.WriteBytes(db);
@@ -549,11 +549,11 @@ namespace App.Psd
                         if (writer.ChannelDepths[0] == 16)
                         {
                             int value = (ushort)((short[])raster.Content)[raster.Offset + index];
-                            digits = ByteEncoding.ႼႳ(value);
+                            digits = ByteEncoding.GetDecimalBytes(value);
                         }
                         else
                         {
-                            digits = ByteEncoding.ႼႳ(((byte[])raster.Content)[raster.Offset + index]);
+                            digits = ByteEncoding.GetDecimalBytes(((byte[])raster.Content)[raster.Offset + index]);
                         }
 
                         stream.WriteBytes(digits);

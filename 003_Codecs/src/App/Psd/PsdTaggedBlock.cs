@@ -54,7 +54,7 @@ namespace App.Psd
 		/// </summary>
 		public string ႤႨ()
 		{
-			return Key == null ? null : TextBytes.ByteEncoding.ႼႭ(Key);
+			return Key == null ? null : TextBytes.ByteEncoding.GetString(Key);
 		}
 
 		/// <summary>

@@ -468,14 +468,14 @@ namespace Codecs.Monochrome
             stream.WriteBytes(bytes);
             stream.WriteBytes(EOLN);
             stream.WriteBytes(opening);
-            bytes = ByteEncoding.ႼႳ(page.DIB.Width);
+            bytes = ByteEncoding.GetDecimalBytes(page.DIB.Width);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
-            bytes = ByteEncoding.ႼႳ(page.DIB.Height);
+            bytes = ByteEncoding.GetDecimalBytes(page.DIB.Height);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
             state.nColors = palette.Length;
-            bytes = ByteEncoding.ႼႳ(state.nColors);
+            bytes = ByteEncoding.GetDecimalBytes(state.nColors);
             stream.WriteBytes(bytes);
             stream.WriteByte(space);
             int limit = 1;
@@ -485,7 +485,7 @@ namespace Codecs.Monochrome
                 state.CharsPerPix++;
                 limit *= 10;
             }
-            bytes = ByteEncoding.ႼႳ(state.CharsPerPix);
+            bytes = ByteEncoding.GetDecimalBytes(state.CharsPerPix);
             stream.WriteBytes(bytes);
             bytes = ByteEncoding.GetBytes(EncodedStrings.StringTableFirst.GetString(1263514854));
             stream.WriteBytes(bytes);

@@ -363,7 +363,7 @@ namespace AfpPtoca {
             } catch (EndOfStreamException) {
             }
 
-            ImGearRasterPage rendered = CodecColorSpaces.ImageConverter.ႠႥ(bitmap);
+            ImGearRasterPage rendered = CodecColorSpaces.ImageConverter.FromBitmap(bitmap);
             FormatCodecs.ColorDib dst = (FormatCodecs.ColorDib)rasterPage.DIB;
 
             for (int y = 0; y < rendered.DIB.Height; y++) {

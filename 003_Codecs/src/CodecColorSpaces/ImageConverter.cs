@@ -13,7 +13,7 @@ namespace CodecColorSpaces
 		/// <summary>
 		/// A 24-bit RGB page holding the pixels of the bitmap (red, green, blue a pixel).
 		/// </summary>
-		public static ImGearRasterPage ႠႥ(Bitmap bitmap)
+		public static ImGearRasterPage FromBitmap(Bitmap bitmap)
 		{
 			int width = bitmap.Width;
 			int height = bitmap.Height;

@@ -12,7 +12,7 @@ namespace Dwf
 		/// The text of the buffer up to its first zero byte, or all of it when it has none; empty
 		/// for a null buffer.
 		/// </summary>
-		internal static string ႠႥ(byte[] buffer)
+		internal static string GetText(byte[] buffer)
 		{
 			if (buffer == null)
 				return String.Empty;

@@ -327,7 +327,7 @@ namespace Dwf
                 byte[] errorMessage = new byte[1024];
 
                 U3dEngine.U3D_get_error(U3dEngine.U3D_get_error_count() - 1, ref errorCode, errorMessage, errorMessage.Length);
-                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, NativeText.ႠႥ(errorMessage));
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, NativeText.GetText(errorMessage));
             }
 
             return page;

@@ -37,7 +37,7 @@ namespace App.Psd
 				byte[] data = stream.ReadBytes((int)info.dwCompSize);
 				using (Bitmap bitmap = new Bitmap(new MemoryStream(data)))
 				{
-					page.DIB = CodecColorSpaces.ImageConverter.ႠႥ(bitmap).DIB;
+					page.DIB = CodecColorSpaces.ImageConverter.FromBitmap(bitmap).DIB;
 				}
 				return;
 			}

@@ -145,7 +145,7 @@ namespace App.Plotting
                 int errorCode = 0;
                 byte[] message = new byte[1024];
                 CadNative.GetError(CadNative.GetErrorCount() - 1, ref errorCode, message, message.Length);
-                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, Dwf.NativeText.ႠႥ(message));
+                ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE, Dwf.NativeText.GetText(message));
             }
             if (state.pdrwng != IntPtr.Zero)
             {

@@ -495,7 +495,7 @@ namespace ImageGear.Vector
 					continue;
 				byte[] buffer = new byte[1024];
 				NativeVectorMethods.TextObjGetText(textObj, buffer, buffer.Length);
-				string text = NativeText.ႠႥ(buffer);
+				string text = NativeText.GetText(buffer);
 				if (text.Length == 0)
 					continue;
 				Shape shape = new Shape();

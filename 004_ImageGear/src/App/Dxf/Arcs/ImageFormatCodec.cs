@@ -126,7 +126,7 @@ namespace App.Dxf.Arcs
                 // Only the most recent error, at index count minus one, is read. The length passed
                 // is one byte short of the buffer so the last byte stays zero as a terminator.
                 NativeMethods.GetError(buffer - 1, ref SizeRequired, szMsg, szMsg.Length - 1);
-                ImGearException.ThrowError(ConversionFailedError, NativeText.ႠႥ(szMsg));
+                ImGearException.ThrowError(ConversionFailedError, NativeText.GetText(szMsg));
             }
         }
 

@@ -8,6 +8,6 @@ namespace CodecModel
 		/// <summary>
 		/// The filter's current settings.
 		/// </summary>
-		object ႤႤ();
+		object GetSettings();
 	}
 }

@@ -41,7 +41,7 @@ namespace ImageEncoders
 		/// <summary>
 		/// A writer for the page if it is 8-bit RGB, else null.
 		/// </summary>
-		public static PageWriter ႷႭ(ImGearPage page, PsdChannelMode mode, bool forSaving, ImGearSaveOptions options)
+		public static PageWriter CreateWriter(ImGearPage page, PsdChannelMode mode, bool forSaving, ImGearSaveOptions options)
 		{
 			ArrayList supported = new ArrayList();
 			supported.Add(new CodecColorSpaces.ColorSpaceEntry(ImGearColorSpaceIDs.RGB, 8, 0, null));
@@ -51,7 +51,7 @@ namespace ImageEncoders
 		/// <summary>
 		/// Writes the page's rows, as the writer gives them, as JPEG data at the stream's position.
 		/// </summary>
-		public static void ႤႣ(ImGearRasterPage page, FileHandle stream, ImGearSaveOptions options, PsdChannelMode mode, PageWriter writer)
+		public static void Write(ImGearRasterPage page, FileHandle stream, ImGearSaveOptions options, PsdChannelMode mode, PageWriter writer)
 		{
 			int width = page.DIB.Width;
 			int height = page.DIB.Height;

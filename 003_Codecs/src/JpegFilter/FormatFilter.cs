@@ -25,7 +25,7 @@ namespace JpegFilter
 		/// <summary>
 		/// The settings of the filter (a FilterSettings), which the derived filter fills.
 		/// </summary>
-		object CodecModel.ISettingsSource.ႤႤ()
+		object CodecModel.ISettingsSource.GetSettings()
 		{
 			return settings;
 		}

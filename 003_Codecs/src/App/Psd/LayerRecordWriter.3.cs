@@ -265,7 +265,7 @@ namespace App.Psd
 		private static ImageEncoders.PsdEncoder.PsdChannelMode CreateSaveOptions(ImageEncoders.PsdEncoder.PsdChannelKind kind)
 		{
 			JpegFilter.FormatFilter filter = (JpegFilter.FormatFilter)ImGearFileFormats.Filters.Get((ImGearFormats)46);
-			JpegFilter.FormatFilter.FilterSettings settings = (JpegFilter.FormatFilter.FilterSettings)((CodecModel.ISettingsSource)filter).ႤႤ();
+			JpegFilter.FormatFilter.FilterSettings settings = (JpegFilter.FormatFilter.FilterSettings)((CodecModel.ISettingsSource)filter).GetSettings();
 			return new ImageEncoders.PsdEncoder.PsdChannelMode
 			{
 				SaveType = (int)kind,

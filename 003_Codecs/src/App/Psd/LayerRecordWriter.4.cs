@@ -160,8 +160,8 @@ namespace App.Psd
 				thumbnailStream = FileHandle.CreateEmptyMemory();
 				ImGearSaveOptions thumbnailOptions = new ImGearSaveOptions();
 				PsdEncoder.PsdChannelMode channelMode = CreateSaveOptions(PsdEncoder.PsdChannelKind.Default);
-				PageWriter thumbnailWriter = PsdEncoder.ႷႭ((ImGearPage)thumbnail, channelMode, true, thumbnailOptions);
-				PsdEncoder.ႤႣ(thumbnail, thumbnailStream, thumbnailOptions, channelMode, thumbnailWriter);
+				PageWriter thumbnailWriter = PsdEncoder.CreateWriter((ImGearPage)thumbnail, channelMode, true, thumbnailOptions);
+				PsdEncoder.Write(thumbnail, thumbnailStream, thumbnailOptions, channelMode, thumbnailWriter);
 				// The compressed thumbnail is padded to an even length, and the padded length is
 				// what goes into dwCompSize.
 				if (thumbnailStream.Length % 2L == 1L)

@@ -29,7 +29,7 @@ namespace AfpPtoca
 		/// The bits of the separations the format defines: cyan, magenta, yellow and black, one bit
 		/// each from the lowest; the bits of the reserved separations 5 to 16 are dropped.
 		/// </summary>
-		public static ushort ႭႳ(ushort mask)
+		public static ushort DefinedSeparations(ushort mask)
 		{
 			return (ushort)(mask & 0x000F);
 		}
@@ -37,7 +37,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Writes a whole number as 12 characters: its sign and 11 digits.
 		/// </summary>
-		public static void ႤႤ(FileHandle stream, int value)
+		public static void WriteInteger(FileHandle stream, int value)
 		{
 			string text = (value < 0 ? "-" : "+") + Math.Abs((long)value).ToString(CultureInfo.InvariantCulture).PadLeft(IntegerLength - 1, '0');
 			stream.WriteBytes(TextBytes.ByteEncoding.GetBytes(text));
@@ -46,7 +46,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Reads a whole number of 12 characters; text that is not a number gives 0.
 		/// </summary>
-		public static int ႭႷ(FileHandle stream)
+		public static int ReadInteger(FileHandle stream)
 		{
 			string text = ReadText(stream, IntegerLength);
 			int value;
@@ -61,7 +61,7 @@ namespace AfpPtoca
 		/// Writes a real number as 14 characters: its sign, a point, eight digits, and the power of
 		/// ten with its sign and two digits. 0 is written "+.00000000e+00".
 		/// </summary>
-		public static void ႤႠ(FileHandle stream, double value)
+		public static void WriteReal(FileHandle stream, double value)
 		{
 			double magnitude = Math.Abs(value);
 			long digits = 0;
@@ -89,7 +89,7 @@ namespace AfpPtoca
 		/// <summary>
 		/// Reads a real number of 14 characters; text that is not a number gives 0.
 		/// </summary>
-		public static double ႭႭ(FileHandle stream)
+		public static double ReadReal(FileHandle stream)
 		{
 			string text = ReadText(stream, RealLength);
 			double value;

@@ -106,7 +106,7 @@ namespace AfpPtoca
 			hdr.nBlockSize = 0;
 			hdr.ctParam.UnitsOfMeasurement = 1;
 			hdr.ctParam.NumColorSeparations = 4;	// CMYK
-			hdr.ctParam.SeparationsBitMask = FileNameHelper.ႭႳ(0x0f);
+			hdr.ctParam.SeparationsBitMask = FileNameHelper.DefinedSeparations(0x0f);
 			hdr.ctParam.HeightInUnits = 0.0;
 			hdr.ctParam.WidthInUnits = 0.0;
 			hdr.ctParam.HeightInPixels = (int)page.DIB.Height;
@@ -118,15 +118,15 @@ namespace AfpPtoca
 			stream.WriteBytes(hdr.sFilename);
 			stream.Seek(0x50L, StreamPosition.BEGIN);
 			stream.WriteInt16((short)hdr.nType);
-			FileNameHelper.ႤႤ(stream, hdr.nBlockSize);
+			FileNameHelper.WriteInteger(stream, hdr.nBlockSize);
 			stream.Seek(0x400L, StreamPosition.BEGIN);
 			stream.WriteByte(hdr.ctParam.UnitsOfMeasurement);
 			stream.WriteByte(hdr.ctParam.NumColorSeparations);
 			stream.WriteInt16((short)hdr.ctParam.SeparationsBitMask);
-			FileNameHelper.ႤႠ(stream, hdr.ctParam.HeightInUnits);
-			FileNameHelper.ႤႠ(stream, hdr.ctParam.WidthInUnits);
-			FileNameHelper.ႤႤ(stream, hdr.ctParam.HeightInPixels);
-			FileNameHelper.ႤႤ(stream, hdr.ctParam.WidthInPixels);
+			FileNameHelper.WriteReal(stream, hdr.ctParam.HeightInUnits);
+			FileNameHelper.WriteReal(stream, hdr.ctParam.WidthInUnits);
+			FileNameHelper.WriteInteger(stream, hdr.ctParam.HeightInPixels);
+			FileNameHelper.WriteInteger(stream, hdr.ctParam.WidthInPixels);
 			stream.WriteByte(hdr.ctParam.ScanDirection);
 			stream.Seek(0x800L, StreamPosition.BEGIN);
 
@@ -195,18 +195,18 @@ namespace AfpPtoca
 
 			hdr.nType = (FileNameHelper.ScitexType)stream.ReadInt16();
 
-			hdr.nBlockSize = FileNameHelper.ႭႷ(stream);
+			hdr.nBlockSize = FileNameHelper.ReadInteger(stream);
 
 			stream.Seek(0x400L, StreamPosition.BEGIN);
 
 			hdr.ctParam.UnitsOfMeasurement = stream.ReadByte();
 			hdr.ctParam.NumColorSeparations = stream.ReadByte();
 			hdr.ctParam.SeparationsBitMask = (ushort)stream.ReadInt16();
-			hdr.ctParam.SeparationsBitMask = FileNameHelper.ႭႳ(hdr.ctParam.SeparationsBitMask);
-			hdr.ctParam.HeightInUnits = FileNameHelper.ႭႭ(stream);
-			hdr.ctParam.WidthInUnits = FileNameHelper.ႭႭ(stream);
-			hdr.ctParam.HeightInPixels = FileNameHelper.ႭႷ(stream);
-			hdr.ctParam.WidthInPixels = FileNameHelper.ႭႷ(stream);
+			hdr.ctParam.SeparationsBitMask = FileNameHelper.DefinedSeparations(hdr.ctParam.SeparationsBitMask);
+			hdr.ctParam.HeightInUnits = FileNameHelper.ReadReal(stream);
+			hdr.ctParam.WidthInUnits = FileNameHelper.ReadReal(stream);
+			hdr.ctParam.HeightInPixels = FileNameHelper.ReadInteger(stream);
+			hdr.ctParam.WidthInPixels = FileNameHelper.ReadInteger(stream);
 			hdr.ctParam.ScanDirection = stream.ReadByte();
 
 			if (hdr.ctParam.HeightInPixels <= 0 || hdr.ctParam.WidthInPixels <= 0)

@@ -46,7 +46,7 @@ namespace MetadataSupport
 		/// format and tag. Reading stops at a block without the resource signature or one that
 		/// runs past the section; the stream is left where reading stopped.
 		/// </summary>
-		public static ImGearMetadataTree ႳႭ(FileHandle stream, ImGearMetadataFormats format, int tag, int length)
+		public static ImGearMetadataTree ReadResourceBlocks(FileHandle stream, ImGearMetadataFormats format, int tag, int length)
 		{
 			ImGearMetadataTree tree = new ImGearMetadataTree(format, tag);
 			long end = stream.Position + length;

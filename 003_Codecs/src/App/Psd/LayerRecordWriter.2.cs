@@ -70,7 +70,7 @@ namespace App.Psd
 			document.lLayer2Read = -1;
 			stream.Order = ByteOrder.BIG_ENDIAN;
 			startPosition = (int)stream.Position;
-			document.psdFileHdr.ႳႣ(stream);
+			document.psdFileHdr.Read(stream);
 			if (readMetadata)
 			{
 				headerTree.Children.Add(new ImGearMetadataLeaf(PsdMetadataFormat, 2100, document.psdFileHdr.aSignature, SignatureDataType, false));
@@ -173,7 +173,7 @@ namespace App.Psd
 			resource = new PsdImageResource();
 			resourcesLength = (uint)stream.ReadInt32();
 			resourcesStart = (int)stream.Position;
-			resourcesTree = MetadataWriter.ႳႭ(stream, PsdMetadataFormat, 2110, (int)resourcesLength);
+			resourcesTree = MetadataWriter.ReadResourceBlocks(stream, PsdMetadataFormat, 2110, (int)resourcesLength);
 			if (readMetadata && resourcesTree != null)
 			{
 				document.GetMetadata().Children.Add(resourcesTree);
@@ -272,11 +272,11 @@ namespace App.Psd
 					while (remaining > 4)
 					{
 						block = new PsdTaggedBlock();
-						block.Ⴜ(stream, document.psdFileHdr);
-						string blockKey = block.ႤႨ();
+						block.ReadHeader(stream, document.psdFileHdr);
+						string blockKey = block.GetKeyText();
 						if (blockKey != null && blockKey == EncodedStrings.StringTableFirst.GetString(1263514864))
 						{
-							blockSize = block.ႤႰ();
+							blockSize = block.GetUnpaddedSize();
 							if ((block.dwLen & 3) != 0)
 							{
 								blockSize += 4u - (block.dwLen & 3u);
@@ -294,8 +294,8 @@ namespace App.Psd
 						}
 						else
 						{
-							block.ႳႣ(stream);
-							otherBlockSize = block.ႤႰ();
+							block.ReadData(stream);
+							otherBlockSize = block.GetUnpaddedSize();
 							if ((block.dwLen & 3) != 0)
 							{
 								otherBlockSize += 4u - (block.dwLen & 3u);

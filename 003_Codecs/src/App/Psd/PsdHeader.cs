@@ -19,7 +19,7 @@ namespace App.Psd
 		/// <summary>
 		/// Reads the header at the stream's position, in the stream's byte order.
 		/// </summary>
-		public void ႳႣ(FileHandle stream)
+		public void Read(FileHandle stream)
 		{
 			aSignature = stream.ReadBytes(4);
 			wVersion = (ushort)stream.ReadInt16();

@@ -19,7 +19,7 @@ namespace App.Psd
 		/// <summary>
 		/// Reads signature, key and length, leaving the stream at the start of the data.
 		/// </summary>
-		public void Ⴜ(FileHandle stream, PsdHeader header)
+		public void ReadHeader(FileHandle stream, PsdHeader header)
 		{
 			// The signature (8BIM, or 8B64 for some blocks) is not checked.
 			stream.ReadBytes(4);
@@ -32,7 +32,7 @@ namespace App.Psd
 		/// Reads the data into lpData and returns the stream to the start of the data; of data that
 		/// runs past the end of the stream, the bytes up to the end are read.
 		/// </summary>
-		public void ႳႣ(FileHandle stream)
+		public void ReadData(FileHandle stream)
 		{
 			stream.Position = m_dataOffest;
 			lpData = stream.ReadBytes((int)System.Math.Max(0L, System.Math.Min(dwLen, stream.Length - m_dataOffest)));
@@ -44,15 +44,15 @@ namespace App.Psd
 		/// </summary>
 		public void Read(FileHandle stream, PsdHeader header)
 		{
-			Ⴜ(stream, header);
-			ႳႣ(stream);
+			ReadHeader(stream, header);
+			ReadData(stream);
 			stream.Position = m_dataOffest + GetSize() - 12;
 		}
 
 		/// <summary>
 		/// The key as text.
 		/// </summary>
-		public string ႤႨ()
+		public string GetKeyText()
 		{
 			return Key == null ? null : TextBytes.ByteEncoding.GetString(Key);
 		}
@@ -60,7 +60,7 @@ namespace App.Psd
 		/// <summary>
 		/// Bytes of the block without the padding of its data: 12 + dwLen.
 		/// </summary>
-		public long ႤႰ()
+		public long GetUnpaddedSize()
 		{
 			return 12L + dwLen;
 		}

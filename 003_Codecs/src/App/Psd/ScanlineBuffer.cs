@@ -24,15 +24,15 @@ namespace App.Psd
         /// <summary>
         /// Moves the stream to this buffer's read position.
         /// </summary>
-        public void ႤႨ()
+        public void SeekToPosition()
         {
             m_Stream.Seek(m_Position, StreamPosition.BEGIN);
         }
 
         /// <summary>
-        /// The shared stream, for reading at this buffer's position (after ႤႨ).
+        /// The shared stream, for reading at this buffer's position (after SeekToPosition).
         /// </summary>
-        public FileHandle ႤႣ()
+        public FileHandle GetStream()
         {
             return m_Stream;
         }
@@ -40,7 +40,7 @@ namespace App.Psd
         /// <summary>
         /// Keeps the stream's present position as this buffer's read position.
         /// </summary>
-        public void ႤႥ()
+        public void KeepPosition()
         {
             m_Position = m_Stream.Position;
         }

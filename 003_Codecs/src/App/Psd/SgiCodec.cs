@@ -817,9 +817,9 @@ namespace App.Psd
                 {
                     for (channel = 0; channel < header.z_size; channel++)
                     {
-                        buffers[channel].ႤႨ();
-                        planes[channel] = buffers[channel].ႤႣ().ReadBytes(width);
-                        buffers[channel].ႤႥ();
+                        buffers[channel].SeekToPosition();
+                        planes[channel] = buffers[channel].GetStream().ReadBytes(width);
+                        buffers[channel].KeepPosition();
                     }
                 }
                 raster = page.DIB.GetRaster(height - row - 1);

@@ -15,7 +15,7 @@ namespace ImageScaling
 		/// <summary>
 		/// Throws when condition is false.
 		/// </summary>
-		public static void ႭႤ(bool condition, string message)
+		public static void Require(bool condition, string message)
 		{
 			if (!condition)
 				Fail(null, message);

@@ -127,7 +127,7 @@ namespace RasterFormats
 				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 4, header.ScanLineWidth, ImGearNativeDataTypes.INT32, true));
 				header.GetMetadata().Children.Add(new ImGearMetadataLeaf(ImGearMetadataFormats.PIX, 5, header.NumberOfLines, ImGearNativeDataTypes.INT32, true));
 			}
-			header.SetPalette(new ImGearRGBQuad[LineBuffer.ႥႳ(header.NumberOfPlanes)]);
+			header.SetPalette(new ImGearRGBQuad[LineBuffer.GetPaletteSize(header.NumberOfPlanes)]);
 			switch (header.NumberOfPlanes)
 			{
 			case 1:

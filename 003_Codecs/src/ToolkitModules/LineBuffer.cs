@@ -8,7 +8,7 @@ namespace ToolkitModules
 		/// <summary>
 		/// The number of palette entries of an indexed image with pixels of the given bit depth.
 		/// </summary>
-		public static int ႥႳ(int bitDepth)
+		public static int GetPaletteSize(int bitDepth)
 		{
 			return 1 << bitDepth;
 		}

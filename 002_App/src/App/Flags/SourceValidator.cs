@@ -46,7 +46,7 @@ namespace App.Flags
 			}
 
 			// The scan result and the decoded message go to the check together, once per call.
-			ImageScaling.Checks.ႭႤ(isDesiredFormat, StringDecoding.StringDecoder2.DecodeString(0x1D626206));
+			ImageScaling.Checks.Require(isDesiredFormat, StringDecoding.StringDecoder2.DecodeString(0x1D626206));
 			#endregion preconditions
 		}
 		#endregion public static methods

@@ -204,7 +204,7 @@ namespace Codecs.Ioca
 				}
 				if ((this.depth == 4 || this.depth == 8) && flag)
 				{
-					this.SetPalette(new ImGearRGBQuad[LineBuffer.ႥႳ((int)this.depth)]);
+					this.SetPalette(new ImGearRGBQuad[LineBuffer.GetPaletteSize((int)this.depth)]);
 					int i = 0;
 					int num5 = 4;
 					while (i < this.GetPalette().Length && array.Length > num5 + 2)

@@ -274,7 +274,7 @@ namespace App.Plotting
 		/// Starts a page: plotter commands are read at once, unless the data opens with an escape
 		/// (a PCL job), which must switch to HP-GL mode with ESC %...B first.
 		/// </summary>
-		private void ႤႳႨ(FileHandle stream)
+		private void BeginPage(FileHandle stream)
 		{
 			long start = stream.Position;
 			byte first = 0;

@@ -14,7 +14,7 @@ namespace App.Plotting
 			bool fContinue = true;
 			int iProcessed = 0;
 
-			ႤႳႨ(gcObjIn);
+			BeginPage(gcObjIn);
 
 			if(!m_bIgnore)
 			{

@@ -46,7 +46,7 @@ namespace PixelProcessing
             else
             {
                 // Clear bit 1024 so that ids differing only in that bit select the same processor.
-                ImGearColorSpaceIDs colorSpaceId = colorSpace.Value & ~(ImGearColorSpaceIDs)1024;
+                ImGearColorSpaceIDs colorSpaceId = colorSpace.Value & ~ImGearColorSpaceIDs.Ex;
 
                 if (colorSpaceId == ImGearColorSpaceIDs.RGB)
                 {

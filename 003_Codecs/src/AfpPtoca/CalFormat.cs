@@ -190,31 +190,31 @@ namespace AfpPtoca
 			{
 				context.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats)2, (int)ImGearFormats.CAL));
 				if (tClassTwoFields.SourceDocId != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceDocID, tClassTwoFields.SourceDocId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceDocID, tClassTwoFields.SourceDocId, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.DestDocId != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DestDocID, tClassTwoFields.DestDocId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DestDocID, tClassTwoFields.DestDocId, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.TextFileId != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.TextFileID, tClassTwoFields.TextFileId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.TextFileID, tClassTwoFields.TextFileId, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.FigureId != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FigureID, tClassTwoFields.FigureId, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FigureID, tClassTwoFields.FigureId, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.SourceGraph != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceGraph, tClassTwoFields.SourceGraph, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.SourceGraph, tClassTwoFields.SourceGraph, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.DocClass != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DocClass, tClassTwoFields.DocClass, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.DocClass, tClassTwoFields.DocClass, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.RasterType != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.RasterType, tClassTwoFields.RasterType, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.RasterType, tClassTwoFields.RasterType, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.Orientation != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Orientation, tClassTwoFields.Orientation, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Orientation, tClassTwoFields.Orientation, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.PelCount != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.PelCount, tClassTwoFields.PelCount, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.PelCount, tClassTwoFields.PelCount, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.Density != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Density, tClassTwoFields.Density, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Density, tClassTwoFields.Density, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.Notes != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Notes, tClassTwoFields.Notes, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.Notes, tClassTwoFields.Notes, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.SpecVersion != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.ApplicationData, tClassTwoFields.SpecVersion, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.ApplicationData, tClassTwoFields.SpecVersion, ImGearNativeDataTypes.NDT_AsciiString, false));
 				if (tClassTwoFields.fosipubid != null)
-					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FOSIPubID, tClassTwoFields.fosipubid, (ImGearNativeDataTypes)8, false));
+					context.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)2, (int)ImGearCALTagIDs.FOSIPubID, tClassTwoFields.fosipubid, ImGearNativeDataTypes.NDT_AsciiString, false));
 			}
 
 			// Orientation: rotation angle followed by line direction
@@ -269,7 +269,7 @@ namespace AfpPtoca
 		public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			ArrayList colorSpaces = new ArrayList();
-			colorSpaces.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
+			colorSpaces.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
 			PageWriter writer = ColorSpaceBuilder.Build(page, colorSpaces, saveOptions, flag);
 			return writer;
 		}
@@ -297,7 +297,7 @@ namespace AfpPtoca
 			ReadContext context = (ReadContext)codecPage;
 			int[] bitDepths = new int[] { 1 };
 			ImGearRasterPage page = new ImGearRasterPage(context.Header.Width, context.Header.Height,
-			                                             new ImGearColorSpace((ImGearColorSpaceIDs)2), bitDepths, false);
+			                                             new ImGearColorSpace(ImGearColorSpaceIDs.Gy), bitDepths, false);
 			page.DIB.ImageResolution = context.Header.Res;
 			page.Metadata.Child = context.GetMetadata();
 			return page;
@@ -417,7 +417,7 @@ namespace AfpPtoca
 			{
 				if (outBuffer == null)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)21, StringDecoderA.DecodeString(1263514830),
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, StringDecoderA.DecodeString(1263514830),
 					                           (int)ImGearFormats.CAL, (int)compression);
 				}
 				WriteHeaderFields(page, stream, context, outBuffer, compression);

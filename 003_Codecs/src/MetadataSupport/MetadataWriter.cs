@@ -94,7 +94,7 @@ namespace MetadataSupport
 			{
 				tree.Children.Remove(existing);
 			}
-			ushort unit = (ushort)(resolution.Units == (ImGearResolutionUnits)3 ? 2 : 1);
+			ushort unit = (ushort)(resolution.Units == ImGearResolutionUnits.CENTIMETERS ? 2 : 1);
 			uint horizontal = resolution.XDenominator != 0 ? (uint)(resolution.XNumerator / resolution.XDenominator) : 0u;
 			uint vertical = resolution.YDenominator != 0 ? (uint)(resolution.YNumerator / resolution.YDenominator) : 0u;
 			byte[] data = new byte[16];

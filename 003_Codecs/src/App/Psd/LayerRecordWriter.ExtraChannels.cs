@@ -20,11 +20,11 @@ namespace App.Psd
 			parent.Children.Add(layerTree);
 			ImGearMetadataTree boundsTree = new ImGearMetadataTree((ImGearMetadataFormats)1150, 1150);
 			layerTree.Children.Add(boundsTree);
-			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 0, layer.dwLeft, (ImGearNativeDataTypes)6, false));
-			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 1, layer.dwTop, (ImGearNativeDataTypes)6, false));
-			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 2, layer.dwRight, (ImGearNativeDataTypes)6, false));
-			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 3, layer.dwBottom, (ImGearNativeDataTypes)6, false));
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 1, layer.wChannels, (ImGearNativeDataTypes)4, false));
+			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 0, layer.dwLeft, ImGearNativeDataTypes.INT32, false));
+			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 1, layer.dwTop, ImGearNativeDataTypes.INT32, false));
+			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 2, layer.dwRight, ImGearNativeDataTypes.INT32, false));
+			boundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 3, layer.dwBottom, ImGearNativeDataTypes.INT32, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 1, layer.wChannels, ImGearNativeDataTypes.NDT_INT16, false));
 			if (layer.lpChannels != null)
 			{
 				ushort[] channelIds = new ushort[layer.lpChannels.Length];
@@ -32,19 +32,19 @@ namespace App.Psd
 				{
 					channelIds[i] = layer.lpChannels[i].wChannelID;
 				}
-				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 2, channelIds, (ImGearNativeDataTypes)4, false));
+				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 2, channelIds, ImGearNativeDataTypes.NDT_INT16, false));
 			}
 			string text = TextBytes.ByteEncoding.GetString(layer.BlendSign);
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 3, text, (ImGearNativeDataTypes)8, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 3, text, ImGearNativeDataTypes.NDT_AsciiString, false));
 			text = TextBytes.ByteEncoding.GetString(layer.BlendKey);
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 4, text, (ImGearNativeDataTypes)8, false));
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 5, layer.bOpacity, (ImGearNativeDataTypes)2, false));
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 6, layer.bClipping, (ImGearNativeDataTypes)2, false));
-			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 7, layer.bFlags, (ImGearNativeDataTypes)2, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 4, text, ImGearNativeDataTypes.NDT_AsciiString, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 5, layer.bOpacity, ImGearNativeDataTypes.BYTE, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 6, layer.bClipping, ImGearNativeDataTypes.BYTE, false));
+			layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 7, layer.bFlags, ImGearNativeDataTypes.BYTE, false));
 			if (layer.lpName != null)
 			{
 				text = TextBytes.ByteEncoding.GetString(layer.lpName);
-				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 10, text, (ImGearNativeDataTypes)8, false));
+				layerTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1126, 10, text, ImGearNativeDataTypes.NDT_AsciiString, false));
 			}
 			// Mask data is written only when the mask record has a nonzero size; the two extra
 			// flag bytes exist only when the size exceeds 20.
@@ -55,16 +55,16 @@ namespace App.Psd
 				layerTree.Children.Add(maskTree);
 				ImGearMetadataTree maskBoundsTree = new ImGearMetadataTree((ImGearMetadataFormats)1150, 1150);
 				maskTree.Children.Add(maskBoundsTree);
-				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 0, mask.dwLeft, (ImGearNativeDataTypes)6, false));
-				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 1, mask.dwTop, (ImGearNativeDataTypes)6, false));
-				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 2, mask.dwRight, (ImGearNativeDataTypes)6, false));
-				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 3, mask.dwBottom, (ImGearNativeDataTypes)6, false));
-				maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 1, mask.bDefColor, (ImGearNativeDataTypes)2, false));
-				maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 2, mask.bFlags, (ImGearNativeDataTypes)2, false));
+				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 0, mask.dwLeft, ImGearNativeDataTypes.INT32, false));
+				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 1, mask.dwTop, ImGearNativeDataTypes.INT32, false));
+				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 2, mask.dwRight, ImGearNativeDataTypes.INT32, false));
+				maskBoundsTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1150, 3, mask.dwBottom, ImGearNativeDataTypes.INT32, false));
+				maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 1, mask.bDefColor, ImGearNativeDataTypes.BYTE, false));
+				maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 2, mask.bFlags, ImGearNativeDataTypes.BYTE, false));
 				if (mask.dwSize > 20u)
 				{
-					maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 3, mask.b36RealFlags, (ImGearNativeDataTypes)2, false));
-					maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 4, mask.b36RealUserBg, (ImGearNativeDataTypes)2, false));
+					maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 3, mask.b36RealFlags, ImGearNativeDataTypes.BYTE, false));
+					maskTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1127, 4, mask.b36RealUserBg, ImGearNativeDataTypes.BYTE, false));
 				}
 			}
 			if (layer.lppAdjust != null)
@@ -78,8 +78,8 @@ namespace App.Psd
 					ImGearMetadataTree entryTree = new ImGearMetadataTree((ImGearMetadataFormats)1128, 1128);
 					adjustTree.Children.Add(entryTree);
 					string key = TextBytes.ByteEncoding.GetString(entry.Key.Length, entry.Key, 0);
-					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 0, key, (ImGearNativeDataTypes)6, false));
-					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 1, entry.lpData, (ImGearNativeDataTypes)2, false));
+					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 0, key, ImGearNativeDataTypes.INT32, false));
+					entryTree.Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)1128, 1, entry.lpData, ImGearNativeDataTypes.BYTE, false));
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace App.Psd
 				// One colour channel, so every other channel counts as extra; these modes leave
 				// skipExtraChannels set, so extras are counted but never added to the DIB.
 				document.nExtraChannels--;
-				info.ColorSpaceValue = (ImGearColorSpaceIDs)3;
+				info.ColorSpaceValue = ImGearColorSpaceIDs.I;
 				colorChannels = 1;
 				break;
 			}
@@ -162,14 +162,14 @@ namespace App.Psd
 			case 8:
 			{
 				document.nExtraChannels--;
-				info.ColorSpaceValue = (ImGearColorSpaceIDs)2;
+				info.ColorSpaceValue = ImGearColorSpaceIDs.Gy;
 				colorChannels = 1;
 				skipExtraChannels = false;
 				break;
 			}
 			case 4:
 			{
-				info.ColorSpaceValue = (ImGearColorSpaceIDs)9;
+				info.ColorSpaceValue = ImGearColorSpaceIDs.CMYK;
 				colorChannels = 4;
 				if (layer != null)
 				{
@@ -182,7 +182,7 @@ namespace App.Psd
 			}
 			default:
 			{
-				info.ColorSpaceValue = (ImGearColorSpaceIDs)1;
+				info.ColorSpaceValue = ImGearColorSpaceIDs.RGB;
 				colorChannels = 3;
 				if (layer != null)
 				{
@@ -229,9 +229,9 @@ namespace App.Psd
 				{
 					// Only colour spaces 1 and 2 take the 256 alpha flag; other spaces instead
 					// mark the first extra channel as unknown.
-					if (info.ColorSpaceValue == (ImGearColorSpaceIDs)1 || info.ColorSpaceValue == (ImGearColorSpaceIDs)2)
+					if (info.ColorSpaceValue == ImGearColorSpaceIDs.RGB || info.ColorSpaceValue == ImGearColorSpaceIDs.Gy)
 					{
-						info.ColorSpaceValue |= (ImGearColorSpaceIDs)256;
+						info.ColorSpaceValue |= ImGearColorSpaceIDs.A;
 					}
 					else
 					{
@@ -242,7 +242,7 @@ namespace App.Psd
 				// flag was set at all.
 				if (document.nExtraChannels > 1 || ((int)info.ColorSpaceValue & 256) == 0)
 				{
-					info.ColorSpaceValue |= (ImGearColorSpaceIDs)1024;
+					info.ColorSpaceValue |= ImGearColorSpaceIDs.Ex;
 				}
 			}
 			if (colorChannels > 0)

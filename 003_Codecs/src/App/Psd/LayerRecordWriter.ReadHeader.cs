@@ -17,20 +17,20 @@ namespace App.Psd
 {
 	internal partial class LayerRecordWriter : App.Imaging.Resampling.RasterCodec
 	{
-		private const ImGearFormats PsdFormatId = (ImGearFormats)16;
-		private const ImGearMetadataFormats PsdMetadataFormat = (ImGearMetadataFormats)16;
+		private const ImGearFormats PsdFormatId = ImGearFormats.PSD;
+		private const ImGearMetadataFormats PsdMetadataFormat = ImGearMetadataFormats.PSD;
 		private const ImGearMetadataFormats AdditionalInfoMetadataFormat = (ImGearMetadataFormats)1128;
-		private const ImGearNativeDataTypes ColorDataType = (ImGearNativeDataTypes)1;
-		private const ImGearNativeDataTypes BinaryDataType = (ImGearNativeDataTypes)2;
-		private const ImGearNativeDataTypes WordDataType = (ImGearNativeDataTypes)4;
-		private const ImGearNativeDataTypes DwordDataType = (ImGearNativeDataTypes)6;
-		private const ImGearNativeDataTypes SignatureDataType = (ImGearNativeDataTypes)13;
-		private const ImGearErrorCodes HeaderSizeErrorCode = (ImGearErrorCodes)10;
-		private const ImGearErrorCodes UnsupportedCompressionErrorCode = (ImGearErrorCodes)15;
-		private const ImGearErrorCodes LayerIndexErrorCode = (ImGearErrorCodes)16;
-		private const ImGearErrorCodes ColorProfileWarningCode = (ImGearErrorCodes)36;
-		private const ImGearResolutionUnits InchUnits = (ImGearResolutionUnits)2;
-		private const ImGearResolutionUnits CentimeterUnits = (ImGearResolutionUnits)3;
+		private const ImGearNativeDataTypes ColorDataType = ImGearNativeDataTypes.INT8S;
+		private const ImGearNativeDataTypes BinaryDataType = ImGearNativeDataTypes.BYTE;
+		private const ImGearNativeDataTypes WordDataType = ImGearNativeDataTypes.NDT_INT16;
+		private const ImGearNativeDataTypes DwordDataType = ImGearNativeDataTypes.INT32;
+		private const ImGearNativeDataTypes SignatureDataType = ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT;
+		private const ImGearErrorCodes HeaderSizeErrorCode = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
+		private const ImGearErrorCodes UnsupportedCompressionErrorCode = ImGearErrorCodes.INVALID_COMPRESSION;
+		private const ImGearErrorCodes LayerIndexErrorCode = ImGearErrorCodes.PAGE_NOT_PRESENT;
+		private const ImGearErrorCodes ColorProfileWarningCode = ImGearErrorCodes.CANT_READ_PROFILE;
+		private const ImGearResolutionUnits InchUnits = ImGearResolutionUnits.INCHES;
+		private const ImGearResolutionUnits CentimeterUnits = ImGearResolutionUnits.CENTIMETERS;
 
 		public override CodecPage CreateReader(FileHandle stream, int pageIndex, bool readMetadata, LoadOptions options)
 		{

@@ -44,7 +44,7 @@ namespace App.Psd
 
 			scanline = new byte[(( wPage * channeldepth ) + 7 ) / 8 ];
 
-			ImGearColorSpace colorSpace = ( saveOptions.ColorSpace.Value != (ImGearColorSpaceIDs)0 ) ? 
+			ImGearColorSpace colorSpace = ( saveOptions.ColorSpace.Value != ImGearColorSpaceIDs.NONE ) ? 
                                         saveOptions.ColorSpace : page.DIB.ColorSpace;
 
 			int totalChannels = saveOptions.ChannelDepths.Length;
@@ -116,7 +116,7 @@ namespace App.Psd
 							scanline[ i ] = (byte)(~scanline[i]);
 					}
 
-					if ( colorSpace.Color == (ImGearColorSpaceIDs)9 )
+					if ( colorSpace.Color == ImGearColorSpaceIDs.CMYK )
 					{
 						if ( nChan < 4 )
 						{
@@ -199,8 +199,8 @@ namespace App.Psd
                 
             var psdsave = (PsdSaveContext)saveOptions;
 
-            if (compression == (ImGearCompressions)0)
-				compression = (ImGearCompressions)1;
+            if (compression == ImGearCompressions.AUTO)
+				compression = ImGearCompressions.NONE;
 
             PageWriter imageIO = BeginSave( imagePage, saveOptions, compression, psdOptions );
 
@@ -208,7 +208,7 @@ namespace App.Psd
             {
                 if ( imageIO == null )
                     ImGearException.ThrowError(
-                        (ImGearErrorCodes)21,
+                        ImGearErrorCodes.CANT_SAVE_FORMAT,
                         StringTableFirst.GetString(1263514858), 16,
                         (int)compression
                     );
@@ -287,7 +287,7 @@ namespace App.Psd
 			}
 			else
 			{
-				ImGearException.ThrowError( (ImGearErrorCodes)10, StringTableFirst.GetString(1263514843), (int)(fileStream.Position - startPos) );
+				ImGearException.ThrowError( ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514843), (int)(fileStream.Position - startPos) );
 			}
 
 			return rc;

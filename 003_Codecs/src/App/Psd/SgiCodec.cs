@@ -17,19 +17,19 @@ namespace App.Psd
         private const ushort SgiMagic = 474;
         private const int HeaderSize = 512;
         private const int SgiMetadataTag = 18;
-        private const ImGearFormats SgiFormatId = (ImGearFormats)18;
+        private const ImGearFormats SgiFormatId = ImGearFormats.SGI;
         private const ImGearMetadataFormats SgiMetadataFormat = (ImGearMetadataFormats)18;
-        private const ImGearCompressions CompressionAuto = (ImGearCompressions)0;
-        private const ImGearCompressions CompressionNone = (ImGearCompressions)1;
-        private const ImGearCompressions CompressionRle = (ImGearCompressions)8;
-        private const ImGearColorSpaceIDs ColorSpaceRgb = (ImGearColorSpaceIDs)1;
-        private const ImGearColorSpaceIDs ColorSpaceGray = (ImGearColorSpaceIDs)2;
-        private const ImGearColorSpaceIDs ColorSpaceRgbAlpha = (ImGearColorSpaceIDs)257;
-        private const ImGearColorSpaceIDs ColorSpaceGrayAlpha = (ImGearColorSpaceIDs)258;
-        private const ImGearNativeDataTypes NativeByte = (ImGearNativeDataTypes)2;
-        private const ImGearNativeDataTypes NativeUShort = (ImGearNativeDataTypes)3;
-        private const ImGearNativeDataTypes NativeUInt = (ImGearNativeDataTypes)5;
-        private const ImGearNativeDataTypes NativeByteArray = (ImGearNativeDataTypes)13;
+        private const ImGearCompressions CompressionAuto = ImGearCompressions.AUTO;
+        private const ImGearCompressions CompressionNone = ImGearCompressions.NONE;
+        private const ImGearCompressions CompressionRle = ImGearCompressions.RLE;
+        private const ImGearColorSpaceIDs ColorSpaceRgb = ImGearColorSpaceIDs.RGB;
+        private const ImGearColorSpaceIDs ColorSpaceGray = ImGearColorSpaceIDs.Gy;
+        private const ImGearColorSpaceIDs ColorSpaceRgbAlpha = ImGearColorSpaceIDs.RGBA;
+        private const ImGearColorSpaceIDs ColorSpaceGrayAlpha = ImGearColorSpaceIDs.GyA;
+        private const ImGearNativeDataTypes NativeByte = ImGearNativeDataTypes.BYTE;
+        private const ImGearNativeDataTypes NativeUShort = ImGearNativeDataTypes.WORD;
+        private const ImGearNativeDataTypes NativeUInt = ImGearNativeDataTypes.ImGearNTULong;
+        private const ImGearNativeDataTypes NativeByteArray = ImGearNativeDataTypes.BYTE_ARRAY_INDIRECT;
 
         private class SgiHeader : CodecPage
         {
@@ -575,7 +575,7 @@ namespace App.Psd
             {
                 if (writer == null)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringTableFirst.GetString(1263514818), 18, (int)compression);
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514818), 18, (int)compression);
                 }
                 sgiOptions = (SgiCodec.SgiSaveOptions)options;
                 sgiOptions.bSaveCompressed = compression == CompressionRle;
@@ -614,15 +614,15 @@ namespace App.Psd
             position = stream.Position;
             if (position != HeaderSize)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringTableFirst.GetString(1263514822), (int)position);
+                ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514822), (int)position);
             }
             if (header.magic != SgiMagic)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringDecoderC.DecodeString(1263514819), (int)header.magic);
+                ImGearException.ThrowError(ImGearErrorCodes.CANT_DETECT_FORMAT, EncodedStrings.StringDecoderC.DecodeString(1263514819), (int)header.magic);
             }
             if (header.color_map == 3)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)12, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
+                ImGearException.ThrowError(ImGearErrorCodes.CANT_DETECT_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
                 return header;
             }
             header.SetMetadata(new ImGearMetadataTree(SgiMetadataFormat, SgiMetadataTag));
@@ -872,7 +872,7 @@ namespace App.Psd
                     }
                 default:
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)10, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, EncodedStrings.StringTableFirst.GetString(1263514817), (int)header.color_map);
                         break;
                     }
             }

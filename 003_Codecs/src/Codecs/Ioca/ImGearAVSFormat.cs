@@ -122,7 +122,7 @@ namespace Codecs.Ioca
 
 	internal sealed class BlockStream : CompressedStream
 	{
-		private const ImGearErrorCodes SegmentNotFoundError = (ImGearErrorCodes)23;
+		private const ImGearErrorCodes SegmentNotFoundError = ImGearErrorCodes.DATA_STREAM_INCOMPLETE;
 
 		private ushort	block_size;
 		private int		read_pos;

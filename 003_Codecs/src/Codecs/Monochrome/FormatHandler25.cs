@@ -421,18 +421,18 @@ namespace Codecs.Monochrome
         {
             _ = (XpmOptions)options;
             ArrayList arrayList = new ArrayList();
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 2, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 3, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 4, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 5, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 6, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 7, 0, null));
-            arrayList.Add(new ColorSpaceEntry((ImGearColorSpaceIDs)3, 8, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 2, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 3, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 4, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 5, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 6, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 7, 0, null));
+            arrayList.Add(new ColorSpaceEntry(ImGearColorSpaceIDs.I, 8, 0, null));
             PageWriter writer = ColorSpaceBuilder.Build(page, arrayList, saveOptions, requirePalette);
             if (requirePalette && writer != null && writer.ColorSpaceAttribs.Palette == null)
             {
-                ImGearException.ThrowError((ImGearErrorCodes)3, StringDecoderC.DecodeString(1263514863));
+                ImGearException.ThrowError(ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE, StringDecoderC.DecodeString(1263514863));
             }
             return writer;
         }
@@ -642,7 +642,7 @@ namespace Codecs.Monochrome
             {
                 if (writer == null)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)21, StringTableSecond.GetString(1263514862), 44, (int)compression);
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, StringTableSecond.GetString(1263514862), 44, (int)compression);
                 }
                 XpmImageState state = new XpmImageState();
                 WriteHeader(page, stream, writer, state);
@@ -658,23 +658,23 @@ namespace Codecs.Monochrome
             if (state.nColors <= 2)
             {
                 depths = new int[1] { 1 };
-                colorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)3);
+                colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                 state.Decoder = new RowDecoder(DecodeMonoRow);
             }
             else if (state.nColors <= 256)
             {
                 depths = new int[1] { state.BitDepth };
-                colorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)3);
+                colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.I);
                 state.Decoder = new RowDecoder(DecodeIndexedRow);
             }
             else
             {
                 depths = new int[3] { 8, 8, 8 };
-                colorSpace = new ImGearColorSpace((ImGearColorSpaceIDs)1);
+                colorSpace = new ImGearColorSpace(ImGearColorSpaceIDs.RGB);
                 state.Decoder = new RowDecoder(DecodeRgbRow);
             }
             ImGearRasterPage page = new ImGearRasterPage(state.Width, state.Height, colorSpace, depths, false);
-            if (colorSpace.Value == (ImGearColorSpaceIDs)3 && state.GetPalette() != null)
+            if (colorSpace.Value == ImGearColorSpaceIDs.I && state.GetPalette() != null)
             {
                 for (int i = 0; i < state.nColors && i < state.GetPalette().Length; i++)
                 {
@@ -902,12 +902,12 @@ namespace Codecs.Monochrome
                     }
                     else
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(1263514853));
+                        ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableFirst.GetString(1263514853));
                     }
                 }
                 if (lineBytes.Length < start + (long)page.DIB.Width * codeLength)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(1263514853));
+                    ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableFirst.GetString(1263514853));
                 }
                 int bit = 0;
                 int byteIndex = 0;
@@ -937,7 +937,7 @@ namespace Codecs.Monochrome
                     {
                         entry = FindPaletteEntry(code, state);
                     }
-                    if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)3)
+                    if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.I)
                     {
                         switch (page.DIB.ChannelDepths[0])
                         {
@@ -962,7 +962,7 @@ namespace Codecs.Monochrome
                                 break;
                         }
                     }
-                    else if (page.DIB.ColorSpace.Value == (ImGearColorSpaceIDs)1)
+                    else if (page.DIB.ColorSpace.Value == ImGearColorSpaceIDs.RGB)
                     {
                         rowBuffer[x * 3] = entry.color.Blue;
                         rowBuffer[x * 3 + 1] = entry.color.Green;
@@ -996,7 +996,7 @@ namespace Codecs.Monochrome
             public XpmImageState()
             {
                 Resolution = default(ImGearResolution);
-                Resolution.Units = (ImGearResolutionUnits)2;
+                Resolution.Units = ImGearResolutionUnits.INCHES;
                 Resolution.XNumerator = Resolution.YNumerator = 300;
                 Resolution.XDenominator = Resolution.YDenominator = 1;
             }
@@ -1136,7 +1136,7 @@ namespace Codecs.Monochrome
                             Palettes[index].symbolic = tokens[i + 1];
                             break;
                         case XpmColorKind.UNDEFINED:
-                            ImGearException.ThrowError((ImGearErrorCodes)10, StringTableFirst.GetString(1263514827));
+                            ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514827));
                             break;
                     }
                 }
@@ -1159,7 +1159,7 @@ namespace Codecs.Monochrome
                     char[] chars = line.ToCharArray();
                     if (chars[0] != '"' || chars[chars.Length - 1] != ',' || line.Length < 1 + CharsPerPix)
                     {
-                        ImGearException.ThrowError((ImGearErrorCodes)10, StringTableFirst.GetString(1263514877));
+                        ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514877));
                     }
                     Palettes[i].name = FormatHandler25.CopySubstring(line, 1, CharsPerPix);
                     line = FormatHandler25.CopySubstring(line, 1 + CharsPerPix, line.Length - 1 - CharsPerPix);
@@ -1327,7 +1327,7 @@ namespace Codecs.Monochrome
                         }
                         if (nColors < 0 || nColors > stream.Length)
                         {
-                            ImGearException.ThrowError((ImGearErrorCodes)10, StringTableThird.GetString(1263514870));
+                            ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableThird.GetString(1263514870));
                         }
                         ReadColors(stream);
                         break;
@@ -1336,13 +1336,13 @@ namespace Codecs.Monochrome
                 }
                 if (Height <= 0 || Width <= 0 || nColors < 0 || (long)Width * Height > stream.Length)
                 {
-                    ImGearException.ThrowError((ImGearErrorCodes)10, StringTableThird.GetString(1263514870));
+                    ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableThird.GetString(1263514870));
                 }
             }
 
             public override ImGearCompressions GetCompression()
             {
-                return (ImGearCompressions)1;
+                return ImGearCompressions.NONE;
             }
         }
 

@@ -150,7 +150,7 @@ namespace Codecs.Monochrome
 				(
 				file_header.Width,
 				file_header.Height,
-				new ImGearColorSpace((ImGearColorSpaceIDs)3),
+				new ImGearColorSpace(ImGearColorSpaceIDs.I),
 				tmp,
 				false);
 
@@ -310,7 +310,7 @@ namespace Codecs.Monochrome
 			using (PageWriter xerox_data = BeginSave(page, options, compression, saveOptions))
 			{
 				if (xerox_data == null)
-					ImGearException.ThrowError((ImGearErrorCodes)21, EncodedStrings.StringTableThird.GetString(0x4B4FB4EA), 42, (int)compression);
+					ImGearException.ThrowError(ImGearErrorCodes.CANT_SAVE_FORMAT, EncodedStrings.StringTableThird.GetString(0x4B4FB4EA), 42, (int)compression);
 			}
 		}
 
@@ -356,7 +356,7 @@ namespace Codecs.Monochrome
 			// The XOR distance is limited to 5..8 and the version to 0 or 1; anything else is
 			// treated as a corrupt file.
 			if (data_header[10] != SOI || version < 0 || version > 1 || xor_distance < 5 || xor_distance > 8 || row_bits <= 0)
-				ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4EA));
+				ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringDecoderB.DecodeString(0x4B4FB4EA));
 
 			// Eight extra entries hold the trailing mode byte that a raw row carries after its
 			// pixels.
@@ -371,7 +371,7 @@ namespace Codecs.Monochrome
 
 				if (mode > MODE3)
 				{
-					ImGearException.ThrowError((ImGearErrorCodes)15, EncodedStrings.StringTableFirst.GetString(0x4B4FB4E3));
+					ImGearException.ThrowError(ImGearErrorCodes.INVALID_COMPRESSION, EncodedStrings.StringTableFirst.GetString(0x4B4FB4E3));
 				}
 				else if (mode == RAW)
 				{
@@ -481,7 +481,7 @@ namespace Codecs.Monochrome
 						// A run that would overflow the row, or a negative count, aborts decoding
 						// rather than writing past the buffer.
 						if (zero_count < 0 || zero_count + 4 > row_bits - position)
-							ImGearException.ThrowError((ImGearErrorCodes)18, EncodedStrings.StringTableFirst.GetString(0x4B4FB4ED));
+							ImGearException.ThrowError(ImGearErrorCodes.CANT_READ_PIXELS, EncodedStrings.StringTableFirst.GetString(0x4B4FB4ED));
 						App.Imaging.ArrayHelper.Fill(current_row, position, zero_count, (byte)0);
 						position += zero_count;
 						for (int bit = 3; bit >= 0; bit--)
@@ -591,7 +591,7 @@ namespace Codecs.Monochrome
 			public ImageHeader( )
 			{
 				res = new ImGearResolution();
-				res.Units = (ImGearResolutionUnits)2;
+				res.Units = ImGearResolutionUnits.INCHES;
 				res.XNumerator=res.YNumerator=0;res.XDenominator=res.YDenominator=1;
 
             }
@@ -638,7 +638,7 @@ namespace Codecs.Monochrome
 			/// </summary>
 			public override ImGearCompressions GetCompression()
 			{
-				return (ImGearCompressions)1;
+				return ImGearCompressions.NONE;
 			}
 	 
 			#endregion

@@ -72,20 +72,20 @@ namespace Codecs.Monochrome
 			if (readMetadata)
 			{
 				record.SetMetadata(new ImGearMetadataTree((ImGearMetadataFormats)33, 33));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1104, record.Header.BitsPerPixel, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1114, record.Header.BlockLen, (ImGearNativeDataTypes)6, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1106, record.Header.Format, (ImGearNativeDataTypes)2, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1105, record.Header.Comp, (ImGearNativeDataTypes)2, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, TextBytes.ByteEncoding.GetString(record.Header.String.Length, record.Header.String, 0), (ImGearNativeDataTypes)8, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1100, record.Header.Yorg, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1113, record.Header.YSeparator, (ImGearNativeDataTypes)4, false));
-				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1112, record.Header.XSeparator, (ImGearNativeDataTypes)4, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1104, record.Header.BitsPerPixel, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1114, record.Header.BlockLen, ImGearNativeDataTypes.INT32, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1106, record.Header.Format, ImGearNativeDataTypes.BYTE, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1105, record.Header.Comp, ImGearNativeDataTypes.BYTE, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1107, record.Header.CompVers, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1111, record.Header.DispMethod, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1110, record.Header.BlockType, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1115, TextBytes.ByteEncoding.GetString(record.Header.String.Length, record.Header.String, 0), ImGearNativeDataTypes.NDT_AsciiString, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1109, record.Header.Xaxis, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1108, record.Header.YAspect, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1101, record.Header.Xorg, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1100, record.Header.Yorg, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1113, record.Header.YSeparator, ImGearNativeDataTypes.NDT_INT16, false));
+				record.GetMetadata().Children.Add(new ImGearMetadataLeaf((ImGearMetadataFormats)33, 1112, record.Header.XSeparator, ImGearNativeDataTypes.NDT_INT16, false));
 			}
 			return record;
 		}
@@ -93,7 +93,7 @@ namespace Codecs.Monochrome
 		public override PageWriting.PageWriter CreateWriter(ImGearRasterPage page, CodecModel.LoadOptions options, ImGearCompressions compression, ImGearSaveOptions saveOptions, bool flag)
 		{
 			System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-			arrayList.Add(new CodecColorSpaces.ColorSpaceEntry((ImGearColorSpaceIDs)3, 1, 0, null));
+			arrayList.Add(new CodecColorSpaces.ColorSpaceEntry(ImGearColorSpaceIDs.I, 1, 0, null));
 			return CodecColorSpaces.ColorSpaceBuilder.Build(page, arrayList, saveOptions, flag);
 		}
 
@@ -125,8 +125,8 @@ namespace Codecs.Monochrome
 			RasterFormatHandler.PageRecord record = (RasterFormatHandler.PageRecord)codecPage;
 			// Height and Width are signed shorts in the header, so a negative stored value is
 			// passed through as a negative size.
-			ImGearRasterPage imGearRasterPage = new ImGearRasterPage((int)record.Header.Width, (int)record.Header.Height, new ImGearColorSpace((ImGearColorSpaceIDs)2), new int[1] { 1 }, false);
-			ImGearResolution imGearResolution = new ImGearResolution((ImGearResolutionUnits)1);
+			ImGearRasterPage imGearRasterPage = new ImGearRasterPage((int)record.Header.Width, (int)record.Header.Height, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[1] { 1 }, false);
+			ImGearResolution imGearResolution = new ImGearResolution(ImGearResolutionUnits.METERS);
 			// A zero numerator with denominator 1 gives a resolution of 0, since the header
 			// carries no resolution value.
 			imGearResolution.XNumerator = imGearResolution.YNumerator = 0;
@@ -171,9 +171,9 @@ namespace Codecs.Monochrome
 				// FillPage uses to pick DecodeGroup3 over DecodeGroup4.
 				if (Header.Format != 2)
 				{
-					return (ImGearCompressions)3;
+					return ImGearCompressions.CCITT_G4;
 				}
-				return (ImGearCompressions)4;
+				return ImGearCompressions.CCITT_G3;
 			}
 		}
 

@@ -36,16 +36,16 @@ namespace Codecs.Monochrome {
         // X11 byte and bit order.
         const uint MostSignificantFirst = 1;
 
-        const ImGearColorSpaceIDs   IndexedColorSpace       = (ImGearColorSpaceIDs) 3;
-        const ImGearColorSpaceIDs   RgbColorSpace           = (ImGearColorSpaceIDs) 1;
-        const ImGearColorSpaceIDs   DefaultColorSpace       = (ImGearColorSpaceIDs) 1024;
-        const ImGearNativeDataTypes UInt32DataType          = (ImGearNativeDataTypes) 6;
-        const ImGearCompressions    Uncompressed            = (ImGearCompressions) 1;
-        const ImGearErrorCodes      ErrorUnsupportedVersion = (ImGearErrorCodes) 2;
-        const ImGearErrorCodes      ErrorMissingPalette     = (ImGearErrorCodes) 3;
-        const ImGearErrorCodes      ErrorInvalidHeaderValue = (ImGearErrorCodes) 10;
-        const ImGearErrorCodes      WarningUnexpectedEnd    = (ImGearErrorCodes) 18;
-        const ImGearErrorCodes      ErrorNullWriter         = (ImGearErrorCodes) 21;
+        const ImGearColorSpaceIDs   IndexedColorSpace       = ImGearColorSpaceIDs.I;
+        const ImGearColorSpaceIDs   RgbColorSpace           = ImGearColorSpaceIDs.RGB;
+        const ImGearColorSpaceIDs   DefaultColorSpace       = ImGearColorSpaceIDs.Unknown;
+        const ImGearNativeDataTypes UInt32DataType          = ImGearNativeDataTypes.INT32;
+        const ImGearCompressions    Uncompressed            = ImGearCompressions.NONE;
+        const ImGearErrorCodes      ErrorUnsupportedVersion = ImGearErrorCodes.NOT_IMPLEMENTED_YET;
+        const ImGearErrorCodes      ErrorMissingPalette     = ImGearErrorCodes.PARAMETER_HAS_INVALID_VALUE;
+        const ImGearErrorCodes      ErrorInvalidHeaderValue = ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT;
+        const ImGearErrorCodes      WarningUnexpectedEnd    = ImGearErrorCodes.CANT_READ_PIXELS;
+        const ImGearErrorCodes      ErrorNullWriter         = ImGearErrorCodes.CANT_SAVE_FORMAT;
 
         private enum MetadataTag {
             header_size         = 1,

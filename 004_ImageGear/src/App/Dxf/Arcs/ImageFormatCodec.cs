@@ -10,11 +10,11 @@ namespace App.Dxf.Arcs
     internal class ImageFormatCodec : FormatPlugins.FormatFilter
     {
         private const ImGearFormats FormatId = (ImGearFormats)64;
-        private const ImGearErrorCodes InvalidParameterError = (ImGearErrorCodes)2;
-        private const ImGearErrorCodes NullParameterError = (ImGearErrorCodes)4;
-        private const ImGearErrorCodes ConversionFailedError = (ImGearErrorCodes)35;
-        private const ImGearColorSpaceIDs VectorPageColorSpaceId = (ImGearColorSpaceIDs)1;
-        private const ImGearSavingModes RasterSavingMode = (ImGearSavingModes)0;
+        private const ImGearErrorCodes InvalidParameterError = ImGearErrorCodes.NOT_IMPLEMENTED_YET;
+        private const ImGearErrorCodes NullParameterError = ImGearErrorCodes.INVALID_TYPE;
+        private const ImGearErrorCodes ConversionFailedError = ImGearErrorCodes.INTERNAL_FAILURE;
+        private const ImGearColorSpaceIDs VectorPageColorSpaceId = ImGearColorSpaceIDs.RGB;
+        private const ImGearSavingModes RasterSavingMode = ImGearSavingModes.OVERWRITE;
         private const ImGearSavingFormats RasterSavingFormat = (ImGearSavingFormats)14;
 
         #region Private constructor

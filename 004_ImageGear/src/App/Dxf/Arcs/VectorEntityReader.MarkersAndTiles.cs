@@ -293,7 +293,7 @@ namespace App.Dxf.Arcs
 			case 4: {
 					reader.ReadByte();
 					Ccitt.BitPackEncoder decoder = new Ccitt.BitPackEncoder(false, false);
-					page = new ImGearRasterPage(width, height, new ImGearColorSpace((ImGearColorSpaceIDs)3), new int[] { 1 }, true);
+					page = new ImGearRasterPage(width, height, new ImGearColorSpace(ImGearColorSpaceIDs.I), new int[] { 1 }, true);
 					page.DIB.Palette = new ImGearRGBQuad[2];
 					page.DIB.Palette[0].Red = page.DIB.Palette[0].Green = page.DIB.Palette[0].Blue = 0;
 					page.DIB.Palette[1].Red = page.DIB.Palette[1].Green = page.DIB.Palette[1].Blue = 255;

@@ -41,7 +41,7 @@ namespace App.Plotting
 					hpgl[0] = gcObjIn.ReadByte();
 					hpgl[0] = (byte)(char.ToUpper((char)hpgl[0]));
 
-					if(hpgl[0] != 27)
+					if(hpgl[0] != EscapeChar)
 					{
 						if(hpgl[0] == '@')
 						{
@@ -72,131 +72,131 @@ namespace App.Plotting
 
 					switch(retVal)
 					{
-						case 4:
+						case (int)HpglInstruction.HPGL_INST_BP:
 							SkipLabelText(gcObjIn);
 							break;
 
-						case 5:
+						case (int)HpglInstruction.HPGL_INST_BR:
 							DrawSplineCurve(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 6:
+						case (int)HpglInstruction.HPGL_INST_BZ:
 							pageBreak = false;
 							DrawBezierCurve(gcObjIn);
 							break;
 
-						case 13:
+						case (int)HpglInstruction.HPGL_INST_DF:
 							ResetPlotState(gcObjIn);
 							break;
 
-						case 14:
+						case (int)HpglInstruction.HPGL_INST_DI:
 							ReadFontAngle(gcObjIn);
 							break;
 
-						case 15:
+						case (int)HpglInstruction.HPGL_INST_DR:
 							SetFontAngleFromScale(gcObjIn);
 							break;
 
-						case 16:
+						case (int)HpglInstruction.HPGL_INST_DT:
 							m_Term = gcObjIn.ReadByte();
 							break;
 
-						case 17:
+						case (int)HpglInstruction.HPGL_INST_EA:
 							DrawPolylineStrip(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 18:
+						case (int)HpglInstruction.HPGL_INST_EP:
 							BeginPolygon2(gcObjIn);
 							break;
 
-						case 19:
+						case (int)HpglInstruction.HPGL_INST_ER:
 							DrawPolylineBox(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 22:
+						case (int)HpglInstruction.HPGL_INST_FT:
 							ReadFillPattern(gcObjIn);
 							break;
 
-						case 21:
+						case (int)HpglInstruction.HPGL_INST_FP:
 							FillPolygon(gcObjIn);
 							break;
 
-						case 24:
+						case (int)HpglInstruction.HPGL_INST_IN:
 							ResetPlotter(gcObjIn);
 							iProcessed--;
 							break;
 					
-						case 25:
+						case (int)HpglInstruction.HPGL_INST_IP:
 							ReadPlotWindow(gcObjIn);
 							break;
 
-						case 53:
+						case (int)HpglInstruction.HPGL_INST_SC:
 							ReadScale(gcObjIn);
 							break;
 
-						case 54:
+						case (int)HpglInstruction.HPGL_INST_SD:
 							ParseFontCommand(gcObjIn);
 							break;
 
-						case 55:
+						case (int)HpglInstruction.HPGL_INST_SI:
 							ReadCharacterSize(gcObjIn);
 							break;
 
-						case 59:
+						case (int)HpglInstruction.HPGL_INST_SR:
 							ReadCharacterSizePercent(gcObjIn);
 							break;
 
-						case 56:
+						case (int)HpglInstruction.HPGL_INST_SL:
 							ReadFontSlant(gcObjIn);
 							break;
 
-						case 27:
+						case (int)HpglInstruction.HPGL_INST_LB:
 							DrawText(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 69:
+						case (int)HpglInstruction.HPGL_INST_ESC:
 							ProcessEscapeSequence(gcObjIn);
 							iProcessed--;
 							break;
 
-						case 39:
+						case (int)HpglInstruction.HPGL_INST_PA:
 							ParsePolygonCommand(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 40:
+						case (int)HpglInstruction.HPGL_INST_PC:
 							SetPaletteEntry(gcObjIn);
 							break;
 
-						case 44:
+						case (int)HpglInstruction.HPGL_INST_PR:
 							ParseMoveDrawCommand(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 45:
+						case (int)HpglInstruction.HPGL_INST_PS:
 							SkipField(gcObjIn);
 							break;
 
-						case 49:
+						case (int)HpglInstruction.HPGL_INST_RA:
 							DrawRectangleOutline(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 51:
+						case (int)HpglInstruction.HPGL_INST_RR:
 							DrawFilledRectangle(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 0:
+						case (int)HpglInstruction.HPGL_INST_AA:
 							DrawArcSegment(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 70:
+						case (int)HpglInstruction.HPGL_INST_PG:
 							// Consecutive page commands count as one break; this one is ignored
 							// while nothing has been drawn since the last break.
 							if(!pageBreak)
@@ -221,7 +221,7 @@ namespace App.Plotting
 							}
 							break;
 
-						case 1:
+						case (int)HpglInstruction.HPGL_INST_AF:
 							HandlePageCommand(gcObjIn);
 
 							if(m_nPageToRead < m_nCurrentPage)
@@ -237,96 +237,96 @@ namespace App.Plotting
 							pageBreak = true;
 							break;
 
-						case 2:
+						case (int)HpglInstruction.HPGL_INST_AR:
 							DrawCircularArc(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 3:
+						case (int)HpglInstruction.HPGL_INST_AT:
 							DrawBezierSegment(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 8:
+						case (int)HpglInstruction.HPGL_INST_CI:
 							DrawEllipse(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 9:
+						case (int)HpglInstruction.HPGL_INST_CP:
 							AdvanceText(gcObjIn);
 							break;
 
-						case 20:
+						case (int)HpglInstruction.HPGL_INST_EW:
 							DrawArc(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 28:
+						case (int)HpglInstruction.HPGL_INST_LT:
 							SetLineStyle(gcObjIn);
 							break;
 
-						case 41:
+						case (int)HpglInstruction.HPGL_INST_PD:
 							ParseVectorCommand(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 42:
+						case (int)HpglInstruction.HPGL_INST_PE:
 							ParsePlotCommands(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 43:
+						case (int)HpglInstruction.HPGL_INST_PM:
 							BeginPolygon(gcObjIn);
 							break;
 
-						case 46:
+						case (int)HpglInstruction.HPGL_INST_PT:
 							ReadPenSpacing(gcObjIn);
 							break;
 
-						case 47:
+						case (int)HpglInstruction.HPGL_INST_PU:
 							ClosePolygon(gcObjIn);
 							break;
 
-						case 48:
+						case (int)HpglInstruction.HPGL_INST_PW:
 							ComputePenThickness(gcObjIn);
 							break;
 						
-						case 50:
+						case (int)HpglInstruction.HPGL_INST_RO:
 							BeginRotatedBlock(gcObjIn);
 							break;
 
-						case 58:
+						case (int)HpglInstruction.HPGL_INST_SP:
 							SetPenNumber(gcObjIn);
 							break;
 
-						case 61:
+						case (int)HpglInstruction.HPGL_INST_TL:
 							ReadTickLength(gcObjIn);
 							break;
 
-						case 63:
+						case (int)HpglInstruction.HPGL_INST_UL:
 							ReadPenPattern(gcObjIn);
 							break;
 
-						case 65:
+						case (int)HpglInstruction.HPGL_INST_WG:
 							DrawArc2(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 66:
+						case (int)HpglInstruction.HPGL_INST_WU:
 							ReadWidthType(gcObjIn);
 							break;
 
-						case 67:
+						case (int)HpglInstruction.HPGL_INST_XT:
 							DrawHorizontalTicks(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 68:
+						case (int)HpglInstruction.HPGL_INST_YT:
 							DrawVerticalTicks(gcObjIn);
 							pageBreak = false;
 							break;
 
-						case 71:
+						case (int)HpglInstruction.HPGL_INSTR_CO:
 							ReadLabel(gcObjIn);
 							break;
 
@@ -376,16 +376,16 @@ namespace App.Plotting
 
 			// ESC has no second letter and always maps to index 0x45 (69), which dispatches to
 			// ProcessEscapeSequence.
-			if(first == 27)
+			if(first == EscapeChar)
 			{
-				return 0x45;
+				return (int)HpglInstruction.HPGL_INST_ESC;
 			}
 
 			second = (byte)(char.ToUpper((char)buf[1]));
 
 			// Returns the mnemonic's index, or -1 if none of the 72 entries match, which falls to
 			// the default case.
-			for(int i = 0; i < 72; i++)
+			for(int i = 0; i < (int)HpglInstruction.HPGL_INST_LAST; i++)
 			{
 				if(first == (byte)mnemonics[i][0] && second == (byte)mnemonics[i][1])
 				{

@@ -90,13 +90,12 @@ namespace App.Psd
 		private static byte[] BuildSrgbTable(int size)
 		{
 			float value = 0f;
-			byte[] table = null;
-			table = new byte[1024];
+			byte[] table = new byte[1024];
 			for (int index = 0; index < table.Length; index++)
 			{
 				// Normalises the index to 0..1 over the table, e.g. index 1023 gives 1.0 and index
 				// 0 gives 0.0.
-				value = (float)index / (float)(table.Length - 1);
+				value = (float)index / (table.Length - 1);
 				if (value <= 0f)
 				{
 					value = 0f;
@@ -105,7 +104,7 @@ namespace App.Psd
 				{
 					// Above the linear threshold the power curve applies, exponent 1/2.4; for
 					// value 1.0 this gives 1.055 - 0.055 = 1.0, stored as 255.
-					value = (float)(1.055 * Math.Pow((double)value, 0.4166666666666667) - 0.055);
+					value = (float)(1.055 * Math.Pow(value, 0.4166666666666667) - 0.055);
 				}
 				else
 				{
@@ -114,7 +113,7 @@ namespace App.Psd
 					value = 12.92f * value;
 				}
 				// The cast truncates rather than rounds, so a product of 254.9 stores 254.
-				table[index] = (byte)((double)value * 255.0);
+				table[index] = (byte)(value * 255.0);
 			}
 			return table;
 		}

@@ -1,5 +1,5 @@
 <%@ Page Language="C#" %>
-<%-- The viewer controls of the web part on one page (W4): ScriptManager serves their scripts from
+<%-- The viewer controls of the web part on one page: ScriptManager serves their scripts from
      Imaging.dll; the page shows web/App_Data/images/sample.png, which run writes. The controls
      point their image URLs at ImageGear19.axd and Image.png beside the page, where web.config
      registers the handler. --%>

@@ -1,5 +1,5 @@
 // STAND-IN for xsp4's server loop. Debian's mono-xsp4 4.2 does not start on Mono 6.8
-// (TypeLoadException on Mono.Security.Protocol.Tls types, mono/mono#18500), and its
+// (TypeLoadException on Mono.Security.Protocol.Tls types), and its
 // XSPWebSource needs the same types. This host keeps the rest of the stack the same: Mono's
 // System.Web runs the site in its own application domain (ApplicationHost), with the same
 // web.config, bin/ and handlers; only the listening socket is an HttpListener.

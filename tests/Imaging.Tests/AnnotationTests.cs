@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// A1-A9: annotation marks on a page.
+	// Annotation marks on a page.
 	public class AnnotationTests
 	{
 		static ImGearRasterPage GrayPage(int width, int height, byte value)
@@ -40,7 +40,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A1_MarksAreAddedOrderedGroupedAndRemovedWithEvents()
+		public void MarksAreAddedOrderedGroupedAndRemovedWithEvents()
 		{
 			ImGearARTPage page = new ImGearARTPage();
 			ArrayList added = new ArrayList(), removed = new ArrayList(), zOrder = new ArrayList(), selected = new ArrayList();
@@ -96,7 +96,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A1_IdsContinueAfterRemovalAndGroupsTakeTheirMarksAlong()
+		public void IdsContinueAfterRemovalAndGroupsTakeTheirMarksAlong()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
@@ -117,7 +117,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A2_A3_XmlWrittenThenReadBackGivesTheSameMarks()
+		public void XmlWrittenThenReadBackGivesTheSameMarks()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
@@ -170,7 +170,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A2_UnknownMarksAreDroppedWithAnEventAndFilledAndHollowKindsKeepTheirType()
+		public void UnknownMarksAreDroppedWithAnEventAndFilledAndHollowKindsKeepTheirType()
 		{
 			ImGearARTPageXML pageXml = new ImGearARTPageXML();
 			ImGearARTGroupXML group = new ImGearARTGroupXML { Name = "g" };
@@ -193,7 +193,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A4_BinaryFormatRoundTrip()
+		public void BinaryFormatRoundTrip()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
@@ -234,7 +234,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A4_OtherStreamsAndMissingPagesLeaveThePageEmpty()
+		public void OtherStreamsAndMissingPagesLeaveThePageEmpty()
 		{
 			MemoryStream junk = new MemoryStream(new byte[200]);
 			Assert.False(ArtPageWriter.IsArtStream(junk));
@@ -252,7 +252,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A5_StatisticsOfARectangleAndALineInInches()
+		public void StatisticsOfARectangleAndALineInInches()
 		{
 			// 300 by 150 pixels at 300 dpi: 1 by 0.5 inches.
 			ImGearARTRectangle rect = new ImGearARTRectangle(new ImGearRectangle(0, 0, 300, 150), null);
@@ -279,7 +279,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A6_CoordinatesConvertThroughTheDisplayAndLayoutFollowsOrientation()
+		public void CoordinatesConvertThroughTheDisplayAndLayoutFollowsOrientation()
 		{
 			// A 4 by 4 page fitted into an 8 by 8 view: each image pixel is 2 device pixels.
 			ImGearPageDisplay display = new ImGearPageDisplay(GrayPage(4, 4, 0));
@@ -298,7 +298,7 @@ namespace Imaging.Tests
 				Assert.Equal(new ImGearPoint(6, 2), points[0]);
 
 				// Marks mirrored left to right: image (1, 2) is device (6, 4) for both overloads,
-				// drawing (A7) and hit testing (A8).
+				// drawing and hit testing.
 				page.Orientation = new ImGearOrientation(ImGearOrientationModes.TOP_RIGHT);
 				ImGearARTFilledRectangle dot = new ImGearARTFilledRectangle();
 				dot.Bounds = new ImGearRectangle(1, 2, 1, 1);
@@ -338,7 +338,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A7_BurnInPaintsUnderAFilledRectangleAndEncryptionScramblesTheImage()
+		public void BurnInPaintsUnderAFilledRectangleAndEncryptionScramblesTheImage()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
@@ -393,7 +393,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A8_HitTestFindsTheFrontmostVisibleMark()
+		public void HitTestFindsTheFrontmostVisibleMark()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);
@@ -420,7 +420,7 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
-		public void A9_CopyAndCutCollectMarksAndPasteAppendsThemWithNewIds()
+		public void CopyAndCutCollectMarksAndPasteAppendsThemWithNewIds()
 		{
 			int lineId, rectId;
 			ImGearARTPage page = LineAndRectangle(out lineId, out rectId);

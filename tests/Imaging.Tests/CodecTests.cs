@@ -12,7 +12,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F2 Sun Raster and F3 PNM: files built here are found through the registered filters,
+	// Sun Raster and PNM: files built here are found through the registered filters,
 	// loaded, written from just behind the save licence check and read back.
 	[Collection("File formats")]
 	public class CodecTests

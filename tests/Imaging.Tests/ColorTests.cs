@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// C9: convert colour space, change channel depths, remove a channel.
-	// C10: alpha: composite over a background, premultiply and unpremultiply.
+	// Convert colour space, change channel depths, remove a channel.
+	// Alpha: composite over a background, premultiply and unpremultiply.
 	public class ColorTests
 	{
 		// A one-row page holding the samples given, pixel after pixel.

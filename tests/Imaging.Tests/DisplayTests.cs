@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// C15: display a page.
+	// Display a page.
 	public class DisplayTests
 	{
 		// A gray page whose pixel (x, y) is 16 * x + 64 * y.

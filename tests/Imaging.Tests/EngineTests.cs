@@ -63,7 +63,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C11: scramble and unscramble a region with a password.
+	// Scramble and unscramble a region with a password.
 	public class ScramblerTests
 	{
 		[Fact]
@@ -96,7 +96,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C5: rotate by right angles and flip.
+	// Rotate by right angles and flip.
 	public class RotationTests
 	{
 		[Fact]
@@ -167,7 +167,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C4: resize, crop, resize canvas.
+	// Resize, crop, resize canvas.
 	public class ResizeTests
 	{
 		[Fact]
@@ -226,7 +226,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C6: local threshold on 8-bit gray only.
+	// Local threshold on 8-bit gray only.
 	public class BinarizeTests
 	{
 		[Fact]
@@ -248,7 +248,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C7: find, add and remove tilt.
+	// Find, add and remove tilt.
 	public class TiltTests
 	{
 		[Fact]
@@ -284,7 +284,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C8: merge two pages.
+	// Merge two pages.
 	public class MergeTests
 	{
 		[Fact]
@@ -336,7 +336,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C13: white balance and the RAW colour matrix.
+	// White balance and the RAW colour matrix.
 	public class WhiteBalanceTests
 	{
 		[Fact]
@@ -353,7 +353,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C14: the metadata dictionary.
+	// The metadata dictionary.
 	public class MetadataDictionaryTests
 	{
 		[Fact]
@@ -367,7 +367,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C12: colour reduction to a palette of the asked size.
+	// Colour reduction to a palette of the asked size.
 	public class ReductionTests
 	{
 		// Four flat blocks of red, green, blue and white, 8 by 8 pixels in all.

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// C2: contrast.
+	// Contrast.
 	public class ContrastTests
 	{
 		sealed class AddTen : IImGearPixelProcessor
@@ -57,7 +57,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C3: filters.
+	// Filters.
 	public class ConvolutionTests
 	{
 		[Fact]
@@ -151,7 +151,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C4 and C6 on 1-bit pages: resize with each interpolation, despeckle.
+	// 1-bit pages: resize with each interpolation, despeckle.
 	public class BinaryFilterTests
 	{
 		[Fact]
@@ -221,7 +221,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C16: processing checks. Each check passes the licence check first, so without a licence
+	// Processing checks. Each check passes the licence check first, so without a licence
 	// only a null page is answered (false); any page is refused.
 	public class ProcessingCheckTests
 	{
@@ -237,7 +237,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C2-C12: every public start of the engines checks the licence first.
+	// Every public start of the engines checks the licence first.
 	public class ProcessingLicenceTests
 	{
 		static object Argument(System.Type type)

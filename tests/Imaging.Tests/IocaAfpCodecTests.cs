@@ -12,7 +12,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F8 WPG, F11 CUT, F13 Scitex CT, F15 CALS, F16 IOCA, F17 IOCA in MO:DCA, F20 ITMG, F23 PTOCA:
+	// WPG, CUT, Scitex CT, CALS, IOCA, IOCA in MO:DCA, ITMG, PTOCA:
 	// files built here are read through the registered filters where detection can find them (or
 	// through the codec, past detection), written from just behind the save licence check and
 	// read back.
@@ -40,7 +40,7 @@ namespace Imaging.Tests
 			return page;
 		}
 
-		// ---- F16 IOCA ----
+		// ---- IOCA ----
 
 		[Fact]
 		public void IocaSavesAndReadsBackEachFaxCoding()
@@ -91,7 +91,7 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.INVALID_COMPRESSION, e.ErrorCode);
 		}
 
-		// ---- F17 IOCA in MO:DCA ----
+		// ---- IOCA in MO:DCA ----
 
 		[Fact]
 		public void ModcaAppendsPagesAndReadsEach()
@@ -121,7 +121,7 @@ namespace Imaging.Tests
 			Assert.Throws<EndOfStreamException>(() => Read(codec, Cut(file, 40)));
 		}
 
-		// ---- F20 ITMG ----
+		// ---- ITMG ----
 
 		[Fact]
 		public void ItmgSavesGroup4AndReadsBack()
@@ -155,7 +155,7 @@ namespace Imaging.Tests
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[] { 0x6E, 0x6E, 0x0A, 0x01 }))));
 		}
 
-		// ---- F15 CALS ----
+		// ---- CALS ----
 
 		[Fact]
 		public void CalsSavesAndReadsBack()
@@ -179,7 +179,7 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearOrientationModes.TOP_LEFT, back.Orientation.Value);
 		}
 
-		// ---- F11 CUT ----
+		// ---- CUT ----
 
 		[Fact]
 		public void CutSavesRunsAndReadsBack()
@@ -218,7 +218,7 @@ namespace Imaging.Tests
 			Assert.Throws<EndOfStreamException>(() => Read(codec, Cut(file, 10)));
 		}
 
-		// ---- F13 Scitex CT ----
+		// ---- Scitex CT ----
 
 		[Fact]
 		public void ScitexSavesCmykPlanesAndReadsBack()
@@ -254,7 +254,7 @@ namespace Imaging.Tests
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(new byte[79]))));
 		}
 
-		// ---- F8 WPG ----
+		// ---- WPG ----
 
 		// A WPG file: the 16-byte header, a bitmap record (type 11) and the end record (16).
 		static byte[] Wpg(ushort width, ushort height, ushort depth, byte[] rle)
@@ -308,7 +308,7 @@ namespace Imaging.Tests
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(file))));
 		}
 
-		// ---- F23 PTOCA ----
+		// ---- PTOCA ----
 
 		static byte[] Field(uint type, params byte[] data)
 		{

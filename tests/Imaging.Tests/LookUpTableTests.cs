@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// C1: build, combine and apply look-up tables.
+	// Build, combine and apply look-up tables.
 	public class LookUpTableTests
 	{
 		static ImGearFullLUT Inverting()
@@ -88,7 +88,7 @@ namespace Imaging.Tests
 		}
 	}
 
-	// C17: licence settings; with no valid licence the check refuses.
+	// Licence settings; with no valid licence the check refuses.
 	public class LicenseTests
 	{
 		[Fact]

@@ -11,7 +11,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F4 XWD, F5 WBMP, F7 Interpress, F14 XPM, F18 BTR and F19 the DC DC format: files built here
+	// XWD, WBMP, Interpress, XPM, BTR and the DC DC format: files built here
 	// are read through the registered filters where detection can find them, written from just
 	// behind the save licence check and read back.
 	[Collection("File formats")]
@@ -22,7 +22,7 @@ namespace Imaging.Tests
 			Files.Register(new XwdCodec(), new MonochromeFormat(), new FormatHandler25(), new PagedRasterFormat(), new Codecs.Monochrome.RasterFormatHandler());
 		}
 
-		// ---- F4 XWD ----
+		// ---- XWD ----
 
 		// The 100-byte XWD header (version 7, no window name): format, depth, size, bits per pixel,
 		// bytes per line, visual class, masks and colour map size.
@@ -141,7 +141,7 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 1, 0, 1, 0, 0 }, Row(Load(lsb), 0));
 		}
 
-		// ---- F5 WBMP ----
+		// ---- WBMP ----
 
 		// Type 0, fixed header 0, width and height as 7-bit groups, rows padded to a byte; 1 is white.
 		static readonly byte[] WbmpFile = { 0, 0, 10, 2, 0xA0, 0x40, 0x01, 0xC0 };
@@ -191,7 +191,7 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[] { 1, 0, 1, 0, 0, 0, 0, 0, 0, 1 }, Row(page, 0));
 		}
 
-		// ---- F7 Interpress ----
+		// ---- Interpress ----
 
 		// 8 x 3 at 300 dpi. Row 0 raw (0xA5, then next mode 2); row 1 coded: patterns 1000 and 0001,
 		// end of row with mode 1; row 2 coded 1000 1000, XORed with row 1, then end of image.
@@ -249,7 +249,7 @@ namespace Imaging.Tests
 			Assert.Throws<EndOfStreamException>(() => Read(codec, InterpressFile(InterpressFormat.RAW, new byte[] { 0xA5 })));
 		}
 
-		// ---- F14 XPM ----
+		// ---- XPM ----
 		// The keywords of the format (the header line, the colour keys, the symbolic names) come
 		// from the string tables, so reading stays with them; detection, the numbers, the pixel
 		// codes and the colours written as hexadecimal are the codec's own.
@@ -309,7 +309,7 @@ namespace Imaging.Tests
 			Assert.Equal((ImGearErrorCodes)3, Assert.Throws<ImGearException>(() => Save(codec, noPalette, ImGearCompressions.NONE)).ErrorCode);
 		}
 
-		// ---- F19 DC DC ----
+		// ---- DC DC ----
 
 		// The 512-byte big-endian header: signature 0xDCDC, origin, size, bits per pixel, the
 		// compression byte and the format byte (2: Group 3 one-dimensional, filled least
@@ -360,7 +360,7 @@ namespace Imaging.Tests
 				Assert.Throws<ImGearException>(() => Read(codec, DcDcFile(8, 2, 1, 0x00, 0x80, 0, 0))).ErrorCode);
 		}
 
-		// ---- F18 BTR ----
+		// ---- BTR ----
 
 		static ImGearRasterPage BtrPage(int yResolution)
 		{

@@ -15,7 +15,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// V3 DWG/DXF, V4 DWF and V5 U3D through the codecs and the native engines' stand-ins in
+	// DWG/DXF, DWF and U3D through the codecs and the native engines' stand-ins in
 	// stubs/native (built by `make -C stubs/native`, found on LD_LIBRARY_PATH). Saving starts just
 	// behind the save licence check: the codecs' own SavePage stops at it.
 	[Collection("File formats")]

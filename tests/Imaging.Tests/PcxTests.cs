@@ -10,7 +10,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F22: DCX pages read and written through the PCX codec; the format list is shared, so the
+	// DCX pages read and written through the PCX codec; the format list is shared, so the
 	// classes that register formats run one after another.
 	[Collection("File formats")]
 	public class PcxTests

@@ -10,7 +10,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F21: PSD files with layers, built here, found through the registered filter and loaded with
+	// PSD files with layers, built here, found through the registered filter and loaded with
 	// their composite image and layers; pages written from just behind the save licence check and
 	// read back.
 	[Collection("File formats")]

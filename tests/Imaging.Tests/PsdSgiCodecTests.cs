@@ -11,7 +11,7 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// F6 MSP, F9 SGI RGB, F10 the 1-bit SGI-tagged format, F12 GEM IMG and F21 PSD: files built
+	// MSP, SGI RGB, the 1-bit SGI-tagged format, GEM IMG and PSD: files built
 	// here are found through the registered filters, loaded, and (R/W formats) written from just
 	// behind the save licence check and read back.
 	[Collection("File formats")]
@@ -22,7 +22,7 @@ namespace Imaging.Tests
 			Files.Register(new RasterFormatHandler(), new RasterPageFormat(), new SgiCodec());
 		}
 
-		// ---- F6 MSP ----
+		// ---- MSP ----
 
 		// A 32-byte MSP header (little-endian words), the checksum the XOR of the first twelve.
 		static byte[] MspHeader(bool version2, int width, int height)
@@ -83,7 +83,7 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[10], Row(Load(longRun), 0));
 		}
 
-		// ---- F10 the 1-bit SGI-tagged format ----
+		// ---- 1-bit SGI-tagged format ----
 
 		[Fact]
 		public void SgiTaggedPageDecodesItsRows()
@@ -111,7 +111,7 @@ namespace Imaging.Tests
 			Assert.Equal(new byte[] { 1, 1, 0, 0, 0, 0, 1, 1 }, Row(page, 1));
 		}
 
-		// ---- F12 GEM IMG ----
+		// ---- GEM IMG ----
 
 		// GEM header: version 1, 8 words, planes, pattern length, pixel size, line width, lines.
 		static byte[] GemHeader(int planes, int patternLength, int width, int height)
@@ -163,7 +163,7 @@ namespace Imaging.Tests
 			Assert.Equal(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, e.ErrorCode);
 		}
 
-		// ---- F9 SGI RGB ----
+		// ---- SGI RGB ----
 
 		static byte[] SgiHeader(int storage, int dimension, int width, int height, int channels)
 		{

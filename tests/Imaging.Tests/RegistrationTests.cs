@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// F1: registering the formats. Initialize checks the licence first and, refused, adds nothing;
+	// Registering the formats. Initialize checks the licence first and, refused, adds nothing;
 	// behind that check AddFormats appends its codecs to a filter list, which then finds them.
 	[Collection("File formats")]
 	public class RegistrationTests

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// W2 and W3 on SQL: the site's SQL provider and SQL annotation connection, as web/web.config
+	// Page images and annotations on SQL: the site's SQL provider and SQL annotation connection, as web/web.config
 	// sets them, against the SQL Server stand-in serving a SQLite file that the test seeds.
 	public class SqlTests : IDisposable
 	{

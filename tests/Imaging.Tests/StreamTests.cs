@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// C18: buffered reading of streams, with read-ahead for streams that can't seek.
+	// Buffered reading of streams, with read-ahead for streams that can't seek.
 	public class StreamTests
 	{
 		// A stream that hands out its bytes once, front to back, as a network stream would.

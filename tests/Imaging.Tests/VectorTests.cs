@@ -9,8 +9,8 @@ using static Imaging.Tests.Files;
 
 namespace Imaging.Tests
 {
-	// V1 HPGL: detection and page counting run in managed code alone (no drawing is built);
-	// V7 the vector page: its operations and rasterizing a page without a drawing.
+	// HPGL: detection and page counting run in managed code alone (no drawing is built);
+	// The vector page: its operations and rasterizing a page without a drawing.
 	public class VectorTests
 	{
 		static int CountPages(string text)
@@ -131,7 +131,7 @@ namespace Imaging.Tests
 			Assert.Equal(3, raster.DIB.ChannelCount);
 		}
 
-		// V2 CGM: a binary metafile built here, element by element (big-endian words: class << 12 |
+		// CGM: a binary metafile built here, element by element (big-endian words: class << 12 |
 		// id << 5 | parameter length, then the parameters padded to an even length).
 		static void Element(System.Collections.Generic.List<byte> data, int elementClass, int id, params byte[] parameters)
 		{
@@ -311,7 +311,7 @@ namespace Imaging.Tests
 			Assert.False(format.CanSavePage(null, ImageGear.Formats.ImGearCompressions.AUTO, null));
 		}
 
-		// V6 DGN: a design file built here. 32-bit values are middle-endian (high word first, each
+		// DGN: a design file built here. 32-bit values are middle-endian (high word first, each
 		// word little-endian); doubles are VAX D-float.
 		static byte[] Middle32(params int[] values)
 		{

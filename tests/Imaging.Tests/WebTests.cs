@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// W1, W2, W6: the web part's handler pieces, the file provider and the licence settings (the
+	// The web part's handler pieces, the file provider and the licence settings (the
 	// handler serving pages runs in WebUiTests, inside the site).
 	public class WebTests : IDisposable
 	{

@@ -18,9 +18,8 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-	// W1 (page images through the handler), W3 (annotations per page in files, XML and the
-	// viewer's shape objects), W4 (viewer controls with their scripts and styles), W5 (evaluation
-	// watermark).
+	// Page images through the handler, annotations per page in files, XML and the viewer's
+	// shape objects, viewer controls with their scripts and styles, the evaluation watermark.
 	public class WebUiTests : IDisposable
 	{
 		readonly string root = Path.Combine(Path.GetTempPath(), "webuitests-" + Guid.NewGuid().ToString("N"));

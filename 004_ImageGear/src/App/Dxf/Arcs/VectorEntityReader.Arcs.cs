@@ -402,7 +402,7 @@ namespace App.Dxf.Arcs {
         /// <param name="length"> The length of the element.</param>
         /// <param name="parent"> The block that receives the arc outside a figure.</param>
         /// <param name="elementId"> The identifier of the element.</param>
-        private void ReadBulgeArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
+        private void ReadEllipticalArc(ToolkitModules.FileHandle reader, int length, nint parent, ushort elementId) {
             nint hFigure = currentFigure;
             nint hArcAbv = IntPtr.Zero;
             nint hContentAbv = IntPtr.Zero;

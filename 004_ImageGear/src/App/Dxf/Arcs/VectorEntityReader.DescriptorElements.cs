@@ -50,7 +50,7 @@ namespace App.Dxf.Arcs
 			m_singleWord = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadFlagAndValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+        private void ReadColorSelectionMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -132,7 +132,7 @@ namespace App.Dxf.Arcs
 			m_integerValue = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadRunLengthRow(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+        private void ReadLinePattern(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			long start;
 			int index;
@@ -179,7 +179,7 @@ namespace App.Dxf.Arcs
 			base.SetLinePattern(index, size, pattern);
 		}
 
-        private void ReadSecondValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+        private void ReadEdgeWidthMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -188,7 +188,7 @@ namespace App.Dxf.Arcs
 			edgeWidthMode = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadThirdValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+        private void ReadLineWidthMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -197,7 +197,7 @@ namespace App.Dxf.Arcs
 			m_lineWidthMode = (ushort) ReadInt16Value(reader);
 		}
 
-        private void ReadIndexedValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+        private void ReadMarkerSizeMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -305,7 +305,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.fillcount = Math.Max(m_styleTable.fillcount, index + 1);
 		}
 
-		private void ReadColor(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadEdgeList(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int index;
 			ElementHandlerBase.EdgeStyle[] styles;
@@ -329,7 +329,7 @@ namespace App.Dxf.Arcs
 			m_styleTable.edgecount = Math.Max(m_styleTable.edgecount, index + 1);
 		}
 
-		private void ReadStyleCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadRealPrecision(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int form, exponent, mantissa;
 			{
@@ -352,7 +352,7 @@ namespace App.Dxf.Arcs
 							RealPrecision = 0;
 		}
 
-		private void ReadIndexValue(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadColorIndexPrecision(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -361,7 +361,7 @@ namespace App.Dxf.Arcs
 			colorIndexPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadTypeCode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadIndexPrecision(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -370,7 +370,7 @@ namespace App.Dxf.Arcs
 			m_indexPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadAttributeIndex(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadVdcIntegerPrecision(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			{
 				if (length >= 31)
@@ -379,7 +379,7 @@ namespace App.Dxf.Arcs
 			this.vdcIntegerPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadHorizontalMode(ToolkitModules.FileHandle reader, int length, IntPtr userData)
+		private void ReadVdcRealPrecision(ToolkitModules.FileHandle reader, int length, IntPtr userData)
 		{
 			int form = 0, exponent = 0, mantissa = 0;
 			{

@@ -34,7 +34,7 @@ namespace App.Dxf.Arcs
 		#endregion
 
 		#region !--- Marker Blocks ---!
-		private void ReadTimedBlock(ToolkitModules.FileHandle reader, int length, IntPtr handle)
+		private void ReadPolymarker(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr marker = CreateMarkerEntity();
 			IntPtr insert = IntPtr.Zero;
@@ -344,7 +344,7 @@ namespace App.Dxf.Arcs
 		#endregion
 
 		#region !--- Named Blocks ---!
-		private void ReadEntryNames(ToolkitModules.FileHandle reader, int length, IntPtr handle)
+		private void ReadSegment(ToolkitModules.FileHandle reader, int length, IntPtr handle)
 		{
 			IntPtr block = IntPtr.Zero;
 			IntPtr container = IntPtr.Zero;

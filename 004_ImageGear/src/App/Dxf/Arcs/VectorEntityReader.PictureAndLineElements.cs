@@ -11,7 +11,7 @@ namespace App.Dxf.Arcs
 {
 	internal partial class VectorEntityReader : ElementHandlerBase
 	{
-		private void ReadBaseBundleIndex(FileHandle reader, int length, IntPtr parent)
+		private void ReadColorPrecision(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -20,7 +20,7 @@ namespace App.Dxf.Arcs
 			this.colorPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadPalette(FileHandle reader, int length, IntPtr parent)
+		private void ReadMaximumColorIndex(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -55,7 +55,7 @@ namespace App.Dxf.Arcs
 			maxColorIndex = count;
 		}
 
-		private void ReadBaseWidthAndApply(FileHandle reader, int length, IntPtr parent)
+		private void ReadVdcType(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -65,7 +65,7 @@ namespace App.Dxf.Arcs
 			ResetViewportExtents();
 		}
 
-		private void ReadBundleAdjust(FileHandle reader, int length, IntPtr parent)
+		private void ReadIntegerPrecision(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -74,7 +74,7 @@ namespace App.Dxf.Arcs
 			integerPrecision = ReadVariableInt(reader, integerPrecision);
 		}
 
-		private void ReadStateFlagAndFinish(FileHandle reader, int length, IntPtr parent)
+		private void ReadColorModel(FileHandle reader, int length, IntPtr parent)
 		{
 			if (length >= 31)
 			{
@@ -98,7 +98,7 @@ namespace App.Dxf.Arcs
 			InDefaults = false;
 		}
 
-		private bool TryReadEntityRecords(FileHandle reader, int length, IntPtr parent)
+		private bool TrySkipToPicture(FileHandle reader, int length, IntPtr parent)
 		{
 			currentAttributes = defaultAttributes;
 			reader.Seek(-2L, StreamPosition.CURRENT);
@@ -443,7 +443,7 @@ namespace App.Dxf.Arcs
 			ParseElement(reader, block, -1);
 		}
 
-		private void ApplyFigureAttribute(FileHandle reader, int length, IntPtr parent)
+		private void StartNewRegion(FileHandle reader, int length, IntPtr parent)
 		{
 			IntPtr figure = currentFigure;
 			int result = 0;

@@ -29,7 +29,7 @@ namespace App.Dxf.Arcs
 					keepReading = false;
 					break;
 				case MetafileElementCode.BEGIN_PICTURE:
-					keepReading = TryReadEntityRecords(reader, length, handle);
+					keepReading = TrySkipToPicture(reader, length, handle);
 					skipParameters = false;
 					break;
 				case MetafileElementCode.BEGIN_PICTURE_BODY:
@@ -40,7 +40,7 @@ namespace App.Dxf.Arcs
 					keepReading = false;
 					break;
 				case MetafileElementCode.BEGIN_SEGMENT:
-					ReadEntryNames(reader, length, handle);
+					ReadSegment(reader, length, handle);
 					skipParameters = false;
 					break;
 				case MetafileElementCode.BEGIN_FIGURE:
@@ -59,25 +59,25 @@ namespace App.Dxf.Arcs
 					ReadSingleWord(reader, length, handle);
 					break;
 				case MetafileElementCode.VDC_TYPE:
-					ReadBaseWidthAndApply(reader, length, handle);
+					ReadVdcType(reader, length, handle);
 					break;
 				case MetafileElementCode.INTEGER_PRECISION:
-					ReadBundleAdjust(reader, length, handle);
+					ReadIntegerPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.REAL_PRECISION:
-					ReadStyleCode(reader, length, handle);
+					ReadRealPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.INDEX_PRECISION:
-					ReadTypeCode(reader, length, handle);
+					ReadIndexPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.COLOR_PRECISION:
-					ReadBaseBundleIndex(reader, length, handle);
+					ReadColorPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.COLOR_INDEX_PRECISION:
-					ReadIndexValue(reader, length, handle);
+					ReadColorIndexPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.MAXIMUM_COLOUR_INDEX:
-					ReadPalette(reader, length, handle);
+					ReadMaximumColorIndex(reader, length, handle);
 					break;
 				case MetafileElementCode.METAFILE_DEFAULTS_REPLACEMENT:
 					ReadFlaggedPass(reader, length, handle);
@@ -86,22 +86,22 @@ namespace App.Dxf.Arcs
 					ReadStringRecord(reader, length, handle);
 					break;
 				case MetafileElementCode.COLOR_MODEL:
-					ReadStateFlagAndFinish(reader, length, handle);
+					ReadColorModel(reader, length, handle);
 					break;
 				case MetafileElementCode.SCALING_MODE:
 					SkipRecordWord(reader, length, ref handle);
 					break;
 				case MetafileElementCode.COLOR_SELECTION_MODE:
-					ReadFlagAndValue(reader, length, handle);
+					ReadColorSelectionMode(reader, length, handle);
 					break;
 				case MetafileElementCode.LINE_WIDTH_SPECIFICATION_MODE:
-					ReadThirdValue(reader, length, handle);
+					ReadLineWidthMode(reader, length, handle);
 					break;
 				case MetafileElementCode.MARKER_SIZE_SPECIFICATION_MODE:
-					ReadIndexedValue(reader, length, handle);
+					ReadMarkerSizeMode(reader, length, handle);
 					break;
 				case MetafileElementCode.EDGE_WIDTH_SPECIFICATION_MODE:
-					ReadSecondValue(reader, length, handle);
+					ReadEdgeWidthMode(reader, length, handle);
 					break;
 				case MetafileElementCode.VDC_EXTENT:
 					ReadVdcExtent(reader, length, ref handle);
@@ -122,19 +122,19 @@ namespace App.Dxf.Arcs
 					ReadFillList(reader, length, handle);
 					break;
 				case MetafileElementCode.EDGE_REPRESENTATION:
-					ReadColor(reader, length, handle);
+					ReadEdgeList(reader, length, handle);
 					break;
 				case MetafileElementCode.INTERIOR_STYLE_SPECIFICATION_MODE:
 					ReadIntegerValue(reader, length, handle);
 					break;
 				case MetafileElementCode.LINE_AND_EDGE_TYPE_DEFINITION:
-					ReadRunLengthRow(reader, length, handle);
+					ReadLinePattern(reader, length, handle);
 					break;
 				case MetafileElementCode.VDC_INTEGER_PRECISION:
-					ReadAttributeIndex(reader, length, handle);
+					ReadVdcIntegerPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.VDC_REAL_PRECISION:
-					ReadHorizontalMode(reader, length, handle);
+					ReadVdcRealPrecision(reader, length, handle);
 					break;
 				case MetafileElementCode.CLIP_RECTANGLE:
 					if (stopAtClipRectangle)
@@ -151,7 +151,7 @@ namespace App.Dxf.Arcs
 					}
 					break;
 				case MetafileElementCode.NEW_REGION:
-					ApplyFigureAttribute(reader, length, handle);
+					StartNewRegion(reader, length, handle);
 					break;
 				case MetafileElementCode.TRANSPARENT_CELL_COLOR:
 					StoreColorEntry(reader, length, handle);
@@ -163,7 +163,7 @@ namespace App.Dxf.Arcs
 					EmitPolyline(reader, length, handle, true);
 					break;
 				case MetafileElementCode.POLYMARKER:
-					ReadTimedBlock(reader, length, handle);
+					ReadPolymarker(reader, length, handle);
 					break;
 				case MetafileElementCode.TEXT:
 				case MetafileElementCode.RESTRICTED_TEXT:
@@ -199,7 +199,7 @@ namespace App.Dxf.Arcs
 					break;
 				case MetafileElementCode.ELLIPTICAL_ARC:
 				case MetafileElementCode.ELLIPTICAL_ARC_CLOSE:
-					ReadBulgeArc(reader, length, handle, code);
+					ReadEllipticalArc(reader, length, handle, code);
 					break;
 				case MetafileElementCode.CONNECTING_EDGE:
 					CreateConnection(reader, length, handle);

@@ -535,7 +535,7 @@ namespace App.Plotting
 			ResetDefaults();
 		}
 
-		void SkipLabelText(FileHandle reader)
+		void SkipBeginPlot(FileHandle reader)
 		{
 			byte tempValue;
 			while (true)
@@ -566,7 +566,7 @@ namespace App.Plotting
 			return;
 		}
 
-		void DrawBezierSegment(FileHandle reader)
+		void DrawThreePointArc(FileHandle reader)
 		{
 			float fRealStartX = m_fXPos;
 			float fRealStartY = m_fYPos;

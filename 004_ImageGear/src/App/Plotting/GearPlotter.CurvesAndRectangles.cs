@@ -228,7 +228,7 @@ namespace App.Plotting
         /// fifth vertex repeats the start point so that the polyline is closed. The current
         /// position is not moved.
         /// </summary>
-        void DrawPolylineStrip(ToolkitModules.FileHandle reader)
+        void DrawPolylineBoxAbsolute(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             int nDialog = 0;
@@ -406,7 +406,7 @@ namespace App.Plotting
         /// This is the same as the relative filled rectangle, except that the opposite corner is in
         /// absolute coordinates.
         /// </summary>
-        void DrawRectangleOutline(ToolkitModules.FileHandle reader)
+        void DrawFilledRectangleAbsolute(ToolkitModules.FileHandle reader)
         {
             float fDialog = 0.0f, fDialog2 = 0.0f;
             IntPtr hBlocks = IntPtr.Zero, hRect = IntPtr.Zero, hVertexes = IntPtr.Zero;
@@ -465,7 +465,7 @@ namespace App.Plotting
         /// already open. Nothing happens when no polygon is open or the pen is up. The reader is
         /// not read.
         /// </summary>
-        void BeginPolygon2(ToolkitModules.FileHandle reader)
+        void EdgePolygon(ToolkitModules.FileHandle reader)
         {
             ImGearVectorColorEx pen;
 
@@ -526,7 +526,7 @@ namespace App.Plotting
         /// radius, the start angle and the sweep, all angles in degrees. An optional fourth value
         /// is read only to keep the reader aligned.
         /// </summary>
-        void DrawArc(ToolkitModules.FileHandle reader)
+        void DrawWedge(ToolkitModules.FileHandle reader)
         {
             int nDialog;
 

@@ -73,7 +73,7 @@ namespace App.Plotting
 					switch(retVal)
 					{
 						case (int)HpglInstruction.HPGL_INST_BP:
-							SkipLabelText(gcObjIn);
+							SkipBeginPlot(gcObjIn);
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_BR:
@@ -103,12 +103,12 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_EA:
-							DrawPolylineStrip(gcObjIn);
+							DrawPolylineBoxAbsolute(gcObjIn);
 							pageBreak = false;
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_EP:
-							BeginPolygon2(gcObjIn);
+							EdgePolygon(gcObjIn);
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_ER:
@@ -164,7 +164,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_PA:
-							ParsePolygonCommand(gcObjIn);
+							PlotAbsolute(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -182,7 +182,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_RA:
-							DrawRectangleOutline(gcObjIn);
+							DrawFilledRectangleAbsolute(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -243,7 +243,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_AT:
-							DrawBezierSegment(gcObjIn);
+							DrawThreePointArc(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -257,7 +257,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_EW:
-							DrawArc(gcObjIn);
+							DrawWedge(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -266,7 +266,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_PD:
-							ParseVectorCommand(gcObjIn);
+							PenDown(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -284,7 +284,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_PU:
-							ClosePolygon(gcObjIn);
+							PenUp(gcObjIn);
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_PW:
@@ -308,7 +308,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INST_WG:
-							DrawArc2(gcObjIn);
+							DrawFilledWedge(gcObjIn);
 							pageBreak = false;
 							break;
 
@@ -327,7 +327,7 @@ namespace App.Plotting
 							break;
 
 						case (int)HpglInstruction.HPGL_INSTR_CO:
-							ReadLabel(gcObjIn);
+							SkipComment(gcObjIn);
 							break;
 
 						default:

@@ -9,7 +9,7 @@ namespace App.Plotting
 {
   internal partial class GearPlotter
   {
-    void DrawArc2(FileHandle reader)
+    void DrawFilledWedge(FileHandle reader)
     {
       float radius = 0f;
       float startAngle = 0f;
@@ -480,7 +480,7 @@ namespace App.Plotting
       NativeVectorMethods.EasyLineSetEndPoint(line, ref point);
     }
 
-    void ReadLabel(FileHandle reader)
+    void SkipComment(FileHandle reader)
     {
       byte current;
 

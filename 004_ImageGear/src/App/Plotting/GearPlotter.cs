@@ -121,7 +121,7 @@ namespace App.Plotting
             }
         }
 
-        private void ParseVectorCommand(ToolkitModules.FileHandle reader)
+        private void PenDown(ToolkitModules.FileHandle reader)
         {
             float   xValue = 0f, 
                     yValue = 0f;
@@ -187,7 +187,7 @@ namespace App.Plotting
             m_bPenDown = true;
         }
 
-        private void ClosePolygon(ToolkitModules.FileHandle reader)
+        private void PenUp(ToolkitModules.FileHandle reader)
         {
             Int32 status;
             float xValue = 0f, 
@@ -295,7 +295,7 @@ namespace App.Plotting
             m_fTextYPos += textWidth * (Single)Math.Sin(m_CurFont.angle);
         }
 
-        private void ParsePolygonCommand(ToolkitModules.FileHandle reader)
+        private void PlotAbsolute(ToolkitModules.FileHandle reader)
         {
             float   xValue = 0f,
                     yValue = 0f;

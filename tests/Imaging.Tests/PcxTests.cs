@@ -17,7 +17,7 @@ namespace Imaging.Tests
 	{
 		static void Register()
 		{
-			Files.Register(new MultiPageRasterFormat(), new FormatHandler03());
+			Files.Register(new MultiPageRasterFormat(), new PcxFormat());
 		}
 
 		// A 128-byte PCX header, version 5, run-length coded.
@@ -122,7 +122,7 @@ namespace Imaging.Tests
 					pixels[x] = (byte)((x * 7) % (1 << depth));
 				page.DIB.UpdateRowFrom(0, 1, new ImGearPixelArray(11, 1, depth, pixels));
 
-				ImGearPage read = Load(Save(new FormatHandler03(), page, ImGearCompressions.AUTO));
+				ImGearPage read = Load(Save(new PcxFormat(), page, ImGearCompressions.AUTO));
 				Assert.Equal(depth, read.DIB.BitDepth);
 				Assert.Equal(pixels, Row(read, 1));
 				Assert.Equal(Row(page, 0), Row(read, 0));

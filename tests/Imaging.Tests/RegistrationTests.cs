@@ -19,7 +19,7 @@ namespace Imaging.Tests
 			Assert.Null(ImGearFileFormats.GetAllFilters().Get(ImGearFormats.PC_PAINTBRUSH));
 
 			ImGearFileFilters filters = Files.AllFormats();
-			Assert.IsType<App.Psd.FormatHandler03>(filters.Get(ImGearFormats.PC_PAINTBRUSH));
+			Assert.IsType<App.Psd.PcxFormat>(filters.Get(ImGearFormats.PC_PAINTBRUSH));
 			Assert.IsType<Codecs.Ioca.SunRasterFormat>(filters.Get(ImGearFormats.IMG_FORMAT_RAS));
 			Assert.IsType<App.Psd.PnmFormat>(filters.Get(ImGearFormats.IG_FORMAT_PNM));
 

@@ -25,7 +25,7 @@ namespace RasterFormats {
 
         public override PageWriter CreateWriter(ImGearRasterPage page, LoadOptions options,
             ImGearCompressions compression, ImGearSaveOptions saveOptions, bool throwExceptions) {
-            FormatHandler03 PCXForm = new FormatHandler03();
+            PcxFormat PCXForm = new PcxFormat();
             return PCXForm.CreateWriter(page, options, compression, saveOptions, throwExceptions);
         }
 
@@ -140,7 +140,7 @@ namespace RasterFormats {
         		// SavePageList reads or writes any slot.
         		streamHandler.Order = ByteOrder.LITTLE_ENDIAN;
         		SavePageList(page, streamHandler, savingMode);
-        		FormatHandler03 pcx = new FormatHandler03();
+        		PcxFormat pcx = new PcxFormat();
         		pcx.WritePage(page, streamHandler, page_num, compression, savingMode, saveOptions, null);
         	}
 
@@ -176,7 +176,7 @@ namespace RasterFormats {
                 // Each page is an ordinary PCX image at its listed offset, so the single-page
                 // handler reads it from there.
                 streamHandler.Seek((long)buffer.PageList[active_page], StreamPosition.BEGIN);
-                buffer.PCX = new FormatHandler03();
+                buffer.PCX = new PcxFormat();
                 buffer.PCXHeader = buffer.PCX.CreateReader(streamHandler, active_page, readBuffer, formatBuffer);
             }
             return buffer;
@@ -263,7 +263,7 @@ namespace RasterFormats {
         private class DcxHeader : CodecPage {
             public uint Magic;
             public int Size;
-            public FormatHandler03 PCX;
+            public PcxFormat PCX;
             public CodecPage PCXHeader;
             public uint[] PageList = new uint[1024];
             public DcxHeader() {

@@ -34,7 +34,7 @@ namespace ImageGear.Formats {
 			// object; the order here is the order the formats are appended to each list.
 			filters.Add(new App.Psd.LayerRecordWriter());
 			filters.Add(new App.Psd.FormatHandler02());
-			filters.Add(new App.Psd.FormatHandler03());
+			filters.Add(new App.Psd.PcxFormat());
 			filters.Add(new RasterFormats.MultiPageRasterFormat());
 			filters.Add(new App.Psd.FormatHandler05());
 			filters.Add(new App.Psd.PnmFormat());

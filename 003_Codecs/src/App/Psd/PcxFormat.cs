@@ -17,7 +17,7 @@ namespace App.Psd
     /// pages are written. Up to 16 colours stand in the header; 256 colours follow the image data
     /// after a 0x0C byte. The DCX codec hands each of its pages to this one.
     /// </summary>
-    internal sealed class FormatHandler03 : App.Imaging.Resampling.RasterCodec
+    internal sealed class PcxFormat : App.Imaging.Resampling.RasterCodec
     {
         private const byte Manufacturer = 0x0A;
         private const byte PaletteMark = 0x0C;
@@ -121,7 +121,7 @@ namespace App.Psd
             }
         }
 
-        public FormatHandler03()
+        public PcxFormat()
         {
             m_ID = ImGearFormats.PC_PAINTBRUSH;
             m_Name = "PCX";

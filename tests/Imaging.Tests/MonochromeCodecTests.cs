@@ -19,7 +19,7 @@ namespace Imaging.Tests
 	{
 		static void Register()
 		{
-			Files.Register(new XwdCodec(), new MonochromeFormat(), new FormatHandler25(), new PagedRasterFormat(), new Codecs.Monochrome.RasterFormatHandler());
+			Files.Register(new XwdCodec(), new MonochromeFormat(), new XpmFormat(), new PagedRasterFormat(), new Codecs.Monochrome.RasterFormatHandler());
 		}
 
 		// ---- XWD ----
@@ -263,7 +263,7 @@ namespace Imaging.Tests
 		public void XpmDetectsAndWritesCodesAndColours()
 		{
 			Register();
-			FormatHandler25 codec = new FormatHandler25();
+			XpmFormat codec = new XpmFormat();
 			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(Encoding.ASCII.GetBytes("/* XPM */\nstatic char *x[] = {\n")))));
 			Assert.True(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(Encoding.ASCII.GetBytes("! XPM2\n2 1 2 1\n")))));
 			Assert.False(codec.IsSignatureValid(FileHandle.Wrap(new MemoryStream(Encoding.ASCII.GetBytes("/* XBM */\nstatic\n")))));
@@ -299,7 +299,7 @@ namespace Imaging.Tests
 		[Fact]
 		public void XpmRefusesPagesWithoutAPalette()
 		{
-			FormatHandler25 codec = new FormatHandler25();
+			XpmFormat codec = new XpmFormat();
 			ImGearRasterPage rgb = new ImGearRasterPage(2, 2, new ImGearColorSpace(ImGearColorSpaceIDs.RGB), new[] { 8, 8, 8 }, true);
 			Assert.False(codec.CanSavePage(rgb, ImGearCompressions.NONE, null));
 			Assert.Equal((ImGearErrorCodes)21, Assert.Throws<ImGearException>(() => Save(codec, rgb, ImGearCompressions.NONE)).ErrorCode);

@@ -56,7 +56,7 @@ namespace ImageGear.Formats {
 			filters.Add(new Codecs.Monochrome.XwdCodec());
 			filters.Add(new Codecs.Monochrome.InterpressFormat());
 			filters.Add(new AfpPtoca.FormatHandler24());
-			filters.Add(new Codecs.Monochrome.FormatHandler25());
+			filters.Add(new Codecs.Monochrome.XpmFormat());
 			filters.Add(new Codecs.Ioca.IocaFormat());
 			filters.Add(new Codecs.Ioca.IocaCodec());
 			filters.Add(new AfpPtoca.PtocaFormatPlugin());

@@ -12,9 +12,9 @@ using TextBytes;
 
 namespace Codecs.Monochrome
 {
-    internal sealed class FormatHandler25 : App.Imaging.Resampling.RasterCodec
+    internal sealed class XpmFormat : App.Imaging.Resampling.RasterCodec
     {
-        public FormatHandler25()
+        public XpmFormat()
         {
             InitializeFormatInfo();
             InitializeExtras();
@@ -1018,7 +1018,7 @@ namespace Codecs.Monochrome
 
             private void ReadDefineHeader(FileHandle stream)
             {
-                string line = FormatHandler25.ReadLine(stream);
+                string line = XpmFormat.ReadLine(stream);
                 while (line.IndexOf(StringTableFirst.GetString(1263514879)) != -1)
                 {
                     if (line.IndexOf(StringDecoderC.DecodeString(1263514866)) > StringDecoderC.DecodeString(1263514865).Length)
@@ -1037,16 +1037,16 @@ namespace Codecs.Monochrome
                     {
                         CharsPerPix = (byte)ParseNumber(line);
                     }
-                    line = FormatHandler25.ReadLine(stream);
+                    line = XpmFormat.ReadLine(stream);
                 }
             }
 
             private XpmColorKind GetColorKind(string key)
             {
                 XpmColorKind kind = XpmColorKind.UNDEFINED;
-                for (int i = 0; i < FormatHandler25.ColorKeys.Length; i++)
+                for (int i = 0; i < XpmFormat.ColorKeys.Length; i++)
                 {
-                    if (FormatHandler25.ColorKeys[i].CompareTo(key.ToLower()) == 0)
+                    if (XpmFormat.ColorKeys[i].CompareTo(key.ToLower()) == 0)
                     {
                         kind = (XpmColorKind)i;
                         break;
@@ -1085,20 +1085,20 @@ namespace Codecs.Monochrome
                         case XpmColorKind.COLOR:
                             bool notFound = true;
                             Palettes[index].colorDefined = true;
-                            for (int r = 0; r < FormatHandler25.XPM_RGBRecords.Length && notFound; r++)
+                            for (int r = 0; r < XpmFormat.XPM_RGBRecords.Length && notFound; r++)
                             {
-                                if (tokens[i + 1].Length == FormatHandler25.XPM_RGBRecords[r].name.Length
-                                    && FormatHandler25.EqualsIgnoreCase(tokens[i + 1], FormatHandler25.XPM_RGBRecords[r].name))
+                                if (tokens[i + 1].Length == XpmFormat.XPM_RGBRecords[r].name.Length
+                                    && XpmFormat.EqualsIgnoreCase(tokens[i + 1], XpmFormat.XPM_RGBRecords[r].name))
                                 {
-                                    Palettes[index].color.Red = FormatHandler25.XPM_RGBRecords[r].rgb.Red;
-                                    Palettes[index].color.Green = FormatHandler25.XPM_RGBRecords[r].rgb.Green;
-                                    Palettes[index].color.Blue = FormatHandler25.XPM_RGBRecords[r].rgb.Blue;
+                                    Palettes[index].color.Red = XpmFormat.XPM_RGBRecords[r].rgb.Red;
+                                    Palettes[index].color.Green = XpmFormat.XPM_RGBRecords[r].rgb.Green;
+                                    Palettes[index].color.Blue = XpmFormat.XPM_RGBRecords[r].rgb.Blue;
                                     notFound = false;
                                 }
                             }
                             if (!notFound)
                             {
-                                if (FormatHandler25.EqualsIgnoreCase(StringTableSecond.GetString(1263514872), tokens[i + 1]) && Palettes[index].symbolic == null)
+                                if (XpmFormat.EqualsIgnoreCase(StringTableSecond.GetString(1263514872), tokens[i + 1]) && Palettes[index].symbolic == null)
                                 {
                                     Palettes[index].symbolic = tokens[i + 1];
                                 }
@@ -1110,21 +1110,21 @@ namespace Codecs.Monochrome
                                 {
                                     if (chars.Length < 5)
                                     {
-                                        Palettes[index].color.Red = FormatHandler25.HexPairToByte(chars[1], ' ');
-                                        Palettes[index].color.Green = FormatHandler25.HexPairToByte(chars[2], ' ');
-                                        Palettes[index].color.Blue = FormatHandler25.HexPairToByte(chars[3], ' ');
+                                        Palettes[index].color.Red = XpmFormat.HexPairToByte(chars[1], ' ');
+                                        Palettes[index].color.Green = XpmFormat.HexPairToByte(chars[2], ' ');
+                                        Palettes[index].color.Blue = XpmFormat.HexPairToByte(chars[3], ' ');
                                     }
                                     else if (chars.Length < 13)
                                     {
-                                        Palettes[index].color.Red = FormatHandler25.HexPairToByte(chars[1], chars[2]);
-                                        Palettes[index].color.Green = FormatHandler25.HexPairToByte(chars[3], chars[4]);
-                                        Palettes[index].color.Blue = FormatHandler25.HexPairToByte(chars[5], chars[6]);
+                                        Palettes[index].color.Red = XpmFormat.HexPairToByte(chars[1], chars[2]);
+                                        Palettes[index].color.Green = XpmFormat.HexPairToByte(chars[3], chars[4]);
+                                        Palettes[index].color.Blue = XpmFormat.HexPairToByte(chars[5], chars[6]);
                                     }
                                     else
                                     {
-                                        Palettes[index].color.Red = FormatHandler25.HexPairToByte(chars[1], chars[2]);
-                                        Palettes[index].color.Green = FormatHandler25.HexPairToByte(chars[5], chars[6]);
-                                        Palettes[index].color.Blue = FormatHandler25.HexPairToByte(chars[9], chars[10]);
+                                        Palettes[index].color.Red = XpmFormat.HexPairToByte(chars[1], chars[2]);
+                                        Palettes[index].color.Green = XpmFormat.HexPairToByte(chars[5], chars[6]);
+                                        Palettes[index].color.Blue = XpmFormat.HexPairToByte(chars[9], chars[10]);
                                     }
                                 }
                             }
@@ -1145,25 +1145,25 @@ namespace Codecs.Monochrome
             private void ReadColors(FileHandle stream)
             {
                 Palettes = new XpmColorEntry[nColors];
-                string line = FormatHandler25.ReadDataLine(stream);
+                string line = XpmFormat.ReadDataLine(stream);
                 for (int i = 0; i < nColors; i++)
                 {
                     if (i > 0)
                     {
-                        line = FormatHandler25.ReadLine(stream);
+                        line = XpmFormat.ReadLine(stream);
                     }
                     while (line.Length < 3)
                     {
-                        line = FormatHandler25.ReadDataLine(stream);
+                        line = XpmFormat.ReadDataLine(stream);
                     }
                     char[] chars = line.ToCharArray();
                     if (chars[0] != '"' || chars[chars.Length - 1] != ',' || line.Length < 1 + CharsPerPix)
                     {
                         ImGearException.ThrowError(ImGearErrorCodes.INVALID_HEADER_FOR_FORMAT, StringTableFirst.GetString(1263514877));
                     }
-                    Palettes[i].name = FormatHandler25.CopySubstring(line, 1, CharsPerPix);
-                    line = FormatHandler25.CopySubstring(line, 1 + CharsPerPix, line.Length - 1 - CharsPerPix);
-                    string[] tokens = FormatHandler25.SplitTokens(line);
+                    Palettes[i].name = XpmFormat.CopySubstring(line, 1, CharsPerPix);
+                    line = XpmFormat.CopySubstring(line, 1 + CharsPerPix, line.Length - 1 - CharsPerPix);
+                    string[] tokens = XpmFormat.SplitTokens(line);
                     ParseColorEntry(i, tokens);
                 }
                 if (nColors <= 256)
@@ -1187,7 +1187,7 @@ namespace Codecs.Monochrome
                 for (int i = 0; i < nColors; i++)
                 {
                     Palettes[i].index = i;
-                    if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, EncodedStrings.StringTableFirst.GetString(1263514829)))
+                    if (Palettes[i].symbolic != null && XpmFormat.EqualsIgnoreCase(Palettes[i].symbolic, EncodedStrings.StringTableFirst.GetString(1263514829)))
                     {
                         hasTransparent = true;
                         transparent.Red = Palettes[i].color.Red;
@@ -1226,7 +1226,7 @@ namespace Codecs.Monochrome
                     }
                     for (int i = 0; i < nColors; i++)
                     {
-                        if (Palettes[i].symbolic != null && FormatHandler25.EqualsIgnoreCase(Palettes[i].symbolic, StringTableFirst.GetString(1263514816)))
+                        if (Palettes[i].symbolic != null && XpmFormat.EqualsIgnoreCase(Palettes[i].symbolic, StringTableFirst.GetString(1263514816)))
                         {
                             Palettes[i].color.Red = transparent.Red;
                             Palettes[i].color.Green = transparent.Green;
@@ -1263,7 +1263,7 @@ namespace Codecs.Monochrome
             public void ReadHeader(FileHandle stream)
             {
                 stream.Seek(0L, StreamPosition.BEGIN);
-                string line = FormatHandler25.ReadLine(stream);
+                string line = XpmFormat.ReadLine(stream);
                 if (StringTableSecond.GetString(1263514877).CompareTo(line) == 0)
                 {
                     Type = XpmFormatType.XPM_TYPE1;
@@ -1292,13 +1292,13 @@ namespace Codecs.Monochrome
                     case XpmFormatType.XPM_TYPE1:
                         Extensions = false;
                         HotspotX = HotspotY = 0;
-                        line = FormatHandler25.ReadLine(stream);
+                        line = XpmFormat.ReadLine(stream);
                         while (line.IndexOf(StringDecoderA.DecodeString(1263514827)) == -1)
                         {
-                            line = FormatHandler25.ReadLine(stream);
+                            line = XpmFormat.ReadLine(stream);
                         }
-                        line = FormatHandler25.ReadDimensionLine(stream);
-                        string[] values = FormatHandler25.SplitTokens(line);
+                        line = XpmFormat.ReadDimensionLine(stream);
+                        string[] values = XpmFormat.SplitTokens(line);
                         Width = Convert.ToInt32(values[0]);
                         Height = Convert.ToInt32(values[1]);
                         nColors = Convert.ToInt32(values[2]);
@@ -1308,7 +1308,7 @@ namespace Codecs.Monochrome
                         }
                         if (values.Length > 4)
                         {
-                            if (FormatHandler25.EqualsIgnoreCase(values[4], StringDecoderB.DecodeString(1263514869)))
+                            if (XpmFormat.EqualsIgnoreCase(values[4], StringDecoderB.DecodeString(1263514869)))
                             {
                                 Extensions = true;
                             }
@@ -1321,7 +1321,7 @@ namespace Codecs.Monochrome
                         {
                             HotspotY = Convert.ToInt32(values[5]);
                         }
-                        if (values.Length > 6 && FormatHandler25.EqualsIgnoreCase(values[6], StringTableFirst.GetString(1263514876)))
+                        if (values.Length > 6 && XpmFormat.EqualsIgnoreCase(values[6], StringTableFirst.GetString(1263514876)))
                         {
                             Extensions = true;
                         }

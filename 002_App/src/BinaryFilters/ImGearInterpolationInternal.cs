@@ -61,7 +61,7 @@ namespace BinaryFilters
 
 
 	/////////////////////////////////////////////////////////////////////////////
-	class ImageResampler2
+	class ImageResamplerBase
 	{
 			/////////////////////////////////////////////////////////////////////
 			protected	ImGearDIB   m_srcdib,   m_dstdib;
@@ -77,7 +77,7 @@ namespace BinaryFilters
 
 
 			/////////////////////////////////////////////////////////////////////
-			public ImageResampler2(	ImGearDIB	source, 
+			public ImageResamplerBase(	ImGearDIB	source, 
 						ImGearDIB	destination)
 			{
 				m_srcdib	= source;
@@ -113,5 +113,5 @@ namespace BinaryFilters
 			protected virtual void Initialize(){}
 
 
-	} // ImageResampler2
+	} // ImageResamplerBase
 } // BinaryFilters

@@ -1252,7 +1252,7 @@ namespace BinaryFilters
         }
 
         /// <summary>
-        /// Nearest-neighbour sampling through ImageResampler2. The base class drives ProcessRow
+        /// Nearest-neighbour sampling through ImageResamplerBase. The base class drives ProcessRow
         /// using the tables built below.
         /// </summary>
         private static void ResizeNearestNeighbor(ColorDib dst, ColorDib src)
@@ -1261,7 +1261,7 @@ namespace BinaryFilters
             transform.Process();
         }
 
-        private class ScaleTransform : ImageResampler2
+        private class ScaleTransform : ImageResamplerBase
         {
             public ScaleTransform(ColorDib source, ColorDib destination) : base(source, destination)
             {

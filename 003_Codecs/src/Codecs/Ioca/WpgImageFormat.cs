@@ -428,7 +428,7 @@ namespace Codecs.Ioca
 		private void ReadMonochromeRows(FileHandle stream, ImageScaling.BinaryDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
-			RleDecoder2 decoder = new RleDecoder2();
+			WpgRleDecoder decoder = new WpgRleDecoder();
 			byte[] rowData = new byte[num];
 			int repeatCount = 0;
 			int[] array = ImageTransforms.RasterHelper.AllocateRaster(((ImGearDIB)dib).Width);
@@ -457,7 +457,7 @@ namespace Codecs.Ioca
 		private void ReadNibbleRows(FileHandle stream, FormatCodecs.ColorDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
-			RleDecoder2 decoder = new RleDecoder2();
+			WpgRleDecoder decoder = new WpgRleDecoder();
 			byte[] array = new byte[num];
 			int repeatCount = 0;
 			int row = 0;
@@ -487,7 +487,7 @@ namespace Codecs.Ioca
 		private void ReadByteRows(FileHandle stream, FormatCodecs.ColorDib dib, WpgImageFormat.WpgHeader header)
 		{
 			int num = this.GetBytesPerRow(header);
-			RleDecoder2 decoder = new RleDecoder2();
+			WpgRleDecoder decoder = new WpgRleDecoder();
 			int repeatCount = 0;
 			ImGearArrayRef raster = ((ImGearDIB)dib).GetRaster(0);
 			byte[] buffer = (byte[])raster.Content;

@@ -4,9 +4,9 @@ using ToolkitModules;
 
 namespace Codecs.Monochrome
 {
-	internal sealed class RleDecoder2 : CompressionDecoder
+	internal sealed class WpgRleDecoder : CompressionDecoder
 	{
-		public RleDecoder2()
+		public WpgRleDecoder()
 		{
 		}
 

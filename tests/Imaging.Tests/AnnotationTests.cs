@@ -270,6 +270,17 @@ namespace Imaging.Tests
 			lineStats.Unit = ImGearARTMeasurementUnit.Inch;
 			Assert.Equal(5.0 / 3.0, lineStats.Length, 3);
 
+			// A straight three-point curve, 600 pixels long: 2 inches, each segment measured in inches.
+			ImGearARTCurve curve = new ImGearARTCurve();
+			curve.Tension = 0f;
+			curve.AddPointAt(new ImGearPoint(0, 0));
+			curve.AddPointAt(new ImGearPoint(300, 0));
+			curve.AddPointAt(new ImGearPoint(600, 0));
+			ImGearARTMarkStatistics curveStats = new ImGearARTMarkStatistics(curve);
+			curveStats.Resolution = new ImGearResolution(300, 1, 300, 1, ImGearResolutionUnits.INCHES);
+			curveStats.Unit = ImGearARTMeasurementUnit.Inch;
+			Assert.Equal(2.0, curveStats.Length, 2);
+
 #pragma warning disable 618
 			ImGearARTShapeMarkStat shape = (ImGearARTShapeMarkStat)ImGearARTMarkStat.Create(rect);
 			Assert.Equal(300.0 * 150.0, shape.Area);

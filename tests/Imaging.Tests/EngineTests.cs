@@ -110,6 +110,12 @@ namespace Imaging.Tests
 			Assert.Equal(BinaryDib.WhiteColor, turned.GetPixelColor(0, 0));
 			BinaryDib back = (BinaryDib)ImageRotator.RotateByRightAngle(turned, ImGearRotationValues.VALUE_270);
 			Assert.Equal(Pages.Bytes(dib), Pages.Bytes(back));
+			// A mostly black page, which the turn paints inverted, is left as it was.
+			BinaryDib dark = Pages.Binary(4, 2, 0, 0, 1, 0, 2, 0, 3, 0, 0, 1, 1, 1, 2, 1);
+			byte[] darkBefore = Pages.Bytes(dark);
+			ImageRotator.RotateByRightAngle(dark, ImGearRotationValues.VALUE_90);
+			ImageRotator.RotateByRightAngle(dark, ImGearRotationValues.VALUE_270);
+			Assert.Equal(darkBefore, Pages.Bytes(dark));
 		}
 
 		[Fact]

@@ -45,6 +45,11 @@ namespace Imaging.Tests
 			ColorDib p = Pages.Gray8(5, 4);
 			ContrastProcessor.ApplyPixelProcessor(p, new AddTen(), null);
 			Assert.Equal(59, Pages.Px(p, 1, 3));
+			// A CMYK image is walked four samples a pixel; the first channel of each pixel changes.
+			ColorDib cmyk = new ColorDib(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.CMYK), new int[] { 8, 8, 8, 8 }, true);
+			System.Array.Copy(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 0, (byte[])cmyk.m_Pixels, cmyk.GetRowOffset(0), 8);
+			ContrastProcessor.ApplyPixelProcessor(cmyk, new AddTen(), null);
+			Assert.Equal(new byte[] { 11, 2, 3, 4, 15, 6, 7, 8 }, Pages.Bytes(cmyk));
 		}
 
 		[Fact]

@@ -66,6 +66,8 @@ namespace Imaging.Tests
 			Assert.Equal(3, file[18]);
 			Assert.Equal(new byte[] { 0xFE, 0x92, 0, 9, 0xCC, 0xCC, 0xC0 }, file.Skip(23).Take(7).ToArray());
 			AssertSameRows(page, Load(file));
+			// A field the reader doesn't use (an IDE structure) before the image data is stepped over.
+			AssertSameRows(page, Load(Join(file.Take(23).ToArray(), new byte[] { 0x9B, 0x06, 0x95, 0x02, 0x83, 0x01, 0, 0 }, file.Skip(23).ToArray())));
 
 			// 100 rows of 100 bytes: the data runs on past the first 8153-byte segment.
 			byte[][] rows = new byte[100][];
@@ -108,6 +110,38 @@ namespace Imaging.Tests
 			Assert.Equal(2, codec.GetPageCount(FileHandle.Wrap(new MemoryStream(file)), null));
 			AssertSameRows(first, Read(codec, file, 0));
 			AssertSameRows(second, Read(codec, file, 1));
+
+			// Appended to a stream that holds something else, the page starts a new document there.
+			MemoryStream other = new MemoryStream();
+			other.Write(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 }, 0, 10);
+			other.Position = 0;
+			byte[] restarted = Save(codec, second, ImGearCompressions.CCITT_G3, ImGearSavingModes.APPEND, other);
+			Assert.Equal(1, codec.GetPageCount(FileHandle.Wrap(new MemoryStream(restarted)), null));
+			AssertSameRows(second, Read(codec, restarted, 0));
+		}
+
+		[Fact]
+		public void ModcaFaxDataIsReadInTheBitOrderItsEncodingNames()
+		{
+			IocaCodec codec = new IocaCodec();
+			ImGearRasterPage page = Page(9, 2, ImGearColorSpaceIDs.I, new[] { 1 }, new[] { new byte[] { 0, 0, 1, 1, 0, 0, 1, 1, 0 }, new byte[] { 1, 1, 1, 1, 0, 1, 1, 1, 1 } });
+			byte[] file = Save(codec, page, ImGearCompressions.IBM_MMR);
+			// The encoding field gains bit order 1 (its image data field grows by that byte), and
+			// the coded bytes are stored with their bits reversed.
+			int field = Enumerable.Range(0, file.Length).First(i => file[i] == 0xD3 && file[i + 1] == 0xEE && file[i + 2] == 0xFB) - 2;
+			int encoding = Enumerable.Range(field, file.Length - field).First(i => file[i] == 0x95);
+			int data = Enumerable.Range(encoding, file.Length - encoding).First(i => file[i] == 0xFE && file[i + 1] == 0x92) + 4;
+			byte[] reversed = Join(file.Take(encoding).ToArray(), new byte[] { 0x95, 3, file[encoding + 2], file[encoding + 3], 1 }, file.Skip(encoding + 4).ToArray());
+			reversed[field + 1]++;
+			for (int i = data + 1; i < data + 1 + (file[data - 2] << 8 | file[data - 1]); i++)
+			{
+				byte b = 0;
+				for (int bit = 0; bit < 8; bit++)
+					if ((reversed[i] >> bit & 1) != 0)
+						b |= (byte)(0x80 >> bit);
+				reversed[i] = b;
+			}
+			AssertSameRows(page, Read(codec, reversed, 0));
 		}
 
 		[Fact]

@@ -104,6 +104,22 @@ namespace Imaging.Tests
 			Assert.Equal(rgbFile.Length, rgbSaved.Length);
 			Assert.Equal(new byte[] { 0, 1, 2, 3, 0, 4, 5, 6 }, new byte[] { rgbSaved[100], rgbSaved[101], rgbSaved[102], rgbSaved[103], rgbSaved[104], rgbSaved[105], rgbSaved[106], rgbSaved[107] });
 			AssertSameRows(rgb, Load(rgbSaved));
+			// The same file with the least significant bit first: that order is for bitmaps, not
+			// for the bytes of Z pixmap pixels.
+			byte[] lsbFile = (byte[])rgbFile.Clone();
+			lsbFile[39] = 0;
+			AssertSameRows(rgb, Load(lsbFile));
+
+			// 16-bit true colour with 5-6-5 masks: red, green, blue, white.
+			byte[] file16 = Join(XwdHeader(2, 16, 4, 1, 16, 8, 4, 0xF800, 0x7E0, 0x1F, 0), BigEndian16(0xF800, 0x07E0, 0x001F, 0xFFFF));
+			Assert.Equal(new byte[] { 248, 0, 0, 0, 252, 0, 0, 0, 248, 248, 252, 248 }, Row(Load(file16), 0));
+
+			// Two bit planes, the most significant first, of pixels 1, 2, 3: a 4-bit page.
+			byte[] planeFile = Join(XwdHeader(1, 2, 3, 1, 1, 4, 3, 0, 0, 0, 4), XwdColors(new byte[12]), new byte[] { 0x60, 0, 0, 0, 0xA0, 0, 0, 0 });
+			Assert.Equal(new byte[] { 1, 2, 3 }, Row(Load(planeFile), 0));
+			// Five bit planes of pixel 17: an 8-bit page.
+			byte[] fivePlanes = Join(XwdHeader(1, 5, 1, 1, 1, 4, 3, 0, 0, 0, 32), XwdColors(new byte[96]), new byte[] { 0x80, 0, 0, 0 }, new byte[12], new byte[] { 0x80, 0, 0, 0 });
+			Assert.Equal(new byte[] { 17 }, Row(Load(fivePlanes), 0));
 		}
 
 		[Fact]

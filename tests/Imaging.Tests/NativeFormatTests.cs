@@ -238,6 +238,10 @@ namespace Imaging.Tests
 
 			ImGearDocument document = codec.LoadDocument(FileHandle.FromBytes(file), 0, -1, Scope, DwfOptions());
 			Assert.Equal(2, document.Pages.Count);
+			// One page from the second: the vector page.
+			ImGearDocument fromSecond = codec.LoadDocument(FileHandle.FromBytes(file), 1, 1, Scope, DwfOptions());
+			Assert.Equal(1, fromSecond.Pages.Count);
+			Assert.IsType<ImGearVectPage>(fromSecond.Pages[0]);
 		}
 
 		[Fact]
@@ -254,17 +258,9 @@ namespace Imaging.Tests
 			Assert.Throws<ImGearException>(() => codec.LoadPage(FileHandle.FromBytes(file), 5, Scope, DwfOptions()));
 		}
 
-		[Fact]
-		public void DwfVectorPageIsWrittenBehindTheLicenceCheck()
+		// What SavePage does behind the check: the vector page written as a one-page package.
+		internal static byte[] WriteDwf(ImGearVectPage page)
 		{
-			ImageFormatCodec codec = new ImageFormatCodec();
-			byte[] file = Package("page1.igv", Ascii(VectorPage));
-			ImGearVectPage page = (ImGearVectPage)codec.LoadPage(FileHandle.FromBytes(file), 0, Scope, DwfOptions());
-			ImGearException e = Assert.Throws<ImGearException>(() =>
-				codec.SavePage(page, FileHandle.FromBytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, DwfOptions()));
-			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
-
-			// What SavePage does behind the check.
 			NativeMethods.ClearErrors();
 			IntPtr writer = NativeMethods.CreateWriter(page.VectorData.Handle, page.DIB.Width, page.DIB.Height, 33, null, 0);
 			int total = NativeMethods.WriteContent(writer);
@@ -278,7 +274,20 @@ namespace Imaging.Tests
 			}
 			NativeMethods.DestroyWriter(writer);
 			Assert.Equal(0, NativeMethods.GetErrorCount());
+			return written;
+		}
 
+		[Fact]
+		public void DwfVectorPageIsWrittenBehindTheLicenceCheck()
+		{
+			ImageFormatCodec codec = new ImageFormatCodec();
+			byte[] file = Package("page1.igv", Ascii(VectorPage));
+			ImGearVectPage page = (ImGearVectPage)codec.LoadPage(FileHandle.FromBytes(file), 0, Scope, DwfOptions());
+			ImGearException e = Assert.Throws<ImGearException>(() =>
+				codec.SavePage(page, FileHandle.FromBytes(new byte[0]), 0, (ImGearCompressions)0, ImGearSavingModes.OVERWRITE, null, DwfOptions()));
+			Assert.Equal(ImGearErrorCodes.NOT_LICENSED, e.ErrorCode);
+
+			byte[] written = WriteDwf(page);
 			Assert.True(codec.IsSignatureValid(FileHandle.FromBytes(written)));
 			Assert.Equal(1, codec.GetPageCount(FileHandle.FromBytes(written), DwfOptions()));
 			ImGearVectPage again = (ImGearVectPage)codec.LoadPage(FileHandle.FromBytes(written), 0, Scope, DwfOptions());

@@ -312,6 +312,22 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void SixteenBitLabReadsAsTheSameColourAsEightBit()
+		{
+			Register();
+			// 1 x 1 Lab (mode 9), raw: full lightness, a = +20, b = 0, in 8 and in 16 bits a sample.
+			byte[] eight = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(3), BigEndian32(1), BigEndian32(1), BigEndian16(8), BigEndian16(9),
+				BigEndian32(0), BigEndian32(0), BigEndian32(0), BigEndian16(0), new byte[] { 255, 148, 128 });
+			byte[] sixteen = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(3), BigEndian32(1), BigEndian32(1), BigEndian16(16), BigEndian16(9),
+				BigEndian32(0), BigEndian32(0), BigEndian32(0), BigEndian16(0), BigEndian16(65535, 32768 + 20 * 256, 32768));
+			byte[] rgb8 = Row(Load(eight), 0);
+			short[] rgb16 = (short[])Load(sixteen).DIB.GetRowCopy(0, 0, 1).Data;
+			Assert.True(rgb8[1] < rgb8[0]);
+			for (int c = 0; c < 3; c++)
+				Assert.InRange((ushort)rgb16[c] / 257.0, rgb8[c] - 1, rgb8[c] + 1);
+		}
+
+		[Fact]
 		public void WrongSignatureOrVersionIsNotDetected()
 		{
 			Register();

@@ -104,7 +104,8 @@ namespace Imaging.Tests
 			}
 			string config = Path.Combine(root, "web.config");
 			File.WriteAllText(config, File.ReadAllText(WebUiTests.RepositoryPath("web", "web.config")).Replace("127.0.0.1,14330", "127.0.0.1," + server.Port));
-			AppDomain domain = AppDomain.CreateDomain("site", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(new Uri(typeof(SqlTests).Assembly.CodeBase).LocalPath), ConfigurationFile = config });
+			AppDomainSetup setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(new Uri(typeof(SqlTests).Assembly.CodeBase).LocalPath), ConfigurationFile = config };
+			AppDomain domain = AppDomain.CreateDomain("site", null, setup);
 			InSite inSite = (InSite)domain.CreateInstanceAndUnwrap(typeof(InSite).Assembly.FullName, typeof(InSite).FullName);
 
 			Assert.Equal(WebTests.PagePng(), inSite.Image("page.png"));
@@ -118,6 +119,12 @@ namespace Imaging.Tests
 			Assert.Equal("1", annotations[2]);
 			Assert.Equal("0 True", annotations[3]);
 			AppDomain.Unload(domain);
+
+			// Without a parameter size the identifier goes in as an untyped parameter.
+			File.WriteAllText(config, File.ReadAllText(config).Replace(" parameterSize=\"256\"", ""));
+			AppDomain unsized = AppDomain.CreateDomain("unsized", null, setup);
+			Assert.Equal(WebTests.PagePng(), ((InSite)unsized.CreateInstanceAndUnwrap(typeof(InSite).Assembly.FullName, typeof(InSite).FullName)).Image("page.png"));
+			AppDomain.Unload(unsized);
 		}
 	}
 }

@@ -109,6 +109,60 @@ namespace Imaging.Tests
 			Assert.False(Lit(second, 3, bottom));
 		}
 
+		// The first entity of the given type that the first page of an HPGL file draws.
+		static System.IntPtr HpglEntity(string text, ImGearVectEntities type)
+		{
+			PlotterOptions options = new PlotterOptions();
+			options.m_Width = 64;
+			ImGearVectPage page = (ImGearVectPage)new HpglFormat().LoadPage(Text(text), 0, PageLoading.PageParameters.READ_METADATA, options);
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			int count = 0;
+			Dwf.NativeVectorMethods.EntContGetCount(container, ref count);
+			for (int i = 0; i < count; i++)
+			{
+				ImGearVectEntities found = ImGearVectEntities.BLOCK;
+				Dwf.NativeVectorMethods.EntContGetEntity(container, i, ref entity);
+				Dwf.NativeVectorMethods.EntGetType(entity, ref found);
+				if (found == type)
+					return entity;
+			}
+			throw new Xunit.Sdk.XunitException("No " + type + " was drawn.");
+		}
+
+		[Fact]
+		public void HpglArcsTextDirectionAndTicksFollowTheirParameters()
+		{
+			// A three-point arc from (0,0) through (100,100) to (0,200) turns anticlockwise.
+			int clockwise = 0;
+			Dwf.NativeVectorMethods.ArcGetClockwise(HpglEntity("IN;SP1;PA0,0;PD;AT100,100,0,200;", ImGearVectEntities.ARC), ref clockwise);
+			Assert.Equal(0, clockwise);
+
+			// The default plot window is 8128 by 10160: DR 1,1 points along its diagonal, and a Y
+			// tick of TL 1,1 reaches the window's height each way.
+			float baseline = 0f;
+			Dwf.NativeVectorMethods.TextGetBaseline(HpglEntity("IN;SP1;PA0,0;DR1,1;LBA\u0003;", ImGearVectEntities.TEXT), ref baseline);
+			Assert.Equal(System.Math.Atan2(10160, 8128), baseline, 4);
+			System.IntPtr tick = HpglEntity("IN;SP1;PA500,500;PD;TL1,1;YT;", ImGearVectEntities.EASYLINE);
+			ImGearVectorPoint3D start = new ImGearVectorPoint3D(), end = new ImGearVectorPoint3D();
+			Dwf.NativeVectorMethods.EasyLineGetStartPoint(tick, ref start);
+			Dwf.NativeVectorMethods.EasyLineGetEndPoint(tick, ref end);
+			Assert.Equal(2 * 10160f, end.m_y - start.m_y);
+
+			// An arc about (0,0) inside a polygon adds its end point.
+			System.IntPtr polygon = HpglEntity("IN;SP1;PA0,0;PM0;PD;PA100,0;AA0,0,90;PM2;", ImGearVectEntities.POLYLINEEX);
+			System.IntPtr vertices = System.IntPtr.Zero;
+			int count = 0;
+			Dwf.NativeVectorMethods.PolylineExGetVertexCont(polygon, ref vertices);
+			Dwf.NativeVectorMethods.VertexContGetCount(vertices, ref count);
+			ImGearVectorVertex last = new ImGearVectorVertex();
+			Dwf.NativeVectorMethods.VertexContGetVertexValue(vertices, count - 1, ref last);
+			Assert.Equal(0.0, last.m_point.m_x, 2);
+			Assert.Equal(100.0, last.m_point.m_y, 2);
+		}
+
 		[Fact]
 		public void VectorPageOperations()
 		{
@@ -300,6 +354,49 @@ namespace Imaging.Tests
 				Element(d, 5, 35, BigEndian16(510, 0, 2, 1));
 			});
 			Assert.Equal(new[] { 1, 2, 3 }, new int[] { color.m_r, color.m_g, color.m_b });
+		}
+
+		[Fact]
+		public void CgmReadsTwentyFourBitVdcAndSplineKnotsAcrossPartitions()
+		{
+			// VDC INTEGER PRECISION 24, then a polyline from (-100, 20) to (300, 400).
+			var data = new System.Collections.Generic.List<byte>();
+			Element(data, 0, 1, 1, (byte)'T');
+			Element(data, 1, 1, BigEndian16(1));
+			Element(data, 0, 3, 1, (byte)'P');
+			Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
+			Element(data, 0, 4);
+			Element(data, 3, 1, BigEndian16(24));
+			Element(data, 4, 1, 0xFF, 0xFF, 0x9C, 0, 0, 20, 0, 1, 0x2C, 0, 1, 0x90);
+			Element(data, 0, 5);
+			Element(data, 0, 2);
+			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
+			ImGearVectPage page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero, vertices = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			Dwf.NativeVectorMethods.EntContGetEntity(container, 0, ref entity);
+			Dwf.NativeVectorMethods.PolylineGetVertexCont(entity, ref vertices);
+			ImGearVectorVertex first = new ImGearVectorVertex();
+			Dwf.NativeVectorMethods.VertexContGetVertexValue(vertices, 0, ref first);
+			Assert.Equal(-100f, first.m_point.m_x);
+			Dwf.NativeVectorMethods.DataDestroy(page.VectorData.Handle);
+
+			// A long-form NON-UNIFORM B-SPLINE of order 2 with 2 control points: the last of its
+			// four knots (fixed point 16.16) and the parameter range are in the second partition.
+			data.Clear();
+			Element(data, 0, 1, 1, (byte)'T');
+			Element(data, 1, 1, BigEndian16(1));
+			Element(data, 0, 3, 1, (byte)'P');
+			Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
+			Element(data, 0, 4);
+			data.AddRange(BigEndian16((4 << 12) | (24 << 5) | 31, 0x8000 | 24, 2, 2, 0, 0, 100, 100, 0, 0, 0, 0, 1, 0, 12, 1, 0, 0, 0, 1, 0));
+			Element(data, 0, 5);
+			Element(data, 0, 2);
+			page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			// Written out in the vector engine's text form (a DWF page), the curve keeps its four knots.
+			Assert.Contains("knots 2 4 0 0 1 1\n", System.Text.Encoding.ASCII.GetString(NativeFormatTests.WriteDwf(page)));
 		}
 
 		[Fact]

@@ -151,8 +151,7 @@ internal sealed partial class ImageRotator
         CountRunLengths(source, array);
         bool flag = false;
         // Painting costs one step per run pixel. When runs cover more pixels than gaps, the source
-        // is inverted here and the target is inverted back at the end. Invert alters source, and
-        // it is not inverted back here.
+        // is inverted here, and the source and target are inverted back at the end.
         if (array[0] > array[1])
         {
             FormatCodecs.ArgumentGuard.Invert(source);
@@ -202,6 +201,7 @@ internal sealed partial class ImageRotator
         }
         if (flag)
         {
+            FormatCodecs.ArgumentGuard.Invert(source);
             FormatCodecs.ArgumentGuard.Invert(target);
         }
     }
@@ -268,6 +268,7 @@ internal sealed partial class ImageRotator
         }
         if (flag)
         {
+            FormatCodecs.ArgumentGuard.Invert(source);
             FormatCodecs.ArgumentGuard.Invert(target);
         }
     }

@@ -492,7 +492,7 @@ namespace ImageGear.ART
                 ImageGear.Core.ImGearPoint pts2 = points[p2];
                 ImageGear.Core.ImGearPoint pts3 = points[p3];
 
-                ImageGear.Core.ImGearDoublePoint lastPoint = new ImGearDoublePoint(pts1.X, pts1.Y);
+                ImageGear.Core.ImGearDoublePoint lastPoint = new ImGearDoublePoint(this.ToXUnits(pts1.X), this.ToYUnits(pts1.Y));
                 // Each segment is sampled at t = 0, 0.01, ... up to about 1, roughly 101 samples,
                 // and the chord lengths between samples are summed as an approximation of arc
                 // length.

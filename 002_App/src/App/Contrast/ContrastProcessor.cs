@@ -501,13 +501,13 @@ namespace App.Contrast
 			switch (src.BitsPerChannel)
 			{
 				case 8:
-					stage = new ByteLookupPixelStage(src, processor, rect, true);
+					stage = new ByteLookupPixelStage(src, processor, rect, false);
 					break;
 				case 16:
-					stage = new ShortLookupPixelStage(src, processor, rect, true);
+					stage = new ShortLookupPixelStage(src, processor, rect, false);
 					break;
 				case 32:
-					stage = new IntLookupPixelStage(src, processor, rect, true);
+					stage = new IntLookupPixelStage(src, processor, rect, false);
 					break;
 			}
 

@@ -282,8 +282,8 @@ namespace App.Psd {
                             ushort aValue = (ushort) EndianConverter.ToInt16(channels[channelMap[1]].lpImageBuff, x * bytesPerSample, stream.Order);
                             ushort bValue = (ushort) EndianConverter.ToInt16(channels[channelMap[2]].lpImageBuff, x * bytesPerSample, stream.Order);
                             lightness = channelMap[0] != -1 ? (float) (lValue * 0.0015259) : 0f;
-                            greenRed = channelMap[1] != -1 ? (float) (aValue - 32768d) : 0f;
-                            blueYellow = channelMap[2] != -1 ? (float) (bValue - 32768d) : 0f;
+                            greenRed = channelMap[1] != -1 ? (float) ((aValue - 32768d) / 256d) : 0f;
+                            blueYellow = channelMap[2] != -1 ? (float) ((bValue - 32768d) / 256d) : 0f;
                         }
 
                         float cieX;
@@ -323,9 +323,9 @@ namespace App.Psd {
                             bytes[offset + 2] = (byte) blue;
                         } else {
                             short[] shorts = (short[]) raster.Content;
-                            shorts[offset] = (short) red;
-                            shorts[offset + 1] = (short) green;
-                            shorts[offset + 2] = (short) blue;
+                            shorts[offset] = (short) (ushort) (red * 257f);
+                            shorts[offset + 1] = (short) (ushort) (green * 257f);
+                            shorts[offset + 2] = (short) (ushort) (blue * 257f);
                         }
                     }
                     break;

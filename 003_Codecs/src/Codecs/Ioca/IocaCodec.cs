@@ -95,7 +95,7 @@ namespace Codecs.Ioca
 				break;
 			case 1:
 			{
-				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
+				BitPackEncoder decoder = new BitPackEncoder(state.IOCAHeader.Header.BitOrder == 1, false);
 				// Moves back 4 bytes so the block stream starts 4 bytes before where ReadHeader
 				// left the stream. All four fax decoders below rely on this start position.
 				stream.Seek(-4L, StreamPosition.CURRENT);
@@ -107,7 +107,7 @@ namespace Codecs.Ioca
 			}
 			case 128:
 			{
-				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
+				BitPackEncoder decoder = new BitPackEncoder(state.IOCAHeader.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeModifiedHuffman(blockStream, 0, page.DIB, state.Header.Height, 0, false, false, false);
@@ -115,7 +115,7 @@ namespace Codecs.Ioca
 			}
 			case 129:
 			{
-				BitPackEncoder decoder = new BitPackEncoder(state.Header.BitOrder == 1, false);
+				BitPackEncoder decoder = new BitPackEncoder(state.IOCAHeader.Header.BitOrder == 1, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
 				BlockStream blockStream = new BlockStream(stream.BaseStream, stream.Order, false, ushort.MaxValue, state.Header.FirstMODCASegmentSize);
 				decoder.DecodeModifiedRead(blockStream, 0, page.DIB, state.Header.Height, 0);
@@ -124,8 +124,7 @@ namespace Codecs.Ioca
 			case 130:
 			{
 				// This case takes bit reversal from the IOCA FillOrder, where the other fax cases
-				// use Header.BitOrder. The PageState constructor sets BitOrder to 0, so those
-				// cases do not reverse bits unless something else sets it.
+				// use the IOCA bit order; both come from the same encoding field.
 				bool reverseBits = state.IOCAHeader.Header.FillOrder != 1;
 				BitPackEncoder decoder = new BitPackEncoder(reverseBits, false);
 				stream.Seek(-4L, StreamPosition.CURRENT);
@@ -431,7 +430,7 @@ namespace Codecs.Ioca
 				// This is append mode. If the stream is a readable IOCA document that has an EDT,
 				// writing continues at the EDT. Otherwise writing restarts at offset 0, and
 				// WriteHeader then writes a new BDT.
-				if (savingMode != 0 && IsSignatureValid(stream) && !SeekToDocumentEnd(stream))
+				if (savingMode != 0 && (!IsSignatureValid(stream) || !SeekToDocumentEnd(stream)))
 				{
 					stream.Seek(0L, StreamPosition.BEGIN);
 				}

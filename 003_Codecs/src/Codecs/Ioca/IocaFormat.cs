@@ -107,10 +107,12 @@ namespace Codecs.Ioca
 			{
 				marker = (ICAMarkers)stream.ReadByte();
 				byte length = stream.ReadByte();
+				int payload = length;
 				if (marker == ICAMarkers.EXTENDED_CODE)
 				{
 					marker = (ICAMarkers)length;
 					segmentSize = (ushort)stream.ReadInt16();
+					payload = segmentSize;
 				}
 				switch (marker)
 				{
@@ -155,6 +157,10 @@ namespace Codecs.Ioca
 					break;
 				case ICAMarkers.LUT:
 					stream.Seek((long)length, StreamPosition.CURRENT);
+					break;
+				default:
+					// A field this reader does not use: its payload is stepped over.
+					stream.Seek((long)payload, StreamPosition.CURRENT);
 					break;
 				}
 			} while (marker != ICAMarkers.IMAGEDATA);

@@ -583,11 +583,11 @@ namespace Codecs.Monochrome {
         private XwdCodec.RowDecoder GetDecoder(uint format, uint depth) {
             XwdCodec.RowDecoder decoder = null;
             if (depth == 1)                              decoder = DecodeMonochrome;
-            else if (depth == 4 && format == XYPixmap)   decoder = DecodePlanes4;
+            else if (depth <= 4 && format == XYPixmap)   decoder = DecodePlanes4;
             else if (depth == 4)                         decoder = DecodePacked4;
-            else if (depth == 8 && format == XYPixmap)   decoder = DecodePlanes8;
+            else if (depth <= 8 && format == XYPixmap)   decoder = DecodePlanes8;
             else if (depth == 8)                         decoder = DecodePacked8;
-            else if (depth == 24 || depth == 32)         decoder = DecodeTrueColor;
+            else if (depth > 8)                          decoder = DecodeTrueColor;
             return decoder;
         } // private RowDecoder GetDecoder(uint format, uint depth)
 
@@ -742,8 +742,8 @@ namespace Codecs.Monochrome {
                     for (int j = 0; j < dib.Width; j += 2) {
                         int high = 0, low = 0;
                         for (plane = 0; plane < depth; plane++) {
-                            high |= ShiftBits(planes[stride * plane + position] & (1 << bit), bit - 7 + plane);
-                            low  |= ShiftBits(planes[stride * plane + position] & (1 << (bit - 1)), bit - 4 + plane);
+                            high |= ShiftBits(planes[stride * plane + position] & (1 << bit), bit - 3 - depth + plane);
+                            low  |= ShiftBits(planes[stride * plane + position] & (1 << (bit - 1)), bit - depth + plane);
                         }
                         raster[r++] = (byte) (high | low);
                         if (bit > 1) {
@@ -865,7 +865,7 @@ namespace Codecs.Monochrome {
                     if (state.x11.byte_order != MostSignificantFirst) {
                         SwapBytes(state.x11.bits_per_pixel, line, 0, line_size);
                     }
-                    if (state.x11.bitmap_bit_order != MostSignificantFirst) {
+                    if (state.x11.pixmap_format != ZPixmap && state.x11.bitmap_bit_order != MostSignificantFirst) {
                         ReverseBits(line, 0, line_size);
                     }
                     if (state.x11.visual_class > 3) {

@@ -189,8 +189,9 @@ namespace App.Plotting
             ImageGear.Core.ImGearDocument imGearDocument = new ImageGear.Core.ImGearDocument();
             if (pageCount < 0)
             {
-                pageCount = base.GetTotalPages(reader);
+                pageCount = base.GetTotalPages(reader) - pageIndex;
             }
+            pageCount += pageIndex;
             while (pageIndex < pageCount)
             {
                 ImageGear.Core.ImGearPage imGearPage = this.LoadPageCore(reader, pageIndex, pageParameters, options);

@@ -89,7 +89,11 @@ namespace App.Plotting
 						var numPoints = 0;
 						Dwf.NativeVectorMethods.VertexContCreateVertexEx1(tempPolygon, ref numPoints);  //get num of points
 
-						ComputeDirectionOffsets(y1, y2, alpha, beta, ref lPointInfo.m_point.m_x, ref lPointInfo.m_point.m_y, ref lPointInfo.m_point.m_z);
+						ComputeDirectionOffsets(len, len, alpha, beta, ref lPointInfo.m_point.m_x, ref lPointInfo.m_point.m_y, ref lPointInfo.m_point.m_z);
+						// The vertex is the arc's end point: the pen position plus the offset.
+						lPointInfo.m_point.m_x += m_fXPos;
+						lPointInfo.m_point.m_y += m_fYPos;
+						Dwf.NativeVectorMethods.VertexContSetVertexValue(tempPolygon, numPoints, ref lPointInfo);
 					}
 					else
 					{
@@ -702,7 +706,7 @@ namespace App.Plotting
 					Dwf.NativeVectorMethods.EntSetDrawColor(arcEnt, ref lColor);
 
 					//clockwise or counter-clockwise
-					if (x3 * y3 - xCenter * (y3 - y2) - yCenter * (x2 - x3) - x3 * y2 < 0.0f)
+					if (x2 * y3 - xCenter * (y3 - y2) - yCenter * (x2 - x3) - x3 * y2 < 0.0f)
 					{
 						Dwf.NativeVectorMethods.ArcSetClockwise(arcEnt, (-1));
 					}

@@ -119,7 +119,7 @@ namespace App.Plotting
       {
         yRange = -yRange;
       }
-      m_CurFont.angle = (float)(Math.Atan2(xRange * rise, yRange * run));
+      m_CurFont.angle = (float)(Math.Atan2(yRange * rise, xRange * run));
     }
 
     void BeginPolygon(FileHandle reader)
@@ -466,7 +466,7 @@ namespace App.Plotting
       color = CurrentColor();
       NativeVectorMethods.EntSetDrawColor(line, ref color);
 
-      range = m_nXMaxScale - m_nXMinScale;
+      range = m_nYMaxScale - m_nYMinScale;
       if (range < 0)
       {
         range = -range;

@@ -135,13 +135,13 @@ namespace App.Dxf.Arcs
             ImGearDocument buffer = new ImGearDocument();
             // Corrrect Count of Pages to be filled if negative
             if (pageCount < 0)
-                pageCount = base.GetTotalPages(reader);
+                pageCount = base.GetTotalPages(reader) - firstPage;
             // Read the whole data once
             reader.Seek(0L, FormatCapabilities.StreamPosition.BEGIN);
             Byte[] data = new Byte[reader.Length];
             reader.ReadFully(data, 0, data.Length);
             // Iterate by pages to be filled
-            for (Int32 i = firstPage; i < pageCount; i++)
+            for (Int32 i = firstPage; i < firstPage + pageCount; i++)
             {
                 // Convert single page
                 ImGearPage newPage = LoadPageInternal(reader, i, parameters, context, data);

@@ -360,12 +360,11 @@ namespace App.Dxf.Arcs {
                 packed.ch0 = buffer [ 2 ];
                 packed.ch3 = buffer [ 3 ];
                 value = ( int ) ( packed.dw );
-                // Sign-extends 24-bit values with the high bit set. This is one less than two's
-                // complement: 0xFFFFFF gives 0 and 0x800001 gives -8388606. The value 8388608
-                // itself stays positive.
-                if ( value > 8388608 )
+                // Sign-extends 24-bit values with the high bit set, as two's complement: 0xFFFFFF
+                // gives -1 and 0x800000 gives -8388608.
+                if ( value >= 8388608 )
                 {
-                    value = -( 0x00FFFFFF - ( value ) );
+                    value = -( 0x01000000 - ( value ) );
                 }
             }
             else if ( bits == 32 )

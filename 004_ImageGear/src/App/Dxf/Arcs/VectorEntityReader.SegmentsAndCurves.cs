@@ -229,12 +229,12 @@ namespace App.Dxf.Arcs
 
 			int read = 0;
 			int vertexIndex = 0;
+			long recordStart = reader.Position;
 			int order = ReadVariableInt(reader, integerPrecision);
 			int vertexCount = ReadVariableInt(reader, integerPrecision);
 			NativeVectorMethods.NurbsCurveSetOrder(curve, order);
 			NativeVectorMethods.NurbsCurveGetVertexCont(curve, ref vertices);
 
-			long recordStart = reader.Position;
 			int recordLength = header & 0x7FFF;
 			while (true)
 			{
@@ -267,7 +267,7 @@ namespace App.Dxf.Arcs
 					read++;
 				}
 
-				if (read >= vertexCount || (header & 0x8000) == 0)
+				if (read >= knotCount || (header & 0x8000) == 0)
 					break;
 
 				header = (ushort)ReadInt16Value(reader);

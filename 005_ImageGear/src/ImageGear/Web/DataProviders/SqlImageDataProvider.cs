@@ -531,7 +531,7 @@ namespace ImageGear.Web.DataProviders
                         else
                         {
                             SqlParameter sqlParam = new SqlParameter(_DefaultConfigurationStore, (object)documentIdentifier);
-                            sqlCmd.Parameters[_DefaultConfigurationStore].SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetConvertedValue();
+                            sqlParam.SqlValue = new SqlParameterValue(_DefaultConfigurationParameterType, documentIdentifier).GetConvertedValue();
                             sqlCmd.Parameters.Add(sqlParam);
                         }
                     }

@@ -114,7 +114,12 @@ namespace Imaging.Tests
 		{
 			PlotterOptions options = new PlotterOptions();
 			options.m_Width = 64;
-			ImGearVectPage page = (ImGearVectPage)new HpglFormat().LoadPage(Text(text), 0, PageLoading.PageParameters.READ_METADATA, options);
+			return Drawn((ImGearVectPage)new HpglFormat().LoadPage(Text(text), 0, PageLoading.PageParameters.READ_METADATA, options), type);
+		}
+
+		// The first entity of the given type in the page's first view.
+		static System.IntPtr Drawn(ImGearVectPage page, ImGearVectEntities type)
+		{
 			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
 			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
 			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
@@ -356,28 +361,33 @@ namespace Imaging.Tests
 			Assert.Equal(new[] { 1, 2, 3 }, new int[] { color.m_r, color.m_g, color.m_b });
 		}
 
-		[Fact]
-		public void CgmReadsTwentyFourBitVdcAndSplineKnotsAcrossPartitions()
+		// A one-picture metafile (VDC EXTENT 0,0 to 1000,500) with the given picture body, loaded.
+		static ImGearVectPage CgmPicture(System.Action<System.Collections.Generic.List<byte>> body)
 		{
-			// VDC INTEGER PRECISION 24, then a polyline from (-100, 20) to (300, 400).
 			var data = new System.Collections.Generic.List<byte>();
 			Element(data, 0, 1, 1, (byte)'T');
 			Element(data, 1, 1, BigEndian16(1));
 			Element(data, 0, 3, 1, (byte)'P');
 			Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
 			Element(data, 0, 4);
-			Element(data, 3, 1, BigEndian16(24));
-			Element(data, 4, 1, 0xFF, 0xFF, 0x9C, 0, 0, 20, 0, 1, 0x2C, 0, 1, 0x90);
+			body(data);
 			Element(data, 0, 5);
 			Element(data, 0, 2);
 			App.Dxf.Arcs.CgmFormat format = new App.Dxf.Arcs.CgmFormat();
-			ImGearVectPage page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
-			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero, vertices = System.IntPtr.Zero;
-			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
-			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
-			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
-			Dwf.NativeVectorMethods.EntContGetEntity(container, 0, ref entity);
-			Dwf.NativeVectorMethods.PolylineGetVertexCont(entity, ref vertices);
+			return (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+		}
+
+		[Fact]
+		public void CgmReadsTwentyFourBitVdcAndSplineKnotsAcrossPartitions()
+		{
+			// VDC INTEGER PRECISION 24, then a polyline from (-100, 20) to (300, 400).
+			ImGearVectPage page = CgmPicture(data =>
+			{
+				Element(data, 3, 1, BigEndian16(24));
+				Element(data, 4, 1, 0xFF, 0xFF, 0x9C, 0, 0, 20, 0, 1, 0x2C, 0, 1, 0x90);
+			});
+			System.IntPtr vertices = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.PolylineGetVertexCont(Drawn(page, ImGearVectEntities.POLYLINE), ref vertices);
 			ImGearVectorVertex first = new ImGearVectorVertex();
 			Dwf.NativeVectorMethods.VertexContGetVertexValue(vertices, 0, ref first);
 			Assert.Equal(-100f, first.m_point.m_x);
@@ -385,16 +395,7 @@ namespace Imaging.Tests
 
 			// A long-form NON-UNIFORM B-SPLINE of order 2 with 2 control points: the last of its
 			// four knots (fixed point 16.16) and the parameter range are in the second partition.
-			data.Clear();
-			Element(data, 0, 1, 1, (byte)'T');
-			Element(data, 1, 1, BigEndian16(1));
-			Element(data, 0, 3, 1, (byte)'P');
-			Element(data, 2, 6, BigEndian16(0, 0, 1000, 500));
-			Element(data, 0, 4);
-			data.AddRange(BigEndian16((4 << 12) | (24 << 5) | 31, 0x8000 | 24, 2, 2, 0, 0, 100, 100, 0, 0, 0, 0, 1, 0, 12, 1, 0, 0, 0, 1, 0));
-			Element(data, 0, 5);
-			Element(data, 0, 2);
-			page = (ImGearVectPage)format.LoadPage(FileHandle.FromBytes(data.ToArray()), 0, PageLoading.PageParameters.READ_METADATA, format.CreateDefaultOptions());
+			page = CgmPicture(data => data.AddRange(BigEndian16((4 << 12) | (24 << 5) | 31, 0x8000 | 24, 2, 2, 0, 0, 100, 100, 0, 0, 0, 0, 1, 0, 12, 1, 0, 0, 0, 1, 0)));
 			// Written out in the vector engine's text form (a DWF page), the curve keeps its four knots.
 			Assert.Contains("knots 2 4 0 0 1 1\n", System.Text.Encoding.ASCII.GetString(NativeFormatTests.WriteDwf(page)));
 		}

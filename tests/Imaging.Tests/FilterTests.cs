@@ -50,6 +50,14 @@ namespace Imaging.Tests
 			System.Array.Copy(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, 0, (byte[])cmyk.m_Pixels, cmyk.GetRowOffset(0), 8);
 			ContrastProcessor.ApplyPixelProcessor(cmyk, new AddTen(), null);
 			Assert.Equal(new byte[] { 11, 2, 3, 4, 15, 6, 7, 8 }, Pages.Bytes(cmyk));
+			// A negative gain on signed 32-bit samples counts down from the maximum, past int.MaxValue
+			// for a negative sample, so that sample stays at the maximum.
+			ColorDib signed = new ColorDib(2, 1, new ImGearColorSpace(ImGearColorSpaceIDs.Gy), new int[] { 32 }, true) { Signed = true };
+			int[] samples = (int[])signed.m_Pixels;
+			samples[signed.GetRowOffset(0)] = -10;
+			samples[signed.GetRowOffset(0) + 1] = int.MaxValue - 10;
+			ContrastProcessor.ApplyLinearContrast(signed, ImGearContrastModes.PIXEL, -1, 0, 0, 0, null, false);
+			Assert.Equal(new[] { int.MaxValue, 10 }, new[] { samples[signed.GetRowOffset(0)], samples[signed.GetRowOffset(0) + 1] });
 		}
 
 		[Fact]

@@ -181,6 +181,17 @@ namespace Imaging.Tests
 			ImGearPage page = Read(codec, plain);
 			Assert.Equal(new byte[] { 1, 1, 1, 1, 0, 0, 0, 0 }, Row(page, 0));
 			Assert.Equal(new byte[] { 0, 0, 0, 0, 1, 1, 1, 1 }, Row(page, 1));
+			// 8-bit rows are gray, 24-bit rows RGB.
+			byte[] gray = Join(Cut(plain, 94), new byte[] { 0, 10, 20, 30, 40, 50, 60, 70 }, new byte[8]);
+			gray[62] = 8;
+			page = Read(codec, gray);
+			Assert.Equal(ImGearColorSpaceIDs.Gy, page.DIB.ColorSpace.Value);
+			Assert.Equal(new byte[] { 0, 10, 20, 30, 40, 50, 60, 70 }, Row(page, 0));
+			byte[] rgb = Join(Cut(plain, 94), Enumerable.Range(0, 48).Select(i => (byte)i).ToArray());
+			rgb[62] = 24;
+			page = Read(codec, rgb);
+			Assert.Equal(ImGearColorSpaceIDs.RGB, page.DIB.ColorSpace.Value);
+			Assert.Equal(Enumerable.Range(24, 24).Select(i => (byte)i), Row(page, 1));
 
 			byte[] lzw = (byte[])plain.Clone();
 			lzw[20] = 5;

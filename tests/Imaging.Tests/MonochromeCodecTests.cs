@@ -92,6 +92,11 @@ namespace Imaging.Tests
 			AssertSameRows(nibbles, nibblesBack);
 			byte[] packedFile = Join(XwdHeader(2, 4, 3, 1, 4, 4, 3, 0, 0, 0, 16), XwdColors(new byte[48]), new byte[] { 0x5A, 0x30, 0, 0 });
 			Assert.Equal(new byte[] { 5, 10, 3 }, Row(Load(packedFile), 0));
+			// Bit order is for bitmaps and bit planes: 8-bit and 4-bit Z pixmaps with the least
+			// significant bit first read the same.
+			byteFile[39] = packedFile[39] = 0;
+			AssertSameRows(indexed, Load(byteFile));
+			Assert.Equal(new byte[] { 5, 10, 3 }, Row(Load(packedFile), 0));
 
 			// True colour: 32-bit pixels 0RGB with masks; saved the same way.
 			byte[] rgbFile = Join(XwdHeader(2, 24, 2, 2, 32, 8, 5, 0xFF0000, 0xFF00, 0xFF, 0),

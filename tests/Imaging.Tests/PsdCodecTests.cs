@@ -328,6 +328,17 @@ namespace Imaging.Tests
 		}
 
 		[Fact]
+		public void IndexedImageWithAnExtraChannelKeepsEachPixelsIndex()
+		{
+			Register();
+			// 3 x 1 indexed (mode 2) with two channels, raw: indices 1, 2, 3, then the extra channel,
+			// which the page leaves out.
+			byte[] file = Join(Ascii("8BPS"), BigEndian16(1), new byte[6], BigEndian16(2), BigEndian32(1), BigEndian32(3), BigEndian16(8), BigEndian16(2),
+				BigEndian32(768), new byte[768], BigEndian32(0), BigEndian32(0), BigEndian16(0), new byte[] { 1, 2, 3, 200, 100, 50 });
+			Assert.Equal(new byte[] { 1, 2, 3 }, Row(Load(file), 0));
+		}
+
+		[Fact]
 		public void WrongSignatureOrVersionIsNotDetected()
 		{
 			Register();

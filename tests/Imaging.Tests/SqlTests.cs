@@ -47,8 +47,14 @@ namespace Imaging.Tests
 
 			public byte[] Image(string id)
 			{
-				using (MemoryStream image = (MemoryStream)provider.GetImage(id))
-					return image == null ? null : image.ToArray();
+				using (Stream image = provider.GetImage(id))
+				{
+					if (image == null)
+						return null;
+					MemoryStream copy = new MemoryStream();
+					image.CopyTo(copy);
+					return copy.ToArray();
+				}
 			}
 
 			// Marks on pages 0 and 1 written in a completed transaction, page 1 emptied in one that
@@ -122,9 +128,23 @@ namespace Imaging.Tests
 
 			// Without a parameter size the identifier goes in as an untyped parameter.
 			File.WriteAllText(config, File.ReadAllText(config).Replace(" parameterSize=\"256\"", ""));
-			AppDomain unsized = AppDomain.CreateDomain("unsized", null, setup);
-			Assert.Equal(WebTests.PagePng(), ((InSite)unsized.CreateInstanceAndUnwrap(typeof(InSite).Assembly.FullName, typeof(InSite).FullName)).Image("page.png"));
-			AppDomain.Unload(unsized);
+			Assert.Equal(WebTests.PagePng(), ImageInNewSite(setup, "page.png"));
+
+			// With the images in files, the query gives the file name in its output column, which
+			// here is not the first.
+			File.WriteAllBytes(Path.Combine(root, "page.png"), WebTests.PagePng());
+			File.WriteAllText(config, File.ReadAllText(config).Replace("outputColumnName=\"data\"", "outputColumnName=\"file\" storeImagesInDatabase=\"false\" pageServerPath=\"" + root + "\"")
+				.Replace("SELECT data FROM pages", "SELECT data, name AS file FROM pages"));
+			Assert.Equal(WebTests.PagePng(), ImageInNewSite(setup, "page.png"));
+		}
+
+		// The image that the provider serves in a new application domain of the site.
+		static byte[] ImageInNewSite(AppDomainSetup setup, string id)
+		{
+			AppDomain domain = AppDomain.CreateDomain("site", null, setup);
+			byte[] image = ((InSite)domain.CreateInstanceAndUnwrap(typeof(InSite).Assembly.FullName, typeof(InSite).FullName)).Image(id);
+			AppDomain.Unload(domain);
+			return image;
 		}
 	}
 }

@@ -109,21 +109,34 @@ namespace Imaging.Tests
 			Assert.False(Lit(second, 3, bottom));
 		}
 
-		// The first entity of the given type that the first page of an HPGL file draws.
-		static System.IntPtr HpglEntity(string text, ImGearVectEntities type)
+		// The first page of an HPGL file, 64 pixels wide.
+		static ImGearVectPage HpglPage(string text)
 		{
 			PlotterOptions options = new PlotterOptions();
 			options.m_Width = 64;
-			return Drawn((ImGearVectPage)new HpglFormat().LoadPage(Text(text), 0, PageLoading.PageParameters.READ_METADATA, options), type);
+			return (ImGearVectPage)new HpglFormat().LoadPage(Text(text), 0, PageLoading.PageParameters.READ_METADATA, options);
+		}
+
+		// The first entity of the given type that the first page of an HPGL file draws.
+		static System.IntPtr HpglEntity(string text, ImGearVectEntities type)
+		{
+			return Drawn(HpglPage(text), type);
+		}
+
+		// The entities of the page's first view.
+		static System.IntPtr Container(ImGearVectPage page)
+		{
+			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero;
+			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
+			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
+			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			return container;
 		}
 
 		// The first entity of the given type in the page's first view.
 		static System.IntPtr Drawn(ImGearVectPage page, ImGearVectEntities type)
 		{
-			System.IntPtr view = System.IntPtr.Zero, content = System.IntPtr.Zero, container = System.IntPtr.Zero, entity = System.IntPtr.Zero;
-			Dwf.NativeVectorMethods.DrwngGetView(page.VectorData.Handle, 0, ref view);
-			Dwf.NativeVectorMethods.ViewGetContent(view, ref content);
-			Dwf.NativeVectorMethods.BlockGetEntityCont(content, ref container);
+			System.IntPtr container = Container(page), entity = System.IntPtr.Zero;
 			int count = 0;
 			Dwf.NativeVectorMethods.EntContGetCount(container, ref count);
 			for (int i = 0; i < count; i++)
@@ -166,6 +179,14 @@ namespace Imaging.Tests
 			Dwf.NativeVectorMethods.VertexContGetVertexValue(vertices, count - 1, ref last);
 			Assert.Equal(0.0, last.m_point.m_x, 2);
 			Assert.Equal(100.0, last.m_point.m_y, 2);
+
+			// After a rectangle filled solid, a wedge is filled with the fill type that FT sets (hatching
+			// at 45 degrees: pattern 1), not with the line type.
+			ImGearVectPage wedgePage = HpglPage("IN;SP1;PA0,0;PD;RA10,10;FT3,10,45;WG100,0,90;");
+			int fill = -1, hatching = -2;
+			Dwf.NativeVectorMethods.EntGetFillTypeIndex(Drawn(wedgePage, ImGearVectEntities.ARC), ref fill);
+			Dwf.NativeVectorMethods.DrwngGetFillTypeIndex(wedgePage.VectorData.Handle, (ImGearVectFillPattern)1, 0, ref hatching);
+			Assert.Equal(hatching, fill);
 		}
 
 		[Fact]
@@ -398,6 +419,28 @@ namespace Imaging.Tests
 			page = CgmPicture(data => data.AddRange(BigEndian16((4 << 12) | (24 << 5) | 31, 0x8000 | 24, 2, 2, 0, 0, 100, 100, 0, 0, 0, 0, 1, 0, 12, 1, 0, 0, 0, 1, 0)));
 			// Written out in the vector engine's text form (a DWF page), the curve keeps its four knots.
 			Assert.Contains("knots 2 4 0 0 1 1\n", System.Text.Encoding.ASCII.GetString(NativeFormatTests.WriteDwf(page)));
+		}
+
+		[Fact]
+		public void CgmSegmentsOfTheSameDisplayPriorityAreAllDrawn()
+		{
+			// Segments AA and BB, each drawn where it is defined, then again at END PICTURE by their
+			// display priorities, which are equal.
+			ImGearVectPage page = CgmPicture(data =>
+			{
+				foreach (byte name in new[] { (byte)'A', (byte)'B' })
+				{
+					Element(data, 0, 6, 2, name, name);
+					Element(data, 4, 1, BigEndian16(10, 20, 300, 400));
+					Element(data, 0, 7);
+				}
+				Element(data, 8, 6, 2, (byte)'A', (byte)'A', 0, 5);
+				Element(data, 8, 6, 2, (byte)'B', (byte)'B', 0, 5);
+			});
+			int count = 0;
+			Dwf.NativeVectorMethods.EntContGetCount(Container(page), ref count);
+			Assert.Equal(4, count);
+			Dwf.NativeVectorMethods.DataDestroy(page.VectorData.Handle);
 		}
 
 		[Fact]

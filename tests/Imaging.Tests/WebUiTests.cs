@@ -320,7 +320,7 @@ namespace Imaging.Tests
 		[Fact]
 		public void ViewerPageServesScriptsThatParseAndThumbnailsThatLoad()
 		{
-			WebHost host = Site(out _);
+			WebHost host = Site(out string site);
 
 			WebHost.Reply reply = host.Process("GET", "/Viewer.aspx", string.Empty, headers, new byte[0]);
 			string html = Encoding.UTF8.GetString(reply.Body);
@@ -363,6 +363,12 @@ namespace Imaging.Tests
 			Assert.True(200 == thumbnail.Status, handler + " " + Encoding.UTF8.GetString(thumbnail.Body));
 			using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(new MemoryStream(thumbnail.Body)))
 				Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
+
+			// A thumbnail handler URL given as an absolute URL, as the control asks for, is kept.
+			File.WriteAllText(Path.Combine(site, "Absolute.aspx"), File.ReadAllText(Path.Combine(site, "Viewer.aspx")).Replace("ImageHandlerUrl=\"Image.png\"", "ImageHandlerUrl=\"http://localhost/app/ImageHandler\""));
+			string absolute = Encoding.UTF8.GetString(host.Process("GET", "/Absolute.aspx", string.Empty, headers, new byte[0]).Body);
+			Assert.Contains("\"imageHandlerUrl\":\"http://localhost/app/ImageHandler\"", absolute);
+			Assert.Contains("src=\"http://localhost/app/ImageHandler?extra=", absolute);
 		}
 
 		// A page that is not raster, as the watermark provider sees a vector page.

@@ -1746,7 +1746,7 @@ namespace App.Contrast
 							// compared to the 32-bit bounds without wrapping.
 							long value = m_gain >= 0d
 								? (long)(data[index] * m_gain + m_bias)
-								: (long)(-((int)max - data[index]) * m_gain + m_bias);
+								: (long)(-(max - data[index]) * m_gain + m_bias);
 							if (value < min)
 							{
 								data[index] = (int)min;

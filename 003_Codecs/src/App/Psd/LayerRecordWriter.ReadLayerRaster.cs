@@ -195,15 +195,15 @@ namespace App.Psd {
                 case 0:
                 case 2:
                     for (int x = 0; x < width; x++) {
-                        int offset = raster.Offset + channelCount * x;
+                        int offset = raster.Offset + colorChannels * x;
                         if (bytesPerSample == 1) {
                             byte[] bytes = (byte[]) raster.Content;
-                            for (int c = 0; c < channelCount; c++) {
-                                bytes[offset + c] = channelMap[c] != -1 ? channels[channelMap[c]].lpImageBuff[c * bytesPerSample] : (byte) 0;
+                            for (int c = 0; c < colorChannels; c++) {
+                                bytes[offset + c] = channelMap[c] != -1 ? channels[channelMap[c]].lpImageBuff[x * bytesPerSample] : (byte) 0;
                             }
                         } else {
                             short[] shorts = (short[]) raster.Content;
-                            for (int c = 0; c < channelCount; c++) {
+                            for (int c = 0; c < colorChannels; c++) {
                                 short value = EndianConverter.ToInt16(channels[channelMap[c]].lpImageBuff, x * bytesPerSample, stream.Order);
                                 shorts[offset + c] = channelMap[c] != -1 ? value : (short) 0;
                             }
@@ -353,7 +353,7 @@ namespace App.Psd {
                 if (channelCount > colorChannels) {
                     firstExtra = colorChannels;
                 }
-                if (firstExtra <= 0 || firstExtra >= channelCount) {
+                if (firstExtra <= 0 || firstExtra >= dib.ChannelCount) {
                     continue;
                 }
                 for (int x = 0; x < width; x++) {

@@ -379,11 +379,10 @@ internal sealed class RasterFormatCodec : App.Imaging.Resampling.RasterCodec
         FileHeaderContext opt = (FileHeaderContext)fo;
 
         // create a raster page
-        int[] imageBps = new int[1];
-        imageBps[0] = opt.Header.StoreBpp;
+        int[] imageBps = opt.Header.StoreBpp == 24 ? new int[] { 8, 8, 8 } : new int[] { opt.Header.StoreBpp };
 
         ImGearRasterPage page = new ImGearRasterPage(opt.Header.RealWidth, opt.Header.RealHeight,
-                                                    new ImGearColorSpace(ImGearColorSpaceIDs.I),
+                                                    new ImGearColorSpace(imageBps.Length == 3 ? ImGearColorSpaceIDs.RGB : imageBps[0] == 1 ? ImGearColorSpaceIDs.I : ImGearColorSpaceIDs.Gy),
                                                     imageBps, false);
 
         // Resolution

@@ -768,7 +768,7 @@ namespace Codecs.Monochrome {
 
             for (int row = 0; row < dib.Height; row++) {
                 stream.ReadFully(line, 0, line_size);
-                if (state.x11.bitmap_bit_order != MostSignificantFirst) {
+                if (state.x11.pixmap_format != ZPixmap && state.x11.bitmap_bit_order != MostSignificantFirst) {
                     ReverseBits(line, 0, line_size);
                 }
                 ImGearArrayRef aref = dib.GetRaster(row);
@@ -842,7 +842,7 @@ namespace Codecs.Monochrome {
             for (int row = 0; row < dib.Height; row++) {
                 ImGearArrayRef aref = dib.GetRaster(row);
                 stream.ReadFully(line, 0, line_size);
-                if (state.x11.bitmap_bit_order != MostSignificantFirst) {
+                if (state.x11.pixmap_format != ZPixmap && state.x11.bitmap_bit_order != MostSignificantFirst) {
                     ReverseBits(line, 0, copy_size);
                 }
                 Array.Copy(line, 0, (byte []) aref.Content, aref.Offset, copy_size);

@@ -221,7 +221,10 @@ namespace App.Plotting
                     ViewerSettings settings = (ViewerSettings)options;
                     IntPtr buffer = IntPtr.Zero;
                     int size = 0;
-                    this.ExportToBuffer(pdrwng, ref buffer, ref size, settings.m_Version);
+                    if (this.ExportToBuffer(pdrwng, ref buffer, ref size, settings.m_Version) != 0)
+                    {
+                        ImageGear.Core.ImGearException.ThrowError(ImageGear.Core.ImGearErrorCodes.INTERNAL_FAILURE);
+                    }
                     byte[] data = new byte[size];
                     CadNative.CadbufCopyTo(buffer, data);
                     CadNative.CadbufDestroy(buffer);

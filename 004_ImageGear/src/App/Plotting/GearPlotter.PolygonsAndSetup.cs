@@ -40,7 +40,7 @@ namespace App.Plotting
       //append the new arc to the current block
       NativeVectorMethods.EntContAddEntity(entityCont, arc);
 
-      NativeVectorMethods.EntSetFillTypeIndex(arc, GetLinePattern());
+      NativeVectorMethods.EntSetFillTypeIndex(arc, GetFillStyle());
 
       ImGearVectorColorEx color = CurrentColor();
       NativeVectorMethods.EntSetFillColor(arc, ref color);

@@ -44,6 +44,7 @@ namespace App.Dxf.Arcs
 			IntPtr container = IntPtr.Zero;
 			int entityIndex = 0;
 			int upperBound = 65535;
+			int lastIndex = int.MaxValue;
 
 			NativeVectorMethods.BlockGetEntityCont(param, ref container);
 			while (true)
@@ -53,7 +54,7 @@ namespace App.Dxf.Arcs
 				int bestIndex = 0;
 				for (int i = 0; i < entryCount; i++)
 				{
-					if (entries[i].priority > best && entries[i].priority < upperBound)
+					if (entries[i].priority > best && (entries[i].priority < upperBound || entries[i].priority == upperBound && i > lastIndex))
 					{
 						bestIndex = i;
 						best = entries[i].priority;
@@ -71,6 +72,7 @@ namespace App.Dxf.Arcs
 					NativeVectorMethods.EntContAddEntity(container, entity);
 
 				upperBound = best;
+				lastIndex = bestIndex;
 			}
 
 			aliasActive = false;

@@ -310,12 +310,10 @@ namespace ImageGear.Web.DataProviders
                     this.enableQueryNotifications = false;
                 }
             }
-            // When this attribute is empty, it is enableQueryNotifications that gets cleared, and
-            // dependOnService keeps its field value.
             string dependOnServiceValue = config[ResourceStrings.ConfigurationAttribute_DependOnService];
             if (String.IsNullOrEmpty(dependOnServiceValue))
             {
-                this.enableQueryNotifications = false;
+                this.dependOnService = false;
             }
             else
             {
@@ -618,10 +616,7 @@ namespace ImageGear.Web.DataProviders
                             if (sqlDataRdr.HasRows)
                             {
                                 sqlDataRdr.Read();
-                                // Null tests the output column, but the value is read from ordinal
-                                // 0. The two agree only when the output column comes first in the
-                                // result.
-                                string pageName = sqlDataRdr.IsDBNull(sqlDataRdr.GetOrdinal(this.outputColumnName)) ? null : sqlDataRdr[0].ToString();
+                                string pageName = sqlDataRdr.IsDBNull(sqlDataRdr.GetOrdinal(this.outputColumnName)) ? null : sqlDataRdr[this.outputColumnName].ToString();
                                 // The page name is placed into a file name through a format
                                 // string. A null page name still produces a non-empty name.
                                 fileName = String.Format(CultureInfo.InvariantCulture, ResourceStrings.StringConstant_PageFileNameFormat, pageName);

@@ -602,9 +602,9 @@ namespace ImageGear.Web.UI
 
             Uri absoluteurl = new Uri(HttpContext.Current.Request.Url, "Image.png");
             string url = absoluteurl.AbsoluteUri;
-            if (!ImageHandlerUrl.StartsWith("http://", StringComparison.Ordinal)
-                && ImageHandlerUrl.EndsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
-                && (ImageHandlerUrl.StartsWith("~/", StringComparison.OrdinalIgnoreCase) || ImageHandlerUrl.StartsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)))
+            if (ImageHandlerUrl.EndsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
+                && (ImageHandlerUrl.StartsWith("~/", StringComparison.OrdinalIgnoreCase) || ImageHandlerUrl.StartsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
+                || ImageHandlerUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || ImageHandlerUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
             {
                 url = this.ResolveUrl(ImageHandlerUrl);
             }
@@ -689,9 +689,9 @@ namespace ImageGear.Web.UI
                 writer.RenderBeginTag(HtmlTextWriterTag.Noscript);
                 Uri absoluteurl = new Uri(HttpContext.Current.Request.Url, "Image.png");
                 string src = absoluteurl.AbsoluteUri;
-                if (!this.ImageHandlerUrl.StartsWith("http://", StringComparison.Ordinal)
-                    && this.ImageHandlerUrl.EndsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
-                    && (this.ImageHandlerUrl.StartsWith("~/", StringComparison.OrdinalIgnoreCase) || this.ImageHandlerUrl.StartsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)))
+                if (this.ImageHandlerUrl.EndsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
+                    && (this.ImageHandlerUrl.StartsWith("~/", StringComparison.OrdinalIgnoreCase) || this.ImageHandlerUrl.StartsWith("ImageHandler", StringComparison.OrdinalIgnoreCase)
+                    || this.ImageHandlerUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || this.ImageHandlerUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
                 {
                     src = this.ResolveUrl(this.ImageHandlerUrl);
                 }
